@@ -1,0 +1,48 @@
+using System;
+using System.Runtime.ExceptionServices;
+using System.Runtime.Remoting.Messaging;
+using System.Threading.Tasks;
+using TalraRo.CloudXplorer.AzureBlobs.Infrastructure;
+using TalraRo.CloudXplorer.AzureBlobs.Properties;
+using TalraRo.CloudXplorer.Common;
+using TalraRo.CloudXplorer.Common.Infrastructure;
+using TalraRo.CloudXplorer.Common.Storage;
+
+namespace TalraRo.CloudXplorer.AzureBlobs.UI
+{
+    class CreateNewFolderController
+    {
+        public CreateNewFolderModel Model { get; private set; }
+
+        public CreateNewFolderController(ICloudItem parent)
+        {
+            this.Model = new CreateNewFolderModel(parent);
+        }
+
+        /// <summary>
+        /// The folder is created off the UI thread, and any failure surfaces through the returned
+        /// task.
+        /// </summary>
+        public Task CreateAsync(string name)
+        {
+            ICloudItem parent = Model.Parent;
+
+            return Task.Run(async () =>
+            {
+                // Parent must be a ContainerItem or a FolderItem. Any other item makes the cast
+                // throw inside the task.
+                Folder folder = parent is ContainerItem ?
+                    ((ContainerItem)parent).Container.GetFolderReference(name) :
+                    ((FolderItem)parent).Folder.GetFolderReference(name);
+
+                await folder.CreateAsync();
+
+                // Listeners hear about the new folder only after CreateAsync has succeeded.
+                NotificationManager.ChangeNotify(
+                    NotificationEvent.DirectoryAdded,
+                    new FolderItem(folder)
+                    );
+            });
+        }
+    }
+}

@@ -1,0 +1,54 @@
+using System;
+using System.Runtime.Serialization;
+
+namespace TalraRo.CloudXplorer.Azure.DataLake.Infrastructure
+{
+    [Serializable]
+    public class FileProperties : BaseProperties, ISerializable, IEquatable<FileProperties>
+    {
+        public long? Length { get; internal set; }
+
+        public DateTime? LastModifiedUtc { get; internal set; }
+
+        public FileProperties(string name) : base(name)
+        {
+        }
+
+        protected FileProperties(SerializationInfo info, StreamingContext context)
+            : base(info, context)
+        {
+            // Keys here must match GetObjectData: "LastModified" and "Length".
+            this.LastModifiedUtc = (DateTime?)info.GetValue("LastModified", typeof(DateTime?));
+            // GetInt64 cannot hold a null length; a file saved with a null Length fails to
+            // deserialize here.
+            this.Length = info.GetInt64("Length");
+        }
+
+        public override bool Equals(object obj)
+        {
+            var properties = obj as FileProperties;
+            return properties != null ? this.Equals(properties) : base.Equals(obj);
+        }
+
+        public override void GetObjectData(SerializationInfo info, StreamingContext context)
+        {
+            base.GetObjectData(info, context);
+
+            info.AddValue("LastModified", this.LastModifiedUtc);
+            info.AddValue("Length", this.Length);
+        }
+
+        public override int GetHashCode()
+        {
+            // Hash uses case-sensitive Name while Equals ignores case, so names differing only in
+            // case can be equal but hash differently.
+            return base.Name.GetHashCode();
+        }
+
+        public bool Equals(FileProperties other)
+        {
+            // Only the name counts; length and modified time are ignored in equality.
+            return string.Equals(base.Name, other.Name, StringComparison.CurrentCultureIgnoreCase);
+        }
+    }
+}

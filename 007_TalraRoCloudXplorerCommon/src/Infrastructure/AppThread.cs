@@ -1,0 +1,113 @@
+namespace TalraRo.CloudXplorer.Common.Infrastructure
+{
+    using System;
+    using System.Threading;
+    using System.Windows.Forms;
+    using TalraRo.CloudXplorer.Common.Logging;
+
+    /// <summary>
+    /// Runs an action on its own STA thread with a message loop, reporting unhandled failures back
+    /// to the creating thread's context.
+    /// </summary>
+    public class AppThread
+    {
+        private SynchronizationContext Context
+        {
+            get;
+            set;
+        }
+
+        public Action ThreadExecute
+        {
+            get;
+            private set;
+        }
+
+        public AppThread(Action threadExecute)
+        {
+            if (threadExecute == null)
+            {
+                throw new ArgumentNullException("threadExecute");
+            }
+
+            this.ThreadExecute = threadExecute;
+
+            // Captured on the creating thread; if created where there is no context this is null
+            // and posting a fault would fail.
+            this.Context = SynchronizationContext.Current;
+        }
+
+        public void Run()
+        {            
+            var thread = new Thread(
+                () =>
+                    {                              
+                        Log.Info("AppThread {0} started.", Thread.CurrentThread.ManagedThreadId);
+
+                        // The action runs on the first idle, once the message loop is running.
+                        Application.Idle += this.Application_Idle;
+                        Application.ThreadException += this.Application_ThreadException;
+
+                        Application.Run();
+
+                        Log.Info("AppThread {0} finished.", Thread.CurrentThread.ManagedThreadId);
+                    },                                             
+                524288)
+                      {
+                          // Background, so the thread does not keep the process alive.
+                          IsBackground = true,
+                          Name = "AppThread"
+                      };
+
+            // STA is required for OLE drag-and-drop and the shell COM calls on this thread.
+            thread.SetApartmentState(ApartmentState.STA);
+            thread.Start();
+        }
+
+        private void Application_ThreadException(object sender, ThreadExceptionEventArgs e)
+        {            
+            Log.Error("AppThread {0} faulted.", Thread.CurrentThread.ManagedThreadId);
+            Log.Exception(e.Exception);
+            
+            var handler = this.ThreadException;
+            if (handler != null)
+            {
+                // The event is raised on the captured context rather than on this thread.
+                this.Context.Post(_ => handler(sender, e), null);
+            }
+            
+            // Any unhandled failure ends this thread's message loop.
+            Application.ExitThread();
+        }
+
+        private void Application_Idle(object sender, EventArgs e)
+        {
+            try
+            {
+                // Unsubscribed first so the action runs only once even if it pumps messages.
+                Application.Idle -= this.Application_Idle;
+
+                var action = this.ThreadExecute;
+                if (action != null)
+                {
+                    action();
+                }
+            }
+            catch (Exception ex)
+            {
+                // These are rethrown rather than routed to the thread's error handler.
+                if (ex is ThreadAbortException
+                    || ex is StackOverflowException
+                    || ex is OutOfMemoryException
+                    || ex is AccessViolationException)
+                {
+                    throw;
+                }
+
+                Application.OnThreadException(ex);
+            }
+        }
+
+        public event ThreadExceptionEventHandler ThreadException;
+    }
+}

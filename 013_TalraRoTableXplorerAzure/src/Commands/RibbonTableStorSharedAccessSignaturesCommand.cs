@@ -1,0 +1,35 @@
+namespace TalraRo.TableXplorer.Azure.Commands
+{
+    using TalraRo.TableXplorer.Azure.UI;
+    using TalraRo.TableXplorer.Common;
+
+    class RibbonTableStorSharedAccessSignaturesCommand : RibbonTableStorageContextCommand
+    {
+        public override bool IsEnabled(TableStorageCommandState state)
+        {
+            var account = state.Context.Account;
+
+            // Only key-based accounts can create signatures; emulator accounts and accounts
+            // connected through a signature are excluded.
+            return account.AccountInfo is StorageAccountInfo && !((StorageAccountInfo)account.AccountInfo).IsSharedAccess;
+        }
+
+        public override void Execute(TableStorageCommandState state)
+        {
+            if (this.IsEnabled(state))
+            {
+                // The wait cursor is always reset, even if the form throws.
+                state.Context.SetWaitCursor(true);
+                try
+                {
+                    var form = new TableSharedAccessSignatureForm(state.Context.Account, state.Context.TableName);
+                    FormHelper.ShowForm(this.GetOwnerHandleRef(state), form);
+                }
+                finally
+                {
+                    state.Context.SetWaitCursor(false);
+                }
+            }
+        }
+    }
+}

@@ -1,0 +1,339 @@
+using System.Windows.Forms;
+
+namespace TalraRo.TableXplorer.Azure.UI
+{
+    partial class TableSharedAccessSignatureForm
+    {
+        /// <summary> 
+        /// Required designer variable.
+        /// </summary>
+        private System.ComponentModel.IContainer components = null;
+
+        /// <summary> 
+        /// Clean up any resources being used.
+        /// </summary>
+        /// <param name="disposing">true if managed resources should be disposed; otherwise, false.</param>
+        protected override void Dispose(bool disposing)
+        {
+            if (disposing && (components != null))
+            {
+                components.Dispose();
+            }
+            base.Dispose(disposing);
+        }
+
+        #region Windows Form Designer generated code
+
+        /// <summary>
+        /// Required method for Designer support - do not modify
+        /// the contents of this method with the code editor.
+        /// </summary>
+        private void InitializeComponent()
+        {
+            this.components = new System.ComponentModel.Container();
+            System.Windows.Forms.Button closeButton;
+            System.ComponentModel.ComponentResourceManager resources = new System.ComponentModel.ComponentResourceManager(typeof(TableSharedAccessSignatureForm));
+            this.startLabel = new System.Windows.Forms.Label();
+            this.startDateTimePicker = new System.Windows.Forms.DateTimePicker();
+            this.expiryLabel = new System.Windows.Forms.Label();
+            this.deleteCheckBox = new System.Windows.Forms.CheckBox();
+            this.updateCheckBox = new System.Windows.Forms.CheckBox();
+            this.addCheckBox = new System.Windows.Forms.CheckBox();
+            this.readCheckBox = new System.Windows.Forms.CheckBox();
+            this.permissionsLabel = new System.Windows.Forms.Label();
+            this.expiryDateTimePicker = new System.Windows.Forms.DateTimePicker();
+            this.policyLabel = new System.Windows.Forms.Label();
+            this.policyTextBox = new System.Windows.Forms.TextBox();
+            this.browseButton = new System.Windows.Forms.Button();
+            this.clearPolicyButton = new System.Windows.Forms.Button();
+            this.label1 = new System.Windows.Forms.Label();
+            this.signatureTextBox = new System.Windows.Forms.TextBox();
+            this.copyButton = new System.Windows.Forms.Button();
+            this.startPkTextBox = new System.Windows.Forms.TextBox();
+            this.label2 = new System.Windows.Forms.Label();
+            this.startRkTextBox = new System.Windows.Forms.TextBox();
+            this.endRkTextBox = new System.Windows.Forms.TextBox();
+            this.endPkTextBox = new System.Windows.Forms.TextBox();
+            this.label3 = new System.Windows.Forms.Label();
+            this.ipRangeToTextBox = new System.Windows.Forms.TextBox();
+            this.ipRangeFromTextBox = new TextBox();
+            this.protocolComboBox = new System.Windows.Forms.ComboBox();
+            this.errorProvider = new ErrorProvider(this.components);
+            closeButton = new System.Windows.Forms.Button();
+            System.Windows.Forms.Label ipRangeToLabel = new System.Windows.Forms.Label();
+            System.Windows.Forms.Label ipRangeFromLabel = new System.Windows.Forms.Label();
+            System.Windows.Forms.Label protocolLabel = new System.Windows.Forms.Label();
+            ((System.ComponentModel.ISupportInitialize)(this.errorProvider)).BeginInit();
+            this.SuspendLayout();
+            // 
+            // closeButton
+            // 
+            resources.ApplyResources(closeButton, "closeButton");
+            closeButton.DialogResult = System.Windows.Forms.DialogResult.Cancel;
+            closeButton.Name = "closeButton";
+            closeButton.UseVisualStyleBackColor = true;
+            closeButton.Click += new System.EventHandler(this.closeButton_Click);
+            // 
+            // ipRangeToLabel
+            // 
+            resources.ApplyResources(ipRangeToLabel, "ipRangeToLabel");
+            ipRangeToLabel.Name = "ipRangeToLabel";
+            // 
+            // ipRangeLabel
+            // 
+            resources.ApplyResources(ipRangeFromLabel, "ipRangeLabel");
+            ipRangeFromLabel.Name = "ipRangeLabel";
+            // 
+            // protocolLabel
+            // 
+            resources.ApplyResources(protocolLabel, "protocolLabel");
+            protocolLabel.Name = "protocolLabel";
+            // 
+            // startLabel
+            // 
+            resources.ApplyResources(this.startLabel, "startLabel");
+            this.startLabel.Name = "startLabel";
+            // 
+            // startDateTimePicker
+            // 
+            this.startDateTimePicker.Checked = false;
+            resources.ApplyResources(this.startDateTimePicker, "startDateTimePicker");
+            this.startDateTimePicker.Format = System.Windows.Forms.DateTimePickerFormat.Custom;
+            this.startDateTimePicker.Name = "startDateTimePicker";
+            this.startDateTimePicker.ShowCheckBox = true;
+            this.startDateTimePicker.ValueChanged += new System.EventHandler(this.startDateTimePicker_ValueChanged);
+            // 
+            // expiryLabel
+            // 
+            resources.ApplyResources(this.expiryLabel, "expiryLabel");
+            this.expiryLabel.Name = "expiryLabel";
+            // 
+            // deleteCheckBox
+            // 
+            resources.ApplyResources(this.deleteCheckBox, "deleteCheckBox");
+            this.deleteCheckBox.Name = "deleteCheckBox";
+            this.deleteCheckBox.UseVisualStyleBackColor = true;
+            this.deleteCheckBox.CheckedChanged += new System.EventHandler(this.deleteCheckBox_CheckedChanged);
+            // 
+            // updateCheckBox
+            // 
+            resources.ApplyResources(this.updateCheckBox, "updateCheckBox");
+            this.updateCheckBox.Name = "updateCheckBox";
+            this.updateCheckBox.UseVisualStyleBackColor = true;
+            this.updateCheckBox.CheckedChanged += new System.EventHandler(this.updateCheckBox_CheckedChanged);
+            // 
+            // addCheckBox
+            // 
+            resources.ApplyResources(this.addCheckBox, "addCheckBox");
+            this.addCheckBox.Name = "addCheckBox";
+            this.addCheckBox.UseVisualStyleBackColor = true;
+            this.addCheckBox.CheckedChanged += new System.EventHandler(this.addCheckBox_CheckedChanged);
+            // 
+            // readCheckBox
+            // 
+            resources.ApplyResources(this.readCheckBox, "readCheckBox");
+            this.readCheckBox.Name = "readCheckBox";
+            this.readCheckBox.UseVisualStyleBackColor = true;
+            this.readCheckBox.CheckedChanged += new System.EventHandler(this.readCheckBox_CheckedChanged);
+            // 
+            // permissionsLabel
+            // 
+            resources.ApplyResources(this.permissionsLabel, "permissionsLabel");
+            this.permissionsLabel.Name = "permissionsLabel";
+            // 
+            // expiryDateTimePicker
+            // 
+            this.expiryDateTimePicker.Checked = false;
+            resources.ApplyResources(this.expiryDateTimePicker, "expiryDateTimePicker");
+            this.expiryDateTimePicker.Format = System.Windows.Forms.DateTimePickerFormat.Custom;
+            this.expiryDateTimePicker.Name = "expiryDateTimePicker";
+            this.expiryDateTimePicker.ShowCheckBox = true;
+            this.expiryDateTimePicker.ValueChanged += new System.EventHandler(this.expiryDateTimePicker_ValueChanged);
+            // 
+            // policyLabel
+            // 
+            resources.ApplyResources(this.policyLabel, "policyLabel");
+            this.policyLabel.Name = "policyLabel";
+            // 
+            // policyTextBox
+            // 
+            this.policyTextBox.BackColor = System.Drawing.SystemColors.Window;
+            resources.ApplyResources(this.policyTextBox, "policyTextBox");
+            this.policyTextBox.Name = "policyTextBox";
+            this.policyTextBox.ReadOnly = true;
+            this.policyTextBox.TextChanged += new System.EventHandler(this.policyTextBox_TextChanged);
+            // 
+            // browseButton
+            // 
+            resources.ApplyResources(this.browseButton, "browseButton");
+            this.browseButton.Name = "browseButton";
+            this.browseButton.UseVisualStyleBackColor = true;
+            this.browseButton.Click += new System.EventHandler(this.browseButton_Click);
+            // 
+            // clearPolicyButton
+            // 
+            resources.ApplyResources(this.clearPolicyButton, "clearPolicyButton");
+            this.clearPolicyButton.Name = "clearPolicyButton";
+            this.clearPolicyButton.UseVisualStyleBackColor = true;
+            this.clearPolicyButton.Click += new System.EventHandler(this.clearPolicyButton_Click);
+            // 
+            // label1
+            // 
+            resources.ApplyResources(this.label1, "label1");
+            this.label1.Name = "label1";
+            // 
+            // signatureTextBox
+            // 
+            resources.ApplyResources(this.signatureTextBox, "signatureTextBox");
+            this.signatureTextBox.Name = "signatureTextBox";
+            this.signatureTextBox.ReadOnly = true;
+            // 
+            // copyButton
+            // 
+            resources.ApplyResources(this.copyButton, "copyButton");
+            this.copyButton.Name = "copyButton";
+            this.copyButton.UseVisualStyleBackColor = true;
+            this.copyButton.Click += new System.EventHandler(this.copyButton_Click);
+            // 
+            // startPkTextBox
+            // 
+            this.startPkTextBox.BackColor = System.Drawing.SystemColors.Window;
+            resources.ApplyResources(this.startPkTextBox, "startPkTextBox");
+            this.startPkTextBox.Name = "startPkTextBox";
+            this.startPkTextBox.TextChanged += new System.EventHandler(this.startPkTextBox_TextChanged);
+            // 
+            // label2
+            // 
+            resources.ApplyResources(this.label2, "label2");
+            this.label2.Name = "label2";
+            // 
+            // startRkTextBox
+            // 
+            this.startRkTextBox.BackColor = System.Drawing.SystemColors.Window;
+            resources.ApplyResources(this.startRkTextBox, "startRkTextBox");
+            this.startRkTextBox.Name = "startRkTextBox";
+            this.startRkTextBox.TextChanged += new System.EventHandler(this.startRkTextBox_TextChanged);
+            // 
+            // endRkTextBox
+            // 
+            this.endRkTextBox.BackColor = System.Drawing.SystemColors.Window;
+            resources.ApplyResources(this.endRkTextBox, "endRkTextBox");
+            this.endRkTextBox.Name = "endRkTextBox";
+            this.endRkTextBox.TextChanged += new System.EventHandler(this.endRkTextBox_TextChanged);
+            // 
+            // endPkTextBox
+            // 
+            this.endPkTextBox.BackColor = System.Drawing.SystemColors.Window;
+            resources.ApplyResources(this.endPkTextBox, "endPkTextBox");
+            this.endPkTextBox.Name = "endPkTextBox";
+            this.endPkTextBox.TextChanged += new System.EventHandler(this.endPkTextBox_TextChanged);
+            // 
+            // label3
+            // 
+            resources.ApplyResources(this.label3, "label3");
+            this.label3.Name = "label3";
+            // 
+            // ipRangeToTextBox
+            // 
+            this.errorProvider.SetIconPadding(this.ipRangeToTextBox, ((int)(resources.GetObject("ipRangeToTextBox.IconPadding"))));
+            resources.ApplyResources(this.ipRangeToTextBox, "ipRangeToTextBox");
+            this.ipRangeToTextBox.Name = "ipRangeToTextBox";
+            this.ipRangeToTextBox.TextChanged += new System.EventHandler(this.ipRangeToTextBox_TextChanged);
+            // 
+            // ipRangeFromTextBox
+            // 
+            resources.ApplyResources(this.ipRangeFromTextBox, "ipRangeFromTextBox");
+            this.ipRangeFromTextBox.Name = "ipRangeFromTextBox";
+            this.ipRangeFromTextBox.TextChanged += new System.EventHandler(this.ipRangeFromTextBox_TextChanged);
+            // 
+            // protocolComboBox
+            // 
+            this.protocolComboBox.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
+            this.protocolComboBox.Items.AddRange(new object[] {
+            resources.GetString("protocolComboBox.Items"),
+            resources.GetString("protocolComboBox.Items1")});
+            resources.ApplyResources(this.protocolComboBox, "protocolComboBox");
+            this.protocolComboBox.Name = "protocolComboBox";
+            this.protocolComboBox.SelectedIndexChanged += new System.EventHandler(this.protocolComboBox_SelectedIndexChanged);
+            // 
+            // errorProvider
+            // 
+            this.errorProvider.ContainerControl = this;
+            // 
+            // TableSharedAccessSignatureForm
+            // 
+            resources.ApplyResources(this, "$this");
+            this.AutoScaleMode = System.Windows.Forms.AutoScaleMode.Dpi;
+            this.CancelButton = closeButton;
+            this.Controls.Add(this.ipRangeToTextBox);
+            this.Controls.Add(this.ipRangeFromTextBox);
+            this.Controls.Add(ipRangeToLabel);
+            this.Controls.Add(ipRangeFromLabel);
+            this.Controls.Add(this.protocolComboBox);
+            this.Controls.Add(protocolLabel);
+            this.Controls.Add(this.endRkTextBox);
+            this.Controls.Add(this.endPkTextBox);
+            this.Controls.Add(this.label3);
+            this.Controls.Add(this.startRkTextBox);
+            this.Controls.Add(this.startPkTextBox);
+            this.Controls.Add(this.label2);
+            this.Controls.Add(this.copyButton);
+            this.Controls.Add(this.signatureTextBox);
+            this.Controls.Add(this.label1);
+            this.Controls.Add(this.clearPolicyButton);
+            this.Controls.Add(this.browseButton);
+            this.Controls.Add(this.policyTextBox);
+            this.Controls.Add(this.policyLabel);
+            this.Controls.Add(closeButton);
+            this.Controls.Add(this.expiryLabel);
+            this.Controls.Add(this.deleteCheckBox);
+            this.Controls.Add(this.updateCheckBox);
+            this.Controls.Add(this.addCheckBox);
+            this.Controls.Add(this.readCheckBox);
+            this.Controls.Add(this.permissionsLabel);
+            this.Controls.Add(this.expiryDateTimePicker);
+            this.Controls.Add(this.startLabel);
+            this.Controls.Add(this.startDateTimePicker);
+            this.FormBorderStyle = System.Windows.Forms.FormBorderStyle.FixedDialog;
+            this.MaximizeBox = false;
+            this.MinimizeBox = false;
+            this.Name = "TableSharedAccessSignatureForm";
+            this.ShowIcon = false;
+            this.ShowInTaskbar = false;
+            this.Load += new System.EventHandler(this.SharedAccessSignatureForm_Load);
+            ((System.ComponentModel.ISupportInitialize)(this.errorProvider)).EndInit();
+            this.ResumeLayout(false);
+            this.PerformLayout();
+
+        }
+
+        #endregion
+
+        private System.Windows.Forms.DateTimePicker startDateTimePicker;
+        private System.Windows.Forms.Label expiryLabel;
+        private System.Windows.Forms.CheckBox deleteCheckBox;
+        private System.Windows.Forms.CheckBox updateCheckBox;
+        private System.Windows.Forms.CheckBox addCheckBox;
+        private System.Windows.Forms.CheckBox readCheckBox;
+        private System.Windows.Forms.Label permissionsLabel;
+        private System.Windows.Forms.DateTimePicker expiryDateTimePicker;
+        private System.Windows.Forms.Label policyLabel;
+        private System.Windows.Forms.TextBox policyTextBox;
+        private System.Windows.Forms.Button browseButton;
+        private System.Windows.Forms.Button clearPolicyButton;
+        private System.Windows.Forms.Label startLabel;
+        private System.Windows.Forms.Label label1;
+        private System.Windows.Forms.TextBox signatureTextBox;
+        private System.Windows.Forms.Button copyButton;
+        private System.Windows.Forms.TextBox startPkTextBox;
+        private System.Windows.Forms.Label label2;
+        private System.Windows.Forms.TextBox startRkTextBox;
+        private System.Windows.Forms.TextBox endRkTextBox;
+        private System.Windows.Forms.TextBox endPkTextBox;
+        private System.Windows.Forms.Label label3;
+        private System.Windows.Forms.TextBox ipRangeToTextBox;
+        private System.Windows.Forms.TextBox ipRangeFromTextBox;
+        private System.Windows.Forms.ComboBox protocolComboBox;
+        private ErrorProvider errorProvider;
+    }
+}

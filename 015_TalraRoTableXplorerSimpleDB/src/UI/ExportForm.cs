@@ -1,0 +1,335 @@
+using System;
+using System.Windows.Forms;
+using TalraRo.TableXplorer.Common.Storage;
+using TalraRo.TableXplorer.Common.UI;
+
+namespace TalraRo.TableXplorer.SimpleDB.UI
+{
+    internal class ExportForm : DpiAwareForm
+    {
+        public ExportController Controller { get; private set; }
+
+        public ExportForm(IStorageAccount account, string table)
+        {
+            InitializeComponent();
+
+            Controller = new ExportController(account, table);
+
+            Font = System.Drawing.SystemFonts.DialogFont;
+        }
+
+        #region Implementation
+
+        /// <summary>
+        /// Maps the separator list position to the character written between fields. Index 0 and no
+        /// selection (-1) both give a comma, so this switch must follow the order of the resource
+        /// items.
+        /// </summary>
+        private string Separator
+        {
+            get
+            {
+                switch (separatorComboBox.SelectedIndex)
+                {
+                    case 1: return ";";
+                    case 2: return "|";
+                    case 3: return "\t";
+                    case 4: return "$";
+                    case 5: return " ";
+                    default: return ",";
+                }
+            }
+        }
+
+        /// <summary>
+        /// Export is enabled only with a non-blank destination and either XML chosen or a separator
+        /// picked.
+        /// </summary>
+        private void EnableExportButton()
+        {
+            exportButton.Enabled = queryTextBox.Text.Trim().Length >= 0 && destTextBox.Text.Trim().Length > 0 && (xmlRadioButton.Checked || separatorComboBox.SelectedIndex >= 0);
+        }
+
+        private void csvRadioButton_CheckedChanged(object sender, EventArgs e)
+        {
+            // The separator controls only make sense for delimited output. Both radio buttons
+            // raise CheckedChanged, so this refreshes along with the XML handler.
+            separatorLabel.Enabled = separatorComboBox.Enabled = csvRadioButton.Checked;
+
+            EnableExportButton();
+        }
+
+        private void ExportForm_Load(object sender, EventArgs e)
+        {
+            // The default query selects every item of this form's table, with the name quoted in
+            // backticks.
+            queryTextBox.Text = string.Format("select * from `{0}`", Controller.Model.Table);
+        }
+
+        private void queryTextBox_TextChanged(object sender, EventArgs e)
+        {
+            EnableExportButton();
+        }
+
+        private void xmlRadioButton_CheckedChanged(object sender, EventArgs e)
+        {
+            EnableExportButton();
+        }
+
+        private void tableComboBox_SelectedIndexChanged(object sender, EventArgs e)
+        {
+            EnableExportButton();
+        }
+
+        private void destTextBox_TextChanged(object sender, EventArgs e)
+        {
+            EnableExportButton();
+        }
+
+        private void separatorComboBox_SelectedIndexChanged(object sender, EventArgs e)
+        {
+            EnableExportButton();
+        }
+
+        private void browseButton_Click(object sender, EventArgs e)
+        {
+            if (saveFileDialog.ShowDialog(this) == DialogResult.OK)
+            {
+                destTextBox.Text = saveFileDialog.FileName;
+            }
+        }
+
+        private void exportButton_Click(object sender, EventArgs e)
+        {
+            // The finally block restores the cursor even when the export throws. Query and path go
+            // in trimmed.
+            Cursor = Cursors.WaitCursor;
+            try
+            {
+                Controller.PerformExport(this, queryTextBox.Text.Trim(), destTextBox.Text.Trim(), xmlRadioButton.Checked, Separator);                
+            }
+            finally
+            {
+                Cursor = Cursors.Default;
+            }
+        }
+
+        private void queryTextBox_KeyDown(object sender, KeyEventArgs e)
+        {
+            // Only Ctrl+A is swallowed and turned into select-all. Every other key is handed back
+            // for normal handling.
+            e.Handled = true;
+            var data = e.KeyData;
+            if (data == (Keys.A | Keys.Control))
+            {
+                queryTextBox.SelectAll();
+            }
+            else
+            {
+                e.Handled = false;
+            }
+        }
+
+        private void cancelButton_Click(object sender, EventArgs e)
+        {
+            Close();
+        }
+
+        #endregion
+
+        #region Windows Form Designer generated code
+
+        /// <summary>
+        /// Required designer variable.
+        /// </summary>
+        private System.ComponentModel.IContainer components;
+
+        private System.Windows.Forms.TextBox destTextBox;
+        private System.Windows.Forms.RadioButton csvRadioButton;
+        private System.Windows.Forms.RadioButton xmlRadioButton;
+        private System.Windows.Forms.ComboBox separatorComboBox;
+        private System.Windows.Forms.Label separatorLabel;
+        private System.Windows.Forms.Button exportButton;
+        private System.Windows.Forms.SaveFileDialog saveFileDialog;
+        private System.Windows.Forms.TextBox queryTextBox;
+
+        /// <summary>
+        /// Clean up any resources being used.
+        /// </summary>
+        protected override void Dispose(bool disposing)
+        {
+            if (disposing && (components != null))
+            {
+                components.Dispose();
+            }
+            base.Dispose(disposing);
+        }
+
+        /// <summary>
+        /// Required method for Designer support - do not modify
+        /// the contents of this method with the code editor.
+        /// </summary>
+        private void InitializeComponent()
+        {
+            System.Windows.Forms.Label destLabel;
+            System.Windows.Forms.Button browseButton;
+            System.Windows.Forms.GroupBox formatGroupBox;
+            System.Windows.Forms.Button cancelButton;
+            System.Windows.Forms.Label queryLabel;
+            System.Windows.Forms.Label descLabel;
+            System.ComponentModel.ComponentResourceManager resources = new System.ComponentModel.ComponentResourceManager(typeof(ExportForm));
+            this.csvRadioButton = new System.Windows.Forms.RadioButton();
+            this.xmlRadioButton = new System.Windows.Forms.RadioButton();
+            this.separatorComboBox = new System.Windows.Forms.ComboBox();
+            this.separatorLabel = new System.Windows.Forms.Label();
+            this.destTextBox = new System.Windows.Forms.TextBox();
+            this.exportButton = new System.Windows.Forms.Button();
+            this.saveFileDialog = new System.Windows.Forms.SaveFileDialog();
+            this.queryTextBox = new System.Windows.Forms.TextBox();
+            destLabel = new System.Windows.Forms.Label();
+            browseButton = new System.Windows.Forms.Button();
+            formatGroupBox = new System.Windows.Forms.GroupBox();
+            cancelButton = new System.Windows.Forms.Button();
+            queryLabel = new System.Windows.Forms.Label();
+            descLabel = new System.Windows.Forms.Label();
+            formatGroupBox.SuspendLayout();
+            this.SuspendLayout();
+            // 
+            // destLabel
+            // 
+            resources.ApplyResources(destLabel, "destLabel");
+            destLabel.Name = "destLabel";
+            // 
+            // browseButton
+            // 
+            resources.ApplyResources(browseButton, "browseButton");
+            browseButton.Name = "browseButton";
+            browseButton.UseVisualStyleBackColor = true;
+            browseButton.Click += new System.EventHandler(this.browseButton_Click);
+            // 
+            // formatGroupBox
+            // 
+            formatGroupBox.Controls.Add(this.csvRadioButton);
+            formatGroupBox.Controls.Add(this.xmlRadioButton);
+            formatGroupBox.Controls.Add(this.separatorComboBox);
+            formatGroupBox.Controls.Add(this.separatorLabel);
+            resources.ApplyResources(formatGroupBox, "formatGroupBox");
+            formatGroupBox.Name = "formatGroupBox";
+            formatGroupBox.TabStop = false;
+            // 
+            // csvRadioButton
+            // 
+            resources.ApplyResources(this.csvRadioButton, "csvRadioButton");
+            this.csvRadioButton.Name = "csvRadioButton";
+            this.csvRadioButton.UseVisualStyleBackColor = true;
+            this.csvRadioButton.CheckedChanged += new System.EventHandler(this.csvRadioButton_CheckedChanged);
+            // 
+            // xmlRadioButton
+            // 
+            resources.ApplyResources(this.xmlRadioButton, "xmlRadioButton");
+            this.xmlRadioButton.Checked = true;
+            this.xmlRadioButton.Name = "xmlRadioButton";
+            this.xmlRadioButton.TabStop = true;
+            this.xmlRadioButton.UseVisualStyleBackColor = true;
+            this.xmlRadioButton.CheckedChanged += new System.EventHandler(this.xmlRadioButton_CheckedChanged);
+            // 
+            // separatorComboBox
+            // 
+            this.separatorComboBox.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
+            resources.ApplyResources(this.separatorComboBox, "separatorComboBox");
+            this.separatorComboBox.Items.AddRange(new object[] {
+            resources.GetString("separatorComboBox.Items"),
+            resources.GetString("separatorComboBox.Items1"),
+            resources.GetString("separatorComboBox.Items2"),
+            resources.GetString("separatorComboBox.Items3"),
+            resources.GetString("separatorComboBox.Items4"),
+            resources.GetString("separatorComboBox.Items5")});
+            this.separatorComboBox.Name = "separatorComboBox";
+            this.separatorComboBox.SelectedIndexChanged += new System.EventHandler(this.separatorComboBox_SelectedIndexChanged);
+            // 
+            // separatorLabel
+            // 
+            resources.ApplyResources(this.separatorLabel, "separatorLabel");
+            this.separatorLabel.Name = "separatorLabel";
+            // 
+            // cancelButton
+            // 
+            resources.ApplyResources(cancelButton, "cancelButton");
+            cancelButton.DialogResult = System.Windows.Forms.DialogResult.Cancel;
+            cancelButton.Name = "cancelButton";
+            cancelButton.UseVisualStyleBackColor = true;
+            cancelButton.Click += new System.EventHandler(this.cancelButton_Click);
+            // 
+            // queryLabel
+            // 
+            resources.ApplyResources(queryLabel, "queryLabel");
+            queryLabel.Name = "queryLabel";
+            // 
+            // descLabel
+            // 
+            resources.ApplyResources(descLabel, "descLabel");
+            descLabel.ForeColor = System.Drawing.SystemColors.ControlDarkDark;
+            descLabel.Name = "descLabel";
+            // 
+            // destTextBox
+            // 
+            this.destTextBox.AutoCompleteMode = System.Windows.Forms.AutoCompleteMode.Suggest;
+            this.destTextBox.AutoCompleteSource = System.Windows.Forms.AutoCompleteSource.FileSystem;
+            resources.ApplyResources(this.destTextBox, "destTextBox");
+            this.destTextBox.Name = "destTextBox";
+            this.destTextBox.TextChanged += new System.EventHandler(this.destTextBox_TextChanged);
+            // 
+            // exportButton
+            // 
+            resources.ApplyResources(this.exportButton, "exportButton");
+            this.exportButton.Name = "exportButton";
+            this.exportButton.UseVisualStyleBackColor = true;
+            this.exportButton.Click += new System.EventHandler(this.exportButton_Click);
+            // 
+            // saveFileDialog
+            // 
+            this.saveFileDialog.DefaultExt = "*.*";
+            resources.ApplyResources(this.saveFileDialog, "saveFileDialog");
+            this.saveFileDialog.OverwritePrompt = false;
+            this.saveFileDialog.SupportMultiDottedExtensions = true;
+            // 
+            // queryTextBox
+            // 
+            this.queryTextBox.AcceptsReturn = true;
+            resources.ApplyResources(this.queryTextBox, "queryTextBox");
+            this.queryTextBox.Name = "queryTextBox";
+            this.queryTextBox.TextChanged += new System.EventHandler(this.queryTextBox_TextChanged);
+            this.queryTextBox.KeyDown += new System.Windows.Forms.KeyEventHandler(this.queryTextBox_KeyDown);
+            // 
+            // ExportForm
+            // 
+            this.AcceptButton = this.exportButton;
+            resources.ApplyResources(this, "$this");
+            this.AutoScaleMode = System.Windows.Forms.AutoScaleMode.Dpi;
+            this.CancelButton = cancelButton;
+            this.Controls.Add(descLabel);
+            this.Controls.Add(this.queryTextBox);
+            this.Controls.Add(queryLabel);
+            this.Controls.Add(cancelButton);
+            this.Controls.Add(this.exportButton);
+            this.Controls.Add(formatGroupBox);
+            this.Controls.Add(browseButton);
+            this.Controls.Add(this.destTextBox);
+            this.Controls.Add(destLabel);
+            this.FormBorderStyle = System.Windows.Forms.FormBorderStyle.FixedDialog;
+            this.MaximizeBox = false;
+            this.MinimizeBox = false;
+            this.Name = "ExportForm";
+            this.ShowIcon = false;
+            this.ShowInTaskbar = false;
+            this.Load += new System.EventHandler(this.ExportForm_Load);
+            formatGroupBox.ResumeLayout(false);
+            formatGroupBox.PerformLayout();
+            this.ResumeLayout(false);
+            this.PerformLayout();
+
+        }
+
+        #endregion
+    }
+}

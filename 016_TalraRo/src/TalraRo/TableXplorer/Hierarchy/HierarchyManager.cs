@@ -1,0 +1,42 @@
+using System.Windows.Forms;
+using DevExpress.XtraTreeList;
+using DevExpress.XtraTreeList.Nodes;
+
+namespace TalraRo.TableXplorer.Hierarchy
+{
+    /// <summary>
+    /// Optional actions a node can implement; each takes an untyped state object that callers pass
+    /// through.
+    /// </summary>
+    interface ICreate
+    {
+        void Create(object state);
+    }
+
+    interface IAccessSignatures
+    {
+        bool SupportsSignatures(object state);
+        void Signatures(object state);
+    }
+
+    interface IRefresh
+    {
+        bool CanRefresh(object state);
+    }
+
+    interface IDelete
+    {
+        void Delete(object state);
+    }
+
+    interface IProperties
+    {
+        bool CanShowProperties();
+        void ShowProperties();
+    }
+
+    interface IManage
+    {
+        void Manage(int? topRows, object state);
+    }
+}

@@ -1,0 +1,16 @@
+namespace TalraRo.CloudXplorer.WindowsAzure
+{
+    /// <summary>
+    /// Holds the same four content headers that BlobProperties carries.
+    /// </summary>
+    class DefaultAttributes
+    {
+        public string ContentType { get; set; }
+
+        public string ContentEncoding { get; set; }
+
+        public string ContentLanguage { get; set; }
+
+        public string CacheControl { get; set; }
+    }
+}
