@@ -6,10 +6,12 @@ cd "$(dirname "$0")"
 export MONO_IOMAP=all
 dotnet build TalraRo.sln -nologo -v minimal
 runner=$(ls -d ~/.nuget/packages/xunit.runner.console/2.9.3/tools/net48)/xunit.console.exe
+# The tests write the Mono registry and settings files: keep them in a home of their own.
+test_home=$(mktemp -d)
 status=0
 shopt -s nullglob
 for dll in tests/*/bin/Debug/*.Tests.dll; do
 	echo "== $dll"
-	xvfb-run -a mono "$runner" "$dll" -noshadow || status=1
+	HOME=$test_home xvfb-run -a mono "$runner" "$dll" -noshadow || status=1
 done
 exit $status

@@ -14,6 +14,7 @@ using TalraRo.AzureXplorer.Services;
 using TalraRo.AzureXplorer.Services.BlobService;
 using TalraRo.AzureXplorer.UI;
 using VSXtra.Shell;
+using Container = TalraRo.AzureXplorer.Services.BlobService.Container;
 
 namespace TalraRo.AzureXplorer
 {
@@ -786,7 +787,7 @@ namespace TalraRo.AzureXplorer
                                                 var wae = exc as AzureClientException;
                                                 // This error code ends the whole upload quietly,
                                                 // with no prompt.
-                                                if (wae != null && wae.GetErrorCode() == AzureErrorCode.BlobTargetAlreadyExists)
+                                                if (wae != null && wae.GetErrorCode() == AzureErrorCode.BlobAlreadyExists)
                                                 {
                                                     return;
                                                 }
@@ -1107,7 +1108,7 @@ namespace TalraRo.AzureXplorer
                                                 }
 
                                                 var wae = exc as AzureClientException;
-                                                if (wae != null && wae.GetErrorCode() == AzureErrorCode.BlobTargetAlreadyExists)
+                                                if (wae != null && wae.GetErrorCode() == AzureErrorCode.BlobAlreadyExists)
                                                 {
                                                     e.Cancel = true;
                                                     return;

@@ -258,9 +258,9 @@ namespace TalraRo.AzureXplorer
                 case NotificationEvent.Changed:
                     // For Add, the node sought is the new directory's parent, or the container
                     // when it has no parent; for Remove and Changed, it is the directory itself.
-                    IBlobItem path = (e.Event == NotificationEvent.Add) ?
-                        (IBlobItem)(((BlobDirectory)item).Parent ?? ((BlobDirectory)item).Container) :
-                        (IBlobItem)item;
+                    object path = (e.Event == NotificationEvent.Add) ?
+                        ((object)((BlobDirectory)item).Parent ?? ((BlobDirectory)item).Container) :
+                        item;
 
                     node = FindNode(path);
                     NotificationEvent eventType = e.Event;
@@ -270,7 +270,7 @@ namespace TalraRo.AzureXplorer
                     if (node == null || (e.Event == NotificationEvent.Changed))
                     {
                         eventType = NotificationEvent.Add;
-                        node = FindNode(((BlobDirectory)item).Parent ?? ((BlobDirectory)item).Container);
+                        node = FindNode((object)((BlobDirectory)item).Parent ?? ((BlobDirectory)item).Container);
                     }
 
                     if (node != null)

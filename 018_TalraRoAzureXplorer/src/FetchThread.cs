@@ -193,7 +193,7 @@ namespace TalraRo.AzureXplorer
                     // keys, so each call asks only for what is still missing. If 400 come back out
                     // of 1000, the next call asks for 600.
                     var remaining = maxcount - entities.Count;
-                    entities.AddRange(context.GetEntities<TableEntity>(TableName, FilterExpression, remaining, out nextPartitionKey, out nextRowKey).ToList());
+                    entities.AddRange(context.GetEntities<TableEntity>(TableName, FilterExpression, remaining, ref nextPartitionKey, ref nextRowKey).ToList());
                 }
                 while (entities.Count < maxcount && (nextPartitionKey != null || nextRowKey != null));
                 // Measured in ticks of 100 ns, from the first request to the last response.

@@ -16,7 +16,7 @@ using TalraRo.AzureXplorer.Services;
 using TalraRo.AzureXplorer.Services.ManagementService;
 using TalraRo.AzureXplorer.UI;
 
-using Resources = TalraRo.AzureXplorer.Properties.Resources;
+using Resources = TalraRo.AzureXplorer.Resources;
 using TalraRo.AzureXplorer.Helpers;
 
 using StatusBarHelper = TalraRo.AzureXplorer.Helpers.StatusBarHelper;

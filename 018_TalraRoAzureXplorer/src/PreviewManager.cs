@@ -172,7 +172,7 @@ namespace TalraRo.AzureXplorer {
           catch {}
 					// A cancel error ends the run as cancelled; any other error reaches
 					// RunWorkerCompleted through e.Error.
-					if(exc.GetErrorCode() == AzureErrorCode.Cancel) {
+					if(exc.GetErrorCode() == AzureErrorCode.UserCanceled) {
 						e.Cancel = true;
 					}
 					else {

@@ -7,7 +7,7 @@ namespace TalraRo.AzureXplorer.Services
     [Serializable]
     public class AzureClientException : AzureException
     {
-        internal AzureClientException(AzureErrorCode errorCode, string message, HttpStatusCode statusCode, ExtendedErrorInformation extendedErrorInfo, Exception innerException)
+        internal AzureClientException(AzureErrorCode errorCode, string message, HttpStatusCode statusCode = default(HttpStatusCode), ExtendedErrorInformation extendedErrorInfo = null, Exception innerException = null)
             : base(errorCode.ToString(), message, statusCode, extendedErrorInfo, innerException)
         {
         }

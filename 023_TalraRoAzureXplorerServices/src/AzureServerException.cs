@@ -15,7 +15,7 @@ namespace TalraRo.AzureXplorer.Services {
         /// same kind of code to compare against.
         /// </summary>
         internal AzureServerException(AzureErrorCode errorCode, string message,
-            HttpStatusCode statusCode, Exception innerException)
+            HttpStatusCode statusCode, Exception innerException = null)
             : this(errorCode.ToString(), message, statusCode, innerException) { }
 
         internal AzureServerException(string errorCode, string message,

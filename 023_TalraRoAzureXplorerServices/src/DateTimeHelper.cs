@@ -26,7 +26,7 @@ namespace TalraRo.AzureXplorer.Services
             return null;
         }
 
-        public static string DateTimeToSnapshotString(DateTime dateTime)
+        public static string DateTimeToSnapshotString(this DateTime dateTime)
         {
             // Always uses seven fractional digits and a literal Z; the value is not converted, so
             // the caller must pass a UTC time.
@@ -76,7 +76,7 @@ namespace TalraRo.AzureXplorer.Services
             return false;
         }
 
-        public static string ConvertDateTimeToIsoString(DateTime value)
+        public static string ConvertDateTimeToIsoString(this DateTime value)
         {
             // Whole seconds with a literal Z and no conversion; fractions are dropped, so
             // 10:15:30.9 becomes 10:15:30Z.

@@ -180,6 +180,19 @@ namespace TalraRo.AzureXplorer.Services {
             return CanonicalizeHttpRequest(request.Address, accountName, request.Method, request.ContentLength, String.Empty, request.Headers);
         }
 
+        public static string ConvertDateTimeToHttpString(DateTime dateTime) {
+            return DateTimeHelper.ConvertDateTimeToHttpString(dateTime);
+        }
+
+        /// <summary>
+        /// SharedKeyLite for the table service signs the date, then the table resource.
+        /// </summary>
+        public static string CanonicalizeHttpRequestForSharedKeyLite(HttpWebRequest request, string accountName, string date) {
+            var canonicalizedString = new CanonicalizedString(date);
+            canonicalizedString.AppendCanonicalizedElement(GetTableCanonicalizedResource(request.Address, accountName));
+            return canonicalizedString.Value;
+        }
+
         /// <summary>
         /// Every element after the first is preceded by a newline, so an empty element still adds a
         /// line.

@@ -58,7 +58,7 @@ namespace TalraRo.AzureXplorer.Services
             request.Headers.Add("x-ms-meta-" + name, Uri.EscapeDataString(value));
         }
 
-        public static void AddMetadata(HttpWebRequest request, NameValueCollection metadata)
+        public static void AddMetadata(this HttpWebRequest request, NameValueCollection metadata)
         {
             // A key with several values is sent as one comma-joined value, because the indexer
             // joins them.
@@ -72,7 +72,7 @@ namespace TalraRo.AzureXplorer.Services
         /// <param name="request">The request.</param>
         /// <param name="writeCallback">The action to apply to the MemoryStream containing the data.</param>
         /// <returns>The stream with the data</returns>
-        public static Stream GetRequestXml(HttpWebRequest request, Action<XmlWriter> writeCallback)
+        public static Stream GetRequestXml(this HttpWebRequest request, Action<XmlWriter> writeCallback)
         {
             var outputStream = new MemoryStream();
 

@@ -17,20 +17,20 @@ namespace TalraRo.AzureXplorer.Services
         /// Local development storage only accepts the older version, so any loopback or own-machine
         /// host gets it regardless of the default.
         /// </summary>
-        public static string GetTableStorageRequestVersion(Uri uri) {
+        public static string GetTableStorageRequestVersion(this Uri uri) {
             return IsDevStorageRequest(uri) ? "2009-09-19"
                 : "2011-08-18";
         }
 
-        public static string GetTableStorageRequestVersion(Uri uri, string version) {
+        public static string GetTableStorageRequestVersion(this Uri uri, string version) {
             return IsDevStorageRequest(uri) ? "2009-09-19" : version;
         }
 
-        public static string GetBlobStorageRequestVersion(Uri uri) {
+        public static string GetBlobStorageRequestVersion(this Uri uri) {
             return GetBlobStorageRequestVersion(uri, "2011-08-18");
         }
 
-        public static string GetBlobStorageRequestVersion(Uri uri, string version) {
+        public static string GetBlobStorageRequestVersion(this Uri uri, string version) {
             return IsDevStorageRequest(uri) ? "2009-09-19" : version;
         }
 

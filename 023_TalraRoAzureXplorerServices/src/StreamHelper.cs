@@ -139,7 +139,7 @@ namespace TalraRo.AzureXplorer.Services
         /// Same as the offset overload but writes sequentially, with no lock and no seek on the
         /// destination.
         /// </summary>
-        public static long CopyStream(Stream source, Stream destination, string contentMD5, Func<long, bool> progressCallback)
+        public static long CopyStream(Stream source, Stream destination, string contentMD5, Func<long, bool> progressCallback = null)
         {
             long num = 0L;
             byte[] buffer = new byte[4096];

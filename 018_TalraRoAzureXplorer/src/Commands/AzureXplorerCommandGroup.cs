@@ -769,7 +769,7 @@ namespace TalraRo.AzureXplorer.Commands
                 command.Enabled = command.Visible = node is TalraRo.AzureXplorer.Hierarchy.StorageTableNode;
             }
 
-            private static TalraRo.AzureXplorer.Services.TableService.TableStorageDataServiceContext CreateContext(TalraRo.AzureXplorer.Common.IStorageAccountProperties account)
+            private static TalraRo.AzureXplorer.Services.TableService.TableStorageDataServiceContext CreateContext(TalraRo.AzureXplorer.IStorageAccountProperties account)
             {
                 return new TalraRo.AzureXplorer.Services.TableService.TableStorageDataServiceContext(account.ToStorageAccount());
             }
@@ -780,7 +780,7 @@ namespace TalraRo.AzureXplorer.Commands
             /// each entity on its own. The caller (OnExecute) never passes more than 100 entities
             /// and only entities that share one PartitionKey.
             /// </summary>
-            private static void DeleteBatch(TalraRo.AzureXplorer.Common.IStorageAccountProperties account, string tableName, List<TalraRo.AzureXplorer.Services.TableService.TableEntity> entities)
+            private static void DeleteBatch(TalraRo.AzureXplorer.IStorageAccountProperties account, string tableName, List<TalraRo.AzureXplorer.Services.TableService.TableEntity> entities)
             {
                 // Try delete as a batch
                 var accountContext = CreateContext(account);
@@ -1702,7 +1702,7 @@ namespace TalraRo.AzureXplorer.Commands
                     return;
                 }
 
-                var properties = new TalraRo.AzureXplorer.Common.StorageAccountProperties { AccountName = accountName, AccountKey = accountKey };
+                var properties = new TalraRo.AzureXplorer.StorageAccountProperties { AccountName = accountName, AccountKey = accountKey };
                 var account = new TalraRo.AzureXplorer.Hierarchy.StorageAccountNode(node.ManagerNode);
                 var manager = new TalraRo.AzureXplorer.Hierarchy.StorageAccountHierarchyManager(properties);
 
@@ -2117,7 +2117,7 @@ namespace TalraRo.AzureXplorer.Commands
                 var nsManager = node.NestedHierarchy as TalraRo.AzureXplorer.Hierarchy.ServiceNamespaceHierarchyManager;
                 // The dialog edits a clone, so cancelling leaves the live connection untouched.
                 // The connection is replaced only after the user presses OK.
-                var ns = (TalraRo.AzureXplorer.Common.IServiceNamespaceProperties)nsManager.Connection.Clone();
+                var ns = (TalraRo.AzureXplorer.IServiceNamespaceProperties)nsManager.Connection.Clone();
 
                 using (var dialog = new TalraRo.AzureXplorer.UI.ServiceNamespacePropertiesForm(ns))
                 {
@@ -2266,11 +2266,11 @@ namespace TalraRo.AzureXplorer.Commands
                 }
 
                 var accountManager = node.NestedHierarchy as TalraRo.AzureXplorer.Hierarchy.StorageAccountHierarchyManager;
-                var properties = (TalraRo.AzureXplorer.Common.IStorageAccountProperties)accountManager.Connection.Clone();
+                var properties = (TalraRo.AzureXplorer.IStorageAccountProperties)accountManager.Connection.Clone();
                 // The development storage flag comes from the runtime type of the cloned
                 // properties, so editing keeps an account in the same kind of dialog it was
                 // created with.
-                var controller = new TalraRo.AzureXplorer.UI.StorageAccountPropertiesController(properties, properties is TalraRo.AzureXplorer.Common.DevStorageAccountProperties);
+                var controller = new TalraRo.AzureXplorer.UI.StorageAccountPropertiesController(properties, properties is TalraRo.AzureXplorer.DevStorageAccountProperties);
                 if (controller.ShowDialog() == DialogResult.OK)
                 {
                     properties = controller.Model.Connection;

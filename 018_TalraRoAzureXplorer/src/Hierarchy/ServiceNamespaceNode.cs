@@ -4,7 +4,6 @@ using VSXtra.Hierarchy;
 using Microsoft.VisualStudio.Shell;
 using Microsoft.VisualStudio.Shell.Interop;
 using TalraRo.AzureXplorer.Services;
-using TalraRo.AzureXplorer.Hierarchy.Actions;
 using TalraRo.AzureXplorer.Common;
 
 namespace TalraRo.AzureXplorer.Hierarchy

@@ -2,6 +2,7 @@ using System.Linq;
 using System.Windows.Forms;
 using TalraRo.AzureXplorer.Helpers;
 using Microsoft.ServiceBus.Messaging;
+using Microsoft.ServiceBus;
 using Microsoft.VisualStudio.Shell.Interop;
 using VSXtra;
 using VSXtra.Hierarchy;

@@ -4,7 +4,6 @@ using TalraRo.AzureXplorer.Common;
 using TalraRo.AzureXplorer.Services.BlobService;
 using TalraRo.Licensing.Helpers;
 using VSXtra;
-using VSXtra.ComponentModel;
 using VSXtra.Hierarchy;
 using Container = TalraRo.AzureXplorer.Services.BlobService.Container;
 

@@ -13,6 +13,7 @@ using TalraRo.AzureXplorer.Helpers;
 using TalraRo.AzureXplorer.Services.BlobService;
 using Microsoft.VisualStudio.Shell.Interop;
 using VSXtra.Shell;
+using Container = TalraRo.AzureXplorer.Services.BlobService.Container;
 
 namespace TalraRo.AzureXplorer.UI
 {

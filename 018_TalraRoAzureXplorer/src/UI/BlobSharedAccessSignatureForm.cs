@@ -3,6 +3,7 @@ using System.Drawing;
 using System.Linq;
 using System.Windows.Forms;
 using TalraRo.AzureXplorer.Services;
+using BlobService = TalraRo.AzureXplorer.Services.BlobService;
 using VSXtra.Shell;
 
 namespace TalraRo.AzureXplorer.UI
@@ -33,8 +34,8 @@ namespace TalraRo.AzureXplorer.UI
 			// opened at 14:00, it expires at 15:00.
 			this.expiryDateTimePicker.Value = DateTime.UtcNow.ToLocalTime().AddHours(1);
 			
-			// List permission is offered only when the object type is not BlobContainer.
-			this.listCheckBox.Enabled = this.Controller.Model.ObjectType != BlobService.BlobSharedAccessSignatureObjectType.BlobContainer;
+			// List permission is offered only when the object type is not Blob.
+			this.listCheckBox.Enabled = this.Controller.Model.ObjectType != BlobService.BlobSharedAccessSignatureObjectType.Blob;
 			
 			// Every change to the model rebuilds the whole signature list. The handler is attached
 			// here, so changes made before Load produce no signatures.
@@ -131,7 +132,7 @@ namespace TalraRo.AzureXplorer.UI
 				this.startLabel.Enabled = this.startDateTimePicker.Enabled = true;
 				this.expiryLabel.Enabled = this.expiryDateTimePicker.Enabled = true;
 				this.permissionsLabel.Enabled = this.readCheckBox.Enabled = this.writeCheckBox.Enabled = this.deleteCheckBox.Enabled = true;
-				this.listCheckBox.Enabled = this.Controller.Model.ObjectType != BlobService.BlobSharedAccessSignatureObjectType.BlobContainer;
+				this.listCheckBox.Enabled = this.Controller.Model.ObjectType != BlobService.BlobSharedAccessSignatureObjectType.Blob;
 				if (!this.listCheckBox.Enabled)
 				{
 					this.listCheckBox.Checked = false;
@@ -160,7 +161,7 @@ namespace TalraRo.AzureXplorer.UI
 				bool hasPermissions = policy.Permissions != SharedAccessPermissions.None;
 				
 				this.permissionsLabel.Enabled = this.readCheckBox.Enabled = this.writeCheckBox.Enabled = this.deleteCheckBox.Enabled = !hasPermissions;
-				this.listCheckBox.Enabled = !hasPermissions && this.Controller.Model.ObjectType != BlobService.BlobSharedAccessSignatureObjectType.BlobContainer;
+				this.listCheckBox.Enabled = !hasPermissions && this.Controller.Model.ObjectType != BlobService.BlobSharedAccessSignatureObjectType.Blob;
 				if (hasPermissions)
 				{
 					this.readCheckBox.Checked = policy.HasPermission(SharedAccessPermissions.Read);

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.ComponentModel;
 using TalraRo.AzureXplorer.Services;
+using BlobService = TalraRo.AzureXplorer.Services.BlobService;
 using System.Windows.Forms;
 using TalraRo.AzureXplorer.Helpers;
 

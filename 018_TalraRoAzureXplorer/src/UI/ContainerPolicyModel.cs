@@ -3,6 +3,7 @@ namespace TalraRo.AzureXplorer.UI {
   using System.ComponentModel;
   using TalraRo.AzureXplorer.Services;
   using TalraRo.AzureXplorer.Services.BlobService;
+  using Container = TalraRo.AzureXplorer.Services.BlobService.Container;
 
   [System.Reflection.Obfuscation(Feature = "properties renaming")]
   class ContainerPolicyModel {

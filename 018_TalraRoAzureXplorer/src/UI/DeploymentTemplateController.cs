@@ -10,6 +10,7 @@ using TalraRo.AzureXplorer.Services.BlobService;
 using System.Text.RegularExpressions;
 using System.Globalization;
 using TalraRo.AzureXplorer.Helpers;
+using Container = TalraRo.AzureXplorer.Services.BlobService.Container;
 
 namespace TalraRo.AzureXplorer.UI
 {
@@ -461,7 +462,7 @@ namespace TalraRo.AzureXplorer.UI
 				return false;
 			}
 
-			Blob blob = Model.PackageContainer.GetBlobReference(BlobType.Block, CreateRandomBlobName(Path.GetFileName(packagePath)));
+			Blob blob = Model.PackageContainer.GetBlobReference(BlobType.BlockBlob, CreateRandomBlobName(Path.GetFileName(packagePath)));
 			worker.ReportProgress(0, Resources.UploadingPackage);
 
 			blob.Put(packagePath, false,

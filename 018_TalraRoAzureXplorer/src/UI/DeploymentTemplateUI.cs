@@ -472,8 +472,8 @@ namespace TalraRo.AzureXplorer.UI
                 if (String.IsNullOrEmpty(Controller.Model.PackageUrl) || String.IsNullOrEmpty(Controller.Model.Config))
                 {
                     Controller.PrepareCreateDeployment(
-                        packageFile: model.PackageFile,
-                        configFile: model.ConfigUrl,
+                        packagePath: model.PackageFile,
+                        configUrl: model.ConfigUrl,
                         callback: prepareCreateDeploymentDelegate ?? (prepareCreateDeploymentDelegate = (exc
                             , cancelled) =>
                         {
@@ -497,7 +497,7 @@ namespace TalraRo.AzureXplorer.UI
 
                             callback();
                         }), 
-                        progressDelegate: percentage => SetProgress(percentage));
+                        progressCallback: percentage => SetProgress(percentage));
                     // The return stops the create from also running synchronously. The prepare
                     // callback is now the only path to it.
                     return;
@@ -570,8 +570,8 @@ namespace TalraRo.AzureXplorer.UI
                 if (String.IsNullOrEmpty(Controller.Model.PackageUrl) || String.IsNullOrEmpty(Controller.Model.Config))
                 {
                     Controller.PrepareCreateDeployment(
-                        packageFile: model.PackageFile,
-                        configFile: model.ConfigUrl,
+                        packagePath: model.PackageFile,
+                        configUrl: model.ConfigUrl,
                         callback: prepareCreateDeploymentDelegate ?? (prepareCreateDeploymentDelegate = (exc
                             , cancelled) =>
                         {
@@ -590,7 +590,7 @@ namespace TalraRo.AzureXplorer.UI
 
                             callback();
                         }), 
-                        progressDelegate: percentage => SetProgress(percentage));
+                        progressCallback: percentage => SetProgress(percentage));
                     return;
                 }
 
@@ -605,7 +605,7 @@ namespace TalraRo.AzureXplorer.UI
             // The selection form is disposed before the service call starts, so only the instance
             // name is kept. The form is built with singleSelect false, but only
             // SelectedRoleInstance is used.
-            using (var form = new SelectRoleInstanceForm(Controller.Model.Subscription, Controller.Model.HostedService, Controller.Model.Slot, singleSelect: false))
+            using (var form = new SelectRoleInstanceForm(Controller.Model.Subscription, Controller.Model.HostedService, Controller.Model.Slot, addAllItem: false))
             {
                 if (DialogHelper.ShowDialog(form) != DialogResult.OK)
                     return;
@@ -662,7 +662,7 @@ namespace TalraRo.AzureXplorer.UI
         {
             RoleInstance roleInstance = null;
             VsUIShell.SetWaitCursor();
-            using (var form = new SelectRoleInstanceForm(Controller.Model.Subscription, Controller.Model.HostedService, Controller.Model.Slot, singleSelect: false))
+            using (var form = new SelectRoleInstanceForm(Controller.Model.Subscription, Controller.Model.HostedService, Controller.Model.Slot, addAllItem: false))
             {
                 if (DialogHelper.ShowDialog(form) != DialogResult.OK)
                     return;
@@ -684,7 +684,7 @@ namespace TalraRo.AzureXplorer.UI
         {
             RoleInstance roleInstance = null;
             VsUIShell.SetWaitCursor();
-            using (var form = new SelectRoleInstanceForm(Controller.Model.Subscription, Controller.Model.HostedService, Controller.Model.Slot, singleSelect: false))
+            using (var form = new SelectRoleInstanceForm(Controller.Model.Subscription, Controller.Model.HostedService, Controller.Model.Slot, addAllItem: false))
             {
                 if (DialogHelper.ShowDialog(form) != DialogResult.OK)
                     return;
@@ -732,7 +732,7 @@ namespace TalraRo.AzureXplorer.UI
         {
             string roleInstance = null;
             VsUIShell.SetWaitCursor();
-            using (var form = new SelectRoleInstanceForm(Controller.Model.Subscription, Controller.Model.HostedService, Controller.Model.Slot, singleSelect: false))
+            using (var form = new SelectRoleInstanceForm(Controller.Model.Subscription, Controller.Model.HostedService, Controller.Model.Slot, addAllItem: false))
             {
                 if (DialogHelper.ShowDialog(form) != DialogResult.OK)
                     return;

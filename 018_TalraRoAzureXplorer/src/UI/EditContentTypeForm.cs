@@ -5,7 +5,6 @@ namespace TalraRo.AzureXplorer.UI
 	using System.Diagnostics.CodeAnalysis;
 	using System.Drawing;
 	using System.Windows.Forms;
-	using Models;
 
 	internal class EditContentTypeForm : Form
 	{

@@ -4,6 +4,7 @@ using System.Windows.Forms;
 using TalraRo.AzureXplorer.Common;
 using TalraRo.AzureXplorer.Helpers;
 using TalraRo.AzureXplorer.Services.BlobService;
+using Container = TalraRo.AzureXplorer.Services.BlobService.Container;
 
 namespace TalraRo.AzureXplorer.UI
 {

@@ -85,7 +85,7 @@ namespace TalraRo.AzureXplorer.UI
                         SharedAccessPermissions.Read,
                         SharedAccessPermissions.Add,
                         SharedAccessPermissions.Update,
-                        SharedAccessPermissions.ProcessMessages
+                        SharedAccessPermissions.Process
                     };
                     checkBoxes = new CheckBox[]
                     {
@@ -163,7 +163,7 @@ namespace TalraRo.AzureXplorer.UI
                         SharedAccessPermissions.Read,
                         SharedAccessPermissions.Add,
                         SharedAccessPermissions.Update,
-                        SharedAccessPermissions.ProcessMessages
+                        SharedAccessPermissions.Process
                     };
                     checkBoxes = new CheckBox[]
                     {

@@ -1,6 +1,7 @@
 using TalraRo.AzureXplorer.Helpers;
 using System.Windows.Forms;
 using TalraRo.AzureXplorer.Services.QueueService;
+using Message = TalraRo.AzureXplorer.Services.QueueService.Message;
 
 namespace TalraRo.AzureXplorer.UI
 {

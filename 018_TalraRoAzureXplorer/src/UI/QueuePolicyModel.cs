@@ -3,7 +3,6 @@ using System.ComponentModel;
 using System.Reflection;
 using TalraRo.AzureXplorer.Services;
 using TalraRo.AzureXplorer.Services.QueueService;
-using Microsoft.WindowsAzure.StorageClient;
 
 namespace TalraRo.AzureXplorer.UI
 {

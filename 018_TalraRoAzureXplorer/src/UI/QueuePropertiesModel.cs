@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Collections.Specialized;
 using TalraRo.AzureXplorer.Services;
+using QueueService = TalraRo.AzureXplorer.Services.QueueService;
 
 namespace TalraRo.AzureXplorer.UI
 {

@@ -32,7 +32,7 @@ namespace TalraRo.AzureXplorer.UI {
         permissions |= SharedAccessPermissions.Update;
       }
       if (this.Model.ProcessAccess) {
-        permissions |= SharedAccessPermissions.ProcessMessages;
+        permissions |= SharedAccessPermissions.Process;
       }
       signer.Permissions = permissions;
 

@@ -5,7 +5,7 @@ using System.Threading;
 using TalraRo.AzureXplorer.Helpers;
 using TalraRo.AzureXplorer.Metadata;
 using TalraRo.AzureXplorer.Services.BlobService;
-using Microsoft.WindowsAzure.StorageClient;
+using Container = TalraRo.AzureXplorer.Services.BlobService.Container;
 
 namespace TalraRo.AzureXplorer.UI
 {

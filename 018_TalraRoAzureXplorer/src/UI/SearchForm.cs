@@ -168,7 +168,7 @@ namespace TalraRo.AzureXplorer.UI
                 Text = item.AbsolutePath.Trim('/', '\\')
             };
 
-            var shellInfo = BlobHelper.GetShellInfo(item, this.imageList, compact: true);
+            var shellInfo = BlobHelper.GetShellInfo(item, this.imageList, smallIcon: true);
             if (shellInfo != null)
             {
                 // The image key is the icon index as an invariant string, e.g. icon 12 gives key

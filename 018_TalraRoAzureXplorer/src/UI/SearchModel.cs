@@ -3,6 +3,7 @@ using System.Windows.Forms;
 using TalraRo.AzureXplorer.Services;
 using TalraRo.AzureXplorer.Services.BlobService;
 using System.ComponentModel;
+using Container = TalraRo.AzureXplorer.Services.BlobService.Container;
 
 namespace TalraRo.AzureXplorer.UI
 {

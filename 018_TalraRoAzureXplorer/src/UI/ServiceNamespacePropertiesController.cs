@@ -1,6 +1,5 @@
 namespace TalraRo.AzureXplorer.UI
 {
-	using Models;
 
 	internal class ServiceNamespacePropertiesController
 	{

@@ -33,7 +33,7 @@ namespace TalraRo.AzureXplorer.UI
 
 			if (string.IsNullOrWhiteSpace(properties.Name))
 			{
-				VsMessageBox.Show(Properties.Resources.InvalidServiceNamespace, null, MessageBoxButtons.OK, MessageBoxIcon.Error);
+				VsMessageBox.Show(Resources.InvalidServiceNamespace, null, MessageBoxButtons.OK, MessageBoxIcon.Error);
 				// Resetting DialogResult keeps the dialog open, since the OK button would
 				// otherwise close it.
 				DialogResult = DialogResult.None;
@@ -48,7 +48,7 @@ namespace TalraRo.AzureXplorer.UI
 			if (string.IsNullOrEmpty(properties.IssuerName) ||
 				string.IsNullOrEmpty(properties.IssuerSecret))
 			{
-				VsMessageBox.Show(Properties.Resources.InvalidCredentials, null, MessageBoxButtons.OK, MessageBoxIcon.Error);
+				VsMessageBox.Show(Resources.InvalidCredentials, null, MessageBoxButtons.OK, MessageBoxIcon.Error);
 				DialogResult = DialogResult.None;
 				return;
 			}

@@ -6,6 +6,7 @@ using System.Windows.Forms;
 using VSXtra;
 using VSXtra.Shell;
 using TalraRo.AzureXplorer.Services;
+using BlobService = TalraRo.AzureXplorer.Services.BlobService;
 using TalraRo.AzureXplorer.Common;
 
 namespace TalraRo.AzureXplorer.UI

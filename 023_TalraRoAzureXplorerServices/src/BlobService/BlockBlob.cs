@@ -15,6 +15,8 @@ namespace TalraRo.AzureXplorer.Services.BlobService
     [Serializable]
     public class BlockBlob : Blob
     {
+        private const long OneMegaByte = BlobBlockConstants.MB;
+
         /// <summary>
         /// Initializes a new instance of the BlockBlob class with the specified container and blob properties.
         /// </summary>

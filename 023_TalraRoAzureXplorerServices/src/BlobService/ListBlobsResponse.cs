@@ -81,11 +81,11 @@ namespace TalraRo.AzureXplorer.Services.BlobService
                     blob.Length = (contentLength == null ? 0 : contentLength.Value);
 
                     var blobType = XPathQueries.GetNodeStringValue(propertiesNode, "BlobType");
-                    // Only "PageBlob", compared case-insensitively, gives Page. Any other or
-                    // missing value gives Block.
+                    // Only "PageBlob", compared case-insensitively, gives PageBlob. Any other or
+                    // missing value gives BlockBlob.
                     blob.BlobType = string.Compare(blobType, "PageBlob", System.StringComparison.OrdinalIgnoreCase) == 0
-                        ? BlobType.Page
-                        : BlobType.Block;
+                        ? BlobType.PageBlob
+                        : BlobType.BlockBlob;
                 }
 
                 blobs.Add(blob);

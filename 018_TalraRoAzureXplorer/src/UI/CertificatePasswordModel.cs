@@ -1,0 +1,10 @@
+using System.Reflection;
+
+namespace TalraRo.AzureXplorer.UI
+{
+    [Obfuscation(Feature = "properties renaming")]
+    internal class CertificatePasswordModel
+    {
+        public string Password { get; set; }
+    }
+}

@@ -1,0 +1,12 @@
+namespace TalraRo.AzureXplorer.Services.ManagementService
+{
+    /// <summary>
+    /// Load-balancing method of a Traffic Manager definition.
+    /// </summary>
+    public enum TrafficPolicy
+    {
+        Performance,
+        Failover,
+        RoundRobin
+    }
+}

@@ -1,0 +1,103 @@
+using System;
+using System.Linq;
+using System.Net;
+using System.Security.Cryptography;
+using System.Text;
+using TalraRo.AzureXplorer.Services;
+using TalraRo.AzureXplorer.Services.BlobService;
+using TalraRo.AzureXplorer.Services.QueueService;
+using Xunit;
+
+namespace AzureXplorer.Tests
+{
+    /// <summary>
+    /// 023's storage clients against azurite on this machine (blob 10000, queue 10001), which runs
+    /// with the development key the explorer builds its development account with
+    /// (AZURITE_ACCOUNTS, see .ci/run).
+    /// </summary>
+    public class StorageServicesTests
+    {
+        // The development-storage key of 018 Helpers/PersistenceHelper.
+        internal const string DevKey = "Eby8djF68fZOymErkQaUDKoiSdiMVHT9EHtVF86pTJU9HHzoVc5UWYiRs5R4dw/L4HSREFDoq/CQRLkqfkJDOg==";
+
+        // The development account as PersistenceHelper loads it: built-in name and key, Host 127.0.0.1.
+        internal static StorageAccount DevAccount(string key = DevKey)
+        {
+            return new StorageAccount("devstoreaccount1", key, true) { DomainName = "127.0.0.1" };
+        }
+
+        static string UniqueName(string prefix)
+        {
+            return prefix + Guid.NewGuid().ToString("N").Substring(0, 12);
+        }
+
+        // Creates a container or queue with a SharedKey PUT signed by today's rules; 023's own
+        // create sends x-ms-version 2009-09-19 and signs Content-Length 0 as "0", which azurite refuses.
+        internal static void AzuritePut(int port, string name, bool container)
+        {
+            var uri = new Uri("http://127.0.0.1:" + port + "/devstoreaccount1/" + name + (container ? "?restype=container" : ""));
+            var request = (HttpWebRequest)WebRequest.Create(uri);
+            request.Method = "PUT";
+            request.ContentLength = 0;
+            var date = DateTime.UtcNow.ToString("R");
+            request.Headers.Add("x-ms-date", date);
+            request.Headers.Add("x-ms-version", "2019-12-12");
+            var toSign = "PUT\n\n\n\n\n\n\n\n\n\n\n\nx-ms-date:" + date + "\nx-ms-version:2019-12-12\n/devstoreaccount1" + uri.AbsolutePath + (container ? "\nrestype:container" : "");
+            using (var hmac = new HMACSHA256(Convert.FromBase64String(DevKey)))
+            {
+                request.Headers.Add("Authorization", "SharedKey devstoreaccount1:" + Convert.ToBase64String(hmac.ComputeHash(Encoding.UTF8.GetBytes(toSign))));
+            }
+            request.GetResponse().Dispose();
+        }
+
+        [Fact]
+        public void ListContainers_ListsTheDevelopmentAccountsContainers()
+        {
+            var name = UniqueName("c");
+            AzuritePut(10000, name, true);
+
+            var container = new BlobStorage(DevAccount()).ListContainers(null).Single(c => c.Name == name);
+
+            Assert.False(string.IsNullOrEmpty(container.Properties.ETag));
+            Assert.InRange(container.Properties.LastModifiedUtc, DateTime.UtcNow.AddMinutes(-5), DateTime.UtcNow.AddMinutes(5));
+        }
+
+        [Fact]
+        public void ListQueues_ListsTheDevelopmentAccountsQueues()
+        {
+            var name = UniqueName("q");
+            AzuritePut(10001, name, false);
+
+            Assert.Contains(name, new QueueStorage(DevAccount()).ListQueues().Select(q => q.Name));
+        }
+
+        [Fact]
+        public void Listing_WithAWrongKey_FailsAsForbidden()
+        {
+            var wrongKey = Convert.ToBase64String(Encoding.ASCII.GetBytes("not the development storage key"));
+
+            var error = Assert.ThrowsAny<AzureException>(() => new BlobStorage(DevAccount(wrongKey)).ListContainers(null).ToList());
+
+            Assert.Equal(HttpStatusCode.Forbidden, error.StatusCode);
+        }
+
+        [Fact]
+        public void StorageAccount_RefusesAKeyThatIsNotBase64()
+        {
+            var error = Assert.Throws<ArgumentException>(() => new StorageAccount("account", "not base64!"));
+
+            Assert.Equal("accountKey", error.ParamName);
+            Assert.StartsWith("The account key is invalid.", error.Message);
+        }
+
+        [Fact]
+        public void DevelopmentAddresses_KeepOnlyTheHostAndUseTheServicePorts()
+        {
+            var account = DevAccount();
+            account.DomainName = "https://127.0.0.1:8080";
+
+            Assert.Equal("http://127.0.0.1:10000/devstoreaccount1/box", UriHelper.ConstructBlobUri(account, "box").ToString());
+            Assert.Equal("http://127.0.0.1:10001/devstoreaccount1/jobs", UriHelper.ConstructQueueUri(account, "jobs").ToString());
+        }
+    }
+}
