@@ -42,12 +42,12 @@ namespace TalraRo.CloudXplorer.AmazonS3
 
             var dialog = new OperationsProgressDialog
                              {
-                                 Action = OperationAction.CopyItems,
-                                 Mode = OperationMode.Connecting,
+                                 Action = OperationAction.Uploading,
+                                 Mode = OperationMode.Preflight,
                                  TargetPath = string.Format("{0}:{1}", 
                                                             target.StorageAccount.AccountInfo, 
                                                             IoC.Resolve<IStorageManager>(target.StorageAccount.Type).GetAbsolutePath(target)),
-                                 Source = source,
+                                 Item = source,
                              };
 
             dialog.ResetTimer();
@@ -73,7 +73,7 @@ namespace TalraRo.CloudXplorer.AmazonS3
                                          context.Send(
                                              _ =>
                                                  {
-                                                     dialog.Mode = OperationMode.Preflighting;
+                                                     dialog.Mode = OperationMode.Run;
                                                      dialog.ShowsTimeRemaining = true;
                                                      dialog.TotalValue = 100;
                                                      dialog.TotalCount = (ulong) items.Count(x => !x.FileAttributes.HasFlag(FileAttributes.Directory));
@@ -132,7 +132,7 @@ namespace TalraRo.CloudXplorer.AmazonS3
                                              if (item.FileAttributes.HasFlag(FileAttributes.Directory))
                                              {
                                                  var folder = target.GetTargetFolder(item.FileName);
-                                                 NotificationManager.ChangeNotify(NotificationEvent.FolderCreated, new FolderItem(folder));
+                                                 NotificationManager.ChangeNotify(NotificationEvent.ItemCreated, new FolderItem(folder));
                                                  return;
                                              }
                                              
@@ -386,7 +386,7 @@ namespace TalraRo.CloudXplorer.AmazonS3
 
                                                          Interlocked.Increment(ref itemsSoFar);
 
-                                                         NotificationManager.ChangeNotify(NotificationEvent.ObjectCreated, new ObjectItem(obj));
+                                                         NotificationManager.ChangeNotify(NotificationEvent.ItemCreated, new ObjectItem(obj));
                                                      }
                                                      finally
                                                      {
@@ -438,7 +438,7 @@ namespace TalraRo.CloudXplorer.AmazonS3
                                                                          return;
                                                                      }
 
-                                                                     dialog.Mode = OperationMode.Error;
+                                                                     dialog.Mode = OperationMode.ErrorsHalted;
                                                                      // The timer is paused while the error question is
                                                                      // open so the remaining-time estimate ignores the
                                                                      // time the user spends answering.
@@ -450,7 +450,7 @@ namespace TalraRo.CloudXplorer.AmazonS3
                                                                      }
 
                                                                      dialog.ResumeTimer();
-                                                                     dialog.Mode = OperationMode.Preflighting;
+                                                                     dialog.Mode = OperationMode.Run;
                                                                  }, 
                                                              null);
 
@@ -476,7 +476,7 @@ namespace TalraRo.CloudXplorer.AmazonS3
                 // other failures are shown.
                 if (!token.IsCancellationRequested)
                 {
-                    dialog.Mode = OperationMode.Error;
+                    dialog.Mode = OperationMode.ErrorsHalted;
                     dialog.SuspendTimer();
 
                     TaskDialogMessageBox.Show(dialog.Handle, exc.GetExceptionMessage(), Properties.Resources.CloudXplorer, MessageBoxButtons.OK, MessageBoxIcon.Error);
@@ -507,12 +507,12 @@ namespace TalraRo.CloudXplorer.AmazonS3
             var context = SynchronizationContext.Current;
             // In blocking mode, the caller waits on this event while pumping messages. NonBlocking
             // leaves it null and simply awaits the task.
-            var @event = behavior.HasFlag(UploadBehavior.NonBlocking) ? null : new ManualResetEvent(false);
+            var @event = behavior.HasFlag(UploadBehavior.Asynchronous) ? null : new ManualResetEvent(false);
 
             var dialog = new OperationsProgressDialog
                              {
-                                 Action = OperationAction.CopyItems,
-                                 Mode = OperationMode.Connecting,
+                                 Action = OperationAction.Uploading,
+                                 Mode = OperationMode.Preflight,
                                  TargetPath = string.Format("{0}:{1}", 
                                                             target.StorageAccount.AccountInfo,
                                                             IoC.Resolve<IStorageManager>(target.StorageAccount.Type).GetAbsolutePath(target)),
@@ -540,7 +540,7 @@ namespace TalraRo.CloudXplorer.AmazonS3
                                                     context.Send(
                                                         _ =>
                                                             {
-                                                                dialog.Mode = OperationMode.Preflighting;
+                                                                dialog.Mode = OperationMode.Run;
                                                                 dialog.ShowsTimeRemaining = true;
                                                                 dialog.TotalValue = 100;
                                                                 // The count here is the number of top-level paths,
@@ -590,7 +590,7 @@ namespace TalraRo.CloudXplorer.AmazonS3
                                                                             (item, obj) => 
                                                                                 {
                                                                                     Interlocked.Increment(ref itemsSoFar); 
-                                                                                    NotificationManager.ChangeNotify(NotificationEvent.ObjectCreated, new ObjectItem(obj));
+                                                                                    NotificationManager.ChangeNotify(NotificationEvent.ItemCreated, new ObjectItem(obj));
                                                                                 });
                                                 }
                                                 finally
@@ -628,7 +628,7 @@ namespace TalraRo.CloudXplorer.AmazonS3
             {
                 if (!token.IsCancellationRequested)
                 {
-                    dialog.Mode = OperationMode.Error;
+                    dialog.Mode = OperationMode.ErrorsHalted;
                     dialog.SuspendTimer();
 
                     TaskDialogMessageBox.Show(dialog.Handle, exc.GetExceptionMessage(), Properties.Resources.CloudXplorer, MessageBoxButtons.OK, MessageBoxIcon.Error);
@@ -715,7 +715,7 @@ namespace TalraRo.CloudXplorer.AmazonS3
             var dialog = new OperationsProgressDialog
             {
                 Action = OperationAction.Downloading,
-                Mode = OperationMode.Connecting,
+                Mode = OperationMode.Preflight,
                 SourcePath = string.Format("{0}:{1}",
                                            source.StorageAccount.AccountInfo, 
                                            IoC.Resolve<IStorageManager>(source.StorageAccount.Type).GetAbsolutePath(source)),
@@ -751,7 +751,7 @@ namespace TalraRo.CloudXplorer.AmazonS3
                                          context.Send(
                                              _ =>
                                                  {
-                                                     dialog.Mode = OperationMode.Preflighting;
+                                                     dialog.Mode = OperationMode.Run;
                                                      dialog.ShowsTimeRemaining = true;
                                                      dialog.TotalValue = 100;
                                                      dialog.TotalCount = (ulong)items.Length;
@@ -792,7 +792,7 @@ namespace TalraRo.CloudXplorer.AmazonS3
                                                                                      context.Send(
                                                                                          _ =>
                                                                                              {
-                                                                                                 dialog.Item = ShellItem.DeserializeFromString(fileName);
+                                                                                                 dialog.Item = fileName;
                                                                                                  dialog.TargetPath = fileName;
 
                                                                                                  dialog.Count = (ulong)Interlocked.CompareExchange(ref itemsSoFar, 0, 0);
@@ -866,7 +866,7 @@ namespace TalraRo.CloudXplorer.AmazonS3
             {
                 if (!token.IsCancellationRequested)
                 {
-                    dialog.Mode = OperationMode.Error;
+                    dialog.Mode = OperationMode.ErrorsHalted;
                     dialog.SuspendTimer();
 
                     TaskDialogMessageBox.Show(dialog.Handle, exc.GetExceptionMessage(), Properties.Resources.CloudXplorer, MessageBoxButtons.OK, MessageBoxIcon.Error);

@@ -1,5 +1,4 @@
 using TalraRo.CloudXplorer.AmazonS3.Infrastructure;
-using TalraRo.CloudXplorer.AmazonS3.Storage;
 using TalraRo.CloudXplorer.AmazonS3.UI;
 using TalraRo.CloudXplorer.Common;
 using TalraRo.CloudXplorer.Common.Infrastructure;
@@ -47,7 +46,7 @@ namespace TalraRo.CloudXplorer.AmazonS3
 						{
 							StorageAccount storageAccount = new StorageAccount(storageAccountInfo, StorageAccountType.AmazonS3);
 							IoC.Resolve<TalraRo.CloudXplorer.Common.Infrastructure.IAccountManager>().Update((StorageAccount)accountItem.StorageAccount, storageAccount);
-							NotificationManager.ChangeNotify(NotificationEvent.AccountChanged, accountItem, new AccountItem(storageAccount));
+							NotificationManager.ChangeNotify(NotificationEvent.ItemReplaced, accountItem, new AccountItem(storageAccount));
 						}
 					}
 				};
@@ -253,7 +252,7 @@ namespace TalraRo.CloudXplorer.AmazonS3
 						// upload runs.
 						if (DragDropHelper.IsAsync(dataObj))
 						{
-							uploadBehavior |= UploadBehavior.KeepStreamOpen;
+							uploadBehavior |= UploadBehavior.Asynchronous;
 							IAsyncOperation async = DragDropHelper.GetAsync(dataObj);
 							if (async != null)
 							{

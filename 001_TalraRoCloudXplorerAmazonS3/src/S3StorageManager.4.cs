@@ -4,7 +4,8 @@ namespace TalraRo.CloudXplorer.AmazonS3
     using TalraRo.CloudXplorer.AmazonS3.Infrastructure;
     using TalraRo.CloudXplorer.AmazonS3.Mount;
     using TalraRo.CloudXplorer.AmazonS3.Properties;
-    using TalraRo.CloudXplorer.AmazonS3.Storage.Boto;
+    using TalraRo.CloudXplorer.AmazonS3.UI;
+    using TalraRo.CloudXplorer.Common.Infrastructure;
     using TalraRo.CloudXplorer.Common;
     using TalraRo.CloudXplorer.Common.Interop;
     using TalraRo.CloudXplorer.Common.Logging;
@@ -63,7 +64,7 @@ namespace TalraRo.CloudXplorer.AmazonS3
             }
 
             bool flattenHierarchy = behavior.HasFlag(ListBehavior.FlattenHierarchy);
-            bool skipPlaceHolder = behavior.HasFlag(ListBehavior.SkipPlaceholder);
+            bool skipPlaceHolder = behavior.HasFlag(ListBehavior.SkipPlaceholders);
             bool includeVersions = behavior.HasFlag(ListBehavior.IncludeVersions);
             // Anything that is not a container, account or mount item is assumed to be a
             // FolderItem; another type throws InvalidCastException here.
@@ -73,14 +74,14 @@ namespace TalraRo.CloudXplorer.AmazonS3
 
             // With folder placeholders requested but object placeholders not, only folders
             // survive, plus mount point objects when KeepMountPointObjects is set.
-            if (behavior.HasFlag(ListBehavior.IncludeFolderPlaceholders))
+            if (behavior.HasFlag(ListBehavior.Folders))
             {
-                if (!behavior.HasFlag(ListBehavior.IncludePlaceholder))
+                if (!behavior.HasFlag(ListBehavior.Files))
                 {
-                    items = items.Where(x => x is S3Folder || (behavior.HasFlag(ListBehavior.KeepMountPointObjects) && x is S3Object && MountPointManager.IsMountPoint(new ObjectItem((S3Object)x)))).Cast<IS3Item>();
+                    items = items.Where(x => x is S3Folder || (behavior.HasFlag(ListBehavior.MountPoints) && x is S3Object && MountPointManager.IsMountPoint(new ObjectItem((S3Object)x)))).Cast<IS3Item>();
                 }
             }
-            else if (behavior.HasFlag(ListBehavior.IncludePlaceholder))
+            else if (behavior.HasFlag(ListBehavior.Files))
             {
                 // IncludePlaceholder alone keeps objects only and drops folders from the listing.
                 items = items.OfType<S3Object>().Cast<IS3Item>();
@@ -299,7 +300,7 @@ namespace TalraRo.CloudXplorer.AmazonS3
 
             OperationsProgressDialog dialog = new OperationsProgressDialog()
             {
-                Mode = OperationMode.Preparing,
+                Mode = OperationMode.Preflight,
                 TargetPath = string.Format(
                     "{0}:{1}", target.StorageAccount.AccountInfo, IoC.Resolve<IStorageManager>(target.StorageAccount.Type).GetAbsolutePath(target)),
                 SourcePath = string.Format("{0}:{1}", items[0].StorageAccount.AccountInfo, IoC.Resolve<IStorageManager>(source.StorageAccount.Type).GetAbsolutePath(source))
@@ -308,15 +309,15 @@ namespace TalraRo.CloudXplorer.AmazonS3
             switch (operationType)
             {
                 case StorageOperationType.Copy:
-                    dialog.Action = OperationAction.CopyObject;
+                    dialog.Action = OperationAction.Copying;
                     break;
 
                 case StorageOperationType.Move:
-                    dialog.Action = OperationAction.MoveObject;
+                    dialog.Action = OperationAction.Moving;
                     break;
 
                 case StorageOperationType.Rename:
-                    dialog.Action = OperationAction.RenameObject;
+                    dialog.Action = OperationAction.Renaming;
                     break;
             }
 
@@ -337,61 +338,142 @@ namespace TalraRo.CloudXplorer.AmazonS3
             {
                 await Task.Run(async () =>
                 {
-                    ulong totalCount = 0;
-                    ulong totalSize = 0;
-                    var discoverItems = await DiscoverAsync(handleRef, items, ListBehavior.FlattenHierarchy, token.Token, (count, size) =>
+                    long totalCount = 0;
+                    long totalSize = 0;
+                    var discoverItems = await DiscoverAsync(handleRef, items, ListBehavior.None, token.Token, (count, size) =>
                             {
                                 context.Post(_ =>
                                     {
-                                        // Discovery resets totalSize to the discovered total, and
-                                        // the copy batches below then add to it.
-                                        totalSize = size;
-                                        dialog.FilesTotal = count;
-                                        dialog.BytesTotal = size;
+                                        // Discovery reports each item's count and size; the
+                                        // totals grow as the items are found.
+                                        dialog.TotalCount += count;
+                                        dialog.TotalSize += size;
                                     }, null);
                             });
 
-                    var sourceFolderItem = items[0] as IStorageFolderItem;
-                    // Only a move whose first source is a folder in the same bucket as the target,
-                    // compared ignoring case, takes the copy and delete path.
-                    var sameBucket = operationType == StorageOperationType.Move && sourceFolderItem != null && string.Equals(sourceFolderItem.Bucket, ((IStorageFolderItem)target).Bucket, StringComparison.OrdinalIgnoreCase);
-                    if (sameBucket)
+                    context.Post(_ =>
+                        {
+                            dialog.Mode = OperationMode.Run;
+                            dialog.TotalValue = 100;
+                        }, null);
+
+                    bool skipAll = false;
+                    bool overwriteAll = false;
+                    var objects = discoverItems.OfType<ObjectItem>().ToList();
+
+                    // Objects are copied in parallel on the server (S3Object.CopyFromAsync); Move
+                    // and Rename delete each source once its copy succeeded.
+                    await ParallelHelper.ForEachAsync(Enumerable.Range(0, objects.Count), TaskHelper.Dop, async index =>
                     {
-                        // Do a copy/delete instead of server side copy to hopefully get around this http://docs.aws.amazon.com/AmazonS3/latest/dev/CopyingObjectsExamples.html#CopyingObjectsNET Issue 24
-                        if (sourceFolderItem.StorageAccount.Credentials.Type == S3CredentialsType.Default)
+                        var item = objects[index];
+
+                        // the name of the source item relative to the source path
+                        string relativeName = GetRelativePath(item, source);
+
+                        // Copying onto the source itself needs a new name, e.g. "report.txt"
+                        // becomes "report - Copy.txt".
+                        if (source.Equals(target))
                         {
-                            ObjectBatcher.Boto(
-                                discoverItems.OfType<IS3File>().ToList(),
-                                batch =>
-                                {
-                                    // Each source file is matched to its target name ignoring
-                                    // case; Single throws if a batch holds two files whose names
-                                    // differ only by case.
-                                    S3Storage.CopyDelete(source, batch, new S3File(target, item => batch.Single(x => string.Equals(((IS3File)item).Item.Name, x.Item.Name, StringComparison.OrdinalIgnoreCase))));
-                                    totalSize += (ulong)batch.Sum(x => x.Item.Size.GetValueOrDefault(0));
-                                    return 0;
-                                });
+                            relativeName = string.Format("{0} - {1}{2}", Path.GetFileNameWithoutExtension(relativeName),
+                                Resources.Copy, Path.GetExtension(relativeName));
                         }
-                        else
+
+                        context.Post(_ => dialog.ItemPath = string.Format("{0}:{1}", source is BucketItem ? Resources.Root : source.Name, relativeName), null);
+
+                        var targetObject = target.GetTargetObject(relativeName);
+                        // The encryption settings are put on the target before the copy so they
+                        // are sent with it.
+                        if (encryptionPolicy != null)
                         {
-                            foreach (var file in discoverItems.OfType<IS3File>())
+                            targetObject.Properties.Encryption = encryptionPolicy.Method;
+                            targetObject.Properties.EncryptionKeyId = encryptionPolicy.KeyArn;
+                        }
+
+                        // A conflict is asked about once per object unless an earlier answer
+                        // applies to all; placeholders are copied without asking.
+                        bool failIfExists = !item.IsPlaceholder && !overwriteAll;
+                        while (true)
+                        {
+                            try
                             {
-                                S3Storage.SdkCopyDelete(source, file, new S3File(target, file.Item), encryptionPolicy);
-                                totalSize += (ulong)file.Item.Size.GetValueOrDefault();
+                                await targetObject.CopyFromAsync(item.Object, failIfExists);
+                                break;
+                            }
+                            catch (Amazon.S3.AmazonS3Exception ex) when (ex.StatusCode == System.Net.HttpStatusCode.Conflict)
+                            {
+                                bool skip = skipAll;
+                                if (!skipAll && !overwriteAll)
+                                {
+                                    lock (context)
+                                        context.Send(_ =>
+                                        {
+                                            if (token.IsCancellationRequested || overwriteAll || skipAll)
+                                            {
+                                                skip = skipAll;
+                                                return;
+                                            }
+                                            bool dontAsk;
+                                            switch (TaskDialogHelper.RequestOverwriteObject(dialog.Handle, relativeName, out dontAsk))
+                                            {
+                                                case DialogResult.Cancel:
+                                                    token.Cancel();
+                                                    break;
+                                                case DialogResult.Ignore:
+                                                    skip = true;
+                                                    break;
+                                            }
+                                            skipAll = skip && dontAsk;
+                                            overwriteAll = !skip && dontAsk;
+                                        }, null);
+                                }
+                                token.Token.ThrowIfCancellationRequested();
+                                if (skip)
+                                {
+                                    return;
+                                }
+                                failIfExists = false;
                             }
                         }
-                    }
-                    else
-                    {
-                        // Copy
-                        ObjectBatcher.Boto(
-                            discoverItems.OfType<IS3File>().OrderByDescending(x => x.Item.Size).ToList(),
-                            batch =>
+
+                        if (!item.IsPlaceholder)
+                        {
+                            NotificationManager.ChangeNotify(NotificationEvent.ItemCreated, new ObjectItem(targetObject));
+                        }
+                        else if (operationType != StorageOperationType.Rename)
+                        {
+                            NotificationManager.ChangeNotify(NotificationEvent.ItemCreated, new FolderItem(target.GetTargetFolder(relativeName)));
+                        }
+
+                        if (operationType != StorageOperationType.Copy)
+                        {
+                            await item.Object.DeleteAsync(false);
+                            NotificationManager.ChangeNotify(item.IsPlaceholder ? NotificationEvent.ChildrenChanged : NotificationEvent.ItemDeleted,
+                                item.IsPlaceholder ? item.GetParent() : item);
+                        }
+
+                        var size = (ulong)item.Size.GetValueOrDefault();
+                        context.Post(_ =>
+                        {
+                            dialog.Count++;
+                            dialog.Size += size;
+                            dialog.Value = dialog.TotalSize > 0 ? dialog.Size * 100 / dialog.TotalSize : dialog.Count * 100 / (ulong)Math.Max(1, objects.Count);
+                            if (dialog.IsCancelled)
                             {
-                                S3Storage.Copy(source, batch, target, (x, acl) => { }, (x, acl) => { }, encryptionPolicy);
-                                totalSize += (ulong)batch.Sum(x => x.Item.Size.GetValueOrDefault(0));
-                                return 0;
-                            });
+                                token.Cancel();
+                            }
+                        }, null);
+                        Interlocked.Increment(ref totalCount);
+                        Interlocked.Add(ref totalSize, (long)size);
+                        token.Token.ThrowIfCancellationRequested();
+                    }, token.Token);
+
+                    if (operationType != StorageOperationType.Copy)
+                    {
+                        // The moved folders are gone from their old place.
+                        foreach (var folder in items.OfType<FolderItem>())
+                        {
+                            NotificationManager.ChangeNotify(NotificationEvent.ItemDeleted, folder);
+                        }
                     }
 
                     // After cancellation the final totals are not posted, so the dialog keeps its
@@ -400,8 +482,8 @@ namespace TalraRo.CloudXplorer.AmazonS3
                     {
                         context.Post(_ =>
                             {
-                                dialog.FilesDone = totalCount;
-                                dialog.BytesDone = totalSize;
+                                dialog.Count = (ulong)totalCount;
+                                dialog.Size = (ulong)totalSize;
                             }, null);
                     }
                 }, token.Token);
@@ -411,7 +493,7 @@ namespace TalraRo.CloudXplorer.AmazonS3
                 // Cancellation is not an error, so it closes the dialog without a message box.
                 if (!ex.IsCanceled())
                 {
-                    dialog.Mode = OperationMode.Error;
+                    dialog.Mode = OperationMode.ErrorsHalted;
                     dialog.SuspendTimer();
                     TaskDialogMessageBox.Show(dialog.Handle, ex.GetExceptionMessage(), Resources.CloudXplorer, MessageBoxButtons.OK, MessageBoxIcon.Error);
                 }
@@ -497,8 +579,8 @@ namespace TalraRo.CloudXplorer.AmazonS3
         /// <returns>Awaitable task.</returns>
         public async Task<List<ICloudItem>> DiscoverAsync(HandleRef owner, ICloudItem[] items, ListBehavior behavior, CancellationToken token, Action<ulong, ulong> callback)
         {
-            bool skipPlaceholder = behavior.HasFlag(ListBehavior.SkipPlaceholder);
-            bool expandBuckets = behavior.HasFlag(ListBehavior.ExpandBuckets);
+            bool skipPlaceholder = behavior.HasFlag(ListBehavior.SkipPlaceholders);
+            bool expandBuckets = behavior.HasFlag(ListBehavior.ExpandContainers);
             bool includeVersions = behavior.HasFlag(ListBehavior.IncludeVersions);
             List<ICloudItem> result = new List<ICloudItem>();
             foreach (ICloudItem item in items)
@@ -565,7 +647,7 @@ namespace TalraRo.CloudXplorer.AmazonS3
                     string prefix = ((MountFolderItem)item).MountInfo.Prefix;
                     // A mounted folder is listed flat with placeholders included, and each child
                     // adds to both the count and the size.
-                    foreach (var ch in await ((MountFolderItem)item).MountPoint.ListAsync(prefix, ListBehavior.FlattenHierarchy | ListBehavior.IncludePlaceholder, token))
+                    foreach (var ch in await ((MountFolderItem)item).MountPoint.ListAsync(prefix, ListBehavior.FlattenHierarchy | ListBehavior.Files, token))
                     {
                         result.Add(ch);
                         ++increment;

@@ -1,4 +1,3 @@
-using TalraRo.CloudXplorer.AmazonS3.Storage;
 using System;
 using System.Windows.Forms;
 using TalraRo.CloudXplorer.Common.Infrastructure;

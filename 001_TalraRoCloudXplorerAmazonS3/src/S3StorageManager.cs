@@ -7,6 +7,7 @@ using System.Threading;
 using System.Threading.Tasks;
 using System.Windows.Forms;
 using Amazon.S3;
+using S3StorageClass = TalraRo.CloudXplorer.AmazonS3.Infrastructure.S3StorageClass;
 using TalraRo.CloudXplorer.AmazonS3.Helpers;
 using TalraRo.CloudXplorer.AmazonS3.Infrastructure;
 using TalraRo.CloudXplorer.AmazonS3.Mount;
@@ -23,7 +24,7 @@ namespace TalraRo.CloudXplorer.AmazonS3
 {
     [Export(typeof(IStorageManager))]
     [PartCreationPolicy(CreationPolicy.NonShared)]
-    [ExportMetadata("AccountType", StorageAccountType.S3)]
+    [ExportMetadata("AccountType", StorageAccountType.AmazonS3)]
     public partial class S3StorageManager : IStorageManager
     {
         #region Constants
@@ -33,6 +34,12 @@ namespace TalraRo.CloudXplorer.AmazonS3
         public const string CFSTR_DOWNLOADONLY = "#DownloadOnly";
 
         #endregion
+
+        /// <summary>
+        /// Copy leaves the source in place. Move and Rename delete each source object after it is
+        /// copied, and Rename also skips folder-create notifications.
+        /// </summary>
+        internal enum StorageOperationType { Copy, Move, Rename }
 
         #region IStorageManager Members
 
@@ -443,7 +450,7 @@ namespace TalraRo.CloudXplorer.AmazonS3
                                                                   // removed from the view.
                                                                   if (obj.IsPlaceholder)
                                                                   {
-                                                                      NotificationManager.ChangeNotify(NotificationEvent.ItemUpdated,
+                                                                      NotificationManager.ChangeNotify(NotificationEvent.ChildrenChanged,
                                                                                                        item.GetParent());
                                                                   }
                                                                   else
@@ -486,8 +493,8 @@ namespace TalraRo.CloudXplorer.AmazonS3
             var context = SynchronizationContext.Current;
             var dialog = new OperationsProgressDialog
                              {
-                                 Action = OperationAction.Delete,
-                                 Mode = OperationMode.Preparing,
+                                 Action = OperationAction.Deleting,
+                                 Mode = OperationMode.Run,
                                  DisplaysTargetPath = false,
                                  SourcePath =
                                      String.Format("{0}:{1}", source.StorageAccount.AccountInfo,
@@ -533,7 +540,7 @@ namespace TalraRo.CloudXplorer.AmazonS3
                                              {
                                                  context.Post(o =>
                                                               {
-                                                                  dialog.Mode = OperationMode.Error;
+                                                                  dialog.Mode = OperationMode.ErrorsHalted;
                                                                   dialog.SuspendTimer();
                                                               }, null);
                                                  TaskDialogMessageBox.Show(dialog.Handle,
@@ -550,7 +557,7 @@ namespace TalraRo.CloudXplorer.AmazonS3
                 // errors, so this path runs on the calling context and sets the dialog directly.
                 if (!ExceptionHelper.IsCanceled(ex))
                 {
-                    dialog.Mode = OperationMode.Error;
+                    dialog.Mode = OperationMode.ErrorsHalted;
                     dialog.SuspendTimer();
                     TaskDialogMessageBox.Show(dialog.Handle, ExceptionHelper.GetExceptionMessage(ex), Resources.CloudXplorer,
                                               MessageBoxButtons.OK, MessageBoxIcon.Error);
@@ -591,7 +598,7 @@ namespace TalraRo.CloudXplorer.AmazonS3
                 var newFolder = f.Parent == null ? f.Bucket.GetFolderReference(newName) : f.Parent.GetFolderReference(newName);
                 // ItemRenamed is raised for the new folder before the copy/move starts, so the
                 // view shows the new name while the work is still running.
-                NotificationManager.ChangeNotify(NotificationEvent.ItemRenamed, new FolderItem(newFolder));
+                NotificationManager.ChangeNotify(NotificationEvent.ItemCreated, new FolderItem(newFolder));
                 await CopyMoveAsync(owner, new[] { item }, new FolderItem(newFolder), StorageOperationType.Rename);
             }
             else
@@ -604,8 +611,8 @@ namespace TalraRo.CloudXplorer.AmazonS3
                 var context = SynchronizationContext.Current;
                 var dialog = new OperationsProgressDialog
                                  {
-                                     Action = OperationAction.Rename,
-                                     Mode = OperationMode.Initializing,
+                                     Action = OperationAction.Renaming,
+                                     Mode = OperationMode.Preflight,
                                      ShowsTimeRemaining = false,
                                      DisplaysTargetPath = false,
                                      SourcePath =
@@ -683,7 +690,7 @@ namespace TalraRo.CloudXplorer.AmazonS3
                                                  // views holding it see the new name when ItemRenamed
                                                  // is sent.
                                                  obj.Assign(newObj);
-                                                 NotificationManager.ChangeNotify(NotificationEvent.ItemRenamed, item);
+                                                 NotificationManager.ChangeNotify(NotificationEvent.ItemChanged, item);
                                                  dialog.RemainingTime = null;
                                              }
                                              catch (Exception ex)
@@ -700,7 +707,7 @@ namespace TalraRo.CloudXplorer.AmazonS3
                                                  {
                                                      context.Post(o =>
                                                                   {
-                                                                      dialog.Mode = OperationMode.Error;
+                                                                      dialog.Mode = OperationMode.ErrorsHalted;
                                                                       dialog.SuspendTimer();
                                                                   }, null);
                                                      TaskDialogMessageBox.Show(dialog.Handle,
@@ -717,7 +724,7 @@ namespace TalraRo.CloudXplorer.AmazonS3
                 {
                     if (!ExceptionHelper.IsCanceled(ex))
                     {
-                        dialog.Mode = OperationMode.Error;
+                        dialog.Mode = OperationMode.ErrorsHalted;
                         dialog.SuspendTimer();
                         TaskDialogMessageBox.Show(dialog.Handle, ExceptionHelper.GetExceptionMessage(ex),
                                                   Resources.CloudXplorer, MessageBoxButtons.OK, MessageBoxIcon.Error);

@@ -8,7 +8,7 @@ using TalraRo.CloudXplorer.Common.Storage;
 namespace TalraRo.CloudXplorer.AzureBlobs
 {
     [global::System.ComponentModel.Composition.Export(typeof(ICloudItemFactory))]
-	[ExportMetadata("AccountType", StorageAccountType.AzureBlob)]
+	[ExportMetadata("AccountType", StorageAccountType.AzureBlobs)]
 	public class CloudItemFactory : ICloudItemFactory
     {
         public ICloudAccountItem CreateAccountItem(IStorageAccount account)

@@ -5,7 +5,7 @@ using System.ComponentModel.Composition;
 namespace TalraRo.CloudXplorer.AzureBlobs
 {
     [Export(typeof(IStorageAccountInfoFactory))]
-    [ExportMetadata("AccountType", StorageAccountType.AzureBlobDev)]
+    [ExportMetadata("AccountType", StorageAccountType.AzureDevStorage)]
     public class DevStorageAccountInfoFactory : IStorageAccountInfoFactory
     {
         /// <summary>

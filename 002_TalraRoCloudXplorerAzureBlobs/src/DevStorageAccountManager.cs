@@ -9,7 +9,7 @@ using TalraRo.CloudXplorer.Common.Storage;
 namespace TalraRo.CloudXplorer.AzureBlobs
 {
     [global::System.ComponentModel.Composition.Export(typeof(IStorageAccountManager))]
-	[ExportMetadata("AccountType", StorageAccountType.DevelopmentStorage)]
+	[ExportMetadata("AccountType", StorageAccountType.AzureDevStorage)]
 	public class DevStorageAccountManager : IStorageAccountManager
     {
         public string DisplayName
@@ -31,7 +31,7 @@ namespace TalraRo.CloudXplorer.AzureBlobs
                     try
                     {
                         return new StorageAccount(
-                            form.Controller.Model.ToStorageAccountInfo(), StorageAccountType.DevelopmentStorage);
+                            form.Controller.Model.ToStorageAccountInfo(), StorageAccountType.AzureDevStorage);
                     }
                     catch (UriFormatException e)
                     {
@@ -48,7 +48,7 @@ namespace TalraRo.CloudXplorer.AzureBlobs
 
         public StorageAccountType AccountType
         {
-            get { return StorageAccountType.DevelopmentStorage; }
+            get { return StorageAccountType.AzureDevStorage; }
         }
     }
 }

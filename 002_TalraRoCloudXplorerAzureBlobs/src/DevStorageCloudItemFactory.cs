@@ -8,7 +8,7 @@ namespace TalraRo.CloudXplorer.AzureBlobs
     /// serves development storage accounts.
     /// </summary>
     [global::System.ComponentModel.Composition.Export(typeof(ICloudItemFactory))]
-	[ExportMetadata("AccountType", StorageAccountType.DevelopmentStorage)]
+	[ExportMetadata("AccountType", StorageAccountType.AzureDevStorage)]
 	public class DevStorageCloudItemFactory : CloudItemFactory
     {
     }

@@ -18,7 +18,7 @@ namespace TalraRo.CloudXplorer.AzureBlobs
     /// </summary>
     [Export(typeof(IStorageManager))]
     [PartCreationPolicy(CreationPolicy.NonShared)]
-    [ExportMetadata("AccountType", StorageAccountType.DevStorage)]
+    [ExportMetadata("AccountType", StorageAccountType.AzureDevStorage)]
     public class DevStorageManager : StorageManager
     {
         public override void ShowProperties(HandleRef owner, ICloudItem[] items)
@@ -52,8 +52,8 @@ namespace TalraRo.CloudXplorer.AzureBlobs
                                 var acc = form.Controller.Model.ToStorageAccountInfo();
                                 if (acc != null)
                                 {
-                                    var newAcc = new StorageAccount(acc, StorageAccountType.DevStorage);
-                                    NotificationManager.ChangeNotify(NotificationEvent.Modified, item, new AccountItem(newAcc));
+                                    var newAcc = new StorageAccount(acc, StorageAccountType.AzureDevStorage);
+                                    NotificationManager.ChangeNotify(NotificationEvent.ItemReplaced, item, new AccountItem(newAcc));
                                 }
                             }
                         };
@@ -80,7 +80,7 @@ namespace TalraRo.CloudXplorer.AzureBlobs
             {
                 path = uri.PathAndQuery;
 
-                return new StorageAccount(new DevStorageAccountInfo(), StorageAccountType.DevStorage);
+                return new StorageAccount(new DevStorageAccountInfo(), StorageAccountType.AzureDevStorage);
             }
 
             path = null;

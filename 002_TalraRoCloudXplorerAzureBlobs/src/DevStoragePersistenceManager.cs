@@ -7,7 +7,7 @@ using TalraRo.CloudXplorer.Common.Storage;
 namespace TalraRo.CloudXplorer.AzureBlobs
 {
     [global::System.ComponentModel.Composition.Export(typeof(IPersistenceManager))]
-	[ExportMetadata("AccountType", StorageAccountType.DevelopmentStorage)]
+	[ExportMetadata("AccountType", StorageAccountType.AzureDevStorage)]
 	public class DevStoragePersistenceManager : PersistenceManager
     {
         /// <summary>
@@ -19,7 +19,7 @@ namespace TalraRo.CloudXplorer.AzureBlobs
 
             // Returns null when no development storage account has the given name.
             return accounts.FirstOrDefault(
-                x => x.Type == StorageAccountType.DevelopmentStorage 
+                x => x.Type == StorageAccountType.AzureDevStorage 
                     && new DevStorageAccountInfo{AccountName = name}.Equals(x.AccountInfo));
         }
     }

@@ -12,7 +12,7 @@ using TalraRo.CloudXplorer.Common.Storage;
 namespace TalraRo.CloudXplorer.AzureBlobs
 {
     [Export(typeof(IPersistenceManager))]
-    [ExportMetadata("AccountType", StorageAccountType.AzureBlobStorage)]
+    [ExportMetadata("AccountType", StorageAccountType.AzureBlobs)]
     public class PersistenceManager : IPersistenceManager
     {
         /// <summary>
@@ -22,7 +22,7 @@ namespace TalraRo.CloudXplorer.AzureBlobs
         /// </summary>
         protected virtual IStorageAccount FindAccount(string name, string endpoint)
         {
-            return IoC.Resolve<IAccountManager>().Accounts.FirstOrDefault(x => x.Type == StorageAccountType.AzureBlobStorage && new StorageAccountInfo(name) { AdditionalInfo = endpoint }.Equals(x.AccountInfo));
+            return IoC.Resolve<IAccountManager>().Accounts.FirstOrDefault(x => x.Type == StorageAccountType.AzureBlobs && new StorageAccountInfo(name) { AdditionalInfo = endpoint }.Equals(x.AccountInfo));
         }
 
         /// <summary>

@@ -8,7 +8,7 @@ using TalraRo.CloudXplorer.AzureBlobs.Helpers;
 namespace TalraRo.CloudXplorer.AzureBlobs
 {
     [Export(typeof(IStorageAccountInfoFactory))]
-    [ExportMetadata("AccountType", StorageAccountType.AzureBlobStorage)]
+    [ExportMetadata("AccountType", StorageAccountType.AzureBlobs)]
     public class StorageAccountInfoFactory : IStorageAccountInfoFactory
     {
         /// <summary>

@@ -12,7 +12,7 @@ using UriFormatException = System.UriFormatException;
 namespace TalraRo.CloudXplorer.AzureBlobs
 {
     [Export(typeof(IStorageAccountManager))]
-    [ExportMetadata("AccountType", StorageAccountType.Azure)]
+    [ExportMetadata("AccountType", StorageAccountType.AzureBlobs)]
     public class StorageAccountManager : IStorageAccountManager
     {
         #region Implementation of IStorageAccountManager
@@ -37,7 +37,7 @@ namespace TalraRo.CloudXplorer.AzureBlobs
                         var accountInfo = frm.Controller.Model.ToStorageAccountInfo();
                         if (accountInfo != null)
                         {
-                            return new StorageAccount(accountInfo, StorageAccountType.Azure);
+                            return new StorageAccount(accountInfo, StorageAccountType.AzureBlobs);
                         }
                     }
                     catch (UriFormatException x)
@@ -55,7 +55,7 @@ namespace TalraRo.CloudXplorer.AzureBlobs
 
         public StorageAccountType AccountType
         {
-            get { return StorageAccountType.Azure; }
+            get { return StorageAccountType.AzureBlobs; }
         }
 
         #endregion

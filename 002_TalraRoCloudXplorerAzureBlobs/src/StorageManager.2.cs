@@ -90,7 +90,7 @@ namespace TalraRo.CloudXplorer.AzureBlobs
                     // its data available while the upload runs in the background.
                     if (DragDropHelper.IsAsync(dataObj))
                     {
-                        behavior |= UploadBehavior.AllowDownload;
+                        behavior |= UploadBehavior.Asynchronous;
                         IAsyncOperation operation = DragDropHelper.GetAsync(dataObj);
                         if (operation != null)
                         {
@@ -100,7 +100,7 @@ namespace TalraRo.CloudXplorer.AzureBlobs
                     // A move drop asks the upload to delete the local sources afterwards.
                     if (effects.HasFlag(DragDropEffects.Move))
                     {
-                        behavior |= UploadBehavior.DeleteSource;
+                        behavior |= UploadBehavior.Move;
                     }
                     await this.UploadAsync(owner, hdropSources, target, behavior, false);
                 }
@@ -293,7 +293,7 @@ namespace TalraRo.CloudXplorer.AzureBlobs
 
             var dialog = new OperationsProgressDialog
             {
-                Mode = OperationMode.Blocking,
+                Mode = OperationMode.Run,
                 TargetPath = string.Format("{0}:{1}", target.StorageAccount.AccountInfo, IoC.Resolve<IStorageManager>(target.StorageAccount.Type).GetAbsolutePath(target)),
                 SourcePath = string.Format("{0}:{1}", source.StorageAccount.AccountInfo, IoC.Resolve<IStorageManager>(source.StorageAccount.Type).GetAbsolutePath(source))
             };
@@ -301,13 +301,13 @@ namespace TalraRo.CloudXplorer.AzureBlobs
             switch (operationType)
             {
                 case StorageOperationType.Copy:
-                    dialog.Action = OperationAction.FileCopy;
+                    dialog.Action = OperationAction.Copying;
                     break;
                 case StorageOperationType.Move:
-                    dialog.Action = OperationAction.FileMove;
+                    dialog.Action = OperationAction.Moving;
                     break;
                 case StorageOperationType.Rename:
-                    dialog.Action = OperationAction.FileRename;
+                    dialog.Action = OperationAction.Renaming;
                     break;
             }
 
@@ -370,7 +370,7 @@ namespace TalraRo.CloudXplorer.AzureBlobs
                 // error mode and shows the message before it closes.
                 if (!ex.IsCanceled())
                 {
-                    dialog.Mode = OperationMode.Error;
+                    dialog.Mode = OperationMode.ErrorsHalted;
                     dialog.SuspendTimer();
                     TaskDialogMessageBox.Show(dialog.Handle, ExceptionHelper.GetExceptionMessage(ex), Resources.CloudXplorer, MessageBoxButtons.OK, MessageBoxIcon.Error);
                 }
@@ -405,7 +405,7 @@ namespace TalraRo.CloudXplorer.AzureBlobs
                             // refreshed instead of reporting the item as removed.
                             if (blob.IsPlaceholder)
                             {
-                                NotificationManager.ChangeNotify(NotificationEvent.ItemUpdated, item.GetParent());
+                                NotificationManager.ChangeNotify(NotificationEvent.ChildrenChanged, item.GetParent());
                             }
                             else
                             {
@@ -456,8 +456,8 @@ namespace TalraRo.CloudXplorer.AzureBlobs
 
             using (var dialog = new OperationsProgressDialog
             {
-                Action = OperationAction.FileDelete,
-                Mode = OperationMode.Blocking,
+                Action = OperationAction.Deleting,
+                Mode = OperationMode.Run,
                 DisplaysTargetPath = false,
                 SourcePath = string.Format("{0}:{1}", source.StorageAccount.AccountInfo, source is AccountItem ? Resources.Root : IoC.Resolve<IStorageManager>(source.StorageAccount.Type).GetAbsolutePath(source))
             })
@@ -478,7 +478,7 @@ namespace TalraRo.CloudXplorer.AzureBlobs
                 {
                     if (!ex.IsCanceled())
                     {
-                        dialog.Mode = OperationMode.Error;
+                        dialog.Mode = OperationMode.ErrorsHalted;
                         dialog.SuspendTimer();
                         TaskDialogMessageBox.Show(dialog.Handle, ExceptionHelper.GetExceptionMessage(ex), Resources.CloudXplorer, MessageBoxButtons.OK, MessageBoxIcon.Error);
                     }
@@ -540,7 +540,7 @@ namespace TalraRo.CloudXplorer.AzureBlobs
 
                 using (var dialog = new OperationsProgressDialog
                 {
-                    Action = OperationAction.FileRename,
+                    Action = OperationAction.Renaming,
                     Mode = OperationMode.Run,
                     ShowsTimeRemaining = false,
                     DisplaysTargetPath = false,
@@ -556,37 +556,24 @@ namespace TalraRo.CloudXplorer.AzureBlobs
                     {
                         await Task.Run(async () =>
                         {
-                            // Order matters here: the new blob is populated from the old one, its
-                            // parent folders are created, metadata is carried over, and only then
-                            // is the original deleted, so a failure before the delete leaves the
-                            // source in place.
-                            blob.Rename(blobCopy);
-                            await blob.CreateAsync();
-                            blobCopy.CopyFrom(blob);
-
-                            await blobCopy.CreateMissingParentsAsync();
-
-                            // Metadata is copied only when there is at least one entry, which
-                            // avoids an empty metadata request against the new blob.
-                            var metadata = blob.SetMetaData();
-                            if (metadata != null && metadata.Count > 0)
-                            {
-                                await blobCopy.SetMetadataAsync(metadata);
-                            }
+                            // Order matters here: the new blob is copied from the old one on the
+                            // service (content, properties and metadata), and only then is the
+                            // original deleted, so a failure before the delete leaves the source
+                            // in place.
+                            await blobCopy.CopyFromAsync(blob);
+                            await WaitForCopyAsync(blobCopy, token.Token);
 
                             await blob.DeleteAsync();
 
-                            blob.ClearMetaData();
-
-                            (dialog as IProgressDialog).IncrementOperationCount((ulong)blob.Properties.Length);
-                            (dialog as IProgressDialog).ReportProgress((OperationInfo)blob.Properties.Length, (OperationStatus)1, 0xffff);
+                            context?.Send(_ => { dialog.Count = 1; dialog.Size = (ulong)blob.Properties.Length; }, null);
+                            NotificationManager.ChangeNotify(NotificationEvent.ItemReplaced, item, new BlobItem(blobCopy));
                         }, token.Token);
                     }
                     catch (Exception ex)
                     {
                         if (!ex.IsCanceled())
                         {
-                            dialog.Mode = OperationMode.Error;
+                            dialog.Mode = OperationMode.ErrorsHalted;
                             dialog.SuspendTimer();
                             TaskDialogMessageBox.Show(dialog.Handle, ExceptionHelper.GetExceptionMessage(ex), Resources.CloudXplorer, MessageBoxButtons.OK, MessageBoxIcon.Error);
                         }

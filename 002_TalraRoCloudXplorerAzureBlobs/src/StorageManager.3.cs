@@ -21,6 +21,7 @@ using TalraRo.CloudXplorer.Common.Logging;
 using TalraRo.CloudXplorer.Common.NativeInterfaces;
 using TalraRo.CloudXplorer.Common.Storage;
 using TalraRo.CloudXplorer.Common.UI;
+using TalraRo.CloudXplorer.WindowsAzure;
 
 using TalraRo.CloudXplorer.AzureBlobs.Properties;
 
@@ -42,7 +43,7 @@ namespace TalraRo.CloudXplorer.AzureBlobs
             var dialog = new OperationsProgressDialog
             {
                 Action = OperationAction.Moving,
-                Mode = OperationMode.Indeterminate,
+                Mode = OperationMode.Preflight,
                 SourcePath = string.Format(
                     "{0}:{1}",
                     source.StorageAccount.AccountInfo,
@@ -70,7 +71,7 @@ namespace TalraRo.CloudXplorer.AzureBlobs
 
                         context.Send(_ =>
                         {
-                            dialog.Mode = OperationMode.Percentage;
+                            dialog.Mode = OperationMode.Run;
 
                             itemsSoFar = ItemsSoFar(items, dialog, token);
 
@@ -101,7 +102,7 @@ namespace TalraRo.CloudXplorer.AzureBlobs
                                 {
                                     dialog.Size = (ulong)downloaded;
                                     dialog.Count = (ulong)itemsSoFar;
-                                    dialog.Item = IoC.Resolve<IStorageManager>(source.StorageAccount.Type).GetCloudItemSelection(source, index);
+                                    dialog.Item = items[index];
 
                                     if (totalBytes > 0)
                                     {
@@ -212,7 +213,7 @@ namespace TalraRo.CloudXplorer.AzureBlobs
 
                                                if (TaskDialogMessageBox.Show(
                                                    dialog.Handle,
-                                                   string.Format(Error.Continue, exc.GetExceptionMessage(), item.Path),
+                                                   string.Format(Error.Continue, exc.GetExceptionMessage(), GetPath(item)),
                                                    Resources.CloudXplorer,
                                                    MessageBoxButtons.YesNo,
                                                    MessageBoxIcon.Error) != DialogResult.Yes)
@@ -222,7 +223,7 @@ namespace TalraRo.CloudXplorer.AzureBlobs
 
                                                dialog.ResumeTimer();
 
-                                               dialog.Mode = OperationMode.Percentage;
+                                               dialog.Mode = OperationMode.Run;
                                            }, null);
                                        }
 
@@ -288,9 +289,9 @@ namespace TalraRo.CloudXplorer.AzureBlobs
             var dialog = new OperationsProgressDialog
             {
                 Action = OperationAction.Copying,
-                Mode = OperationMode.Indeterminate,
+                Mode = OperationMode.Preflight,
                 TargetPath = $"{target.StorageAccount.AccountInfo}:{IoC.Resolve<IStorageManager>(target.StorageAccount.Type).GetAbsolutePath(target)}",
-                Source = source
+                Item = source
             };
 
             dialog.ResetTimer();
@@ -315,7 +316,7 @@ namespace TalraRo.CloudXplorer.AzureBlobs
 
                         context.Send(_ =>
                         {
-                            dialog.Mode = OperationMode.Percentage;
+                            dialog.Mode = OperationMode.Run;
 
                             dialog.ShowsTimeRemaining = true;
 
@@ -373,7 +374,7 @@ namespace TalraRo.CloudXplorer.AzureBlobs
                                     // They are never counted in itemsSoFar.
                                     Folder fi = BlobHelper.GetTargetFolder(target, item.FileName);
 
-                                    NotificationManager.ChangeNotify(NotificationEvent.FolderCreated, new FolderItem(fi));
+                                    NotificationManager.ChangeNotify(NotificationEvent.ItemCreated, new FolderItem(fi));
 
                                     return;
                                 }
@@ -651,7 +652,7 @@ namespace TalraRo.CloudXplorer.AzureBlobs
 
                                                 Interlocked.Increment(ref itemsSoFar);
 
-                                                NotificationManager.ChangeNotify(NotificationEvent.BlobUploaded, new BlobItem(targetBlob));
+                                                NotificationManager.ChangeNotify(NotificationEvent.ItemCreated, new BlobItem(targetBlob));
 
                                                 return;
                                             }
@@ -721,7 +722,7 @@ namespace TalraRo.CloudXplorer.AzureBlobs
 
                                                     dialog.ResumeTimer();
 
-                                                    dialog.Mode = OperationMode.Percentage;
+                                                    dialog.Mode = OperationMode.Run;
                                                 }, null);
 
                                                 token.Token.ThrowIfCancellationRequested();
@@ -814,12 +815,12 @@ namespace TalraRo.CloudXplorer.AzureBlobs
 
             // In synchronous mode there is no event, and the method simply awaits the task.
             // Otherwise it pumps messages until _CompleteBehavior signals the event.
-            var @event = behavior.HasFlag(UploadBehavior.Synchronous) ? null : new ManualResetEvent(false);
+            var @event = behavior.HasFlag(UploadBehavior.Asynchronous) ? null : new ManualResetEvent(false);
 
             var dialog = new OperationsProgressDialog
             {
                 Action = OperationAction.Copying,
-                Mode = OperationMode.Indeterminate,
+                Mode = OperationMode.Preflight,
                 TargetPath = string.Format(
                     "{0}:{1}",
                     target.StorageAccount.AccountInfo,
@@ -837,7 +838,7 @@ namespace TalraRo.CloudXplorer.AzureBlobs
                 var task = Task.Run(
                     async () =>
                     {
-                        using (ICloudItem tempTarget = await target.DownloadTempIfNeededAsync())
+                        using (var tempTarget = await target.DownloadTempIfNeededAsync())
                         {
                             bool skipAll = false;
                             bool overwriteAll = forceOverwrite;
@@ -963,7 +964,7 @@ namespace TalraRo.CloudXplorer.AzureBlobs
                                                 {
                                                     token.Token.ThrowIfCancellationRequested();
 
-                                                    NotificationManager.ChangeNotify(NotificationEvent.BlobUploaded, new BlobItem(blob1));
+                                                    NotificationManager.ChangeNotify(NotificationEvent.ItemCreated, new BlobItem(blob1));
                                                 }
                                             );
 
@@ -987,7 +988,7 @@ namespace TalraRo.CloudXplorer.AzureBlobs
 
                                     Folder folder = target.CreateTargetFolderForFile(fileName, out targetPath);
 
-                                    NotificationManager.ChangeNotify(NotificationEvent.FolderCreated, new FolderItem(folder));
+                                    NotificationManager.ChangeNotify(NotificationEvent.ItemCreated, new FolderItem(folder));
 
                                     return;
                                 }
@@ -997,7 +998,7 @@ namespace TalraRo.CloudXplorer.AzureBlobs
 
                                     // skipAll is passed for both the skip-all and per-item skip
                                     // references.
-                                    await _UploadFileAsync(targetBlob.Uri.AbsolutePath, false, recycle, ref overwriteAll, ref skipAll, context, dialog, token,
+                                    await _UploadFileAsync(new Uri(targetBlob.Uri).AbsolutePath, false, recycle, ref overwriteAll, ref skipAll, context, dialog, token,
                                         target, fileInfo, fileNameRelative, ref skipAll, ref snapshotOverwrite, totalBytes,
                                         itemsSoFar, parallel, idx, items.Length, items,
                                         (completed, source) =>
@@ -1006,7 +1007,7 @@ namespace TalraRo.CloudXplorer.AzureBlobs
                                         {
                                             token.Token.ThrowIfCancellationRequested();
 
-                                            NotificationManager.ChangeNotify(NotificationEvent.BlobUploaded, new BlobItem(blob));
+                                            NotificationManager.ChangeNotify(NotificationEvent.ItemCreated, new BlobItem(blob));
                                         }
                                     );
                                 }
@@ -1023,11 +1024,11 @@ namespace TalraRo.CloudXplorer.AzureBlobs
                             {
                                 if (items.Length == 1)
                                 {
-                                    NotificationManager.ChangeNotify(NotificationEvent.BlobUploaded, new BlobItem(target));
+                                    NotificationManager.ChangeNotify(NotificationEvent.ItemCreated, target);
                                 }
                                 else
                                 {
-                                    NotificationManager.ChangeNotify(NotificationEvent.FolderUploaded, new BlobItem(target));
+                                    NotificationManager.ChangeNotify(NotificationEvent.ItemCreated, target);
                                 }
                             }
                         }
@@ -1049,15 +1050,14 @@ namespace TalraRo.CloudXplorer.AzureBlobs
                 {
                     // Waking every 250 ms keeps the UI responsive while waiting for the worker to
                     // signal.
-                    while (WaitHandle.WaitAny(new WaitHandle[] { @event }, TimeSpan.FromMilliseconds(250)) == WaitHandle.WaitTimeout)
+                    // A failed upload never signals, so the loop also ends when the task does.
+                    while (!task.IsCompleted && WaitHandle.WaitAny(new WaitHandle[] { @event }, TimeSpan.FromMilliseconds(250)) == WaitHandle.WaitTimeout)
                     {
                         Application.DoEvents();
                     }
 
                     @event.Dispose();
                     @event = null;
-
-                    return;
                 }
 
                 await task;

@@ -53,9 +53,9 @@ namespace TalraRo.CloudXplorer.AzureBlobs
 
                         if (accountInfo != null)
                         {
-                            var account = new StorageAccount(accountInfo, StorageAccountType.WindowsAzureBlob);
-                            IoC.Resolve<IAccountManager>().Update(accountItem.StorageAccount, account);
-                            NotificationManager.ChangeNotify(NotificationEvent.AccountModify, accountItem, new AccountItem(account));
+                            var account = new StorageAccount(accountInfo, StorageAccountType.AzureBlobs);
+                            IoC.Resolve<IAccountManager>().Update((StorageAccount)accountItem.StorageAccount, account);
+                            NotificationManager.ChangeNotify(NotificationEvent.ItemReplaced, accountItem, new AccountItem(account));
                         }
                     }
                 };
@@ -104,8 +104,8 @@ namespace TalraRo.CloudXplorer.AzureBlobs
         /// </summary>
         public async Task<List<ICloudItem>> DiscoverAsync(HandleRef owner, ICloudItem[] items, ListBehavior behavior, CancellationToken token, Action<ulong, ulong> callback)
         {
-            bool skipPlaceholder = behavior.HasFlag(ListBehavior.SkipPhantoms);
-            bool expandContainers = behavior.HasFlag(ListBehavior.ExpandFolders);
+            bool skipPlaceholder = behavior.HasFlag(ListBehavior.SkipPlaceholders);
+            bool expandContainers = behavior.HasFlag(ListBehavior.ExpandContainers);
 
             var result = new List<ICloudItem>();
 
@@ -178,7 +178,7 @@ namespace TalraRo.CloudXplorer.AzureBlobs
                 else if (item is MountFolderItem)
                 {
                     var path = ((MountFolderItem)item).MountInfo.Prefix;
-                    foreach (var x in await ((MountFolderItem)item).MountPoint.ListAsync(path, ListBehavior.Recursive | ListBehavior.FilesOnly, token))
+                    foreach (var x in await ((MountFolderItem)item).MountPoint.ListAsync(path, ListBehavior.Files | ListBehavior.FlattenHierarchy, token))
                     {
                         result.Add(x);
 
@@ -289,7 +289,7 @@ namespace TalraRo.CloudXplorer.AzureBlobs
                     path = uri.PathAndQuery;
                     // The account name is the first label of the host, for example "myacct" from
                     // "myacct.blob.core.windows.net".
-                    return new StorageAccount(new StorageAccountInfo(uri.Host.Split(new[] { "." }, StringSplitOptions.RemoveEmptyEntries)[0]), StorageAccountType.WindowsAzureBlob);
+                    return new StorageAccount(new StorageAccountInfo(uri.Host.Split(new[] { "." }, StringSplitOptions.RemoveEmptyEntries)[0]), StorageAccountType.AzureBlobs);
                 }
             }
 

@@ -22,12 +22,19 @@ namespace TalraRo.CloudXplorer.AzureBlobs
 {
     [Export(typeof(IStorageManager))]
     [PartCreationPolicy(CreationPolicy.NonShared)]
-    [ExportMetadata("AccountType", StorageAccountType.AzureBlob)]
+    [ExportMetadata("AccountType", StorageAccountType.AzureBlobs)]
     public partial class StorageManager : IStorageManager
     {
         public const string CFSTR_PREFERREDDROPEFFECT = "Preferred DropEffect";
         public const string CFSTR_DROPEFFECT = "#DropEffect";
         public const string CFSTR_DOWNLOADONLY = "#DownloadOnly";
+
+        internal enum StorageOperationType
+        {
+            Copy,
+            Move,
+            Rename,
+        }
 
         #region public methods
 
@@ -98,8 +105,8 @@ namespace TalraRo.CloudXplorer.AzureBlobs
 
             // Other account types are handed to their own storage manager, so calls through this
             // one still work for any account.
-            if (item.StorageAccount.Type != StorageAccountType.AzureBlob &&
-                item.StorageAccount.Type != StorageAccountType.AzureFile)
+            if (item.StorageAccount.Type != StorageAccountType.AzureBlobs &&
+                item.StorageAccount.Type != StorageAccountType.AzureDevStorage)
             {
                 return IoC.Resolve<IStorageManager>(item.StorageAccount.Type).GetPath(item);
             }
@@ -169,8 +176,8 @@ namespace TalraRo.CloudXplorer.AzureBlobs
                 throw new ArgumentNullException("item");
             }
 
-            if (item.StorageAccount.Type != StorageAccountType.AzureBlob &&
-                item.StorageAccount.Type != StorageAccountType.AzureFile)
+            if (item.StorageAccount.Type != StorageAccountType.AzureBlobs &&
+                item.StorageAccount.Type != StorageAccountType.AzureDevStorage)
             {
                 return IoC.Resolve<IStorageManager>(item.StorageAccount.Type).GetAbsolutePath(item);
             }
@@ -327,7 +334,7 @@ namespace TalraRo.CloudXplorer.AzureBlobs
 
                     // For an AzureFile account a 400 reply makes the listing run again with the
                     // second flag set. Every other storage error is logged and rethrown.
-                    if (ex.RequestInformation.HttpStatusCode == 400 && item.StorageAccount.Type == StorageAccountType.AzureFile)
+                    if (ex.RequestInformation.HttpStatusCode == 400 && item.StorageAccount.Type == StorageAccountType.AzureDevStorage)
                     {
                         var containers = await new BlobStorage(item.StorageAccount).ListContainersAsync(null, true);
                         return containers.Select(x => new ContainerItem(x));
@@ -338,10 +345,10 @@ namespace TalraRo.CloudXplorer.AzureBlobs
             }
 
             var flattenHierarchy = behavior.HasFlag(ListBehavior.FlattenHierarchy);
-            var skipPlaceHolder = behavior.HasFlag(ListBehavior.SkipPlaceHolders);
+            var skipPlaceHolder = behavior.HasFlag(ListBehavior.SkipPlaceholders);
 
             if (item is ICloudContainerItem && 
-                behavior.HasFlag(ListBehavior.Permissions))
+                behavior.HasFlag(ListBehavior.IncludePermissions))
             {
                 ContainerPolicyManager.QueryPolicies(((ContainerItem)(ICloudContainerItem)item).Container);
             }
@@ -360,9 +367,9 @@ namespace TalraRo.CloudXplorer.AzureBlobs
             
             // Folders only: blobs are dropped, except mount-point blobs when those are asked for.
             // Blobs only: folders are dropped. Both flags or neither leave the list unchanged.
-            if (behavior.HasFlag(ListBehavior.IncludeFolders))
+            if (behavior.HasFlag(ListBehavior.Folders))
             {
-                if (!behavior.HasFlag(ListBehavior.IncludeBlobs))
+                if (!behavior.HasFlag(ListBehavior.Files))
                 {
                     blobItems = blobItems.Where(x =>
                         {
@@ -371,7 +378,7 @@ namespace TalraRo.CloudXplorer.AzureBlobs
                                 return true;
                             }
 
-                            if (behavior.HasFlag(ListBehavior.IncludeMountPoints))
+                            if (behavior.HasFlag(ListBehavior.MountPoints))
                             {
                                 if (x is Blob && MountPointManager.IsMountPoint(new BlobItem((Blob)x)))
                                 {
@@ -383,7 +390,7 @@ namespace TalraRo.CloudXplorer.AzureBlobs
                         });
                 }
             }
-            else if (behavior.HasFlag(ListBehavior.IncludeBlobs))
+            else if (behavior.HasFlag(ListBehavior.Files))
             {
                 blobItems = blobItems.OfType<Blob>();
             }
@@ -394,7 +401,7 @@ namespace TalraRo.CloudXplorer.AzureBlobs
                 {
                     if (x is Folder)
                     {
-                        return new FolderItem((Folder)x);
+                        return (ICloudItem)new FolderItem((Folder)x);
                     }
 
                     var blobItem = new BlobItem((Blob)x);
@@ -440,13 +447,13 @@ namespace TalraRo.CloudXplorer.AzureBlobs
 
         public void SaveColumns(Dictionary<StorageAccountType, List<int>> state)
         {
-            state[StorageAccountType.AzureBlob] = CustomColumns.Select(x => x.Width).ToList();
+            state[StorageAccountType.AzureBlobs] = CustomColumns.Select(x => x.Width).ToList();
         }
 
         public void LoadColumns(Dictionary<StorageAccountType, List<int>> state)
         {
             List<int> widths;
-            if (state.TryGetValue(StorageAccountType.AzureBlob, out widths) && widths != null)
+            if (state.TryGetValue(StorageAccountType.AzureBlobs, out widths) && widths != null)
             {
                 // Saved widths beyond the current column count are ignored; missing ones leave the
                 // defaults.

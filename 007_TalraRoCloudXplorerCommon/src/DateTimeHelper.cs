@@ -55,7 +55,7 @@ namespace TalraRo.CloudXplorer.Common
 		/// <summary>
 		/// Parses RFC1123 ("R") strings such as those in HTTP Date and Last-Modified headers.
 		/// </summary>
-		public static bool TryGetDateTimeFromHttpString(string value, out DateTime? result)
+		public static bool TryGetDateTimeFromHttpString(this string value, out DateTime? result)
 		{
 			result = null;
 

@@ -11,7 +11,7 @@ namespace TalraRo.CloudXplorer.Common
 		/// AutoScaleMode is switched to Font before the font change so the control rescales to the
 		/// system icon-title font. It is then set to Inherit so the parent form's scaling applies.
 		/// </summary>
-		public static void Init(UserControl control)
+		public static void Init(this UserControl control)
 		{
 			if (control.AutoScaleMode != AutoScaleMode.Font)
 				control.AutoScaleMode = AutoScaleMode.Font;
@@ -31,7 +31,7 @@ namespace TalraRo.CloudXplorer.Common
 		/// Same pattern as for controls, but the form ends on Dpi scaling once it has been resized
 		/// for the default font.
 		/// </summary>
-		public static void Init(Form form)
+		public static void Init(this Form form)
 		{
 			if (form.AutoScaleMode != AutoScaleMode.Font)
 				form.AutoScaleMode = AutoScaleMode.Font;

@@ -10,7 +10,7 @@ namespace TalraRo.CloudXplorer.Common
 		/// <summary>
 		/// Truncates to maxChars and appends "..."; "abcdefghijkl" becomes "abcdefghij...".
 		/// </summary>
-		public static string FormatEllipsis(string value, int maxChars = 10)
+		public static string FormatEllipsis(this string value, int maxChars = 10)
 		{
 			if (string.IsNullOrEmpty(value))
 				return string.Empty;
@@ -22,7 +22,7 @@ namespace TalraRo.CloudXplorer.Common
 			return value;
 		}
 
-		public static string FormatSizeEx(long size)
+		public static string FormatSizeEx(this long size)
 		{
 			if (size < 0)
 				size = 0;

@@ -5,9 +5,9 @@ namespace TalraRo.CloudXplorer.Common
 	public static class OSVersionHelper
 	{
 		/// <summary>
-		/// Anything older than NT 6.0 (Vista), or not NT at all, counts as unsupported.
+		/// Anything older than NT 6.0 (Vista), or neither NT nor Unix (Mono), counts as unsupported.
 		/// </summary>
-		public static bool IsUnsupported => Environment.OSVersion.Platform != PlatformID.Win32NT || Environment.OSVersion.Version.Major < 6;
+		public static bool IsUnsupported => Environment.OSVersion.Platform != PlatformID.Unix && (Environment.OSVersion.Platform != PlatformID.Win32NT || Environment.OSVersion.Version.Major < 6);
 
 		/// <summary>
 		/// Without a compatibility manifest, Windows 8.1 and later may report 6.2 here, so this

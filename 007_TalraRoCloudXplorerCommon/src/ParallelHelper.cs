@@ -16,7 +16,7 @@ namespace TalraRo.CloudXplorer.Common
 		/// <summary>
 		/// Http://blogs.msdn.com/b/pfxteam/archive/2012/03/05/10278165.aspx
 		/// </summary>
-		public static Task ForEachAsync<T>(IEnumerable<T> source, int dop, Func<T, Task> body, CancellationToken token)
+		public static Task ForEachAsync<T>(IEnumerable<T> source, int dop, Func<T, Task> body, CancellationToken token = default)
 		{
 			return Task.WhenAll(
 				from partition in Partitioner.Create(source).GetPartitions(dop)
@@ -37,7 +37,7 @@ namespace TalraRo.CloudXplorer.Common
 		/// <summary>
 		/// Http://blogs.msdn.com/b/pfxteam/archive/2012/03/05/10278165.aspx
 		/// </summary>
-		public static Task ForEachAsync<T>(IEnumerable<T> source, int dop, Action<T> body, CancellationToken token)
+		public static Task ForEachAsync<T>(IEnumerable<T> source, int dop, Action<T> body, CancellationToken token = default)
 		{
 			return Task.WhenAll(
 				from partition in Partitioner.Create(source).GetPartitions(dop)

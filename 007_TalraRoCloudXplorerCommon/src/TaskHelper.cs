@@ -29,6 +29,11 @@ namespace TalraRo.CloudXplorer.Common
 		/// </summary>
 		public static int Dop => Math.Min(Environment.ProcessorCount, 16);
 
+		public static int DeleteDop => Dop;
+
+		/// <summary>Bytes copied per read when a stream is copied by hand.</summary>
+		public const int BufferSize = 81920;
+
 		/// <summary>
 		/// Fire-and-forget. Any exception from the task is swallowed so it never reaches the
 		/// synchronization context.

@@ -7,7 +7,7 @@ namespace TalraRo.CloudXplorer.Favorites
     /// Factory for the Favorites account type; it can build only the account node.
     /// </summary>
     [Export(typeof(ICloudItemFactory))]
-    [ExportMetadata("AccountType", StorageAccountType.Favorites_v1)]
+    [ExportMetadata("AccountType", StorageAccountType.Favorites)]
     public class CloudItemFactory : ICloudItemFactory
     {
         #region ICloudItemFactory Members

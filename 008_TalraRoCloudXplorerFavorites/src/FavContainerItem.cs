@@ -3,7 +3,6 @@ using TalraRo.CloudXplorer.Common.Storage;
 using TalraRo.CloudXplorer.Common.Behaviors;
 using System.Windows.Forms;
 using TalraRo.CloudXplorer.Common.Commands;
-using cloudxplorer.Common.Win32;
 using TalraRo.CloudXplorer.Common;
 using TalraRo.CloudXplorer.Favorites.Properties;
 using TalraRo.CloudXplorer.Favorites.Commands;
@@ -29,7 +28,7 @@ namespace TalraRo.CloudXplorer.Favorites
         {
             // The item belongs to a new Favorites account, not the wrapped item's account, so it
             // sorts under the Favorites node.
-            StorageAccount = new StorageAccount(new StorageAccountInfo(), StorageAccountType.Favorites_v1);
+            StorageAccount = new StorageAccount(new StorageAccountInfo(), StorageAccountType.Favorites);
         }
  
         #endregion
@@ -70,7 +69,7 @@ namespace TalraRo.CloudXplorer.Favorites
         /// </summary>
         public ICloudItem GetParent()
         {
-            return new FavAccountItem(new StorageAccount(new StorageAccountInfo(), StorageAccountType.Favorites_v1));
+            return new FavAccountItem(new StorageAccount(new StorageAccountInfo(), StorageAccountType.Favorites));
         }
     }
 }

@@ -4,7 +4,6 @@ using TalraRo.CloudXplorer.Common.Behaviors;
 using System.Windows.Forms;
 using TalraRo.CloudXplorer.Common.Commands;
 using System.ComponentModel.Composition;
-using cloudxplorer.Common.Win32;
 using TalraRo.CloudXplorer.Common;
 using TalraRo.CloudXplorer.Favorites.Properties;
 using TalraRo.CloudXplorer.Favorites.Commands;
@@ -26,7 +25,7 @@ namespace TalraRo.CloudXplorer.Favorites
         {
             // The item is owned by a new Favorites account so it appears under the Favorites node,
             // not under the folder's original account.
-            StorageAccount = new StorageAccount(new StorageAccountInfo(), StorageAccountType.Favorites_v1);
+            StorageAccount = new StorageAccount(new StorageAccountInfo(), StorageAccountType.Favorites);
         }
 
         #endregion
@@ -81,7 +80,7 @@ namespace TalraRo.CloudXplorer.Favorites
         /// </summary>
         public ICloudItem GetParent()
         {
-            return new FavAccountItem(new StorageAccount(new StorageAccountInfo(), StorageAccountType.Favorites_v1));
+            return new FavAccountItem(new StorageAccount(new StorageAccountInfo(), StorageAccountType.Favorites));
         }
     }
 }

@@ -4,7 +4,6 @@ using System.Linq;
 using System.ComponentModel.Composition;
 using TalraRo.CloudXplorer.Common.Storage;
 using System.Windows.Forms;
-using TalraRo.CloudXplorer.Favorites.Controls;
 using TalraRo.CloudXplorer.Common;
 using System.Xml;
 
@@ -15,7 +14,7 @@ namespace TalraRo.CloudXplorer.Favorites
     /// display name or properties dialog, so both members return null.
     /// </summary>
     [Export(typeof(IStorageAccountManager))]
-    [ExportMetadata("AccountType", StorageAccountType.Favorites_v1)]
+    [ExportMetadata("AccountType", StorageAccountType.Favorites)]
     public class FavoritesStorageAccountManager : IStorageAccountManager
     {
         public string DisplayName { get { return null; } }
@@ -25,7 +24,7 @@ namespace TalraRo.CloudXplorer.Favorites
             return null;
         }
 
-        public StorageAccountType AccountType { get { return Common.Storage.StorageAccountType.Favorites_v1; } }
+        public StorageAccountType AccountType { get { return Common.Storage.StorageAccountType.Favorites; } }
     }
 
     /// <summary>
@@ -33,7 +32,7 @@ namespace TalraRo.CloudXplorer.Favorites
     /// the persistence manager of the wrapped item's own account type.
     /// </summary>
     [Export(typeof(IPersistenceManager))]
-    [ExportMetadata("AccountType", StorageAccountType.Favorites_v1)]
+    [ExportMetadata("AccountType", StorageAccountType.Favorites)]
     public class PersistenceManager : IPersistenceManager
     {
         public void Persist(XmlWriter writer, IEnumerable<ICloudItem> items)

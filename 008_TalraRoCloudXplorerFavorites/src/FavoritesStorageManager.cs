@@ -30,7 +30,7 @@ namespace TalraRo.CloudXplorer.Favorites
     [Export(typeof(IStorageManager))]
     [Export(typeof(IFavoritesManager))]
     [PartCreationPolicy(CreationPolicy.Shared)]
-    [ExportMetadata("AccountType", StorageAccountType.Local)]
+    [ExportMetadata("AccountType", StorageAccountType.Favorites)]
     public class FavoritesStorageManager : IStorageManager, IFavoritesManager
     {
         #region fields
@@ -133,7 +133,7 @@ namespace TalraRo.CloudXplorer.Favorites
 
                     // The Favorites element found by SelectSingleNode is handed to the local
                     // persistence manager, which rebuilds the items that Save wrote.
-                    var items = IoC.Resolve<IPersistenceManager>(StorageAccountType.Local)
+                    var items = IoC.Resolve<IPersistenceManager>(StorageAccountType.Favorites)
                         .UnPersist(doc.SelectSingleNode("//Favorites"));
 
                     // Items are appended, not replaced, so calling Load twice duplicates entries.
@@ -171,7 +171,7 @@ namespace TalraRo.CloudXplorer.Favorites
                     // The root element wraps the persisted items; Load looks the same element up
                     // by name.
                     wr.WriteStartElement("Favorites");
-                    IoC.Resolve<IPersistenceManager>(StorageAccountType.Local)
+                    IoC.Resolve<IPersistenceManager>(StorageAccountType.Favorites)
                         .Persist(wr, this.Favorites);
 
                     wr.WriteEndElement();

@@ -10,7 +10,7 @@ namespace TalraRo.CloudXplorer.Favorites
     /// account for favorites.
     /// </summary>
     [Export(typeof(IStorageAccountInfoFactory))]
-    [ExportMetadata("AccountType", StorageAccountType.Local)]
+    [ExportMetadata("AccountType", StorageAccountType.Favorites)]
     public class StorageAccountInfoFactory : IStorageAccountInfoFactory
     {
         /// <summary>

@@ -14,3 +14,4 @@ using System.Runtime.InteropServices;
 [assembly: ComVisible(false)]
 [assembly: NeutralResourcesLanguage("en-US")]
 [assembly: AssemblyVersion("4.6.0.0")]
+[assembly: InternalsVisibleTo("CloudXplorer.Tests")]

@@ -1,7 +1,7 @@
 namespace TalraRo.CloudXplorer.WindowsAzure
 {
     /// <summary>
-    /// Holds the same four content headers that BlobProperties carries.
+    /// Holds the same five content headers that BlobProperties carries.
     /// </summary>
     class DefaultAttributes
     {
@@ -12,5 +12,7 @@ namespace TalraRo.CloudXplorer.WindowsAzure
         public string ContentLanguage { get; set; }
 
         public string CacheControl { get; set; }
+
+        public string ContentDisposition { get; set; }
     }
 }

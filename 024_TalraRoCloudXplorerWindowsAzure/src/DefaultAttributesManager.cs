@@ -10,7 +10,8 @@ namespace TalraRo.CloudXplorer.WindowsAzure
     using System.Xml.Linq;
     using TalraRo.CloudXplorer.Common;
     using TalraRo.CloudXplorer.Common.Storage;
-    using TalraRo.CloudXplorer.WindowsAzure.BlobService;
+    using TalraRo.CloudXplorer.AzureBlobs;
+    using TalraRo.CloudXplorer.AzureBlobs.Infrastructure;
 
     /// <summary>
     /// Exported through MEF. Holds default content headers per container and per folder. The table
@@ -65,14 +66,14 @@ namespace TalraRo.CloudXplorer.WindowsAzure
                                 }
                                 else
                                 {
-                                    var item = (DirectoryItem)kvp.Key;
-                                    accountName = item.Directory.Container.Account.AccountInfo.AccountName;
-                                    containerName = item.Directory.Container.Name;
-                                    path = item.Directory.Prefix.TrimEnd('/');
+                                    var item = (FolderItem)kvp.Key;
+                                    accountName = item.Folder.Container.Account.AccountInfo.AccountName;
+                                    containerName = item.Folder.Container.Name;
+                                    path = item.Folder.Prefix.TrimEnd('/');
                                 }
 
                                 // Null headers are written as empty elements. Load drops an entry
-                                // whose four headers are all empty, so after a round trip null and
+                                // whose headers are all empty, so after a round trip null and
                                 // empty cannot be told apart.
                                 root.Add(
                                     new XElement("Attributes",
@@ -82,7 +83,8 @@ namespace TalraRo.CloudXplorer.WindowsAzure
                                         new XElement("ContentType", kvp.Value.ContentType ?? string.Empty),
                                         new XElement("ContentEncoding", kvp.Value.ContentEncoding ?? string.Empty),
                                         new XElement("ContentLanguage", kvp.Value.ContentLanguage ?? string.Empty),
-                                        new XElement("CacheControl", kvp.Value.CacheControl ?? string.Empty)));
+                                        new XElement("CacheControl", kvp.Value.CacheControl ?? string.Empty),
+                                        new XElement("ContentDisposition", kvp.Value.ContentDisposition ?? string.Empty)));
                             }
 
                             root.Save(sw);
@@ -135,8 +137,8 @@ namespace TalraRo.CloudXplorer.WindowsAzure
                                 // Only the account name is restored. Lookups match these rebuilt
                                 // items against callers' items through the key type's Equals and
                                 // GetHashCode.
-                                var accInfo = IoC.Resolve<IStorageAccountInfoFactory>(StorageAccountType.WindowsAzureBlob).CreateAccountInfo(acc.Value, null, null, null, null, false);
-                                var container = new Container(new TalraRo.CloudXplorer.Common.Storage.StorageAccount(accInfo, StorageAccountType.WindowsAzureBlob), new ContainerProperties(cont.Value));
+                                var accInfo = IoC.Resolve<IStorageAccountInfoFactory>(StorageAccountType.AzureBlobs).CreateAccountInfo(acc.Value, null, false);
+                                var container = new Container(new TalraRo.CloudXplorer.Common.Storage.StorageAccount(accInfo, StorageAccountType.AzureBlobs), new ContainerProperties(cont.Value));
                                 if (path != null && !string.IsNullOrEmpty(path.Value))
                                 {
                                     // Both slash kinds separate levels and empty segments are
@@ -145,37 +147,40 @@ namespace TalraRo.CloudXplorer.WindowsAzure
                                     var dirs = path.Value.Split(new char[] { '/', '\\' }, StringSplitOptions.RemoveEmptyEntries);
                                     if (dirs.Length > 0)
                                     {
-                                        var dir = container.GetDirectoryReference(dirs[0]);
+                                        var dir = container.GetFolderReference(dirs[0]);
                                         foreach (var str in dirs.Skip(1))
                                         {
-                                            dir = dir.GetDirectoryReference(str);
+                                            dir = dir.GetFolderReference(str);
                                         }
 
-                                        item = IoC.Resolve<ICloudItemFactory>(StorageAccountType.WindowsAzureBlob).CreateItem(dir);
+                                        item = IoC.Resolve<ICloudItemFactory>(StorageAccountType.AzureBlobs).CreateItem(dir);
                                     }
                                 }
 
                                 if (item == null)
                                 {
-                                    item = IoC.Resolve<ICloudItemFactory>(StorageAccountType.WindowsAzureBlob).CreateItem(container);
+                                    item = IoC.Resolve<ICloudItemFactory>(StorageAccountType.AzureBlobs).CreateItem(container);
                                 }
 
                                 var type = el.Element("ContentType");
                                 var enc = el.Element("ContentEncoding");
                                 var lang = el.Element("ContentLanguage");
                                 var cache = el.Element("CacheControl");
+                                var disp = el.Element("ContentDisposition");
 
                                 if ((type != null && !string.IsNullOrEmpty(type.Value)) ||
                                     (enc != null && !string.IsNullOrEmpty(enc.Value)) ||
                                     (lang != null && !string.IsNullOrEmpty(lang.Value)) ||
-                                    (cache != null && !string.IsNullOrEmpty(cache.Value)))
+                                    (cache != null && !string.IsNullOrEmpty(cache.Value)) ||
+                                    (disp != null && !string.IsNullOrEmpty(disp.Value)))
                                 {
                                     var attrs = new DefaultAttributes
                                     {
                                         ContentType = type != null ? type.Value : null,
                                         ContentEncoding = enc != null ? enc.Value : null,
                                         ContentLanguage = lang != null ? lang.Value : null,
-                                        CacheControl = cache != null ? cache.Value : null
+                                        CacheControl = cache != null ? cache.Value : null,
+                                        ContentDisposition = disp != null ? disp.Value : null
                                     };
 
                                     // A later entry for the same item overwrites an earlier one.
@@ -262,7 +267,7 @@ namespace TalraRo.CloudXplorer.WindowsAzure
 
                 while (result == null)
                 {
-                    item = IoC.Resolve<IStorageManager>(StorageAccountType.WindowsAzureBlob).GetParent(item);
+                    item = item.GetParent();
                     if (item == null || item is AccountItem)
                     {
                         break;

@@ -3,6 +3,7 @@ namespace TalraRo.CloudXplorer.AmazonS3.Commands
     #region
 
     using Amazon.S3;
+    using S3StorageClass = TalraRo.CloudXplorer.AmazonS3.Infrastructure.S3StorageClass;
     using TalraRo.CloudXplorer.AmazonS3.Helpers;
     using TalraRo.CloudXplorer.AmazonS3.Infrastructure;
     using TalraRo.CloudXplorer.AmazonS3.Properties;
@@ -79,12 +80,12 @@ namespace TalraRo.CloudXplorer.AmazonS3.Commands
 
                 var dialog = new OperationsProgressDialog
                 {
-                    Action = OperationAction.Copy,
-                    Mode = OperationMode.Recursive,
+                    Action = OperationAction.ApplyingAttributes,
+                    Mode = OperationMode.Run,
                     ShowsTimeRemaining = false,
                     EstimatesTimeRemaining = false,
                     DisplaysTargetPath = false,
-                    SourcePath = string.Format("{0}:{1}", source.StorageAccount.AccountInfo, IoC.Resolve<IStorageManager>(StorageAccountType.Amazon_S3).GetAbsolutePath(source))
+                    SourcePath = string.Format("{0}:{1}", source.StorageAccount.AccountInfo, IoC.Resolve<IStorageManager>(StorageAccountType.AmazonS3).GetAbsolutePath(source))
                 };
 
                 dialog.ShowDialog(new Win32Window(ApplicationHelper.HandleRef));
@@ -166,7 +167,7 @@ namespace TalraRo.CloudXplorer.AmazonS3.Commands
                                     provider.DiscoverAsync(
                                         handleRef,
                                         items,
-                                        ListBehavior.Recursive | ListBehavior.Deep | ListBehavior.IncludObjectsForFolders,
+                                        ListBehavior.ExpandContainers | ListBehavior.SkipPlaceholders,
                                         token.Token,
                                         (inc, incSize) => context.Send(
                                             _ =>
@@ -239,7 +240,7 @@ namespace TalraRo.CloudXplorer.AmazonS3.Commands
                                                     item.Object.Properties.Encryption = S3EncryptionMethod.None;
                                                     await item.Object.CopyFromAsync(item.Object, false);
 
-                                                    NotificationManager.ChangeNotify(NotificationEvent.Changed, item);
+                                                    NotificationManager.ChangeNotify(NotificationEvent.ItemChanged, item);
                                                 }
                                                 catch (AmazonS3Exception exc)
                                                 {

@@ -63,8 +63,8 @@ namespace TalraRo.CloudXplorer.AmazonS3.Commands
 
             var dialog = new OperationsProgressDialog
             {
-                Action = OperationAction.Restoring,
-                Mode = OperationMode.Simple,
+                Action = OperationAction.Copying,
+                Mode = OperationMode.Run,
                 ShowsTimeRemaining = false,
                 EstimatesTimeRemaining = false,
                 DisplaysTargetPath = false,
@@ -107,7 +107,7 @@ namespace TalraRo.CloudXplorer.AmazonS3.Commands
                     var workItems = await new S3StorageManager().DiscoverAsync(
                         handleRef,
                         items,
-                        ListBehavior.NoFolders,
+                        ListBehavior.ExpandContainers | ListBehavior.SkipPlaceholders,
                         token.Token,
                         (inc, incSize) => context.Send(_ =>
                         {

@@ -56,8 +56,8 @@ namespace TalraRo.CloudXplorer.AmazonS3.Commands
             var context = SynchronizationContext.Current;
             var dialog = new OperationsProgressDialog
             {
-                Action = OperationAction.Delete,
-                Mode = OperationMode.Quick,
+                Action = OperationAction.ApplyingAttributes,
+                Mode = OperationMode.Run,
                 ShowsTimeRemaining = false,
                 EstimatesTimeRemaining = false,
                 DisplaysTargetPath = false,
@@ -91,7 +91,7 @@ namespace TalraRo.CloudXplorer.AmazonS3.Commands
                     var inventory = new S3StorageManager();
                     // Discovery lists keys and properties only, and reports counts and sizes in
                     // increments that accumulate into the dialog totals.
-                    var workItems = await inventory.DiscoverAsync(handleRef, items, ListBehavior.KeysOnly | ListBehavior.PropertiesOnly, token.Token,
+                    var workItems = await inventory.DiscoverAsync(handleRef, items, ListBehavior.ExpandContainers | ListBehavior.SkipPlaceholders, token.Token,
                     (inc, incSize) =>
                     {
                         context.Send((_) =>
@@ -125,7 +125,7 @@ namespace TalraRo.CloudXplorer.AmazonS3.Commands
                             try
                             {
                                 await item.Object.ChangeStorageClassAsync(S3StorageClass.Reduced);
-                                Common.Infrastructure.NotificationManager.ChangeNotify(Common.Infrastructure.NotificationEvent.ObjectPropertiesChanged, item);
+                                Common.Infrastructure.NotificationManager.ChangeNotify(Common.Infrastructure.NotificationEvent.ItemChanged, item);
                             }
                             catch (Amazon.S3.AmazonS3Exception exc)
                             {

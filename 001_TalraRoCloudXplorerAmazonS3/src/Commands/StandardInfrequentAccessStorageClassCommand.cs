@@ -6,6 +6,7 @@ using System.Threading;
 using System.Threading.Tasks;
 using System.Windows.Forms;
 using Amazon.S3;
+using S3StorageClass = TalraRo.CloudXplorer.AmazonS3.Infrastructure.S3StorageClass;
 using TalraRo.CloudXplorer.AmazonS3.Helpers;
 using TalraRo.CloudXplorer.AmazonS3.Infrastructure;
 using TalraRo.CloudXplorer.AmazonS3.Properties;
@@ -69,8 +70,8 @@ namespace TalraRo.CloudXplorer.AmazonS3.Commands
 
                 var dialog = new OperationsProgressDialog
                 {
-                    Action = OperationAction.Copying,
-                    Mode = OperationMode.Quantitative
+                    Action = OperationAction.ApplyingAttributes,
+                    Mode = OperationMode.Run
                 };
 
                 dialog.ShowsTimeRemaining = dialog.EstimatesTimeRemaining = dialog.DisplaysTargetPath = false;
@@ -136,7 +137,7 @@ namespace TalraRo.CloudXplorer.AmazonS3.Commands
                         // Stops here when the user declined the confirmation.
                         token.Token.ThrowIfCancellationRequested();
 
-                        List<ICloudItem> workItems = await new S3StorageManager().DiscoverAsync(handle, items, ListBehavior.All, token.Token, progress);
+                        List<ICloudItem> workItems = await new S3StorageManager().DiscoverAsync(handle, items, ListBehavior.ExpandContainers | ListBehavior.SkipPlaceholders, token.Token, progress);
 
                         token.Token.ThrowIfCancellationRequested();
 
@@ -169,7 +170,7 @@ namespace TalraRo.CloudXplorer.AmazonS3.Commands
 
                                     // Tells the rest of the application the object changed so open
                                     // views refresh it.
-                                    NotificationManager.ChangeNotify(NotificationEvent.ItemRenamedRelocated, item);
+                                    NotificationManager.ChangeNotify(NotificationEvent.ItemChanged, item);
                                 }
                                 catch (AmazonS3Exception exc)
                                 {

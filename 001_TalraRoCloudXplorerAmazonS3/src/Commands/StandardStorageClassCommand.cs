@@ -7,10 +7,10 @@ using System.Windows.Forms.VisualStyles;
 using TalraRo.CloudXplorer.AmazonS3.Helpers;
 using TalraRo.CloudXplorer.AmazonS3.Infrastructure;
 using TalraRo.CloudXplorer.AmazonS3.Properties;
-using TalraRo.CloudXplorer.AmazonS3.Storage;
 using TalraRo.CloudXplorer.Common;
 using TalraRo.CloudXplorer.Common.Commands;
 using TalraRo.CloudXplorer.Common.Infrastructure;
+using TalraRo.CloudXplorer.Common.Interop;
 using TalraRo.CloudXplorer.Common.Storage;
 using TalraRo.CloudXplorer.Common.UI;
 
@@ -72,8 +72,8 @@ namespace TalraRo.CloudXplorer.AmazonS3.Commands
                 ShowsTimeRemaining = false,
                 EstimatesTimeRemaining = false,
                 DisplaysTargetPath = false,
-                Action = OperationAction.Move,
-                Mode = OperationMode.Count,
+                Action = OperationAction.ApplyingAttributes,
+                Mode = OperationMode.Run,
                 SourcePath = string.Format("{0}:{1}", source.StorageAccount.AccountInfo, IoC.Resolve<IStorageManager>(StorageAccountType.AmazonS3).GetAbsolutePath(source))
             };
 
@@ -114,7 +114,7 @@ namespace TalraRo.CloudXplorer.AmazonS3.Commands
                         // Discovery reports counts and sizes incrementally; each report also polls
                         // the dialog's cancel button, since the dialog has no other path to the
                         // token.
-                        var workItems = await new S3StorageManager().DiscoverAsync(handleRef, items, ListBehavior.UseFileFilter | ListBehavior.IncludeMergedGhosts, token.Token,
+                        var workItems = await new S3StorageManager().DiscoverAsync(handleRef, items, ListBehavior.ExpandContainers | ListBehavior.SkipPlaceholders, token.Token,
                           (inc, incSize) => context.Send(_ =>
                           {
                               dialog.TotalCount += inc;
@@ -160,7 +160,7 @@ namespace TalraRo.CloudXplorer.AmazonS3.Commands
                                 {
                                     await item.Object.ChangeStorageClassAsync(S3StorageClass.Standard);
 
-                                    NotificationManager.ChangeNotify(NotificationEvent.ItemModified, item);
+                                    NotificationManager.ChangeNotify(NotificationEvent.ItemChanged, item);
                                 }
                                 catch(Amazon.S3.AmazonS3Exception exc)
                                 {

@@ -10,7 +10,7 @@ namespace TalraRo.CloudXplorer.AmazonS3.Helpers
 {
     internal static class ExceptionHelper
     {
-        public static bool IsCanceled(Exception e)
+        public static bool IsCanceled(this Exception e)
         {
             // A cancel can surface directly, wrapped by the S3 client, or as an aborted web
             // request inside a service exception; all three count as a user cancel.
@@ -37,7 +37,7 @@ namespace TalraRo.CloudXplorer.AmazonS3.Helpers
             return false;
         }
 
-        public static string GetExceptionMessage(Exception e)
+        public static string GetExceptionMessage(this Exception e)
         {
             // Only the first inner exception of an aggregate is reported.
             if (e is AggregateException)

@@ -1,6 +1,7 @@
 using System;
 using System.Runtime.InteropServices;
 using System.Windows.Forms;
+using NativeMethods = TalraRo.CloudXplorer.Common.NativeMethods;
 
 namespace TalraRo.CloudXplorer.AmazonS3.Helpers
 {
@@ -12,7 +13,7 @@ namespace TalraRo.CloudXplorer.AmazonS3.Helpers
         private const int UIS_SET = 1;
         private const int UISF_HIDEFOCUS = 1;
 
-        public static void SetupTheme(ListView control)
+        public static void SetupTheme(this ListView control)
         {
             // Double buffering reduces flicker while the list repaints.
             NativeMethods.SendMessage(new HandleRef(control, control.Handle), LVM_SETEXTENDEDLISTVIEWSTYLE, LVS_EX_DOUBLEBUFFER, new IntPtr(LVS_EX_DOUBLEBUFFER));

@@ -34,7 +34,7 @@ namespace TalraRo.CloudXplorer.AmazonS3.Helpers
             return sortAlphabetically ? String.Compare(name1, name2, true) : StrCmpLogicalW(name1, name2);
         }
 
-        public static S3Object GetTargetObject(ICloudItem target, string relativeName)
+        public static S3Object GetTargetObject(this ICloudItem target, string relativeName)
         {
             // An empty or null name becomes a single empty segment, so it resolves to an object
             // reference directly under the target.
@@ -81,7 +81,7 @@ namespace TalraRo.CloudXplorer.AmazonS3.Helpers
             return String.Join(Path.DirectorySeparatorChar.ToString(), parts);
         }
 
-        public static S3Folder GetTargetFolder(ICloudItem target, string path)
+        public static S3Folder GetTargetFolder(this ICloudItem target, string path)
         {
             // An empty path yields no parts, leaving dir as the bucket itself.
             string[] parts = path.Split(new[] { Path.DirectorySeparatorChar, Path.AltDirectorySeparatorChar }, StringSplitOptions.RemoveEmptyEntries);

@@ -178,7 +178,7 @@ namespace TalraRo.CloudXplorer.AmazonS3.Infrastructure
                         Key = this.Properties.Name,
                         BucketName = this.Bucket.Name,
                         VersionId = this.Properties.VersionId,
-                        Protocol = this.Bucket.IsInDotNotation ? Protocol.HTTP : Protocol.HTTPS,
+                        Protocol = this.Bucket.IsInDotNotation || (S3Region.ServiceUrl != null && S3Region.ServiceUrl.Scheme == "http") ? Protocol.HTTP : Protocol.HTTPS,
                         Expires = expiration.HasValue ? expiration.Value.ToUniversalTime() : DateTime.UtcNow.AddDays(1)
                     });
         }
@@ -1515,6 +1515,35 @@ namespace TalraRo.CloudXplorer.AmazonS3.Infrastructure
             return
                 this.Bucket.GetHashCode() ^
                 this.Properties.GetHashCode();
+        }
+
+        /// <summary>
+        /// Copies this object to the target on the server and reports the bytes copied.
+        /// </summary>
+        /// <param name="target">The target object.</param>
+        /// <param name="token">The cancellation token, checked before the copy starts.</param>
+        /// <param name="progress">Receives the length of the object once it is copied.</param>
+        /// <returns>An awaitable task.</returns>
+        public async Task CopyAsync(S3Object target, CancellationToken token, IProgress<long> progress = null)
+        {
+            token.ThrowIfCancellationRequested();
+            await target.CopyFromAsync(this);
+            if (progress != null)
+            {
+                progress.Report(this.Properties.Length.GetValueOrDefault());
+            }
+        }
+
+        /// <summary>
+        /// Points this instance at another object, e.g. the new key after a rename.
+        /// </summary>
+        /// <param name="other">The object to take the bucket, parent and properties from.</param>
+        public void Assign(S3Object other)
+        {
+            this.Bucket = other.Bucket;
+            this.Parent = other.Parent;
+            this.Properties = other.Properties;
+            this.Name = other.Name;
         }
 
         /// <summary>

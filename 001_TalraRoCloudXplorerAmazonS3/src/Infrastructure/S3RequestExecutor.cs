@@ -46,7 +46,7 @@ namespace TalraRo.CloudXplorer.AmazonS3.Infrastructure
                         if (ex.StatusCode == System.Net.HttpStatusCode.BadRequest &&
                             "AuthorizationHeaderMalformed".Equals(ex.ErrorCode, StringComparison.Ordinal))
                         {
-                            var region = ex.AdditionalInfo["Region"];
+                            var region = string.IsNullOrEmpty(ex.ResponseBody) ? null : (string)System.Xml.Linq.XElement.Parse(ex.ResponseBody).Element("Region");
                             if (!string.IsNullOrEmpty(region))
                             {
                                 // The string is turned into the SDK region first and then into the

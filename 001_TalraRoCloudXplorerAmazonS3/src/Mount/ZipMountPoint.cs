@@ -85,7 +85,7 @@ namespace TalraRo.CloudXplorer.AmazonS3.Mount
                     }
 
                     IEnumerable<ZipMountInfo> infoEntries;
-                    if (behavior.HasFlag(ListBehavior.Descendants) == false)
+                    if (behavior.HasFlag(ListBehavior.FlattenHierarchy) == false)
                     {
                         infoEntries = entries.Select(x =>
                         {
@@ -109,12 +109,12 @@ namespace TalraRo.CloudXplorer.AmazonS3.Mount
                         infoEntries = entries.Select(x => new ZipMountInfo(this, x.IsDirectory, x.FileName));
                     }
 
-                    if (behavior.HasFlag(ListBehavior.Objects) == false)
+                    if (behavior.HasFlag(ListBehavior.Files) == false)
                     {
                         infoEntries = infoEntries.Where(x => x.IsDirectory);
                     }
 
-                    if (behavior.HasFlag(ListBehavior.Directories) == false)
+                    if (behavior.HasFlag(ListBehavior.Folders) == false)
                     {
                         infoEntries = infoEntries.Where(x => x.IsDirectory == false);
                     }

@@ -13,7 +13,7 @@ namespace TalraRo.CloudXplorer.AmazonS3.Mount
     /// any letter case, can be mounted.
     /// </summary>
     [Export(typeof(IMountPointFactory))]
-    [ExportMetadata("AccountType", StorageAccountType.ZipMount)]
+    [ExportMetadata("AccountType", StorageAccountType.AmazonS3)]
     public class ZipMountPointFactory : IMountPointFactory
     {
         private readonly string[] m_extensions = new[] { ".zip" };

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using TalraRo.CloudXplorer.AmazonS3.Infrastructure;
-using TalraRo.CloudXplorer.AmazonS3.Storage;
 using TalraRo.CloudXplorer.Common.Storage;
 
 using System.Threading.Tasks;
@@ -40,13 +39,13 @@ namespace TalraRo.CloudXplorer.AmazonS3.UI
                     var bucket = (S3Bucket)parent;
                     // Cached, one level only, and listing errors do not throw. Entries that are
                     // not folders are dropped below.
-                    var items = await bucket.ListObjectsAsync(prefix:null, delimiter:null, useCache:true, recurse:false, throwOnError:false);
+                    var items = await bucket.ListObjectsAsync(prefix:null, parent:null, skipPlaceHolder:true, flattenHierarchy:false);
                     return items.OfType<S3Folder>().ToList<S3Folder>();
                 }
                 else if (parent is S3Folder)
                 {
                     var folder = (S3Folder)parent;
-                    var items = await folder.ListObjectsAsync( useCache:true, recurse:false, throwOnError:false);
+                    var items = await folder.ListObjectsAsync(skipPlaceHolder:true, flattenHierarchy:false);
                     return items.OfType<S3Folder>().ToList<S3Folder>();
                 }
                 else

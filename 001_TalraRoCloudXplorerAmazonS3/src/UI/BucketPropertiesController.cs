@@ -197,7 +197,7 @@ namespace TalraRo.CloudXplorer.AmazonS3.UI
                                dialog.TotalSize = (ulong)workItems.Sum(y => y.Properties.Length ?? 0);
                                dialog.TotalCount = (ulong)workItems.Count;
                                dialog.TotalValue = 100;
-                               dialog.Mode = OperationMode.Deleting;
+                               dialog.Mode = OperationMode.Run;
                                dialog.ShowsTimeRemaining = true;
 
                                // With several buckets selected the user must confirm. Any answer
@@ -256,7 +256,7 @@ namespace TalraRo.CloudXplorer.AmazonS3.UI
                                     await obj.SetAclAsync(Model.Acl);
                                 }
 
-                                NotificationManager.ChangeNotify(NotificationEvent.ItemAttributesChanged, new ObjectItem(obj));
+                                NotificationManager.ChangeNotify(NotificationEvent.ItemChanged, new ObjectItem(obj));
                             }, token.Token);
                        }
 
@@ -268,7 +268,7 @@ namespace TalraRo.CloudXplorer.AmazonS3.UI
                        context.Send(_ =>
                            {
                                dialog.TotalCount = 1;
-                               dialog.Mode = OperationMode.Deleting;
+                               dialog.Mode = OperationMode.Run;
                                dialog.ItemPath = string.Format("{0}:{1}", bucket.Name, Resources.Root);
 
                                if (dialog.IsCancelled)

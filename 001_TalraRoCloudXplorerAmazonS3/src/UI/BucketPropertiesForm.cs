@@ -9,7 +9,6 @@ using System.Windows.Forms;
 using TalraRo.CloudXplorer.AmazonS3.Helpers;
 using TalraRo.CloudXplorer.AmazonS3.Infrastructure;
 using TalraRo.CloudXplorer.AmazonS3.Properties;
-using TalraRo.CloudXplorer.AmazonS3.Storage;
 using TalraRo.CloudXplorer.Common;
 using TalraRo.CloudXplorer.Common.Interop;
 using TalraRo.CloudXplorer.Common.Storage;
@@ -331,11 +330,11 @@ namespace TalraRo.CloudXplorer.AmazonS3.UI
             ICloudItem sourceItem = Controller.Model.Parent;
             var dialog = new OperationsProgressDialog
             {
-                Action = OperationAction.Saving,
-                Mode = OperationMode.NoProgress,
+                Action = OperationAction.ApplyingAttributes,
+                Mode = OperationMode.Preflight,
                 ShowsTimeRemaining = false,
                 DisplaysTargetPath = false,
-                SourcePath = string.Format("{0}:{1}", sourceItem.StorageAccount.AccountInfo, IoC.Resolve<IStorageManager>(StorageAccountType.S3).GetAbsolutePath(sourceItem))
+                SourcePath = string.Format("{0}:{1}", sourceItem.StorageAccount.AccountInfo, IoC.Resolve<IStorageManager>(StorageAccountType.AmazonS3).GetAbsolutePath(sourceItem))
             };
             dialog.ResetTimer();
             dialog.ShowDialog(this);
@@ -422,11 +421,11 @@ namespace TalraRo.CloudXplorer.AmazonS3.UI
             ICloudItem sourceItem = Controller.Model.Parent;
             var dialog = new OperationsProgressDialog
             {
-                Action = OperationAction.Saving,
-                Mode = OperationMode.NoProgress,
+                Action = OperationAction.ApplyingAttributes,
+                Mode = OperationMode.Preflight,
                 ShowsTimeRemaining = false,
                 DisplaysTargetPath = false,
-                SourcePath = string.Format("{0}:{1}", sourceItem.StorageAccount.AccountInfo, IoC.Resolve<IStorageManager>(StorageAccountType.S3).GetAbsolutePath(sourceItem))
+                SourcePath = string.Format("{0}:{1}", sourceItem.StorageAccount.AccountInfo, IoC.Resolve<IStorageManager>(StorageAccountType.AmazonS3).GetAbsolutePath(sourceItem))
             };
             dialog.ResetTimer();
             dialog.ShowDialog(this);

@@ -261,7 +261,7 @@ namespace TalraRo.CloudXplorer.AmazonS3.UI
                     // The lookup runs on a worker thread. The form may be closed by the time it
                     // returns, hence the check that follows.
                     DefaultAttributes defaultAttributes = await Task.Run(() =>
-                        IoC.Resolve<DefaultAttributesManager>().Get(IoC.Resolve<ICloudItemFactory>(StorageAccountType.S3).CreateItem(folder)));
+                        IoC.Resolve<DefaultAttributesManager>().Get(IoC.Resolve<ICloudItemFactory>(StorageAccountType.AmazonS3).CreateItem(folder)));
                     if (IsDisposed)
                     {
                         return;
@@ -325,14 +325,14 @@ namespace TalraRo.CloudXplorer.AmazonS3.UI
 
             var progressDialog = new OperationsProgressDialog
                 {
-                    Action = OperationAction.Properties,
+                    Action = OperationAction.ApplyingAttributes,
                     SourcePath =
                         string.Format(
                             "{0}:{1}",
                             parent.StorageAccount.AccountInfo,
-                            IoC.Resolve<IStorageManager>(StorageAccountType.S3)
+                            IoC.Resolve<IStorageManager>(StorageAccountType.AmazonS3)
                                 .GetAbsolutePath(parent)),
-                    Mode = OperationMode.Preparing,
+                    Mode = OperationMode.Preflight,
                     ShowsTimeRemaining = false,
                     DisplaysTargetPath = false,
                 };
@@ -436,14 +436,14 @@ namespace TalraRo.CloudXplorer.AmazonS3.UI
 
             var progressDialog = new OperationsProgressDialog
                 {
-                    Action = OperationAction.Properties,
+                    Action = OperationAction.ApplyingAttributes,
                     SourcePath =
                         string.Format(
                             "{0}:{1}",
                             parent.StorageAccount.AccountInfo,
-                            IoC.Resolve<IStorageManager>(StorageAccountType.S3)
+                            IoC.Resolve<IStorageManager>(StorageAccountType.AmazonS3)
                                 .GetAbsolutePath(parent)),
-                    Mode = OperationMode.Preparing,
+                    Mode = OperationMode.Preflight,
                     ShowsTimeRemaining = false,
                     DisplaysTargetPath = false,
                 };

@@ -93,7 +93,7 @@ namespace TalraRo.CloudXplorer.AmazonS3.UI
                 // A single item is assumed to be an S3Folder; any other type throws on the cast.
                 if (Items.Length == 1)
                 {
-                    var shellInfo = new Common.ShellInfo { Attributes = Common.ShellInfoAttributes.Icon | Common.ShellInfoAttributes.DisplayName | Common.ShellInfoAttributes.IconLocation | Common.ShellInfoAttributes.TypeName, FileAttributes = System.IO.FileAttributes.Directory };
+                    var shellInfo = new Common.ShellInfo { Attributes = Common.ShellInfoAttributes.Icon | Common.ShellInfoAttributes.DisplayName | Common.ShellInfoAttributes.UseFileAttributes | Common.ShellInfoAttributes.TypeName, FileAttributes = System.IO.FileAttributes.Directory };
                     Common.ShellInfoHelper.GetShellInfo(new FolderItem((S3Folder)Items[0]), shellInfo);
                     return shellInfo.TypeName;
                 }

@@ -70,7 +70,7 @@ namespace TalraRo.CloudXplorer.AmazonS3.UI
                             // A folder's size is the sum over its whole prefix listed recursively,
                             // reported in one callback. For example, children of 100 and 250 bytes
                             // give size 350.
-                            var childItems = await mountItem.GetMountPoint().ListAsync(mountItem.MountInfo.Prefix, ListBehavior.Recursive, token.Token);
+                            var childItems = await mountItem.GetMountPoint().ListAsync(mountItem.MountInfo.Prefix, ListBehavior.Files | ListBehavior.FlattenHierarchy, token.Token);
                             foreach (var childItem in childItems)
                             {
                                 size += childItem.Size.GetValueOrDefault();

@@ -53,7 +53,7 @@ namespace TalraRo.CloudXplorer.AmazonS3.UI
             return Task.Run(async () =>
             {
                 await item.CopyFromAsync(source, false);
-                NotificationManager.ChangeNotify(NotificationEvent.ItemRefreshed, new ObjectItem(item));
+                NotificationManager.ChangeNotify(NotificationEvent.ItemChanged, new ObjectItem(item));
             });
         }
 
@@ -80,7 +80,7 @@ namespace TalraRo.CloudXplorer.AmazonS3.UI
                 .Select(x => new ObjectItem(x))
                 .ToArray<ICloudItem>();
 
-            return IoC.Resolve<IStorageManager>(StorageAccountType.AmazonS3).DownloadAsync(owner, objItems, targetPath, DownloadBehavior.Always, null);
+            return IoC.Resolve<IStorageManager>(StorageAccountType.AmazonS3).DownloadAsync(owner, objItems, targetPath, DownloadBehavior.IncludeVersions, null);
         }
 
         public Task DeleteVersionsAsync(int[] indices)
@@ -227,7 +227,7 @@ namespace TalraRo.CloudXplorer.AmazonS3.UI
                                 dialog.TotalSize = (ulong)items.Sum(x => x.Properties.Length.GetValueOrDefault());
                                 dialog.TotalCount = (ulong)items.Length;
                                 dialog.TotalValue = 100;
-                                dialog.Mode = OperationMode.Downloading;
+                                dialog.Mode = OperationMode.Run;
                                 dialog.ShowsTimeRemaining = true;
 
                                 if (items.Length > 1)
@@ -289,7 +289,7 @@ namespace TalraRo.CloudXplorer.AmazonS3.UI
                                         properties.Metadata = Model.Metadata;
 
                                     await obj.SetPropertiesAsync(properties);
-                                    NotificationManager.ChangeNotify(NotificationEvent.ItemRefreshed, new ObjectItem(obj));
+                                    NotificationManager.ChangeNotify(NotificationEvent.ItemChanged, new ObjectItem(obj));
                                 }
                             }, token.Token);
                         }
@@ -307,7 +307,7 @@ namespace TalraRo.CloudXplorer.AmazonS3.UI
                             context.Send(delegate
                             {
                                 dialog.TotalCount = 1;
-                                dialog.Mode = OperationMode.Downloading;
+                                dialog.Mode = OperationMode.Run;
                                 dialog.ItemPath = string.Format("{0}:{1}", parent.Name, new S3StorageManager().GetRelativePath(new ObjectItem(obj), parent));
 
                                 if (dialog.IsCancelled)

@@ -492,10 +492,10 @@ namespace TalraRo.CloudXplorer.AmazonS3.UI
 
                 var dialog = new OperationsProgressDialog
                 {
-                    Action = OperationAction.CopyData,
+                    Action = OperationAction.ApplyingAttributes,
                     Mode =
                         OperationMode
-                        .AccountOperation,
+                        .Run,
                     ShowsTimeRemaining = false,
                     DisplaysTargetPath = false,
                     SourcePath = string.Format("{0}:{1}",
@@ -616,10 +616,10 @@ namespace TalraRo.CloudXplorer.AmazonS3.UI
 
                 var dialog = new OperationsProgressDialog
                 {
-                    Action = OperationAction.CopyData,
+                    Action = OperationAction.ApplyingAttributes,
                     Mode =
                         OperationMode
-                        .AccountOperation,
+                        .Run,
                     ShowsTimeRemaining = false,
                     DisplaysTargetPath = false,
                     SourcePath = string.Format("{0}:{1}",

@@ -90,7 +90,7 @@ namespace TalraRo.CloudXplorer.AmazonS3.UI
                 m_shellInfo = new ShellInfo
                 {
                     Attributes = ShellInfoAttributes.Icon |
-                                 ShellInfoAttributes.AddOverlays,
+                                 ShellInfoAttributes.LinkOverlay,
                     FileAttributes = System.IO.FileAttributes.Normal
                 };
                 ShellInfoHelper.GetShellInfo(new ObjectItem((S3Object)item), m_shellInfo);

@@ -30,7 +30,7 @@ namespace TalraRo.CloudXplorer.AmazonS3.UI
             using (var dialog = new TaskDialog
             {
                 Cancelable = true,
-                Icon = TaskDialogStandardIcon.WarningLarge,
+                Icon = TaskDialogStandardIcon.Warning,
                 Caption = Resources.FileAlreadyExistsCaption,
                 InstructionText = String.Format(Resources.FileAlreadyExistsInstruction, target),
                 Text = Resources.FileAlreadyExistsText,
@@ -150,7 +150,7 @@ namespace TalraRo.CloudXplorer.AmazonS3.UI
             using (var dialog = new TaskDialog
             {
                 Cancelable = true,
-                Icon = TaskDialogStandardIcon.WarningLarge,
+                Icon = TaskDialogStandardIcon.Warning,
                 Caption = Resources.ObjectAlreadyExistsCaption,
                 InstructionText = String.Format(Resources.ObjectAlreadyExistsInstruction, target),
                 Text = Resources.ObjectAlreadyExistsText,
@@ -202,7 +202,7 @@ namespace TalraRo.CloudXplorer.AmazonS3.UI
             using (var dialog = new TaskDialog
             {
                 Cancelable = true,
-                Icon = TaskDialogStandardIcon.WarningLarge,
+                Icon = TaskDialogStandardIcon.Warning,
                 Caption = Resources.UploadAlreadyInProgressCaption,
                 InstructionText = string.Format(Resources.UploadAlreadyInProgressInstruction,
                         target, upload.CreatedAt.ToLocalTime().ToString("G"), 

@@ -10,6 +10,7 @@ using System;
 using System.Threading;
 using System.Threading.Tasks;
 using System.Windows.Forms;
+using Microsoft.WindowsAzure.Storage.Blob;
 
 namespace TalraRo.CloudXplorer.AzureBlobs.Commands
 {
@@ -57,8 +58,8 @@ namespace TalraRo.CloudXplorer.AzureBlobs.Commands
                 SynchronizationContext ui = SynchronizationContext.Current;
                 OperationsProgressDialog dialog = new OperationsProgressDialog()
                 {
-                    Action = OperationAction.Copy,
-                    Mode = OperationMode.Running,
+                    Action = OperationAction.ApplyingAttributes,
+                    Mode = OperationMode.Run,
                     ShowsTimeRemaining = false,
                     DisplaysTargetPath = false,
                     SourcePath = string.Format("{0}:{1}", item.StorageAccount.AccountInfo, IoC.Resolve<IStorageManager>(StorageAccountType.AzureBlobs).GetAbsolutePath(item)),

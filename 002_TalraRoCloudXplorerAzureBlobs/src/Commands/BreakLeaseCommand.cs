@@ -10,6 +10,7 @@ using System;
 using System.Threading;
 using System.Threading.Tasks;
 using System.Windows.Forms;
+using Microsoft.WindowsAzure.Storage.Blob;
 
 namespace TalraRo.CloudXplorer.AzureBlobs.Commands
 {
@@ -57,7 +58,7 @@ namespace TalraRo.CloudXplorer.AzureBlobs.Commands
                 OperationsProgressDialog dialog = new OperationsProgressDialog()
                 {
                     Action = OperationAction.None,
-                    Mode = OperationMode.Running,
+                    Mode = OperationMode.Run,
                     ShowsTimeRemaining = false,
                     EstimatesTimeRemaining = false,
                     DisplaysTargetPath = false,

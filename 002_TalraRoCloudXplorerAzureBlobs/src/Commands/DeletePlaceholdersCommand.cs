@@ -67,8 +67,8 @@ namespace TalraRo.CloudXplorer.AzureBlobs.Commands
 
                 var dialog = new OperationsProgressDialog()
                 {
-                    Action = Common.Interop.OperationAction.All,
-                    Mode = Common.Interop.OperationMode.Recycle,
+                    Action = Common.Interop.OperationAction.Deleting,
+                    Mode = Common.Interop.OperationMode.Run,
                     ShowsTimeRemaining = false,
                     EstimatesTimeRemaining = false,
                     DisplaysTargetPath = false,
@@ -86,7 +86,7 @@ namespace TalraRo.CloudXplorer.AzureBlobs.Commands
                     {
                         // Lists everything below the items flat and keeps only folder placeholder
                         // entries; real blobs are never deleted here.
-                        var workItems = (await new StorageManager().DiscoverAsync(handle, items, ListBehavior.Flat, token.Token, (inc, incSize) => { })).OfType<ICloudBlobItem>().Where(x => x.IsPlaceholder).ToList();
+                        var workItems = (await new StorageManager().DiscoverAsync(handle, items, ListBehavior.ExpandContainers, token.Token, (inc, incSize) => { })).OfType<ICloudBlobItem>().Where(x => x.IsPlaceholder).ToList();
                         token.Token.ThrowIfCancellationRequested();
 
                         // Send runs synchronously on the UI thread, so the total is set before any

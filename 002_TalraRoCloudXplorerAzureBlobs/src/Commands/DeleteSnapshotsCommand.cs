@@ -60,8 +60,8 @@ namespace TalraRo.CloudXplorer.AzureBlobs.Commands
             var context = SynchronizationContext.Current;
             var dialog = new OperationsProgressDialog
             {
-                Action = OperationAction.SnapshotDelete,
-                Mode = OperationMode.Shell,
+                Action = OperationAction.Deleting,
+                Mode = OperationMode.Run,
                 ShowsTimeRemaining = false,
                 EstimatesTimeRemaining = false,
                 DisplaysTargetPath = false,
@@ -100,7 +100,7 @@ namespace TalraRo.CloudXplorer.AzureBlobs.Commands
                     // so declining the prompt closes the dialog without a message.
                     token.Token.ThrowIfCancellationRequested();
                     var workItems = await new StorageManager().DiscoverAsync(handleRef, items,
-                        ListBehavior.DirectoriesOnly | ListBehavior.FilesOnly | ListBehavior.Recursive, token.Token, progress);
+                        ListBehavior.ExpandContainers, token.Token, progress);
                     token.Token.ThrowIfCancellationRequested();
                     try
                     {

@@ -56,8 +56,8 @@ namespace TalraRo.CloudXplorer.AzureBlobs.Commands
             var context = SynchronizationContext.Current;
             var dialog = new OperationsProgressDialog
             {
-                Action = OperationAction.Snapshot,
-                Mode = OperationMode.Shell,
+                Action = OperationAction.Copying,
+                Mode = OperationMode.Run,
                 ShowsTimeRemaining = false,
                 EstimatesTimeRemaining = false,
                 DisplaysTargetPath = false,
@@ -81,7 +81,7 @@ namespace TalraRo.CloudXplorer.AzureBlobs.Commands
                 await Task.Run(async () =>
                 {
                     var workItems = await new StorageManager().DiscoverAsync(handleRef, items,
-                        ListBehavior.DirectoriesOnly | ListBehavior.FilesOnly | ListBehavior.Recursive, token.Token, progress);
+                        ListBehavior.ExpandContainers, token.Token, progress);
                     token.Token.ThrowIfCancellationRequested();
                     try
                     {

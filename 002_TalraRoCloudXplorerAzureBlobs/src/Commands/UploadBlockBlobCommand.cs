@@ -60,7 +60,7 @@ namespace TalraRo.CloudXplorer.AzureBlobs.Commands
                                 ApplicationHelper.HandleRef,
                                 openDialog.FileNames,
                                 state.Parent,
-                                UploadBehavior.Default,
+                                UploadBehavior.None,
                                 null);
                         }
                     }

@@ -50,7 +50,7 @@ namespace TalraRo.CloudXplorer.AzureBlobs.Commands
                         // The returned task is not awaited, so the wait cursor is reset once the
                         // upload has started, not when it finishes.
                         manager.UploadAsync(ApplicationHelper.HandleRef, openFileDialog.FileNames, state.Parent,
-                            UploadBehavior.Pages, null);
+                            UploadBehavior.PageBlob, null);
                     }
                 }
             }

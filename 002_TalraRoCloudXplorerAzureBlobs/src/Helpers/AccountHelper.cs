@@ -2,7 +2,6 @@ using System;
 using System.Linq;
 using TalraRo.CloudXplorer.Common;
 using TalraRo.CloudXplorer.Common.Storage;
-using TalraRo.CloudXplorer.Common.Storage.Drag;
 
 namespace TalraRo.CloudXplorer.AzureBlobs.Helpers
 {

@@ -4,9 +4,6 @@ using System.Runtime.InteropServices;
 using System.Text;
 using TalraRo.CloudXplorer.Common;
 using TalraRo.CloudXplorer.Common.Storage;
-using TalraRo.CloudXplorer.Common.Storage.Drag;
-using TalraRo.CloudXplorer.Common.Storage.Local;
-using TalraRo.CloudXplorer.Common.Storage.Streams;
 using TalraRo.CloudXplorer.AzureBlobs.Infrastructure;
 
 namespace TalraRo.CloudXplorer.AzureBlobs.Helpers

@@ -9,7 +9,7 @@ namespace TalraRo.CloudXplorer.AzureBlobs.Helpers
         /// The storage client can wrap a cancellation in a StorageException, so the inner exception
         /// is checked too.
         /// </summary>
-        public static bool IsCanceled(Exception e)
+        public static bool IsCanceled(this Exception e)
         {
             if (e is OperationCanceledException)
             {
@@ -31,7 +31,7 @@ namespace TalraRo.CloudXplorer.AzureBlobs.Helpers
         /// For a storage error, the service's detailed error message is preferred, then the HTTP
         /// status text, then the underlying exception message.
         /// </summary>
-        public static string GetExceptionMessage(Exception e)
+        public static string GetExceptionMessage(this Exception e)
         {
             if (e is AggregateException)
             {

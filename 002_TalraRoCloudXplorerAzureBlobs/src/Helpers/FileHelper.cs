@@ -1,5 +1,7 @@
 using System;
 using System.IO;
+using TalraRo.CloudXplorer.AzureBlobs.Infrastructure;
+using TalraRo.CloudXplorer.Common.Storage;
 
 namespace TalraRo.CloudXplorer.AzureBlobs.Helpers
 {
@@ -49,6 +51,25 @@ namespace TalraRo.CloudXplorer.AzureBlobs.Helpers
                 return info.FullName.Substring(relativeTo.Length + 1);
             }
             return string.Empty;
+        }
+
+        /// <summary>
+        /// The blob name of a selected local path (its last segment); relativePath, the blob-name
+        /// prefix the selection lands under in the target, starts empty.
+        /// </summary>
+        public static string PathStripDirectory(string fileName, ref string relativePath)
+        {
+            if (relativePath == null)
+            {
+                relativePath = string.Empty;
+            }
+
+            return FileNameToBlobName(Path.GetFileName(fileName.TrimEnd(Path.DirectorySeparatorChar, Path.AltDirectorySeparatorChar)));
+        }
+
+        public static Blob FileNameToBlob(ICloudItem target, string fileNameRelative, BlobType blobType)
+        {
+            return BlobHelper.GetTargetBlob(target, FileNameToBlobName(fileNameRelative), blobType);
         }
     }
 }

@@ -391,7 +391,7 @@ namespace TalraRo.CloudXplorer.AzureBlobs.Infrastructure {
                 Properties.ETag = blob.Properties.ETag;
                 Properties.LastModifiedUtc = blob.Properties.LastModified.Value.UtcDateTime;
                 Properties.Length = blob.Properties.Length;
-                Properties.ServerBlobType = blob.Properties.BlobType;
+                Properties.ServerBlobType = (BlobType)blob.Properties.BlobType;
                 return true;
             } catch (StorageException e) {
                 var result = e.RequestInformation;
@@ -421,7 +421,7 @@ namespace TalraRo.CloudXplorer.AzureBlobs.Infrastructure {
             Properties.ContentLanguage = blob.Properties.ContentLanguage;
             Properties.ContentDisposition = blob.Properties.ContentDisposition;
             Properties.CacheControl = blob.Properties.CacheControl;
-            Properties.ServerBlobType = blob.Properties.BlobType;
+            Properties.ServerBlobType = (BlobType)blob.Properties.BlobType;
             Properties.CopyId = blob.CopyState != null ? blob.CopyState.CopyId : null;
             Properties.CopySource = blob.CopyState != null && blob.CopyState.Source != null ? blob.CopyState.Source.AbsoluteUri : null;
             Properties.CopyStatusDescription = blob.CopyState != null ? blob.CopyState.StatusDescription : null;
@@ -434,7 +434,7 @@ namespace TalraRo.CloudXplorer.AzureBlobs.Infrastructure {
                 Properties.CopyBytesTotal = blob.CopyState.TotalBytes;
             } else {
                 Properties.CopyCompletedAt = null;
-                Properties.CopyStatus = CopyStatus.None;
+                Properties.CopyStatus = CopyStatus.Invalid;
                 Properties.CopyBytesSoFar = Properties.CopyBytesTotal = null;
             }
         }
@@ -455,7 +455,7 @@ namespace TalraRo.CloudXplorer.AzureBlobs.Infrastructure {
                 marker = results.Marker;
 
                 foreach (var blob in results.Blobs) {
-                    if (blob.Snapshot.HasValue) {
+                    if (blob.Snapshot.HasValue && blob.Name == Properties.Name) {
                         snapshots.Add(blob);
                     }
                 }

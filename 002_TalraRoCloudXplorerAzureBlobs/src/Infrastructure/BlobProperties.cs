@@ -1,6 +1,7 @@
 using System;
 using System.Text;
 using System.Globalization;
+using Microsoft.WindowsAzure.Storage.Blob;
 
 namespace TalraRo.CloudXplorer.AzureBlobs.Infrastructure
 {

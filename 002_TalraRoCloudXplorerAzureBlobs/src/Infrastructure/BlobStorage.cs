@@ -6,6 +6,7 @@ using Microsoft.WindowsAzure.Storage.Auth;
 using Microsoft.WindowsAzure.Storage.Blob;
 using Microsoft.WindowsAzure.Storage.RetryPolicies;
 using System;
+using System.Configuration;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
@@ -40,7 +41,6 @@ namespace TalraRo.CloudXplorer.AzureBlobs.Infrastructure
         {
             var oc = new OperationContext()
             {
-                ApiVersion = DevStorageApiVersion,
             };
 
             // Each call returns a fresh context, so these handlers attach once per request and
@@ -49,6 +49,12 @@ namespace TalraRo.CloudXplorer.AzureBlobs.Infrastructure
             oc.ResponseReceived += (_, e) => Log.LogResponse(e.Response);
             return oc;
         }
+
+        /// <summary>
+        /// App setting that points cloud key accounts at another blob endpoint; unset, the
+        /// service's address is used.
+        /// </summary>
+        public const string BlobEndpointSetting = "AzureBlobEndpoint";
 
         internal static CloudBlobClient GetClient(IStorageAccount account)
         {
@@ -70,6 +76,14 @@ namespace TalraRo.CloudXplorer.AzureBlobs.Infrastructure
                     var uri = new Uri(accountInfo.SharedAccessUri);
                     client = new CloudBlobClient(new Uri(uri.GetLeftPart(UriPartial.Authority)), new StorageCredentials(uri.Query));
                 }
+                else if (!string.IsNullOrEmpty(ConfigurationManager.AppSettings[BlobEndpointSetting]))
+                {
+                    // The setting (e.g. "http://127.0.0.1:10000/{0}", {0} the account name) replaces
+                    // the service's host-style address.
+                    client = new CloudBlobClient(
+                        new Uri(string.Format(ConfigurationManager.AppSettings[BlobEndpointSetting], accountInfo.AccountName)),
+                        new StorageCredentials(accountInfo.AccountName, accountInfo.AccountKey));
+                }
                 else
                 {
                     client = new CloudStorageAccount(
@@ -90,7 +104,10 @@ namespace TalraRo.CloudXplorer.AzureBlobs.Infrastructure
             {
                 var accountInfo = (DevStorageAccountInfo)account.AccountInfo;
 
-                client = CloudStorageAccount.DevelopmentStorageAccount.CreateCloudBlobClient();
+                var endpoint = accountInfo.BaseUri.ToString().TrimEnd('/') + "/devstoreaccount1";
+                client = new CloudBlobClient(
+                    new StorageUri(new Uri(endpoint), new Uri(endpoint + "-secondary")),
+                    CloudStorageAccount.DevelopmentStorageAccount.Credentials);
 
                 client.DefaultRequestOptions.LocationMode =
                     accountInfo.UseSecondaryEndpoint ?
@@ -109,7 +126,7 @@ namespace TalraRo.CloudXplorer.AzureBlobs.Infrastructure
         {
             // Once set, the older API version stays in effect for all later development-storage
             // requests, not just this listing.
-            if (fallback && Account.Type == StorageAccountType.DevelopmentBlobs)
+            if (fallback && Account.Type == StorageAccountType.AzureDevStorage)
             {
                 DevStorageApiVersion = "2012-02-12";
             }

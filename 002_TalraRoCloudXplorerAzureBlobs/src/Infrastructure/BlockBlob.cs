@@ -13,6 +13,7 @@ using Microsoft.WindowsAzure.Storage;
 using Microsoft.WindowsAzure.Storage.Auth;
 using Microsoft.WindowsAzure.Storage.Blob;
 using Microsoft.WindowsAzure.Storage.RetryPolicies;
+using BlockType = Microsoft.WindowsAzure.Storage.Blob.BlockListingFilter;
 
 namespace TalraRo.CloudXplorer.AzureBlobs.Infrastructure
 {

@@ -91,8 +91,8 @@ namespace TalraRo.CloudXplorer.AzureBlobs.Infrastructure {
                     }
                     return info.SharedAccessUri;
                 }
-                if(Account.Type == StorageAccountType.DevelopmentStorage) {
-                    return string.Format("{0}/{1}", Account.AccountInfo.BaseUri.ToString().TrimEnd('/'), Name);
+                if(Account.Type == StorageAccountType.AzureDevStorage) {
+                    return string.Format("{0}/{1}/{2}", Account.AccountInfo.BaseUri.ToString().TrimEnd('/'), Account.AccountInfo.AccountName, Name);
                 }
                 if(string.IsNullOrEmpty(Account.AccountInfo.AdditionalInfo)) {
                     return string.Format("{0}{1}.{2}/{3}",
@@ -371,7 +371,7 @@ namespace TalraRo.CloudXplorer.AzureBlobs.Infrastructure {
                 // Prior DevStorage emulator used invalid prefix option
                 // so use 2012-02-12 api.
                 Microsoft.WindowsAzure.Storage.RequestResult result = ex.RequestInformation;
-                if(result != null && result.HttpStatusCode == 400 && Account.Type == StorageAccountType.DevelopmentStorage) {
+                if(result != null && result.HttpStatusCode == 400 && Account.Type == StorageAccountType.AzureDevStorage) {
                     BlobStorage.DevStorageApiVersion = "2012-02-12";
                     return ListBlobsWithFallbackAsync(prefix, parent, skipPlaceHolder, flattenHierarchy, includes);
                 }
@@ -465,7 +465,7 @@ namespace TalraRo.CloudXplorer.AzureBlobs.Infrastructure {
                     properties.CopyStatusDescription = p.CopyState.StatusDescription;
                 }
                 properties.Length = p.Properties.Length;
-                properties.BlobType = p.Properties.BlobType;
+                properties.BlobType = (BlobType)p.Properties.BlobType;
                 return properties;
             }), prefixes, newMarker);
         }

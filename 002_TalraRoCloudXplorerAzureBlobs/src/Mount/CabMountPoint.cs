@@ -101,7 +101,7 @@ namespace TalraRo.CloudXplorer.AzureBlobs.Mount
                     }
 
                     IEnumerable<CabMountInfo> mountInfos;
-                    if (!behavior.HasFlag(ListBehavior.Deep))
+                    if (!behavior.HasFlag(ListBehavior.FlattenHierarchy))
                     {
                         mountInfos = list.Select(x =>
                         {
@@ -134,7 +134,7 @@ namespace TalraRo.CloudXplorer.AzureBlobs.Mount
                         mountInfos = mountInfos.Where(x => x.IsDirectory);
                     }
 
-                    if (!behavior.HasFlag(ListBehavior.Directories))
+                    if (!behavior.HasFlag(ListBehavior.Folders))
                     {
                         mountInfos = mountInfos.Where(x => !x.IsDirectory);
                     }

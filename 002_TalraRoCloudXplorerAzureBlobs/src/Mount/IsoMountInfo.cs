@@ -103,9 +103,7 @@ namespace TalraRo.CloudXplorer.AzureBlobs.Mount
                     Initialize();
                     if (m_isoEntry != null && m_isoEntry is DiscFileInfo)
                     {
-                        // AllocatedLength is the space the file takes on the disc, which can
-                        // exceed its length.
-                        m_storedSize = ((DiscFileInfo)m_isoEntry).AllocatedLength;
+                        m_storedSize = ((DiscFileInfo)m_isoEntry).Length;
                     }
                 }
 

@@ -4,6 +4,7 @@ using TalraRo.CloudXplorer.AzureBlobs.Helpers;
 using TalraRo.CloudXplorer.AzureBlobs.Infrastructure;
 using DiscUtils;
 using DiscUtils.Iso9660;
+using DiscUtils.Streams;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -79,7 +80,7 @@ namespace TalraRo.CloudXplorer.AzureBlobs.Mount
 
             // Deep listing asks the reader to recurse; otherwise only direct children are
             // returned.
-            SearchOption searchOption = behavior.HasFlag(ListBehavior.Deep) ? SearchOption.AllDirectories : SearchOption.TopDirectoryOnly;
+            SearchOption searchOption = behavior.HasFlag(ListBehavior.FlattenHierarchy) ? SearchOption.AllDirectories : SearchOption.TopDirectoryOnly;
 
             // The shared reader is used only under the lock.
             lock (m_lockObj)
@@ -88,16 +89,16 @@ namespace TalraRo.CloudXplorer.AzureBlobs.Mount
                 {
                     List<ICloudItem> mountInfos = new List<ICloudItem>();
 
-                    if (behavior.HasFlag(ListBehavior.Directories))
+                    if (behavior.HasFlag(ListBehavior.Folders))
                     {
                         // Folders are added before files, so results come out grouped that way.
-                        string[] dirs = m_reader.GetDirectories(prefix, "*.*", searchOption);
+                        var dirs = m_reader.GetDirectories(prefix, "*.*", searchOption);
                         mountInfos.AddRange(dirs.Select(x => new MountFolderItem(this, new IsoMountInfo(this, true, x))));
                     }
 
                     if (behavior.HasFlag(ListBehavior.Files))
                     {
-                        string[] files = m_reader.GetFiles(prefix, "*.*", searchOption);
+                        var files = m_reader.GetFiles(prefix, "*.*", searchOption);
                         mountInfos.AddRange(files.Select(x => new MountBlobItem(this, new IsoMountInfo(this, false, x))));
                     }
 

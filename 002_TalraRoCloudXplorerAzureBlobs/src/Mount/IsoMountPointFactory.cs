@@ -12,7 +12,7 @@ namespace TalraRo.CloudXplorer.AzureBlobs.Mount
     /// Exported through MEF so the host offers ISO mounting for matching blobs.
     /// </summary>
     [Export(typeof(IMountPointFactory))]
-    [ExportMetadata("AccountType", StorageAccountType.Iso)]
+    [ExportMetadata("AccountType", StorageAccountType.AzureBlobs)]
     public class IsoMountPointFactory : IMountPointFactory
     {
         private readonly string[] m_extensions = new[] { ".iso" };

@@ -6,8 +6,6 @@ using System.Threading.Tasks;
 using TalraRo.CloudXplorer.Common.Behaviors;
 using TalraRo.CloudXplorer.Common.Mount;
 using TalraRo.CloudXplorer.Common.Storage;
-using TalraRo.CloudXplorer.Common.Storage.Drag;
-using TalraRo.CloudXplorer.Common.Storage.Streams;
 
 namespace TalraRo.CloudXplorer.AzureBlobs.Mount
 {

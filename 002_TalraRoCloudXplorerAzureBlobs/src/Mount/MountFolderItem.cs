@@ -5,8 +5,6 @@ using System.Runtime.Serialization;
 using System.Threading.Tasks;
 using TalraRo.CloudXplorer.Common.Behaviors;
 using TalraRo.CloudXplorer.Common.Storage;
-using TalraRo.CloudXplorer.Common.Storage.Drag;
-using TalraRo.CloudXplorer.Common.Storage.Streams;
 using TalraRo.CloudXplorer.Common.Mount;
 
 namespace TalraRo.CloudXplorer.AzureBlobs.Mount

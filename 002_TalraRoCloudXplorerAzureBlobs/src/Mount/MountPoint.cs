@@ -1,7 +1,6 @@
 using System.IO;
 using System.Threading.Tasks;
 using TalraRo.CloudXplorer.Common.Behaviors;
-using TalraRo.CloudXplorer.Common.Storage.Drag;
 using TalraRo.CloudXplorer.AzureBlobs.Infrastructure;
 using TalraRo.CloudXplorer.Common.Mount;
 using System.Runtime.Serialization;

@@ -12,7 +12,6 @@ using TalraRo.CloudXplorer.AzureBlobs.Helpers;
 using TalraRo.CloudXplorer.AzureBlobs.Infrastructure;
 using TalraRo.CloudXplorer.AzureBlobs.Properties;
 using Ionic.Zip;
-using TalraRo.CloudXplorer.Common.Storage.Streams;
 
 namespace TalraRo.CloudXplorer.AzureBlobs.Mount
 {
@@ -95,7 +94,7 @@ namespace TalraRo.CloudXplorer.AzureBlobs.Mount
 
                     IEnumerable<ZipMountInfo> mounts;
 
-                    if (!behavior.HasFlag(ListBehavior.Recursive))
+                    if (!behavior.HasFlag(ListBehavior.FlattenHierarchy))
                     {
                         mounts = list.Select(x =>
                         {
@@ -127,7 +126,7 @@ namespace TalraRo.CloudXplorer.AzureBlobs.Mount
                         mounts = list.Select(x => new ZipMountInfo(this, x.IsDirectory, x.FileName));
                     }
 
-                    if (!behavior.HasFlag(ListBehavior.Blobs))
+                    if (!behavior.HasFlag(ListBehavior.Files))
                     {
                         mounts = mounts.Where(x => x.IsDirectory);
                     }

@@ -67,7 +67,7 @@ namespace TalraRo.CloudXplorer.AzureBlobs.UI
         {
             IStorageAccountInfo info;
 
-            var infoFactory = IoC.Resolve<IStorageAccountInfoFactory>(StorageAccountType.AzureBlobStorage);
+            var infoFactory = IoC.Resolve<IStorageAccountInfoFactory>(StorageAccountType.AzureBlobs);
 
             // Only UseAccountNameAndKey decides the mode here. UseSharedAccessUri is not read.
             if (UseAccountNameAndKey)

@@ -10,11 +10,11 @@ using System.Windows.Forms;
 using TalraRo.CloudXplorer.AzureBlobs.Infrastructure;
 using TalraRo.CloudXplorer.Common;
 using TalraRo.CloudXplorer.Common.Infrastructure;
-using TalraRo.CloudXplorer.Common.Infrastructure.Enumerables;
 using TalraRo.CloudXplorer.AzureBlobs.Helpers;
 using TalraRo.CloudXplorer.AzureBlobs.UI;
 using TalraRo.CloudXplorer.Common.Storage;
 using TalraRo.CloudXplorer.Mount;
+using TalraRo.CloudXplorer.WindowsAzure;
 using Container = TalraRo.CloudXplorer.AzureBlobs.Infrastructure.Container;
 
 namespace TalraRo.CloudXplorer.AzureBlobs.UI
@@ -311,7 +311,7 @@ namespace TalraRo.CloudXplorer.AzureBlobs.UI
 
             var attrs = await Task.Run(() =>
                 IoC.Resolve<DefaultAttributesManager>().Get(
-                    IoC.Resolve<ICloudItemFactory>(StorageAccountType.CloudFiles).CreateItem(item)));
+                    IoC.Resolve<ICloudItemFactory>(StorageAccountType.AzureBlobs).CreateItem(item)));
 
             // The form can be closed while the background lookup runs. Every await in this class
             // is followed by an IsDisposed check before any control is touched.

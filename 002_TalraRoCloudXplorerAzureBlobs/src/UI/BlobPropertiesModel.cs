@@ -9,6 +9,7 @@ using TalraRo.CloudXplorer.AzureBlobs.Infrastructure;
 using TalraRo.CloudXplorer.AzureBlobs.Properties;
 using TalraRo.CloudXplorer.Common;
 using TalraRo.CloudXplorer.Common.Storage;
+using Container = TalraRo.CloudXplorer.AzureBlobs.Infrastructure.Container;
 
 namespace TalraRo.CloudXplorer.AzureBlobs.UI
 {
@@ -119,7 +120,7 @@ namespace TalraRo.CloudXplorer.AzureBlobs.UI
             {
                 m_shellInfo = new ShellInfo
                 {
-                    Attributes = ShellInfoAttributes.IconSmall | ShellInfoAttributes.TypeName,
+                    Attributes = ShellInfoAttributes.SmallIcon | ShellInfoAttributes.TypeName,
                     FileAttributes = item is Folder ? FileAttributes.Directory : FileAttributes.Normal
                 };
 

@@ -13,6 +13,7 @@ using TalraRo.CloudXplorer.AzureBlobs.Properties;
 using TalraRo.CloudXplorer.Common;
 using TalraRo.CloudXplorer.Common.Infrastructure;
 using TalraRo.CloudXplorer.Common.Storage;
+using Container = TalraRo.CloudXplorer.AzureBlobs.Infrastructure.Container;
 
 #endregion
 
@@ -92,7 +93,7 @@ namespace TalraRo.CloudXplorer.AzureBlobs.UI
                     {
                         // Only Azure accounts that are not read-only are offered, because the
                         // chosen target is written to.
-                        foreach (var account in accounts.Where(x => x.Type == StorageAccountType.Azure).Where(x => !x.IsReadOnly))
+                        foreach (var account in accounts.Where(x => x.Type == StorageAccountType.AzureBlobs).Where(x => !x.IsReadOnly))
                         {
                             var node = new TreeNode
                             {

@@ -4,6 +4,7 @@ using System.ComponentModel;
 using System.Linq;
 using System.Threading.Tasks;
 using TalraRo.CloudXplorer.AzureBlobs.Infrastructure;
+using Container = TalraRo.CloudXplorer.AzureBlobs.Infrastructure.Container;
 
 namespace TalraRo.CloudXplorer.AzureBlobs.UI
 {

@@ -6,6 +6,7 @@ using TalraRo.CloudXplorer.AzureBlobs.Helpers;
 using TalraRo.CloudXplorer.AzureBlobs.Infrastructure;
 using TalraRo.CloudXplorer.AzureBlobs.Properties;
 using TalraRo.CloudXplorer.Common;
+using Container = TalraRo.CloudXplorer.AzureBlobs.Infrastructure.Container;
 
 namespace TalraRo.CloudXplorer.AzureBlobs.UI
 {

@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.ComponentModel;
 using TalraRo.CloudXplorer.AzureBlobs.Infrastructure;
+using Container = TalraRo.CloudXplorer.AzureBlobs.Infrastructure.Container;
 
 namespace TalraRo.CloudXplorer.AzureBlobs.UI
 {

@@ -36,7 +36,7 @@ namespace TalraRo.CloudXplorer.AzureBlobs.UI
 
                 // Listeners are told only after the put has completed. A failure reaches the
                 // caller through the returned task.
-                NotificationManager.ChangeNotify(NotificationEvent.Create, new BlobItem(blob));
+                NotificationManager.ChangeNotify(NotificationEvent.ItemCreated, new BlobItem(blob));
             });
         }
     }

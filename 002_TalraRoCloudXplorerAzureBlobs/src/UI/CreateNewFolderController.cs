@@ -39,7 +39,7 @@ namespace TalraRo.CloudXplorer.AzureBlobs.UI
 
                 // Listeners hear about the new folder only after CreateAsync has succeeded.
                 NotificationManager.ChangeNotify(
-                    NotificationEvent.DirectoryAdded,
+                    NotificationEvent.ItemCreated,
                     new FolderItem(folder)
                     );
             });

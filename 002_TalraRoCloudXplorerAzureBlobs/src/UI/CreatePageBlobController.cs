@@ -35,10 +35,10 @@ namespace TalraRo.CloudXplorer.AzureBlobs.UI
 
                 // The blob is created 512 bytes larger than the size chosen, so 1 GB gives
                 // 1073742336 bytes.
-                await blob.CreateAsync(size + 512L, true);
+                await ((PageBlob)blob).CreateAsync(size + 512L, true);
 
                 // Listeners are told only after the create has succeeded.
-                NotificationManager.ChangeNotify(NotificationEvent.Create, new BlobItem(blob));
+                NotificationManager.ChangeNotify(NotificationEvent.ItemCreated, new BlobItem(blob));
             });
         }
     }

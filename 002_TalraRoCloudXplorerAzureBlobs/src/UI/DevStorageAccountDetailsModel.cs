@@ -51,7 +51,7 @@ namespace TalraRo.CloudXplorer.AzureBlobs.UI
         /// </summary>
         public IStorageAccountInfo ToStorageAccountInfo()
         {
-            IStorageAccountInfo accountInfo = IoC.Resolve<IStorageAccountInfoFactory>(StorageAccountType.DevStorage).CreateAccountInfo(AccountName, AccountKey, false);
+            IStorageAccountInfo accountInfo = IoC.Resolve<IStorageAccountInfoFactory>(StorageAccountType.AzureDevStorage).CreateAccountInfo(AccountName, AccountKey, false);
             ((DevStorageAccountInfo)accountInfo).UseSecondaryEndpoint = UseSecondaryEndpoint;
 
             accountInfo.IsReadOnly = IsReadOnly;

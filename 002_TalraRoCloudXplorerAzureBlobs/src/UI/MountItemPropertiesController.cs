@@ -84,7 +84,7 @@ namespace TalraRo.CloudXplorer.AzureBlobs.UI
 
                                            var items2 =
                                                await
-                                               mountItem.GetMountPoint().ListAsync(mountItem.MountInfo.Prefix, ListBehavior.Recursive, token.Token);
+                                               mountItem.GetMountPoint().ListAsync(mountItem.MountInfo.Prefix, ListBehavior.Files | ListBehavior.FlattenHierarchy, token.Token);
 
                                            foreach (var item2 in items2)
                                            {

@@ -54,7 +54,7 @@ namespace TalraRo.CloudXplorer.AzureBlobs.UI
                 }
                 // Rights come from the checkboxes only when there is no stored policy or the
                 // policy grants none.
-                if (policy == null || policy.Permissions == SharedAccessBlobPermissions.None)
+                if (policy == null || policy.Permissions == SharedAccessPermissions.None)
                 {
                     if (this.Model.ReadAccess) sabp.Permissions |= SharedAccessBlobPermissions.Read;
                     if (this.Model.WriteAccess) sabp.Permissions |= SharedAccessBlobPermissions.Write;

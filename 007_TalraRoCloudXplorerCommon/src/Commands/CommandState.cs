@@ -9,6 +9,10 @@ namespace TalraRo.CloudXplorer.Common.Commands
 
         public ICloudItem[] Items { get; private set; }
 
+        public CommandState(ICloudItem parent) : this(parent, null)
+        {
+        }
+
         /// <summary>
         /// Parent is required; items may be null.
         /// </summary>

@@ -95,7 +95,7 @@ namespace TalraRo.CloudXplorer.Common.DragDrop
         /// An HGLOBAL medium is wrapped in a new stream that does not free the memory on release;
         /// any other medium is treated as already holding an IStream pointer.
         /// </summary>
-        public static IStream GetStream(STGMEDIUM medium)
+        public static IStream GetStream(this STGMEDIUM medium)
         {
             if (medium.tymed == TYMED.TYMED_HGLOBAL)
             {
@@ -120,7 +120,7 @@ namespace TalraRo.CloudXplorer.Common.DragDrop
         /// <summary>
         /// Returns null instead of throwing when the shell call reports a failure.
         /// </summary>
-        public static IShellItem CreateShellItemFromRelativeName(IShellItem parent, string relativeName)
+        public static IShellItem CreateShellItemFromRelativeName(this IShellItem parent, string relativeName)
         {
             IShellItem newItem;
             if (NativeMethods.SHCreateItemFromRelativeName(parent, relativeName, IntPtr.Zero, typeof(IShellItem).GUID, out newItem) != 0)
@@ -135,7 +135,7 @@ namespace TalraRo.CloudXplorer.Common.DragDrop
         /// The effect may arrive as a boxed value or as a stream whose first four bytes hold it;
         /// anything else, or a stream shorter than four bytes, yields None.
         /// </summary>
-        public static DragDropEffects GetDragDropEffect(System.Windows.Forms.IDataObject dataObj, string format)
+        public static DragDropEffects GetDragDropEffect(this System.Windows.Forms.IDataObject dataObj, string format)
         {
             if (dataObj.GetDataPresent(format))
             {
@@ -163,7 +163,7 @@ namespace TalraRo.CloudXplorer.Common.DragDrop
         /// Returns the parent of the first dragged item, or null when there are no items or the
         /// call fails. The caller owns the returned parent.
         /// </summary>
-        public static IShellItem GetOperationSource(System.Runtime.InteropServices.ComTypes.IDataObject dataObj)
+        public static IShellItem GetOperationSource(this System.Runtime.InteropServices.ComTypes.IDataObject dataObj)
         {
             IntPtr ppv;
             if (NativeMethods.SHCreateShellItemArrayFromDataObject(dataObj, typeof(IShellItemArray).GUID, out ppv) == 0)
@@ -207,7 +207,7 @@ namespace TalraRo.CloudXplorer.Common.DragDrop
         /// Reaches through non-public Windows Forms members to the underlying OLE data object; any
         /// step that is not found gives null.
         /// </summary>
-        public static IAsyncOperation GetAsync(System.Windows.Forms.IDataObject dataObj)
+        public static IAsyncOperation GetAsync(this System.Windows.Forms.IDataObject dataObj)
         {
             var innerData = dataObj.GetType().GetField("innerData", BindingFlags.Instance | BindingFlags.NonPublic);
             if (innerData != null)
@@ -234,7 +234,7 @@ namespace TalraRo.CloudXplorer.Common.DragDrop
         /// A non-zero async mode means the source supports asynchronous drops; no async interface
         /// counts as synchronous.
         /// </summary>
-        public static bool IsAsync(System.Windows.Forms.IDataObject dataObj)
+        public static bool IsAsync(this System.Windows.Forms.IDataObject dataObj)
         {
             var async = GetAsync(dataObj);
             if (async != null)

@@ -12,6 +12,11 @@ namespace TalraRo.CloudXplorer.Common.DragDrop
         
         public string FileName { get; set; }
 
+        /// <summary>
+        /// The last segment of FileName, the path relative to the drop: "file.txt" for "folder\file.txt".
+        /// </summary>
+        public string Name => FileName?.Substring(FileName.LastIndexOfAny(new[] { '\\', '/' }) + 1);
+
         public FileAttributes FileAttributes { get; set; }
 
         public DateTime? CreationTime { get; set; }

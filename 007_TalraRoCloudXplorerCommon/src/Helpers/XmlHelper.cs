@@ -8,7 +8,7 @@ namespace TalraRo.CloudXplorer.Common.Helpers
         /// <summary>
         /// Returns null when the attribute is missing. The node must not be null.
         /// </summary>
-        public static string GetAttributeStringValue(XmlNode node, string attrName)
+        public static string GetAttributeStringValue(this XmlNode node, string attrName)
         {
             var attr = node.Attributes[attrName];
             if (attr != null)
@@ -22,7 +22,7 @@ namespace TalraRo.CloudXplorer.Common.Helpers
         /// Returns only the first child's value, e.g. text before a child element, and null for an
         /// empty element.
         /// </summary>
-        public static string GetNodeStringValue(XmlNode node)
+        public static string GetNodeStringValue(this XmlNode node)
         {
             if (node != null && node.FirstChild != null)
             {
@@ -31,7 +31,7 @@ namespace TalraRo.CloudXplorer.Common.Helpers
             return null;
         }
 
-        public static string GetNodeStringValue(XmlNode node, string name, XmlNamespaceManager ns = null)
+        public static string GetNodeStringValue(this XmlNode node, string name, XmlNamespaceManager ns = null)
         {
             if (node == null)
             {
@@ -42,7 +42,7 @@ namespace TalraRo.CloudXplorer.Common.Helpers
             return GetNodeStringValue(ns == null ? node.SelectSingleNode(name) : node.SelectSingleNode(name, ns));
         }
 
-        public static long? GetNodeLongValue(XmlNode node, string name, XmlNamespaceManager ns = null)
+        public static long? GetNodeLongValue(this XmlNode node, string name, XmlNamespaceManager ns = null)
         {
             long longValue;
             // A missing node gives null text, which TryParse rejects, so the result is null
@@ -54,7 +54,7 @@ namespace TalraRo.CloudXplorer.Common.Helpers
             return null;
         }
 
-        public static int? GetNodeIntValue(XmlNode node, string name, XmlNamespaceManager ns = null)
+        public static int? GetNodeIntValue(this XmlNode node, string name, XmlNamespaceManager ns = null)
         {
             int intValue;
             if (int.TryParse(GetNodeStringValue(node, name, ns), out intValue))
@@ -64,7 +64,7 @@ namespace TalraRo.CloudXplorer.Common.Helpers
             return null;
         }
 
-        public static DateTime? GetNodeDateTimeValue(XmlNode node, string name, bool isoType, XmlNamespaceManager ns = null)
+        public static DateTime? GetNodeDateTimeValue(this XmlNode node, string name, bool isoType, XmlNamespaceManager ns = null)
         {
             DateTime? utcValue;
             var utcValueAsString = GetNodeStringValue(node, name, ns);

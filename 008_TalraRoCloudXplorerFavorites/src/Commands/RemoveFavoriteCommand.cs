@@ -1,7 +1,6 @@
 using System.ComponentModel.Composition;
 using System.Linq;
 using TalraRo.CloudXplorer.Common;
-using TalraRo.CloudXplorer.Common.Accounts;
 using TalraRo.CloudXplorer.Common.Commands;
 using TalraRo.CloudXplorer.Common.Favorites;
 using TalraRo.CloudXplorer.Common.Properties;

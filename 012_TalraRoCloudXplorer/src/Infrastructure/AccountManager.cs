@@ -221,7 +221,7 @@ namespace TalraRo.CloudXplorer.Infrastructure
                     // An Account with a missing or empty Type is read as Azure.
                     if (typeElt == null || string.IsNullOrEmpty(typeElt.Value))
                     {
-                        typeElt = new XElement("Type", StorageAccountType.Azure.ToString());
+                        typeElt = new XElement("Type", StorageAccountType.AzureBlobs.ToString());
                     }
                     if (accElt.Element("AccountInfo") == null)
                     {

@@ -1,5 +1,6 @@
 using System;
 using System.ComponentModel.Composition;
+using System.Net;
 
 using TalraRo.CloudXplorer.Common.Logging;
 
@@ -23,6 +24,14 @@ namespace TalraRo.CloudXplorer.Infrastructure
         }
 
         public void Exception(Exception exception)
+        {
+        }
+
+        public void LogRequest(WebRequest request)
+        {
+        }
+
+        public void LogResponse(WebResponse response)
         {
         }
 

@@ -51,22 +51,22 @@ namespace TalraRo.CloudXplorer.Infrastructure
         /// </summary>
         private void ChangeNotificationReceived(object sender, NotificationEventArgs e)
         {
-            if (e.Event == NotificationEvent.Delete ||
-                e.Event == NotificationEvent.Update)
+            if (e.Event == NotificationEvent.ItemDeleted ||
+                e.Event == NotificationEvent.ItemReplaced)
             {
                 Context.Post(_ =>
                 {
                     // Walks from the end so RemoveAt does not shift entries still to be checked.
                     for (var i = BackItems.Count - 1; i >= 0; i--)
                         if (Equals(BackItems[i], e.Item1))
-                            if (e.Event == NotificationEvent.Update)
+                            if (e.Event == NotificationEvent.ItemReplaced)
                                 BackItems[i] = e.Item2;
                             else
                                 BackItems.RemoveAt(i);
 
                     for (var i = ForwardItems.Count - 1; i >= 0; i--)
                         if (Equals(ForwardItems[i], e.Item1))
-                            if (e.Event == NotificationEvent.Update)
+                            if (e.Event == NotificationEvent.ItemReplaced)
                                 ForwardItems[i] = e.Item2;
                             else
                                 ForwardItems.RemoveAt(i);

@@ -90,20 +90,20 @@ namespace TalraRo.CloudXplorer.Infrastructure
             // exists only in the small list.
             AddImage("TalraRo.CloudXplorer.UI.Images.harddrive.ico", "harddrive", false);
 
-            AddImage("TalraRo.CloudXplorer.UI.Images.azure.ico", StorageAccountType.WindowsAzureStorage.ToString(), true);
-            AddImage("TalraRo.CloudXplorer.UI.Images.azure.ico", StorageAccountType.WindowsAzureStorageEmulator.ToString(), true);
-            AddImage("TalraRo.CloudXplorer.UI.Images.amazon.ico", StorageAccountType.Amazon.ToString(), true);
-            AddImage("TalraRo.CloudXplorer.UI.Images.share.ico", StorageAccountType.LocalFolder.ToString(), true);
-            AddImage("TalraRo.CloudXplorer.UI.Images.google.ico", StorageAccountType.GoogleCloud.ToString(), true);
+            AddImage("TalraRo.CloudXplorer.UI.Images.azure.ico", StorageAccountType.AzureBlobs.ToString(), true);
+            AddImage("TalraRo.CloudXplorer.UI.Images.azure.ico", StorageAccountType.AzureDevStorage.ToString(), true);
+            AddImage("TalraRo.CloudXplorer.UI.Images.amazon.ico", StorageAccountType.AmazonS3.ToString(), true);
+            AddImage("TalraRo.CloudXplorer.UI.Images.share.ico", StorageAccountType.AzureFiles.ToString(), true);
+            AddImage("TalraRo.CloudXplorer.UI.Images.google.ico", StorageAccountType.GoogleStorage.ToString(), true);
             AddImage("TalraRo.CloudXplorer.UI.Images.onedrive.ico", StorageAccountType.OneDrive.ToString(), true);
             AddImage("TalraRo.CloudXplorer.UI.Images.gdrive.ico", StorageAccountType.GoogleDrive.ToString(), true);
-            AddImage("TalraRo.CloudXplorer.UI.Images.backblaze.ico", StorageAccountType.BackblazeB2.ToString(), true);
+            AddImage("TalraRo.CloudXplorer.UI.Images.backblaze.ico", StorageAccountType.BackBlaze.ToString(), true);
             AddImage("TalraRo.CloudXplorer.UI.Images.datalake.ico", StorageAccountType.AzureDataLake.ToString(), true);
             AddImage("TalraRo.CloudXplorer.UI.Images.dropbox.ico", StorageAccountType.Dropbox.ToString(), true);
-            AddImage("TalraRo.CloudXplorer.UI.Images.clouddrive.ico", StorageAccountType.AmazonDrive.ToString(), true);
+            AddImage("TalraRo.CloudXplorer.UI.Images.clouddrive.ico", StorageAccountType.CloudDrive.ToString(), true);
 
             // Added as an Image, so it goes in unpadded rather than through the centering path.
-            AddImage(UI.Properties.Resources.Favorites, StorageAccountType.FavoritesStorage.ToString(), true);
+            AddImage(UI.Properties.Resources.Favorites, StorageAccountType.Favorites.ToString(), true);
         }
 
         public void RemoveKey(string key, bool smallIcon)

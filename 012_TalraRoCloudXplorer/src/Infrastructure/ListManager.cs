@@ -470,7 +470,7 @@ namespace TalraRo.CloudXplorer.Infrastructure {
                     var hwnd = this.ListView.GetEditControl();
                     if (hwnd.Handle != IntPtr.Zero) {
                         // EM_SETSEL
-                        NativeMethods.SendMessage(hwnd, 0xB1, IntPtr.Zero, new IntPtr(item.Name.Length - extension.Length));
+                        NativeMethods.SendMessage(hwnd, 0xB1, 0, new IntPtr(item.Name.Length - extension.Length));
                     }
                 }
             }
@@ -633,7 +633,7 @@ namespace TalraRo.CloudXplorer.Infrastructure {
             }
 
             // The favorites list is mirrored only while the root of the local account is shown.
-            if (this.Parent != null && this.Parent.StorageAccount.Type == StorageAccountType.Local && this.Parent is ICloudAccountItem) {
+            if (this.Parent != null && this.Parent.StorageAccount.Type == StorageAccountType.Favorites && this.Parent is ICloudAccountItem) {
                 var favorites = IoC.Resolve<IFavoritesManager>().Favorites;
 
                 // Iterating over a copy, because RemoveItem changes Items.
@@ -700,7 +700,7 @@ namespace TalraRo.CloudXplorer.Infrastructure {
             // A change or rename of the shown folder only replaces Parent. The listed children
             // stay as they are.
             if (Equals(parent, item)) {
-                if (e.Event == NotificationEvent.BlobChanged || e.Event == NotificationEvent.ItemRenamed) {
+                if (e.Event == NotificationEvent.ItemChanged || e.Event == NotificationEvent.ItemReplaced) {
                     this.Parent = item;
                     return;
                 }
@@ -708,8 +708,7 @@ namespace TalraRo.CloudXplorer.Infrastructure {
 
             switch (e.Event) {
 
-                case NotificationEvent.BlobDeleted:
-                case NotificationEvent.ContainerDeleted:
+                case NotificationEvent.ItemDeleted:
                     index = this.RemoveItem(item);
                     // A deletion of an item that is not listed changes nothing and keeps the
                     // cache.
@@ -718,13 +717,12 @@ namespace TalraRo.CloudXplorer.Infrastructure {
                     }
                     break;
 
-                case NotificationEvent.BlobChanged:
-                case NotificationEvent.ItemRenamed:
+                case NotificationEvent.ItemChanged:
+                case NotificationEvent.ItemReplaced:
                     index = this.UpdateItem(item, e.Item2);
                     break;
 
-                case NotificationEvent.BlobCreated:
-                case NotificationEvent.ContainerCreated:
+                case NotificationEvent.ItemCreated:
                     // A creation for an already listed item updates it in place instead of adding
                     // a duplicate.
                     index = this.UpdateItem(item);
@@ -853,7 +851,7 @@ namespace TalraRo.CloudXplorer.Infrastructure {
 
         internal static ShellInfo GetShellInfo(ICloudItem item, bool needIcon, bool smallIcon, bool returnIcon = false) {
             var shellInfo = new ShellInfo {
-                Attributes = ShellInfoAttributes.TypeName | ShellInfoAttributes.IconHandle | ShellInfoAttributes.Display | ShellInfoAttributes.Attributes | ShellInfoAttributes.SysIconIndex,
+                Attributes = ShellInfoAttributes.TypeName | ShellInfoAttributes.Icon | ShellInfoAttributes.DisplayName | ShellInfoAttributes.UseFileAttributes | ShellInfoAttributes.SysIconIndex,
                 FileAttributes = (item is ICloudContainerItem || item is ICloudFolderItem) ? System.IO.FileAttributes.Directory : System.IO.FileAttributes.Normal,
             };
 
@@ -917,9 +915,9 @@ namespace TalraRo.CloudXplorer.Infrastructure {
 
             var handle = ApplicationHelper.HandleRef;
             try {
-                var listBehavior = ListBehavior.GetProperties | ListBehavior.GetParent | ListBehavior.Names;
-                if (showHidden) {
-                    listBehavior |= ListBehavior.GetHiddenItems;
+                var listBehavior = ListBehavior.Folders | ListBehavior.Files;
+                if (!showHidden) {
+                    listBehavior |= ListBehavior.SkipPlaceholders;
                 }
 
                 // Listing and sorting run on a pool thread. The caller resumes on its own context

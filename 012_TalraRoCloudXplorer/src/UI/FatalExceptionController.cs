@@ -37,7 +37,7 @@ namespace TalraRo.CloudXplorer.UI {
                 data.Add("osVersion", Environment.OSVersion.ToString());
                 data.Add("app", string.Format("TalraRo CloudXplorer v{0}", Assembly.GetExecutingAssembly().GetName().Version.ToString()));
 
-                await new WebClient().UploadValuesTaskAsync("http://talraro.com/contact", data);
+                await new WebClient().UploadValuesTaskAsync(System.Configuration.ConfigurationManager.AppSettings["ErrorReportUrl"] ?? "http://talraro.com/contact", data);
             });
         }
 

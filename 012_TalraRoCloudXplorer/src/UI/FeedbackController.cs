@@ -34,7 +34,7 @@ namespace TalraRo.CloudXplorer.UI
                     {
                         // The values are posted form-encoded; the client is disposed after the
                         // upload ends or fails.
-                        await client.UploadValuesTaskAsync("http://feedback.example/contact", values);
+                        await client.UploadValuesTaskAsync(System.Configuration.ConfigurationManager.AppSettings["FeedbackUrl"] ?? "http://feedback.example/contact", values);
                     }
                 });
         }

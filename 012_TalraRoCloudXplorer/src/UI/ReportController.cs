@@ -89,7 +89,7 @@ namespace TalraRo.CloudXplorer.UI
 				{
 					var result = new List<ICloudItem>();
 
-					foreach (var item in await IoC.Resolve<IStorageManager>(account.Type).ListAsync(owner, container, ListBehavior.AccountItem | ListBehavior.GetContainerInfo, token))
+					foreach (var item in await IoC.Resolve<IStorageManager>(account.Type).ListAsync(owner, container, ListBehavior.Files | ListBehavior.FlattenHierarchy, token))
 					{
 						result.Add(item);
 						token.ThrowIfCancellationRequested();
@@ -124,7 +124,7 @@ namespace TalraRo.CloudXplorer.UI
 					if (IoC.Resolve<IStorageManager>(account.Type).SupportsContainers())
 						return
 							(await IoC.Resolve<IStorageManager>(account.Type).ListAsync(owner, accItem,
-								 ListBehavior.ContainerItem, CancellationToken.None)).OfType<ICloudContainerItem>()
+								 ListBehavior.None, CancellationToken.None)).OfType<ICloudContainerItem>()
 								 .Cast<ICloudItem>()
 								 .ToList();
 					return

@@ -57,7 +57,7 @@ namespace TalraRo.CloudXplorer.UI
                         try
                         {
                             var items =
-                              await IoC.Resolve<IStorageManager>(p.StorageAccount.Type).ListAsync(owner, p, ListBehavior.Container | ListBehavior.Directory | ListBehavior.File, token);
+                              await IoC.Resolve<IStorageManager>(p.StorageAccount.Type).ListAsync(owner, p, ListBehavior.Folders | ListBehavior.Files, token);
 
                             foreach (var item in items)
                             {
@@ -159,7 +159,7 @@ namespace TalraRo.CloudXplorer.UI
                     if (IoC.Resolve<IStorageManager>(account.Type).SupportsContainers())
                     {
                         var items =
-                          await IoC.Resolve<IStorageManager>(account.Type).ListAsync(owner, accItem, ListBehavior.Container, token);
+                          await IoC.Resolve<IStorageManager>(account.Type).ListAsync(owner, accItem, ListBehavior.None, token);
 
                         containers =
                           items.OfType<ICloudContainerItem>().ToList();
@@ -188,7 +188,7 @@ namespace TalraRo.CloudXplorer.UI
                     // themselves, so they are found by walking up from each item's parent.
                     var containerChildrenAction = new Func<ICloudContainerItem, Task>(async x =>
                     {
-                        var items = await IoC.Resolve<IStorageManager>(account.Type).ListAsync(owner, x, ListBehavior.Directory | ListBehavior.Recursive | ListBehavior.File, token);
+                        var items = await IoC.Resolve<IStorageManager>(account.Type).ListAsync(owner, x, ListBehavior.Folders | ListBehavior.Files | ListBehavior.FlattenHierarchy, token);
 
                         ICloudItem unfoundParent = null;
                         // This records folders already added for this container, so a folder is

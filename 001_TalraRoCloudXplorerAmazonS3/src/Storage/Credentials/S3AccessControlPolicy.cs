@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 
-namespace TalraRo.CloudXplorer.AmazonS3.Storage.Credentials
+namespace TalraRo.CloudXplorer.AmazonS3.Infrastructure
 {
     [Serializable]
     public class S3AccessControlPolicy

@@ -1,6 +1,6 @@
 using System;
 
-namespace TalraRo.CloudXplorer.AmazonS3.Storage.Lifecycle
+namespace TalraRo.CloudXplorer.AmazonS3.Infrastructure
 {
     [Serializable]
     public class S3LifecycleRuleExpiration

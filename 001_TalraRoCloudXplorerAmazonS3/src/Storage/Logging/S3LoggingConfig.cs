@@ -1,6 +1,6 @@
 using System;
 
-namespace TalraRo.CloudXplorer.AmazonS3.Storage.Logging
+namespace TalraRo.CloudXplorer.AmazonS3.Infrastructure
 {
     [Serializable]
     public class S3LoggingConfig

@@ -1,7 +1,7 @@
 using System;
 using System.Runtime.Serialization;
 
-namespace TalraRo.CloudXplorer.AmazonS3.Storage.Properties
+namespace TalraRo.CloudXplorer.AmazonS3.Infrastructure
 {
     [Serializable]
     public class BaseProperties : ISerializable

@@ -29,13 +29,13 @@ namespace TalraRo.CloudXplorer.Infrastructure.Commands
                     if (item is ICloudAccountItem || item is ICloudBlobItem)
                         return false;
 
-                    return item.StorageAccount.Type != StorageAccountType.Smb && !IoC.Resolve<IFavoritesManager>().Contains(item);
+                    return item.StorageAccount.Type != StorageAccountType.Favorites && !IoC.Resolve<IFavoritesManager>().Contains(item);
                 }
 
                 // With no item list, the parent is the candidate, with the same exclusions except
                 // the blob check.
                 return state.Parent != null && !(state.Parent is ICloudAccountItem) && 
-                    state.Parent.StorageAccount.Type != StorageAccountType.Smb && !IoC.Resolve<IFavoritesManager>().Contains(state.Parent);
+                    state.Parent.StorageAccount.Type != StorageAccountType.Favorites && !IoC.Resolve<IFavoritesManager>().Contains(state.Parent);
             }
 
             return false;

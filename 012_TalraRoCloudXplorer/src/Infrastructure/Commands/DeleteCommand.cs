@@ -39,7 +39,7 @@ namespace TalraRo.CloudXplorer.Infrastructure.Commands
 
             ICloudItem[] items = state.Items ?? new[] { state.Parent };
 
-            PreferencesInfo preferencesInfo = IoC.Resolve<IPreferenceManager>().Preferences;
+            IPreferences preferencesInfo = IoC.Resolve<IPreferenceManager>().Preferences;
 
             // The preference is checked at run time, so the command can stay enabled yet only show
             // a warning.

@@ -57,7 +57,7 @@ namespace TalraRo.CloudXplorer.Infrastructure.Commands
 
                         // The download is not awaited, so the finally block resets the cursor as
                         // soon as the download has been started.
-                        IoC.Resolve<IStorageManager>(items[0].StorageAccount.Type).DownloadAsync(ApplicationHelper.HandleRef, items, dialog.SelectedPath, DownloadBehavior.Unknown, null);
+                        IoC.Resolve<IStorageManager>(items[0].StorageAccount.Type).DownloadAsync(ApplicationHelper.HandleRef, items, dialog.SelectedPath, DownloadBehavior.None, null);
                     }
                 }
             }

@@ -34,7 +34,7 @@ namespace TalraRo.CloudXplorer.Infrastructure.Commands
                         var tempPath = Path.GetTempPath();
 
                         var downloaded = await IoC.Resolve<IStorageManager>(item.StorageAccount.Type).DownloadAsync(ApplicationHelper.HandleRef,
-                            new [] { item }, tempPath, DownloadBehavior.NormalWithoutRedirect, null);
+                            new [] { item }, tempPath, DownloadBehavior.None, null);
                         if (downloaded)
                         {
                             // This must give the same local name the download wrote, which is the
@@ -70,7 +70,7 @@ namespace TalraRo.CloudXplorer.Infrastructure.Commands
                                                 MessageBoxButtons.YesNo, MessageBoxIcon.Question) == DialogResult.Yes)
                                             {
                                                 IoC.Resolve<IStorageManager>(item.StorageAccount.Type).UploadBlobAsync(ApplicationHelper.HandleRef, fileName,
-                                                    (ICloudBlobItem)item, UploadBehavior.OverwriteWithoutSnapshots, null);
+                                                    (ICloudBlobItem)item, UploadBehavior.ForceOverwrite, null);
                                             }
                                         };
 

@@ -65,7 +65,7 @@ namespace TalraRo.CloudXplorer.Infrastructure.Commands
 
                         IoC
                             .Resolve<IStorageManager>(parentFolder.StorageAccount.Type)
-                            .Upload(ApplicationHelper.HandleRef, dialog.FileNames, parentFolder, UploadBehavior.Default, false);
+                            .UploadAsync(ApplicationHelper.HandleRef, dialog.FileNames, parentFolder, UploadBehavior.None, false);
                     }
                 }
             }

@@ -1,3 +1,5 @@
+using System;
+using System.Linq;
 using TalraRo.CloudXplorer.Common;
 using TalraRo.CloudXplorer.Common.Infrastructure;
 using System.Threading.Tasks;
@@ -45,7 +47,7 @@ namespace TalraRo.CloudXplorer.UI.Ribbon
                         // the user.
                         Task.Run(() =>
                                  {
-                                     CacheControlManager.Assign(form.Controller.Model.CacheControl);
+                                     CacheControlManager.Assign(form.Controller.Model.CacheControl.Select(x => Tuple.Create(x.Key, x.Value)));
                                      CacheControlManager.Save();
                                  });
                     }

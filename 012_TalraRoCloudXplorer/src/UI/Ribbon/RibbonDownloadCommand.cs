@@ -70,8 +70,7 @@ namespace TalraRo.CloudXplorer.UI.Ribbon
                     // This is the application's own folder picker, not the Windows Forms one.
                     using (FolderBrowserDialog dialog = new FolderBrowserDialog())
                     {
-                        // The cast selects the CommonDialog.ShowDialog(owner) overload.
-                        if (((CommonDialog)dialog).ShowDialog(ApplicationHelper.Owner) == DialogResult.OK)
+                        if (dialog.ShowDialog(ApplicationHelper.Owner) == DialogResult.OK)
                         {
                             // Not awaited, so the cursor is cleared once the download has started;
                             // one manager, picked from the first item, handles every item, and
@@ -80,7 +79,7 @@ namespace TalraRo.CloudXplorer.UI.Ribbon
                                 ApplicationHelper.HandleRef,
                                 cloudItems,
                                 dialog.SelectedPath,
-                                DownloadBehavior.NeverOverwrite,
+                                DownloadBehavior.None,
                                 null);
                         }
                     }

@@ -129,26 +129,26 @@ namespace TalraRo.CloudXplorer.UI.Ribbon
             byte mode;
             switch (type)
             {
-                case StorageAccountType.AzureStorage:
-                case StorageAccountType.AzureStorageEmulator:
+                case StorageAccountType.AzureBlobs:
+                case StorageAccountType.AzureDevStorage:
                     mode = 1;
                     break;
 
-                case StorageAccountType.FileSystem:
+                case StorageAccountType.AzureFiles:
                     mode = 2;
                     break;
 
-                case StorageAccountType.EntityExplorer:
-                case StorageAccountType.TableExplorer:
+                case StorageAccountType.AmazonS3:
+                case StorageAccountType.BackBlaze:
                 case StorageAccountType.GoogleStorage:
                     mode = 3;
                     break;
 
-                case StorageAccountType.SQLite:
-                case StorageAccountType.MySql:
-                case StorageAccountType.npgsql:
-                case StorageAccountType.MySqlData:
-                case StorageAccountType.FirebirdSqlClient:
+                case StorageAccountType.AzureDataLake:
+                case StorageAccountType.CloudDrive:
+                case StorageAccountType.GoogleDrive:
+                case StorageAccountType.OneDrive:
+                case StorageAccountType.Favorites:
                     mode = 4;
                     break;
 

@@ -1,7 +1,6 @@
 using System;
 using TalraRo.CloudXplorer.Infrastructure;
 using TalraRo.CloudXplorer.Common.Storage;
-using TalraRo.CloudXplorer.Common.Storage.Exceptions;
 using TalraRo.CloudXplorer.Common;
 using TalraRo.CloudXplorer.Common.Helpers;
 using System.Windows.Forms;

@@ -37,7 +37,7 @@ namespace TalraRo.CloudXplorer.UI.Ribbon
                     {
                         if (dialog.ShowDialog(ApplicationHelper.Owner) == System.Windows.Forms.DialogResult.OK)
                         {
-                            IoC.Resolve<IStorageManager>(item.StorageAccount.Type).UploadAsync(ApplicationHelper.HandleRef, dialog.FileNames, item, UploadBehavior.AlwaysOverwrite);
+                            IoC.Resolve<IStorageManager>(item.StorageAccount.Type).UploadAsync(ApplicationHelper.HandleRef, dialog.FileNames, item, UploadBehavior.ForceOverwrite);
                         }
                     }
                 }

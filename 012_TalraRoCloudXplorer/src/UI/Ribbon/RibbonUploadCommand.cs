@@ -50,7 +50,7 @@ namespace TalraRo.CloudXplorer.UI.Ribbon
                                 ApplicationHelper.HandleRef,
                                 dialog.FileNames,
                                 parent,
-                                UploadBehavior.NeverOverwrite,
+                                UploadBehavior.None,
                                 null);
                         }
                     }

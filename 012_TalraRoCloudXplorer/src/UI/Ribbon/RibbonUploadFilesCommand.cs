@@ -31,7 +31,7 @@ namespace TalraRo.CloudXplorer.UI.Ribbon
                     {
                         if (dialog.ShowDialog(ApplicationHelper.Owner) == DialogResult.OK)
                         {
-                            IoC.Resolve<IStorageManager>(item.StorageAccount.Type).UploadAsync(ApplicationHelper.HandleRef, dialog.FileNames, item, UploadBehavior.AlwaysOverwrite);
+                            IoC.Resolve<IStorageManager>(item.StorageAccount.Type).UploadAsync(ApplicationHelper.HandleRef, dialog.FileNames, item, UploadBehavior.ForceOverwrite);
                         }
                     }
                 }

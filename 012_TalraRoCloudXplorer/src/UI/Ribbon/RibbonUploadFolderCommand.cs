@@ -31,7 +31,7 @@ namespace TalraRo.CloudXplorer.UI.Ribbon
                         {
                             // The upload is asynchronous, so the wait cursor covers only the
                             // dialog and the start of the upload.
-                            IoC.Resolve<IStorageManager>(item.StorageAccount.Type).UploadAsync(ApplicationHelper.HandleRef, new[] { dialog.SelectedPath }, item, UploadBehavior.AlwaysOverwrite);
+                            IoC.Resolve<IStorageManager>(item.StorageAccount.Type).UploadAsync(ApplicationHelper.HandleRef, new[] { dialog.SelectedPath }, item, UploadBehavior.ForceOverwrite);
                         }
                     }
                 }

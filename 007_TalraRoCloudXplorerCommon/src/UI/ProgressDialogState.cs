@@ -1,0 +1,8 @@
+namespace TalraRo.CloudXplorer.Common.UI
+{
+	public enum ProgressDialogState
+	{
+		Error,
+		Finished,
+	}
+}

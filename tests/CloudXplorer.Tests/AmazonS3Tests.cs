@@ -1,0 +1,264 @@
+using System;
+using System.ComponentModel.Composition.Hosting;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Reflection;
+using System.Runtime.InteropServices;
+using System.Text;
+using System.Threading;
+using System.Threading.Tasks;
+using System.Windows.Forms;
+using Amazon.S3;
+using Amazon.S3.Model;
+using Ionic.Zip;
+using TalraRo.CloudXplorer.Common;
+using TalraRo.CloudXplorer.Common.Mount;
+using TalraRo.CloudXplorer.Common.Storage;
+using TalraRo.CloudXplorer.Infrastructure;
+using Xunit;
+
+namespace CloudXplorer.Tests
+{
+	/// <summary>
+	/// The Amazon S3 plug-in's jobs against moto_server (AmazonS3Endpoint, 127.0.0.1:10097),
+	/// through the plug-in as the program's MEF container finds it, on a WinForms thread.
+	/// </summary>
+	[Collection("IoC")]
+	public class AmazonS3Tests
+	{
+		private static readonly AmazonS3Client Sdk = new AmazonS3Client("AKIDTEST", "secret",
+			new AmazonS3Config { ServiceURL = "http://127.0.0.1:10097", ForcePathStyle = true, AuthenticationRegion = "us-east-1" });
+
+		private readonly IStorageManager manager;
+		private readonly ICloudItem account;
+		private readonly string bucket = "t" + Guid.NewGuid().ToString("N");
+
+		public AmazonS3Tests()
+		{
+			var resolver = new MefDependencyResolver();
+			var catalogs = ((AggregateCatalog)((CompositionContainer)typeof(MefDependencyResolver)
+				.GetField("ProductionSettingCompositionContainer", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).Catalog).Catalogs;
+			if (!catalogs.OfType<DirectoryCatalog>().Any(x => x.FullPath == Path.GetFullPath(AppDomain.CurrentDomain.BaseDirectory)))
+			{
+				catalogs.Add(new DirectoryCatalog(AppDomain.CurrentDomain.BaseDirectory, "TalraRo.CloudXplorer.*.dll"));
+			}
+			IoC.InitializeWith(resolver);
+
+			var type = StorageAccountType.AmazonS3;
+			var info = IoC.Resolve<IStorageAccountInfoFactory>(type).CreateAccountInfo("AKIDTEST", "secret", false);
+			account = IoC.Resolve<ICloudItemFactory>(type).CreateAccountItem(new StorageAccount(info, type));
+			manager = IoC.Resolve<IStorageManager>(type);
+			Sdk.PutBucketAsync(bucket).Wait();
+		}
+
+		private static void RunUi(Func<HandleRef, Task> job)
+		{
+			Exception error = null;
+			var thread = new Thread(() =>
+			{
+				var main = new Form { Text = "main", ShowInTaskbar = false };
+				main.Load += async (s, e) =>
+				{
+					try { await job(new HandleRef(main, main.Handle)); }
+					catch (Exception ex) { error = ex; }
+					finally { main.Close(); }
+				};
+				Application.Run(main);
+			});
+			thread.SetApartmentState(ApartmentState.STA);
+			thread.Start();
+			Assert.True(thread.Join(TimeSpan.FromMinutes(2)));
+			if (error != null) throw new Exception(error.Message, error);
+		}
+
+		private static void Answer(string formName, Action<Form> act)
+		{
+			var timer = new System.Windows.Forms.Timer { Interval = 50 };
+			timer.Tick += (s, e) =>
+			{
+				var form = Application.OpenForms.Cast<Form>().FirstOrDefault(x => x.GetType().Name == formName && x.Visible);
+				if (form != null)
+				{
+					timer.Stop();
+					act(form);
+				}
+			};
+			timer.Start();
+		}
+
+		private static T Find<T>(Form form, string name) where T : Control
+		{
+			return (T)form.Controls.Find(name, true).Single();
+		}
+
+		private static async Task Until(Func<Task<bool>> condition)
+		{
+			for (int i = 0; i < 200 && !await condition(); i++)
+			{
+				await Task.Delay(50);
+			}
+			Assert.True(await condition());
+		}
+
+		private ICloudItem Bucket
+		{
+			get { return manager.GetChild(account, bucket); }
+		}
+
+		/// <summary>An object or folder of the bucket as the listing gives it.</summary>
+		private ICloudItem Item(string path)
+		{
+			ICloudItem parent = Bucket;
+			var parts = path.Split('/');
+			foreach (var part in parts.Take(parts.Length - 1))
+			{
+				parent = manager.GetChild(parent, part);
+			}
+			return manager.ListAsync(new HandleRef(), parent, ListBehavior.Folders | ListBehavior.Files, CancellationToken.None).Result.Single(x => x.Name == parts.Last());
+		}
+
+		private string Text(string key)
+		{
+			using (var response = Sdk.GetObjectAsync(bucket, key).Result)
+			using (var reader = new StreamReader(response.ResponseStream))
+			{
+				return reader.ReadToEnd();
+			}
+		}
+
+		private bool Exists(string key)
+		{
+			return Sdk.ListObjectsAsync(bucket, key).Result.S3Objects.Any(x => x.Key == key);
+		}
+
+		private void Put(string key, string text)
+		{
+			Sdk.PutObjectAsync(new PutObjectRequest { BucketName = bucket, Key = key, ContentBody = text }).Wait();
+		}
+
+		[Fact]
+		public void NewBucketIsCreatedAndListed()
+		{
+			var name = bucket + "b";
+			RunUi(async owner =>
+			{
+				Answer("CreateNewBucketForm", f => { Find<TextBox>(f, "nameTextBox").Text = name; Find<Button>(f, "okButton").PerformClick(); });
+				manager.CreateNewContainer(owner, account);
+				await Until(async () => (await manager.ListAsync(owner, account, ListBehavior.Folders | ListBehavior.Files, CancellationToken.None)).Any(x => x.Name == name));
+			});
+			Sdk.DeleteBucketAsync(name).Wait();
+		}
+
+		[Fact]
+		public void NewFolderIsCreatedAndListed()
+		{
+			RunUi(async owner =>
+			{
+				Answer("CreateNewFolderForm", f => { Find<TextBox>(f, "nameTextBox").Text = "docs"; Find<Button>(f, "okButton").PerformClick(); });
+				manager.CreateNewFolder(owner, Bucket);
+				await Until(async () => (await manager.ListAsync(owner, Bucket, ListBehavior.Folders, CancellationToken.None)).OfType<ICloudFolderItem>().Any(x => x.Name == "docs"));
+			});
+		}
+
+		[Fact]
+		public void FileIsUploadedAndCompressedFileIsDownloadedDecoded()
+		{
+			var file = Path.Combine(Path.GetTempPath(), "up-" + Guid.NewGuid().ToString("N") + ".txt");
+			File.WriteAllText(file, "uploaded");
+			RunUi(owner => manager.UploadAsync(owner, new[] { file }, Bucket, UploadBehavior.ForceOverwrite | UploadBehavior.Compress | UploadBehavior.Asynchronous));
+			Assert.Equal("gzip", Sdk.GetObjectMetadataAsync(bucket, Path.GetFileName(file)).Result.Headers.ContentEncoding);
+			var target = Path.Combine(Path.GetTempPath(), "down-" + Guid.NewGuid().ToString("N"));
+			var item = Item(Path.GetFileName(file));
+			RunUi(async owner => Assert.True(await manager.DownloadAsync(owner, new[] { item }, target, DownloadBehavior.None, null)));
+			Assert.Equal("uploaded", File.ReadAllText(Path.Combine(target, Path.GetFileName(file))));
+		}
+
+		[Fact]
+		public void FolderIsDownloadedWithItsObjects()
+		{
+			Put("a/b/c.txt", "deep");
+			var target = Path.Combine(Path.GetTempPath(), "down-" + Guid.NewGuid().ToString("N"));
+			var folder = Item("a");
+			RunUi(async owner => Assert.True(await manager.DownloadAsync(owner, new[] { folder }, target, DownloadBehavior.None, null)));
+			Assert.Equal("deep", File.ReadAllText(Path.Combine(target, "a", "b", "c.txt")));
+		}
+
+		[Fact]
+		public void ObjectIsCopiedIntoFolder()
+		{
+			Put("x.txt", "copy me");
+			Put("dest/", "");
+			var source = Item("x.txt");
+			var target = Item("dest");
+			RunUi(owner => manager.CopyAsync(owner, new[] { source }, target));
+			Assert.Equal("copy me", Text("dest/x.txt"));
+			Assert.Equal("copy me", Text("x.txt"));
+		}
+
+		[Fact]
+		public void ObjectAndFolderAreRenamed()
+		{
+			Put("old.txt", "renamed");
+			Put("dir/inner.txt", "inside");
+			var file = Item("old.txt");
+			var folder = Item("dir");
+			RunUi(async owner =>
+			{
+				await manager.RenameAsync(owner, file, "new.txt");
+				await manager.RenameAsync(owner, folder, "dir2");
+			});
+			Assert.Equal("renamed", Text("new.txt"));
+			Assert.Equal("inside", Text("dir2/inner.txt"));
+			Assert.False(Exists("old.txt"));
+			Assert.False(Exists("dir/inner.txt"));
+		}
+
+		[Fact]
+		public void ObjectsFoldersAndBucketsAreDeleted()
+		{
+			Put("gone.txt", "1");
+			Put("f/gone.txt", "2");
+			var items = new[] { Item("gone.txt"), Item("f") };
+			RunUi(owner => manager.DeleteAsync(owner, items, false, false));
+			Assert.Empty(Sdk.ListObjectsAsync(bucket).Result.S3Objects);
+			RunUi(owner => manager.DeleteAsync(owner, new[] { Bucket }, false, false));
+			Assert.DoesNotContain(Sdk.ListBucketsAsync().Result.Buckets, x => x.BucketName == bucket);
+		}
+
+		[Fact]
+		public void PresignedUrlReadsObjectWithoutKey()
+		{
+			Put("s.txt", "shared");
+			var url = manager.GetSignature(Item("s.txt"), DateTime.UtcNow.AddHours(1), null);
+			Assert.Contains("Signature", url);
+			Assert.Equal("shared", new WebClient().DownloadString(url));
+		}
+
+		[Fact]
+		public void ZipObjectIsListedAsFolder()
+		{
+			using (var stream = new MemoryStream())
+			{
+				using (var zip = new ZipFile())
+				{
+					zip.AddEntry("dir/readme.txt", "zipped");
+					zip.Save(stream);
+				}
+				Sdk.PutObjectAsync(new PutObjectRequest { BucketName = bucket, Key = "pack.zip", InputStream = new MemoryStream(stream.ToArray()) }).Wait();
+			}
+
+			var mount = Assert.IsAssignableFrom<IMountPoint>(Item("pack.zip"));
+			RunUi(async owner =>
+			{
+				var dir = (await mount.ListAsync(null, ListBehavior.Folders | ListBehavior.Files, CancellationToken.None)).Single();
+				var file = (ICloudBlobItem)(await ((IMountItem)dir).MountPoint.ListAsync("dir/", ListBehavior.Files, CancellationToken.None)).Single();
+				using (var content = new MemoryStream())
+				{
+					await manager.DownloadBlobAsync(file, content, null);
+					Assert.Equal("zipped", Encoding.UTF8.GetString(content.ToArray()));
+				}
+			});
+		}
+	}
+}

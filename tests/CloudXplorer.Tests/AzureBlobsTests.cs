@@ -1,0 +1,324 @@
+using System;
+using System.ComponentModel.Composition.Hosting;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Reflection;
+using System.Runtime.InteropServices;
+using System.Text;
+using System.Threading;
+using System.Threading.Tasks;
+using System.Windows.Forms;
+using Ionic.Zip;
+using Microsoft.WindowsAzure.Storage;
+using Microsoft.WindowsAzure.Storage.Blob;
+using TalraRo.CloudXplorer.Common;
+using TalraRo.CloudXplorer.Common.Behaviors;
+using TalraRo.CloudXplorer.Common.Commands;
+using TalraRo.CloudXplorer.Common.Mount;
+using TalraRo.CloudXplorer.Common.Storage;
+using TalraRo.CloudXplorer.Infrastructure;
+using Xunit;
+
+namespace CloudXplorer.Tests
+{
+	/// <summary>
+	/// The Azure Blobs plug-in's jobs against azurite (127.0.0.1:10000), through the plug-in as the
+	/// program's MEF container finds it, on a WinForms thread (run under xvfb-run).
+	/// </summary>
+	[Collection("IoC")]
+	public class AzureBlobsTests : IDisposable
+	{
+		private static readonly CloudBlobClient Sdk = CloudStorageAccount.DevelopmentStorageAccount.CreateCloudBlobClient();
+
+		private readonly IStorageManager manager;
+		private readonly ICloudItem account;
+		private readonly CloudBlobContainer container;
+
+		public AzureBlobsTests()
+		{
+			var resolver = new MefDependencyResolver();
+			var catalogs = ((AggregateCatalog)((CompositionContainer)typeof(MefDependencyResolver)
+				.GetField("ProductionSettingCompositionContainer", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).Catalog).Catalogs;
+			if (!catalogs.OfType<DirectoryCatalog>().Any(x => x.FullPath == Path.GetFullPath(AppDomain.CurrentDomain.BaseDirectory)))
+			{
+				catalogs.Add(new DirectoryCatalog(AppDomain.CurrentDomain.BaseDirectory, "TalraRo.CloudXplorer.*.dll"));
+			}
+			IoC.InitializeWith(resolver);
+			IoC.Resolve<SettingsManager>().LoadSettings();
+
+			var type = StorageAccountType.AzureDevStorage;
+			var info = IoC.Resolve<IStorageAccountInfoFactory>(type).CreateAccountInfo("devstoreaccount1", null, false);
+			account = IoC.Resolve<ICloudItemFactory>(type).CreateAccountItem(new StorageAccount(info, type));
+			manager = IoC.Resolve<IStorageManager>(type);
+			container = Sdk.GetContainerReference("t" + Guid.NewGuid().ToString("N"));
+			container.CreateAsync().Wait();
+		}
+
+		public void Dispose()
+		{
+			container.DeleteIfExistsAsync().Wait();
+		}
+
+		private static Form main;
+
+		/// <summary>
+		/// Runs a job on the one WinForms thread of the run (Mono keeps one UI context a process),
+		/// with a main window as the program has.
+		/// </summary>
+		private static void RunUi(Func<HandleRef, Task> job)
+		{
+			lock (Sdk)
+			{
+				if (main == null)
+				{
+					var ready = new ManualResetEvent(false);
+					var thread = new Thread(() =>
+					{
+						main = new Form { Text = "main", ShowInTaskbar = false };
+						main.Load += (s, e) => { ApplicationHelper.Initialize(main.Handle); ready.Set(); };
+						Application.Run(main);
+					}) { IsBackground = true };
+					thread.SetApartmentState(ApartmentState.STA);
+					thread.Start();
+					ready.WaitOne();
+				}
+			}
+
+			var done = new TaskCompletionSource<bool>();
+			main.BeginInvoke((Action)(async () =>
+			{
+				try { await job(new HandleRef(main, main.Handle)); done.SetResult(true); }
+				catch (Exception ex) { done.SetException(ex); }
+			}));
+			Assert.True(done.Task.Wait(TimeSpan.FromMinutes(2)));
+		}
+
+		/// <summary>When a form of that class opens, acts on it (as the user would).</summary>
+		private static void Answer(string formName, Action<Form> act)
+		{
+			var timer = new System.Windows.Forms.Timer { Interval = 50 };
+			timer.Tick += (s, e) =>
+			{
+				var form = Application.OpenForms.Cast<Form>().FirstOrDefault(x => x.GetType().Name == formName && x.Visible);
+				if (form != null)
+				{
+					timer.Stop();
+					act(form);
+				}
+			};
+			timer.Start();
+		}
+
+		private static T Find<T>(Form form, string name) where T : Control
+		{
+			return (T)form.Controls.Find(name, true).Single();
+		}
+
+		private static async Task Until(Func<Task<bool>> condition)
+		{
+			for (int i = 0; i < 200 && !await condition(); i++)
+			{
+				await Task.Delay(50);
+			}
+			Assert.True(await condition());
+		}
+
+		/// <summary>A blob or folder of the test container, as the listing gives it.</summary>
+		private async Task<ICloudItem> Item(string name)
+		{
+			var items = await manager.ListAsync(default(HandleRef), manager.GetChild(account, container.Name), ListBehavior.Folders | ListBehavior.Files, CancellationToken.None);
+			return items.Single(x => x.Name == name);
+		}
+
+		private string Text(string name)
+		{
+			return container.GetBlockBlobReference(name).DownloadTextAsync().Result;
+		}
+
+		private void Put(string name, string text)
+		{
+			container.GetBlockBlobReference(name).UploadTextAsync(text).Wait();
+		}
+
+		[Fact]
+		public void NewContainerIsCreatedAndListed()
+		{
+			var name = container.Name + "b";
+			RunUi(async owner =>
+			{
+				Answer("CreateNewContainerForm", f => { Find<TextBox>(f, "textBox").Text = name; Find<Button>(f, "okButton").PerformClick(); });
+				manager.CreateNewContainer(owner, account);
+				await Until(async () => (await manager.ListAsync(owner, account, ListBehavior.Folders | ListBehavior.Files, CancellationToken.None)).Any(x => x.Name == name));
+			});
+			Assert.True(Sdk.GetContainerReference(name).DeleteIfExistsAsync().Result);
+		}
+
+		[Fact]
+		public void NewFolderIsCreatedAndListed()
+		{
+			RunUi(async owner =>
+			{
+				var parent = manager.GetChild(account, container.Name);
+				Answer("CreateNewFolderForm", f => { Find<TextBox>(f, "textBox").Text = "docs"; Find<Button>(f, "okButton").PerformClick(); });
+				manager.CreateNewFolder(owner, parent);
+				await Until(async () => (await manager.ListAsync(owner, parent, ListBehavior.Folders, CancellationToken.None)).OfType<ICloudFolderItem>().Any(x => x.Name == "docs"));
+			});
+		}
+
+		[Fact]
+		public void FileIsUploadedAsBlockBlob()
+		{
+			var file = Path.Combine(Path.GetTempPath(), "up-" + Guid.NewGuid().ToString("N") + ".txt");
+			File.WriteAllText(file, "uploaded");
+			RunUi(owner => manager.UploadAsync(owner, new[] { file }, manager.GetChild(account, container.Name), UploadBehavior.ForceOverwrite));
+			Assert.Equal("uploaded", Text(Path.GetFileName(file)));
+		}
+
+		[Fact]
+		public void FolderIsDownloadedWithItsBlobs()
+		{
+			Put("a/b/c.txt", "deep");
+			var target = Path.Combine(Path.GetTempPath(), "down-" + Guid.NewGuid().ToString("N"));
+			Directory.CreateDirectory(target);
+			RunUi(async owner => Assert.True(await manager.DownloadAsync(owner, new[] { await Item("a") }, target, DownloadBehavior.None, null)));
+			Assert.Equal("deep", File.ReadAllText(Path.Combine(target, "a", "b", "c.txt")));
+		}
+
+		[Fact]
+		public void BlobIsCopiedIntoFolder()
+		{
+			Put("x.txt", "copy me");
+			Put("dest/$$$.$$$", "");
+			RunUi(async owner => await manager.CopyAsync(owner, new[] { await Item("x.txt") }, await Item("dest")));
+			Assert.Equal("copy me", Text("dest/x.txt"));
+			Assert.Equal("copy me", Text("x.txt"));
+		}
+
+		[Fact]
+		public void BlobAndFolderAreRenamed()
+		{
+			Put("old.txt", "renamed");
+			Put("dir/inner.txt", "inside");
+			RunUi(async owner =>
+			{
+				await manager.RenameAsync(owner, await Item("old.txt"), "new.txt");
+				await manager.RenameAsync(owner, await Item("dir"), "dir2");
+			});
+			Assert.Equal("renamed", Text("new.txt"));
+			Assert.Equal("inside", Text("dir2/inner.txt"));
+			Assert.False(container.GetBlockBlobReference("old.txt").ExistsAsync().Result);
+			Assert.False(container.GetBlockBlobReference("dir/inner.txt").ExistsAsync().Result);
+		}
+
+		[Fact]
+		public void BlobsFoldersAndContainersAreDeleted()
+		{
+			Put("gone.txt", "1");
+			Put("f/gone.txt", "2");
+			RunUi(async owner => await manager.DeleteAsync(owner, new[] { await Item("gone.txt"), await Item("f") }, false, false));
+			Assert.Empty(container.ListBlobsSegmentedAsync(null, true, BlobListingDetails.None, null, null, null, null).Result.Results);
+			RunUi(owner => manager.DeleteAsync(owner, new[] { manager.GetChild(account, container.Name) }, false, false));
+			Assert.False(container.ExistsAsync().Result);
+		}
+
+		[Fact]
+		public void MetadataIsEditedInProperties()
+		{
+			Put("m.txt", "meta");
+			RunUi(async owner =>
+			{
+				var closed = new TaskCompletionSource<bool>();
+				Answer("BlobPropertiesForm", f =>
+				{
+					f.FormClosed += (s, e) => closed.TrySetResult(true);
+					var tabs = Find<TabControl>(f, "tabControl");
+					tabs.SelectedTab = tabs.TabPages.Cast<TabPage>().Single(x => x.Name == "metaDataTabPage");
+					var grid = Find<DataGridView>(f, "metaDataGridView");
+					var wait = new System.Windows.Forms.Timer { Interval = 50 };
+					wait.Tick += (s, e) =>
+					{
+						if (!grid.Enabled) return;
+						wait.Stop();
+						var row = grid.Rows[grid.Rows.Add()];
+						row.Cells[0].Value = "owner";
+						row.Cells[1].Value = "tests";
+						Find<Button>(f, "okButton").PerformClick();
+					};
+					wait.Start();
+				});
+				manager.ShowProperties(owner, new[] { await Item("m.txt") });
+				await closed.Task;
+			});
+			var blob = container.GetBlockBlobReference("m.txt");
+			blob.FetchAttributesAsync().Wait();
+			Assert.Equal("tests", blob.Metadata["owner"]);
+		}
+
+		[Fact]
+		public void SignatureReadsBlobWithoutKey()
+		{
+			Put("s.txt", "shared");
+			var url = manager.GetSignature(Item("s.txt").Result, DateTime.UtcNow.AddHours(1), null);
+			Assert.Contains("sig=", url);
+			Assert.Equal("shared", new WebClient().DownloadString(url));
+		}
+
+		[Fact]
+		public void ZipBlobIsListedAsFolder()
+		{
+			using (var stream = new MemoryStream())
+			{
+				using (var zip = new ZipFile())
+				{
+					zip.AddEntry("dir/readme.txt", Encoding.ASCII.GetBytes("zipped"));
+					zip.Save(stream);
+				}
+				container.GetBlockBlobReference("pack.zip").UploadFromByteArrayAsync(stream.ToArray(), 0, (int)stream.Length).Wait();
+			}
+
+			RunUi(async owner =>
+			{
+				var items = await manager.ListAsync(owner, manager.GetChild(account, container.Name), ListBehavior.Folders | ListBehavior.Files, CancellationToken.None);
+				var mount = Assert.IsAssignableFrom<IMountPoint>(items.Single(x => x.Name == "pack.zip"));
+				var dir = (await mount.ListAsync(null, ListBehavior.Folders | ListBehavior.Files, CancellationToken.None)).Single();
+				var file = (ICloudBlobItem)(await ((IMountItem)dir).MountPoint.ListAsync("dir/", ListBehavior.Files, CancellationToken.None)).Single();
+				using (var content = new MemoryStream())
+				{
+					await manager.DownloadBlobAsync(file, content, null);
+					Assert.Equal("zipped", Encoding.UTF8.GetString(content.ToArray()));
+				}
+			});
+		}
+
+		[Fact]
+		public void VhdIsCreatedAsFixedDiskPageBlob()
+		{
+			RunUi(owner =>
+			{
+				var parent = manager.GetChild(account, container.Name);
+				var command = ((IContextMenuBehavior)parent).GetMenuItems(new ICloudItem[0], Keys.None).Single(x => x != null && x.Text == TextOf("CreateVhd"));
+				Answer("CreateVhdForm", f =>
+				{
+					f.Controls.OfType<TextBox>().Single().Text = "disk.vhd";
+					f.Controls.OfType<ComboBox>().Single().SelectedIndex = 0;
+					f.Controls.OfType<Button>().Single(x => x.Text == "OK").PerformClick();
+				});
+				command.Execute(new CommandState(parent, new ICloudItem[0]));
+				return Task.FromResult(0);
+			});
+			var blob = container.GetPageBlobReference("disk.vhd");
+			blob.FetchAttributesAsync().Wait();
+			Assert.Equal(1024 * 1024 + 512, blob.Properties.Length);
+			var footer = new byte[512];
+			blob.DownloadRangeToByteArrayAsync(footer, 0, 1024 * 1024, 512).Wait();
+			Assert.Equal("conectix", Encoding.ASCII.GetString(footer, 0, 8));
+		}
+
+		private static string TextOf(string menu)
+		{
+			var type = Type.GetType("TalraRo.CloudXplorer.AzureBlobs.Properties.Menus, TalraRo.CloudXplorer.AzureBlobs");
+			return (string)type.GetProperty(menu, BindingFlags.Static | BindingFlags.NonPublic).GetValue(null);
+		}
+	}
+}

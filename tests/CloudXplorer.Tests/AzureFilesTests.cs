@@ -1,0 +1,286 @@
+using System;
+using System.ComponentModel.Composition.Hosting;
+using System.Configuration;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Reflection;
+using System.Runtime.InteropServices;
+using System.Text;
+using System.Threading;
+using System.Threading.Tasks;
+using System.Windows.Forms;
+using Ionic.Zip;
+using Microsoft.WindowsAzure.Storage;
+using Microsoft.WindowsAzure.Storage.Auth;
+using Microsoft.WindowsAzure.Storage.File;
+using TalraRo.CloudXplorer.Common;
+using TalraRo.CloudXplorer.Common.Mount;
+using TalraRo.CloudXplorer.Common.Storage;
+using TalraRo.CloudXplorer.Infrastructure;
+using Xunit;
+
+namespace CloudXplorer.Tests
+{
+	/// <summary>
+	/// The Azure Files plug-in's jobs against the File-service stand-in (the App.config's AzureFilesEndpoint,
+	/// 127.0.0.1:10094), through the plug-in as the program's MEF container finds it, on a WinForms thread.
+	/// </summary>
+	[Collection("IoC")]
+	public class AzureFilesTests
+	{
+		private const string AccountName = "devstoreaccount1";
+		// Read before the server starts: under Mono the first HttpListener would otherwise fix the settings file.
+		private static readonly Uri Endpoint = new Uri(string.Format(ConfigurationManager.AppSettings["AzureFilesEndpoint"], AccountName));
+		private static readonly TalraRo.Stubs.AzureFilesServer.AzureFilesServer Server =
+			new TalraRo.Stubs.AzureFilesServer.AzureFilesServer(Endpoint.Authority, AccountName, TalraRo.Stubs.AzureFilesServer.AzureFilesServer.DevelopmentKey);
+		private static readonly CloudFileClient Sdk = new CloudFileClient(Endpoint,
+			new StorageCredentials(AccountName, TalraRo.Stubs.AzureFilesServer.AzureFilesServer.DevelopmentKey));
+
+		private readonly IStorageManager manager;
+		private readonly ICloudItem account;
+		private readonly CloudFileShare share;
+
+		public AzureFilesTests()
+		{
+			GC.KeepAlive(Server);
+			var resolver = new MefDependencyResolver();
+			var catalogs = ((AggregateCatalog)((CompositionContainer)typeof(MefDependencyResolver)
+				.GetField("ProductionSettingCompositionContainer", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).Catalog).Catalogs;
+			if (!catalogs.OfType<DirectoryCatalog>().Any(x => x.FullPath == Path.GetFullPath(AppDomain.CurrentDomain.BaseDirectory)))
+			{
+				catalogs.Add(new DirectoryCatalog(AppDomain.CurrentDomain.BaseDirectory, "TalraRo.CloudXplorer.*.dll"));
+			}
+			Console.Error.WriteLine("DBG1 " + ConfigurationManager.AppSettings.Count);
+			IoC.InitializeWith(resolver);
+			Console.Error.WriteLine("DBG2 " + ConfigurationManager.AppSettings.Count);
+			IoC.Resolve<SettingsManager>().LoadSettings();
+			Console.Error.WriteLine("DBG3 " + ConfigurationManager.AppSettings.Count);
+
+			var type = StorageAccountType.AzureFiles;
+			var info = IoC.Resolve<IStorageAccountInfoFactory>(type).CreateAccountInfo(AccountName, TalraRo.Stubs.AzureFilesServer.AzureFilesServer.DevelopmentKey, false);
+			account = IoC.Resolve<ICloudItemFactory>(type).CreateAccountItem(new StorageAccount(info, type));
+			manager = IoC.Resolve<IStorageManager>(type);
+			share = Sdk.GetShareReference("t" + Guid.NewGuid().ToString("N"));
+			share.CreateAsync().Wait();
+		}
+
+		/// <summary>Runs a job on a thread with a WinForms message loop and a main window.</summary>
+		private static void RunUi(Func<HandleRef, Task> job)
+		{
+			Exception error = null;
+			var thread = new Thread(() =>
+			{
+				var main = new Form { Text = "main", ShowInTaskbar = false };
+				main.Load += async (s, e) =>
+				{
+					try { await job(new HandleRef(main, main.Handle)); }
+					catch (Exception ex) { error = ex; }
+					finally { main.Close(); }
+				};
+				Application.Run(main);
+			});
+			thread.SetApartmentState(ApartmentState.STA);
+			thread.Start();
+			Assert.True(thread.Join(TimeSpan.FromMinutes(2)));
+			if (error != null) throw new Exception(error.Message, error);
+		}
+
+		/// <summary>When a form that matches opens, acts on it (as the user would).</summary>
+		private static void Answer(Func<Form, bool> match, Action<Form> act)
+		{
+			var timer = new System.Windows.Forms.Timer { Interval = 50 };
+			timer.Tick += (s, e) =>
+			{
+				var form = Application.OpenForms.Cast<Form>().FirstOrDefault(x => x.Visible && match(x));
+				if (form != null)
+				{
+					timer.Stop();
+					act(form);
+				}
+			};
+			timer.Start();
+		}
+
+		private static T Find<T>(Form form, string name) where T : Control
+		{
+			return (T)form.Controls.Find(name, true).Single();
+		}
+
+		private static Button ButtonOf(Form form, string text)
+		{
+			return Descendants(form).OfType<Button>().FirstOrDefault(x => x.Text == text);
+		}
+
+		private static System.Collections.Generic.IEnumerable<Control> Descendants(Control control)
+		{
+			return control.Controls.Cast<Control>().SelectMany(x => new[] { x }.Concat(Descendants(x)));
+		}
+
+		private ICloudItem ShareItem => manager.GetChild(account, share.Name);
+
+		/// <summary>A file or folder of the test share, as the listing gives it.</summary>
+		private async Task<ICloudItem> Item(string name)
+		{
+			var items = await manager.ListAsync(default(HandleRef), ShareItem, ListBehavior.Folders | ListBehavior.Files, CancellationToken.None);
+			return items.Single(x => x.Name == name);
+		}
+
+		private CloudFile FileOf(string path)
+		{
+			return share.GetRootDirectoryReference().GetFileReference(path);
+		}
+
+		private string Text(string path)
+		{
+			return FileOf(path).DownloadTextAsync().Result;
+		}
+
+		private void Put(string path, string text)
+		{
+			var parts = path.Split('/');
+			var dir = share.GetRootDirectoryReference();
+			foreach (var part in parts.Take(parts.Length - 1))
+			{
+				dir = dir.GetDirectoryReference(part);
+				dir.CreateIfNotExistsAsync().Wait();
+			}
+			dir.GetFileReference(parts.Last()).UploadTextAsync(text).Wait();
+		}
+
+		[Fact]
+		public void NewShareIsCreatedWithQuota()
+		{
+			var name = share.Name + "b";
+			RunUi(async owner =>
+			{
+				Answer(f => f.GetType().Name == "CreateNewShareForm", f =>
+				{
+					Find<TextBox>(f, "textBox").Text = name;
+					Find<NumericUpDown>(f, "quotaNumericUpDown").Value = 7;
+					Find<Button>(f, "okButton").PerformClick();
+				});
+				manager.CreateNewContainer(owner, account);
+				for (int i = 0; i < 100 && !(await manager.ListAsync(owner, account, ListBehavior.Folders, CancellationToken.None)).Any(x => x.Name == name); i++)
+					await Task.Delay(50);
+			});
+			var created = Sdk.GetShareReference(name);
+			created.FetchAttributesAsync().Wait();
+			Assert.Equal(7, created.Properties.Quota);
+			created.DeleteAsync().Wait();
+		}
+
+		[Fact]
+		public void NewFolderIsCreatedAndListed()
+		{
+			RunUi(async owner =>
+			{
+				Answer(f => f.GetType().Name == "CreateNewFolderForm", f => { Find<TextBox>(f, "textBox").Text = "docs"; Find<Button>(f, "okButton").PerformClick(); });
+				manager.CreateNewFolder(owner, ShareItem);
+				for (int i = 0; i < 100 && !(await manager.ListAsync(owner, ShareItem, ListBehavior.Folders, CancellationToken.None)).Any(x => x.Name == "docs"); i++)
+					await Task.Delay(50);
+			});
+			Assert.True(share.GetRootDirectoryReference().GetDirectoryReference("docs").ExistsAsync().Result);
+		}
+
+		[Fact]
+		public void FolderIsUploadedCompressedAndDownloadedDecoded()
+		{
+			var source = Path.Combine(Path.GetTempPath(), "up-" + Guid.NewGuid().ToString("N"));
+			Directory.CreateDirectory(Path.Combine(source, "sub"));
+			File.WriteAllText(Path.Combine(source, "sub", "a.txt"), "uploaded text");
+			var target = source + "-down";
+			Directory.CreateDirectory(target);
+			RunUi(async owner =>
+			{
+				await manager.UploadAsync(owner, new[] { source }, ShareItem, UploadBehavior.ForceOverwrite | UploadBehavior.Compress);
+				Assert.True(await manager.DownloadAsync(owner, new[] { await Item(Path.GetFileName(source)) }, target, DownloadBehavior.None, null));
+			});
+			var file = FileOf(Path.GetFileName(source) + "/sub/a.txt");
+			file.FetchAttributesAsync().Wait();
+			Assert.Equal("gzip", file.Properties.ContentEncoding);
+			Assert.Equal("uploaded text", File.ReadAllText(Path.Combine(target, Path.GetFileName(source), "sub", "a.txt")));
+		}
+
+		[Fact]
+		public void FileIsCopiedIntoFolder()
+		{
+			Put("x.txt", "copy me");
+			share.GetRootDirectoryReference().GetDirectoryReference("dest").CreateAsync().Wait();
+			RunUi(async owner => await manager.CopyAsync(owner, new[] { await Item("x.txt") }, await Item("dest")));
+			Assert.Equal("copy me", Text("dest/x.txt"));
+			Assert.Equal("copy me", Text("x.txt"));
+		}
+
+		[Fact]
+		public void FileAndFolderAreRenamed()
+		{
+			Put("old.txt", "renamed");
+			Put("dir/inner.txt", "inside");
+			RunUi(async owner =>
+			{
+				await manager.RenameAsync(owner, await Item("old.txt"), "new.txt");
+				await manager.RenameAsync(owner, await Item("dir"), "dir2");
+			});
+			Assert.Equal("renamed", Text("new.txt"));
+			Assert.Equal("inside", Text("dir2/inner.txt"));
+			Assert.False(FileOf("old.txt").ExistsAsync().Result);
+			Assert.False(share.GetRootDirectoryReference().GetDirectoryReference("dir").ExistsAsync().Result);
+		}
+
+		[Fact]
+		public void FilesFoldersAndSharesAreDeletedAfterConfirmation()
+		{
+			Put("gone.txt", "1");
+			Put("f/g/gone.txt", "2");
+			RunUi(async owner =>
+			{
+				Answer(f => ButtonOf(f, "Yes") != null, f => ButtonOf(f, "Yes").PerformClick());
+				await manager.DeleteAsync(owner, new[] { await Item("gone.txt"), await Item("f") }, false, false);
+			});
+			Assert.Empty(share.GetRootDirectoryReference().ListFilesAndDirectoriesSegmentedAsync(null).Result.Results);
+			RunUi(owner =>
+			{
+				Answer(f => ButtonOf(f, "Yes") != null, f => ButtonOf(f, "Yes").PerformClick());
+				return manager.DeleteAsync(owner, new[] { ShareItem }, false, false);
+			});
+			Assert.False(share.ExistsAsync().Result);
+		}
+
+		[Fact]
+		public void SignatureReadsFileWithoutKey()
+		{
+			Put("s.txt", "shared");
+			var url = manager.GetSignature(Item("s.txt").Result, DateTime.UtcNow.AddHours(1), null);
+			Assert.Contains("sig=", url);
+			Assert.Equal("shared", new WebClient().DownloadString(url));
+			Assert.Throws<WebException>(() => new WebClient().DownloadString(url.Replace("sig=", "sig=x")));
+		}
+
+		[Fact]
+		public void ZipFileIsListedAsFolder()
+		{
+			using (var stream = new MemoryStream())
+			{
+				using (var zip = new ZipFile())
+				{
+					zip.AddEntry("dir/readme.txt", Encoding.ASCII.GetBytes("zipped"));
+					zip.Save(stream);
+				}
+				FileOf("pack.zip").UploadFromByteArrayAsync(stream.ToArray(), 0, (int)stream.Length).Wait();
+			}
+
+			RunUi(async owner =>
+			{
+				var mount = Assert.IsAssignableFrom<IMountPoint>(await Item("pack.zip"));
+				var dir = (await mount.ListAsync(null, ListBehavior.Folders | ListBehavior.Files, CancellationToken.None)).Single();
+				var file = (ICloudBlobItem)(await ((IMountItem)dir).GetMountPoint().ListAsync("dir/", ListBehavior.Files, CancellationToken.None)).Single();
+				using (var content = new MemoryStream())
+				{
+					await manager.DownloadBlobAsync(file, content, null);
+					Assert.Equal("zipped", Encoding.UTF8.GetString(content.ToArray()));
+				}
+			});
+		}
+	}
+}

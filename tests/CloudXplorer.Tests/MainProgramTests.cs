@@ -1,0 +1,264 @@
+using System;
+using System.Collections.Generic;
+using System.ComponentModel.Composition;
+using System.ComponentModel.Composition.Hosting;
+using System.Configuration;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Reflection;
+using System.Threading;
+using System.Threading.Tasks;
+using System.Windows.Forms;
+using System.Xml;
+using RibbonLib;
+using TalraRo.CloudXplorer;
+using TalraRo.CloudXplorer.Common;
+using TalraRo.CloudXplorer.Common.Events;
+using TalraRo.CloudXplorer.Common.Favorites;
+using TalraRo.CloudXplorer.Common.Infrastructure;
+using TalraRo.CloudXplorer.Common.Logging;
+using TalraRo.CloudXplorer.Common.Storage;
+using TalraRo.CloudXplorer.Favorites;
+using TalraRo.CloudXplorer.Infrastructure;
+using TalraRo.CloudXplorer.UI;
+using TalraRo.CloudXplorer.UI.Ribbon;
+using Xunit;
+
+namespace CloudXplorer.Tests
+{
+	/// <summary>The main program's jobs, through its own classes and the MEF container it builds.</summary>
+	[Collection("IoC")]
+	public class MainProgramTests
+	{
+		static MainProgramTests()
+		{
+			// Settings, accounts and favourites of this run go to a folder of their own.
+			var home = Path.Combine(Path.GetTempPath(), "cloudxplorer-tests-" + Guid.NewGuid().ToString("N"));
+			Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", Path.Combine(home, "config"));
+			Environment.SetEnvironmentVariable("XDG_DATA_HOME", Path.Combine(home, "data"));
+			AppDomain.CurrentDomain.DomainUnload += (sender, e) =>
+			{
+				try { Directory.Delete(home, true); }
+				catch (IOException) { }
+			};
+		}
+
+		/// <summary>
+		/// The resolver's catalog scans the program folder (Application.StartupPath), the test
+		/// runner's here, so the same scan is added for this folder, with this assembly's plug-in.
+		/// </summary>
+		private static void UseProgramContainer()
+		{
+			var resolver = new MefDependencyResolver();
+			var container = (CompositionContainer)typeof(MefDependencyResolver)
+				.GetField("ProductionSettingCompositionContainer", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+			var catalogs = ((AggregateCatalog)container.Catalog).Catalogs;
+			if (!catalogs.OfType<DirectoryCatalog>().Any(x => x.FullPath == Path.GetFullPath(AppDomain.CurrentDomain.BaseDirectory)))
+			{
+				catalogs.Add(new DirectoryCatalog(AppDomain.CurrentDomain.BaseDirectory, "TalraRo.CloudXplorer.*.dll"));
+			}
+			if (!catalogs.OfType<AssemblyCatalog>().Any(x => x.Assembly == typeof(TestContainer).Assembly))
+			{
+				catalogs.Add(new AssemblyCatalog(typeof(TestContainer).Assembly));
+			}
+			IoC.InitializeWith(resolver);
+		}
+
+		private static void WaitFor(Func<bool> condition, string what)
+		{
+			var end = DateTime.UtcNow.AddSeconds(10);
+			while (!condition() && DateTime.UtcNow < end)
+			{
+				Application.DoEvents();
+				Thread.Sleep(20);
+			}
+			Assert.True(condition(), what);
+		}
+
+		[Fact]
+		public void PlugInsResolveByAccountTypeWithOneEventBroker()
+		{
+			UseProgramContainer();
+			var favorites = IoC.Resolve<IStorageManager>(StorageAccountType.Favorites);
+			Assert.IsType<FavoritesStorageManager>(favorites);
+			Assert.Same(favorites, IoC.Resolve<IFavoritesManager>());
+			Assert.Null(IoC.Resolve<IStorageManager>(StorageAccountType.Dropbox));
+			Assert.NotNull(IoC.Resolve<IEventBroker>());
+		}
+
+		[Fact]
+		public void MainWindowShowsCommandsFavoritesAndStatusAndSavesOnClose()
+		{
+			UseProgramContainer();
+			var form = new MainForm();
+			form.Show();
+			var ribbon = form.Controls.OfType<Ribbon>().Single();
+			foreach (RibbonCommandKind kind in Enum.GetValues(typeof(RibbonCommandKind)))
+			{
+				Assert.DoesNotContain("Command ", ribbon.GetItem((uint)kind).Text);
+			}
+
+			IoC.Resolve<RibbonManager>().SetMode(StorageAccountType.AmazonS3);
+			Assert.True(ribbon.GetItem((uint)RibbonCommandKind.cmdButtonNewBucket).Available);
+			Assert.False(ribbon.GetItem((uint)RibbonCommandKind.cmdButtonNewContainer).Available);
+
+			ribbon.GetItem((uint)RibbonCommandKind.cmdButtonFavorites).PerformClick();
+			var tree = IoC.Resolve<HierarchyManager>().TreeView;
+			Assert.Equal("Favorites", tree.Nodes[0].Text);
+			tree.SelectedNode = tree.Nodes[0];
+			var status = form.Controls.OfType<StatusBar>().Single().Panels[0];
+			WaitFor(() => status.Text == "Items: 0", "status bar");
+
+			// Closing saves the settings (the Exit command closes the first open form, which other
+			// tests' windows can be in this process).
+			form.Close();
+			var settings = File.ReadAllText(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "TalraRo Software/CloudXplorer/settings.xml"));
+			Assert.Contains("<ShowFavorites>True</ShowFavorites>", settings);
+		}
+
+		[Fact]
+		public void FavoritesAreSavedAndLoadedBack()
+		{
+			UseProgramContainer();
+			var container = new TestContainer("photos");
+			new FavoritesStorageManager().AddFavorite(container);
+
+			FavoritesStorageManager loaded = null;
+			WaitFor(() =>
+			{
+				loaded = new FavoritesStorageManager();
+				loaded.Load();
+				return loaded.Favorites.Count == 1;
+			}, "favourites loaded");
+			Assert.IsType<FavContainerItem>(loaded.Favorites[0]);
+			Assert.True(loaded.Contains(container));
+			File.Delete(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "TalraRo Software/CloudXplorer/favorites.xml"));
+		}
+
+		[Fact]
+		public void AccountConfigurationIsExportedImportedAndEdited()
+		{
+			UseProgramContainer();
+			var file = Path.GetTempFileName();
+			using (var writer = new StreamWriter(file))
+			{
+				AccountManager.Save(writer, new[] { new StorageAccount(new StorageAccountInfo { GroupName = "Team" }, StorageAccountType.Favorites) }, false, false);
+			}
+
+			IList<StorageAccount> accounts;
+			using (var reader = new StreamReader(file))
+			{
+				accounts = AccountManager.Load(reader, false, false);
+			}
+			Assert.Equal(StorageAccountType.Favorites, accounts.Single().Type);
+			Assert.Equal("Team", accounts.Single().GroupName);
+
+			var controller = new AccountsController(accounts);
+			controller.RemoveAccount(0);
+			Assert.Empty(controller.Model.Accounts);
+		}
+
+		[Fact]
+		public void OptionsAreWrittenToTheSettingsFile()
+		{
+			UseProgramContainer();
+			var settingsManager = IoC.Resolve<SettingsManager>();
+			settingsManager.LoadSettings();
+			new PreferencesModel { DisableObjectDelete = false, DegreeOfParallelismUploads = 4 }.Save();
+
+			settingsManager.LoadSettings();
+			Assert.False(settingsManager.Settings.DisableObjectDelete);
+			Assert.Equal(4, settingsManager.Settings.DegreeOfParallelismUploads);
+		}
+
+		[Fact]
+		public void CacheControlDialogRowsAreAssigned()
+		{
+			using (var form = new CacheControlForm(new Dictionary<string, string> { { ".jpg", "max-age=60" }, { ".css", "no-cache" } }))
+			{
+				form.Controller.Remove(new[] { 0 });
+				CacheControlManager.Assign(form.Controller.Model.CacheControl.Select(x => Tuple.Create(x.Key, x.Value)));
+			}
+			Assert.Equal("no-cache", CacheControlManager.GetCacheControl("site.css"));
+			Assert.Null(CacheControlManager.GetCacheControl("photo.jpg"));
+		}
+
+		[Fact]
+		public void ContentTypesDialogRowsAreAssigned()
+		{
+			using (var form = new ContentTypesForm(new Dictionary<string, string> { { ".md", "text/markdown" } }))
+			{
+				ContentTypeManager.Assign(form.Controller.Model.ContentTypes);
+			}
+			Assert.Equal("text/markdown", ContentTypeManager.GetContentType("README.md"));
+		}
+
+		[Fact]
+		public void LogViewerShowsLoggedLines()
+		{
+			UseProgramContainer();
+			Log.Error("disk full");
+			Assert.Contains(IoC.Resolve<LoggingManager>().GetLoggingLines(), x => x.EndsWith("ERROR: disk full"));
+		}
+
+		[Fact]
+		public async Task FeedbackIsPostedToTheConfiguredAddress()
+		{
+			var url = ConfigurationManager.AppSettings["FeedbackUrl"];
+			using (var listener = new HttpListener())
+			{
+				listener.Prefixes.Add(url.Substring(0, url.LastIndexOf('/') + 1));
+				listener.Start();
+				var send = new FeedbackController().SendFeedbackAsync(new FeedbackController.FeedbackData { Email = "a@example.com", Message = "Nice tool" });
+				var context = await listener.GetContextAsync();
+				var body = new StreamReader(context.Request.InputStream).ReadToEnd();
+				context.Response.Close();
+				await send;
+
+				var fields = body.Split('&').Select(x => x.Split('=')).ToDictionary(x => x[0], x => WebUtility.UrlDecode(x[1]));
+				Assert.Equal("/contact", context.Request.Url.AbsolutePath);
+				Assert.Equal("Nice tool", fields["message"]);
+				Assert.Equal("TalraRo CloudXplorer v4.6.0.0", fields["app"]);
+			}
+		}
+	}
+
+	/// <summary>A plug-in's container, persisted by its name, as a favourite's target (of a type no plug-in here has).</summary>
+	public class TestContainer : ICloudContainerItem
+	{
+		public TestContainer(string name)
+		{
+			Name = name;
+		}
+
+		public IStorageAccount StorageAccount { get; } = new StorageAccount(new StorageAccountInfo(), StorageAccountType.Dropbox);
+		public string Name { get; }
+		public string Type => null;
+		public long? Size => null;
+		public DateTime? LastModifiedUtc => null;
+		public bool IsGhost => false;
+		public bool IsLink => false;
+		public ICloudItem GetParent() => null;
+		public override bool Equals(object obj) => (obj as TestContainer)?.Name == Name;
+		public override int GetHashCode() => Name.GetHashCode();
+	}
+
+	[Export(typeof(IPersistenceManager))]
+	[ExportMetadata("AccountType", StorageAccountType.Dropbox)]
+	public class TestContainerPersistence : IPersistenceManager
+	{
+		public void Persist(XmlWriter writer, IEnumerable<ICloudItem> items)
+		{
+			foreach (var item in items)
+			{
+				writer.WriteElementString("Container", item.Name);
+			}
+		}
+
+		public IEnumerable<ICloudItem> UnPersist(XmlNode node)
+		{
+			return node.SelectNodes("Container").Cast<XmlNode>().Select(x => new TestContainer(x.InnerText));
+		}
+	}
+}
