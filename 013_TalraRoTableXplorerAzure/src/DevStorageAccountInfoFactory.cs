@@ -23,7 +23,7 @@ namespace TalraRo.TableXplorer.Azure {
     }
 
     public StorageAccountType Type {
-      get { return StorageAccountType.Development; }
+      get { return StorageAccountType.WindowsAzureDevStorage; }
     }
 
     #endregion

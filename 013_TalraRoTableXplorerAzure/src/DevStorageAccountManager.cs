@@ -29,7 +29,7 @@ namespace TalraRo.TableXplorer.Azure
                     {
                         // An invalid address throws UriFormatException here; it is reported and
                         // null is returned, as on cancel.
-                        return new StorageAccount(form.Controller.Model.ToStorageAccountInfo(), StorageAccountType.Azure);
+                        return new StorageAccount(form.Controller.Model.ToStorageAccountInfo(), StorageAccountType.WindowsAzureDevStorage);
                     }
                     catch (UriFormatException ex)
                     {
@@ -47,7 +47,7 @@ namespace TalraRo.TableXplorer.Azure
 
         public StorageAccountType Type
         {
-            get { return StorageAccountType.Azure; }
+            get { return StorageAccountType.WindowsAzureDevStorage; }
         }
     }
 }

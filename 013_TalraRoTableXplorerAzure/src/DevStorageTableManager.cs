@@ -42,7 +42,7 @@ namespace TalraRo.TableXplorer.Azure
         {
             get
             {
-                return StorageAccountType.DevStorage;
+                return StorageAccountType.WindowsAzureDevStorage;
             }
         }
 

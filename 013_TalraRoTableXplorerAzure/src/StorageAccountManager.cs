@@ -32,7 +32,7 @@ namespace TalraRo.TableXplorer.Azure
                         IStorageAccountInfo info = form.Controller.Model.ToStorageAccountInfo();
                         if (info != null)
                         {
-                            return new StorageAccount(info, StorageAccountType.Azure);
+                            return new StorageAccount(info, StorageAccountType.WindowsAzure);
                         }
                     }
                     catch (UriFormatException ex)
@@ -52,7 +52,7 @@ namespace TalraRo.TableXplorer.Azure
 
         public StorageAccountType Type
         {
-            get { return StorageAccountType.Azure; }
+            get { return StorageAccountType.WindowsAzure; }
         }
 
         #endregion

@@ -76,7 +76,7 @@ namespace TalraRo.TableXplorer.Azure
 
         public StorageAccountType Type
         {
-            get { return StorageAccountType.Azure; }
+            get { return StorageAccountType.WindowsAzure; }
         }
 
         /// <summary>
@@ -226,7 +226,7 @@ namespace TalraRo.TableXplorer.Azure
         {
             // With no table name an account-level signature form is shown.
             var form = !string.IsNullOrEmpty(tableName)
-                ? new TableSharedAccessSignatureForm(account, tableName)
+                ? new TableSharedAccessSignatureForm(account, tableName, null, null, null, null)
                 : (Form)new AccountSharedAccessSignatureForm(account);
 
             FormHelper.ShowForm(new System.Runtime.InteropServices.HandleRef(owner, owner.Handle), form);

@@ -1,8 +1,9 @@
 using System;
 using System.Diagnostics;
+using System.Net;
 using System.Runtime.CompilerServices;
 #pragma warning disable 1591
-namespace TalraRo.TableXplorer.Common
+namespace TalraRo.TableXplorer.Common.Logging
 {
     /// <summary>
     /// Static facade over the ILog registered in IoC. The logger is resolved again on every call,
@@ -63,6 +64,21 @@ namespace TalraRo.TableXplorer.Common
         public static void Exception(Exception exception)
         {
             ResolveLog().Exception(exception);
+        }
+
+
+        /// <summary>
+        /// The request log is kept by the LoggingManager (shown by the request log form).
+        /// </summary>
+        public static void LogRequest(WebRequest request)
+        {
+            IoC.Resolve<LoggingManager>().LogRequest(request);
+        }
+
+
+        public static void LogResponse(WebResponse response)
+        {
+            IoC.Resolve<LoggingManager>().LogResponse(response);
         }
 
 

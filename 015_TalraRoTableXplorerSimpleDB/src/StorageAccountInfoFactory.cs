@@ -29,7 +29,7 @@ namespace TalraRo.TableXplorer.SimpleDB
 
         public TalraRo.TableXplorer.Common.Storage.StorageAccountType Type
         {
-            get { return Common.Storage.StorageAccountType.SimpleDB; }
+            get { return Common.Storage.StorageAccountType.AmazonSimpleDB; }
         }
     }
 }

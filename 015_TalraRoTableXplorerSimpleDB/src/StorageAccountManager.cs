@@ -26,7 +26,7 @@ namespace TalraRo.TableXplorer.SimpleDB
                     {
                         // Conversion errors are caught below and shown to the user instead of
                         // propagating.
-                        return new StorageAccount(dialog.Controller.Model.ToStorageAccountInfo(), StorageAccountType.SimpleDB);
+                        return new StorageAccount(dialog.Controller.Model.ToStorageAccountInfo(), StorageAccountType.AmazonSimpleDB);
                     }
                     catch (System.Exception x)
                     {
@@ -42,7 +42,7 @@ namespace TalraRo.TableXplorer.SimpleDB
 
         public StorageAccountType Type
         {
-            get { return StorageAccountType.SimpleDB; }
+            get { return StorageAccountType.AmazonSimpleDB; }
         }
     }
 }

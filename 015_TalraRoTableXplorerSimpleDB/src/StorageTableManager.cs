@@ -36,7 +36,8 @@ namespace TalraRo.TableXplorer.SimpleDB
 
             // The scheme follows the account's HTTPS flag, and UseHttp below is kept in step with
             // it.
-            string endpoint = (acc.AccountInfo.UseHttps ? "https://" : "http://") + region.Endpoint;
+            // The SimpleDBEndpoint setting (host[:port]) replaces the region's host, e.g. to reach a local service.
+            string endpoint = (acc.AccountInfo.UseHttps ? "https://" : "http://") + (System.Configuration.ConfigurationManager.AppSettings["SimpleDBEndpoint"] ?? region.Endpoint);
 
             return new AmazonSimpleDBClient(acc.AccountInfo.AccountName, acc.AccountInfo.AccountKey,
                 new AmazonSimpleDBConfig()

@@ -7,7 +7,7 @@ namespace TalraRo.TableXplorer.Azure.Commands
     {
         public override bool IsEnabled(TableStorageCommandState state)
         {
-            var account = state.Context.Account;
+            var account = ((TalraRo.TableXplorer.Common.UI.ITableForm)state.Context).Account;
 
             // Only key-based accounts can create signatures; emulator accounts and accounts
             // connected through a signature are excluded.
@@ -19,15 +19,15 @@ namespace TalraRo.TableXplorer.Azure.Commands
             if (this.IsEnabled(state))
             {
                 // The wait cursor is always reset, even if the form throws.
-                state.Context.SetWaitCursor(true);
+                ((TalraRo.TableXplorer.Common.UI.IWaitCursor)state.Context).SetWaitCursor(true);
                 try
                 {
-                    var form = new TableSharedAccessSignatureForm(state.Context.Account, state.Context.TableName);
+                    var form = new TableSharedAccessSignatureForm(((TalraRo.TableXplorer.Common.UI.ITableForm)state.Context).Account, ((TalraRo.TableXplorer.Common.UI.ITableForm)state.Context).TableName, null, null, null, null);
                     FormHelper.ShowForm(this.GetOwnerHandleRef(state), form);
                 }
                 finally
                 {
-                    state.Context.SetWaitCursor(false);
+                    ((TalraRo.TableXplorer.Common.UI.IWaitCursor)state.Context).SetWaitCursor(false);
                 }
             }
         }

@@ -16,14 +16,14 @@ namespace TalraRo.TableXplorer.Azure.Commands
         {
             if (IsEnabled(state))
             {
-                state.Context.SetWaitCursor(true);
+                ((TalraRo.TableXplorer.Common.UI.IWaitCursor)state.Context).SetWaitCursor(true);
                 try
                 {
-                    FileExportManager.PerformBackup(GetOwner(state), state.Context.Account);
+                    FileExportManager.PerformBackup(GetOwner(state), ((TalraRo.TableXplorer.Common.UI.ITableForm)state.Context).Account);
                 }
                 finally
                 {
-                    state.Context.SetWaitCursor(false);
+                    ((TalraRo.TableXplorer.Common.UI.IWaitCursor)state.Context).SetWaitCursor(false);
                 }
             }
         }

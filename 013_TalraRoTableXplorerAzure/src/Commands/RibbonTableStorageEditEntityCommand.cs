@@ -34,10 +34,10 @@ namespace TalraRo.TableXplorer.Azure.Commands
                 TableEntity entity = state.Entities.FirstOrDefault();
                 if (entity != null)
                 {
-                    state.Context.SetWaitCursor(true);
+                    ((TalraRo.TableXplorer.Common.UI.IWaitCursor)state.Context).SetWaitCursor(true);
                     try
                     {
-                        using (EditEntityForm form = new EditEntityForm(state.Context.Account, state.Context.TableName, entity))
+                        using (EditEntityForm form = new EditEntityForm(((TalraRo.TableXplorer.Common.UI.ITableForm)state.Context).Account, ((TalraRo.TableXplorer.Common.UI.ITableForm)state.Context).TableName, entity))
                         {
                             IWin32Window owner = GetOwner(state);
                             if (form.ShowDialog() == DialogResult.OK)
@@ -65,7 +65,7 @@ namespace TalraRo.TableXplorer.Azure.Commands
                     finally
                     {
                         // Runs even if the dialog throws, so the wait cursor is never left on.
-                        state.Context.SetWaitCursor(false);
+                        ((TalraRo.TableXplorer.Common.UI.IWaitCursor)state.Context).SetWaitCursor(false);
                     }
                 }
             }

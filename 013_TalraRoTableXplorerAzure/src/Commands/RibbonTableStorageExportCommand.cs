@@ -17,14 +17,14 @@ namespace TalraRo.TableXplorer.Azure.Commands
             if (this.IsEnabled(state))
             {
                 // The wait cursor is reset in finally, so it is cleared even if the export fails.
-                state.Context.SetWaitCursor(true);
+                ((TalraRo.TableXplorer.Common.UI.IWaitCursor)state.Context).SetWaitCursor(true);
                 try
                 {
-                    FileExportManager.PerformExport(this.GetOwner(state), state.Context.Account, state.Context.TableName);
+                    FileExportManager.PerformExport(this.GetOwner(state), ((TalraRo.TableXplorer.Common.UI.ITableForm)state.Context).Account, ((TalraRo.TableXplorer.Common.UI.ITableForm)state.Context).TableName);
                 }
                 finally
                 {
-                    state.Context.SetWaitCursor(false);
+                    ((TalraRo.TableXplorer.Common.UI.IWaitCursor)state.Context).SetWaitCursor(false);
                 }
             }
         }

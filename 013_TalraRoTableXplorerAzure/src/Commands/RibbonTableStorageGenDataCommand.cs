@@ -17,12 +17,12 @@ namespace TalraRo.TableXplorer.Azure.Commands {
             // Checks again here because Execute can be invoked without the UI having checked
             // IsEnabled first.
             if (IsEnabled(state)) {
-                state.Context.SetWaitCursor(true);
+                ((TalraRo.TableXplorer.Common.UI.IWaitCursor)state.Context).SetWaitCursor(true);
                 try {
-                    GenManager.GenerateData(GetOwner(state), state.Context.Account, state.Context.TableName);
+                    GenManager.GenerateData(GetOwner(state), ((TalraRo.TableXplorer.Common.UI.ITableForm)state.Context).Account, ((TalraRo.TableXplorer.Common.UI.ITableForm)state.Context).TableName);
                 }
                 finally {
-                    state.Context.SetWaitCursor(false);
+                    ((TalraRo.TableXplorer.Common.UI.IWaitCursor)state.Context).SetWaitCursor(false);
                 }
             }
         }

@@ -23,14 +23,14 @@ namespace TalraRo.TableXplorer.Azure.Commands
             // checked first.
             if (this.IsEnabled(state))
             {
-                state.Context.SetWaitCursor(true);
+                ((TalraRo.TableXplorer.Common.UI.IWaitCursor)state.Context).SetWaitCursor(true);
                 try
                 {
-                    FileImportManager.PerformImport(this.GetOwner(state), state.Context.Account, state.Context.TableName);
+                    FileImportManager.PerformImport(this.GetOwner(state), ((TalraRo.TableXplorer.Common.UI.ITableForm)state.Context).Account, ((TalraRo.TableXplorer.Common.UI.ITableForm)state.Context).TableName);
                 }
                 finally
                 {
-                    state.Context.SetWaitCursor(false);
+                    ((TalraRo.TableXplorer.Common.UI.IWaitCursor)state.Context).SetWaitCursor(false);
                 }
             }
         }

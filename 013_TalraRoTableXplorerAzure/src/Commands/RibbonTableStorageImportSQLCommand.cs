@@ -23,14 +23,14 @@ namespace TalraRo.TableXplorer.Azure.Commands
             // disabled.
             if (IsEnabled(state))
             {
-                state.Context.SetWaitCursor(true);
+                ((TalraRo.TableXplorer.Common.UI.IWaitCursor)state.Context).SetWaitCursor(true);
                 try
                 {
-                    SqlImportManager.PerformImport(GetOwner(state), state.Context.Account, state.Context.TableName);
+                    SqlImportManager.PerformImport(GetOwner(state), ((TalraRo.TableXplorer.Common.UI.ITableForm)state.Context).Account, ((TalraRo.TableXplorer.Common.UI.ITableForm)state.Context).TableName);
                 }
                 finally
                 {
-                    state.Context.SetWaitCursor(false);
+                    ((TalraRo.TableXplorer.Common.UI.IWaitCursor)state.Context).SetWaitCursor(false);
                 }
             }
         }

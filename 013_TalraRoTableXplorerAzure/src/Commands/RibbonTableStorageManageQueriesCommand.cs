@@ -2,11 +2,7 @@ using System.Collections.Generic;
 using System.Threading;
 using System.Windows.Forms;
 using TalraRo.TableXplorer.Common;
-using TalraRo.TableXplorer.Common.DataGridViewExtensions;
 using TalraRo.TableXplorer.Common.Infrastructure;
-using TalraRo.TableXplorer.Common.Json;
-using TalraRo.TableXplorer.Common.QueriesEditor;
-using TalraRo.TableXplorer.Common.Tabs;
 using TalraRo.TableXplorer.Common.UI;
 using System.Threading.Tasks;
 
@@ -38,7 +34,7 @@ namespace TalraRo.TableXplorer.Azure.Commands
             // The finally resets the cursor even on cancel or an exception.
             try
             {
-                IList<Query> queries = IoC.Resolve<IQueryManager>().Get(QueryCookie);
+                IList<Common.Infrastructure.Query> queries = IoC.Resolve<IQueryManager>().Get(QueryCookie);
 
                 using (var form = new ManageQueriesForm(queries))
                 {
@@ -49,7 +45,7 @@ namespace TalraRo.TableXplorer.Azure.Commands
 
                     // The list is copied so the background save works on its own snapshot rather
                     // than the form's model, which is disposed when the using block ends.
-                    queries = new List<Query>(form.Controller.Model.Queries);
+                    queries = new List<Common.Infrastructure.Query>(form.Controller.Model.Queries);
 
                     var queryManager = IoC.Resolve<IQueryManager>();
                     // The save runs on the thread pool so the dialog closes without waiting; the

@@ -5,7 +5,7 @@ namespace TalraRo.TableXplorer.Azure.Gen {
         Guid= "{6D62FC49-1001-41a2-8C6C-29EFB3884C63}", 
         ResourceName = "FormattedInt64GeneratorName",
         ParametersType = typeof(FormattedInt64GeneratorParameters),
-        AppliesTo = Infrastructure.EntityPropertyType.String)]
+        AppliesTo = EntityPropertyType.String)]
     class FormattedInt64Generator : Int64Generator {
         /// <summary>
         /// Produces an Int64 rendered as a string, which is why AppliesTo is String.

@@ -30,7 +30,7 @@ namespace TalraRo.TableXplorer.Azure.Gen
             var @params = Parameters.As<Int64GeneratorParameters>();
             if (!IsValid(@params))
             {
-                Error = Error.MinValueIsGreaterThanMaxValue;
+                Error = Properties.Error.MinValueIsGreaterThanMaxValue;
                 return false;
             }
             return true;

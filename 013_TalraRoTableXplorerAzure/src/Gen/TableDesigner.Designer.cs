@@ -1,5 +1,4 @@
 using System.Windows.Forms;
-using TalraRo.TableXplorer.Common.Gen;
 
 namespace TalraRo.TableXplorer.Azure.Gen {
 	partial class TableDesigner {

@@ -1,6 +1,5 @@
 using System;
 using System.Windows.Forms;
-using TalraRo.TableXplorer.Common.Gen;
 using TalraRo.TableXplorer.Common;
 
 namespace TalraRo.TableXplorer.Azure.Gen {

@@ -55,10 +55,11 @@ namespace TalraRo.TableXplorer.Azure.Infrastructure
                 {
                     // Emulator accounts always use the built-in development account, so the name
                     // and key entered are not used to connect.
-                    var acc = m_account.Type == StorageAccountType.DevelopmentStorage ?
+                    var acc = m_account.Type == StorageAccountType.WindowsAzureDevStorage ?
                             CloudStorageAccount.DevelopmentStorageAccount :
                             new CloudStorageAccount(
                                 new StorageCredentials(m_account.AccountInfo.AccountName, m_account.AccountInfo.AccountKey),
+                                m_account.AccountInfo.AdditionalInfo,
                                 m_account.AccountInfo.UseHttps);
                     m_client = acc.CreateCloudTableClient();
                 }
@@ -126,7 +127,7 @@ namespace TalraRo.TableXplorer.Azure.Infrastructure
                         {
                             entity.AddProperty(new TableEntityProperty(kvp.Key)
                             {
-                                Type = kvp.Value.PropertyType,
+                                Type = (EntityPropertyType)Enum.Parse(typeof(EntityPropertyType), kvp.Value.PropertyType.ToString()),
                                 Value = kvp.Value.PropertyAsObject
                             });
                         }

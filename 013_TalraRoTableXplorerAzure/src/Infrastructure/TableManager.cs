@@ -14,7 +14,6 @@ namespace TalraRo.TableXplorer.Azure.Infrastructure {
     using TalraRo.TableXplorer.Azure.Query;
     using TalraRo.TableXplorer.Common;
     using TalraRo.TableXplorer.Common.Events;
-    using TalraRo.TableXplorer.Common.Exceptions;
     using TalraRo.TableXplorer.Common.Infrastructure;
     using TalraRo.TableXplorer.Common.Storage;
     using TalraRo.TableXplorer.Common.UI;

@@ -66,6 +66,11 @@ namespace TalraRo.TableXplorer.Azure.Infrastructure
             // The timer is stopped first so each selection change gives a single refresh.
             m_previewTimer.Stop();
             var table = GetInstance<TableManager>();
+            // After the form closed its managers are released, and a pending tick finds none.
+            if (table == null)
+            {
+                return;
+            }
             var text = table.GetCellDisplayText(table.RowIndex, table.ColumnIndex, true, false);
             // The tick can fire after the editor has been disposed, so it is checked before being
             // written.

@@ -22,8 +22,8 @@ namespace TalraRo.TableXplorer.Azure.Query {
             // An empty query is rejected the same way as null, with ArgumentNullException.
             if (string.IsNullOrEmpty(query))
                 throw new ArgumentNullException("query");
-            using (var binaryReader = new BinaryReader(Assembly.GetExecutingAssembly().GetManifestResourceStream("TalraRo.TableXplorer.Azure.grammar.cgt"))) {
-                var grammar = new Grammar(binaryReader);
+            {
+                var grammar = new Grammar();
                 var parser = new Parser(new StringReader(query), grammar);
 
                 var reader = new TokenReader();

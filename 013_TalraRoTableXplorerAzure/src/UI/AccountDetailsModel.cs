@@ -2,7 +2,6 @@ using System;
 using System.ComponentModel;
 using TalraRo.TableXplorer.Azure.Helpers;
 using TalraRo.TableXplorer.Common;
-using TalraRo.TableXplorer.Common.Properties;
 using TalraRo.TableXplorer.Common.Storage;
 
 namespace TalraRo.TableXplorer.Azure.UI
@@ -74,7 +73,7 @@ namespace TalraRo.TableXplorer.Azure.UI
         public IStorageAccountInfo ToStorageAccountInfo()
         {
             IStorageAccountInfo accountInfo;
-            var factory = IoC.Resolve<IStorageAccountInfoFactory>(StorageAccountType.Azure);
+            var factory = IoC.Resolve<IStorageAccountInfoFactory>(StorageAccountType.WindowsAzure);
 
             if (UseAccountNameAndKey)
             {

@@ -2,7 +2,6 @@ using System;
 using System.Net;
 using System.Windows.Forms;
 using TalraRo.TableXplorer.Azure.Properties;
-using TalraRo.TableXplorer.Azure.Storage;
 using TalraRo.TableXplorer.Common.Storage;
 
 namespace TalraRo.TableXplorer.Azure.UI {

@@ -1,5 +1,4 @@
 using System;
-using TalraRo.TableXplorer.Azure.Storage;
 using TalraRo.TableXplorer.Common.Storage;
 
 namespace TalraRo.TableXplorer.Azure.UI

@@ -32,7 +32,7 @@ namespace TalraRo.TableXplorer.Azure.UI
             Task.Factory.StartNew(
                 () =>
                 {
-                    var tableClient = account.Type == StorageAccountType.DevStorageAccount
+                    var tableClient = account.Type == StorageAccountType.WindowsAzureDevStorage
                         ? DevStorageTableManager.GetClient(account)
                         : StorageTableManager.GetClient(account);
                     return
@@ -61,7 +61,7 @@ namespace TalraRo.TableXplorer.Azure.UI
             {
                 long tableCount = 0;
                 long count = 0;
-                var tableClient = account.Type == StorageAccountType.DevStorageAccount
+                var tableClient = account.Type == StorageAccountType.WindowsAzureDevStorage
                     ? DevStorageTableManager.GetClient(account)
                     : StorageTableManager.GetClient(account);
                 // Analytics tables come first, then the account's listed tables, so the

@@ -1,5 +1,4 @@
 using System.Windows.Forms;
-using TalraRo.TableXplorer.Azure.Core;
 using TalraRo.TableXplorer.Common;
 
 namespace TalraRo.TableXplorer.Azure.UI
@@ -38,7 +37,7 @@ namespace TalraRo.TableXplorer.Azure.UI
         /// </summary>
         public Common.Storage.IStorageAccountInfo ToStorageAccountInfo()
         {
-            var factory = Common.IoC.Resolve<Common.Storage.IStorageAccountInfoFactory>(Common.Storage.StorageAccountType.DevelopmentStorage);
+            var factory = Common.IoC.Resolve<Common.Storage.IStorageAccountInfoFactory>(Common.Storage.StorageAccountType.WindowsAzureDevStorage);
             // The third argument is passed as false here for every emulator account.
             var info = factory.CreateAccountInfo(AccountName, AccountKey, false);
             ((DevStorageAccountInfo)info).UseSecondaryEndpoint = UseSecondaryEndpoint;

@@ -58,9 +58,9 @@ namespace TalraRo.TableXplorer.Azure.UI
         /// The list position is cast straight to the enum, so list items must follow the enum
         /// order.
         /// </summary>
-        public Infrastructure.EntityPropertyType PropType
+        public EntityPropertyType PropType
         {
-            get { return (Infrastructure.EntityPropertyType)typeComboBox.SelectedIndex; }
+            get { return (EntityPropertyType)typeComboBox.SelectedIndex; }
             set { typeComboBox.SelectedIndex = (int)value; }
         }
 
@@ -71,7 +71,7 @@ namespace TalraRo.TableXplorer.Azure.UI
             {
                 valueTextBox.Text = value;
                 // Only String values turn multiline, so set PropType before PropValue.
-                if ((PropType == Infrastructure.EntityPropertyType.String) && (value != null))
+                if ((PropType == EntityPropertyType.String) && (value != null))
                 {
                     const string lineBreakCharacters = "\r\n";
                     if (value.IndexOfAny(lineBreakCharacters.ToCharArray()) >= 0)
@@ -112,7 +112,7 @@ namespace TalraRo.TableXplorer.Azure.UI
             IsDirty = true;
             errorProvider.SetError(valueTextBox, null);
             // Types other than String always use a single line.
-            if (valueTextBox.Multiline && PropType != Infrastructure.EntityPropertyType.String)
+            if (valueTextBox.Multiline && PropType != EntityPropertyType.String)
             {
                 EnableMultiline(false);
             }
@@ -124,7 +124,7 @@ namespace TalraRo.TableXplorer.Azure.UI
             // only when the mode changes.
             if (e.KeyData == (Keys.Alt | Keys.Down))
             {   // enable/disable multiple lines with Alt+Down / Alt+Up
-                if (!valueTextBox.Multiline && PropType == Infrastructure.EntityPropertyType.String)
+                if (!valueTextBox.Multiline && PropType == EntityPropertyType.String)
                 {
                     EnableMultiline(true);
                     e.Handled = true;
@@ -132,7 +132,7 @@ namespace TalraRo.TableXplorer.Azure.UI
             }
             else if (e.KeyData == (Keys.Alt | Keys.Up))
             {
-                if (valueTextBox.Multiline && PropType == Infrastructure.EntityPropertyType.String)
+                if (valueTextBox.Multiline && PropType == EntityPropertyType.String)
                 {
                     EnableMultiline(false);
                     e.Handled = true;

@@ -1,6 +1,5 @@
 using System;
 using TalraRo.TableXplorer.Azure.Infrastructure;
-using TalraRo.TableXplorer.Azure.Storage;
 using TalraRo.TableXplorer.Common.Storage;
 using Microsoft.WindowsAzure.Storage.Table;
 using System.Threading.Tasks;
@@ -37,7 +36,7 @@ namespace TalraRo.TableXplorer.Azure.UI
             {
                 // Development storage and real accounts need different clients; the same choice is
                 // made on save.
-                var client = acc.Type == StorageAccountType.DevelopmentStorage
+                var client = acc.Type == StorageAccountType.WindowsAzureDevStorage
                     ? DevStorageTableManager.GetClient(acc)
                     : StorageTableManager.GetClient(acc);
 
@@ -174,7 +173,7 @@ namespace TalraRo.TableXplorer.Azure.UI
                             acl.SharedAccessPolicies.Add(item.Id, accessPolicy);
                         }
 
-                        var client = acc.Type == StorageAccountType.DevelopmentStorage
+                        var client = acc.Type == StorageAccountType.WindowsAzureDevStorage
                             ? DevStorageTableManager.GetClient(acc)
                             : StorageTableManager.GetClient(acc);
 

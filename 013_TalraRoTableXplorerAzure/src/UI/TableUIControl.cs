@@ -8,7 +8,6 @@ using DevExpress.XtraEditors;
 using TalraRo.TableXplorer.Common;
 using TalraRo.TableXplorer.Common.Events;
 using TalraRo.TableXplorer.Common.Storage;
-using TalraRo.TableXplorer.Azure.Storage.Entities;
 using TalraRo.TableXplorer.Azure.Infrastructure;
 using TalraRo.TableXplorer.Azure.Query;
 
@@ -102,7 +101,7 @@ namespace TalraRo.TableXplorer.Azure.UI
             // InvalidCastException.
             this.TableManager.IsReadOnly = readOnly
                 || (account.Type == StorageAccountType.WindowsAzure && ((StorageAccountInfo)account.AccountInfo).UseSecondaryEndpoint)
-                || (account.Type == StorageAccountType.DevelopmentStorage && ((DevStorageAccountInfo)account.AccountInfo).UseSecondaryEndpoint);
+                || (account.Type == StorageAccountType.WindowsAzureDevStorage && ((DevStorageAccountInfo)account.AccountInfo).UseSecondaryEndpoint);
 
             // Handlers are attached last, so no query or query-change event fires into a
             // half-built control.

@@ -11,13 +11,11 @@ using TalraRo.TableXplorer.Azure.Infrastructure;
 using TalraRo.TableXplorer.Azure.Properties;
 using TalraRo.TableXplorer.Common;
 using TalraRo.TableXplorer.Common.Commands;
-using TalraRo.TableXplorer.Common.Data;
 using TalraRo.TableXplorer.Common.DragDrop;
 using TalraRo.TableXplorer.Common.Events;
 using TalraRo.TableXplorer.Common.Infrastructure;
 using TalraRo.TableXplorer.Common.Storage;
 using TalraRo.TableXplorer.Common.UI;
-using TalraRo.TableXplorer.Common.Utilities;
 using DevExpress.XtraEditors;
 
 namespace TalraRo.TableXplorer.Azure.UI
@@ -189,7 +187,7 @@ namespace TalraRo.TableXplorer.Azure.UI
         {
             if (e.Item != null)
             {
-                Query query = e.Item.Tag as Query;
+                Common.Infrastructure.Query query = e.Item.Tag as Common.Infrastructure.Query;
                 if (query != null)
                 {
                     string queryText = query.Content;

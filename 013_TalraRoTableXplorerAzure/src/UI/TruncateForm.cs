@@ -149,10 +149,10 @@ namespace TalraRo.TableXplorer.Azure.UI
                     token.ThrowIfCancellationRequested();
                     entities = new TableContext(account)
                         .GetEntities(
-                            tableName: tableName,
+                            entitySetName: tableName,
                             filter: q.Where,
-                            columns: q.Columns == null ? null : q.Columns.ToArray(),
-                            top: q.TopRows,
+                            select: q.Columns == null ? null : q.Columns.ToArray(),
+                            topRows: q.TopRows,
                             nextPartitionKey: ref nextPartitionKey, nextRowKey: ref nextRowKey)
                             .ToList();
                 } while (entities.Count <= 0 && nextPartitionKey != null);

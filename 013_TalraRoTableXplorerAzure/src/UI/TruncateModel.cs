@@ -1,4 +1,3 @@
-using TalraRo.TableXplorer.Azure.Storage;
 using TalraRo.TableXplorer.Common.Storage;
 
 namespace TalraRo.TableXplorer.Azure.UI

@@ -16,15 +16,15 @@ namespace TalraRo.TableXplorer.SimpleDB.Commands
             if (!IsEnabled(state))
                 return;
 
-            state.Context.SetWaitCursor(true);
+            ((TalraRo.TableXplorer.Common.UI.IWaitCursor)state.Context).SetWaitCursor(true);
             // The finally block restores the cursor even when the backup throws.
             try
             {
-                FileExportManager.PerformBackup(GetOwner(state), state.Context.Account);
+                FileExportManager.PerformBackup(GetOwner(state), ((TalraRo.TableXplorer.Common.UI.ITableForm)state.Context).Account);
             }
             finally
             {
-                state.Context.SetWaitCursor(false);
+                ((TalraRo.TableXplorer.Common.UI.IWaitCursor)state.Context).SetWaitCursor(false);
             }
         }
     }

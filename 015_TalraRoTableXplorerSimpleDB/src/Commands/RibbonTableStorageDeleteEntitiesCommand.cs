@@ -38,21 +38,21 @@ namespace TalraRo.TableXplorer.SimpleDB.Commands
         {
             if (IsEnabled(state))
             {
-                state.Context.SetWaitCursor(true);
+                ((TalraRo.TableXplorer.Common.UI.IWaitCursor)state.Context).SetWaitCursor(true);
                 try
                 {
                     // Row indexes are sorted in descending order below, so removing one row from
                     // the list leaves the indexes of the rows not yet removed unchanged.
                     var idxs = GetInstance<TableManager>(state.Context).SelectedRows;
-                    var account = state.Context.Account;
-                    var tableName = state.Context.TableName;
+                    var account = ((TalraRo.TableXplorer.Common.UI.ITableForm)state.Context).Account;
+                    var tableName = ((TalraRo.TableXplorer.Common.UI.ITableForm)state.Context).TableName;
 
                     DeleteEntities(state, account, tableName,
                         idxs.OrderByDescending(x => x).ToArray());
                 }
                 finally
                 {
-                    state.Context.SetWaitCursor(false);
+                    ((TalraRo.TableXplorer.Common.UI.IWaitCursor)state.Context).SetWaitCursor(false);
                 }
             }
         }
@@ -163,10 +163,10 @@ namespace TalraRo.TableXplorer.SimpleDB.Commands
                 {
                     var entity = GetInstance<TableManager>(state.Context).Entities[idxs[i]];
                     // A batch is flushed when it reaches MaxBatchEntities or when the next
-                    // entity's Row is not the previous one plus one, so each batch holds only
-                    // consecutive rows.
+                    // entity's row is not the one just before the previous (the indexes run
+                    // highest first), so each batch holds only consecutive rows.
                     if (batch.Count == MaxBatchEntities ||
-                        (batch.Count > 0) && (entity.Row != batch[batch.Count - 1].Key.Row + 1))
+                        (batch.Count > 0) && (idxs[i] != batch[batch.Count - 1].Value - 1))
                     {
                         // Cancellation is checked before each batch, so a batch already started
                         // always completes.
@@ -210,7 +210,7 @@ namespace TalraRo.TableXplorer.SimpleDB.Commands
                 context.Post(_ => dialog.Value = 100uL, null);
             }, token.Token).ContinueWith(_ =>
             {
-                state.Context.SetWaitCursor(true);
+                ((TalraRo.TableXplorer.Common.UI.IWaitCursor)state.Context).SetWaitCursor(true);
                 try
                 {
                     GetInstance<TableManager>(state.Context).ClearSelection();
@@ -219,7 +219,7 @@ namespace TalraRo.TableXplorer.SimpleDB.Commands
                 }
                 finally
                 {
-                    state.Context.SetWaitCursor(false);
+                    ((TalraRo.TableXplorer.Common.UI.IWaitCursor)state.Context).SetWaitCursor(false);
                 }
 
                 dialog.CloseDialog();

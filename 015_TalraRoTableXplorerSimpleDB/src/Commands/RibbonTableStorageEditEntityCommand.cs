@@ -17,11 +17,11 @@ namespace TalraRo.TableXplorer.SimpleDB.Commands
                 var clickedEntity = state.Entities.FirstOrDefault();
                 if (clickedEntity != null)
                 {
-                    state.Context.SetWaitCursor(true);
+                    ((TalraRo.TableXplorer.Common.UI.IWaitCursor)state.Context).SetWaitCursor(true);
                     try
                     {
-                        using (var form = new UI.EditEntityForm(state.Context.Account,
-                                                                state.Context.TableName,
+                        using (var form = new UI.EditEntityForm(((TalraRo.TableXplorer.Common.UI.ITableForm)state.Context).Account,
+                                                                ((TalraRo.TableXplorer.Common.UI.ITableForm)state.Context).TableName,
                                                                 clickedEntity))
                         {
                             var owner = GetOwner(state);
@@ -57,7 +57,7 @@ namespace TalraRo.TableXplorer.SimpleDB.Commands
                     }
                     finally
                     {
-                        state.Context.SetWaitCursor(false);
+                        ((TalraRo.TableXplorer.Common.UI.IWaitCursor)state.Context).SetWaitCursor(false);
                     }
                 }
             }

@@ -15,15 +15,15 @@ namespace TalraRo.TableXplorer.SimpleDB.Commands
             {
                 // The wait cursor shows for the whole export; finally clears it even when the
                 // export throws.
-                state.Context.SetWaitCursor(true);
+                ((TalraRo.TableXplorer.Common.UI.IWaitCursor)state.Context).SetWaitCursor(true);
 
                 try
                 {
-                    FileExportManager.PerformExport(GetOwner(state), state.Context.Account, state.Context.TableName);
+                    FileExportManager.PerformExport(GetOwner(state), ((TalraRo.TableXplorer.Common.UI.ITableForm)state.Context).Account, ((TalraRo.TableXplorer.Common.UI.ITableForm)state.Context).TableName);
                 }
                 finally
                 {
-                    state.Context.SetWaitCursor(false);
+                    ((TalraRo.TableXplorer.Common.UI.IWaitCursor)state.Context).SetWaitCursor(false);
                 }
             }
         }

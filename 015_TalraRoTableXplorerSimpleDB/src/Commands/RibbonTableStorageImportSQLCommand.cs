@@ -14,15 +14,15 @@ namespace TalraRo.TableXplorer.SimpleDB.Commands
         {
             if (IsEnabled(state))
             {
-                state.Context.SetWaitCursor(true);
+                ((TalraRo.TableXplorer.Common.UI.IWaitCursor)state.Context).SetWaitCursor(true);
                 try
                 {
-                    SqlImportManager.PerformImport(GetOwner(state), state.Context.Account, state.Context.TableName);
+                    SqlImportManager.PerformImport(GetOwner(state), ((TalraRo.TableXplorer.Common.UI.ITableForm)state.Context).Account, ((TalraRo.TableXplorer.Common.UI.ITableForm)state.Context).TableName);
                 }
                 finally
                 {
                     // The cursor is reset even when the import throws.
-                    state.Context.SetWaitCursor(false);
+                    ((TalraRo.TableXplorer.Common.UI.IWaitCursor)state.Context).SetWaitCursor(false);
                 }
             }
         }

@@ -29,7 +29,7 @@ namespace TalraRo.TableXplorer.SimpleDB.Commands
                 return;
             }
 
-            state.Context.SetWaitCursor(true);
+            ((TalraRo.TableXplorer.Common.UI.IWaitCursor)state.Context).SetWaitCursor(true);
 
             try
             {
@@ -56,7 +56,7 @@ namespace TalraRo.TableXplorer.SimpleDB.Commands
             }
             finally
             {
-                state.Context.SetWaitCursor(false);
+                ((TalraRo.TableXplorer.Common.UI.IWaitCursor)state.Context).SetWaitCursor(false);
             }
         }
     }

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Text;
 using TalraRo.TableXplorer.SimpleDB.Properties;
-using TalraRo.TableXplorer.Common.Generation;
 
 namespace TalraRo.TableXplorer.SimpleDB.Gen
 {

@@ -39,7 +39,7 @@ namespace TalraRo.TableXplorer.SimpleDB.Helpers
             return false;
         }
 
-        public static string GetExceptionMessage(Exception e)
+        public static string GetExceptionMessage(this Exception e)
         {
             if (e is AggregateException)
             {

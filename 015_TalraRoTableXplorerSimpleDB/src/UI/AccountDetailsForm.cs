@@ -219,7 +219,7 @@ namespace TalraRo.TableXplorer.SimpleDB.UI
 			// 
 			// regionComboBox
 			// 
-			this.regionComboBox.DataBindings.Add(new Binding("SelectedValue", this.bindingSource, "Region", true, DataSourceUpdateMode.OnPropertyChanged));
+			this.regionComboBox.DataBindings.Add(new Binding("SelectedValue", this.bindingSource, "Region", true, DataSourceUpdateMode.OnPropertyChanged) { DataSourceNullValue = null });
 			this.regionComboBox.DisplayMember = "Name";
 			this.regionComboBox.DropDownStyle = ComboBoxStyle.DropDownList;
 			resources.ApplyResources(this.regionComboBox, "regionComboBox");

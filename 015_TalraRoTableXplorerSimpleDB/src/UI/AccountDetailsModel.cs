@@ -40,7 +40,7 @@ namespace TalraRo.TableXplorer.SimpleDB.UI
 
         public IStorageAccountInfo ToStorageAccountInfo()
         {
-            IStorageAccountInfoFactory f = IoC.Resolve<IStorageAccountInfoFactory>(StorageAccountType.AmazonSimpleDb);
+            IStorageAccountInfoFactory f = IoC.Resolve<IStorageAccountInfoFactory>(StorageAccountType.AmazonSimpleDB);
             // AccountName and AccountKey must be set, since Trim on null throws. Region is copied
             // untrimmed.
             IStorageAccountInfo info = f.CreateAccountInfo(this.AccountName.Trim(), this.AccountKey.Trim(), this.UseHttps);

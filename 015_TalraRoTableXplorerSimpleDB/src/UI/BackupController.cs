@@ -6,6 +6,7 @@ namespace TalraRo.TableXplorer.SimpleDB.UI
     using System.Threading;
     using System.Threading.Tasks;
     using System.Windows.Forms;
+    using TalraRo.TableXplorer.Common;
     using TalraRo.TableXplorer.Common.Storage;
     using TalraRo.TableXplorer.SimpleDB.Helpers;
 
@@ -67,7 +68,7 @@ namespace TalraRo.TableXplorer.SimpleDB.UI
                 var tables = 0L;
                 var entities = 0L;
 
-                foreach (var domain in StorageTableManager.GetClient(account).ListDomains().DomainNames)
+                foreach (var domain in new StorageTableManager().EnumerateTables(account))
                 {
                     // Checked before each domain; cancellation escapes the loop as an exception
                     // rather than a null result.

@@ -8,6 +8,7 @@ using TalraRo.TableXplorer.SimpleDB.Helpers;
 using TalraRo.TableXplorer.Common;
 using TalraRo.TableXplorer.Common.UI;
 using TalraRo.TableXplorer.Common.Storage;
+using TalraRo.TableXplorer.SimpleDB.Properties;
 
 using TResultType = System.Tuple<long /* # entities */, long /* #props */>;
 

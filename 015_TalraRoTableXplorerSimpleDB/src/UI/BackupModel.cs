@@ -1,4 +1,3 @@
-using TalraRo.TableXplorer.Amazon.Storage;
 
 using TalraRo.TableXplorer.Common.Storage;
 

@@ -232,7 +232,7 @@ namespace TalraRo.TableXplorer.SimpleDB.UI
 
                         // Each page uses its own context and returns a continuation token; a null
                         // token after a page ends the loop.
-                        foreach (var entity in new TableContext(account).GetEntities(tableName, null, ItemProperty.ItemName, null, out continueToken))
+                        foreach (var entity in new TableContext(account).GetEntities(tableName, null, ItemProperty.ItemName, null, ref continueToken))
                         {
                             source.Add(entity, token);
                         }

@@ -92,8 +92,8 @@ namespace TalraRo.TableXplorer.Commands
                 var storageAccountNode = node.As<StorageAccountNode>();
                 if (storageAccountNode != null)
                 {
-                    return storageAccountNode.StorageAccount.Type == StorageAccountType.AzureStorage ||
-                           storageAccountNode.StorageAccount.Type == StorageAccountType.AzureDevelopmentStorage;
+                    return storageAccountNode.StorageAccount.Type == StorageAccountType.WindowsAzure ||
+                           storageAccountNode.StorageAccount.Type == StorageAccountType.WindowsAzureDevStorage;
                 }
             }
             return false;
@@ -115,7 +115,7 @@ namespace TalraRo.TableXplorer.Commands
                 var storageAccountNode = node.As<StorageAccountNode>();
                 if (storageAccountNode != null)
                 {
-                    return storageAccountNode.StorageAccount.Type == StorageAccountType.SimpleDB;
+                    return storageAccountNode.StorageAccount.Type == StorageAccountType.AmazonSimpleDB;
                 }
             }
             return false;

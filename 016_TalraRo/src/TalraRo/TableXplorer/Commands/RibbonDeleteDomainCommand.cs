@@ -18,7 +18,7 @@ namespace TalraRo.TableXplorer.Commands
                 var tableNode = node.As<StorageAccountTableNode>();
                 if (tableNode != null)
                 {
-                    return tableNode.StorageAccount.Type == StorageAccountType.Amazon;
+                    return tableNode.StorageAccount.Type == StorageAccountType.AmazonSimpleDB;
                 }
             }
 

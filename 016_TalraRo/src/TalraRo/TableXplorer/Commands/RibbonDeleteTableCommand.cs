@@ -18,8 +18,8 @@ namespace TalraRo.TableXplorer.Commands
                 var tableNode = node.As<StorageAccountTableNode>();
                 if (tableNode != null)
                 {
-                    return tableNode.StorageAccount.Type == StorageAccountType.Azure ||
-                           tableNode.StorageAccount.Type == StorageAccountType.Development;
+                    return tableNode.StorageAccount.Type == StorageAccountType.WindowsAzure ||
+                           tableNode.StorageAccount.Type == StorageAccountType.WindowsAzureDevStorage;
                 }
             }
 

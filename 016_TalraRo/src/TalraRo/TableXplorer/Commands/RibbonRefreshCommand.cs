@@ -1,5 +1,4 @@
 using TalraRo.TableXplorer.Common;
-using TalraRo.TableXplorer.Common.Commands.Attributes;
 
 namespace TalraRo.TableXplorer.Commands
 {

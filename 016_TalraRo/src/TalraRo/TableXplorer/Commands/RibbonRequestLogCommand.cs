@@ -1,6 +1,5 @@
 using TalraRo.TableXplorer.Common;
 using TalraRo.TableXplorer.Common.Commands;
-using TalraRo.TableXplorer.Common.Commands.Attributes;
 using TalraRo.TableXplorer.Common.Storage;
 using TalraRo.TableXplorer.UI;
 

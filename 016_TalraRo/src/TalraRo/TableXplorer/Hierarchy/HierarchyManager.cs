@@ -1,6 +1,8 @@
 using System.Windows.Forms;
 using DevExpress.XtraTreeList;
 using DevExpress.XtraTreeList.Nodes;
+using TalraRo.TableXplorer.Common;
+using TalraRo.TableXplorer.Infrastructure;
 
 namespace TalraRo.TableXplorer.Hierarchy
 {
@@ -38,5 +40,17 @@ namespace TalraRo.TableXplorer.Hierarchy
     interface IManage
     {
         void Manage(int? topRows, object state);
+    }
+
+    /// <summary>
+    /// The hierarchy managers' base over HierarchyManagerBase: their images come from the shared
+    /// ImageManager.
+    /// </summary>
+    internal abstract class HierarchyManager : HierarchyManagerBase
+    {
+        public override ImageManager ImageManager
+        {
+            get { return IoC.Resolve<ImageManager>(); }
+        }
     }
 }

@@ -230,7 +230,7 @@ namespace TalraRo.TableXplorer.Infrastructure
                     // or empty, the entry is read as an Azure table account.
                     if (typeEl == null || string.IsNullOrEmpty(typeEl.Value))
                     {
-                        typeEl = new XElement("Type", StorageAccountType.AzureTable.ToString());
+                        typeEl = new XElement("Type", StorageAccountType.WindowsAzure.ToString());
                     }
 
                     var accountInfoEl = accEl.Element("AccountInfo");

@@ -2,7 +2,9 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
+#if AZURE_PROVIDER
 using TalraRo.TableXplorer.Azure;
+#endif
 using TalraRo.TableXplorer.Commands;
 using TalraRo.TableXplorer.Common;
 using TalraRo.TableXplorer.Common.Logging;
@@ -10,9 +12,11 @@ using TalraRo.TableXplorer.Common.Storage;
 using TalraRo.TableXplorer.Hierarchy;
 using DryIoc;
 using LoggingManager = TalraRo.TableXplorer.Common.Logging.LoggingManager;
+#if AZURE_PROVIDER
 using StorageAccountInfoFactory = TalraRo.TableXplorer.Azure.StorageAccountInfoFactory;
 using StorageAccountManager = TalraRo.TableXplorer.Azure.StorageAccountManager;
 using StorageTableManager = TalraRo.TableXplorer.Azure.StorageTableManager;
+#endif
 
 namespace TalraRo.TableXplorer.Infrastructure
 {
@@ -43,6 +47,7 @@ namespace TalraRo.TableXplorer.Infrastructure
             
             RegisterAllSingleton<QueryManager>();
 
+#if AZURE_PROVIDER
             // Azure storage context
             RegisterWithAccountContext<IStorageAccountInfoFactory, StorageAccountInfoFactory>();
             RegisterWithAccountContext<IStorageTableManager, StorageTableManager>();
@@ -53,10 +58,13 @@ namespace TalraRo.TableXplorer.Infrastructure
             RegisterWithAccountContext<IStorageTableManager, DevStorageTableManager>();
             RegisterWithAccountContext<IStorageAccountManager, DevStorageAccountManager>();
             
+#endif
+#if SIMPLEDB_PROVIDER
             // SimpleDB context
             RegisterWithAccountContext<IStorageAccountInfoFactory, SimpleDB.StorageAccountInfoFactory>();
             RegisterWithAccountContext<IStorageTableManager, SimpleDB.StorageTableManager>();
             RegisterWithAccountContext<IStorageAccountManager, SimpleDB.StorageAccountManager>();
+#endif
         }
 
         private static void RegisterAllSingleton<T>()

@@ -11,6 +11,14 @@ namespace TalraRo.TableXplorer.UI
     internal class FatalExceptionController
     {
         public FatalExceptionModel Model { get; private set; }
+
+        /// <summary>
+        /// The contact address; the FeedbackUrl setting of the program's .config points it elsewhere.
+        /// </summary>
+        public static string FeedbackUrl
+        {
+            get { return System.Configuration.ConfigurationManager.AppSettings["FeedbackUrl"] ?? "http://talraro.com/contact"; }
+        }
  
         public FatalExceptionController(Exception e)
         {
@@ -50,7 +58,7 @@ namespace TalraRo.TableXplorer.UI
 
                 using (var client = new WebClient())
                 {
-                    client.UploadValues("http://talraro.com/contact", data);
+                    client.UploadValues(FeedbackUrl, data);
                 }
             }).ContinueWith(e => callback(e.Exception), TaskScheduler.FromCurrentSynchronizationContext());
         }

@@ -116,12 +116,12 @@ namespace TalraRo.TableXplorer.UI {
                 icon = new SystemDrawing.Icon(stream, SystemInformation.SmallIconSize);
                 // Azure and development storage accounts share one icon, keyed by the account type
                 // name.
-                IoC.Resolve<ImageManager>().AddImage(icon, StorageAccountType.Azure.ToString());
-                IoC.Resolve<ImageManager>().AddImage(icon, StorageAccountType.DevelopmentStorage.ToString());
+                IoC.Resolve<ImageManager>().AddImage(icon, StorageAccountType.WindowsAzure.ToString());
+                IoC.Resolve<ImageManager>().AddImage(icon, StorageAccountType.WindowsAzureDevStorage.ToString());
             }
             using(stream = typeof(MainForm).Assembly.GetManifestResourceStream("TalraRo.TableXplorer.Images.amazon.ico")) {
                 icon = new SystemDrawing.Icon(stream, SystemInformation.SmallIconSize);
-                IoC.Resolve<ImageManager>().AddImage(icon, StorageAccountType.SimpleDB.ToString());
+                IoC.Resolve<ImageManager>().AddImage(icon, StorageAccountType.AmazonSimpleDB.ToString());
             }
             using(stream = typeof(MainForm).Assembly.GetManifestResourceStream("TalraRo.TableXplorer.Images.table.ico")) {
                 icon = new SystemDrawing.Icon(stream, SystemInformation.SmallIconSize);

@@ -1,0 +1,14 @@
+namespace TalraRo.TableXplorer.Azure.Infrastructure
+{
+    /// <summary>
+    /// How a query fetches rows: a new query, its first page, the next page appended, or all
+    /// remaining pages.
+    /// </summary>
+    internal enum FetchActionType
+    {
+        Fetch,
+        FetchFirst,
+        Append,
+        FetchAll
+    }
+}

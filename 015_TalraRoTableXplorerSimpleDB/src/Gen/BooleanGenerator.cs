@@ -1,0 +1,20 @@
+namespace TalraRo.TableXplorer.SimpleDB.Gen
+{
+    [GeneratorDescription(Guid = "{5859BF65-7989-4bea-BF9F-5717F85761AB}", ResourceName = "BooleanGeneratorName", ParametersType = typeof(BooleanGeneratorParameters))]
+    internal class BooleanGenerator : BaseGenerator
+    {
+        public override bool IsValid()
+        {
+            return true;
+        }
+
+        /// <summary>
+        /// Returns true or false with roughly equal odds; a value of exactly 0.5 gives false.
+        /// </summary>
+        public override string Next()
+        {
+            return (Random.NextDouble() > 0.5 ? true : false).ToString();
+        }
+
+    }
+}

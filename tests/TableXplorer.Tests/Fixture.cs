@@ -1,0 +1,167 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Runtime.ExceptionServices;
+using System.Threading;
+using System.Windows.Forms;
+using DryIoc;
+using TalraRo.TableXplorer.Common;
+using TalraRo.TableXplorer.Common.Storage;
+using TalraRo.TableXplorer.Infrastructure;
+using TalraRo.TableXplorer.UI;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace TableXplorer.Tests
+{
+    // Starts the program as Program.Main does (the resolver, then the main window) on a private
+    // data folder, with the fake provider in place of the Azure one.
+    public class Fixture : IDisposable
+    {
+        public static readonly string DataFolder = Path.Combine(Path.GetTempPath(), "tablexplorer-tests-" + Guid.NewGuid().ToString("N"));
+
+        internal MainForm MainForm { get; private set; }
+
+        public Fixture()
+        {
+            Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", DataFolder);
+            var accountsPath = Path.Combine(AppData, "accounts.xml");
+            Directory.CreateDirectory(AppData);
+            File.WriteAllText(accountsPath,
+                "<Accounts>" +
+                "<Account><Type>WindowsAzure</Type><DisplayName>alpha</DisplayName><GroupName>Prod</GroupName><AccountInfo><Name>alpha</Name><Key>k1</Key></AccountInfo></Account>" +
+                "<Account><DisplayName>beta</DisplayName><AccountInfo><Name>beta</Name><Key>k2</Key></AccountInfo></Account>" +
+                "<Account><Type>NoSuchType</Type><AccountInfo><Name>gamma</Name><Key>k3</Key></AccountInfo></Account>" +
+                "</Accounts>");
+            FakeProvider.Tables["alpha"] = new List<string> { "Orders", "Customers" };
+
+            IoC.InitializeWith(new DryIocDependencyResolver());
+            var container = (Container)typeof(DryIocDependencyResolver).GetField("Container", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+            foreach (var serviceType in new[] { typeof(IStorageAccountInfoFactory), typeof(IStorageTableManager), typeof(IStorageAccountManager) })
+            {
+                container.Unregister(serviceType, null, FactoryType.Service, null);
+                container.Register(new ReflectionFactory(typeof(FakeProvider), Reuse.Singleton), serviceType, null, IfAlreadyRegistered.AppendNotKeyed, false);
+            }
+
+            // Mono posts every WindowsFormsSynchronizationContext to the first thread that made a control:
+            // that stays the runner's thread, as for the other test classes. The main window lives on a
+            // thread of its own running its message loop, as in the program; the tests run there through Ui,
+            // with a context that posts to it.
+            using (var control = new Control())
+            {
+                control.CreateControl();
+            }
+            var shown = new ManualResetEventSlim();
+            var thread = new Thread(() =>
+            {
+                MainForm = s_mainForm = new MainForm();
+                MainForm.Shown += (sender, e) => shown.Set();
+                Application.Run(MainForm);
+            });
+            thread.SetApartmentState(ApartmentState.STA);
+            thread.IsBackground = true;
+            thread.Start();
+            shown.Wait();
+            Ui(() => PumpUntil(() => AccountTree(null).Nodes.Count == 2));
+        }
+
+        private static MainForm s_mainForm;
+
+        private sealed class MainFormContext : SynchronizationContext
+        {
+            public override void Post(SendOrPostCallback d, object state) => s_mainForm.BeginInvoke(d, state);
+            public override void Send(SendOrPostCallback d, object state) => s_mainForm.Invoke(d, state);
+            public override SynchronizationContext CreateCopy() => this;
+        }
+
+        /// <summary>Task continuations of the code under test go to the main window's thread (a new form resets the context).</summary>
+        internal static void UseMainFormContext()
+        {
+            if (s_mainForm != null)
+            {
+                SynchronizationContext.SetSynchronizationContext(new MainFormContext());
+            }
+        }
+
+        /// <summary>Runs the action on the windows' thread and hands on its failure.</summary>
+        public void Ui(Action action)
+        {
+            Exception error = null;
+            MainForm.Invoke((MethodInvoker)(() =>
+            {
+                UseMainFormContext();
+                try { action(); }
+                catch (Exception e) { error = e; }
+            }));
+            if (error != null)
+            {
+                ExceptionDispatchInfo.Capture(error).Throw();
+            }
+        }
+
+        public static string AppData => Path.Combine(DataFolder, "TalraRo Software", "TableXplorer");
+
+        public static void PumpUntil(Func<bool> condition, int timeoutMs = 15000)
+        {
+            var end = DateTime.UtcNow.AddMilliseconds(timeoutMs);
+            while (!condition())
+            {
+                if (DateTime.UtcNow > end)
+                {
+                    throw new TimeoutException("The condition was not met in time.");
+                }
+                Application.DoEvents();
+                System.Threading.Thread.Sleep(20);
+            }
+        }
+
+        /// <summary>The tree of the nav-bar group with the given caption ("All" when null).</summary>
+        internal ExtendedTreeList AccountTree(string group)
+        {
+            var manager = IoC.Resolve<UIManager>();
+            var navGroup = group == null ? manager.NavBar.Groups[0] : manager.NavBar.Groups.Cast<DevExpress.XtraNavBar.NavBarGroup>().First(g => g.Caption == group);
+            return navGroup.ControlContainer == null ? new ExtendedTreeList() : AllControls(navGroup.ControlContainer).OfType<ExtendedTreeList>().FirstOrDefault() ?? new ExtendedTreeList();
+        }
+
+        public static IEnumerable<Control> AllControls(Control parent) =>
+            parent.Controls.Cast<Control>().SelectMany(c => new[] { c }.Concat(AllControls(c)));
+
+        /// <summary>Acts on the next dialog of type T once it is shown (modal dialogs block the caller).</summary>
+        public static void OnDialog<T>(Action<T> action) where T : Form
+        {
+            var timer = new System.Windows.Forms.Timer { Interval = 100 };
+            timer.Tick += (sender, e) =>
+            {
+                // The task dialog's messages are plain forms: other dialogs are of their own types.
+                var form = Application.OpenForms.OfType<T>().LastOrDefault(f => f.Visible && f.Modal && (typeof(T) != typeof(Form) || f.GetType() == typeof(Form)));
+                if (form != null)
+                {
+                    timer.Dispose();
+                    UseMainFormContext();
+                    action(form);
+                }
+            };
+            timer.Start();
+        }
+
+        /// <summary>Clicks the button with the given text on the next modal message.</summary>
+        public static void Answer(string buttonText, List<string> texts = null)
+        {
+            OnDialog<Form>(form =>
+            {
+                texts?.AddRange(AllControls(form).OfType<Label>().Select(l => l.Text));
+                AllControls(form).OfType<Button>().First(b => b.Text == buttonText).PerformClick();
+            });
+        }
+
+        public void Dispose()
+        {
+            Ui(() => MainForm.Close());
+            s_mainForm = null;
+            try { Directory.Delete(DataFolder, true); } catch (IOException) { }
+        }
+    }
+}
