@@ -3,6 +3,8 @@ using System.Collections.Generic;
 using System.Configuration;
 using System.IO;
 using System.Linq;
+using System.Net;
+using System.Net.Sockets;
 using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
@@ -27,8 +29,8 @@ using TableContext = TalraRo.TableXplorer.SimpleDB.Infrastructure.TableContext;
 namespace TableXplorer.Tests
 {
     // The SimpleDB provider (015) as the program joins it (the resolver's registrations), against the
-    // SimpleDB stand-in server started in-process at the address of the SimpleDBEndpoint setting
-    // (App.config), which points the client at it.
+    // SimpleDB stand-in server started in-process on a free port; the SimpleDBEndpoint setting points
+    // the client at it.
     public class SimpleDBFixture : IDisposable
     {
         public const string AccessKey = "AKIDTEST";
@@ -36,11 +38,20 @@ namespace TableXplorer.Tests
 
         public SimpleDBFixture()
         {
-            // The setting that points the program at this machine also gives the stand-in its address.
-            Address = ConfigurationManager.AppSettings["SimpleDBEndpoint"];
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            Address = "127.0.0.1:" + ((IPEndPoint)listener.LocalEndpoint).Port;
+            listener.Stop();
             Server = new SimpleDBServer(Address);
             Server.Credentials[AccessKey] = SecretKey;
             Server.Start();
+
+            // The setting that points the program at this machine. Mono builds AppSettings anew from the
+            // cached configuration on every read, so the value goes there.
+            var system = typeof(ConfigurationManager).GetProperty("ConfigurationSystem", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+            var configuration = (Configuration)system.GetType().GetProperty("Configuration", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(system);
+            configuration.AppSettings.Settings.Remove("SimpleDBEndpoint");
+            configuration.AppSettings.Settings.Add("SimpleDBEndpoint", Address);
 
             IoC.InitializeWith(new DryIocDependencyResolver());
             // Another test class may have put other providers in place of the registrations: put the program's back.

@@ -2,9 +2,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
-#if AZURE_PROVIDER
 using TalraRo.TableXplorer.Azure;
-#endif
 using TalraRo.TableXplorer.Commands;
 using TalraRo.TableXplorer.Common;
 using TalraRo.TableXplorer.Common.Logging;
@@ -12,11 +10,9 @@ using TalraRo.TableXplorer.Common.Storage;
 using TalraRo.TableXplorer.Hierarchy;
 using DryIoc;
 using LoggingManager = TalraRo.TableXplorer.Common.Logging.LoggingManager;
-#if AZURE_PROVIDER
 using StorageAccountInfoFactory = TalraRo.TableXplorer.Azure.StorageAccountInfoFactory;
 using StorageAccountManager = TalraRo.TableXplorer.Azure.StorageAccountManager;
 using StorageTableManager = TalraRo.TableXplorer.Azure.StorageTableManager;
-#endif
 
 namespace TalraRo.TableXplorer.Infrastructure
 {
@@ -47,7 +43,6 @@ namespace TalraRo.TableXplorer.Infrastructure
             
             RegisterAllSingleton<QueryManager>();
 
-#if AZURE_PROVIDER
             // Azure storage context
             RegisterWithAccountContext<IStorageAccountInfoFactory, StorageAccountInfoFactory>();
             RegisterWithAccountContext<IStorageTableManager, StorageTableManager>();
@@ -58,13 +53,10 @@ namespace TalraRo.TableXplorer.Infrastructure
             RegisterWithAccountContext<IStorageTableManager, DevStorageTableManager>();
             RegisterWithAccountContext<IStorageAccountManager, DevStorageAccountManager>();
             
-#endif
-#if SIMPLEDB_PROVIDER
             // SimpleDB context
             RegisterWithAccountContext<IStorageAccountInfoFactory, SimpleDB.StorageAccountInfoFactory>();
             RegisterWithAccountContext<IStorageTableManager, SimpleDB.StorageTableManager>();
             RegisterWithAccountContext<IStorageAccountManager, SimpleDB.StorageAccountManager>();
-#endif
         }
 
         private static void RegisterAllSingleton<T>()
