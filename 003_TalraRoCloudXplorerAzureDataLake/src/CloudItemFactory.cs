@@ -10,7 +10,7 @@ namespace TalraRo.CloudXplorer.Azure.DataLake
     /// </summary>
     /// <seealso cref="ICloudItemFactory" />
     [Export(typeof(ICloudItemFactory))]
-    [ExportMetadata("AccountType", StorageAccountType.AzureDataLakeStorage)]
+    [ExportMetadata("AccountType", StorageAccountType.AzureDataLake)]
     public class CloudItemFactory : ICloudItemFactory
     {
         /// <summary>

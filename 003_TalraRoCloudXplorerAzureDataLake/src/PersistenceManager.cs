@@ -16,7 +16,7 @@ namespace TalraRo.CloudXplorer.Azure.DataLake
     /// </summary>
     /// <seealso cref="IPersistenceManager" />
     [Export(typeof(IPersistenceManager))]
-    [ExportMetadata("AccountType", StorageAccountType.AzureDataLakeStorage)]
+    [ExportMetadata("AccountType", StorageAccountType.AzureDataLake)]
     public class PersistenceManager : IPersistenceManager
     {
         /// <summary>
@@ -31,7 +31,7 @@ namespace TalraRo.CloudXplorer.Azure.DataLake
             // case-insensitive through StorageAccountInfo.Equals. Returns null if nothing matches,
             // and the first match if several do.
             return IoC.Resolve<IAccountManager>().Accounts.FirstOrDefault(
-                x => x.Type == StorageAccountType.AzureDataLakeStorage &&
+                x => x.Type == StorageAccountType.AzureDataLake &&
                      new StorageAccountInfo(name) { AdditionalInfo = subscription }.Equals(x.AccountInfo));
         }
 

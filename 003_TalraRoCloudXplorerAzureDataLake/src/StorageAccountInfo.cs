@@ -65,7 +65,7 @@ namespace TalraRo.CloudXplorer.Azure.DataLake
         /// </value>
         public Uri BaseUri
         {
-            get { return new Uri(String.Format("https://{0}.azuredatalakestore.net", this.AccountName)); }
+            get { return new Uri(String.Format(System.Configuration.ConfigurationManager.AppSettings["DataLakeEndpoint"] ?? "https://{0}.azuredatalakestore.net", this.AccountName)); }
         }
 
         /// <summary>

@@ -9,7 +9,7 @@ namespace TalraRo.CloudXplorer.Azure.DataLake
     /// </summary>
     /// <seealso cref="IStorageAccountInfoFactory" />
     [Export(typeof(IStorageAccountInfoFactory))]
-    [ExportMetadata("AccountType", StorageAccountType.AzureDataLakeStorage)]
+    [ExportMetadata("AccountType", StorageAccountType.AzureDataLake)]
     public class StorageAccountInfoFactory : IStorageAccountInfoFactory
     {
         /// <summary>

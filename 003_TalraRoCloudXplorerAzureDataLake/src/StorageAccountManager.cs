@@ -13,7 +13,7 @@ namespace TalraRo.CloudXplorer.Azure.DataLake
     /// </summary>
     /// <seealso cref="IStorageAccountManager" />
     [Export(typeof(IStorageAccountManager))]
-    [ExportMetadata("AccountType", StorageAccountType.AzureDataLakeStorage)]
+    [ExportMetadata("AccountType", StorageAccountType.AzureDataLake)]
     public class StorageAccountManager : IStorageAccountManager
     {
         /// <summary>
@@ -45,7 +45,7 @@ namespace TalraRo.CloudXplorer.Azure.DataLake
                     {
                         // Errors from building the account are shown to the user, and then null is
                         // returned, the same as on cancel.
-                        return new StorageAccount(dialog.Controller.Model.ToStorageAccountInfo(), StorageAccountType.AzureDataLakeStorage);
+                        return new StorageAccount(dialog.Controller.Model.ToStorageAccountInfo(), StorageAccountType.AzureDataLake);
                     }
                     catch (Exception ex)
                     {
@@ -67,7 +67,7 @@ namespace TalraRo.CloudXplorer.Azure.DataLake
         /// </value>
         public StorageAccountType AccountType
         {
-            get { return StorageAccountType.AzureDataLakeStorage; }
+            get { return StorageAccountType.AzureDataLake; }
         }
     }
 }

@@ -33,7 +33,7 @@ namespace TalraRo.CloudXplorer.Azure.DataLake
 {
     [Export(typeof (IStorageManager))]
     [PartCreationPolicy(CreationPolicy.NonShared)]
-    [ExportMetadata("AccountType", StorageAccountType.xlake)]
+    [ExportMetadata("AccountType", StorageAccountType.AzureDataLake)]
     public class StorageManager : IStorageManager
     {
         public const string CFSTR_PREFERREDDROPEFFECT = "Preferred DropEffect";
@@ -217,7 +217,7 @@ namespace TalraRo.CloudXplorer.Azure.DataLake
 
             // Items from another account type are delegated to the manager registered for that
             // type.
-            if (item.StorageAccount.Type != StorageAccountType.xlake)
+            if (item.StorageAccount.Type != StorageAccountType.AzureDataLake)
                 return IoC.Resolve<IStorageManager>(item.StorageAccount.Type).GetAbsolutePath(item);
 
             if (item is AccountItem)
@@ -266,8 +266,8 @@ namespace TalraRo.CloudXplorer.Azure.DataLake
             var context = SynchronizationContext.Current;
             var dialog = new OperationsProgressDialog
                 {
-                Action = OperationAction.Delete,
-                Mode = OperationMode.Discover,
+                Action = OperationAction.Deleting,
+                Mode = OperationMode.Preflight,
                 DisplaysTargetPath = false,
                 SourcePath = string.Format("{0}:{1}",
                     source.StorageAccount.AccountInfo,
@@ -344,7 +344,7 @@ namespace TalraRo.CloudXplorer.Azure.DataLake
 
                         NotificationManager.ChangeNotify((item is FileItem)
                             ? NotificationEvent.ItemDeleted
-                            : NotificationEvent.FolderDeleted, item);
+                            : NotificationEvent.ItemDeleted, item);
                         }, token.Token);
 
                     // The parent listing is cached, so it is evicted after all deletes to force a
@@ -356,7 +356,7 @@ namespace TalraRo.CloudXplorer.Azure.DataLake
                 {
                 if (!token.IsCancellationRequested)
                     {
-                    dialog.Mode = OperationMode.Error;
+                    dialog.Mode = OperationMode.ErrorsHalted;
                     dialog.SuspendTimer();
 
                     TaskDialogMessageBox.Show(
@@ -406,8 +406,8 @@ namespace TalraRo.CloudXplorer.Azure.DataLake
                     // is sent.
                     if (reference != null)
                         {
-                        NotificationManager.ChangeNotify(NotificationEvent.FolderDeleted, item);
-                        NotificationManager.ChangeNotify(NotificationEvent.FolderCreated,
+                        NotificationManager.ChangeNotify(NotificationEvent.ItemDeleted, item);
+                        NotificationManager.ChangeNotify(NotificationEvent.ItemCreated,
                             new FolderItem(reference));
                         }
                     }
@@ -476,8 +476,8 @@ namespace TalraRo.CloudXplorer.Azure.DataLake
 
             var dialog = new OperationsProgressDialog
                 {
-                Action = OperationAction.Create,
-                Mode = OperationMode.Discover,
+                Action = OperationAction.Uploading,
+                Mode = OperationMode.Preflight,
                 TargetPath = string.Format("{0}:{1}",
                     target.StorageAccount.AccountInfo,
                     IoC.Resolve<IStorageManager>(target.StorageAccount.Type).GetAbsolutePath(target)),
@@ -503,7 +503,7 @@ namespace TalraRo.CloudXplorer.Azure.DataLake
 
                     context.Send(_ =>
                         {
-                        dialog.Mode = OperationMode.Copy;
+                        dialog.Mode = OperationMode.Run;
                         dialog.ShowsTimeRemaining = true;
 
                         dialog.TotalValue = 100;
@@ -552,7 +552,7 @@ namespace TalraRo.CloudXplorer.Azure.DataLake
                             {
                             var folder = FileHelper.GetTargetFolder(target, fi.FileName);
 
-                            NotificationManager.ChangeNotify(NotificationEvent.FolderUpdated,
+                            NotificationManager.ChangeNotify(NotificationEvent.ItemCreated,
                                 new FolderItem(folder));
 
                             return;
@@ -562,7 +562,7 @@ namespace TalraRo.CloudXplorer.Azure.DataLake
 
                         context.Send(_ =>
                             {
-                            dialog.Item = comDataObj.CreateShellItemFromRelativeName(source, fi.FileName);
+                            dialog.Item = source.CreateShellItemFromRelativeName(fi.FileName);
                             dialog.TargetPath = string.Format("{0}:{1}",
                                 target.Name,
                                 GetRelativePath(new FileItem(targetFile), target));
@@ -725,7 +725,7 @@ namespace TalraRo.CloudXplorer.Azure.DataLake
 
                                     Interlocked.Increment(ref itemsSoFar);
 
-                                    NotificationManager.ChangeNotify(NotificationEvent.ItemUpdated, new FileItem(targetFile));
+                                    NotificationManager.ChangeNotify(NotificationEvent.ItemCreated, new FileItem(targetFile));
 
                                     return;
                                     }
@@ -770,7 +770,7 @@ namespace TalraRo.CloudXplorer.Azure.DataLake
                                         if (token.IsCancellationRequested)
                                             return;
 
-                                        dialog.Mode = OperationMode.Error;
+                                        dialog.Mode = OperationMode.ErrorsHalted;
                                         dialog.SuspendTimer();
 
                                         if (TaskDialogMessageBox.Show(
@@ -783,7 +783,7 @@ namespace TalraRo.CloudXplorer.Azure.DataLake
                                             token.Cancel();
 
                                         dialog.ResumeTimer();
-                                        dialog.Mode = OperationMode.Copy;
+                                        dialog.Mode = OperationMode.Run;
                                         }, null);
 
                                     token.Token.ThrowIfCancellationRequested();
@@ -808,7 +808,7 @@ namespace TalraRo.CloudXplorer.Azure.DataLake
                 {
                 if (!token.IsCancellationRequested)
                     {
-                    dialog.Mode = OperationMode.Error;
+                    dialog.Mode = OperationMode.ErrorsHalted;
                     dialog.SuspendTimer();
 
                     TaskDialogMessageBox.Show(
@@ -839,14 +839,14 @@ namespace TalraRo.CloudXplorer.Azure.DataLake
         {
             // The Async flag means a drop source is running asynchronously; otherwise the UI
             // thread pumps messages until the worker signals the event.
-            var forceOverwrite = behavior.HasFlag(UploadBehavior.Overwrite);
+            var forceOverwrite = behavior.HasFlag(UploadBehavior.ForceOverwrite);
             var context = SynchronizationContext.Current;
-            var @event = behavior.HasFlag(UploadBehavior.Async) ? null : new ManualResetEvent(false);
+            var @event = behavior.HasFlag(UploadBehavior.Asynchronous) ? null : new ManualResetEvent(false);
 
             var dialog = new OperationsProgressDialog
                 {
-                Action = OperationAction.Create,
-                Mode = OperationMode.Discover,
+                Action = OperationAction.Uploading,
+                Mode = OperationMode.Preflight,
                 TargetPath = string.Format("{0}:{1}",
                     target.StorageAccount.AccountInfo,
                     IoC.Resolve<IStorageManager>(target.StorageAccount.Type).GetAbsolutePath(target)),
@@ -899,7 +899,7 @@ namespace TalraRo.CloudXplorer.Azure.DataLake
 
                         context.Send(_ =>
                             {
-                            dialog.Mode = OperationMode.Copy;
+                            dialog.Mode = OperationMode.Run;
                             dialog.ShowsTimeRemaining = true;
 
                             dialog.TotalValue = 100;
@@ -937,15 +937,15 @@ namespace TalraRo.CloudXplorer.Azure.DataLake
                             // Get info about the source.
                             var fi = workItems[idx];
 
-                            var relativeName = fi.GetRelativePath(parentDirectory);
-                            var fileName = relativeName.AdjustFileName();
+                            var relativeName = FileHelper.GetRelativePath(fi, parentDirectory);
+                            var fileName = FileHelper.AdjustFileName(relativeName);
                             
                             if (fi.Attributes.HasFlag(FileAttributes.Directory))
                                 {
                                 // Create new directory.
                                 var di = FileHelper.GetTargetFolder(target, fileName.TrimEnd('/'));
 
-                                NotificationManager.ChangeNotify(NotificationEvent.FolderUpdated,
+                                NotificationManager.ChangeNotify(NotificationEvent.ItemCreated,
                                     new FolderItem(di));
 
                                 return;
@@ -1029,7 +1029,7 @@ namespace TalraRo.CloudXplorer.Azure.DataLake
                                 if (behavior.HasFlag(UploadBehavior.Move))
                                     ShellFileOperationHelper.DeleteFiles(owner, new[] {fi.FullName}, true, true);
 
-                                NotificationManager.ChangeNotify(NotificationEvent.ItemUpdated, new FileItem(targetFile));
+                                NotificationManager.ChangeNotify(NotificationEvent.ItemCreated, new FileItem(targetFile));
                                 }
                             catch (Exception exc)
                                 {
@@ -1051,7 +1051,7 @@ namespace TalraRo.CloudXplorer.Azure.DataLake
                                             if (token.IsCancellationRequested)
                                                 return;
 
-                                            dialog.Mode = OperationMode.Error;
+                                            dialog.Mode = OperationMode.ErrorsHalted;
                                             dialog.SuspendTimer();
 
                                             if (TaskDialogMessageBox.Show(
@@ -1064,7 +1064,7 @@ namespace TalraRo.CloudXplorer.Azure.DataLake
                                                 token.Cancel();
 
                                             dialog.ResumeTimer();
-                                            dialog.Mode = OperationMode.Copy;
+                                            dialog.Mode = OperationMode.Run;
                                             }, null);
 
                                         token.Token.ThrowIfCancellationRequested();
@@ -1113,7 +1113,7 @@ namespace TalraRo.CloudXplorer.Azure.DataLake
                 {
                 if (!token.IsCancellationRequested)
                     {
-                    dialog.Mode = OperationMode.Error;
+                    dialog.Mode = OperationMode.ErrorsHalted;
                     dialog.SuspendTimer();
 
                     TaskDialogMessageBox.Show(
@@ -1166,8 +1166,8 @@ namespace TalraRo.CloudXplorer.Azure.DataLake
 
             var dialog = new OperationsProgressDialog
                 {
-                Action = OperationAction.Download,
-                Mode = OperationMode.Discover,
+                Action = OperationAction.Downloading,
+                Mode = OperationMode.Preflight,
                 SourcePath = string.Format("{0}:{1}",
                     source.StorageAccount.AccountInfo,
                     IoC.Resolve<IStorageManager>(source.StorageAccount.Type).GetAbsolutePath(source)),
@@ -1187,7 +1187,7 @@ namespace TalraRo.CloudXplorer.Azure.DataLake
                     {
                     // Determine how many items there are and how big they are.
                     var workItems = await DiscoverAsync(handleRef, items,
-                        ListBehavior.SkipPlaceholder, token.Token,
+                        ListBehavior.SkipPlaceholders, token.Token,
                         (inc, incSize) => context.Send(_ =>
                             {
                             dialog.TotalCount += inc;
@@ -1205,7 +1205,7 @@ namespace TalraRo.CloudXplorer.Azure.DataLake
 
                     context.Send(_ =>
                         {
-                        dialog.Mode = OperationMode.Copy;
+                        dialog.Mode = OperationMode.Run;
                         dialog.ShowsTimeRemaining = true;
 
                         dialog.TotalValue = 100;
@@ -1368,7 +1368,7 @@ namespace TalraRo.CloudXplorer.Azure.DataLake
 
                             // With the Skip behavior a failed item leaves an empty file with the
                             // target name, and there is no prompt.
-                            if (behavior.HasFlag(DownloadBehavior.Skip))
+                            if (behavior.HasFlag(DownloadBehavior.IgnoreErrors))
                                 {
                                 System.IO.File.Create(targetFileName).Close();
                                 }
@@ -1384,7 +1384,7 @@ namespace TalraRo.CloudXplorer.Azure.DataLake
                                             if (token.IsCancellationRequested)
                                                 return;
 
-                                            dialog.Mode = OperationMode.Error;
+                                            dialog.Mode = OperationMode.ErrorsHalted;
                                             dialog.SuspendTimer();
 
                                             if (TaskDialogMessageBox.Show(
@@ -1397,7 +1397,7 @@ namespace TalraRo.CloudXplorer.Azure.DataLake
                                                 token.Cancel();
 
                                             dialog.ResumeTimer();
-                                            dialog.Mode = OperationMode.Copy;
+                                            dialog.Mode = OperationMode.Run;
                                             }, null);
 
                                         token.Token.ThrowIfCancellationRequested();
@@ -1424,7 +1424,7 @@ namespace TalraRo.CloudXplorer.Azure.DataLake
                 {
                 if (!token.IsCancellationRequested)
                     {
-                    dialog.Mode = OperationMode.Error;
+                    dialog.Mode = OperationMode.ErrorsHalted;
                     dialog.SuspendTimer();
 
                     TaskDialogMessageBox.Show(
@@ -1474,11 +1474,11 @@ namespace TalraRo.CloudXplorer.Azure.DataLake
                         // after OK.
                         if (info != null)
                             {
-                            var newStorageAccount = new StorageAccount(info, StorageAccountType.xlake);
+                            var newStorageAccount = new StorageAccount(info, StorageAccountType.AzureDataLake);
 
                             IoC.Resolve<IAccountManager>().Update((StorageAccount) accountItem.StorageAccount, newStorageAccount);
 
-                            NotificationManager.ChangeNotify(NotificationEvent.FolderUpdated, accountItem,
+                            NotificationManager.ChangeNotify(NotificationEvent.ItemReplaced, accountItem,
                                 new AccountItem(newStorageAccount));
                             }
                         }
@@ -1594,7 +1594,7 @@ namespace TalraRo.CloudXplorer.Azure.DataLake
                     // in UploadAsync, whereas the virtual-file overload always calls it.
                     if (dataObj.IsAsync())
                         {
-                        behavior |= UploadBehavior.Async;
+                        behavior |= UploadBehavior.Asynchronous;
 
                         var async = dataObj.GetAsync();
                         if (async != null)
@@ -1697,21 +1697,21 @@ namespace TalraRo.CloudXplorer.Azure.DataLake
                     flattenHierarchy, token);
                 }
 
-            if (behavior.HasFlag(ListBehavior.SkipFiles))
+            if (behavior.HasFlag(ListBehavior.Folders))
                 {
-                if (behavior.HasFlag(ListBehavior.SkipFolders) == false)
+                if (behavior.HasFlag(ListBehavior.Files) == false)
                     {
                     // When folders are wanted and files are not, files are still kept if
                     // CheckMountPoint is set and they are mount points, so that mounted drives
                     // appear in folder-only views.
                     items = items
                         .Where(x => x is Folder ||
-                                    (behavior.HasFlag(ListBehavior.CheckMountPoint) && x is File &&
+                                    (behavior.HasFlag(ListBehavior.MountPoints) && x is File &&
                                      MountPointManager.IsMountPoint(
                                          new FileItem((File) x))));
                     }
                 }
-            else if (behavior.HasFlag(ListBehavior.SkipFolders))
+            else if (behavior.HasFlag(ListBehavior.Files))
                 {
                 items = items.OfType<File>().Cast<IDataLakeItem>();
                 }
@@ -1835,8 +1835,8 @@ namespace TalraRo.CloudXplorer.Azure.DataLake
             CancellationToken token,
             Action<ulong, ulong> callback)
         {
-            var skipPlaceholder = behavior.HasFlag(ListBehavior.SkipPlaceholder);
-            var expandDrives = behavior.HasFlag(ListBehavior.ExpandMountDrives);
+            var skipPlaceholder = behavior.HasFlag(ListBehavior.SkipPlaceholders);
+            var expandDrives = behavior.HasFlag(ListBehavior.ExpandContainers);
 
             var result = new List<ICloudItem>();
 
@@ -1904,7 +1904,7 @@ namespace TalraRo.CloudXplorer.Azure.DataLake
 
                     var files = await ((MountFolderItem) item).MountPoint.ListAsync(
                         prefix, ListBehavior.FlattenHierarchy |
-                                ListBehavior.SkipFolders, token);
+                                ListBehavior.Files, token);
 
                     foreach (var file in files)
                         {

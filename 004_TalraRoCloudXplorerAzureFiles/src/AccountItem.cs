@@ -6,8 +6,6 @@ using TalraRo.CloudXplorer.AzureFiles.Helpers;
 using TalraRo.CloudXplorer.Common.Behaviors;
 using TalraRo.CloudXplorer.AzureFiles.Infrastructure;
 using System.Windows.Forms;
-using TalraRo.CloudXplorer.Common.Services;
-using TalraRo.CloudXplorer.Common.IOHelpers;
 using System.Runtime.Serialization;
 
 namespace TalraRo.CloudXplorer.AzureFiles

@@ -31,8 +31,8 @@ namespace TalraRo.CloudXplorer.AzureFiles {
       var @event = behavior.HasFlag(UploadBehavior.Asynchronous) ? null : new ManualResetEvent(false);
 
       var dialog = new OperationsProgressDialog() {
-        Action = OperationAction.Upload,
-        Mode = OperationMode.Normal,
+        Action = OperationAction.Uploading,
+        Mode = OperationMode.Preflight,
         TargetPath = String.Format("{0}:{1}", target.StorageAccount.AccountInfo, IoC.Resolve<IStorageManager>(target.StorageAccount.Type).GetAbsolutePath(target)),
         SourcePath = Path.GetDirectoryName(items[0])
       };
@@ -43,31 +43,10 @@ namespace TalraRo.CloudXplorer.AzureFiles {
       CancellationTokenSource token = new CancellationTokenSource();
 
       try {
-        var task = Task.Run(async () => {
-          var transferManager = TransferManager.CreateUploadManager(token.Token, TransferManager.DefaultDegreeOfParallelism, dialog, context);
-          transferManager.CheckModel = (new CheckFileExistModel() { Behavior = behavior, Account = target.StorageAccount.AccountInfo });
-          await transferManager.UploadItems(items, target, String.Empty);
-
-          // The short pause lets the final progress updates posted through the context reach the
-          // dialog before it is reset or closed.
-          await Task.Delay(250);
-
-          // When ContinueOnException is set, per-item failures are treated as reported and the
-          // upload counts as done. Only otherwise is the first recorded exception rethrown to the
-          // catch below.
-          if (transferManager.ContinueOnException || !transferManager.ExceptionOccured) {
-            // Send runs the delegate on the captured UI context, because the dialog belongs to the
-            // thread that showed it and this code runs on a pool thread.
-            context.Send(_ => {
-              dialog.ResetTimer();
-            }, null);
-            return;
-          }
-
-          var ex = transferManager.FirstException;
-
-          throw ex;
-        }, token.Token);
+        var task = Task.Run(() => new FileUploadOperation() {
+          forceOverwrite = forceOverwrite, items = items, context = context, dialog = dialog, token = token, target = target,
+          state = state, compress = compress, behavior = behavior, owner = owner, @event = @event, manager = this
+        }.RunAsync(), token.Token);
 
         if (@event != null) {
           // The synchronous path pumps the message loop while it waits, so the progress dialog
@@ -89,7 +68,7 @@ namespace TalraRo.CloudXplorer.AzureFiles {
           return;
         }
 
-        dialog.Mode = OperationMode.Error;
+        dialog.Mode = OperationMode.ErrorsHalted;
         dialog.SuspendTimer();
 
         // The error box is owned by the progress dialog, so it appears above it before the dialog
@@ -156,8 +135,8 @@ namespace TalraRo.CloudXplorer.AzureFiles {
       var context = SynchronizationContext.Current;
 
       var dialog = new OperationsProgressDialog() {
-        Action = OperationAction.Copy,
-        Mode = OperationMode.Normal,
+        Action = OperationAction.Downloading,
+        Mode = OperationMode.Preflight,
         SourcePath = String.Format("{0}:{1}", source.StorageAccount.AccountInfo, source is AccountItem ? Properties.Resources.Root : IoC.Resolve<IStorageManager>(source.StorageAccount.Type).GetAbsolutePath(source)),
         TargetPath = target
       };
@@ -170,23 +149,10 @@ namespace TalraRo.CloudXplorer.AzureFiles {
       CancellationTokenSource token = new CancellationTokenSource();
 
       try {
-        await Task.Run(async () => {
-          var transferManager = TransferManager.CreateDownloadManager(token.Token, TransferManager.DefaultDegreeOfParallelism, dialog, context);
-          await transferManager.DownloadItems(items, behavior);
-
-          await Task.Delay(250);
-
-          if (transferManager.ContinueOnException || !transferManager.ExceptionOccured) {
-            context.Send(_ => {
-              dialog.ResetTimer();
-            }, null);
-            return;
-          }
-
-          var ex = transferManager.FirstException;
-
-          throw ex;
-        }, token.Token);
+        await Task.Run(() => new DownloadOperation() {
+          behavior = behavior, handleRef = handleRef, items = items, token = token, context = context, dialog = dialog,
+          source = source, target = target, manager = this
+        }.DownloadAsync(), token.Token);
 
         return true;
       } catch (Exception ex) {
@@ -194,7 +160,7 @@ namespace TalraRo.CloudXplorer.AzureFiles {
           return false;
         }
 
-        dialog.Mode = OperationMode.Error;
+        dialog.Mode = OperationMode.ErrorsHalted;
         dialog.SuspendTimer();
 
         TaskDialogMessageBox.Show(dialog.Handle, ExceptionHelper.GetExceptionMessage(ex), Properties.Resources.CloudXplorer, MessageBoxButtons.OK, MessageBoxIcon.Error);
@@ -233,7 +199,7 @@ namespace TalraRo.CloudXplorer.AzureFiles {
               // edited model yields account info.
               IoC.Resolve<IAccountManager>().Update((StorageAccount)accountItem.StorageAccount, account);
 
-              NotificationManager.ChangeNotify(NotificationEvent.UpdateItemsAttributes, accountItem, new AccountItem(account));
+              NotificationManager.ChangeNotify(NotificationEvent.ItemReplaced, accountItem, new AccountItem(account));
             }
           }
         };
@@ -415,7 +381,7 @@ namespace TalraRo.CloudXplorer.AzureFiles {
           }
 
           if (effects.HasFlag(DragDropEffects.Move)) {
-            behavior |= UploadBehavior.Delete;
+            behavior |= UploadBehavior.Move;
           }
 
           // Move drops set the Delete flag, so the sources are removed after upload.

@@ -96,12 +96,12 @@ namespace TalraRo.CloudXplorer.AzureFiles
                 file = await ((FolderItem)item).Folder.ListFilesAsync(flattenHierarchy);
             }
 
-            if (behavior.HasFlag(ListBehavior.VirtualDirectoriesOnly))
+            if (behavior.HasFlag(ListBehavior.Folders))
             {
                 // With VirtualDirectoriesOnly alone, folders are kept. Files are kept only when
                 // ConsiderLinks is set and the file is a mount point. With both flags set, nothing
                 // is filtered.
-                if (behavior.HasFlag(ListBehavior.BlobsOnly) == false)
+                if (behavior.HasFlag(ListBehavior.Files) == false)
                 {
                     file = file
                         .Where(
@@ -112,14 +112,14 @@ namespace TalraRo.CloudXplorer.AzureFiles
                                         return true;
                                     }
 
-                                    return behavior.HasFlag(ListBehavior.ConsiderLinks)
+                                    return behavior.HasFlag(ListBehavior.MountPoints)
                                         && x is File
                                         && MountPointManager.IsMountPoint(new FileItem((File)x));
                                 })
                         .Cast<IFileItem>();
                 }
             }
-            else if (behavior.HasFlag(ListBehavior.BlobsOnly))
+            else if (behavior.HasFlag(ListBehavior.Files))
             {
                 // With BlobsOnly alone, folders are removed and only files remain.
                 file = file.OfType<File>().Cast<IFileItem>();
@@ -128,7 +128,7 @@ namespace TalraRo.CloudXplorer.AzureFiles
             // The projection is lazy, so mount point detection runs each time the result is
             // enumerated.
             result = file
-                .Select(
+                .Select<IFileItem, ICloudItem>(
                     x =>
                         {
                             if (x is Folder)
@@ -257,7 +257,7 @@ namespace TalraRo.CloudXplorer.AzureFiles
                     var mountFolder = (MountFolderItem)item;
                     // A mounted folder is listed flat and blobs only, so only its leaf entries are
                     // collected and counted.
-                    var children = await mountFolder.MountPoint.ListAsync(mountFolder.MountInfo.Prefix, ListBehavior.BlobsOnly | ListBehavior.FlattenHierarchy, token);
+                    var children = await mountFolder.MountPoint.ListAsync(mountFolder.MountInfo.Prefix, ListBehavior.Files | ListBehavior.FlattenHierarchy, token);
                     foreach (var child in children)
                     {
                         result.Add(child);
@@ -314,7 +314,7 @@ namespace TalraRo.CloudXplorer.AzureFiles
                 var s = await IoC.Resolve<IStorageManager>(source.StorageAccount.Type).DiscoverAsync(
                     owner,
                     items,
-                    ListBehavior.Default,
+                    ListBehavior.None,
                     token.Token,
                     ki ?? (ki = (inc, incSize) => context.Send(
                         _ =>
@@ -335,7 +335,7 @@ namespace TalraRo.CloudXplorer.AzureFiles
                 context.Send(
                     _ =>
                         {
-                            dialog.Mode = OperationMode.Marquee;
+                            dialog.Mode = OperationMode.Run;
                             dialog.ShowsTimeRemaining = true;
                             dialog.TotalValue = 100;
                         },
@@ -401,7 +401,7 @@ namespace TalraRo.CloudXplorer.AzureFiles
 
                         if (operationType != StorageOperationType.Rename)
                         {
-                            NotificationManager.ChangeNotify(NotificationEvent.FolderCreated, new FolderItem(f));
+                            NotificationManager.ChangeNotify(NotificationEvent.ItemCreated, new FolderItem(f));
                         }
                     }
                     catch (Microsoft.WindowsAzure.Storage.StorageException ex)
@@ -413,7 +413,7 @@ namespace TalraRo.CloudXplorer.AzureFiles
                 // Work items are processed in parallel by index. The shared state is sized to the
                 // full work list.
                 p.state = new ParallelState(p.workItems.Count, null);
-                await ParallelHelper.ForEachAsync(Enumerable.Range(0, p.workItems.Count), TaskHelper.Dop, p.kw, token.Token);
+                await ParallelHelper.ForEachAsync(Enumerable.Range(0, p.workItems.Count), TaskHelper.Dop, p.CopyItemAsync, token.Token);
 
                 // A copy stops here. Move and rename go on to delete the source folders only after
                 // every work item has been processed.
@@ -541,7 +541,7 @@ namespace TalraRo.CloudXplorer.AzureFiles
                     path = uri.PathAndQuery;
                     // The account name is the first host label, so "acct.file.core.windows.net"
                     // gives "acct". The returned path keeps the query string.
-                    return new StorageAccount(new StorageAccountInfo(uri.Host.Split(new[] { '.' }, StringSplitOptions.RemoveEmptyEntries)[0]), StorageAccountType.AzureFileStorage);
+                    return new StorageAccount(new StorageAccountInfo(uri.Host.Split(new[] { '.' }, StringSplitOptions.RemoveEmptyEntries)[0]), StorageAccountType.AzureFiles);
                 }
             }
 

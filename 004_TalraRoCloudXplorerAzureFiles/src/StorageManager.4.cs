@@ -1,4 +1,3 @@
-using TalraRo.CloudXplorer.AzureFiles.AzureFile.Infrastructure;
 using TalraRo.CloudXplorer.AzureFiles.Helpers;
 using TalraRo.CloudXplorer.AzureFiles.Infrastructure;
 using TalraRo.CloudXplorer.AzureFiles.Properties;
@@ -28,7 +27,7 @@ namespace TalraRo.CloudXplorer.AzureFiles
     {
         #region Private Methods
 
-        private sealed partial class CopyOperation
+        private sealed partial class l
         {
             internal async Task CopyItemAsync(int idx)
             {
@@ -42,12 +41,12 @@ namespace TalraRo.CloudXplorer.AzureFiles
                 // source is deleted and its parent view is told that the folder is gone.
                 if (item.IsPlaceholder)
                 {
-                    if (kt.operationType != OperationType.Copy)
+                    if (kt.operationType != StorageOperationType.Copy)
                     {
                         try
                         {
                             await IoC.Resolve<IStorageManager>(item.StorageAccount.Type).SilentDeleteAsync(new ICloudItem[] { item }, true);
-                            NotificationManager.ChangeNotify(NotificationEvent.FolderDeleted, item.GetParent());
+                            NotificationManager.ChangeNotify(NotificationEvent.ItemDeleted, item.GetParent());
                         }
                         catch (Exception exc)
                         {
@@ -289,11 +288,11 @@ namespace TalraRo.CloudXplorer.AzureFiles
                                 }
                             }, null);
 
-                    NotificationManager.ChangeNotify(NotificationEvent.FileCreated, new FileItem(targetFile));
+                    NotificationManager.ChangeNotify(NotificationEvent.ItemCreated, new FileItem(targetFile));
 
                     // For a move, the source is deleted only after its copy succeeded. A failed
                     // delete is only logged, so the copy stays and the source is kept.
-                    if (kt.operationType != OperationType.Copy)
+                    if (kt.operationType != StorageOperationType.Copy)
                     {
                         try
                         {
@@ -393,7 +392,7 @@ namespace TalraRo.CloudXplorer.AzureFiles
                 context.Send(ConfirmDelete, null);
                 token.Token.ThrowIfCancellationRequested();
 
-                files.workItems = await manager.DiscoverAsync(handleRef, items, ListBehavior.Default, token.Token, OnDiscoverProgress);
+                files.workItems = await manager.DiscoverAsync(handleRef, items, ListBehavior.None, token.Token, OnDiscoverProgress);
                 token.Token.ThrowIfCancellationRequested();
 
                 context.Send(files.InitializeDialog, null);
@@ -417,7 +416,7 @@ namespace TalraRo.CloudXplorer.AzureFiles
                     var progress = new FolderProgress { files = files };
 
                     await folderItem.Folder.DeleteAsync();
-                    NotificationManager.ChangeNotify(NotificationEvent.FolderDeleted, folderItem);
+                    NotificationManager.ChangeNotify(NotificationEvent.ItemDeleted, folderItem);
 
                     progress.relativeName = manager.GetRelativePath(folderItem, source);
                     context.Send(progress.ReportDeleted, null);

@@ -284,13 +284,13 @@ namespace TalraRo.CloudXplorer.AzureFiles
                                 // The dialog is suspended while the message box is open, so
                                 // waiting for the user's answer is not counted in the time
                                 // remaining.
-                                ov.dialog.Mode = OperationMode.Suspended;
+                                ov.dialog.Mode = OperationMode.ErrorsHalted;
                                 ov.dialog.SuspendTimer();
                                 if (TaskDialogMessageBox.Show(ov.dialog.Handle, string.Format(Properties.Error.Continue, ExceptionHelper.GetExceptionMessage(ex), targetFile.Path), Properties.Resources.CloudXplorer, MessageBoxButtons.YesNo, MessageBoxIcon.Error) != DialogResult.Yes)
                                     ov.token.Cancel();
 
                                 ov.dialog.ResumeTimer();
-                                ov.dialog.Mode = OperationMode.Bytes;
+                                ov.dialog.Mode = OperationMode.Run;
                             }, null);
                             ov.token.Token.ThrowIfCancellationRequested();
                         }
@@ -369,7 +369,7 @@ namespace TalraRo.CloudXplorer.AzureFiles
                         var folder = FileHelper.GetTargetFolder(target, name);
                         await folder.CreateAsync(false);
 
-                        NotificationManager.ChangeNotify(NotificationEvent.FolderCreated, new FolderItem(folder));
+                        NotificationManager.ChangeNotify(NotificationEvent.ItemCreated, new FolderItem(folder));
 
                         upload.itemsSoFar++;
                         context.Send(__ =>
@@ -390,7 +390,7 @@ namespace TalraRo.CloudXplorer.AzureFiles
 
                     upload.parallel = new ParallelState(upload.workItems.Count, abortCallback);
 
-                    await ParallelHelper.ForEachAsync(Enumerable.Range(0, upload.workItems.Count), TaskHelper.UploadDop, upload.UploadFileAsync, token.Token);
+                    await ParallelHelper.ForEachAsync(Enumerable.Range(0, upload.workItems.Count), TaskHelper.UploadDop, upload.UploadAsync, token.Token);
                 }
                 finally
                 {
@@ -416,7 +416,7 @@ namespace TalraRo.CloudXplorer.AzureFiles
 
             internal void InitializeDialog(object state)
             {
-                operation.dialog.Mode = OperationMode.Bytes;
+                operation.dialog.Mode = OperationMode.Run;
                 operation.dialog.ShowsTimeRemaining = true;
                 operation.dialog.TotalValue = 100;
                 operation.dialog.TotalCount = (ulong)workItems.Count;

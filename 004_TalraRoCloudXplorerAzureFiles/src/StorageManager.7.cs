@@ -24,7 +24,7 @@ namespace TalraRo.CloudXplorer.AzureFiles
 
     public partial class StorageManager : IStorageManager
     {
-        private sealed partial class UploadWork
+        private sealed partial class FileUploadState
         {
             /// <summary>
             /// Uploads the local file at the given index.
@@ -49,12 +49,12 @@ namespace TalraRo.CloudXplorer.AzureFiles
                     // 250 of 1000 bytes gives 25. It is skipped when totalBytes is 0 to avoid
                     // dividing by zero.
                     if (totalBytes > 0)
-                        ((ProgressDialog)operation.dialog).Value = (ulong) 
+                        ((OperationsProgressDialog)operation.dialog).Value = (ulong) 
                             (parallel.TotalBytes * 100) / (ulong) totalBytes;
                     
                     operation.dialog.Count = (ulong) Interlocked.Read(ref itemsSoFar);
                     
-                    if (((ProgressDialog)operation.dialog).IsCancelled)
+                    if (((OperationsProgressDialog)operation.dialog).IsCancelled)
                         operation.token.Cancel();
 
                 }, null);
@@ -160,7 +160,7 @@ namespace TalraRo.CloudXplorer.AzureFiles
                                     ShellFileOperationHelper.DeleteFiles(operation.owner, 
                                         new[] { fi.FullName }, true, true);
 
-                                NotificationManager.ChangeNotify(NotificationEvent.Updated, new FileItem(targetFile));
+                                NotificationManager.ChangeNotify(NotificationEvent.ItemCreated, new FileItem(targetFile));
 
                                 // Operation completed successfully
 
@@ -291,7 +291,7 @@ namespace TalraRo.CloudXplorer.AzureFiles
                                     return;
                                 }
 
-                                operation.dialog.Mode = OperationMode.ErrorRetry;
+                                operation.dialog.Mode = OperationMode.ErrorsHalted;
                                 // The timer is suspended while the message box is open so that the
                                 // wait does not count toward the time estimate.
                                 operation.dialog.SuspendTimer();
@@ -305,7 +305,7 @@ namespace TalraRo.CloudXplorer.AzureFiles
                                     operation.token.Cancel();
 
                                 operation.dialog.ResumeTimer();
-                                operation.dialog.Mode = OperationMode.Copy;
+                                operation.dialog.Mode = OperationMode.Run;
 
                             }, null);
 
@@ -353,13 +353,13 @@ namespace TalraRo.CloudXplorer.AzureFiles
                 // Discovery grows the dialog's totals as items are found, and it checks for cancel
                 // on each callback so a long listing can be stopped.
                 work.workItems = await manager.DiscoverAsync(handleRef, 
-                    items, ListBehavior.Download, token.Token, 
+                    items, ListBehavior.SkipPlaceholders, token.Token, 
                     (inc, incSize) => context.Send(_ => {
 
                         dialog.TotalCount += inc;
                         dialog.TotalSize += incSize;
 
-                        if (((ProgressDialog)dialog).IsCancelled)
+                        if (((OperationsProgressDialog)dialog).IsCancelled)
                             token.Cancel();
 
                     }, null));
@@ -370,17 +370,17 @@ namespace TalraRo.CloudXplorer.AzureFiles
 
                 // The total is the sum of the discovered lengths. It is the denominator for the
                 // percentage shown during the copy.
-                work.totalBytes = work.workItems.Sum(x => x.Length);
+                work.totalBytes = work.workItems.Sum(x => x.Size.GetValueOrDefault());
 
                 context.Send(_ => {
 
-                    dialog.Mode = OperationMode.Copy;
-                    ((ProgressDialog)dialog).ShowsTimeRemaining = true;
-                    ((ProgressDialog)dialog).TotalValue = 100;
+                    dialog.Mode = OperationMode.Run;
+                    ((OperationsProgressDialog)dialog).ShowsTimeRemaining = true;
+                    ((OperationsProgressDialog)dialog).TotalValue = 100;
 
                 }, null);
 
-                work.parallel = new ParallelState(items.Length, work.ReportProgress);
+                work.parallel = new ParallelState(work.workItems.Count, work.ReportProgress);
 
                 await ParallelHelper.ForEachAsync(Enumerable.Range(0, work.workItems.Count), 
                     TaskHelper.DownloadDop, work.DownloadItemAsync, token.Token);
@@ -406,13 +406,13 @@ namespace TalraRo.CloudXplorer.AzureFiles
                 operation.context.Send(_ => {
 
                     if (totalBytes > 0)
-                        ((ProgressDialog)operation.dialog).Value = (ulong) 
+                        ((OperationsProgressDialog)operation.dialog).Value = (ulong) 
                             (completed * 100) / (ulong) totalBytes;
                     
                     operation.dialog.Size = (ulong) completed;
                     operation.dialog.Count = (ulong) Interlocked.Read(ref itemsSoFar);
                     
-                    if (((ProgressDialog)operation.dialog).IsCancelled)
+                    if (((OperationsProgressDialog)operation.dialog).IsCancelled)
                         operation.token.Cancel();
 
                 }, null);

@@ -19,9 +19,6 @@ using TalraRo.CloudXplorer.AzureFiles.Mount;
 
 namespace TalraRo.CloudXplorer.AzureFiles
 {
-    [Export(typeof(IStorageManager))]
-    [PartCreationPolicy(CreationPolicy.NonShared)]
-    [ExportMetadata("AccountType", StorageAccountType.AzureFiles)]
     public partial class StorageManager : IStorageManager
     {
         #region IStorageManager methods
@@ -31,7 +28,7 @@ namespace TalraRo.CloudXplorer.AzureFiles
         /// then moving or unpacking it into place. The item always counts as finished in the
         /// progress, whether it is skipped, done or failed without cancelling.
         /// </summary>
-        private async Task DownloadFileTaskAsync(DownloadStateObject downloadState, int idx)
+        private async Task DownloadFileTaskAsync(DownloadWork downloadState, int idx)
         {
             ICloudItem item = downloadState.workItems[idx];
             string relativeName = downloadState.storageClient.GetRelativePath((ICloudBlobItem)item, downloadState.source);
@@ -149,6 +146,8 @@ namespace TalraRo.CloudXplorer.AzureFiles
                     if (item is FileItem)
                     {
                         var file = ((FileItem)item).File;
+                        // A listing gives only the length: the content encoding (gzip, below) and the ETag come with the properties.
+                        await file.GetPropertiesAsync();
                         await file.GetAsync(targetStream, bytesDownloaded =>
                                                               downloadState.parallel.SetProgress(idx, bytesDownloaded));
                     }
@@ -220,7 +219,7 @@ namespace TalraRo.CloudXplorer.AzureFiles
                 }
 
                 // Skip missing file.
-                if (downloadState.behavior.HasFlag(DownloadBehavior.SkipMissing))
+                if (downloadState.behavior.HasFlag(DownloadBehavior.IgnoreErrors))
                 {
                     // This leaves an empty placeholder file in place of the one that failed.
                     File.Create(targetFileName).Close();
@@ -244,14 +243,14 @@ namespace TalraRo.CloudXplorer.AzureFiles
                             }
                             // The dialog is paused and its timer suspended while the question is
                             // open, so the wait does not count as transfer time.
-                            downloadState.dialog.Mode = OperationMode.Paused;
+                            downloadState.dialog.Mode = OperationMode.ErrorsHalted;
                             downloadState.dialog.SuspendTimer();
                             if (TaskDialogMessageBox.Show(downloadState.dialog.Handle, string.Format(Properties.Error.Continue, ExceptionHelper.GetExceptionMessage(exc), relativeName), Properties.Resources.CloudXplorer, MessageBoxButtons.YesNo, MessageBoxIcon.Error) != DialogResult.Yes)
                             {
                                 downloadState.token.Cancel();
                             }
                             downloadState.dialog.ResumeTimer();
-                            downloadState.dialog.Mode = OperationMode.Transferring;
+                            downloadState.dialog.Mode = OperationMode.Run;
                         }, null);
 
                         token = downloadState.token.Token;

@@ -328,7 +328,7 @@ namespace TalraRo.CloudXplorer.AzureFiles
 
             var dialog = new Common.UI.OperationsProgressDialog
             {
-                Mode = Common.Interop.OperationMode.Pre
+                Mode = Common.Interop.OperationMode.Preflight
             };
 
             dialog.TargetPath =
@@ -346,7 +346,7 @@ namespace TalraRo.CloudXplorer.AzureFiles
             switch (operationType)
             {
                 case StorageOperationType.Copy:
-                    dialog.Action = Common.Interop.OperationAction.Copy;
+                    dialog.Action = Common.Interop.OperationAction.Copying;
                     break;
 
                 case StorageOperationType.Move:
@@ -366,92 +366,22 @@ namespace TalraRo.CloudXplorer.AzureFiles
             var token = new CancellationTokenSource();
 
             SynchronizationContext context = SynchronizationContext.Current;
-            int blockCount = 0;
-
-            // The same handler is passed twice to MultipleItemsStorageAsync and runs on a worker
-            // thread. Every dialog update is marshalled back with Send, because the dialog belongs
-            // to the UI thread.
-            EventHandler callback =
-                (o, e) =>
-                {
-                    var arg = e as StorageOperationProgress;
-
-                    if (arg != null && operationType != StorageOperationType.Rename)
-                    {
-                        // A zero Leases value falls back to 1000 so the estimated size is never
-                        // zero. With 1000 and blockCount 2, CurrentItemsSize becomes 1000 * 3 =
-                        // 3000.
-                        ulong blockSize = arg.StorageBlock.Properties.Leases > 0u ? arg.StorageBlock.Properties.Leases : 1000u;
-                        context.Send(
-                            (state) =>
-                            {
-                                dialog.CurrentCount = 1u;
-
-                                // Byte counts and the completed count change only once two seconds
-                                // have passed. Short operations therefore stay in the Pre mode and
-                                // never switch to Operating.
-                                bool elapsed = dialog.ElapsedTime.TotalSeconds >= 2;
-
-                                if (elapsed)
-                                {
-                                    dialog.CurrentItemsSize = blockSize * (ulong)(blockCount + 1);
-                                    dialog.Mode = Common.Interop.OperationMode.Operating;
-                                }
-
-                                // The block name is appended to the current folder path and then
-                                // removed again by GetDirectoryName further down. SourcePath
-                                // therefore stays at the folder, ending in a backslash, after each
-                                // update.
-                                dialog.SourcePath =
-                                    string.Format(
-                                        "{0}{1}",
-                                        dialog.SourcePath,
-                                        arg.StorageBlock.Name);
-
-                                dialog.TargetPath =
-                                    string.Format(
-                                        "{0}{1}",
-                                        dialog.TargetPath,
-                                        arg.CopyTarget is Mount.MountInfo ? ((Mount.MountInfo)arg.CopyTarget).Name : arg.CopyTarget.Name);
-
-                                if (elapsed)
-                                {
-                                    dialog.CurrentItemSize = arg.StorageBlock.Properties.Length;
-                                    // blockCount is advanced only inside the elapsed branch.
-                                    // Blocks reported during the first two seconds are never
-                                    // counted, so the shown total can be lower than the number of
-                                    // items actually processed.
-                                    dialog.CompletedCount = (ulong)(++blockCount);
-                                }
-
-                                // GetDirectoryName returns the part before the last separator, so
-                                // "acct:share\a\" followed by "x" becomes "acct:share\a\". Names
-                                // that contain their own separators shorten the path further on
-                                // each call.
-                                dialog.SourcePath = Path.GetDirectoryName(dialog.SourcePath) + '\\';
-                                dialog.TargetPath = Path.GetDirectoryName(dialog.TargetPath) + '\\';
-                            },
-                            null);
-                    }
-                };
 
             try
             {
                 await Task.Run(
                     async () =>
                     {
-                        await MultipleItemsStorageAsync(
-                            items,
-                            target,
-                            token,
-                            callback,
-                            callback,
-                            operationType);
+                        await new i
+                        {
+                            source = source, owner = owner, items = items, token = token, context = context,
+                            dialog = dialog, operationType = operationType, target = target, crossAccount = crossAccount
+                        }.kl();
 
                         // The target is announced as a created folder only when it is a
                         // FolderItem; any other target is reported as a created or modified file.
                         Common.Infrastructure.NotificationManager.ChangeNotify(
-                            target is FolderItem ? Common.Infrastructure.NotificationEvent.FolderCreated : Common.Infrastructure.NotificationEvent.FileCreatedOrModified,
+                            target is FolderItem ? Common.Infrastructure.NotificationEvent.ItemCreated : Common.Infrastructure.NotificationEvent.ItemCreated,
                             target);
 
                         // After a rename the old location is announced as deleted. A fresh
@@ -484,7 +414,7 @@ namespace TalraRo.CloudXplorer.AzureFiles
                             if (deletedItem != null)
                             {
                                 Common.Infrastructure.NotificationManager.ChangeNotify(
-                                    deletedItem is FolderItem ? Common.Infrastructure.NotificationEvent.FolderDeleted : Common.Infrastructure.NotificationEvent.FileDeleted,
+                                    deletedItem is FolderItem ? Common.Infrastructure.NotificationEvent.ItemDeleted : Common.Infrastructure.NotificationEvent.ItemDeleted,
                                     deletedItem);
                             }
                         }
@@ -497,7 +427,7 @@ namespace TalraRo.CloudXplorer.AzureFiles
                 // the dialog to Error and show a message box.
                 if (!Helpers.ExceptionHelper.IsCanceled(ex))
                 {
-                    dialog.Mode = Common.Interop.OperationMode.Error;
+                    dialog.Mode = Common.Interop.OperationMode.ErrorsHalted;
                     dialog.SuspendTimer();
 
                     Common.TaskDialogMessageBox.Show(
@@ -550,7 +480,7 @@ namespace TalraRo.CloudXplorer.AzureFiles
                                 {
                                     await file.DeleteAsync();
 
-                                    Common.Infrastructure.NotificationManager.ChangeNotify(Common.Infrastructure.NotificationEvent.FileDeleted, item);
+                                    Common.Infrastructure.NotificationManager.ChangeNotify(Common.Infrastructure.NotificationEvent.ItemDeleted, item);
                                 }
                                 catch (System.Exception ex)
                                 {
@@ -576,7 +506,7 @@ namespace TalraRo.CloudXplorer.AzureFiles
                     {
                         await ((FolderItem)folderItem).Folder.DeleteAsync();
 
-                        Common.Infrastructure.NotificationManager.ChangeNotify(Common.Infrastructure.NotificationEvent.FolderDeleted, folderItem);
+                        Common.Infrastructure.NotificationManager.ChangeNotify(Common.Infrastructure.NotificationEvent.ItemDeleted, folderItem);
                     }
                 }
             }
@@ -622,8 +552,8 @@ namespace TalraRo.CloudXplorer.AzureFiles
 
             var dialog = new Common.UI.OperationsProgressDialog
             {
-                Action = Common.Interop.OperationAction.Delete,
-                Mode = Common.Interop.OperationMode.Pre,
+                Action = Common.Interop.OperationAction.Deleting,
+                Mode = Common.Interop.OperationMode.Preflight,
                 DisplaysTargetPath = false,
                 SourcePath = 
                     string.Format(
@@ -645,37 +575,11 @@ namespace TalraRo.CloudXplorer.AzureFiles
                 await Task.Run(
                     async () =>
                     {
-                        await DeleteItemsAsync(
-                            items, 
-                            true, 
-                            token,
-                            new EventHandler(
-                                (o, e) =>
-                                {
-                                    var arg = e as StorageOperationProgress;
-
-                                    if (arg != null)
-                                    {
-                                        context.Send(
-                                            (state) =>
-                                            {
-                                                dialog.CurrentItemSize = arg.StorageBlock.Properties.Length;
-
-                                                dialog.SourcePath =
-                                                    string.Format(
-                                                        "{0}{1}",
-                                                        dialog.SourcePath,
-                                                        arg.StorageBlock.Name);
-
-                                                dialog.SourcePath = Path.GetDirectoryName(dialog.SourcePath) + '\\';
-
-                                                // Each progress report counts as one completed item
-                                                // and sets the size of the current block.
-                                                ++dialog.CompletedCount;
-                                            },
-                                            null);
-                                    }
-                                }));
+                        await new DeleteOperation
+                        {
+                            context = context, dialog = dialog, query = query, token = token, handleRef = handleRef,
+                            items = items, source = source, manager = this
+                        }.RunAsync();
 
                         // Notifications are sent only after DeleteItemsAsync has finished for all
                         // items. If it throws partway through, items that were already removed are
@@ -684,11 +588,11 @@ namespace TalraRo.CloudXplorer.AzureFiles
                         {
                             if (item is ShareItem)
                             {
-                                Common.Infrastructure.NotificationManager.ChangeNotify(Common.Infrastructure.NotificationEvent.ShareDeleted, item);
+                                Common.Infrastructure.NotificationManager.ChangeNotify(Common.Infrastructure.NotificationEvent.ItemDeleted, item);
                             }
                             else
                             {
-                                Common.Infrastructure.NotificationManager.ChangeNotify(item is FolderItem ? Common.Infrastructure.NotificationEvent.FolderDeleted : Common.Infrastructure.NotificationEvent.FileDeleted, item);
+                                Common.Infrastructure.NotificationManager.ChangeNotify(item is FolderItem ? Common.Infrastructure.NotificationEvent.ItemDeleted : Common.Infrastructure.NotificationEvent.ItemDeleted, item);
                             }
                         }
                     },
@@ -698,7 +602,7 @@ namespace TalraRo.CloudXplorer.AzureFiles
             {
                 if (!Helpers.ExceptionHelper.IsCanceled(ex))
                 {
-                    dialog.Mode = Common.Interop.OperationMode.Error;
+                    dialog.Mode = Common.Interop.OperationMode.ErrorsHalted;
                     dialog.SuspendTimer();
 
                     Common.TaskDialogMessageBox.Show(
@@ -756,7 +660,7 @@ namespace TalraRo.CloudXplorer.AzureFiles
 
                 // The target folder is announced before the move starts, so the view can show the
                 // new folder while its contents are still being moved.
-                Common.Infrastructure.NotificationManager.ChangeNotify(Common.Infrastructure.NotificationEvent.FolderCreated, new FolderItem(targetFolder));
+                Common.Infrastructure.NotificationManager.ChangeNotify(Common.Infrastructure.NotificationEvent.ItemCreated, new FolderItem(targetFolder));
 
                 await CopyMoveAsync(owner, new ICloudItem[]{ item }, new FolderItem(targetFolder), StorageOperationType.Rename);
             }
@@ -780,7 +684,7 @@ namespace TalraRo.CloudXplorer.AzureFiles
                 var dialog = new Common.UI.OperationsProgressDialog
                 {
                     Action = Common.Interop.OperationAction.Renaming,
-                    Mode = Common.Interop.OperationMode.Operating,
+                    Mode = Common.Interop.OperationMode.Run,
                     ShowsTimeRemaining = false,
                     DisplaysTargetPath = false,
                     SourcePath =
@@ -804,14 +708,9 @@ namespace TalraRo.CloudXplorer.AzureFiles
                     await Task.Run(
                         async () =>
                         {
-                            await StorageAsync(
-                                ItemsZeroSize.Ignore,
-                                false,
-                                file,
-                                new FileItem(newFile),
-                                token);
+                            await file.CopyAsync(newFile, true);
 
-                            Common.Infrastructure.NotificationManager.ChangeNotify(Common.Infrastructure.NotificationEvent.FileCreatedOrModified, new FileItem(newFile));
+                            Common.Infrastructure.NotificationManager.ChangeNotify(Common.Infrastructure.NotificationEvent.ItemCreated, new FileItem(newFile));
 
                             // The original is deleted only when the item belongs to this account
                             // type, but FileDeleted is raised in either case.
@@ -820,7 +719,7 @@ namespace TalraRo.CloudXplorer.AzureFiles
                                 await Task.Run(() => file.DeleteAsync());
                             }
 
-                            Common.Infrastructure.NotificationManager.ChangeNotify(Common.Infrastructure.NotificationEvent.FileDeleted, item);
+                            Common.Infrastructure.NotificationManager.ChangeNotify(Common.Infrastructure.NotificationEvent.ItemDeleted, item);
                         },
                         token.Token);
                 }
@@ -828,7 +727,7 @@ namespace TalraRo.CloudXplorer.AzureFiles
                 {
                     if (!Helpers.ExceptionHelper.IsCanceled(ex))
                     {
-                        dialog.Mode = Common.Interop.OperationMode.Error;
+                        dialog.Mode = Common.Interop.OperationMode.ErrorsHalted;
                         dialog.SuspendTimer();
 
                         Common.TaskDialogMessageBox.Show(
@@ -882,18 +781,18 @@ namespace TalraRo.CloudXplorer.AzureFiles
             System.Runtime.InteropServices.ComTypes.IDataObject comDataObj = (System.Runtime.InteropServices.ComTypes.IDataObject)dataObj;
             SynchronizationContext context = SynchronizationContext.Current;
 
-            string source = Common.DragDrop.DragDropHelper.GetOperationSource(comDataObj);
+            var source = Common.DragDrop.DragDropHelper.GetOperationSource(comDataObj);
 
             var dialog = new Common.UI.OperationsProgressDialog
             {
                 Action = Common.Interop.OperationAction.Uploading,
-                Mode = Common.Interop.OperationMode.Pre,
+                Mode = Common.Interop.OperationMode.Preflight,
                 TargetPath =
                     string.Format(
                         "{0}:{1}",
                         target.StorageAccount.AccountInfo,
                         IoC.Resolve<IStorageManager>(target.StorageAccount.Type).GetAbsolutePath(target)),
-                    Source = source
+                    Item = source
             };
 
             dialog.ResetTimer();
@@ -908,121 +807,13 @@ namespace TalraRo.CloudXplorer.AzureFiles
                 await Task.Run(
                     async () =>
                     {
-                        foreach (Common.DragDrop.FileDescriptor item in items)
+                        await new DataObjectUploadOperation
                         {
-                            // Each relative path is split into folder and name. A top-level item
-                            // uploads into the target's container, while nested items first have
-                            // their parent folders created.
-                            string parent = Path.GetDirectoryName(item.RelativePath);
+                            dialog = dialog, token = token, items = items, target = target, context = context,
+                            source = source, ot = this, comDataObj = comDataObj, forceOverwrite = forceOverwrite
+                        }.RunAsync();
 
-                            CloudContainer parentContainer =
-                                string.IsNullOrWhiteSpace(parent) ?
-                                        target.GetContainer() :
-                                    target.CreateFolder(parent);
-
-                            // Directories are only created here; the files are transferred later
-                            // by UploadExpanderAsync.
-                            if (item.Attributes.HasFlag(FileAttributes.Directory))
-                            {
-                                parentContainer.CreateFolder(item.Name);
-                            }
-                            else
-                            {
-                                string filePath = parentContainer.LocalPath + '/' + item.Name;
-                                // Items inside a mount are searched by their full mount path
-                                // without a leading slash; all other items use the container's
-                                // local path.
-                                string pseudoFilePath = parentContainer is Mount.MountItem ? ((Mount.MountItem)parentContainer).FullPath.TrimStart('/') + '/' + item.Name : filePath;
-
-                                // The existence check is skipped once the user has chosen "No" for
-                                // all remaining conflicts.
-                                if (dialog.CheckForContinue(dialog.CurrentCount) != Common.OperationUtilities.ContinueMode.No)
-                                {
-                                    // The search can match more than the exact name, so results
-                                    // are filtered to the escaped absolute path, ignoring case.
-                                    var element =
-                                        (await parentContainer.SearchAsync(pseudoFilePath, true, true, true, CancellationToken.None))
-                                        .Where(x => string.Equals(((IListBlobItem)x).Uri.AbsolutePath, "/" + Uri.EscapeUriString(filePath), StringComparison.InvariantCultureIgnoreCase))
-                                        .FirstOrDefault();
-
-                                    // The conflict prompt must run on the UI thread, so it is
-                                    // marshalled there with Send while the upload loop waits.
-                                    context.Send(
-                                        (state) =>
-                                        {
-                                            if (element != null)
-                                            {
-                                                var asker =
-                                                    new Storage.Infrastructure.ReplaceOperationAsker(
-                                                        item.RelativePath,
-                                                        element,
-                                                        true);
-
-                                                asker.Present(dialog);
-
-                                                if (asker.Action != null)
-                                                {
-                                                    switch (asker.Action.Value)
-                                                    {
-                                                        case Common.Interop.ReplaceActionResult.Copy:
-                                                            // Keep both: the file is given a new name that is
-                                                            // not yet used in the container, and overwriting is
-                                                            // turned off.
-                                                            filePath =
-                                                                element != null ?
-                                                                Helpers.FilePathHelper.EnsureNameIsNew(
-                                                                    filePath,
-                                                                    parentContainer.LocalPath) :
-                                                                filePath;
-
-                                                            forceOverwrite = false;
-                                                            break;
-
-                                                        case Common.Interop.ReplaceActionResult.CopyIfLarger:
-                                                            // The existing file is overwritten only when
-                                                            // CopyIfLarger reports that the new file is larger;
-                                                            // otherwise the upload gets a new name as with Copy.
-                                                            if (Storage.Interop.ReplaceOperationAsker.CopyIfLarger((ICloudFileItem)element, item))
-                                                            {
-                                                                forceOverwrite = true;
-                                                            }
-                                                            else
-                                                            {
-                                                                filePath =
-                                                                    element != null ?
-                                                                    Helpers.FilePathHelper.EnsureNameIsNew(
-                                                                        filePath,
-                                                                        parentContainer.LocalPath) :
-                                                                    filePath;
-                                                            }
-                                                            break;
-
-                                                        case Common.Interop.ReplaceActionResult.Replace:
-                                                            forceOverwrite = true;
-                                                            break;
-                                                    }
-                                                }
-                                            }
-                                        },
-                                        null);
-                                }
-                            }
-                        }
-
-                        // The whole data object is uploaded after all prompts have been answered.
-                        // New names chosen in the prompts are stored only in the local filePath,
-                        // which is not passed to this call.
-                        await
-                            Dnd.UploadExpanderAsync(
-                                new[] { comDataObj },
-                                target,
-                                (o, e) => { },
-                                token,
-                                forceOverwrite,
-                                true,
-                                false);
-
-                        Common.Infrastructure.NotificationManager.ChangeNotify(Common.Infrastructure.NotificationEvent.FolderCreated, target);
+                        Common.Infrastructure.NotificationManager.ChangeNotify(Common.Infrastructure.NotificationEvent.ItemCreated, target);
                     },
                     token.Token);
             }
@@ -1032,7 +823,7 @@ namespace TalraRo.CloudXplorer.AzureFiles
                 // not through the exception type.
                 if (!token.IsCancellationRequested)
                 {
-                    dialog.Mode = Common.Interop.OperationMode.Error;
+                    dialog.Mode = Common.Interop.OperationMode.ErrorsHalted;
                     dialog.SuspendTimer();
 
                     Common.TaskDialogMessageBox.Show(

@@ -58,8 +58,8 @@ namespace TalraRo.CloudXplorer.Azure.DataLake.Commands
 
                             // The upload task is started without awaiting, so this method returns
                             // while the transfer is still running.
-                            IoC.Resolve<IStorageManager>(StorageAccountType.DataLake)
-                                .UploadAsync(ApplicationHelper.HandleRef, dialog.FileNames, state.Parent, UploadBehavior.Default, null);
+                            IoC.Resolve<IStorageManager>(StorageAccountType.AzureDataLake)
+                                .UploadAsync(ApplicationHelper.HandleRef, dialog.FileNames, state.Parent, UploadBehavior.None, null);
                         }
                     }
                 }

@@ -21,7 +21,7 @@ namespace TalraRo.CloudXplorer.Azure.DataLake.Infrastructure
     [Export(typeof(AuthManager))]
     [Export(typeof(IAuthManager))]
     [PartCreationPolicy(CreationPolicy.Shared)]
-    [ExportMetadata("AccountType", StorageAccountType.DataLake)]
+    [ExportMetadata("AccountType", StorageAccountType.AzureDataLake)]
     public class AuthManager : IAuthManager
     {
         /// <summary>
@@ -32,7 +32,7 @@ namespace TalraRo.CloudXplorer.Azure.DataLake.Infrastructure
         {
             return IoC
                 .Resolve<IAccountManager>()
-                .Accounts.FirstOrDefault(x => x.Type == StorageAccountType.DataLake && acc.Equals(x.AccountInfo));
+                .Accounts.FirstOrDefault(x => x.Type == StorageAccountType.AzureDataLake && acc.Equals(x.AccountInfo));
         }
 
         public void Persist(XmlWriter writer)
@@ -127,7 +127,7 @@ namespace TalraRo.CloudXplorer.Azure.DataLake.Infrastructure
 
         public StorageAccountType AccountType
         {
-            get { return StorageAccountType.DataLake; }
+            get { return StorageAccountType.AzureDataLake; }
         }
     }
 }

@@ -98,10 +98,10 @@ namespace TalraRo.CloudXplorer.Azure.DataLake.Infrastructure
             query.Add("destination", newFile.Properties.Name);
 
             HttpWebRequest request = Request.Put(new Uri(url), query);
-            await RequestHelper.SendRequestAsync(request, async () =>
+            (await RequestHelper.SendRequestAsync(request, async () =>
             {
                 await DataLakeStorage.SignRequestAsync(this.Account, request);
-            });
+            })).Dispose();
 
             // Length and time are copied from this file because the rename response is not read
             // for them.
@@ -125,10 +125,10 @@ namespace TalraRo.CloudXplorer.Azure.DataLake.Infrastructure
                 query.Add("op", "GETFILESTATUS");
                 
                 HttpWebRequest request = Request.Get(new Uri(url), query);
-                await RequestHelper.SendRequestAsync(request, async () =>
+                (await RequestHelper.SendRequestAsync(request, async () =>
                 {
                     await DataLakeStorage.SignRequestAsync(this.Account, request);
-                });
+                })).Dispose();
 
                 return true;
             }
@@ -154,10 +154,10 @@ namespace TalraRo.CloudXplorer.Azure.DataLake.Infrastructure
                 query.Add("op", "DELETE");
 
                 HttpWebRequest request = Request.Delete(new Uri(url), query);
-                await RequestHelper.SendRequestAsync(request, async () =>
+                (await RequestHelper.SendRequestAsync(request, async () =>
                 {
                     await DataLakeStorage.SignRequestAsync(this.Account, request);
-                });
+                })).Dispose();
             }
             catch (DataLakeStorageException ex)
             {
@@ -309,10 +309,10 @@ namespace TalraRo.CloudXplorer.Azure.DataLake.Infrastructure
                 using (var stream = new FileStream(path, FileMode.Open, FileAccess.Read, FileShare.Read))
                 {
                     var wrapper = new ProgressAwareStream(stream, callback);
-                    await RequestHelper.SendRequestAsync(request, wrapper, async () =>
+                    (await RequestHelper.SendRequestAsync(request, wrapper, async () =>
                     {
                         await DataLakeStorage.SignRequestAsync(this.Account, request);
-                    });
+                    })).Dispose();
                 }
             }
             else
@@ -364,10 +364,10 @@ namespace TalraRo.CloudXplorer.Azure.DataLake.Infrastructure
 
                     HttpWebRequest request = Request.Put(new Uri(url), query);
                     request.ContentType = "application/octet-stream";
-                    await RequestHelper.SendRequestAsync(request, wrapper, async () =>
+                    (await RequestHelper.SendRequestAsync(request, wrapper, async () =>
                     {
                         await DataLakeStorage.SignRequestAsync(this.Account, request);
-                    });
+                    })).Dispose();
                 }
             });
             
@@ -383,10 +383,10 @@ namespace TalraRo.CloudXplorer.Azure.DataLake.Infrastructure
 
             HttpWebRequest concatRequest = Request.Post(new Uri(concatUrl), concatQuery);
             concatRequest.ContentType = "application/octet-stream";
-            await RequestHelper.SendRequestAsync(concatRequest, content, async () =>
+            (await RequestHelper.SendRequestAsync(concatRequest, content, async () =>
             {
                 await DataLakeStorage.SignRequestAsync(this.Account, concatRequest);
-            });
+            })).Dispose();
         }
 
         /// <summary>

@@ -7,7 +7,7 @@ using TalraRo.CloudXplorer.Common.Storage;
 namespace TalraRo.CloudXplorer.Azure.DataLake.Mount
 {
     [Export(typeof(IMountPointFactory))]
-    [ExportMetadata("AccountType", StorageAccountType.AzureFileStorage)]
+    [ExportMetadata("AccountType", StorageAccountType.AzureDataLake)]
     public class VhdMountPointFactory : IMountPointFactory
     {
         public VhdMountPointFactory()

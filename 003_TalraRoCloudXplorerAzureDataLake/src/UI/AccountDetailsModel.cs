@@ -36,7 +36,7 @@ namespace TalraRo.CloudXplorer.Azure.DataLake.UI
         {
             // This creates a new account info through the DataLake factory instead of editing the
             // one passed in.
-            var accountInfo = IoC.Resolve<IStorageAccountInfoFactory>(StorageAccountType.DataLake).CreateAccountInfo(AccountName, null, true);
+            var accountInfo = IoC.Resolve<IStorageAccountInfoFactory>(StorageAccountType.AzureDataLake).CreateAccountInfo(AccountName, null, true);
 
             accountInfo.IsReadOnly = IsReadOnly;
             accountInfo.AdditionalInfo = Tenant;

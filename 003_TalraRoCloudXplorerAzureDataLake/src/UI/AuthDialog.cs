@@ -121,7 +121,7 @@ namespace TalraRo.CloudXplorer.Azure.DataLake.UI
 
             if (this.NavigatedToCallbackUri(e.Url))
             {
-                this.m_values = e.Url.GetQueryOptions();
+                this.m_values = UrlHelper.GetQueryOptions(e.Url);
                 m_tsc.TrySetResult(DialogResult.OK);
                 this.Close();
             }
@@ -139,7 +139,7 @@ namespace TalraRo.CloudXplorer.Azure.DataLake.UI
             if (this.NavigatedToCallbackUri(e.Url))
             {
                 e.Cancel = true;
-                this.m_values = e.Url.GetQueryOptions();
+                this.m_values = UrlHelper.GetQueryOptions(e.Url);
                 m_tsc.TrySetResult(DialogResult.OK);
                 this.Close();
             }

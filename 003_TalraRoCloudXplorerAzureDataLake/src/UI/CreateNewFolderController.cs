@@ -43,7 +43,7 @@ namespace TalraRo.CloudXplorer.Azure.DataLake.UI
 
                 await newFolder.CreateAsync();
                 // The change notification is sent only after CreateAsync succeeds.
-                NotificationManager.ChangeNotify(NotificationEvent.Change, new FolderItem(newFolder));
+                NotificationManager.ChangeNotify(NotificationEvent.ItemCreated, new FolderItem(newFolder));
             });
         }
     }

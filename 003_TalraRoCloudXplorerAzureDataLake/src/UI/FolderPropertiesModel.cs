@@ -47,10 +47,10 @@ namespace TalraRo.CloudXplorer.Azure.DataLake.UI
                 {
                     var info = new ShellInfo
                     {
-                        Attributes = ShellInfoAttributes.IconSmall |
+                        Attributes = ShellInfoAttributes.SmallIcon |
                             ShellInfoAttributes.TypeName |
                             ShellInfoAttributes.DisplayName |
-                            ShellInfoAttributes.SystemIconIndex,
+                            ShellInfoAttributes.SysIconIndex,
                         FileAttributes = System.IO.FileAttributes.Directory
                     };
                     var folderItem = new FolderItem((Infrastructure.Folder)Items[0]);

@@ -82,7 +82,7 @@ namespace TalraRo.CloudXplorer.Azure.DataLake.UI
                             // A folder is summed from a flat blob listing under its prefix and
                             // sent as one report. For example, blobs of 10 and 20 bytes add 30 to
                             // the total.
-                            var refData = await mountItem.GetMountPoint().ListAsync(mountItem.MountInfo.Prefix, ListBehavior.BlobsOnly, token.Token);
+                            var refData = await mountItem.GetMountPoint().ListAsync(mountItem.MountInfo.Prefix, ListBehavior.Files | ListBehavior.FlattenHierarchy, token.Token);
                             foreach (var data in refData)
                             {
                                 size += data.Size.GetValueOrDefault();

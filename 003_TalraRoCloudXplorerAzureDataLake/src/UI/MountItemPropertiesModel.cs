@@ -1,6 +1,7 @@
 using System;
 using System.Drawing;
 using System.Linq;
+using TalraRo.CloudXplorer.Azure.DataLake.Mount;
 using TalraRo.CloudXplorer.Azure.DataLake.Properties;
 using TalraRo.CloudXplorer.Common;
 using TalraRo.CloudXplorer.Common.Mount;
@@ -63,10 +64,10 @@ namespace TalraRo.CloudXplorer.Azure.DataLake.UI
             {
                 m_shellInfo = new ShellInfo
                 {
-                    Attributes = ShellInfoAttributes.IconSmall |
+                    Attributes = ShellInfoAttributes.SmallIcon |
                                  ShellInfoAttributes.TypeName |
                                  ShellInfoAttributes.DisplayName |
-                                 ShellInfoAttributes.SystemIconIndex,
+                                 ShellInfoAttributes.SysIconIndex,
                     FileAttributes = item is MountFolderItem ? System.IO.FileAttributes.Directory : System.IO.FileAttributes.Normal
                 };
                 ShellInfoHelper.GetShellInfo(item, m_shellInfo);

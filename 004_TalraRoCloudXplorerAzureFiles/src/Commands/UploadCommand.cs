@@ -52,7 +52,7 @@ namespace TalraRo.CloudXplorer.AzureFiles.Commands
                         // does the work in the background.
                         ApplicationHelper.SetWaitCursor(false);
 
-                        var source = IoC.Resolve<IStorageManager>(StorageAccountType.FileStorage);
+                        var source = IoC.Resolve<IStorageManager>(StorageAccountType.AzureFiles);
 
                         source.UploadAsync(ApplicationHelper.HandleRef, dialog.FileNames, state.Parent, UploadBehavior.None, null);
                     }

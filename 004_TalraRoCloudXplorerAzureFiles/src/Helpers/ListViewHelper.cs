@@ -1,6 +1,7 @@
 using System;
 using System.Windows.Forms;
 using System.Runtime.InteropServices;
+using NativeMethods = TalraRo.CloudXplorer.Common.NativeMethods;
 
 namespace TalraRo.CloudXplorer.AzureFiles.Helpers
 {

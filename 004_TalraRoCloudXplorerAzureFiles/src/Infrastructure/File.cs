@@ -212,7 +212,7 @@ namespace TalraRo.CloudXplorer.AzureFiles.Infrastructure
 			{
 				if (file.CopyState.CompletionTime != null)
 					this.Properties.CopyCompletedAt = file.CopyState.CompletionTime.Value.UtcDateTime;
-				this.Properties.CopyStatus = file.CopyState.Status;
+				this.Properties.CopyStatus = (CopyStatus)file.CopyState.Status;
 				this.Properties.CopyBytesSoFar = file.CopyState.BytesCopied;
 				this.Properties.CopyBytesTotal = file.CopyState.TotalBytes;
 			}
@@ -282,7 +282,7 @@ namespace TalraRo.CloudXplorer.AzureFiles.Infrastructure
 				throw new ArgumentNullException("source");
 
 			Uri sourceUri;
-			if (!Uri.TryCreate(source, UriKind.Absolute, out sourceUri))
+			if (!System.Uri.TryCreate(source, UriKind.Absolute, out sourceUri))
 				throw new ArgumentException(Error.InvalidUri, "source");
 
 			bool succeeded = false;
@@ -557,6 +557,9 @@ namespace TalraRo.CloudXplorer.AzureFiles.Infrastructure
 					}
 				}
 			});
+
+			// The content headers the caller set on Properties go to the service with the data.
+			await this.SetPropertiesAsync(this.Properties);
 		}
 
 		public async Task CreateAsync(long length, bool failIfExists)

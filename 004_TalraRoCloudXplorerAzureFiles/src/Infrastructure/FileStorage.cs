@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Configuration;
 using System.Linq;
 using System.Threading.Tasks;
 using TalraRo.CloudXplorer.Common.Logging;
@@ -20,6 +21,12 @@ namespace TalraRo.CloudXplorer.AzureFiles.Infrastructure
         }
 
         public IStorageAccount Account { get; private set; }
+
+        /// <summary>
+        /// The AzureFilesEndpoint app setting points the default cloud at another File service, e.g.
+        /// "http://127.0.0.1:10004/{0}" ({0}: the account name); read once.
+        /// </summary>
+        private static readonly string EndpointSetting = ConfigurationManager.AppSettings["AzureFilesEndpoint"];
 
         /// <summary>
         /// Each request gets a fresh context so every outgoing request and incoming response is
@@ -53,6 +60,10 @@ namespace TalraRo.CloudXplorer.AzureFiles.Infrastructure
                 string authority = uri.GetLeftPart(UriPartial.Authority);
 				//NOTE: AdditionalInfo and UseHttps not supported
                 client = new CloudFileClient(new Uri(authority), new StorageCredentials(uri.Query));
+            }
+            else if (string.IsNullOrEmpty(info.AdditionalInfo) && !string.IsNullOrEmpty(EndpointSetting))
+            {
+                client = new CloudFileClient(new Uri(string.Format(EndpointSetting, info.AccountName)), new StorageCredentials(info.AccountName, info.AccountKey));
             }
             else
             {

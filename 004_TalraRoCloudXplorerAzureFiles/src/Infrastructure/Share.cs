@@ -153,19 +153,19 @@ namespace TalraRo.CloudXplorer.AzureFiles.Infrastructure
 
                             if (x.Value.Permissions.HasFlag(SharedAccessFilePermissions.Delete))
                             {
-                                policy.Permissions |= AzureFiles.SharedAccessPermissions.Delete;
+                                policy.Permissions |= SharedAccessPermissions.Delete;
                             }
                             if (x.Value.Permissions.HasFlag(SharedAccessFilePermissions.List))
                             {
-                                policy.Permissions |= AzureFiles.SharedAccessPermissions.List;
+                                policy.Permissions |= SharedAccessPermissions.List;
                             }
                             if (x.Value.Permissions.HasFlag(SharedAccessFilePermissions.Read))
                             {
-                                policy.Permissions |= AzureFiles.SharedAccessPermissions.Read;
+                                policy.Permissions |= SharedAccessPermissions.Read;
                             }
                             if (x.Value.Permissions.HasFlag(SharedAccessFilePermissions.Write))
                             {
-                                policy.Permissions |= AzureFiles.SharedAccessPermissions.Write;
+                                policy.Permissions |= SharedAccessPermissions.Write;
                             }
 
                             return policy;
@@ -200,19 +200,19 @@ namespace TalraRo.CloudXplorer.AzureFiles.Infrastructure
                     azurePolicy.SharedAccessStartTime = policy.StartTime.Value.ToUniversalTime();
                 }
 
-                if (policy.Permissions.HasFlag(AzureFiles.SharedAccessPermissions.Read))
+                if (policy.Permissions.HasFlag(SharedAccessPermissions.Read))
                 {
                     azurePolicy.Permissions |= SharedAccessFilePermissions.Read;
                 }
-                if (policy.Permissions.HasFlag(AzureFiles.SharedAccessPermissions.List))
+                if (policy.Permissions.HasFlag(SharedAccessPermissions.List))
                 {
                     azurePolicy.Permissions |= SharedAccessFilePermissions.List;
                 }
-                if (policy.Permissions.HasFlag(AzureFiles.SharedAccessPermissions.Delete))
+                if (policy.Permissions.HasFlag(SharedAccessPermissions.Delete))
                 {
                     azurePolicy.Permissions |= SharedAccessFilePermissions.Delete;
                 }
-                if (policy.Permissions.HasFlag(AzureFiles.SharedAccessPermissions.Write))
+                if (policy.Permissions.HasFlag(SharedAccessPermissions.Write))
                 {
                     azurePolicy.Permissions |= SharedAccessFilePermissions.Write;
                 }

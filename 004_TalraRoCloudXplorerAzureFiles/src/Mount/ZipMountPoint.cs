@@ -120,7 +120,7 @@ namespace TalraRo.CloudXplorer.AzureFiles.Mount
 
                     IEnumerable<ZipMountInfo> items;
 
-                    if (!behavior.HasFlag(ListBehavior.Flat))
+                    if (!behavior.HasFlag(ListBehavior.FlattenHierarchy))
                     {
                         items = query.Select(
                             x =>
@@ -158,7 +158,7 @@ namespace TalraRo.CloudXplorer.AzureFiles.Mount
                         items = items.Where(x => x.IsDirectory);
                     }
 
-                    if (!behavior.HasFlag(ListBehavior.Directories))
+                    if (!behavior.HasFlag(ListBehavior.Folders))
                     {
                         // Only add files.
 

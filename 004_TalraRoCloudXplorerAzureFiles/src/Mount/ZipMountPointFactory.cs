@@ -12,7 +12,7 @@ namespace TalraRo.CloudXplorer.AzureFiles.Mount
     /// Represents a <see cref="IMountPointFactory"/> that mounts zip files as folders.
     /// </summary>
     [Export(typeof(IMountPointFactory)),
-    ExportMetadata("AccountType", StorageAccountType.IsZip)]
+    ExportMetadata("AccountType", StorageAccountType.AzureFiles)]
     public class ZipMountPointFactory : IMountPointFactory
     {
         private readonly string[] m_extensions = new[] { ".zip" };

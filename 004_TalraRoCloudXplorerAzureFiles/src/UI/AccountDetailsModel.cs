@@ -59,7 +59,7 @@ namespace TalraRo.CloudXplorer.AzureFiles.UI
 
         public IStorageAccountInfo ToStorageAccountInfo()
         {
-            var factory = IoC.Resolve<IStorageAccountInfoFactory>(StorageAccountType.All & ~TalraRo.CloudXplorer.Common.Storage.StorageAccountType.Amazon);
+            var factory = IoC.Resolve<IStorageAccountInfoFactory>(StorageAccountType.AzureFiles);
 
             IStorageAccountInfo accountInfo;
 

@@ -40,7 +40,7 @@ namespace TalraRo.CloudXplorer.AzureFiles.UI
                     // The notification is sent from a thread-pool thread after the create
                     // succeeds.
                     NotificationManager.ChangeNotify(
-                        NotificationEvent.Create,
+                        NotificationEvent.ItemCreated,
                         new FolderItem(folder));
                 });
         }

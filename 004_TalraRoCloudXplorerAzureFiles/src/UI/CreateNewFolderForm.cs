@@ -3,8 +3,6 @@ using System.Windows.Forms;
 using TalraRo.CloudXplorer.AzureFiles.Helpers;
 using TalraRo.CloudXplorer.AzureFiles.Properties;
 using TalraRo.CloudXplorer.Common;
-using TalraRo.CloudXplorer.Common.Infrastructure.DPIAwareness;
-using TalraRo.CloudXplorer.Common.Infrastructure.DPIAwareness.ApplicationFrameworkExtensions;
 using TalraRo.CloudXplorer.Common.Storage;
 
 namespace TalraRo.CloudXplorer.AzureFiles.UI

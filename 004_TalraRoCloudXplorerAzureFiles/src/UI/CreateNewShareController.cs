@@ -40,7 +40,7 @@ namespace TalraRo.CloudXplorer.AzureFiles.UI
 
                     // This runs on a thread-pool thread, not the UI thread.
                     NotificationManager.ChangeNotify(
-                        NotificationEvent.Create,
+                        NotificationEvent.ItemCreated,
                         new ShareItem(share));
                 });
         }

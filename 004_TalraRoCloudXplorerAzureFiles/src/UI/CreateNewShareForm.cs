@@ -5,7 +5,6 @@ using TalraRo.CloudXplorer.AzureFiles.Infrastructure;
 using TalraRo.CloudXplorer.AzureFiles.Properties;
 using TalraRo.CloudXplorer.Common;
 using TalraRo.CloudXplorer.Common.Infrastructure;
-using TalraRo.CloudXplorer.Common.Infrastructure.DPIAwareness;
 using TalraRo.CloudXplorer.Common.Storage;
 
 namespace TalraRo.CloudXplorer.AzureFiles.UI

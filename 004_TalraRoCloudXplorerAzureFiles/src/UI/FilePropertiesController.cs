@@ -140,7 +140,7 @@ namespace TalraRo.CloudXplorer.AzureFiles.UI
                                 dialog.TotalSize = (ulong)items.Sum(x => (long)x.Properties.Length);
                                 dialog.TotalCount = (ulong)items.Length;
                                 dialog.TotalValue = 100;
-                                dialog.Mode = OperationMode.Write;
+                                dialog.Mode = OperationMode.Run;
                                 dialog.ShowsTimeRemaining = true;
 
                                 if (items.Length > 1)
@@ -236,7 +236,7 @@ namespace TalraRo.CloudXplorer.AzureFiles.UI
                             context.Send(_ =>
                             {
                                 dialog.TotalCount = 1;
-                                dialog.Mode = OperationMode.Write;
+                                dialog.Mode = OperationMode.Run;
                                 dialog.ItemPath = string.Format(
                                     "{0}:{1}",
                                     parent.Name,

@@ -194,8 +194,8 @@ namespace TalraRo.CloudXplorer.AzureFiles.UI
                 var parent = Controller.Model.Parent;
                 var dialog = new OperationsProgressDialog()
                 {
-                    Action = OperationAction.Update,
-                    Mode = OperationMode.UpToDate,
+                    Action = OperationAction.ApplyingAttributes,
+                    Mode = OperationMode.Preflight,
                     ShowsTimeRemaining = false,
                     DisplaysTargetPath = false,
                     SourcePath = string.Format(@"{0}:{1}",
@@ -298,8 +298,8 @@ namespace TalraRo.CloudXplorer.AzureFiles.UI
                 var parent = Controller.Model.Parent;
                 var dialog = new OperationsProgressDialog()
                 {
-                    Action = OperationAction.Update,
-                    Mode = OperationMode.UpToDate,
+                    Action = OperationAction.ApplyingAttributes,
+                    Mode = OperationMode.Preflight,
                     ShowsTimeRemaining = false,
                     DisplaysTargetPath = false,
                     SourcePath = string.Format(@"{0}:{1}",

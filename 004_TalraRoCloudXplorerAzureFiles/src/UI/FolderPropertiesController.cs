@@ -198,7 +198,7 @@ namespace TalraRo.CloudXplorer.AzureFiles.UI
                                 dialog.TotalSize = (ulong)workItems.Sum(y => y.Properties.Length);
                                 dialog.TotalCount = (ulong)workItems.Count;
                                 dialog.TotalValue = 100;
-                                dialog.Mode = OperationMode.Setting;
+                                dialog.Mode = OperationMode.Run;
                                 dialog.ShowsTimeRemaining = true;
 
                                 // The question is asked only after all files are listed and their
@@ -257,7 +257,7 @@ namespace TalraRo.CloudXplorer.AzureFiles.UI
 
                                         // Raise event.
 
-                                        NotificationManager.ChangeNotify(NotificationEvent.FileMetadataChanged, new FileItem(file));
+                                        NotificationManager.ChangeNotify(NotificationEvent.ItemChanged, new FileItem(file));
                                     }
                                 },
                                 token.Token);
@@ -274,7 +274,7 @@ namespace TalraRo.CloudXplorer.AzureFiles.UI
                             context.Send(_ =>
                             {
                                 dialog.TotalCount = 1;
-                                dialog.Mode = OperationMode.Setting;
+                                dialog.Mode = OperationMode.Run;
                                 dialog.ItemPath = string.Format(@"{0}:{1}", parent.Name, new StorageManager().GetRelativePath(new FolderItem(folder), parent));
                             }, null);
 
@@ -294,7 +294,7 @@ namespace TalraRo.CloudXplorer.AzureFiles.UI
                             context.Send(_ =>
                             {
                                 dialog.TotalCount = 1;
-                                dialog.Mode = OperationMode.Setting;
+                                dialog.Mode = OperationMode.Run;
                                 dialog.ItemPath = string.Format(@"{0}:{1}", parent.Name, new StorageManager().GetRelativePath(new FolderItem(folder), parent));
                             }, null);
 

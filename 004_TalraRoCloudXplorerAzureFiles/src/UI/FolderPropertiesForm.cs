@@ -194,8 +194,8 @@ namespace TalraRo.CloudXplorer.AzureFiles.UI
 
         using (OperationsProgressDialog dlg = new OperationsProgressDialog())
         {
-          dlg.Action = OperationAction.Writing;
-          dlg.Mode = OperationMode.Properties;
+          dlg.Action = OperationAction.ApplyingAttributes;
+          dlg.Mode = OperationMode.Run;
           dlg.ShowsTimeRemaining = false;
           dlg.DisplaysTargetPath = false;
           dlg.SourcePath = String.Format("{0}:{1}", item.StorageAccount.AccountInfo, IoC.Resolve<IStorageManager>(StorageAccountType.AzureFiles).GetAbsolutePath(item));
@@ -280,8 +280,8 @@ namespace TalraRo.CloudXplorer.AzureFiles.UI
 
         using (OperationsProgressDialog dlg = new OperationsProgressDialog())
         {
-          dlg.Action = OperationAction.Writing;
-          dlg.Mode = OperationMode.Properties;
+          dlg.Action = OperationAction.ApplyingAttributes;
+          dlg.Mode = OperationMode.Run;
           dlg.ShowsTimeRemaining = false;
           dlg.DisplaysTargetPath = false;
           dlg.SourcePath = String.Format("{0}:{1}", item.StorageAccount.AccountInfo, IoC.Resolve<IStorageManager>(StorageAccountType.AzureFiles).GetAbsolutePath(item));
@@ -398,7 +398,7 @@ namespace TalraRo.CloudXplorer.AzureFiles.UI
       if (model.Items.Length > 1 || e.TabPage.Tag != null)
         return;
 
-      item = model.Items[0];
+      item = (ICloudItem)model.Items[0];
 
       if (e.TabPage == metaDataTabPage)
       {

@@ -83,7 +83,7 @@ namespace TalraRo.CloudXplorer.AzureFiles.UI
                     // type without touching a real path.
                     var info = new ShellInfo
                     {
-                        Attributes = ShellInfoAttributes.FileAttributes
+                        Attributes = ShellInfoAttributes.UseFileAttributes
                             | ShellInfoAttributes.TypeName,
                         FileAttributes = System.IO.FileAttributes.Directory,
                     };

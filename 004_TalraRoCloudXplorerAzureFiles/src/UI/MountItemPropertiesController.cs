@@ -78,7 +78,7 @@ namespace TalraRo.CloudXplorer.AzureFiles.UI
                                 Int64 sizeOnDisk = 0;
                                 // A flat listing under the folder prefix returns every nested
                                 // item, so one pass sums the whole subtree.
-                                IEnumerable<ICloudItem> thisitems = await mountItem.GetMountPoint().ListAsync(prefix: mountItem.MountInfo.Prefix, listBehavior: ListBehavior.Flat, token: token.Token);
+                                IEnumerable<ICloudItem> thisitems = await mountItem.GetMountPoint().ListAsync(prefix: mountItem.MountInfo.Prefix, behavior: ListBehavior.Files | ListBehavior.FlattenHierarchy, token: token.Token);
                                 foreach (ICloudItem thisitem in thisitems)
                                 {
                                     size += thisitem.Size.GetValueOrDefault();

@@ -57,7 +57,7 @@ namespace TalraRo.CloudXplorer.AzureFiles.UI
                 }
                 // Checkbox permissions are used only when no stored policy is chosen or it grants
                 // none. Otherwise the stored permissions apply.
-                if (policy == null || policy.Permissions == SharedAccessFilePermissions.None)
+                if (policy == null || policy.Permissions == SharedAccessPermissions.None)
                 {
                     if (Model.ReadAccess)
                     {

@@ -146,9 +146,9 @@ namespace TalraRo.CloudXplorer.AzureFiles.UI
                         {
                             var workItems = new List<File>();
 
-                            foreach (var share in items)
+                            foreach (var itemShare in items)
                             {
-                                var files = await share.ListFilesHierarchyAsync();
+                                var files = await itemShare.ListFilesHierarchyAsync();
 
                                 foreach (var file in files.OfType<File>())
                                 {
@@ -167,7 +167,7 @@ namespace TalraRo.CloudXplorer.AzureFiles.UI
                                 dialog.TotalSize = (ulong)workItems.Sum(y => y.Properties.Length);
                                 dialog.TotalCount = (ulong)workItems.Count;
                                 dialog.TotalValue = 100ul;
-                                dialog.Mode = OperationMode.Properties;
+                                dialog.Mode = OperationMode.Run;
                                 dialog.ShowsTimeRemaining = true;
 
                                 // Anything but Yes cancels the token, which the check after Send
@@ -226,7 +226,7 @@ namespace TalraRo.CloudXplorer.AzureFiles.UI
                                         };
 
                                         await file.SetPropertiesAsync(properties);
-                                        NotificationManager.ChangeNotify(NotificationEvent.ItemUpdated, new FileItem(file));
+                                        NotificationManager.ChangeNotify(NotificationEvent.ItemChanged, new FileItem(file));
                                     }
                                 }, token.Token);
                         }
@@ -238,7 +238,7 @@ namespace TalraRo.CloudXplorer.AzureFiles.UI
                         context.Send(_ =>
                         {
                             dialog.TotalCount = 1;
-                            dialog.Mode = OperationMode.Properties;
+                            dialog.Mode = OperationMode.Run;
                             dialog.ItemPath = $"{share.Name}:{Resources.Root}";
                         }, null);
 
@@ -256,7 +256,7 @@ namespace TalraRo.CloudXplorer.AzureFiles.UI
                             permissions.SharedAccessPolicies.AddRange(Model.SharePolicies);
 
                             await share.SetAclAsync(permissions);
-                            NotificationManager.ChangeNotify(NotificationEvent.ItemUpdated, new ShareItem(share));
+                            NotificationManager.ChangeNotify(NotificationEvent.ItemChanged, new ShareItem(share));
 
                             // Same reset for policies; SharePolicyManager then gets the new set so
                             // later views of this share see it.

@@ -186,8 +186,8 @@ namespace TalraRo.CloudXplorer.AzureFiles.UI
 
             var dialog = new OperationsProgressDialog
                              {
-                                 Action = OperationAction.Copy,
-                                 Mode = OperationMode.Delete,
+                                 Action = OperationAction.ApplyingAttributes,
+                                 Mode = OperationMode.Preflight,
                                  ShowsTimeRemaining = false,
                                  DisplaysTargetPath = false,
                                  SourcePath = string.Format("{0}:{1}", item.StorageAccount.AccountInfo,
@@ -306,8 +306,8 @@ namespace TalraRo.CloudXplorer.AzureFiles.UI
             
             var dialog = new OperationsProgressDialog
                              {
-                                 Action = OperationAction.Copy,
-                                 Mode = OperationMode.Delete,
+                                 Action = OperationAction.ApplyingAttributes,
+                                 Mode = OperationMode.Preflight,
                                  ShowsTimeRemaining = false,
                                  DisplaysTargetPath = false,
                                  SourcePath = string.Format("{0}:{1}", item.StorageAccount.AccountInfo,

@@ -8,7 +8,6 @@ using TalraRo.CloudXplorer.AzureFiles.Properties;
 using TalraRo.CloudXplorer.Common;
 using TalraRo.CloudXplorer.Common.Infrastructure;
 using TalraRo.CloudXplorer.Common.Storage;
-using TalraRo.CloudXplorer.Storage;
 
 namespace TalraRo.CloudXplorer.AzureFiles.UI
 {

@@ -101,7 +101,7 @@ namespace TalraRo.CloudXplorer.Common.UI
 
 		public bool EstimatesTimeRemaining { get; set; }
 
-		public ICloudItem Source { get; set; }
+		public object Source { get; set; }
 
 		public object Item { get; set; }
 
