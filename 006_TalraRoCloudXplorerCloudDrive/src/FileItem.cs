@@ -6,6 +6,7 @@ using TalraRo.CloudXplorer.Common.Storage;
 using TalraRo.CloudXplorer.CloudDrive.Commands;
 using TalraRo.CloudXplorer.Common.Commands;
 using TalraRo.CloudXplorer.CloudDrive.Infrastructure;
+using File = TalraRo.CloudXplorer.CloudDrive.Infrastructure.File;
 
 namespace TalraRo.CloudXplorer.CloudDrive
 {

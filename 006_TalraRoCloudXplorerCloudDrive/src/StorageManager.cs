@@ -285,7 +285,7 @@ namespace TalraRo.CloudXplorer.CloudDrive
             ICloudItem source = items[0].GetParent();
             OperationsProgressDialog dialog = new OperationsProgressDialog()
             {
-                Mode = OS.OperationMode.UPDATEPROGRESSUI,
+                Mode = OS.OperationMode.Preflight,
                 TargetPath = $"{target.StorageAccount.AccountInfo}:{IoC.Resolve<IStorageManager>(target.StorageAccount.Type).GetAbsolutePath(target)}",
                 SourcePath = $"{source.StorageAccount.AccountInfo}:{IoC.Resolve<IStorageManager>(source.StorageAccount.Type).GetAbsolutePath(source)}"
             };
@@ -293,11 +293,11 @@ namespace TalraRo.CloudXplorer.CloudDrive
             switch (operationType)
             {
                 case StorageOperationType.Copy:
-                    dialog.Action = OS.OperationAction.UPDATEPROGRESSUI_ACTION_COPYING;
+                    dialog.Action = OS.OperationAction.Copying;
                     break;
 
                 case StorageOperationType.Move:
-                    dialog.Action = OS.OperationAction.UPDATEPROGRESSUI_ACTION_MOVING;
+                    dialog.Action = OS.OperationAction.Moving;
                     break;
             }
 
@@ -323,7 +323,7 @@ namespace TalraRo.CloudXplorer.CloudDrive
                     token.Token.ThrowIfCancellationRequested();
                     context.Send(_ =>
                     {
-                        dialog.Mode = OS.OperationMode.RUN;
+                        dialog.Mode = OS.OperationMode.Run;
                         dialog.ShowsTimeRemaining = true;
                         dialog.TotalValue = 100;
                         dialog.TotalCount = (ulong)workItems.Count;
@@ -356,7 +356,7 @@ namespace TalraRo.CloudXplorer.CloudDrive
                                         SilentDeleteAsync(new[] { item }, true);
                                     // The change notification goes to the placeholder's parent,
                                     // because the placeholder itself no longer exists.
-                                    NotificationManager.ChangeNotify(NotificationEvent.FolderChanged, item.GetParent());
+                                    NotificationManager.ChangeNotify(NotificationEvent.ChildrenChanged, item.GetParent());
                                 }
                                 catch (Exception exc)
                                 {
@@ -414,7 +414,7 @@ namespace TalraRo.CloudXplorer.CloudDrive
                                         {
                                             var createdFolder = await targetFolder.CopyFromAsync(folder, failIfExists);
                                             if (createdFolder != null)
-                                                NotificationManager.ChangeNotify(NotificationEvent.FolderCreated, new FolderItem(createdFolder));
+                                                NotificationManager.ChangeNotify(NotificationEvent.ItemCreated, new FolderItem(createdFolder));
                                         }
                                         else
                                         {
@@ -424,8 +424,8 @@ namespace TalraRo.CloudXplorer.CloudDrive
                                                 // A move reports a change at the source and a
                                                 // creation at the destination, so both views
                                                 // refresh.
-                                                NotificationManager.ChangeNotify(NotificationEvent.FolderChanged, item);
-                                                NotificationManager.ChangeNotify(NotificationEvent.FolderCreated, new FolderItem(movedFolder));
+                                                NotificationManager.ChangeNotify(NotificationEvent.ItemDeleted, item);
+                                                NotificationManager.ChangeNotify(NotificationEvent.ItemCreated, new FolderItem(movedFolder));
                                             }
                                         }
                                     }
@@ -436,15 +436,15 @@ namespace TalraRo.CloudXplorer.CloudDrive
                                         {
                                             File createdFile = await targetFile.CopyFromAsync(((FileItem)item).File, failIfExists);
                                             if (createdFile != null)
-                                                NotificationManager.ChangeNotify(NotificationEvent.FileCreated, new FileItem(createdFile));
+                                                NotificationManager.ChangeNotify(NotificationEvent.ItemCreated, new FileItem(createdFile));
                                         }
                                         else
                                         {
                                             var movedFile = await targetFile.MoveFromAsync(((FileItem)item).File, failIfExists);
                                             if (movedFile != null)
                                             {
-                                                NotificationManager.ChangeNotify(NotificationEvent.FileChanged, item);
-                                                NotificationManager.ChangeNotify(NotificationEvent.FileCreated, new FileItem(movedFile));
+                                                NotificationManager.ChangeNotify(NotificationEvent.ItemDeleted, item);
+                                                NotificationManager.ChangeNotify(NotificationEvent.ItemCreated, new FileItem(movedFile));
                                             }
                                         }
                                     }
@@ -557,7 +557,7 @@ namespace TalraRo.CloudXplorer.CloudDrive
 
                                         // The dialog is paused while the message box is open so
                                         // that the time estimate does not count the wait.
-                                        dialog.Mode = OS.OperationMode.STOPPED;
+                                        dialog.Mode = OS.OperationMode.ErrorsHalted;
                                         dialog.SuspendTimer();
                                         if (TaskDialogMessageBox.Show(dialog.Handle, string.Format(Properties.Error.Continue, ExceptionHelper.GetExceptionMessage(exc), IoC.Resolve<IStorageManager>(item.StorageAccount.Type).GetPath(item)),
                                             Properties.Resources.CloudXplorer, MessageBoxButtons.YesNo, MessageBoxIcon.Error) != DialogResult.Yes)
@@ -565,7 +565,7 @@ namespace TalraRo.CloudXplorer.CloudDrive
                                             token.Cancel();
                                         }
                                         dialog.ResumeTimer();
-                                        dialog.Mode = OS.OperationMode.RUN;
+                                        dialog.Mode = OS.OperationMode.Run;
                                     }, null);
 
                                     token.Token.ThrowIfCancellationRequested();
@@ -574,12 +574,12 @@ namespace TalraRo.CloudXplorer.CloudDrive
                                 {
                                     context.Send(_ =>
                                     {
-                                        dialog.Mode = OS.OperationMode.STOPPED;
+                                        dialog.Mode = OS.OperationMode.ErrorsHalted;
                                         dialog.SuspendTimer();
                                         TaskDialogMessageBox.Show(dialog.Handle, ExceptionHelper.GetExceptionMessage(exc),
                                             Properties.Resources.CloudXplorer, MessageBoxButtons.OK, MessageBoxIcon.Error);
                                         dialog.ResumeTimer();
-                                        dialog.Mode = OS.OperationMode.RUN;
+                                        dialog.Mode = OS.OperationMode.Run;
                                     }, null);
                                 }
                             }
@@ -598,7 +598,7 @@ namespace TalraRo.CloudXplorer.CloudDrive
                 // operation.
                 if (!token.IsCancellationRequested)
                 {
-                    dialog.Mode = OS.OperationMode.STOPPED;
+                    dialog.Mode = OS.OperationMode.ErrorsHalted;
                     dialog.SuspendTimer();
                     TaskDialogMessageBox.Show(dialog.Handle, ExceptionHelper.GetExceptionMessage(exc),
                         Properties.Resources.CloudXplorer, MessageBoxButtons.OK, MessageBoxIcon.Error);
@@ -635,7 +635,7 @@ namespace TalraRo.CloudXplorer.CloudDrive
                         try
                         {
                             await file.DeleteAsync();
-                            NotificationManager.ChangeNotify(NotificationEvent.FileChanged, item);
+                            NotificationManager.ChangeNotify(NotificationEvent.ItemDeleted, item);
                         }
                         catch (Exception exc)
                         {
@@ -678,8 +678,8 @@ namespace TalraRo.CloudXplorer.CloudDrive
             var context = SynchronizationContext.Current;
             OperationsProgressDialog dialog = new OperationsProgressDialog()
             {
-                Action = OS.OperationAction.UPDATEPROGRESSUI_ACTION_DELETING,
-                Mode = OS.OperationMode.UPDATEPROGRESSUI,
+                Action = OS.OperationAction.Deleting,
+                Mode = OS.OperationMode.Preflight,
                 DisplaysTargetPath = false,
                 SourcePath = $"{source.StorageAccount.AccountInfo}:{(source is AccountItem ? Properties.Resources.Root : IoC.Resolve<IStorageManager>(source.StorageAccount.Type).GetAbsolutePath(source))}"
             };
@@ -738,7 +738,7 @@ namespace TalraRo.CloudXplorer.CloudDrive
                             await ((FileItem)item).File.DeleteAsync();
                         }
 
-                        NotificationManager.ChangeNotify((item is FileItem) ? NotificationEvent.FileChanged : NotificationEvent.FolderChanged, item);
+                        NotificationManager.ChangeNotify((item is FileItem) ? NotificationEvent.ItemDeleted : NotificationEvent.ItemDeleted, item);
                     }, token.Token);
 
                     // Remove the source directory from the cache
@@ -749,7 +749,7 @@ namespace TalraRo.CloudXplorer.CloudDrive
             {
                 if (!token.IsCancellationRequested)
                 {
-                    dialog.Mode = OS.OperationMode.STOPPED;
+                    dialog.Mode = OS.OperationMode.ErrorsHalted;
                     dialog.SuspendTimer();
                     TaskDialogMessageBox.Show(dialog.Handle, ExceptionHelper.GetExceptionMessage(exc),
                         Properties.Resources.CloudXplorer, MessageBoxButtons.OK, MessageBoxIcon.Error);
@@ -790,8 +790,8 @@ namespace TalraRo.CloudXplorer.CloudDrive
                     var newFolder = await Task.Run(async () => await folder.RenameAsync(newName));
                     if (newFolder != null)
                     {
-                        NotificationManager.ChangeNotify(NotificationEvent.FolderChanged, item);
-                        NotificationManager.ChangeNotify(NotificationEvent.FolderRenamed, new FolderItem(newFolder));
+                        NotificationManager.ChangeNotify(NotificationEvent.ItemDeleted, item);
+                        NotificationManager.ChangeNotify(NotificationEvent.ItemCreated, new FolderItem(newFolder));
                     }
                 }
                 catch (Exception exc)
@@ -808,8 +808,8 @@ namespace TalraRo.CloudXplorer.CloudDrive
                     var newFile = await Task.Run(async () => await file.RenameAsync(newName));
                     if (newFile != null)
                     {
-                        NotificationManager.ChangeNotify(NotificationEvent.FileChanged, item);
-                        NotificationManager.ChangeNotify(NotificationEvent.FileRenamed, new FileItem(newFile));
+                        NotificationManager.ChangeNotify(NotificationEvent.ItemDeleted, item);
+                        NotificationManager.ChangeNotify(NotificationEvent.ItemCreated, new FileItem(newFile));
                     }
                 }
                 catch (Exception exc)
@@ -847,8 +847,8 @@ namespace TalraRo.CloudXplorer.CloudDrive
             var source = DragDropHelper.GetOperationSource(comDataObj);
             OperationsProgressDialog dialog = new OperationsProgressDialog()
             {
-                Action = OS.OperationAction.UPDATEPROGRESSUI_ACTION_UPLOADING,
-                Mode = OS.OperationMode.UPDATEPROGRESSUI,
+                Action = OS.OperationAction.Uploading,
+                Mode = OS.OperationMode.Preflight,
                 TargetPath = $"{target.StorageAccount.AccountInfo}:{this.GetAbsolutePath(target)}",
                 Source = source
             };
@@ -871,7 +871,7 @@ namespace TalraRo.CloudXplorer.CloudDrive
 
                     context.Send(_ =>
                     {
-                        dialog.Mode = OS.OperationMode.RUN;
+                        dialog.Mode = OS.OperationMode.Run;
                         dialog.ShowsTimeRemaining = true;
                         dialog.TotalValue = 100;
                         dialog.TotalCount = (ulong)items.Length;
@@ -913,7 +913,7 @@ namespace TalraRo.CloudXplorer.CloudDrive
                         if (folder != null)
                         {
                             parentIdLookup[folder] = folder.Properties.Id;
-                            NotificationManager.ChangeNotify(NotificationEvent.FolderCreated, new FolderItem(folder));
+                            NotificationManager.ChangeNotify(NotificationEvent.ItemCreated, new FolderItem(folder));
 
                             itemsSoFar++;
 
@@ -1071,7 +1071,7 @@ namespace TalraRo.CloudXplorer.CloudDrive
                                                 Interlocked.Increment(ref itemsSoFar);
                                                 
                                                 if (targetFile != null)
-                                                    NotificationManager.ChangeNotify(NotificationEvent.FileCreated, new FileItem(targetFile));
+                                                    NotificationManager.ChangeNotify(NotificationEvent.ItemCreated, new FileItem(targetFile));
 
                                                 // return skips the shared count below, so the item
                                                 // is counted only once here.
@@ -1187,7 +1187,7 @@ namespace TalraRo.CloudXplorer.CloudDrive
                                         if (token.IsCancellationRequested)
                                             return;
 
-                                        dialog.Mode = OS.OperationMode.STOPPED;
+                                        dialog.Mode = OS.OperationMode.ErrorsHalted;
                                         dialog.SuspendTimer();
                                         if (TaskDialogMessageBox.Show(dialog.Handle, string.Format(Properties.Error.Continue, ExceptionHelper.GetExceptionMessage(exc), targetFile.Path),
                                             Properties.Resources.CloudXplorer, MessageBoxButtons.YesNo, MessageBoxIcon.Error) != DialogResult.Yes)
@@ -1195,7 +1195,7 @@ namespace TalraRo.CloudXplorer.CloudDrive
                                             token.Cancel();
                                         }
                                         dialog.ResumeTimer();
-                                        dialog.Mode = OS.OperationMode.RUN;
+                                        dialog.Mode = OS.OperationMode.Run;
                                     }, null);
 
                                     token.Token.ThrowIfCancellationRequested();
@@ -1219,7 +1219,7 @@ namespace TalraRo.CloudXplorer.CloudDrive
             {
                 if (!token.IsCancellationRequested)
                 {
-                    dialog.Mode = OS.OperationMode.STOPPED;
+                    dialog.Mode = OS.OperationMode.ErrorsHalted;
                     dialog.SuspendTimer();
                     TaskDialogMessageBox.Show(dialog.Handle, ExceptionHelper.GetExceptionMessage(exc),
                         Properties.Resources.CloudXplorer, MessageBoxButtons.OK, MessageBoxIcon.Error);
@@ -1243,16 +1243,16 @@ namespace TalraRo.CloudXplorer.CloudDrive
         /// </summary>
         public async Task UploadAsync(HandleRef owner, string[] items, ICloudItem target, UploadBehavior behavior, object state)
         {
-            bool forceOverwrite = behavior.HasFlag(UploadBehavior.Overwrite);
+            bool forceOverwrite = behavior.HasFlag(UploadBehavior.ForceOverwrite);
             var context = SynchronizationContext.Current;
 
             // The event is used unless the upload comes from an asynchronous shell drag
-            var e = behavior.HasFlag(UploadBehavior.ShellDrag) ? null : new ManualResetEvent(false);
+            var e = behavior.HasFlag(UploadBehavior.Asynchronous) ? null : new ManualResetEvent(false);
             
             OperationsProgressDialog dialog = new OperationsProgressDialog()
             {
-                Action = OS.OperationAction.UPDATEPROGRESSUI_ACTION_UPLOADING,
-                Mode = OS.OperationMode.UPDATEPROGRESSUI,
+                Action = OS.OperationAction.Uploading,
+                Mode = OS.OperationMode.Preflight,
                 TargetPath = $"{target.StorageAccount.AccountInfo}:{this.GetAbsolutePath(target)}",
                 SourcePath = Path.GetDirectoryName(items[0])
             };
@@ -1300,7 +1300,7 @@ namespace TalraRo.CloudXplorer.CloudDrive
 
                         context.Send(_ =>
                         {
-                            dialog.Mode = OS.OperationMode.RUN;
+                            dialog.Mode = OS.OperationMode.Run;
                             dialog.ShowsTimeRemaining = true;
                             dialog.TotalValue = 100;
                             dialog.TotalCount = (ulong)workItems.Count();
@@ -1327,7 +1327,7 @@ namespace TalraRo.CloudXplorer.CloudDrive
                             if (folder != null)
                             {
                                 parentIdLookup[folder] = folder.Properties.Id;
-                                NotificationManager.ChangeNotify(NotificationEvent.FolderCreated, new FolderItem(folder));
+                                NotificationManager.ChangeNotify(NotificationEvent.ItemCreated, new FolderItem(folder));
 
                                 itemsSoFar++;
 
@@ -1408,7 +1408,7 @@ namespace TalraRo.CloudXplorer.CloudDrive
                                             ShellFileOperationHelper.DeleteFiles(owner, new string[] { fi.FullName }, true, true);
 
                                         if (targetFile != null)
-                                            NotificationManager.ChangeNotify(NotificationEvent.FileCreated, new FileItem(targetFile));
+                                            NotificationManager.ChangeNotify(NotificationEvent.ItemCreated, new FileItem(targetFile));
 
                                         // break, not return, so the success falls through to the
                                         // shared count below.
@@ -1495,7 +1495,7 @@ namespace TalraRo.CloudXplorer.CloudDrive
                                             if (token.IsCancellationRequested)
                                                 return;
 
-                                            dialog.Mode = OS.OperationMode.STOPPED;
+                                            dialog.Mode = OS.OperationMode.ErrorsHalted;
                                             dialog.SuspendTimer();
                                             if (TaskDialogMessageBox.Show(dialog.Handle, string.Format(Properties.Error.Continue, ExceptionHelper.GetExceptionMessage(exc), relativeName),
                                                 Properties.Resources.CloudXplorer, MessageBoxButtons.YesNo, MessageBoxIcon.Error) != DialogResult.Yes)
@@ -1503,7 +1503,7 @@ namespace TalraRo.CloudXplorer.CloudDrive
                                                 token.Cancel();
                                             }
                                             dialog.ResumeTimer();
-                                            dialog.Mode = OS.OperationMode.RUN;
+                                            dialog.Mode = OS.OperationMode.Run;
                                         }, null);
 
                                         token.Token.ThrowIfCancellationRequested();
@@ -1546,7 +1546,7 @@ namespace TalraRo.CloudXplorer.CloudDrive
             {
                 if (!token.IsCancellationRequested)
                 {
-                    dialog.Mode = OS.OperationMode.STOPPED;
+                    dialog.Mode = OS.OperationMode.ErrorsHalted;
                     dialog.SuspendTimer();
                     TaskDialogMessageBox.Show(dialog.Handle, ExceptionHelper.GetExceptionMessage(exc),
                         Properties.Resources.CloudXplorer, MessageBoxButtons.OK, MessageBoxIcon.Error);
@@ -1592,8 +1592,8 @@ namespace TalraRo.CloudXplorer.CloudDrive
             var context = SynchronizationContext.Current;
             OperationsProgressDialog dialog = new OperationsProgressDialog()
             {
-                Action = OS.OperationAction.UPDATEPROGRESSUI_ACTION_DOWNLOADING,
-                Mode = OS.OperationMode.UPDATEPROGRESSUI,
+                Action = OS.OperationAction.Downloading,
+                Mode = OS.OperationMode.Preflight,
                 SourcePath = $"{source.StorageAccount.AccountInfo}:{(source is AccountItem ? Properties.Resources.Root : IoC.Resolve<IStorageManager>(source.StorageAccount.Type).GetAbsolutePath(source))}",
                 TargetPath = target
             };
@@ -1614,7 +1614,7 @@ namespace TalraRo.CloudXplorer.CloudDrive
 
                     // Obtain the contents of the folders and then list them on
                     // the UI
-                    List<ICloudItem> workItems = await DiscoverAsync(handleRef, items, ListBehavior.ExcludeOwnerPlaceholder, token.Token, (inc, incSize) =>
+                    List<ICloudItem> workItems = await DiscoverAsync(handleRef, items, ListBehavior.SkipPlaceholders, token.Token, (inc, incSize) =>
                     {
                         context.Send(delegate
                         {
@@ -1634,7 +1634,7 @@ namespace TalraRo.CloudXplorer.CloudDrive
 
                     context.Send((_) =>
                     {
-                        dialog.Mode = OS.OperationMode.RUN;
+                        dialog.Mode = OS.OperationMode.Run;
                         dialog.ShowsTimeRemaining = true;
                         dialog.TotalValue = 100;
                     }, null);
@@ -1793,7 +1793,7 @@ namespace TalraRo.CloudXplorer.CloudDrive
                                             if (token.IsCancellationRequested)
                                                 return;
 
-                                            dialog.Mode = OS.OperationMode.STOPPED;
+                                            dialog.Mode = OS.OperationMode.ErrorsHalted;
                                             dialog.SuspendTimer();
                                             if (TaskDialogMessageBox.Show(dialog.Handle, string.Format(Properties.Error.Continue, ExceptionHelper.GetExceptionMessage(exc), relativeName),
                                                 Properties.Resources.CloudXplorer, MessageBoxButtons.YesNo, MessageBoxIcon.Error) != DialogResult.Yes)
@@ -1801,7 +1801,7 @@ namespace TalraRo.CloudXplorer.CloudDrive
                                                 token.Cancel();
                                             }
                                             dialog.ResumeTimer();
-                                            dialog.Mode = OS.OperationMode.RUN;
+                                            dialog.Mode = OS.OperationMode.Run;
                                         }, null);
 
                                         token.Token.ThrowIfCancellationRequested();
@@ -1823,7 +1823,7 @@ namespace TalraRo.CloudXplorer.CloudDrive
             {
                 if (!token.IsCancellationRequested)
                 {
-                    dialog.Mode = OS.OperationMode.STOPPED;
+                    dialog.Mode = OS.OperationMode.ErrorsHalted;
                     dialog.SuspendTimer();
                     TaskDialogMessageBox.Show(dialog.Handle, ExceptionHelper.GetExceptionMessage(exc),
                         Properties.Resources.CloudXplorer, MessageBoxButtons.OK, MessageBoxIcon.Error);
@@ -1861,7 +1861,7 @@ namespace TalraRo.CloudXplorer.CloudDrive
                             // notified that the old item now maps to the new one.
                             var newAccount = new StorageAccount(accountInfo, StorageAccountType.CloudDrive);
                             IoC.Resolve<IAccountManager>().Update((StorageAccount)((AccountItem)items[0]).StorageAccount, newAccount);
-                            NotificationManager.ChangeNotify(NotificationEvent.FolderCreated, items[0], new AccountItem(newAccount));
+                            NotificationManager.ChangeNotify(NotificationEvent.ItemReplaced, items[0], new AccountItem(newAccount));
                         }
                     }
                 };
@@ -2032,7 +2032,7 @@ namespace TalraRo.CloudXplorer.CloudDrive
                     {
                         // For an asynchronous shell drag, the operation is started here, and
                         // UploadAsync then skips its blocking wait.
-                        behavior |= UploadBehavior.ShellDrag;
+                        behavior |= UploadBehavior.Asynchronous;
                         var op = DragDropHelper.GetAsync(dataObj);
                         op?.StartOperation(IntPtr.Zero);
                     }
@@ -2122,21 +2122,21 @@ namespace TalraRo.CloudXplorer.CloudDrive
             }
 
             IStorageAccount account = item.StorageAccount;
-            bool flattenHierarchy = behavior.HasFlag(ListBehavior.RecursiveListing);
+            bool flattenHierarchy = behavior.HasFlag(ListBehavior.FlattenHierarchy);
 
             if (item is ICloudAccountItem || item is ICloudContainerItem)
                 result = await (new CloudDriveStorage(account)).ListFilesAsync(owner, null, flattenHierarchy, token);
             else
                 result = await (new CloudDriveStorage(account)).ListFilesAsync(owner, ((FolderItem)item).Folder, flattenHierarchy, token);
 
-            if (behavior.HasFlag(ListBehavior.ExcludeFiles))
+            if (behavior.HasFlag(ListBehavior.Folders))
             {
                 // With both exclude flags set, the result stays unfiltered.
-                if (!behavior.HasFlag(ListBehavior.ExcludeFolders))
-                    result = result.Where(x => x is Folder || ((behavior.HasFlag(ListBehavior.IncludeMountPointFiles))
+                if (!behavior.HasFlag(ListBehavior.Files))
+                    result = result.Where(x => x is Folder || ((behavior.HasFlag(ListBehavior.MountPoints))
                         && x is File && MountPointManager.IsMountPoint(new FileItem((File)x))));
             }
-            else if (behavior.HasFlag(ListBehavior.ExcludeFolders))
+            else if (behavior.HasFlag(ListBehavior.Files))
             {
                 result = result.OfType<File>().Cast<ICloudDriveItem>();
             }
@@ -2189,8 +2189,8 @@ namespace TalraRo.CloudXplorer.CloudDrive
         public async Task<List<ICloudItem>> DiscoverAsync(HandleRef owner, ICloudItem[] items, ListBehavior behavior,
             CancellationToken token, Action<ulong, ulong> callback)
         {
-            bool skipPlaceholder = behavior.HasFlag(ListBehavior.ExcludeOwnerPlaceholder);
-            bool expandDrives = behavior.HasFlag(ListBehavior.ExpandShares);
+            bool skipPlaceholder = behavior.HasFlag(ListBehavior.SkipPlaceholders);
+            bool expandDrives = behavior.HasFlag(ListBehavior.ExpandContainers);
             List<ICloudItem> result = new List<ICloudItem>();
 
             // Discover any directories in the passed in items
@@ -2256,7 +2256,7 @@ namespace TalraRo.CloudXplorer.CloudDrive
                     string prefix = ((MountFolderItem)item).MountInfo.Prefix;
 
                     // Mount folders are listed recursively and contribute files only.
-                    var files = await ((MountFolderItem)item).MountPoint.ListAsync(prefix, ListBehavior.ExcludeFolders | ListBehavior.RecursiveListing, token);
+                    var files = await ((MountFolderItem)item).MountPoint.ListAsync(prefix, ListBehavior.Files | ListBehavior.FlattenHierarchy, token);
                     foreach(var file in files)
                     {
                         result.Add(file);

@@ -50,7 +50,7 @@ namespace TalraRo.CloudXplorer.CloudDrive.Commands
                                 // The cursor is reset before the upload starts because the upload
                                 // runs in the background and is not awaited.
                                 ApplicationHelper.SetWaitCursor(false);
-                                IoC.Resolve<IStorageManager>(StorageAccountType.CloudDrive).UploadAsync(ApplicationHelper.HandleRef, openFileDialog.FileNames, state.Parent, UploadBehavior.Default, null);
+                                IoC.Resolve<IStorageManager>(StorageAccountType.CloudDrive).UploadAsync(ApplicationHelper.HandleRef, openFileDialog.FileNames, state.Parent, UploadBehavior.None, null);
                             }
                         }
                     }

@@ -33,9 +33,9 @@ namespace TalraRo.CloudXplorer.CloudDrive.Infrastructure
 			public const string RefreshTokenKeyName = "refresh_token";
 			public const string ScopeKeyName = "scope";
 			public const string ErrorDescriptionKeyName = "error_description";
-			public const string AuthenticationServiceUrl = "https://www.amazon.com/ap/oa";
+			public static readonly string AuthenticationServiceUrl = System.Configuration.ConfigurationManager.AppSettings["CloudDriveAuthUrl"] ?? "https://www.amazon.com/ap/oa";
 			public const string CallbackUrl = "https://localhost";
-			public const string TokenServiceUrl = "https://api.amazon.com/auth/o2/token";
+			public static readonly string TokenServiceUrl = System.Configuration.ConfigurationManager.AppSettings["CloudDriveTokenUrl"] ?? "https://api.amazon.com/auth/o2/token";
 			public const string Scope = "clouddrive:read_all clouddrive:write";
 			public const string ClientAppId = "YOUR_CLIENT_ID";
 			public const string ClientSecret = "YOUR_CLIENT_SECRET";

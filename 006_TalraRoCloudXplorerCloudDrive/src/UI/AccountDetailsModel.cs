@@ -30,7 +30,7 @@ namespace TalraRo.CloudXplorer.CloudDrive.UI
 
         public IStorageAccountInfo ToStorageAccountInfo()
         {
-            var factory = IoC.Resolve<IStorageAccountInfoFactory>(StorageAccountType.Private);
+            var factory = IoC.Resolve<IStorageAccountInfoFactory>(StorageAccountType.CloudDrive);
 
             // When AccountName is null, a new account gets a fresh GUID as its name.
             var accountInfo = factory.CreateAccountInfo(this.AccountName ?? Guid.NewGuid().ToString(), null, true);
