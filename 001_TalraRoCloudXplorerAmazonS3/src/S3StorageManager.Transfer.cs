@@ -350,6 +350,12 @@ namespace TalraRo.CloudXplorer.AmazonS3
                 using (var stream = new FileStream(fileName, FileMode.Create, FileAccess.Write, FileShare.Read))
                 {
                     var objectItem = item as ObjectItem;
+                    if (objectItem != null)
+                    {
+                        // A listing carries no content encoding; the headers tell whether the
+                        // object is gzip-encoded.
+                        await objectItem.Object.GetPropertiesAsync();
+                    }
                     if (objectItem != null && !"gzip".Equals(objectItem.Object.Properties.ContentEncoding, StringComparison.OrdinalIgnoreCase))
                     {
                         await objectItem.Object.GetAsync(stream, bytes => parallelState.SetProgress(chunk, bytes));

@@ -32,7 +32,7 @@ namespace TalraRo.CloudXplorer.AmazonS3.Infrastructure
                             new GetBucketLocationRequest
                             {
                                 BucketName = bucket.Name
-                            });
+                            }).ConfigureAwait(false);
                         if (response != null)
                         {
                             bucket.Location = (S3Region)response.Location;
@@ -64,7 +64,7 @@ namespace TalraRo.CloudXplorer.AmazonS3.Infrastructure
             // without a region.
             using (var client = S3Storage.CreateClient(bucket.Account, bucket.Location))
             {
-                result = await request(client);
+                result = await request(client).ConfigureAwait(false);
             }
 
             // Check if there was an error
@@ -124,7 +124,7 @@ namespace TalraRo.CloudXplorer.AmazonS3.Infrastructure
                                 {
                                     // Only one retry is made; if this answer is also a redirect,
                                     // it is returned unchanged.
-                                    result = await request(client);
+                                    result = await request(client).ConfigureAwait(false);
                                 }
                             }
                             catch (UriFormatException)
