@@ -15,7 +15,25 @@ start() { # name, command...
 [ -d node_modules/azurite ] || npm install --no-audit --no-fund --silent
 # AzureXplorer's development key (018 PersistenceHelper) beside the SDK's well-known one, by azurite's own account setting.
 export AZURITE_ACCOUNTS="devstoreaccount1:Eby8djF68fZOymErkQaUDKoiSdiMVHT9EHtVF86pTJU9HHzoVc5UWYiRs5R4dw/L4HSREFDoq/CQRLkqfkJDOg==:Eby8vdM02xNOcqFlqUwJPLlmEtlCDXJ1OUzFT50uSRZ6IFsuFq2UVErCz4I6tq/K1SZFPTOtr/KBHBeksoGMGw=="
-start azurite node_modules/.bin/azurite --silent --location .services/azurite --blobHost 127.0.0.1 --queueHost 127.0.0.1 --tableHost 127.0.0.1
-for port in 10000 10001 10002; do
+start azurite node stubs/servers/AzuriteLegacySigning/azurite.js --silent --location .services/azurite --blobHost 127.0.0.1 --queueHost 127.0.0.1 --tableHost 127.0.0.1
+# Amazon S3: moto_server (Python moto, on the machine image); it needs flask_cors, a wheel of which the image holds.
+if ! python3 -c "import flask_cors" 2>/dev/null; then
+	wheel=$(ls /opt/pypi/files/flask_cors*.whl 2>/dev/null || find / -name 'flask_cors*.whl' -print -quit 2>/dev/null)
+	pip install -q --no-index --find-links "$(dirname "$wheel")" flask_cors
+fi
+start moto moto_server -H 127.0.0.1 -p 10097
+# The C# stand-in servers (stubs/servers), each on its own port.
+for server in FeedbackServer AzureFilesServer DataLakeServer SimpleDBServer CloudDriveServer AtomTableServer B2Server OneDriveServer; do
+	dotnet build stubs/servers/$server/$server.csproj -nologo -v q >/dev/null
+done
+start feedback mono stubs/servers/FeedbackServer/bin/Debug/FeedbackServer.exe 127.0.0.1:10090 .services/feedback.txt
+start azurefiles mono stubs/servers/AzureFilesServer/bin/Debug/AzureFilesServer.exe 127.0.0.1:10004
+start datalake mono stubs/servers/DataLakeServer/bin/Debug/DataLakeServer.exe 127.0.0.1:10093 .services/datalake
+start simpledb mono stubs/servers/SimpleDBServer/bin/Debug/SimpleDBServer.exe 127.0.0.1:10085
+start atomtables mono stubs/servers/AtomTableServer/bin/Debug/AtomTableServer.exe 127.0.0.1:10012 .services/atomtables
+start clouddrive mono stubs/servers/CloudDriveServer/bin/Debug/CloudDriveServer.exe 127.0.0.1:10105 .services/clouddrive
+start b2 mono stubs/servers/B2Server/bin/Debug/B2Server.exe 127.0.0.1:10005 .services/b2
+start onedrive mono stubs/servers/OneDriveServer/bin/Debug/OneDriveServer.exe 127.0.0.1:10104 .services/onedrive
+for port in 10000 10001 10002 10012 10004 10085 10090 10093 10097 10105 10005 10104; do
 	for _ in $(seq 50); do (exec 3<>/dev/tcp/127.0.0.1/$port) 2>/dev/null && break; sleep 0.2; done
 done

@@ -315,7 +315,7 @@ namespace TalraRo.CloudXplorer.OneDrive
 
             var dialog = new OperationsProgressDialog
             {
-                Mode = OperationMode.Generic,
+                Mode = OperationMode.Preflight,
                 TargetPath = string.Format("{0}:{1}", target.StorageAccount.AccountInfo, IoC.Resolve<IStorageManager>(target.StorageAccount.Type).GetAbsolutePath(target)),
                 SourcePath = string.Format("{0}:{1}", source.StorageAccount.AccountInfo, IoC.Resolve<IStorageManager>(source.StorageAccount.Type).GetAbsolutePath(source))
             };
@@ -323,10 +323,10 @@ namespace TalraRo.CloudXplorer.OneDrive
             switch (operationType)
             {
                 case StorageOperationType.Copy:
-                    dialog.Action = OperationAction.CopyItems;
+                    dialog.Action = OperationAction.Copying;
                     break;
                 case StorageOperationType.Move:
-                    dialog.Action = OperationAction.MoveItems;
+                    dialog.Action = OperationAction.Moving;
                     break;
             }
 
@@ -369,7 +369,7 @@ namespace TalraRo.CloudXplorer.OneDrive
                     token.Token.ThrowIfCancellationRequested();
                     context.Send(_ =>
                     {
-                        dialog.Mode = OperationMode.Progress;
+                        dialog.Mode = OperationMode.Run;
                         dialog.ShowsTimeRemaining = true;
                         dialog.TotalValue = 100;
 
@@ -434,7 +434,7 @@ namespace TalraRo.CloudXplorer.OneDrive
                                 // logged, because the folder may already exist; the loop goes on.
                                 var uri = await targetFolder.CreateAsync(false);
 
-                                if (uri != null) NotificationManager.ChangeNotify(NotificationEvent.ItemAdded, new FolderItem(uri));
+                                if (uri != null) NotificationManager.ChangeNotify(NotificationEvent.ItemCreated, new FolderItem(uri));
                             }
                             catch (OneDriveStorageException ex)
                             {
@@ -462,7 +462,7 @@ namespace TalraRo.CloudXplorer.OneDrive
                                     {
                                         await IoC.Resolve<IStorageManager>(item.StorageAccount.Type).SilentDeleteAsync(new ICloudItem[] { item }, true);
 
-                                        NotificationManager.ChangeNotify(NotificationEvent.ItemRemoved, item.GetParent());
+                                        NotificationManager.ChangeNotify(NotificationEvent.ChildrenChanged, item.GetParent());
                                     }
                                     catch (Exception ex)
                                     {
@@ -562,7 +562,7 @@ namespace TalraRo.CloudXplorer.OneDrive
                                                 {
                                                     var uriFolder = await targetFolder.CompleteOperationAsync(uri);
 
-                                                    if (uriFolder != null) NotificationManager.ChangeNotify(NotificationEvent.ItemAdded, new FolderItem(uriFolder));
+                                                    if (uriFolder != null) NotificationManager.ChangeNotify(NotificationEvent.ItemCreated, new FolderItem(uriFolder));
                                                 }
                                                 catch (Exception)
                                                 {
@@ -574,8 +574,8 @@ namespace TalraRo.CloudXplorer.OneDrive
 
                                                 if (moveTargetFolder != null)
                                                 {
-                                                    NotificationManager.ChangeNotify(NotificationEvent.ItemRemoved, item);
-                                                    NotificationManager.ChangeNotify(NotificationEvent.ItemAdded, new FolderItem(moveTargetFolder));
+                                                    NotificationManager.ChangeNotify(NotificationEvent.ItemDeleted, item);
+                                                    NotificationManager.ChangeNotify(NotificationEvent.ItemCreated, new FolderItem(moveTargetFolder));
                                                 }
                                             }
                                         }
@@ -640,7 +640,7 @@ namespace TalraRo.CloudXplorer.OneDrive
                                                             }
                                                         }
 
-                                                        NotificationManager.ChangeNotify(NotificationEvent.ItemModified, new FileItem(uriFile));
+                                                        NotificationManager.ChangeNotify(NotificationEvent.ItemCreated, new FileItem(uriFile));
                                                     }
                                                 }
                                                 catch (Exception)
@@ -657,7 +657,7 @@ namespace TalraRo.CloudXplorer.OneDrive
                                                 if (moveTargetFile != null)
                                                 {
                                                     NotificationManager.ChangeNotify(NotificationEvent.ItemDeleted, item);
-                                                    NotificationManager.ChangeNotify(NotificationEvent.ItemModified, new FileItem(moveTargetFile));
+                                                    NotificationManager.ChangeNotify(NotificationEvent.ItemCreated, new FileItem(moveTargetFile));
                                                 }
                                             }
                                         }
@@ -774,7 +774,7 @@ namespace TalraRo.CloudXplorer.OneDrive
                                         {
                                             if (token.IsCancellationRequested) return;
 
-                                            dialog.Mode = OperationMode.Error;
+                                            dialog.Mode = OperationMode.ErrorsHalted;
                                             dialog.SuspendTimer();
 
                                             if (TaskDialogMessageBox.Show(dialog.Handle, string.Format(TalraRo.CloudXplorer.OneDrive.Properties.Error.Continue, exc.GetExceptionMessage(), IoC.Resolve<IStorageManager>(item.StorageAccount.Type).GetPath(item)), Resources.CloudXplorer, MessageBoxButtons.YesNo, MessageBoxIcon.Error) != DialogResult.Yes)
@@ -783,7 +783,7 @@ namespace TalraRo.CloudXplorer.OneDrive
                                             }
 
                                             dialog.ResumeTimer();
-                                            dialog.Mode = OperationMode.Progress;
+                                            dialog.Mode = OperationMode.Run;
                                         }, null);
 
                                         token.Token.ThrowIfCancellationRequested();
@@ -792,13 +792,13 @@ namespace TalraRo.CloudXplorer.OneDrive
                                     {
                                         context.Send(_ =>
                                         {
-                                            dialog.Mode = OperationMode.Error;
+                                            dialog.Mode = OperationMode.ErrorsHalted;
                                             dialog.SuspendTimer();
 
                                             TaskDialogMessageBox.Show(dialog.Handle, exc.GetExceptionMessage(), Resources.CloudXplorer, MessageBoxButtons.OK, MessageBoxIcon.Error);
 
                                             dialog.ResumeTimer();
-                                            dialog.Mode = OperationMode.Progress;
+                                            dialog.Mode = OperationMode.Run;
                                         }, null);
                                     }
                                 }
@@ -817,7 +817,7 @@ namespace TalraRo.CloudXplorer.OneDrive
                 // quietly, and finally always closes and disposes the dialog.
                 if (!token.IsCancellationRequested)
                 {
-                    dialog.Mode = OperationMode.Error;
+                    dialog.Mode = OperationMode.ErrorsHalted;
                     dialog.SuspendTimer();
 
                     TaskDialogMessageBox.Show(dialog.Handle, ex.GetExceptionMessage(), Resources.CloudXplorer, MessageBoxButtons.OK, MessageBoxIcon.Error);
@@ -872,8 +872,8 @@ namespace TalraRo.CloudXplorer.OneDrive
 
             var dialog = new OperationsProgressDialog
             {
-                Action = OperationAction.DeleteItems,
-                Mode = OperationMode.Generic,
+                Action = OperationAction.Deleting,
+                Mode = OperationMode.Preflight,
                 DisplaysTargetPath = false,
                 SourcePath = string.Format("{0}:{1}", source.StorageAccount.AccountInfo, source is AccountItem ? Resources.Root : IoC.Resolve<IStorageManager>(source.StorageAccount.Type).GetAbsolutePath(source))
             };
@@ -933,7 +933,7 @@ namespace TalraRo.CloudXplorer.OneDrive
 
                             // Files raise ItemDeleted and folders ItemRemoved. Listeners tell the
                             // two kinds apart by event.
-                            NotificationManager.ChangeNotify(item is FileItem ? NotificationEvent.ItemDeleted : NotificationEvent.ItemRemoved, item);
+                            NotificationManager.ChangeNotify(item is FileItem ? NotificationEvent.ItemDeleted : NotificationEvent.ItemDeleted, item);
                         }
                         catch (Exception ex)
                         {
@@ -948,7 +948,7 @@ namespace TalraRo.CloudXplorer.OneDrive
                                 {
                                     if (token.IsCancellationRequested) return;
 
-                                    dialog.Mode = OperationMode.Error;
+                                    dialog.Mode = OperationMode.ErrorsHalted;
                                     dialog.SuspendTimer();
 
                                     if (TaskDialogMessageBox.Show(dialog.Handle, string.Format(TalraRo.CloudXplorer.OneDrive.Properties.Error.Continue, ex.GetExceptionMessage(), GetPath(item)), Resources.CloudXplorer, MessageBoxButtons.YesNo, MessageBoxIcon.Error) != DialogResult.Yes)
@@ -957,7 +957,7 @@ namespace TalraRo.CloudXplorer.OneDrive
                                     }
 
                                     dialog.ResumeTimer();
-                                    dialog.Mode = OperationMode.Generic;
+                                    dialog.Mode = OperationMode.Preflight;
                                 }, null);
 
                                 token.Token.ThrowIfCancellationRequested();
@@ -979,7 +979,7 @@ namespace TalraRo.CloudXplorer.OneDrive
             {
                 if (!token.IsCancellationRequested)
                 {
-                    dialog.Mode = OperationMode.Error;
+                    dialog.Mode = OperationMode.ErrorsHalted;
                     dialog.SuspendTimer();
 
                     TaskDialogMessageBox.Show(dialog.Handle, ex.GetExceptionMessage(), Resources.CloudXplorer, MessageBoxButtons.OK, MessageBoxIcon.Error);
@@ -1035,8 +1035,8 @@ namespace TalraRo.CloudXplorer.OneDrive
                     {
                         // A rename gives back a new item URI, so the old item is removed and a new
                         // one is announced.
-                        NotificationManager.ChangeNotify(NotificationEvent.ItemRemoved, item);
-                        NotificationManager.ChangeNotify(NotificationEvent.FolderRenamed, new FolderItem(uri));
+                        NotificationManager.ChangeNotify(NotificationEvent.ItemDeleted, item);
+                        NotificationManager.ChangeNotify(NotificationEvent.ItemCreated, new FolderItem(uri));
                     }
                 }
                 catch (Exception ex)
@@ -1060,7 +1060,7 @@ namespace TalraRo.CloudXplorer.OneDrive
                     if (uri != null)
                     {
                         NotificationManager.ChangeNotify(NotificationEvent.ItemDeleted, item);
-                        NotificationManager.ChangeNotify(NotificationEvent.ItemRenamed, new FileItem(uri));
+                        NotificationManager.ChangeNotify(NotificationEvent.ItemCreated, new FileItem(uri));
                     }
                 }
                 catch (Exception ex)
@@ -1097,8 +1097,8 @@ namespace TalraRo.CloudXplorer.OneDrive
 
             var dialog = new OperationsProgressDialog
             {
-                Action = OperationAction.MoveActions,
-                Mode = OperationMode.Generic,
+                Action = OperationAction.Moving,
+                Mode = OperationMode.Preflight,
                 TargetPath = string.Format("{0}:{1}", target.StorageAccount.AccountInfo, IoC.Resolve<IStorageManager>(target.StorageAccount.Type).GetAbsolutePath(target)),
                 Source = source
             };
@@ -1122,7 +1122,7 @@ namespace TalraRo.CloudXplorer.OneDrive
 
                     context.Send(_ =>
                     {
-                        dialog.Mode = OperationMode.Progress;
+                        dialog.Mode = OperationMode.Run;
                         dialog.ShowsTimeRemaining = true;
                         dialog.TotalValue = 100;
 
@@ -1176,7 +1176,7 @@ namespace TalraRo.CloudXplorer.OneDrive
                             var targetFolder = target.GetTargetFolder(item.FileName);
                             var uri = await targetFolder.CreateAsync(false);
 
-                            if (uri != null) NotificationManager.ChangeNotify(NotificationEvent.ItemAdded, new FolderItem(uri));
+                            if (uri != null) NotificationManager.ChangeNotify(NotificationEvent.ItemCreated, new FolderItem(uri));
                         }
                         else
                         {
@@ -1271,7 +1271,7 @@ namespace TalraRo.CloudXplorer.OneDrive
 
                                                         Interlocked.Increment(ref itemsSoFar);
 
-                                                        if (targetFile != null) NotificationManager.ChangeNotify(NotificationEvent.ItemModified, new FileItem(targetFile));
+                                                        if (targetFile != null) NotificationManager.ChangeNotify(NotificationEvent.ItemCreated, new FileItem(targetFile));
 
                                                         // Returning here skips the shared increment and
                                                         // SetProgress at the end of the worker, since this
@@ -1389,7 +1389,7 @@ namespace TalraRo.CloudXplorer.OneDrive
                                         {
                                             if (token.IsCancellationRequested) return;
 
-                                            dialog.Mode = OperationMode.Error;
+                                            dialog.Mode = OperationMode.ErrorsHalted;
                                             dialog.SuspendTimer();
 
                                             if (TaskDialogMessageBox.Show(dialog.Handle, string.Format(TalraRo.CloudXplorer.OneDrive.Properties.Error.Continue, exc.GetExceptionMessage(), targetFile.Path), Resources.CloudXplorer, MessageBoxButtons.YesNo, MessageBoxIcon.Error) != DialogResult.Yes)
@@ -1398,7 +1398,7 @@ namespace TalraRo.CloudXplorer.OneDrive
                                             }
 
                                             dialog.ResumeTimer();
-                                            dialog.Mode = OperationMode.Progress;
+                                            dialog.Mode = OperationMode.Run;
                                         }, null);
 
                                         token.Token.ThrowIfCancellationRequested();
@@ -1421,7 +1421,7 @@ namespace TalraRo.CloudXplorer.OneDrive
             {
                 if (!token.IsCancellationRequested)
                 {
-                    dialog.Mode = OperationMode.Error;
+                    dialog.Mode = OperationMode.ErrorsHalted;
                     dialog.SuspendTimer();
 
                     TaskDialogMessageBox.Show(dialog.Handle, ex.GetExceptionMessage(), Resources.CloudXplorer, MessageBoxButtons.OK, MessageBoxIcon.Error);
@@ -1451,12 +1451,12 @@ namespace TalraRo.CloudXplorer.OneDrive
             var context = SynchronizationContext.Current;
             // A null event means synchronous mode: the task is awaited directly. Otherwise the
             // caller pumps messages until the worker sets the event.
-            var @event = behavior.HasFlag(UploadBehavior.Synchronous) ? null : new ManualResetEvent(false);
+            var @event = behavior.HasFlag(UploadBehavior.Asynchronous) ? null : new ManualResetEvent(false);
             
             var dialog = new OperationsProgressDialog
             {
-                Action = OperationAction.MoveActions,
-                Mode = OperationMode.Generic,
+                Action = OperationAction.Moving,
+                Mode = OperationMode.Preflight,
                 TargetPath = string.Format("{0}:{1}", target.StorageAccount.AccountInfo, IoC.Resolve<IStorageManager>(target.StorageAccount.Type).GetAbsolutePath(target)),
                 SourcePath = Path.GetDirectoryName(items[0])
             };
@@ -1509,7 +1509,7 @@ namespace TalraRo.CloudXplorer.OneDrive
 
                         context.Send(_ =>
                         {
-                            dialog.Mode = OperationMode.Progress;
+                            dialog.Mode = OperationMode.Run;
                             dialog.ShowsTimeRemaining = true;
                             dialog.TotalValue = 100;
 
@@ -1550,7 +1550,7 @@ namespace TalraRo.CloudXplorer.OneDrive
                                 var targetFolder = target.GetTargetFolder(fileName);
                                 var uri = await targetFolder.CreateAsync(false);
 
-                                if (uri != null) NotificationManager.ChangeNotify(NotificationEvent.ItemAdded, new FolderItem(uri));
+                                if (uri != null) NotificationManager.ChangeNotify(NotificationEvent.ItemCreated, new FolderItem(uri));
 
                                 return;
                             }
@@ -1587,7 +1587,7 @@ namespace TalraRo.CloudXplorer.OneDrive
                                         // deleted.
                                         if (behavior.HasFlag(UploadBehavior.Move)) ShellFileOperationHelper.DeleteFiles(owner, new[] { fi.FullName }, true, true);
 
-                                        if (targetFile != null) NotificationManager.ChangeNotify(NotificationEvent.ItemModified, new FileItem(targetFile));
+                                        if (targetFile != null) NotificationManager.ChangeNotify(NotificationEvent.ItemCreated, new FileItem(targetFile));
 
                                         break;
                                     }
@@ -1671,7 +1671,7 @@ namespace TalraRo.CloudXplorer.OneDrive
                                         {
                                             if (token.IsCancellationRequested) return;
 
-                                            dialog.Mode = OperationMode.Error;
+                                            dialog.Mode = OperationMode.ErrorsHalted;
                                             dialog.SuspendTimer();
 
                                             if (TaskDialogMessageBox.Show(dialog.Handle, string.Format(TalraRo.CloudXplorer.OneDrive.Properties.Error.Continue, exc.GetExceptionMessage(), relativeName), Resources.CloudXplorer, MessageBoxButtons.YesNo, MessageBoxIcon.Error) != DialogResult.Yes)
@@ -1680,7 +1680,7 @@ namespace TalraRo.CloudXplorer.OneDrive
                                             }
 
                                             dialog.ResumeTimer();
-                                            dialog.Mode = OperationMode.Progress;
+                                            dialog.Mode = OperationMode.Run;
                                         }, null);
 
                                         token.Token.ThrowIfCancellationRequested();
@@ -1725,7 +1725,7 @@ namespace TalraRo.CloudXplorer.OneDrive
             {
                 if (!token.IsCancellationRequested)
                 {
-                    dialog.Mode = OperationMode.Error;
+                    dialog.Mode = OperationMode.ErrorsHalted;
                     dialog.SuspendTimer();
 
                     TaskDialogMessageBox.Show(dialog.Handle, ex.GetExceptionMessage(), Resources.CloudXplorer, MessageBoxButtons.OK, MessageBoxIcon.Error);
@@ -1771,8 +1771,8 @@ namespace TalraRo.CloudXplorer.OneDrive
 
             var dialog = new OperationsProgressDialog
             {
-                Action = OperationAction.DownloadItems,
-                Mode = OperationMode.Generic,
+                Action = OperationAction.Downloading,
+                Mode = OperationMode.Preflight,
                 SourcePath = string.Format("{0}:{1}", source.StorageAccount.AccountInfo, source is AccountItem ? Resources.Root : IoC.Resolve<IStorageManager>(source.StorageAccount.Type).GetAbsolutePath(source)),
                 TargetPath = target
             };
@@ -1808,12 +1808,12 @@ namespace TalraRo.CloudXplorer.OneDrive
 
                     context.Send(_ =>
                     {
-                        dialog.Mode = OperationMode.Progress;
+                        dialog.Mode = OperationMode.Run;
                         dialog.ShowsTimeRemaining = true;
                         dialog.TotalValue = 100;
                     }, null);
 
-                    var overwriteAll = behavior.HasFlag(DownloadBehavior.ForceOverwrite);
+                    var overwriteAll = behavior.HasFlag(DownloadBehavior.Overwrite);
                     var skipAll = false;
 
                     Func<long, bool> progress = completed =>
@@ -1957,7 +1957,7 @@ namespace TalraRo.CloudXplorer.OneDrive
 
                             // With CreateEmptyFile a failed item leaves an empty file in place,
                             // and no error is shown or rethrown.
-                            if (behavior.HasFlag(DownloadBehavior.CreateEmptyFile))
+                            if (behavior.HasFlag(DownloadBehavior.IgnoreErrors))
                             {
                                 System.IO.File.Create(targetFileName).Close();
                             }
@@ -1971,7 +1971,7 @@ namespace TalraRo.CloudXplorer.OneDrive
                                         {
                                             if (token.IsCancellationRequested) return;
 
-                                            dialog.Mode = OperationMode.Error;
+                                            dialog.Mode = OperationMode.ErrorsHalted;
                                             dialog.SuspendTimer();
 
                                             if (TaskDialogMessageBox.Show(dialog.Handle, string.Format(TalraRo.CloudXplorer.OneDrive.Properties.Error.Continue, exc.GetExceptionMessage(), relativeName), Resources.CloudXplorer, MessageBoxButtons.YesNo, MessageBoxIcon.Error) != DialogResult.Yes)
@@ -1980,7 +1980,7 @@ namespace TalraRo.CloudXplorer.OneDrive
                                             }
 
                                             dialog.ResumeTimer();
-                                            dialog.Mode = OperationMode.Progress;
+                                            dialog.Mode = OperationMode.Run;
 
                                         }, null);
 
@@ -2004,7 +2004,7 @@ namespace TalraRo.CloudXplorer.OneDrive
             {
                 if (!token.IsCancellationRequested)
                 {
-                    dialog.Mode = OperationMode.Error;
+                    dialog.Mode = OperationMode.ErrorsHalted;
                     dialog.SuspendTimer();
 
                     TaskDialogMessageBox.Show(dialog.Handle, ex.GetExceptionMessage(), Resources.CloudXplorer, MessageBoxButtons.OK, MessageBoxIcon.Error);
@@ -2046,7 +2046,7 @@ namespace TalraRo.CloudXplorer.OneDrive
 
                             // ItemAdded is raised with the old and the new account item, so the
                             // view replaces the entry.
-                            NotificationManager.ChangeNotify(NotificationEvent.ItemAdded, accountItem, new AccountItem(newAccount));
+                            NotificationManager.ChangeNotify(NotificationEvent.ItemReplaced, accountItem, new AccountItem(newAccount));
                         }
                     }
                 };
@@ -2207,7 +2207,7 @@ namespace TalraRo.CloudXplorer.OneDrive
                     // (awaited) inside Start/EndOperation.
                     if (DragDropHelper.IsAsync(dataObj))
                     {
-                        behavior |= UploadBehavior.Synchronous;
+                        behavior |= UploadBehavior.Asynchronous;
 
                         var async = DragDropHelper.GetAsync(dataObj);
 
@@ -2320,22 +2320,22 @@ namespace TalraRo.CloudXplorer.OneDrive
                 listItems = await new OneDriveStorage(account).ListFilesAsync(owner, ((FolderItem)item).Folder, flattenHierarchy, token);
             }
 
-            if (behavior.HasFlag(ListBehavior.SkipFiles))
+            if (behavior.HasFlag(ListBehavior.Folders))
             {
-                if (!behavior.HasFlag(ListBehavior.SkipFolders))
+                if (!behavior.HasFlag(ListBehavior.Files))
                 {
                     listItems = listItems.Where(x =>
                     {
                         if (x is Folder) return true;
                         // With SkipFiles, files can still pass if they are mount points and
                         // IncludePlaceholders is set.
-                        if (behavior.HasFlag(ListBehavior.IncludePlaceholders) && x is File && MountPointManager.IsMountPoint(new FileItem((File)x))) return true;
+                        if (behavior.HasFlag(ListBehavior.MountPoints) && x is File && MountPointManager.IsMountPoint(new FileItem((File)x))) return true;
 
                         return false;
                     }).Cast<IOneDriveItem>();
                 }
             }
-            else if (behavior.HasFlag(ListBehavior.SkipFolders))
+            else if (behavior.HasFlag(ListBehavior.Files))
             {
                 listItems = listItems.OfType<File>().Cast<IOneDriveItem>();
             }
@@ -2388,7 +2388,7 @@ namespace TalraRo.CloudXplorer.OneDrive
         public async Task<List<ICloudItem>> DiscoverAsync(HandleRef owner, ICloudItem[] items, ListBehavior behavior, CancellationToken token, Action<ulong, ulong> callback)
         {
             var skipPlaceholder = behavior.HasFlag(ListBehavior.SkipPlaceholders);
-            var expandDrives = behavior.HasFlag(ListBehavior.ExpandDrives);
+            var expandDrives = behavior.HasFlag(ListBehavior.ExpandContainers);
 
             var result = new List<ICloudItem>();
 
@@ -2453,7 +2453,7 @@ namespace TalraRo.CloudXplorer.OneDrive
                 else if (item is MountFolderItem)
                 {
                     var prefix = ((MountFolderItem)item).MountInfo.Prefix;
-                    var mountFolderItems = await ((MountFolderItem)item).MountPoint.ListAsync(prefix, ListBehavior.FlattenHierarchy | ListBehavior.SkipFolders, token);
+                    var mountFolderItems = await ((MountFolderItem)item).MountPoint.ListAsync(prefix, ListBehavior.FlattenHierarchy | ListBehavior.Files, token);
 
                     foreach (var mountItem in mountFolderItems)
                     {

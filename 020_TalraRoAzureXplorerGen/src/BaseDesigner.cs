@@ -1,6 +1,5 @@
 using System;
 using win = System.Windows.Forms;
-using TalraRo.Comm.Serialization;
 using TalraRo.AzureXplorer.Common;
 
 namespace TalraRo.AzureXplorer.Gen {

@@ -1,6 +1,5 @@
 using System;
 using TalraRo.AzureXplorer.Services.TableService;
-using TalraRo.Comm.Serialization;
 
 namespace TalraRo.AzureXplorer.Gen {
     /// <summary>

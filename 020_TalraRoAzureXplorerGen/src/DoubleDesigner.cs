@@ -1,6 +1,5 @@
 using System;
 using win = System.Windows.Forms;
-using TalraRo.Comm.Serialization;
 
 namespace TalraRo.AzureXplorer.Gen {
     partial class DoubleDesigner : BaseDesigner {

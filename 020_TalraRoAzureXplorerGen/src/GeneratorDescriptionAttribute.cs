@@ -24,7 +24,7 @@ namespace TalraRo.AzureXplorer.Gen
                     Properties.Resources.ResourceManager.GetString(ResourceName); 
             }
         }
-        public TableService.EntityPropertyType AppliesTo { get; set; }
+        public Services.TableService.EntityPropertyType AppliesTo { get; set; }
         public string Guid { get; set; }
     }
 }

@@ -2,6 +2,7 @@
 
 using System;
 using System.Text;
+using System.Configuration;
 using System.Globalization;
 
 using TalraRo.AzureXplorer.Common;
@@ -28,9 +29,16 @@ namespace TalraRo.AzureXplorer.Services
             Table = 10002
         }
 
+        /// <summary>
+        /// The setting DevelopmentTableStoragePort moves the development table endpoint; it is read
+        /// once, as the program starts using development storage.
+        /// </summary>
+        private static readonly string DevelopmentTableStoragePort = ConfigurationManager.AppSettings["DevelopmentTableStoragePort"];
+
         private static int GetDevStoragePort(DevStorageServiceType serviceType)
         {
-            return (int)serviceType;
+            return serviceType == DevStorageServiceType.Table && DevelopmentTableStoragePort != null
+                ? int.Parse(DevelopmentTableStoragePort, CultureInfo.InvariantCulture) : (int)serviceType;
         }
 
         private static Uri GetDevStorageUri(IStorageAccount acc, DevStorageServiceType serviceType)
@@ -71,8 +79,7 @@ namespace TalraRo.AzureXplorer.Services
             if (acc == null) throw new ArgumentNullException("acc");
             if (acc.IsDevStorage)
             {
-                // Dev table addresses are account-only; tableName is ignored on this path.
-                return ConstructUriFromUriAndString(GetDevStorageUri(acc, DevStorageServiceType.Table), acc.AccountName);
+                return ConstructPathStyleResourceUri(GetDevStorageUri(acc, DevStorageServiceType.Table), acc.AccountName, tableName, null);
             }
 
             var baseUri = new Uri(acc.UseHttps ? "https://table.core.windows.net" : "http://table.core.windows.net");

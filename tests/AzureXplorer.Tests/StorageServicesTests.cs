@@ -1,7 +1,6 @@
 using System;
 using System.Linq;
 using System.Net;
-using System.Security.Cryptography;
 using System.Text;
 using TalraRo.AzureXplorer.Services;
 using TalraRo.AzureXplorer.Services.BlobService;
@@ -31,23 +30,13 @@ namespace AzureXplorer.Tests
             return prefix + Guid.NewGuid().ToString("N").Substring(0, 12);
         }
 
-        // Creates a container or queue with a SharedKey PUT signed by today's rules; 023's own
-        // create sends x-ms-version 2009-09-19 and signs Content-Length 0 as "0", which azurite refuses.
+        // Creates a container or queue through 023 (x-ms-version 2009-09-19, Content-Length 0 signed as "0").
         internal static void AzuritePut(int port, string name, bool container)
         {
-            var uri = new Uri("http://127.0.0.1:" + port + "/devstoreaccount1/" + name + (container ? "?restype=container" : ""));
-            var request = (HttpWebRequest)WebRequest.Create(uri);
-            request.Method = "PUT";
-            request.ContentLength = 0;
-            var date = DateTime.UtcNow.ToString("R");
-            request.Headers.Add("x-ms-date", date);
-            request.Headers.Add("x-ms-version", "2019-12-12");
-            var toSign = "PUT\n\n\n\n\n\n\n\n\n\n\n\nx-ms-date:" + date + "\nx-ms-version:2019-12-12\n/devstoreaccount1" + uri.AbsolutePath + (container ? "\nrestype:container" : "");
-            using (var hmac = new HMACSHA256(Convert.FromBase64String(DevKey)))
-            {
-                request.Headers.Add("Authorization", "SharedKey devstoreaccount1:" + Convert.ToBase64String(hmac.ComputeHash(Encoding.UTF8.GetBytes(toSign))));
-            }
-            request.GetResponse().Dispose();
+            if (container)
+                new BlobStorage(DevAccount()).CreateContainer(name);
+            else
+                new QueueStorage(DevAccount()).CreateQueue(name);
         }
 
         [Fact]

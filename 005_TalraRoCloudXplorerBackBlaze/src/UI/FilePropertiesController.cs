@@ -44,7 +44,7 @@ namespace TalraRo.CloudXplorer.BackBlaze.UI
 
             var sm = IoC.Resolve<IStorageManager>(StorageAccountType.BackBlaze);
 
-            return sm.DownloadAsync(owner, items, targetPath);
+            return sm.DownloadAsync(owner, items, targetPath, DownloadBehavior.None, null);
         }
 
         public Task DeleteVersionsAsync(int[] indices)

@@ -48,7 +48,7 @@ namespace TalraRo.CloudXplorer.OneDrive.Commands
                                 // The cursor is reset before the upload starts because UploadAsync
                                 // is not awaited and runs in the background.
                                 ApplicationHelper.SetWaitCursor(false);
-                                IoC.Resolve<IStorageManager>(StorageAccountType.OneDrive).UploadAsync(ApplicationHelper.HandleRef, dialog.FileNames, state.Parent, UploadBehavior.Default, null);
+                                IoC.Resolve<IStorageManager>(StorageAccountType.OneDrive).UploadAsync(ApplicationHelper.HandleRef, dialog.FileNames, state.Parent, UploadBehavior.None, null);
                             }
                         }
                     }

@@ -25,7 +25,7 @@ namespace TalraRo.CloudXplorer.OneDrive.Helpers
         /// Unwraps one level of AggregateException only. The service's own error text is preferred
         /// over the HTTP status text, then over the inner exception's message.
         /// </summary>
-        public static string GetExceptionMessage(Exception e)
+        public static string GetExceptionMessage(this Exception e)
         {
             if (e is AggregateException)
             {

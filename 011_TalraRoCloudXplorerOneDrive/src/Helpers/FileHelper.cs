@@ -63,7 +63,7 @@ namespace TalraRo.CloudXplorer.OneDrive.Helpers
         /// </summary>
         /// <param name="value"></param>
         /// <returns></returns>
-        public static string AdjustLocalFileName(string value)
+        public static string AdjustLocalFileName(this string value)
         {
             // An empty string is rejected with ArgumentNullException as well as null.
             if (String.IsNullOrEmpty(value))
@@ -91,7 +91,7 @@ namespace TalraRo.CloudXplorer.OneDrive.Helpers
         /// </summary>
         /// <param name="value"></param>
         /// <returns></returns>
-        public static string AdjustFileName(string value)
+        public static string AdjustFileName(this string value)
         {
             if (String.IsNullOrEmpty(value))
                 throw new ArgumentNullException("value");
@@ -117,7 +117,7 @@ namespace TalraRo.CloudXplorer.OneDrive.Helpers
             return String.Empty;
         }
 
-        public static Folder GetTargetFolder(ICloudItem target, string path)
+        public static Folder GetTargetFolder(this ICloudItem target, string path)
         {
             if (String.IsNullOrEmpty(path))
             {
@@ -138,7 +138,7 @@ namespace TalraRo.CloudXplorer.OneDrive.Helpers
             return (Folder)currentFolder;
         }
 
-        public static Infrastructure.File GetTargetFile(ICloudItem target, string relativeName)
+        public static Infrastructure.File GetTargetFile(this ICloudItem target, string relativeName)
         {
             // A name with one segment is a file directly under the target; otherwise every segment
             // but the last is a folder.

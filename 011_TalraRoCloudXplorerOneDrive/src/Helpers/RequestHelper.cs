@@ -12,17 +12,17 @@ namespace TalraRo.CloudXplorer.OneDrive.Helpers
 {
     internal static class RequestHelper
     {
-        public static Task<HttpWebResponse> SendRequestAsync(HttpWebRequest request, string body, Func<Task> signingCallback)
+        public static Task<HttpWebResponse> SendRequestAsync(this HttpWebRequest request, string body, Func<Task> signingCallback)
         {
             return SendRequestAsync(request, new MemoryStream(System.Text.Encoding.UTF8.GetBytes(body)), null, signingCallback);
         }
 
-        public static Task<HttpWebResponse> SendRequestAsync(HttpWebRequest request, Stream stream, Func<Task> signingCallback)
+        public static Task<HttpWebResponse> SendRequestAsync(this HttpWebRequest request, Stream stream, Func<Task> signingCallback)
         {
             return SendRequestAsync(request, stream, null, signingCallback);
         }
 
-        public static async Task<HttpWebResponse> SendRequestAsync(HttpWebRequest request, Stream stream, string contentType, Func<Task> signingCallback)
+        public static async Task<HttpWebResponse> SendRequestAsync(this HttpWebRequest request, Stream stream, string contentType, Func<Task> signingCallback)
         {
             if (stream != null)
             {
@@ -177,22 +177,22 @@ namespace TalraRo.CloudXplorer.OneDrive.Helpers
             }
         }
 
-        public static Task<HttpWebResponse> SendRequestAsync(HttpWebRequest request, Func<Task> signingCallback)
+        public static Task<HttpWebResponse> SendRequestAsync(this HttpWebRequest request, Func<Task> signingCallback)
         {
             return SendRequestAsync(request, (Stream)null, signingCallback);
         }
 
-        public static Task<T> GetResponseAsync<T>(HttpWebRequest request, string body, Func<Task> signingCallback)
+        public static Task<T> GetResponseAsync<T>(this HttpWebRequest request, string body, Func<Task> signingCallback)
         {
             return GetResponseAsync<T>(request, new MemoryStream(System.Text.Encoding.UTF8.GetBytes(body)), signingCallback);
         }
 
-        public static Task<T> GetResponseAsync<T>(HttpWebRequest request, Func<Task> signingCallback)
+        public static Task<T> GetResponseAsync<T>(this HttpWebRequest request, Func<Task> signingCallback)
         {
             return GetResponseAsync<T>(request, (Stream)null, signingCallback);
         }
 
-        public static async Task<T> GetResponseAsync<T>(HttpWebRequest request, Stream stream, Func<Task> signingCallback)
+        public static async Task<T> GetResponseAsync<T>(this HttpWebRequest request, Stream stream, Func<Task> signingCallback)
         {
             // Both the response and its stream are disposed before returning the deserialized
             // value.

@@ -75,7 +75,7 @@ namespace TalraRo.CloudXplorer.OneDrive.UI
 
                                 // The folder is listed recursively under its prefix, and the token
                                 // lets a cancellation stop the listing.
-                                var listing = await mountItem.GetMountPoint().ListAsync(mountItem.MountInfo.Prefix, ListBehavior.AllRecursive, token.Token);
+                                var listing = await mountItem.GetMountPoint().ListAsync(mountItem.MountInfo.Prefix, (ListBehavior.Files | ListBehavior.FlattenHierarchy), token.Token);
 
                                 foreach (var subItem in listing)
                                 {

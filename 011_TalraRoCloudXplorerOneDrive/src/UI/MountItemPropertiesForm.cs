@@ -162,7 +162,7 @@ namespace TalraRo.CloudXplorer.OneDrive.UI
             {
                 m_shellInfo = new ShellInfo();
                 m_shellInfo.Attributes = ShellInfoAttributes.SmallIcon
-                    | ShellInfoAttributes.SystemIconIndex
+                    | ShellInfoAttributes.SysIconIndex
                     | ShellInfoAttributes.TypeName;
                 // The folder or file attribute picks the icon and type name for the item's kind.
                 m_shellInfo.FileAttributes = (item is MountFolderItem) ? FileAttributes.Directory : FileAttributes.Normal;

@@ -2,7 +2,8 @@ namespace TalraRo.AzureXplorer.Services.TableService
 {
     /// <summary>
     /// The Edm type of an entity property. The first eight keep the order of the type combo boxes,
-    /// which cast their SelectedIndex; Numeric and All name groups of types (data generators).
+    /// which cast their SelectedIndex. Numeric and All are the data generators' names for Int32 (the
+    /// Int32 generator) and String (the constant generator, whose value is text).
     /// </summary>
     public enum EntityPropertyType
     {
@@ -14,7 +15,7 @@ namespace TalraRo.AzureXplorer.Services.TableService
         DateTime,
         Boolean,
         Binary,
-        Numeric,
-        All
+        Numeric = Int32,
+        All = String
     }
 }

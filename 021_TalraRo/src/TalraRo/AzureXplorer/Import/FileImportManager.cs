@@ -38,7 +38,7 @@ namespace TalraRo.AzureXplorer.Import
         return;
       }
 
-      ImportController ctrl = new ImportController(account, tables, table);
+      FileImportController ctrl = new FileImportController(account, tables, table);
       ctrl.ShowDialog();
     }
   }

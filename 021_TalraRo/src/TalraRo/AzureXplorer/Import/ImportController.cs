@@ -33,13 +33,13 @@ namespace TalraRo.AzureXplorer.Import
   /// Shows the import dialog and, once it is confirmed, reads the file on a background worker and
   /// writes its rows to Model.Table in batches.
   /// </summary>
-  internal class ImportController
+  internal class FileImportController
   {
-    public ImportModel Model { get; private set; }
+    public FileImportModel Model { get; private set; }
 
-    public ImportController(IStorageAccount account, string[] tables, string table)
+    public FileImportController(IStorageAccount account, string[] tables, string table)
     {
-      Model = new ImportModel(account, tables, table);
+      Model = new FileImportModel(account, tables, table);
     }
 
     /// <summary>

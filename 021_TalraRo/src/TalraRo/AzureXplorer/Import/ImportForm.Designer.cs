@@ -119,7 +119,7 @@ namespace TalraRo.AzureXplorer.Import
             // 
             // bindingSource
             // 
-            this.bindingSource.DataSource = typeof(TalraRo.AzureXplorer.Import.ImportModel);
+            this.bindingSource.DataSource = typeof(TalraRo.AzureXplorer.Import.FileImportModel);
             // 
             // sourceTextBox
             // 

@@ -5,9 +5,9 @@ namespace TalraRo.AzureXplorer.Import
 {
     internal partial class ImportForm : Form
     {
-        private ImportController _Controller;
+        private FileImportController _Controller;
 
-        public ImportForm(ImportController controller)
+        public ImportForm(FileImportController controller)
         {
             InitializeComponent();
 
@@ -41,7 +41,7 @@ namespace TalraRo.AzureXplorer.Import
 
         private void PushDataToModel()
         {
-            ImportModel model = _Controller.Model;
+            FileImportModel model = _Controller.Model;
             model.AsXml = xmlRadioButton.Checked;
             model.Separator = Separator;
         }
@@ -61,7 +61,7 @@ namespace TalraRo.AzureXplorer.Import
         private void ImportForm_Load(object sender, EventArgs e)
         {
             // The model is attached at load, not in the designer, so binding starts only after the
-            // controller has built it; before this the binding source only knows the ImportModel
+            // controller has built it; before this the binding source only knows the FileImportModel
             // type.
             bindingSource.DataSource = _Controller.Model;
 

@@ -1,0 +1,348 @@
+using System;
+using System.Collections.Generic;
+using System.ComponentModel.Design;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Windows.Forms;
+using Microsoft.VisualStudio.Shell;
+using TalraRo.AzureXplorer;
+using TalraRo.AzureXplorer.Services;
+using TalraRo.AzureXplorer.Services.BlobService;
+using TalraRo.AzureXplorer.Services.QueueService;
+using TalraRo.AzureXplorer.Services.TableService;
+using VSXtra.Windows;
+using Xunit;
+
+namespace AzureXplorer.Tests
+{
+    /// <summary>
+    /// The storage jobs from the explorer, as the host example runs them: nodes of the development
+    /// account are double-clicked to open their tool windows, and commands go through the package's
+    /// command service or the window's own commands. Azurite serves blobs and queues, the Atom table
+    /// stand-in tables (see stubs/start-services.sh).
+    /// </summary>
+    public class StorageJobTests : IDisposable
+    {
+        static readonly Guid ExplorerCommands = new Guid("562B0146-2B3A-4258-96C2-0FFDFD15f89E");
+        static readonly Guid TableCommands = new Guid("2EDA92FD-8783-474E-BBF1-FFD74933EC8D");
+
+        readonly string settings = Path.Combine(Path.GetTempPath(), "axjobs-" + Guid.NewGuid().ToString("N"));
+        readonly List<IToolWindowPane> panes = new List<IToolWindowPane>();
+        readonly AzureXplorerPackage package;
+        readonly TreeView tree;
+        readonly TreeNode account;
+        static readonly StorageAccount Dev = StorageServicesTests.DevAccount();
+
+        public StorageJobTests()
+        {
+            Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", settings);
+            var accounts = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "TalraRo Software", "AzureXplorer", "accounts.xml");
+            Directory.CreateDirectory(Path.GetDirectoryName(accounts));
+            File.WriteAllText(accounts, "<Accounts><Account><IsDevStorage>true</IsDevStorage><Host>127.0.0.1</Host></Account></Accounts>");
+            package = new AzureXplorerPackage();
+            package.ToolWindowCreated += (s, e) => panes.Add(e.Pane);
+            package.SetSite(null);
+            package.MenuCommandService.GlobalInvoke(new CommandID(ExplorerCommands, 0x101));
+            tree = package.FindToolWindow<AzureXplorerToolWindow>(0, false).HierarchyWindow.TreeView;
+            account = tree.Nodes[0].Nodes.Cast<TreeNode>().Single(n => n.Text == "Storage's Services").Nodes.Cast<TreeNode>().Single(n => n.Text == "devstoreaccount1");
+            account.Expand();
+        }
+
+        public void Dispose()
+        {
+            foreach (var form in Application.OpenForms.Cast<Form>().ToList()) form.Dispose();
+            if (Directory.Exists(settings)) Directory.Delete(settings, true);
+        }
+
+        static string Unique(string prefix)
+        {
+            return prefix + Guid.NewGuid().ToString("N").Substring(0, 10);
+        }
+
+        static void WaitFor(Func<bool> condition)
+        {
+            for (var i = 0; i < 200 && !condition(); i++)
+            {
+                Application.DoEvents();
+                System.Threading.Thread.Sleep(50);
+            }
+            Assert.True(condition());
+        }
+
+        TreeNode Folder(string text)
+        {
+            var folder = account.Nodes.Cast<TreeNode>().Single(n => n.Text == text);
+            folder.Expand();
+            return folder;
+        }
+
+        TreeNode Child(TreeNode parent, string text)
+        {
+            WaitFor(() => parent.Nodes.Cast<TreeNode>().Any(n => n.Text == text));
+            return parent.Nodes.Cast<TreeNode>().Single(n => n.Text == text);
+        }
+
+        /// <summary>Runs the action while answer acts on each dialog it opens.</summary>
+        static void Answering(Action action, Action<Form> answer)
+        {
+            var seen = Application.OpenForms.Cast<Form>().ToList();
+            var timer = new Timer { Interval = 100 };
+            timer.Tick += (s, e) =>
+            {
+                var form = Application.OpenForms.Cast<Form>().LastOrDefault(f => f.Visible && !seen.Contains(f));
+                if (form == null) return;
+                seen.Add(form);
+                form.BeginInvoke((Action)(() => answer(form)));
+            };
+            timer.Start();
+            try
+            {
+                action();
+            }
+            finally
+            {
+                timer.Dispose();
+            }
+        }
+
+        void Explorer(TreeNode node, int id, Action<Form> answer = null)
+        {
+            tree.SelectedNode = node;
+            Action run = () => package.MenuCommandService.GlobalInvoke(new CommandID(ExplorerCommands, id));
+            if (answer == null) run(); else Answering(run, answer);
+        }
+
+        /// <summary>Double-clicks the node, as the user opens its tool window.</summary>
+        IToolWindowPane Open(TreeNode node)
+        {
+            var count = panes.Count;
+            typeof(TreeView).GetMethod("OnNodeMouseDoubleClick", BindingFlags.NonPublic | BindingFlags.Instance)
+                .Invoke(tree, new object[] { new TreeNodeMouseClickEventArgs(node, MouseButtons.Left, 2, 0, 0) });
+            Assert.Equal(count + 1, panes.Count);
+            return panes.Last();
+        }
+
+        static void Command(IToolWindowPane pane, Guid set, int id, Action<Form> answer = null)
+        {
+            var command = pane.Commands[new CommandID(set, id)];
+            VSXtra.Commands.CommandBinder.UpdateStatus(command);
+            Assert.True(command.Enabled);
+            Action run = () => command.Invoke(null, IntPtr.Zero);
+            if (answer == null) run(); else Answering(run, answer);
+        }
+
+        static IEnumerable<Control> Descendants(Control control)
+        {
+            return control.Controls.Cast<Control>().SelectMany(c => new[] { c }.Concat(Descendants(c)));
+        }
+
+        static T Find<T>(Control form, string name) where T : Control
+        {
+            return (T)form.Controls.Find(name, true).Single();
+        }
+
+        static TableEntity Entity(string pk, string rk, params object[] nameValues)
+        {
+            var e = new TableEntity { PartitionKey = pk, RowKey = rk };
+            for (var i = 0; i < nameValues.Length; i += 2)
+                e.Properties.Add(new TableEntityProperty { Name = (string)nameValues[i], Type = nameValues[i + 1] is int ? EntityPropertyType.Int32 : EntityPropertyType.String, Value = nameValues[i + 1] });
+            return e;
+        }
+
+        static void Insert(string table, params TableEntity[] entities)
+        {
+            var ctx = new TableStorageDataServiceContext(Dev);
+            foreach (var e in entities) ctx.CreateEntity(table, e);
+            ctx.SaveBatchChangesWithRetries();
+        }
+
+        static List<TableEntity> Rows(string table)
+        {
+            string pk = null, rk = null;
+            var rows = new List<TableEntity>();
+            do rows.AddRange(new TableStorageDataServiceContext(Dev).GetEntities<TableEntity>(table, ref pk, ref rk)); while (pk != null);
+            return rows;
+        }
+
+        static readonly CommandID Delete = new CommandID(Microsoft.VisualStudio.VSConstants.GUID_VSStandardCommandSet97, (int)Microsoft.VisualStudio.VSConstants.VSStd97CmdID.Delete);
+
+        /// <summary>Answers a message box with the given result; other dialogs go to form.</summary>
+        static Action<Form> Dialogs(DialogResult message, Action<Form> form = null)
+        {
+            return f =>
+            {
+                if (f.GetType().Name == "MessageBoxForm") f.DialogResult = message;
+                else if (form != null && f.GetType().Name != "HourGlassForm") form(f);
+            };
+        }
+
+        static void Enter(Form form, string textBox, string text)
+        {
+            var box = Find<TextBox>(form, textBox);
+            box.Text = text;
+            foreach (Binding binding in box.DataBindings) binding.WriteValue();
+        }
+
+        static void Click(Form form, string button)
+        {
+            Find<Button>(form, button).PerformClick();
+        }
+
+        IToolWindowPane OpenTable(string table)
+        {
+            var pane = Open(Child(Folder("Table's Services"), table));
+            WaitFor(() => Grid(pane).Rows.Count == Rows(table).Count);
+            return pane;
+        }
+
+        static DataGridView Grid(IToolWindowPane pane)
+        {
+            return Find<DataGridView>(pane.Frame.Form, "mainDataGridView");
+        }
+
+        [Fact]
+        public void Tables_AreCreatedClearedAndDeletedFromTheExplorer()
+        {
+            var table = Unique("t");
+            var folder = Folder("Table's Services");
+            Explorer(folder, 0x1107, Dialogs(DialogResult.OK, f => { Find<TextBox>(f, "textBox").Text = table; Click(f, "okButton"); }));
+            var node = Child(folder, table);
+            Assert.Contains(table, new TableStorage(Dev).ListTables());
+
+            Insert(table, Entity("p", "1"), Entity("p", "2"));
+            Explorer(node, 0x1116, Dialogs(DialogResult.Yes));
+            WaitFor(() => Rows(table).Count == 0);
+
+            tree.SelectedNode = node;
+            Answering(() => package.MenuCommandService.GlobalInvoke(Delete), Dialogs(DialogResult.Yes));
+            WaitFor(() => !new TableStorage(Dev).ListTables().Contains(table));
+            Assert.DoesNotContain(node, folder.Nodes.Cast<TreeNode>());
+        }
+
+        [Fact]
+        public void TableWindow_QueriesTheTableAndDeletesTheSelectedEntities()
+        {
+            var table = Unique("t");
+            new TableStorage(Dev).CreateTable(table);
+            Insert(table, Entity("p", "1", "Name", "one"), Entity("p", "2", "Name", "two"), Entity("q", "1", "Name", "three"));
+            var pane = OpenTable(table);
+            var grid = Grid(pane);
+            Assert.Equal(new[] { "one", "two", "three" }, grid.Rows.Cast<DataGridViewRow>().Select(r => r.Cells["Name"].Value).ToArray());
+
+            grid.ClearSelection();
+            grid.Rows[0].Selected = grid.Rows[2].Selected = true;
+            Command(pane, TableCommands, 0x205, Dialogs(DialogResult.Yes));
+            WaitFor(() => grid.Rows.Count == 1);
+            Assert.Equal("p|2", string.Join(",", Rows(table).Select(e => e.PartitionKey + "|" + e.RowKey)));
+        }
+
+        /// <summary>
+        /// The export and import dialogs bind a combo box to a child BindingSource of a model type,
+        /// which Mono's BindingSource cannot reset; their controllers run the jobs as the dialogs
+        /// would after OK, with the settings the dialog fills in.
+        /// </summary>
+        static object Controller(Type manager, string name, string table, params object[] settings)
+        {
+            var controller = Activator.CreateInstance(manager.Assembly.GetType(name), BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null,
+                new object[] { Dev, new[] { table }, table }, null);
+            var model = controller.GetType().GetProperty("Model").GetValue(controller);
+            for (var i = 0; i < settings.Length; i += 2) model.GetType().GetProperty((string)settings[i]).SetValue(model, settings[i + 1]);
+            return controller;
+        }
+
+        [Fact]
+        public void Export_WritesTheTableAsDelimitedText()
+        {
+            var table = Unique("t");
+            var file = Path.Combine(settings, "export.csv");
+            new TableStorage(Dev).CreateTable(table);
+            Insert(table, Entity("p", "1", "Name", "a \"quoted\", text", "N", 7));
+            var export = Controller(typeof(TalraRo.AzureXplorer.Export.FileExportManager), "TalraRo.AzureXplorer.Export.ExportController", table, "AsXml", false, "Separator", ";", "ExportPath", file);
+
+            Answering(() => Assert.True((bool)export.GetType().GetMethod("PerformExport").Invoke(export, null)), Dialogs(DialogResult.OK));
+            var lines = File.ReadAllLines(file);
+            Assert.Equal("PartitionKey;RowKey;Timestamp;Name;N", lines[0]);
+            Assert.StartsWith("\"p\";\"1\";", lines[1]);
+            Assert.EndsWith(";\"a \"\"quoted\"\", text\";7", lines[1]);
+        }
+
+        [Fact]
+        public void Import_ReadsADelimitedFileIntoTheTable()
+        {
+            var table = Unique("t");
+            var file = Path.Combine(settings, "import.csv");
+            File.WriteAllText(file, "PartitionKey,RowKey,Name,Extra\np,1,one\np,2,\"two, quoted\",x,ignored\n");
+            new TableStorage(Dev).CreateTable(table);
+            var import = Controller(typeof(TalraRo.AzureXplorer.Import.FileImportManager), "TalraRo.AzureXplorer.Import.FileImportController", table, "AsXml", false, "Separator", ",", "ImportPath", file);
+
+            Answering(() => import.GetType().GetMethod("PerformImport").Invoke(import, null), Dialogs(DialogResult.OK));
+            var rows = Rows(table);
+            Assert.Equal(new[] { "one", "two, quoted" }, rows.Select(e => e.Properties.Single(p => p.Name == "Name").Value).ToArray());
+            Assert.Equal(new object[] { null, "x" }, rows.Select(e => e.Properties.SingleOrDefault(p => p.Name == "Extra")?.Value).ToArray());
+        }
+
+        [Fact]
+        public void GenerateData_FillsTheTableWithGeneratedRows()
+        {
+            var table = Unique("t");
+            new TableStorage(Dev).CreateTable(table);
+            var pane = OpenTable(table);
+
+            Command(pane, TableCommands, 595, Dialogs(DialogResult.OK, f => { Click(f, "genButton"); f.BeginInvoke((Action)f.Close); }));
+            var rows = Rows(table);
+            Assert.Equal(1000, rows.Count);
+            Assert.Equal(1000, rows.Select(e => e.RowKey).Distinct().Count());
+        }
+
+        [Fact]
+        public void ContainersAndQueues_AreCreatedAndDeletedFromTheExplorer()
+        {
+            var name = Unique("c");
+            var blobs = new BlobStorage(Dev);
+            var queues = new QueueStorage(Dev);
+            foreach (var kind in new[] { Tuple.Create("Blob's Services", 0x1106, (Func<bool>)(() => blobs.ListContainers(null).Any(c => c.Name == name))),
+                                         Tuple.Create("Queue's Services", 0x1108, (Func<bool>)(() => queues.ListQueues().Any(q => q.Name == name))) })
+            {
+                var folder = Folder(kind.Item1);
+                Explorer(folder, kind.Item2, Dialogs(DialogResult.OK, f =>
+                {
+                    Descendants(f).OfType<TextBox>().First().Text = name;
+                    ((Button)f.AcceptButton ?? Descendants(f).OfType<Button>().First(b => b.Name == "okButton")).PerformClick();
+                }));
+                var node = Child(folder, name);
+                Assert.True(kind.Item3());
+
+                tree.SelectedNode = node;
+                Answering(() => package.MenuCommandService.GlobalInvoke(Delete), Dialogs(DialogResult.Yes));
+                WaitFor(() => !kind.Item3());
+            }
+        }
+
+        [Fact]
+        public void QueueWindow_PeeksTheQueuesMessages()
+        {
+            var name = Unique("q");
+            var queue = new QueueStorage(Dev).CreateQueue(name);
+            queue.PutMessage("first", TimeSpan.FromHours(1));
+            queue.PutMessage("second", TimeSpan.FromHours(1));
+            var pane = Open(Child(Folder("Queue's Services"), name));
+            var list = Find<ListView>(pane.Frame.Form, "queueListView");
+            WaitFor(() => list.Items.Count == 2);
+        }
+
+        [Fact]
+        public void BlobWindow_ListsTheContainersFoldersAndBlobs()
+        {
+            var name = Unique("c");
+            var container = new BlobStorage(Dev).CreateContainer(name);
+            foreach (var blob in new[] { "a.txt", "dir/b.txt" })
+                container.GetBlockBlobReference(blob).Put(new MemoryStream(System.Text.Encoding.UTF8.GetBytes(blob)));
+            var pane = Open(Child(Folder("Blob's Services"), name));
+            var list = Descendants(pane.Frame.Form).OfType<ListView>().First();
+            Func<int> count = () => list.VirtualMode ? list.VirtualListSize : list.Items.Count;
+            WaitFor(() => count() == 2);
+            Assert.Equal(new[] { "a.txt", "dir" }, Enumerable.Range(0, count()).Select(i => list.Items[i].Text).OrderBy(t => t).ToArray());
+        }
+    }
+}
