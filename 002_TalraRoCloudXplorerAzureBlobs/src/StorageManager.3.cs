@@ -998,7 +998,7 @@ namespace TalraRo.CloudXplorer.AzureBlobs
 
                                     // skipAll is passed for both the skip-all and per-item skip
                                     // references.
-                                    await _UploadFileAsync(new Uri(targetBlob.Uri).AbsolutePath, false, recycle, ref overwriteAll, ref skipAll, context, dialog, token,
+                                    await _UploadFileAsync(new Uri(targetBlob.Uri).AbsolutePath, behavior.HasFlag(UploadBehavior.PageBlob), recycle, ref overwriteAll, ref skipAll, context, dialog, token,
                                         target, fileInfo, fileNameRelative, ref skipAll, ref snapshotOverwrite, totalBytes,
                                         itemsSoFar, parallel, idx, items.Length, items,
                                         (completed, source) =>

@@ -319,7 +319,16 @@ namespace TalraRo.CloudXplorer.AzureBlobs
                 }
 
                 context.Send(_ => dialog.ItemPath = displayName, null);
-                await blob.PutAsync(fileInfo.FullName, fileInfo.Length, false, c => progress(c, fileInfo));
+                if (pageBlob && Vhd.VhdFile.Open(fileInfo.FullName) != null)
+                {
+                    // A VHD becomes a fixed disk: its data, then the fixed-disk footer.
+                    await ((PageBlob)blob).PutVhdAsync(fileInfo.FullName, false, c => progress(c, fileInfo));
+                }
+                else
+                {
+                    await blob.PutAsync(fileInfo.FullName, fileInfo.Length, false, c => progress(c, fileInfo));
+                }
+
                 completed(blob, fileInfo);
                 if (recycle)
                 {

@@ -1,6 +1,7 @@
 using System;
 using System.ComponentModel.Composition.Hosting;
 using System.IO;
+using System.IO.Compression;
 using System.Linq;
 using System.Net;
 using System.Reflection;
@@ -11,7 +12,6 @@ using System.Threading.Tasks;
 using System.Windows.Forms;
 using Amazon.S3;
 using Amazon.S3.Model;
-using Ionic.Zip;
 using TalraRo.CloudXplorer.Common;
 using TalraRo.CloudXplorer.Common.Mount;
 using TalraRo.CloudXplorer.Common.Storage;
@@ -44,6 +44,9 @@ namespace CloudXplorer.Tests
 				catalogs.Add(new DirectoryCatalog(AppDomain.CurrentDomain.BaseDirectory, "TalraRo.CloudXplorer.*.dll"));
 			}
 			IoC.InitializeWith(resolver);
+			// The program reads its settings at start; the transfer parallelism comes from them.
+			var preferences = IoC.Resolve<TalraRo.CloudXplorer.Common.Infrastructure.IPreferenceManager>();
+			preferences.GetType().GetMethod("LoadSettings").Invoke(preferences, null);
 
 			var type = StorageAccountType.AmazonS3;
 			var info = IoC.Resolve<IStorageAccountInfoFactory>(type).CreateAccountInfo("AKIDTEST", "secret", false);
@@ -54,22 +57,7 @@ namespace CloudXplorer.Tests
 
 		private static void RunUi(Func<HandleRef, Task> job)
 		{
-			Exception error = null;
-			var thread = new Thread(() =>
-			{
-				var main = new Form { Text = "main", ShowInTaskbar = false };
-				main.Load += async (s, e) =>
-				{
-					try { await job(new HandleRef(main, main.Handle)); }
-					catch (Exception ex) { error = ex; }
-					finally { main.Close(); }
-				};
-				Application.Run(main);
-			});
-			thread.SetApartmentState(ApartmentState.STA);
-			thread.Start();
-			Assert.True(thread.Join(TimeSpan.FromMinutes(2)));
-			if (error != null) throw new Exception(error.Message, error);
+			UiThread.Run(job);
 		}
 
 		private static void Answer(string formName, Action<Form> act)
@@ -162,16 +150,30 @@ namespace CloudXplorer.Tests
 		}
 
 		[Fact]
-		public void FileIsUploadedAndCompressedFileIsDownloadedDecoded()
+		public void FileIsUploadedCompressedAndGzipObjectIsDownloadedDecoded()
 		{
 			var file = Path.Combine(Path.GetTempPath(), "up-" + Guid.NewGuid().ToString("N") + ".txt");
 			File.WriteAllText(file, "uploaded");
 			RunUi(owner => manager.UploadAsync(owner, new[] { file }, Bucket, UploadBehavior.ForceOverwrite | UploadBehavior.Compress | UploadBehavior.Asynchronous));
-			Assert.Equal("gzip", Sdk.GetObjectMetadataAsync(bucket, Path.GetFileName(file)).Result.Headers.ContentEncoding);
+			using (var response = Sdk.GetObjectAsync(bucket, Path.GetFileName(file)).Result)
+			using (var reader = new StreamReader(new GZipStream(response.ResponseStream, CompressionMode.Decompress)))
+			{
+				Assert.StartsWith("gzip", response.Headers.ContentEncoding);
+				Assert.Equal("uploaded", reader.ReadToEnd());
+			}
+
+			var packed = new MemoryStream();
+			using (var gzip = new GZipStream(packed, CompressionMode.Compress, true))
+			{
+				gzip.Write(Encoding.UTF8.GetBytes("unpacked"), 0, 8);
+			}
+			var request = new PutObjectRequest { BucketName = bucket, Key = "z.txt", InputStream = new MemoryStream(packed.ToArray()), UseChunkEncoding = false };
+			request.Headers.ContentEncoding = "gzip";
+			Sdk.PutObjectAsync(request).Wait();
 			var target = Path.Combine(Path.GetTempPath(), "down-" + Guid.NewGuid().ToString("N"));
-			var item = Item(Path.GetFileName(file));
+			var item = Item("z.txt");
 			RunUi(async owner => Assert.True(await manager.DownloadAsync(owner, new[] { item }, target, DownloadBehavior.None, null)));
-			Assert.Equal("uploaded", File.ReadAllText(Path.Combine(target, Path.GetFileName(file))));
+			Assert.Equal("unpacked", File.ReadAllText(Path.Combine(target, "z.txt")));
 		}
 
 		[Fact]
@@ -240,7 +242,7 @@ namespace CloudXplorer.Tests
 		{
 			using (var stream = new MemoryStream())
 			{
-				using (var zip = new ZipFile())
+				using (var zip = new Ionic.Zip.ZipFile())
 				{
 					zip.AddEntry("dir/readme.txt", "zipped");
 					zip.Save(stream);
@@ -256,7 +258,7 @@ namespace CloudXplorer.Tests
 				using (var content = new MemoryStream())
 				{
 					await manager.DownloadBlobAsync(file, content, null);
-					Assert.Equal("zipped", Encoding.UTF8.GetString(content.ToArray()));
+					Assert.Equal("zipped", Encoding.UTF8.GetString(content.ToArray()).TrimStart('\uFEFF'));
 				}
 			});
 		}

@@ -60,38 +60,9 @@ namespace CloudXplorer.Tests
 			container.DeleteIfExistsAsync().Wait();
 		}
 
-		private static Form main;
-
-		/// <summary>
-		/// Runs a job on the one WinForms thread of the run (Mono keeps one UI context a process),
-		/// with a main window as the program has.
-		/// </summary>
 		private static void RunUi(Func<HandleRef, Task> job)
 		{
-			lock (Sdk)
-			{
-				if (main == null)
-				{
-					var ready = new ManualResetEvent(false);
-					var thread = new Thread(() =>
-					{
-						main = new Form { Text = "main", ShowInTaskbar = false };
-						main.Load += (s, e) => { ApplicationHelper.Initialize(main.Handle); ready.Set(); };
-						Application.Run(main);
-					}) { IsBackground = true };
-					thread.SetApartmentState(ApartmentState.STA);
-					thread.Start();
-					ready.WaitOne();
-				}
-			}
-
-			var done = new TaskCompletionSource<bool>();
-			main.BeginInvoke((Action)(async () =>
-			{
-				try { await job(new HandleRef(main, main.Handle)); done.SetResult(true); }
-				catch (Exception ex) { done.SetException(ex); }
-			}));
-			Assert.True(done.Task.Wait(TimeSpan.FromMinutes(2)));
+			UiThread.Run(job);
 		}
 
 		/// <summary>When a form of that class opens, acts on it (as the user would).</summary>
@@ -139,6 +110,26 @@ namespace CloudXplorer.Tests
 		private void Put(string name, string text)
 		{
 			container.GetBlockBlobReference(name).UploadTextAsync(text).Wait();
+		}
+
+		[Fact]
+		public void CloudAccountIsEnteredWithNameAndKey()
+		{
+			StorageAccount created = null;
+			RunUi(owner =>
+			{
+				Answer("AccountDetailsForm", f =>
+				{
+					Find<RadioButton>(f, "accNameKeyRadioButton").Checked = true;
+					Find<TextBox>(f, "accNameTextBox").Text = "myaccount";
+					Find<TextBox>(f, "accKeyTextBox").Text = Convert.ToBase64String(Encoding.ASCII.GetBytes("secret key"));
+					Find<Button>(f, "okButton").PerformClick();
+				});
+				created = IoC.Resolve<IStorageAccountManager>(StorageAccountType.AzureBlobs).ShowProperties(new Win32Window(owner), null);
+				return Task.FromResult(0);
+			});
+			Assert.Equal(StorageAccountType.AzureBlobs, created.Type);
+			Assert.Equal("myaccount", created.AccountInfo.AccountName);
 		}
 
 		[Fact]
@@ -256,6 +247,34 @@ namespace CloudXplorer.Tests
 		}
 
 		[Fact]
+		public void ContainerPublicAccessIsSetInProperties()
+		{
+			RunUi(async owner =>
+			{
+				var closed = new TaskCompletionSource<bool>();
+				Answer("BlobPropertiesForm", f =>
+				{
+					f.FormClosed += (s, e) => closed.TrySetResult(true);
+					var tabs = Find<TabControl>(f, "tabControl");
+					tabs.SelectedTab = tabs.TabPages.Cast<TabPage>().Single(x => x.Name == "policiesTabPage");
+					var acl = Find<ComboBox>(f, "aclComboBox");
+					var wait = new System.Windows.Forms.Timer { Interval = 50 };
+					wait.Tick += (s, e) =>
+					{
+						if (!acl.Enabled) return;
+						wait.Stop();
+						acl.SelectedIndex = 2;
+						Find<Button>(f, "okButton").PerformClick();
+					};
+					wait.Start();
+				});
+				manager.ShowProperties(owner, new[] { manager.GetChild(account, container.Name) });
+				await closed.Task;
+			});
+			Assert.Equal(BlobContainerPublicAccessType.Container, container.GetPermissionsAsync().Result.PublicAccess);
+		}
+
+		[Fact]
 		public void SignatureReadsBlobWithoutKey()
 		{
 			Put("s.txt", "shared");
@@ -279,14 +298,40 @@ namespace CloudXplorer.Tests
 
 			RunUi(async owner =>
 			{
-				var items = await manager.ListAsync(owner, manager.GetChild(account, container.Name), ListBehavior.Folders | ListBehavior.Files, CancellationToken.None);
-				var mount = Assert.IsAssignableFrom<IMountPoint>(items.Single(x => x.Name == "pack.zip"));
-				var dir = (await mount.ListAsync(null, ListBehavior.Folders | ListBehavior.Files, CancellationToken.None)).Single();
-				var file = (ICloudBlobItem)(await ((IMountItem)dir).MountPoint.ListAsync("dir/", ListBehavior.Files, CancellationToken.None)).Single();
+				var all = ListBehavior.Folders | ListBehavior.Files;
+				var mount = (await manager.ListAsync(owner, manager.GetChild(account, container.Name), all, CancellationToken.None)).Single(x => x.Name == "pack.zip");
+				Assert.IsAssignableFrom<IMountPoint>(mount);
+				var dir = (await manager.ListAsync(owner, mount, all, CancellationToken.None)).Single();
+				var file = (ICloudBlobItem)(await manager.ListAsync(owner, dir, all, CancellationToken.None)).Single();
 				using (var content = new MemoryStream())
 				{
 					await manager.DownloadBlobAsync(file, content, null);
 					Assert.Equal("zipped", Encoding.UTF8.GetString(content.ToArray()));
+				}
+			});
+		}
+
+		[Fact]
+		public void IsoBlobIsListedAsFolder()
+		{
+			var builder = new DiscUtils.Iso9660.CDBuilder { UseJoliet = true };
+			builder.AddFile("DOCS\\README.TXT", Encoding.ASCII.GetBytes("on disc"));
+			using (var stream = new MemoryStream())
+			{
+				builder.Build(stream);
+				container.GetBlockBlobReference("disc.iso").UploadFromByteArrayAsync(stream.ToArray(), 0, (int)stream.Length).Wait();
+			}
+
+			RunUi(async owner =>
+			{
+				var all = ListBehavior.Folders | ListBehavior.Files;
+				var mount = (await manager.ListAsync(owner, manager.GetChild(account, container.Name), all, CancellationToken.None)).Single(x => x.Name == "disc.iso");
+				var dir = (await manager.ListAsync(owner, mount, all, CancellationToken.None)).Single();
+				var file = (ICloudBlobItem)(await manager.ListAsync(owner, dir, all, CancellationToken.None)).Single();
+				using (var content = new MemoryStream())
+				{
+					await manager.DownloadBlobAsync(file, content, null);
+					Assert.Equal("on disc", Encoding.ASCII.GetString(content.ToArray()));
 				}
 			});
 		}
@@ -307,12 +352,82 @@ namespace CloudXplorer.Tests
 				command.Execute(new CommandState(parent, new ICloudItem[0]));
 				return Task.FromResult(0);
 			});
-			var blob = container.GetPageBlobReference("disk.vhd");
+			AssertFixedVhd("disk.vhd", 1024 * 1024);
+		}
+
+		[Fact]
+		public void VhdIsUploadedAsPageBlob()
+		{
+			var file = Path.Combine(Path.GetTempPath(), "d" + Guid.NewGuid().ToString("N") + ".vhd");
+			using (var stream = File.Create(file))
+			{
+				DiscUtils.Vhd.Disk.InitializeFixed(stream, DiscUtils.Streams.Ownership.None, 1024 * 1024).Dispose();
+			}
+			RunUi(owner => manager.UploadAsync(owner, new[] { file }, manager.GetChild(account, container.Name), UploadBehavior.PageBlob | UploadBehavior.ForceOverwrite));
+			AssertFixedVhd(Path.GetFileName(file), 1024 * 1024);
+		}
+
+		[Fact]
+		public void VhdIsExpanded()
+		{
+			container.GetPageBlobReference("e.vhd").CreateAsync(1024 * 1024 + 512).Wait();
+			RunUi(async owner =>
+			{
+				var item = await Item("e.vhd");
+				Answer("ExpandVhdForm", f =>
+				{
+					f.Controls.OfType<ComboBox>().Single().SelectedIndex = 0;
+					f.Controls.OfType<NumericUpDown>().Single().Value = 2;
+					f.Controls.OfType<Button>().Single(x => x.Text == "OK").PerformClick();
+				});
+				Command(item, "ExpandVhd").Execute(new CommandState(item.GetParent(), new[] { item }));
+			});
+			AssertFixedVhd("e.vhd", 2 * 1024 * 1024);
+		}
+
+		[Fact]
+		public void SnapshotIsCreated()
+		{
+			Put("snap.txt", "v1");
+			RunUi(async owner =>
+			{
+				var item = await Item("snap.txt");
+				await Command(item, "CreateSnapshots").ExecuteAsync(new CommandState(item.GetParent(), new[] { item }));
+			});
+			var blobs = container.ListBlobsSegmentedAsync(null, true, BlobListingDetails.Snapshots, null, null, null, null).Result.Results.Cast<CloudBlob>();
+			Assert.Single(blobs, x => x.IsSnapshot && x.Name == "snap.txt");
+		}
+
+		[Fact]
+		public void LeaseIsAcquired()
+		{
+			Put("l.txt", "leased");
+			RunUi(async owner =>
+			{
+				var item = await Item("l.txt");
+				await Command(item, "AcquireLease").ExecuteAsync(new CommandState(item.GetParent(), new[] { item }));
+			});
+			var blob = container.GetBlockBlobReference("l.txt");
 			blob.FetchAttributesAsync().Wait();
-			Assert.Equal(1024 * 1024 + 512, blob.Properties.Length);
+			Assert.Equal(LeaseState.Leased, blob.Properties.LeaseState);
+			blob.BreakLeaseAsync(TimeSpan.Zero).Wait();
+		}
+
+		/// <summary>A command of the item's context menu, as the program lists it.</summary>
+		private static MenuItemCommandBase Command(ICloudItem item, string menu)
+		{
+			return ((IContextMenuBehavior)item.GetParent()).GetMenuItems(new[] { item }, Keys.None).Single(x => x != null && x.Text == TextOf(menu));
+		}
+
+		private void AssertFixedVhd(string name, long size)
+		{
+			var blob = container.GetPageBlobReference(name);
+			blob.FetchAttributesAsync().Wait();
+			Assert.Equal(size + 512, blob.Properties.Length);
 			var footer = new byte[512];
-			blob.DownloadRangeToByteArrayAsync(footer, 0, 1024 * 1024, 512).Wait();
+			blob.DownloadRangeToByteArrayAsync(footer, 0, size, 512).Wait();
 			Assert.Equal("conectix", Encoding.ASCII.GetString(footer, 0, 8));
+			Assert.Equal(2, footer[63]);
 		}
 
 		private static string TextOf(string menu)

@@ -30,8 +30,9 @@ namespace CloudXplorer.Tests
 	public class AzureFilesTests
 	{
 		private const string AccountName = "devstoreaccount1";
-		// Read before the server starts: under Mono the first HttpListener would otherwise fix the settings file.
+		// Read before any network use: under Mono the first HttpListener or request turns the settings to the runner's file.
 		private static readonly Uri Endpoint = new Uri(string.Format(ConfigurationManager.AppSettings["AzureFilesEndpoint"], AccountName));
+		private static readonly bool SettingRead = RunClassConstructor(typeof(TalraRo.CloudXplorer.AzureFiles.Infrastructure.FileStorage));
 		private static readonly TalraRo.Stubs.AzureFilesServer.AzureFilesServer Server =
 			new TalraRo.Stubs.AzureFilesServer.AzureFilesServer(Endpoint.Authority, AccountName, TalraRo.Stubs.AzureFilesServer.AzureFilesServer.DevelopmentKey);
 		private static readonly CloudFileClient Sdk = new CloudFileClient(Endpoint,
@@ -51,11 +52,8 @@ namespace CloudXplorer.Tests
 			{
 				catalogs.Add(new DirectoryCatalog(AppDomain.CurrentDomain.BaseDirectory, "TalraRo.CloudXplorer.*.dll"));
 			}
-			Console.Error.WriteLine("DBG1 " + ConfigurationManager.AppSettings.Count);
 			IoC.InitializeWith(resolver);
-			Console.Error.WriteLine("DBG2 " + ConfigurationManager.AppSettings.Count);
 			IoC.Resolve<SettingsManager>().LoadSettings();
-			Console.Error.WriteLine("DBG3 " + ConfigurationManager.AppSettings.Count);
 
 			var type = StorageAccountType.AzureFiles;
 			var info = IoC.Resolve<IStorageAccountInfoFactory>(type).CreateAccountInfo(AccountName, TalraRo.Stubs.AzureFilesServer.AzureFilesServer.DevelopmentKey, false);
@@ -65,25 +63,15 @@ namespace CloudXplorer.Tests
 			share.CreateAsync().Wait();
 		}
 
-		/// <summary>Runs a job on a thread with a WinForms message loop and a main window.</summary>
+		private static bool RunClassConstructor(Type type)
+		{
+			System.Runtime.CompilerServices.RuntimeHelpers.RunClassConstructor(type.TypeHandle);
+			return true;
+		}
+
 		private static void RunUi(Func<HandleRef, Task> job)
 		{
-			Exception error = null;
-			var thread = new Thread(() =>
-			{
-				var main = new Form { Text = "main", ShowInTaskbar = false };
-				main.Load += async (s, e) =>
-				{
-					try { await job(new HandleRef(main, main.Handle)); }
-					catch (Exception ex) { error = ex; }
-					finally { main.Close(); }
-				};
-				Application.Run(main);
-			});
-			thread.SetApartmentState(ApartmentState.STA);
-			thread.Start();
-			Assert.True(thread.Join(TimeSpan.FromMinutes(2)));
-			if (error != null) throw new Exception(error.Message, error);
+			UiThread.Run(job);
 		}
 
 		/// <summary>When a form that matches opens, acts on it (as the user would).</summary>
@@ -233,17 +221,16 @@ namespace CloudXplorer.Tests
 		{
 			Put("gone.txt", "1");
 			Put("f/g/gone.txt", "2");
+			var left = -1;
 			RunUi(async owner =>
 			{
 				Answer(f => ButtonOf(f, "Yes") != null, f => ButtonOf(f, "Yes").PerformClick());
 				await manager.DeleteAsync(owner, new[] { await Item("gone.txt"), await Item("f") }, false, false);
-			});
-			Assert.Empty(share.GetRootDirectoryReference().ListFilesAndDirectoriesSegmentedAsync(null).Result.Results);
-			RunUi(owner =>
-			{
+				left = (await share.GetRootDirectoryReference().ListFilesAndDirectoriesSegmentedAsync(null)).Results.Count();
 				Answer(f => ButtonOf(f, "Yes") != null, f => ButtonOf(f, "Yes").PerformClick());
-				return manager.DeleteAsync(owner, new[] { ShareItem }, false, false);
+				await manager.DeleteAsync(owner, new[] { ShareItem }, false, false);
 			});
+			Assert.Equal(0, left);
 			Assert.False(share.ExistsAsync().Result);
 		}
 

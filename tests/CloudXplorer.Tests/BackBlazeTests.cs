@@ -12,6 +12,7 @@ using System.Windows.Forms;
 using Newtonsoft.Json.Linq;
 using TalraRo.CloudXplorer.BackBlaze;
 using TalraRo.CloudXplorer.Common;
+using TalraRo.CloudXplorer.Common.Infrastructure;
 using TalraRo.CloudXplorer.Common.Storage;
 using TalraRo.CloudXplorer.Infrastructure;
 using Xunit;
@@ -20,7 +21,7 @@ namespace CloudXplorer.Tests
 {
 	/// <summary>
 	/// The Backblaze B2 plug-in's jobs against the B2 stand-in (the App.config's BackBlazeAuthorizeUrl,
-	/// 127.0.0.1:10095), through the plug-in as the program's MEF container finds it, on a WinForms thread.
+	/// 127.0.0.1:10205), through the plug-in as the program's MEF container finds it, on a WinForms thread.
 	/// </summary>
 	[Collection("IoC")]
 	public class BackBlazeTests
@@ -34,7 +35,7 @@ namespace CloudXplorer.Tests
 
 		private static TalraRo.Stubs.B2Server.B2Server StartServer()
 		{
-			var server = new TalraRo.Stubs.B2Server.B2Server("127.0.0.1:10095", Path.Combine(Path.GetTempPath(), "b2-" + Guid.NewGuid().ToString("N")));
+			var server = new TalraRo.Stubs.B2Server.B2Server("127.0.0.1:10205", Path.Combine(Path.GetTempPath(), "b2-" + Guid.NewGuid().ToString("N")));
 			server.Start();
 			return server;
 		}
@@ -78,22 +79,7 @@ namespace CloudXplorer.Tests
 
 		private static void RunUi(Func<HandleRef, Task> job)
 		{
-			Exception error = null;
-			var thread = new Thread(() =>
-			{
-				var main = new Form { Text = "main", ShowInTaskbar = false };
-				main.Load += async (s, e) =>
-				{
-					try { await job(new HandleRef(main, main.Handle)); }
-					catch (Exception ex) { error = ex; }
-					finally { main.Close(); }
-				};
-				Application.Run(main);
-			});
-			thread.SetApartmentState(ApartmentState.STA);
-			thread.Start();
-			Assert.True(thread.Join(TimeSpan.FromMinutes(2)));
-			if (error != null) throw new Exception(error.Message, error);
+			UiThread.Run(job);
 		}
 
 		/// <summary>Acts on the first visible form that matches, once it shows.</summary>
@@ -218,10 +204,12 @@ namespace CloudXplorer.Tests
 		{
 			Upload(Bucket, "x.txt", "copy me");
 			Upload(Bucket, "y.txt", "rename me");
+			var x = Item(Bucket, "x.txt");
+			var y = Item(Bucket, "y.txt");
 			RunUi(async owner =>
 			{
-				await manager.CopyAsync(owner, new[] { Item(Bucket, "x.txt") }, manager.GetChild(Bucket, "dest/"));
-				await manager.RenameAsync(owner, Item(Bucket, "y.txt"), "z.txt");
+				await manager.CopyAsync(owner, new[] { x }, manager.GetChild(Bucket, "dest/"));
+				await manager.RenameAsync(owner, y, "z.txt");
 			});
 			Assert.Equal(new[] { "dest/x.txt", "x.txt", "z.txt" }, Versions());
 			Assert.Equal("rename me", Read(Item(Bucket, "z.txt")));
@@ -244,11 +232,12 @@ namespace CloudXplorer.Tests
 		{
 			Upload(Bucket, "v.txt", "first");
 			Upload(Bucket, "v.txt", "second");
+			var file = Item(Bucket, "v.txt");
 			RunUi(async owner =>
 			{
 				Form properties = null;
 				Answer(f => f.GetType().Name == "FilePropertiesForm", f => properties = f);
-				manager.ShowProperties(owner, new[] { Item(Bucket, "v.txt") });
+				manager.ShowProperties(owner, new[] { file });
 				await Until(() => Task.FromResult(properties != null));
 				var tabs = Find<TabControl>(properties, "tabControl");
 				tabs.SelectedIndex = 1;
@@ -279,6 +268,59 @@ namespace CloudXplorer.Tests
 				Assert.Equal("Private", Find<TextBox>(properties, "accessTextBox").Text);
 				properties.Close();
 			});
+		}
+
+		[Fact]
+		public void AccountIsEnteredAndSignsIn()
+		{
+			StorageAccount created = null;
+			RunUi(owner =>
+			{
+				Answer(f => f.GetType().Name == "AccountDetailsForm", f =>
+				{
+					Find<TextBox>(f, "accNameTextBox").Text = accountId;
+					Find<TextBox>(f, "accKeyTextBox").Text = "key";
+					Find<TextBox>(f, "displayNameTextBox").Text = "Mine";
+					Find<Button>(f, "okButton").PerformClick();
+				});
+				created = IoC.Resolve<IStorageAccountManager>(StorageAccountType.BackBlaze).ShowProperties(new Win32Window(owner.Handle), null);
+				return Task.FromResult(0);
+			});
+			Assert.Equal(StorageAccountType.BackBlaze, created.Type);
+			Assert.Equal("Mine", created.AccountInfo.DisplayName);
+			var item = IoC.Resolve<ICloudItemFactory>(StorageAccountType.BackBlaze).CreateAccountItem(created);
+			Assert.Contains(bucket, manager.ListAsync(new HandleRef(), item, ListBehavior.None, CancellationToken.None).Result.Select(x => x.Name));
+		}
+
+		[Fact]
+		public void FolderFavouriteIsSavedAndRestored()
+		{
+			if (IoC.Resolve<IAccountManager>().Accounts == null)
+			{
+				((AccountManager)IoC.Resolve<IAccountManager>()).Load();
+			}
+			var accounts = IoC.Resolve<IAccountManager>().Accounts;
+			accounts.Add((StorageAccount)account.StorageAccount);
+			try
+			{
+				var persistence = IoC.Resolve<IPersistenceManager>(StorageAccountType.BackBlaze);
+				var xml = new StringBuilder();
+				using (var writer = System.Xml.XmlWriter.Create(xml, new System.Xml.XmlWriterSettings { OmitXmlDeclaration = true }))
+				{
+					writer.WriteStartElement("Favorite");
+					persistence.Persist(writer, new[] { manager.GetChild(Bucket, "a/b/") });
+					writer.WriteEndElement();
+				}
+				var doc = new System.Xml.XmlDocument();
+				doc.LoadXml(xml.ToString());
+				var folder = Assert.IsType<FolderItem>(persistence.UnPersist(doc.DocumentElement).Single());
+				Assert.Equal("a/b/", folder.Prefix);
+				Assert.Equal(bucket, folder.Folder.Bucket.Name);
+			}
+			finally
+			{
+				accounts.Remove((StorageAccount)account.StorageAccount);
+			}
 		}
 	}
 }

@@ -92,7 +92,7 @@ namespace TalraRo.CloudXplorer.AzureBlobs.Infrastructure {
                     return info.SharedAccessUri;
                 }
                 if(Account.Type == StorageAccountType.AzureDevStorage) {
-                    return string.Format("{0}/{1}/{2}", Account.AccountInfo.BaseUri.ToString().TrimEnd('/'), Account.AccountInfo.AccountName, Name);
+                    return string.Format("{0}/{1}", Account.AccountInfo.BaseUri.ToString().TrimEnd('/'), Name);
                 }
                 if(string.IsNullOrEmpty(Account.AccountInfo.AdditionalInfo)) {
                     return string.Format("{0}{1}.{2}/{3}",
