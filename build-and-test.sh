@@ -1,5 +1,6 @@
 #!/usr/bin/env bash
-# Builds every part (TalraRo.sln) and runs every test project under Mono and Xvfb.
+# Builds every part (TalraRo.sln) and runs every test class under Mono and Xvfb, one process a class:
+# the classes start their own stand-in servers, and Mono's WinForms keeps one UI thread a process.
 # The stand-in services must be running: stubs/start-services.sh starts them.
 set -euo pipefail
 cd "$(dirname "$0")"
@@ -8,10 +9,23 @@ dotnet build TalraRo.sln -nologo -v minimal
 runner=$(ls -d ~/.nuget/packages/xunit.runner.console/2.9.3/tools/net48)/xunit.console.exe
 # The tests write the Mono registry and settings files: keep them in a home of their own.
 test_home=$(mktemp -d)
-status=0
-shopt -s nullglob
-for dll in tests/*/bin/Debug/*.Tests.dll; do
-	echo "== $dll"
-	HOME=$test_home xvfb-run -a mono "$runner" "$dll" -noshadow || status=1
+status=0 passed=0 failed=0
+for project in tests/*/; do
+	name=$(basename "$project")
+	for class in $(for file in $(grep -l '\[Fact\|\[Theory' "$project"*.cs); do
+			grep -ohP '^namespace \K[\w.]+|public (sealed )?class \K\w+Tests\b' "$file" | awk '/\./ {ns=$0 "."; next} {print ns $0}'
+		done); do
+		echo "== $name $class"
+		log=$(mktemp)
+		HOME=$test_home timeout 300 xvfb-run -a mono "$runner" "$project/bin/Debug/$name.dll" -noshadow -class "$class" 2>&1 | tee "$log" | grep -E 'Total:|\[FAIL\]' || true
+		summary=$(grep -oP 'Total: \d+, Errors: \d+, Failed: \d+' "$log" || true)
+		total=$(echo "$summary" | grep -oP 'Total: \K\d+' || echo 0)
+		bad=$(echo "$summary" | grep -oP 'Failed: \K\d+' || echo 0)
+		if [ -z "$summary" ] || grep -q 'Errors: [1-9]' "$log"; then status=1; bad=$((total > 0 ? total : 1)); fi
+		[ "$bad" -gt 0 ] && status=1
+		passed=$((passed + total - bad)) failed=$((failed + bad))
+		rm -f "$log"
+	done
 done
+echo "$passed passed, $failed failed"
 exit $status
