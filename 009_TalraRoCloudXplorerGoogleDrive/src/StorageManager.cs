@@ -296,8 +296,8 @@ namespace TalraRo.CloudXplorer.GoogleDrive
             var source = items[0].GetParent();
             var dialog = new OperationsProgressDialog()
                              {
-                                 Mode = OperationMode.Estimating,
-                                 Action = OperationAction.MoveItem,
+                                 Mode = OperationMode.Preflight,
+                                 Action = OperationAction.Moving,
                                  TargetPath = string.Format("{0}:{1}", target.StorageAccount.AccountInfo, IoC.Resolve<IStorageManager>(target.StorageAccount.Type).GetAbsolutePath(target)),
                                  SourcePath = string.Format("{0}:{1}", source.StorageAccount.AccountInfo, IoC.Resolve<IStorageManager>(source.StorageAccount.Type).GetAbsolutePath(source)),
                              };
@@ -321,7 +321,7 @@ namespace TalraRo.CloudXplorer.GoogleDrive
 
                         context.Send((a) =>
                                          {
-                                             dialog.Mode = OperationMode.Processing;
+                                             dialog.Mode = OperationMode.Run;
                                              dialog.ShowsTimeRemaining = true;
                                              dialog.TotalValue = 100;
                                              dialog.TotalCount = (ulong)workItems.Count;
@@ -366,8 +366,8 @@ namespace TalraRo.CloudXplorer.GoogleDrive
 
                                         if (result != null)
                                         {
-                                            NotificationManager.ChangeNotify(NotificationEvent.FolderDeleted, item);
-                                            NotificationManager.ChangeNotify(NotificationEvent.AccountUpdated, new FolderItem(result));
+                                            NotificationManager.ChangeNotify(NotificationEvent.ItemDeleted, item);
+                                            NotificationManager.ChangeNotify(NotificationEvent.ItemCreated, new FolderItem(result));
                                         }
                                     }
                                     else
@@ -378,8 +378,8 @@ namespace TalraRo.CloudXplorer.GoogleDrive
 
                                         if (result != null)
                                         {
-                                            NotificationManager.ChangeNotify(NotificationEvent.FileDeleted, item);
-                                            NotificationManager.ChangeNotify(NotificationEvent.FileUpdated, new FileItem(result));
+                                            NotificationManager.ChangeNotify(NotificationEvent.ItemDeleted, item);
+                                            NotificationManager.ChangeNotify(NotificationEvent.ItemCreated, new FileItem(result));
                                         }
                                     }
                                 }
@@ -426,7 +426,7 @@ namespace TalraRo.CloudXplorer.GoogleDrive
                                                                  return;
                                                              }
 
-                                                             dialog.Mode = OperationMode.Failed;
+                                                             dialog.Mode = OperationMode.ErrorsHalted;
                                                              dialog.SuspendTimer();
 
                                                              if (TaskDialogMessageBox.Show(dialog.Handle, string.Format(Error.Continue, ExceptionHelper.GetExceptionMessage(exc), IoC.Resolve<IStorageManager>(item.StorageAccount.Type).GetPath(item)), global::TalraRo.CloudXplorer.GoogleDrive.Properties.Resources.CloudXplorer, MessageBoxButtons.YesNo, MessageBoxIcon.Error) != DialogResult.Yes)
@@ -435,7 +435,7 @@ namespace TalraRo.CloudXplorer.GoogleDrive
                                                              }
 
                                                              dialog.ResumeTimer();
-                                                             dialog.Mode = OperationMode.Processing;
+                                                             dialog.Mode = OperationMode.Run;
                                                          }, null);
 
                                         token.Token.ThrowIfCancellationRequested();
@@ -444,13 +444,13 @@ namespace TalraRo.CloudXplorer.GoogleDrive
                                     {
                                         context.Send((_) =>
                                                          {
-                                                             dialog.Mode = OperationMode.Failed;
+                                                             dialog.Mode = OperationMode.ErrorsHalted;
                                                              dialog.SuspendTimer();
 
                                                              TaskDialogMessageBox.Show(dialog.Handle, ExceptionHelper.GetExceptionMessage(exc), global::TalraRo.CloudXplorer.GoogleDrive.Properties.Resources.CloudXplorer, MessageBoxButtons.OK, MessageBoxIcon.Error);
 
                                                              dialog.ResumeTimer();
-                                                             dialog.Mode = OperationMode.Processing;
+                                                             dialog.Mode = OperationMode.Run;
                                                          }, null);
                                     }
                                 }
@@ -474,7 +474,7 @@ namespace TalraRo.CloudXplorer.GoogleDrive
                     return;
                 }
 
-                dialog.Mode = OperationMode.Failed;
+                dialog.Mode = OperationMode.ErrorsHalted;
                 dialog.SuspendTimer();
 
                 TaskDialogMessageBox.Show(dialog.Handle, ExceptionHelper.GetExceptionMessage(x), global::TalraRo.CloudXplorer.GoogleDrive.Properties.Resources.CloudXplorer, MessageBoxButtons.OK, MessageBoxIcon.Error);
@@ -496,8 +496,8 @@ namespace TalraRo.CloudXplorer.GoogleDrive
             var source = items[0].GetParent();
             var dialog = new OperationsProgressDialog()
             {
-                Mode = OperationMode.Estimating,
-                Action = OperationAction.CopyItem,
+                Mode = OperationMode.Preflight,
+                Action = OperationAction.Copying,
                 TargetPath = string.Format("{0}:{1}", target.StorageAccount.AccountInfo, IoC.Resolve<IStorageManager>(target.StorageAccount.Type).GetAbsolutePath(target)),
                 SourcePath = string.Format("{0}:{1}", source.StorageAccount.AccountInfo, IoC.Resolve<IStorageManager>(source.StorageAccount.Type).GetAbsolutePath(source)),
             };
@@ -531,7 +531,7 @@ namespace TalraRo.CloudXplorer.GoogleDrive
 
                         context.Send((a) =>
                                          {
-                                             dialog.Mode = OperationMode.Processing;
+                                             dialog.Mode = OperationMode.Run;
                                              dialog.ShowsTimeRemaining = true;
                                              dialog.TotalValue = 100;
                                              dialog.TotalCount = (ulong)workItems.Count;
@@ -562,7 +562,7 @@ namespace TalraRo.CloudXplorer.GoogleDrive
                             {
                                 parentIdLookup[folder] = folder.Properties.Id;
 
-                                NotificationManager.ChangeNotify(NotificationEvent.AccountUpdated, new FolderItem(folder));
+                                NotificationManager.ChangeNotify(NotificationEvent.ItemCreated, new FolderItem(folder));
 
                                 itemsSoFar++;
 
@@ -622,7 +622,7 @@ namespace TalraRo.CloudXplorer.GoogleDrive
 
                                     if (result != null)
                                     {
-                                        NotificationManager.ChangeNotify(NotificationEvent.FileUpdated, new FileItem(result));
+                                        NotificationManager.ChangeNotify(NotificationEvent.ItemCreated, new FileItem(result));
                                     }
                                 }
                                 catch (GoogleDriveStorageException ex)
@@ -666,7 +666,7 @@ namespace TalraRo.CloudXplorer.GoogleDrive
                                                                  return;
                                                              }
 
-                                                             dialog.Mode = OperationMode.Failed;
+                                                             dialog.Mode = OperationMode.ErrorsHalted;
                                                              dialog.SuspendTimer();
 
                                                              if (TaskDialogMessageBox.Show(dialog.Handle, string.Format(Error.Continue, ExceptionHelper.GetExceptionMessage(exc), IoC.Resolve<IStorageManager>(item.StorageAccount.Type).GetPath(item)), global::TalraRo.CloudXplorer.GoogleDrive.Properties.Resources.CloudXplorer, MessageBoxButtons.YesNo, MessageBoxIcon.Error) != DialogResult.Yes)
@@ -675,7 +675,7 @@ namespace TalraRo.CloudXplorer.GoogleDrive
                                                              }
 
                                                              dialog.ResumeTimer();
-                                                             dialog.Mode = OperationMode.Processing;
+                                                             dialog.Mode = OperationMode.Run;
                                                          }, null);
 
                                         token.Token.ThrowIfCancellationRequested();
@@ -684,13 +684,13 @@ namespace TalraRo.CloudXplorer.GoogleDrive
                                     {
                                         context.Send((_) =>
                                                          {
-                                                             dialog.Mode = OperationMode.Failed;
+                                                             dialog.Mode = OperationMode.ErrorsHalted;
                                                              dialog.SuspendTimer();
 
                                                              TaskDialogMessageBox.Show(dialog.Handle, ExceptionHelper.GetExceptionMessage(exc), global::TalraRo.CloudXplorer.GoogleDrive.Properties.Resources.CloudXplorer, MessageBoxButtons.OK, MessageBoxIcon.Error);
 
                                                              dialog.ResumeTimer();
-                                                             dialog.Mode = OperationMode.Processing;
+                                                             dialog.Mode = OperationMode.Run;
                                                          }, null);
                                     }
                                 }
@@ -714,7 +714,7 @@ namespace TalraRo.CloudXplorer.GoogleDrive
                     return;
                 }
 
-                dialog.Mode = OperationMode.Failed;
+                dialog.Mode = OperationMode.ErrorsHalted;
                 dialog.SuspendTimer();
 
                 TaskDialogMessageBox.Show(dialog.Handle, ExceptionHelper.GetExceptionMessage(x), global::TalraRo.CloudXplorer.GoogleDrive.Properties.Resources.CloudXplorer, MessageBoxButtons.OK, MessageBoxIcon.Error);
@@ -748,7 +748,7 @@ namespace TalraRo.CloudXplorer.GoogleDrive
                     try
                     {
                         await file.DeleteAsync(allowUndo);
-                        NotificationManager.ChangeNotify(NotificationEvent.FileDeleted, item);
+                        NotificationManager.ChangeNotify(NotificationEvent.ItemDeleted, item);
                     }
                     catch (Exception ex)
                     {
@@ -784,8 +784,8 @@ namespace TalraRo.CloudXplorer.GoogleDrive
             var context = SynchronizationContext.Current;
             var dialog = new OperationsProgressDialog()
             {
-                Action = OperationAction.MoveItemToTrash,
-                Mode = OperationMode.Estimating,
+                Action = OperationAction.Recycling,
+                Mode = OperationMode.Preflight,
                 DisplaysTargetPath = false,
                 SourcePath = string.Format("{0}:{1}", source.StorageAccount.AccountInfo, source is AccountItem ? Resources.Root : IoC.Resolve<IStorageManager>(source.StorageAccount.Type).GetAbsolutePath(source)),
             };
@@ -843,7 +843,7 @@ namespace TalraRo.CloudXplorer.GoogleDrive
                                 await ((FileItem)item).File.DeleteAsync(allowUndo);
                             }
 
-                            NotificationManager.ChangeNotify(item is FileItem ? NotificationEvent.FileDeleted : NotificationEvent.FolderDeleted, item);
+                            NotificationManager.ChangeNotify(item is FileItem ? NotificationEvent.ItemDeleted : NotificationEvent.ItemDeleted, item);
                         }
 
                         await ParallelHelper.ForEachAsync(Enumerable.Range(0, items.Length), TaskHelper.Dop, deleteAction, token.Token);
@@ -860,7 +860,7 @@ namespace TalraRo.CloudXplorer.GoogleDrive
                     return;
                 }
 
-                dialog.Mode = OperationMode.Failed;
+                dialog.Mode = OperationMode.ErrorsHalted;
                 dialog.SuspendTimer();
 
                 TaskDialogMessageBox.Show(dialog.Handle, ExceptionHelper.GetExceptionMessage(x), global::TalraRo.CloudXplorer.GoogleDrive.Properties.Resources.CloudXplorer, MessageBoxButtons.OK, MessageBoxIcon.Error);
@@ -903,8 +903,8 @@ namespace TalraRo.CloudXplorer.GoogleDrive
 
                     if (fi != null)
                     {
-                        NotificationManager.ChangeNotify(NotificationEvent.FolderDeleted, item);
-                        NotificationManager.ChangeNotify(NotificationEvent.FolderCreated, new FolderItem(fi));
+                        NotificationManager.ChangeNotify(NotificationEvent.ItemDeleted, item);
+                        NotificationManager.ChangeNotify(NotificationEvent.ItemCreated, new FolderItem(fi));
                     }
                 }
                 catch (Exception ex)
@@ -922,8 +922,8 @@ namespace TalraRo.CloudXplorer.GoogleDrive
 
                     if (fi != null)
                     {
-                        NotificationManager.ChangeNotify(NotificationEvent.FileDeleted, item);
-                        NotificationManager.ChangeNotify(NotificationEvent.FileCreated, new FileItem(fi));
+                        NotificationManager.ChangeNotify(NotificationEvent.ItemDeleted, item);
+                        NotificationManager.ChangeNotify(NotificationEvent.ItemCreated, new FileItem(fi));
                     }
                 }
                 catch (Exception ex)
@@ -963,8 +963,8 @@ namespace TalraRo.CloudXplorer.GoogleDrive
 
             var dialog = new OperationsProgressDialog()
             {
-                Action = OperationAction.CopyItems,
-                Mode = OperationMode.Estimating,
+                Action = OperationAction.Copying,
+                Mode = OperationMode.Preflight,
                 TargetPath = string.Format("{0}:{1}", target.StorageAccount.AccountInfo, IoC.Resolve<IStorageManager>(target.StorageAccount.Type).GetAbsolutePath(target)),
                 Source = source
             };
@@ -986,7 +986,7 @@ namespace TalraRo.CloudXplorer.GoogleDrive
 
                         context.Send((_) =>
                                          {
-                                             dialog.Mode = OperationMode.Processing;
+                                             dialog.Mode = OperationMode.Run;
                                              dialog.ShowsTimeRemaining = true;
                                              dialog.TotalValue = 100;
                                              dialog.TotalCount = (ulong)items.Length;
@@ -1022,7 +1022,7 @@ namespace TalraRo.CloudXplorer.GoogleDrive
                             {
                                 parentIdLookup[folder] = folder.Properties.Id;
 
-                                NotificationManager.ChangeNotify(NotificationEvent.AccountUpdated, new FolderItem(folder));
+                                NotificationManager.ChangeNotify(NotificationEvent.ItemCreated, new FolderItem(folder));
 
                                 itemsSoFar++;
 
@@ -1202,7 +1202,7 @@ namespace TalraRo.CloudXplorer.GoogleDrive
 
                                                 if (targetFile != null)
                                                 {
-                                                    NotificationManager.ChangeNotify(NotificationEvent.FileUpdated, new FileItem(targetFile));
+                                                    NotificationManager.ChangeNotify(NotificationEvent.ItemCreated, new FileItem(targetFile));
                                                 }
 
                                                 break;
@@ -1344,7 +1344,7 @@ namespace TalraRo.CloudXplorer.GoogleDrive
                                                                  return;
                                                              }
 
-                                                             dialog.Mode = OperationMode.Failed;
+                                                             dialog.Mode = OperationMode.ErrorsHalted;
                                                              dialog.SuspendTimer();
 
                                                              if (TaskDialogMessageBox.Show(dialog.Handle, string.Format(Error.Continue, ExceptionHelper.GetExceptionMessage(x), targetFile.Path), global::TalraRo.CloudXplorer.GoogleDrive.Properties.Resources.CloudXplorer, MessageBoxButtons.YesNo, MessageBoxIcon.Error) != DialogResult.Yes)
@@ -1353,7 +1353,7 @@ namespace TalraRo.CloudXplorer.GoogleDrive
                                                              }
 
                                                              dialog.ResumeTimer();
-                                                             dialog.Mode = OperationMode.Processing;
+                                                             dialog.Mode = OperationMode.Run;
                                                          }, null);
 
                                         token.Token.ThrowIfCancellationRequested();
@@ -1381,7 +1381,7 @@ namespace TalraRo.CloudXplorer.GoogleDrive
                     return;
                 }
 
-                dialog.Mode = OperationMode.Failed;
+                dialog.Mode = OperationMode.ErrorsHalted;
                 dialog.SuspendTimer();
 
                 TaskDialogMessageBox.Show(dialog.Handle, ExceptionHelper.GetExceptionMessage(x), global::TalraRo.CloudXplorer.GoogleDrive.Properties.Resources.CloudXplorer, MessageBoxButtons.OK, MessageBoxIcon.Error);
@@ -1489,8 +1489,8 @@ namespace TalraRo.CloudXplorer.GoogleDrive
 
             var dialog = new OperationsProgressDialog()
             {
-                Action = OperationAction.CopyItems,
-                Mode = OperationMode.Estimating,
+                Action = OperationAction.Copying,
+                Mode = OperationMode.Preflight,
                 TargetPath = string.Format("{0}:{1}", target.StorageAccount.AccountInfo, IoC.Resolve<IStorageManager>(target.StorageAccount.Type).GetAbsolutePath(target)),
                 SourcePath = Path.GetDirectoryName(items[0]),
             };
@@ -1537,7 +1537,7 @@ namespace TalraRo.CloudXplorer.GoogleDrive
 
                         context.Send(a =>
                         {
-                            dialog.Mode = OperationMode.Processing;
+                            dialog.Mode = OperationMode.Run;
                             dialog.ShowsTimeRemaining = true;
                             dialog.TotalValue = 100L;
                             dialog.TotalCount = (ulong)workItems.Count;
@@ -1565,7 +1565,7 @@ namespace TalraRo.CloudXplorer.GoogleDrive
                             {
                                 parentIdLookup[folder] = folder.Properties.Id;
 
-                                NotificationManager.ChangeNotify(NotificationEvent.AccountUpdated, new FolderItem(folder));
+                                NotificationManager.ChangeNotify(NotificationEvent.ItemCreated, new FolderItem(folder));
 
                                 itemsSoFar++;
 
@@ -1655,14 +1655,14 @@ namespace TalraRo.CloudXplorer.GoogleDrive
 
                                         // With DeleteAfterUpload, used for a move drop, the local
                                         // file is removed only once PutAsync has returned.
-                                        if (behavior.HasFlag(UploadBehavior.DeleteAfterUpload))
+                                        if (behavior.HasFlag(UploadBehavior.Move))
                                         {
                                             ShellFileOperationHelper.DeleteFiles(owner, new[] { fi.FullName }, true, true);
                                         }
 
                                         if (targetFile != null)
                                         {
-                                            NotificationManager.ChangeNotify(NotificationEvent.FileUpdated, new FileItem(targetFile));
+                                            NotificationManager.ChangeNotify(NotificationEvent.ItemCreated, new FileItem(targetFile));
                                         }
 
                                         break;
@@ -1762,7 +1762,7 @@ namespace TalraRo.CloudXplorer.GoogleDrive
                                                                  return;
                                                              }
 
-                                                             dialog.Mode = OperationMode.Failed;
+                                                             dialog.Mode = OperationMode.ErrorsHalted;
                                                              dialog.SuspendTimer();
 
                                                              if (TaskDialogMessageBox.Show(dialog.Handle, string.Format(Error.Continue, ExceptionHelper.GetExceptionMessage(x), relativeName), global::TalraRo.CloudXplorer.GoogleDrive.Properties.Resources.CloudXplorer, MessageBoxButtons.YesNo, MessageBoxIcon.Error) != DialogResult.Yes)
@@ -1771,7 +1771,7 @@ namespace TalraRo.CloudXplorer.GoogleDrive
                                                              }
 
                                                              dialog.ResumeTimer();
-                                                             dialog.Mode = OperationMode.Processing;
+                                                             dialog.Mode = OperationMode.Run;
                                                          }, null);
 
                                         token.Token.ThrowIfCancellationRequested();
@@ -1829,7 +1829,7 @@ namespace TalraRo.CloudXplorer.GoogleDrive
                     return;
                 }
 
-                dialog.Mode = OperationMode.Failed;
+                dialog.Mode = OperationMode.ErrorsHalted;
                 dialog.SuspendTimer();
 
                 TaskDialogMessageBox.Show(dialog.Handle, ExceptionHelper.GetExceptionMessage(x), global::TalraRo.CloudXplorer.GoogleDrive.Properties.Resources.CloudXplorer, MessageBoxButtons.OK, MessageBoxIcon.Error);
@@ -1887,8 +1887,8 @@ namespace TalraRo.CloudXplorer.GoogleDrive
             var source = items[0].GetParent();
             var dialog = new OperationsProgressDialog()
             {
-                Action = OperationAction.DownloadItems,
-                Mode = OperationMode.Estimating,
+                Action = OperationAction.Downloading,
+                Mode = OperationMode.Preflight,
                 SourcePath = string.Format("{0}:{1}", source.StorageAccount.AccountInfo, source is AccountItem ? Resources.Root : IoC.Resolve<IStorageManager>(source.StorageAccount.Type).GetAbsolutePath(source)),
                 TargetPath = target
             };
@@ -1903,12 +1903,12 @@ namespace TalraRo.CloudXplorer.GoogleDrive
             {
                 await Task.Run(async () =>
                     {
-                        var forceOverwrite = behavior.HasFlag(DownloadBehavior.ForceOverwrite);
+                        var forceOverwrite = behavior.HasFlag(DownloadBehavior.Overwrite);
                         var skipAll = false;
                         var overwriteAll = forceOverwrite;
                         // SkipPlaceholder leaves folder entries out, so each work item is a blob
                         // and can be cast to ICloudBlobItem below.
-                        var workItems = await this.DiscoverAsync(handleRef, items, ListBehavior.SkipPlaceholder, token.Token, (inc, incSize) =>
+                        var workItems = await this.DiscoverAsync(handleRef, items, ListBehavior.SkipPlaceholders, token.Token, (inc, incSize) =>
                         {
                             context.Send((x) =>
                             {
@@ -1927,7 +1927,7 @@ namespace TalraRo.CloudXplorer.GoogleDrive
 
                         context.Send((_) =>
                         {
-                            dialog.Mode = OperationMode.Processing;
+                            dialog.Mode = OperationMode.Run;
                             dialog.ShowsTimeRemaining = true;
                             dialog.TotalValue = 100;
                         }, null);
@@ -2112,7 +2112,7 @@ namespace TalraRo.CloudXplorer.GoogleDrive
 
                                 // SkipOnFailure leaves an empty placeholder under the target name
                                 // instead of prompting.
-                                if (behavior.HasFlag(DownloadBehavior.SkipOnFailure))
+                                if (behavior.HasFlag(DownloadBehavior.IgnoreErrors))
                                 {
                                     System.IO.File.Create(targetFileName).Close();
                                 }
@@ -2127,7 +2127,7 @@ namespace TalraRo.CloudXplorer.GoogleDrive
                                                                  return;
                                                              }
 
-                                                             dialog.Mode = OperationMode.Failed;
+                                                             dialog.Mode = OperationMode.ErrorsHalted;
                                                              dialog.SuspendTimer();
 
                                                              if (TaskDialogMessageBox.Show(dialog.Handle, string.Format(Error.Continue, ExceptionHelper.GetExceptionMessage(x), relativeName), global::TalraRo.CloudXplorer.GoogleDrive.Properties.Resources.CloudXplorer, MessageBoxButtons.YesNo, MessageBoxIcon.Error) != DialogResult.Yes)
@@ -2136,7 +2136,7 @@ namespace TalraRo.CloudXplorer.GoogleDrive
                                                              }
 
                                                              dialog.ResumeTimer();
-                                                             dialog.Mode = OperationMode.Processing;
+                                                             dialog.Mode = OperationMode.Run;
                                                          }, null);
 
                                         token.Token.ThrowIfCancellationRequested();
@@ -2166,7 +2166,7 @@ namespace TalraRo.CloudXplorer.GoogleDrive
                     return false;
                 }
 
-                dialog.Mode = OperationMode.Failed;
+                dialog.Mode = OperationMode.ErrorsHalted;
                 dialog.SuspendTimer();
 
                 TaskDialogMessageBox.Show(dialog.Handle, ExceptionHelper.GetExceptionMessage(x), global::TalraRo.CloudXplorer.GoogleDrive.Properties.Resources.CloudXplorer, MessageBoxButtons.OK, MessageBoxIcon.Error);
@@ -2213,7 +2213,7 @@ namespace TalraRo.CloudXplorer.GoogleDrive
                                 var newAccount = new StorageAccount(account, StorageAccountType.GoogleDrive);
                                 IoC.Resolve<IAccountManager>().Update((StorageAccount)accountItem.StorageAccount, newAccount);
 
-                                NotificationManager.ChangeNotify(NotificationEvent.AccountUpdated, accountItem, new AccountItem(newAccount));
+                                NotificationManager.ChangeNotify(NotificationEvent.ItemReplaced, accountItem, new AccountItem(newAccount));
                             }
                         }
                     };
@@ -2432,7 +2432,7 @@ namespace TalraRo.CloudXplorer.GoogleDrive
 
                     if (effect.HasFlag(DragDropEffects.Move))
                     {
-                        behavior |= UploadBehavior.DeleteAfterUpload;
+                        behavior |= UploadBehavior.Move;
                     }
 
                     await UploadAsync(owner, items, target, behavior, false);
@@ -2536,9 +2536,9 @@ namespace TalraRo.CloudXplorer.GoogleDrive
 
             // SortItems limits the result to folders, plus mount points when IncludeMountPoints is
             // set, unless ReturnFoldersOnly is also set.
-            if (behavior.HasFlag(ListBehavior.SortItems))
+            if (behavior.HasFlag(ListBehavior.Folders))
             {
-                if (!behavior.HasFlag(ListBehavior.ReturnFoldersOnly))
+                if (!behavior.HasFlag(ListBehavior.Files))
                 {
                     temp = temp.Where(x =>
                     {
@@ -2547,7 +2547,7 @@ namespace TalraRo.CloudXplorer.GoogleDrive
                             return true;
                         }
 
-                        if (behavior.HasFlag(ListBehavior.IncludeMountPoints) && x is File && MountPointManager.IsMountPoint(new FileItem((File)x)))
+                        if (behavior.HasFlag(ListBehavior.MountPoints) && x is File && MountPointManager.IsMountPoint(new FileItem((File)x)))
                         {
                             return true;
                         }
@@ -2556,7 +2556,7 @@ namespace TalraRo.CloudXplorer.GoogleDrive
                     }).Cast<IGoogleDriveItem>();
                 }
             }
-            else if (behavior.HasFlag(ListBehavior.ReturnFoldersOnly))
+            else if (behavior.HasFlag(ListBehavior.Files))
             {
                 temp = temp.OfType<global::TalraRo.CloudXplorer.GoogleDrive.Infrastructure.File>().Cast<IGoogleDriveItem>();
             }
@@ -2616,8 +2616,8 @@ namespace TalraRo.CloudXplorer.GoogleDrive
         /// </summary>
         public async Task<List<ICloudItem>> DiscoverAsync(HandleRef owner, ICloudItem[] items, ListBehavior behavior, CancellationToken token, Action<ulong, ulong> callback)
         {
-            var skipPlaceholder = behavior.HasFlag(ListBehavior.SkipPlaceholder);
-            var expandDrives = behavior.HasFlag(ListBehavior.ExpandDrives);
+            var skipPlaceholder = behavior.HasFlag(ListBehavior.SkipPlaceholders);
+            var expandDrives = behavior.HasFlag(ListBehavior.ExpandContainers);
             var result = new List<ICloudItem>();
 
             foreach (var item in items)
@@ -2683,7 +2683,7 @@ namespace TalraRo.CloudXplorer.GoogleDrive
                 else if (item is MountFolderItem)
                 {
                     var prefix = ((MountFolderItem)item).MountInfo.Prefix;
-                    var temp = await ((MountFolderItem)item).MountPoint.ListAsync(prefix, ListBehavior.ReturnFoldersOnly | ListBehavior.FlattenHierarchy, token);
+                    var temp = await ((MountFolderItem)item).MountPoint.ListAsync(prefix, ListBehavior.Files | ListBehavior.FlattenHierarchy, token);
 
                     foreach (var current in temp)
                     {

@@ -193,14 +193,13 @@ namespace CloudXplorer.Tests
 		public void FileIsCopiedAndGetsCustomPropertiesAndPermissions()
 		{
 			var dir = NewLocalFolder("p.txt");
-			Directory.CreateDirectory(Path.Combine(dir, "sub"));
 			UiThread.Run(owner => manager.UploadAsync(owner, new[] { dir }, account, UploadBehavior.None));
 			var folder = Item(account, Path.GetFileName(dir));
 			var file = (FileItem)Item(folder, "p.txt");
 
-			var sub = Item(folder, "sub");
-			UiThread.Run(owner => { Answer(f => All(f).OfType<Button>().Any(x => x.Text == "OK"), f => { Console.WriteLine("DBG " + string.Join("|", All(f).Select(x => x.Text))); All(f).OfType<Button>().First(x => x.Text == "OK").PerformClick(); }); return manager.CopyAsync(owner, new ICloudItem[] { file }, sub); });
-			Assert.Equal(new[] { "p.txt" }, Names(Item(folder, "sub")));
+			// A copy into its own folder is named "<name> - Copy".
+			UiThread.Run(owner => manager.CopyAsync(owner, new ICloudItem[] { file }, folder));
+			Assert.Equal(new[] { "p - Copy.txt", "p.txt" }, Names(folder));
 
 			file.File.SetMetadataAsync(new[] { new GdProperty("colour") { Value = "blue", Visibility = "private" } }, null, null).Wait();
 			var properties = file.File.GetMetadataAsync().Result.ToList();

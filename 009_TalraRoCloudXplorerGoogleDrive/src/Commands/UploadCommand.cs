@@ -51,7 +51,7 @@ namespace TalraRo.CloudXplorer.GoogleDrive.Commands
                             ApplicationHelper.SetWaitCursor(false);
                             // Only the chosen file names are passed. Links are not resolved, so a
                             // shortcut is uploaded as itself.
-                            IoC.Resolve<IStorageManager>(StorageAccountType.GoogleDrive).UploadAsync(ApplicationHelper.HandleRef, dialog.FileNames, state.Parent, UploadBehavior.Default, null);
+                            IoC.Resolve<IStorageManager>(StorageAccountType.GoogleDrive).UploadAsync(ApplicationHelper.HandleRef, dialog.FileNames, state.Parent, UploadBehavior.None, null);
                         }
                     }
                 }

@@ -29,7 +29,7 @@ namespace TalraRo.CloudXplorer.GoogleDrive.Helpers
         /// server's error info, then the HTTP message, and fall back to the exception's own
         /// message.
         /// </summary>
-        public static string GetExceptionMessage(Exception e)
+        public static string GetExceptionMessage(this Exception e)
         {
             AggregateException aggregate = e as AggregateException;
             if (aggregate != null)

@@ -1,6 +1,7 @@
 using System;
 using System.Runtime.InteropServices;
 using System.Windows.Forms;
+using NativeMethods = TalraRo.CloudXplorer.Common.NativeMethods;
 
 namespace TalraRo.CloudXplorer.GoogleDrive.Helpers
 {

@@ -5,7 +5,6 @@ using System.Net.Http;
 using System.Runtime.InteropServices;
 using TalraRo.CloudXplorer.Common;
 using TalraRo.CloudXplorer.Common.Infrastructure;
-using TalraRo.CloudXplorer.Common.Options;
 using TalraRo.CloudXplorer.Common.Storage;
 using TalraRo.CloudXplorer.GoogleDrive.UI;
 using TalraRo.CloudXplorer.Mount;
@@ -295,10 +294,12 @@ namespace TalraRo.CloudXplorer.GoogleDrive.Infrastructure
             public const String RefreshTokenKeyName = "refresh_token";
             public const String ScopeKeyName = "scope";
             public const String ErrorDescriptionKeyName = "error_description";
-            public const String AuthenticationServiceUrl = "https://accounts.google.com/o/oauth2/v2/auth";
-            public const String SignOutUrl = "https://accounts.google.com/o/oauth2/revoke";
-            public const String CallbackUrl = "https://accounts.google.com/o/oauth2/approval";
-            public const String TokenServiceUrl = "https://www.googleapis.com/oauth2/v4/token";
+            // The GoogleDriveAccountsUri setting points the sign-in service elsewhere (e.g. a local stand-in).
+            public static readonly String AccountsUri = System.Configuration.ConfigurationManager.AppSettings["GoogleDriveAccountsUri"] ?? "https://accounts.google.com";
+            public static readonly String AuthenticationServiceUrl = AccountsUri + "/o/oauth2/v2/auth";
+            public static readonly String SignOutUrl = AccountsUri + "/o/oauth2/revoke";
+            public static readonly String CallbackUrl = AccountsUri + "/o/oauth2/approval";
+            public static readonly String TokenServiceUrl = GoogleDriveStorage.ApiUri + "/oauth2/v4/token";
             public const String Scope = "https://www.googleapis.com/auth/drive";
             public const String ClientId = "YOUR_CLIENT_ID.apps.googleusercontent.com";
             public const String ClientSecret = "YOUR_CLIENT_SECRET";

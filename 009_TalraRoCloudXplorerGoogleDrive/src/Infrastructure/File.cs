@@ -75,7 +75,7 @@ namespace TalraRo.CloudXplorer.GoogleDrive.Infrastructure
         {
             get
             {
-                string uri = "https://www.googleapis.com/drive/v2/files/" + Properties.Name.TrimStart('/');
+                string uri = GoogleDriveStorage.BaseUri + "/files/" + Properties.Name.TrimStart('/');
 
                 if (!string.IsNullOrEmpty(Properties.Id))
                 {
@@ -297,7 +297,7 @@ namespace TalraRo.CloudXplorer.GoogleDrive.Infrastructure
         {
             List<Property> properties = new List<Property>();
 
-            var uri = @"https://www.googleapis.com/drive/v2" + string.Format(@"/files/{0}/properties", Properties.Id);
+            var uri = GoogleDriveStorage.BaseUri + string.Format(@"/files/{0}/properties", Properties.Id);
             var request = Request.Get(new Uri(uri), null);
 
             var result = await RequestHelper.GetResponseAsync<ListPropertiesResponse>(request,
@@ -321,7 +321,7 @@ namespace TalraRo.CloudXplorer.GoogleDrive.Infrastructure
 
         public async System.Threading.Tasks.Task SetMetadataAsync(IEnumerable<Property> addedProperties, IEnumerable<Property> updatedProperties, IEnumerable<Property> deletedProperties)
         {
-            string uri = "https://www.googleapis.com/batch";
+            string uri = GoogleDriveStorage.ApiUri + "/batch";
 
             // A fresh GUID boundary keeps the delimiter from appearing inside the JSON parts.
             string boundary = Guid.NewGuid().ToString();
@@ -344,18 +344,18 @@ namespace TalraRo.CloudXplorer.GoogleDrive.Infrastructure
                     });
                 });
 
-            var response = await RequestHelper.SendRequestAsync(request, data,
+            (await RequestHelper.SendRequestAsync(request, data,
                 async () =>
                 {
                     await GoogleDriveStorage.SignRequestAsync(Account, request);
-                });
+                })).Dispose(); // the answer is not read: its connection is freed
         }
 
         public async Task<IEnumerable<Permission>> GetPermissionsAsync()
         {
             List<Permission> permissions = new List<Permission>();
 
-            var uri = @"https://www.googleapis.com/drive/v2" + string.Format(@"/files/{0}/permissions", Properties.Id);
+            var uri = GoogleDriveStorage.BaseUri + string.Format(@"/files/{0}/permissions", Properties.Id);
             var request = Request.Get(new Uri(uri), null);
 
             var response = await RequestHelper.GetResponseAsync<ListPermissionsResponse>(request,
@@ -384,7 +384,7 @@ namespace TalraRo.CloudXplorer.GoogleDrive.Infrastructure
 
         public async Task SetPermissionsAsync(IEnumerable<Permission> addedPermissions, IEnumerable<Permission> updatedPermissions, IEnumerable<Permission> deletedPermissions)
         {
-            string uri = "https://www.googleapis.com/batch";
+            string uri = GoogleDriveStorage.ApiUri + "/batch";
 
             string boundary = Guid.NewGuid().ToString();
 
@@ -412,11 +412,11 @@ namespace TalraRo.CloudXplorer.GoogleDrive.Infrastructure
                     });
                 });
 
-            var response = await RequestHelper.SendRequestAsync(request, data,
+            (await RequestHelper.SendRequestAsync(request, data,
                 async () =>
                 {
                     await GoogleDriveStorage.SignRequestAsync(Account, request);
-                });
+                })).Dispose(); // the answer is not read: its connection is freed
         }
 
         public void GetRange(Stream stream, long offset, long length, bool useEtag)
@@ -436,7 +436,7 @@ namespace TalraRo.CloudXplorer.GoogleDrive.Infrastructure
                 throw new ArgumentOutOfRangeException("length");
             }
 
-            var uri = @"https://www.googleapis.com/drive/v2" + string.Format(@"/files/{0}", Properties.Id);
+            var uri = GoogleDriveStorage.BaseUri + string.Format(@"/files/{0}", Properties.Id);
             var queryBuilder = new UriQueryBuilder();
             queryBuilder.Add("alt", "media");
 
@@ -474,7 +474,7 @@ namespace TalraRo.CloudXplorer.GoogleDrive.Infrastructure
 				throw new ArgumentNullException("from");
 			}
 
-            var uri = @"https://www.googleapis.com/drive/v2" + string.Format(@"/files/{0}/copy", from.Properties.Id);
+            var uri = GoogleDriveStorage.BaseUri + string.Format(@"/files/{0}/copy", from.Properties.Id);
             var request = Request.Post(new Uri(uri), null);
 
             var payload = JsonConvert.SerializeObject(
@@ -500,7 +500,7 @@ namespace TalraRo.CloudXplorer.GoogleDrive.Infrastructure
                 throw new ArgumentNullException("from");
             }
 
-            var uri = @"https://www.googleapis.com/drive/v2" + string.Format(@"/files/{0}", from.Properties.Id);
+            var uri = GoogleDriveStorage.BaseUri + string.Format(@"/files/{0}", from.Properties.Id);
             var request = Request.Patch(new Uri(uri), null);
 
             var payload = JsonConvert.SerializeObject(
@@ -520,7 +520,7 @@ namespace TalraRo.CloudXplorer.GoogleDrive.Infrastructure
 
         public async Task<File> RenameAsync(string newName)
         {
-            var uri = @"https://www.googleapis.com/drive/v2" + string.Format(@"/files/{0}", Properties.Id);
+            var uri = GoogleDriveStorage.BaseUri + string.Format(@"/files/{0}", Properties.Id);
             var request = Request.Patch(new Uri(uri), null);
             
             var payload = JsonConvert.SerializeObject(new Item() { Name = newName });
@@ -625,7 +625,7 @@ namespace TalraRo.CloudXplorer.GoogleDrive.Infrastructure
                                     return context != null && context.SetProgress(index, bytesCopied);
                                 }))
                             {
-                                var uri = @"https://www.googleapis.com/drive/v2" + string.Format(@"/files/{0}", Properties.Id);
+                                var uri = GoogleDriveStorage.BaseUri + string.Format(@"/files/{0}", Properties.Id);
                                 var queryBuilder = new UriQueryBuilder();
                                 queryBuilder.Add("alt", "media");
 
@@ -683,16 +683,16 @@ namespace TalraRo.CloudXplorer.GoogleDrive.Infrastructure
 
         public async Task UndeleteAsync()
         {
-            string path = "https://www.googleapis.com/drive/v2" + string.Format(@"/files/{0}/untrash", Id);
+            string path = GoogleDriveStorage.BaseUri + string.Format(@"/files/{0}/untrash", Id);
             var request = Request.Post(new Uri(path), null);
 
             try
             {
-                var response = await RequestHelper.SendRequestAsync(request,
+                (await RequestHelper.SendRequestAsync(request,
                     async () =>
                     {
                         await GoogleDriveStorage.SignRequestAsync(Account, request);
-                    });
+                    })).Dispose(); // the answer is not read: its connection is freed
             }
             catch (GoogleDriveStorageException e)
             {
@@ -711,16 +711,16 @@ namespace TalraRo.CloudXplorer.GoogleDrive.Infrastructure
         {
             // With allowUndo the file goes to trash and can be restored; otherwise it is deleted
             // permanently.
-            string path = "https://www.googleapis.com/drive/v2" + (allowUndo ? string.Format(@"/files/{0}/trash", Id) : string.Format(@"/files/{0}", Id));
+            string path = GoogleDriveStorage.BaseUri + (allowUndo ? string.Format(@"/files/{0}/trash", Id) : string.Format(@"/files/{0}", Id));
             var request = allowUndo ? Request.Post(new Uri(path), null) : Request.Delete(new Uri(path), null);
 
             try
             {
-                var response = await RequestHelper.SendRequestAsync(request,
+                (await RequestHelper.SendRequestAsync(request,
                     async () =>
                     {
                         await GoogleDriveStorage.SignRequestAsync(Account, request);
-                    });
+                    })).Dispose(); // the answer is not read: its connection is freed
             }
             catch (GoogleDriveStorageException e)
             {
@@ -758,7 +758,7 @@ namespace TalraRo.CloudXplorer.GoogleDrive.Infrastructure
             }
             else
             {
-                var uri = "https://www.googleapis.com/upload/drive/v2/files";
+                var uri = GoogleDriveStorage.UploadBaseUri + "/files";
                 var queryBuilder = new UriQueryBuilder();
                 queryBuilder.Add("uploadType", "multipart");
 
@@ -790,7 +790,7 @@ namespace TalraRo.CloudXplorer.GoogleDrive.Infrastructure
 
         private async Task<UploadSession> CreateUploadSession()
         {
-            var uri = "https://www.googleapis.com/upload/drive/v2/files";
+            var uri = GoogleDriveStorage.UploadBaseUri + "/files";
             var queryBuilder = new UriQueryBuilder();
             queryBuilder.Add("uploadType", "resumable");
 
@@ -908,7 +908,7 @@ namespace TalraRo.CloudXplorer.GoogleDrive.Infrastructure
                 session = await CreateUploadSession();
                 if (session == null)
                 {
-                    throw new GoogleDriveStorageException(Error.CannotCreateUploadSession);
+                    throw new GoogleDriveStorageException(GoogleDrive.Properties.Error.CannotCreateUploadSession);
                 }
             }
 
@@ -1001,16 +1001,16 @@ namespace TalraRo.CloudXplorer.GoogleDrive.Infrastructure
 
         public async Task DeleteRevisionAsync()
         {
-            var path = "https://www.googleapis.com/drive/v2" + string.Format(@"/files/{0}/revisions/{1}", Id, Properties.RevisionId);
+            var path = GoogleDriveStorage.BaseUri + string.Format(@"/files/{0}/revisions/{1}", Id, Properties.RevisionId);
             var request = Request.Delete(new Uri(path), null);
 
             try
             {
-                var response = await RequestHelper.SendRequestAsync(request,
+                (await RequestHelper.SendRequestAsync(request,
                     async () =>
                     {
                         await GoogleDriveStorage.SignRequestAsync(Account, request);
-                    });
+                    })).Dispose(); // the answer is not read: its connection is freed
             }
             catch (GoogleDriveStorageException e)
             {
@@ -1029,7 +1029,7 @@ namespace TalraRo.CloudXplorer.GoogleDrive.Infrastructure
         {
             var revisions = new List<File>();
 
-            var path = "https://www.googleapis.com/drive/v2" + string.Format(@"/files/{0}/revisions", Id);
+            var path = GoogleDriveStorage.BaseUri + string.Format(@"/files/{0}/revisions", Id);
             var request = Request.Get(new Uri(path), null);
 
             var response = await RequestHelper.GetResponseAsync<ListRevisionsResponse>(request,

@@ -66,7 +66,7 @@ namespace TalraRo.CloudXplorer.GoogleDrive.Infrastructure
             {
                 // The path name is trimmed of slashes and appended to the URI. The Id, when known,
                 // is added as a query parameter rather than as a path segment.
-                string uri = "https://www.googleapis.com/drive/v2/files/" + this.Properties.Name.Trim('/');
+                string uri = GoogleDriveStorage.BaseUri + "/files/" + this.Properties.Name.Trim('/');
                 if (!string.IsNullOrEmpty(this.Properties.Id))
                 {
                     uri += "?" + string.Format("id={0}", this.Properties.Id);
@@ -188,7 +188,7 @@ namespace TalraRo.CloudXplorer.GoogleDrive.Infrastructure
         public async Task SetMetadataAsync(IEnumerable<Property> addedProperties, IEnumerable<Property> updatedProperties, IEnumerable<Property> deletedProperties)
         {
             // https://developers.google.com/drive/v2/reference/properties/insert
-            string uri = "https://www.googleapis.com/batch";
+            string uri = GoogleDriveStorage.ApiUri + "/batch";
             // A fresh GUID is used as the multipart boundary so it cannot clash with the JSON body
             // text.
             string boundary = Guid.NewGuid().ToString();
@@ -204,7 +204,7 @@ namespace TalraRo.CloudXplorer.GoogleDrive.Infrastructure
 
             // The signing delegate is passed in rather than invoked here, so it is run by the
             // request helper when the request is sent.
-            await RequestHelper.SendRequestAsync(request, content, async () => await GoogleDriveStorage.SignRequestAsync(this.Account, request));
+            (await RequestHelper.SendRequestAsync(request, content, async () => await GoogleDriveStorage.SignRequestAsync(this.Account, request))).Dispose(); // the answer is not read: its connection is freed
         }
 
         /// <summary>
@@ -214,7 +214,7 @@ namespace TalraRo.CloudXplorer.GoogleDrive.Infrastructure
         {
             var properties = new List<Property>();
 
-            string uri = "https://www.googleapis.com/drive/v2" + string.Format("/files/{0}/properties", this.Properties.Id);
+            string uri = GoogleDriveStorage.BaseUri + string.Format("/files/{0}/properties", this.Properties.Id);
             HttpWebRequest request = Request.Get(new Uri(uri));
             ListPropertiesResponse response = await RequestHelper.GetResponseAsync<ListPropertiesResponse>(request, async () => await GoogleDriveStorage.SignRequestAsync(this.Account, request));
             // An empty or missing response yields an empty list, not null.
@@ -240,7 +240,7 @@ namespace TalraRo.CloudXplorer.GoogleDrive.Infrastructure
         {
             var permissions = new List<Permission>();
 
-            string uri = "https://www.googleapis.com/drive/v2" + string.Format("/files/{0}/permissions", this.Properties.Id);
+            string uri = GoogleDriveStorage.BaseUri + string.Format("/files/{0}/permissions", this.Properties.Id);
             HttpWebRequest request = Request.Get(new Uri(uri));
             ListPermissionsResponse response = await RequestHelper.GetResponseAsync<ListPermissionsResponse>(request, async () => await GoogleDriveStorage.SignRequestAsync(this.Account, request));
             if (response != null && response.Value != null)
@@ -268,7 +268,7 @@ namespace TalraRo.CloudXplorer.GoogleDrive.Infrastructure
         public async Task SetPermissionsAsync(IEnumerable<Permission> addedPermissions, IEnumerable<Permission> updatedPermissions, IEnumerable<Permission> deletedPermissions)
         {
             // https://developers.google.com/drive/v2/reference/permissions/insert
-            string uri = "https://www.googleapis.com/batch";
+            string uri = GoogleDriveStorage.ApiUri + "/batch";
             string boundary = Guid.NewGuid().ToString();
             HttpWebRequest request = Request.Post(new Uri(uri));
             request.ContentType = string.Format(CultureInfo.InvariantCulture, @"multipart/mixed; boundary={0}", boundary);
@@ -282,7 +282,7 @@ namespace TalraRo.CloudXplorer.GoogleDrive.Infrastructure
                                                         string.Format("/drive/v2/files/{0}/permissions/{1}", this.Properties.Id, p.Id),
                                                  (p) => JsonConvert.SerializeObject(new Json.Permission { Id = p.Id, Type = p.Type, Value = p.EmailAddress, Role = p.Role, DisplayName = p.Name }));
 
-            await RequestHelper.SendRequestAsync(request, content, async () => await GoogleDriveStorage.SignRequestAsync(this.Account, request));
+            (await RequestHelper.SendRequestAsync(request, content, async () => await GoogleDriveStorage.SignRequestAsync(this.Account, request))).Dispose(); // the answer is not read: its connection is freed
         }
 
         /// <summary>
@@ -296,7 +296,7 @@ namespace TalraRo.CloudXplorer.GoogleDrive.Infrastructure
                 throw new ArgumentNullException("from");
             }
 
-            string uri = "https://www.googleapis.com/drive/v2" + string.Format("/files/{0}", from.Properties.Id);
+            string uri = GoogleDriveStorage.BaseUri + string.Format("/files/{0}", from.Properties.Id);
             HttpWebRequest request = Request.Patch(new Uri(uri));
             string json = JsonConvert.SerializeObject(new Item
             {
@@ -320,7 +320,7 @@ namespace TalraRo.CloudXplorer.GoogleDrive.Infrastructure
         /// </summary>
         public async Task<Folder> RenameAsync(string newName)
         {
-            string uri = "https://www.googleapis.com/drive/v2" + string.Format("/files/{0}", this.Properties.Id);
+            string uri = GoogleDriveStorage.BaseUri + string.Format("/files/{0}", this.Properties.Id);
             HttpWebRequest request = Request.Patch(new Uri(uri));
             string json = JsonConvert.SerializeObject(new Item { Name = newName });
 
@@ -337,7 +337,7 @@ namespace TalraRo.CloudXplorer.GoogleDrive.Infrastructure
         /// <exception cref="GoogleDriveStorageException">If the underlying request could not be performed.</exception>
         public async Task<Folder> CreateAsync(bool failIfExists = false)
         {
-            string uri = "https://www.googleapis.com/drive/v2/files";
+            string uri = GoogleDriveStorage.BaseUri + "/files";
             HttpWebRequest request = Request.Post(new Uri(uri));
             string json = JsonConvert.SerializeObject(new CreateFolderRequest
             {
@@ -373,11 +373,11 @@ namespace TalraRo.CloudXplorer.GoogleDrive.Infrastructure
         public async Task UndeleteAsync()
         {
             // https://developers.google.com/drive/v2/reference/files/untrash
-            string uri = "https://www.googleapis.com/drive/v2" + string.Format("/files/{0}/untrash", this.Id);
+            string uri = GoogleDriveStorage.BaseUri + string.Format("/files/{0}/untrash", this.Id);
             HttpWebRequest request = Request.Post(new Uri(uri));
             try
             {
-                await RequestHelper.SendRequestAsync(request, async () => await GoogleDriveStorage.SignRequestAsync(this.Account, request));
+                (await RequestHelper.SendRequestAsync(request, async () => await GoogleDriveStorage.SignRequestAsync(this.Account, request))).Dispose(); // the answer is not read: its connection is freed
             }
             catch (GoogleDriveStorageException ex)
             {
@@ -400,19 +400,19 @@ namespace TalraRo.CloudXplorer.GoogleDrive.Infrastructure
             if (allowUndo)
             {
                 // https://developers.google.com/drive/v2/reference/files/trash
-                uri = "https://www.googleapis.com/drive/v2" + string.Format("/files/{0}/trash", this.Id);
+                uri = GoogleDriveStorage.BaseUri + string.Format("/files/{0}/trash", this.Id);
                 request = Request.Post(new Uri(uri));
             }
             else
             {
                 // https://developers.google.com/drive/v2/reference/files/delete
-                uri = "https://www.googleapis.com/drive/v2" + string.Format("/files/{0}", this.Id);
+                uri = GoogleDriveStorage.BaseUri + string.Format("/files/{0}", this.Id);
                 request = Request.Delete(new Uri(uri));
             }
 
             try
             {
-                await RequestHelper.SendRequestAsync(request, async () => await GoogleDriveStorage.SignRequestAsync(this.Account, request));
+                (await RequestHelper.SendRequestAsync(request, async () => await GoogleDriveStorage.SignRequestAsync(this.Account, request))).Dispose(); // the answer is not read: its connection is freed
             }
             catch (GoogleDriveStorageException ex)
             {

@@ -19,19 +19,19 @@ namespace TalraRo.CloudXplorer.GoogleDrive.Infrastructure
     internal class GoogleDriveStorage
     {
         /// <summary>
-        /// Gets the Google Drive API URI.
+        /// Gets the Google Drive API URI (the GoogleDriveApiUri setting, e.g. a local stand-in).
         /// </summary>
-        public const string ApiUri = "https://www.googleapis.com";
+        public static readonly string ApiUri = System.Configuration.ConfigurationManager.AppSettings["GoogleDriveApiUri"] ?? "https://www.googleapis.com";
 
         /// <summary>
         /// Gets the Google Drive base URI.
         /// </summary>
-        public const string BaseUri = ApiUri + "/drive/v2";
+        public static readonly string BaseUri = ApiUri + "/drive/v2";
         
         /// <summary>
-        /// Gets the Google Drive upload base URI.
+        /// Gets the Google Drive upload base URI (the GoogleDriveUploadUri setting).
         /// </summary>
-        public const string UploadBaseUri = ApiUri + "/upload/drive/v2";
+        public static readonly string UploadBaseUri = System.Configuration.ConfigurationManager.AppSettings["GoogleDriveUploadUri"] ?? ApiUri + "/upload/drive/v2";
 
         /// <summary>
         /// Gets the folder mime type defined by Google.
@@ -189,7 +189,7 @@ namespace TalraRo.CloudXplorer.GoogleDrive.Infrastructure
             // A single DELETE on the trash collection removes every trashed item. The request is
             // signed through the callback so that RequestHelper can sign it when it is sent.
             var request = Request.Delete(new Uri(uri));
-            await RequestHelper.SendRequestAsync(request, async () => await SignRequestAsync(owner, this.Account, request));
+            (await RequestHelper.SendRequestAsync(request, async () => await SignRequestAsync(owner, this.Account, request))).Dispose(); // the answer is not read: its connection is freed
         }
 
         /// <summary>

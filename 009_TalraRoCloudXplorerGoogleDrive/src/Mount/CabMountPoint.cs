@@ -98,7 +98,7 @@ namespace TalraRo.CloudXplorer.GoogleDrive.Mount
                         items = items.Where(x => x.FileName.Length > prefix.Length && x.FileName.StartsWith(prefix, StringComparison.CurrentCulture));
                     }
                     IEnumerable<CabMountInfo> mountinfo;
-                    if (!behavior.HasFlag(ListBehavior.Recursive))
+                    if (!behavior.HasFlag(ListBehavior.FlattenHierarchy))
                     {
                         mountinfo = items.Select(x =>
                         {
@@ -126,11 +126,11 @@ namespace TalraRo.CloudXplorer.GoogleDrive.Mount
                     {
                         mountinfo = items.Select(x => new CabMountInfo(this, false, x.FileName));
                     }
-                    if (!behavior.HasFlag(ListBehavior.DirectoriesOnly))
+                    if (!behavior.HasFlag(ListBehavior.Folders))
                     {
                         mountinfo = mountinfo.Where(x => !x.IsDirectory);
                     }
-                    if (!behavior.HasFlag(ListBehavior.FilesOnly))
+                    if (!behavior.HasFlag(ListBehavior.Files))
                     {
                         mountinfo = mountinfo.Where(x => x.IsDirectory);
                     }

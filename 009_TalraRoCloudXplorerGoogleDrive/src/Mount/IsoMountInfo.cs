@@ -90,9 +90,9 @@ namespace TalraRo.CloudXplorer.GoogleDrive.Mount
                     Initialize();
                     if (m_isoEntry != null && m_isoEntry is DiscFileInfo)
                     {
-                        // The allocated length can exceed Length because image storage is block
-                        // based.
-                        m_storedSize = ((DiscFileInfo)m_isoEntry).AllocatedLength;
+                        // The package holds no allocated length: the stored size is the file length
+                        // (DiscUtils 1.0 dropped AllocatedLength).
+                        m_storedSize = ((DiscFileInfo)m_isoEntry).Length;
                     }
                 }
                 return m_storedSize;

@@ -68,18 +68,18 @@ namespace TalraRo.CloudXplorer.GoogleDrive.Mount
 
             // The directory and file flags are tested independently, so setting both lists folders
             // first and then files.
-            var searchOption = behavior.HasFlag(ListBehavior.Recursive) ? SearchOption.AllDirectories : SearchOption.TopDirectoryOnly;
+            var searchOption = behavior.HasFlag(ListBehavior.FlattenHierarchy) ? SearchOption.AllDirectories : SearchOption.TopDirectoryOnly;
             lock (m_lockObj)
             {
                 try
                 {
                     var items = new List<ICloudItem>();
-                    if (behavior.HasFlag(ListBehavior.DirectoriesOnly))
+                    if (behavior.HasFlag(ListBehavior.Folders))
                     {
                         var directories = m_reader.GetDirectories(prefix, "*.*", searchOption);
                         items.AddRange(directories.Select(x => new MountFolderItem(this, new IsoMountInfo(this, true, x))));
                     }
-                    if (behavior.HasFlag(ListBehavior.FilesOnly))
+                    if (behavior.HasFlag(ListBehavior.Files))
                     {
                         var files = m_reader.GetFiles(prefix, "*.*", searchOption);
                         items.AddRange(files.Select(x => new MountBlobItem(this, new IsoMountInfo(this, false, x))));

@@ -11,7 +11,7 @@ namespace TalraRo.CloudXplorer.GoogleDrive.Mount
     /// A factory class for <see cref="IsoMountPoint"/>.
     /// </summary>
     [Export(typeof(IMountPointFactory))]
-    [ExportMetadata("AccountType", StorageAccountType.Plugin)]
+    [ExportMetadata("AccountType", StorageAccountType.GoogleDrive)]
     public class IsoMountPointFactory : IMountPointFactory
     {
         /// <summary>

@@ -5,7 +5,6 @@ using System.Runtime.Serialization;
 using TalraRo.CloudXplorer.Common.Behaviors;
 using TalraRo.CloudXplorer.Common.Mount;
 using TalraRo.CloudXplorer.Common.Storage;
-using TalraRo.CloudXplorer.Common.Utilities;
 using TalraRo.CloudXplorer.GoogleDrive.Helpers;
 
 namespace TalraRo.CloudXplorer.GoogleDrive.Mount

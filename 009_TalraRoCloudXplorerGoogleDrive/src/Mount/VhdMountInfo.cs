@@ -125,7 +125,7 @@ namespace TalraRo.CloudXplorer.GoogleDrive.Mount
                     {
                         try
                         {
-                            m_storedSize = ((DiscFileInfo)m_vhdEntry).AllocatedLength;
+                            m_storedSize = ((DiscFileInfo)m_vhdEntry).Length;
                         }
                         catch(Exception)
                         {

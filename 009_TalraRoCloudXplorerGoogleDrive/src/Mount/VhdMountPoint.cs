@@ -30,6 +30,15 @@ namespace TalraRo.CloudXplorer.GoogleDrive.Mount
         /// </summary>
         internal const int SYSTEM_PREFIX_COUNT = 3;
 
+        /// <summary>
+        /// The FAT and NTFS readers come in their own packages, which DiscUtils finds only once registered.
+        /// </summary>
+        static VhdMountPoint()
+        {
+            DiscUtils.Setup.SetupHelper.RegisterAssembly(typeof(DiscUtils.Fat.FatFileSystem).Assembly);
+            DiscUtils.Setup.SetupHelper.RegisterAssembly(typeof(DiscUtils.Ntfs.NtfsFileSystem).Assembly);
+        }
+
         public VhdMountPoint(File file) : base(file)
         {
         }
@@ -78,7 +87,7 @@ namespace TalraRo.CloudXplorer.GoogleDrive.Mount
                         {
                             // Ownership.None leaves the stream undisposed when the disk object is
                             // released.
-                            var disk = new Disk(new ObjectStream<FileItem>(new FileItem(File), false), DiscUtils.Ownership.None);
+                            var disk = new Disk(new ObjectStream<FileItem>(new FileItem(File), false), DiscUtils.Streams.Ownership.None);
                             m_fileSystemEntries = GetFileSystemEntries(disk);
                         }
                     }
@@ -101,7 +110,7 @@ namespace TalraRo.CloudXplorer.GoogleDrive.Mount
             return volMgr.GetLogicalVolumes().SelectMany(x =>
             {
                 var list = new List<DiscFileSystemEntry>();
-                DiscUtils.FileSystemInfo[] fsInfos = DiscUtils.FileSystemManager.DetectDefaultFileSystems(x);
+                DiscUtils.FileSystemInfo[] fsInfos = DiscUtils.FileSystemManager.DetectFileSystems(x).ToArray();
                 for(int index = 0; index < fsInfos.Length; ++index)
                 {
                     var fs = fsInfos[index].Open(x);
@@ -205,7 +214,7 @@ namespace TalraRo.CloudXplorer.GoogleDrive.Mount
                             // Paths returned by the file system start with a separator, which is
                             // trimmed so the stored path has no leading slash.
                             var chars = new[] { Path.DirectorySeparatorChar, Path.AltDirectorySeparatorChar };
-                            var option = (behavior.HasFlag(ListBehavior.Recursive) ? SearchOption.AllDirectories : SearchOption.TopDirectoryOnly);
+                            var option = (behavior.HasFlag(ListBehavior.FlattenHierarchy) ? SearchOption.AllDirectories : SearchOption.TopDirectoryOnly);
                             var items = new List<ICloudItem>();
 
                             if (behavior.HasFlag(ListBehavior.Folders))
@@ -219,7 +228,7 @@ namespace TalraRo.CloudXplorer.GoogleDrive.Mount
                                     }));                                
                             }
 
-                            if (behavior.HasFlag(ListBehavior.Blobs))
+                            if (behavior.HasFlag(ListBehavior.Files))
                             {
                                 var files = entry.FileSystem.GetFiles(path ?? string.Empty, "*.*", option);
                                 items.AddRange(files
@@ -320,7 +329,7 @@ namespace TalraRo.CloudXplorer.GoogleDrive.Mount
                     // The disk is opened anew for each download instead of using the shared
                     // entries, so the copy runs without holding m_lock.
                     var fileSystemEntries = GetFileSystemEntries(
-                        new Disk(new ObjectStream<FileItem>(new FileItem(File), false), DiscUtils.Ownership.None));
+                        new Disk(new ObjectStream<FileItem>(new FileItem(File), false), DiscUtils.Streams.Ownership.None));
 
                     var fileSystemEntry = MapToFileSystemEntry(fileSystemEntries, info.Prefix, out innerPrefix);
                     if (fileSystemEntry != null)

@@ -11,7 +11,7 @@ namespace TalraRo.CloudXplorer.GoogleDrive.Mount
     /// Exported through MEF as a mount point factory for disk-type accounts.
     /// </summary>
     [Export(typeof(IMountPointFactory))]
-    [ExportMetadata("AccountType", StorageAccountType.Disk)]
+    [ExportMetadata("AccountType", StorageAccountType.GoogleDrive)]
     public class VhdMountPointFactory : IMountPointFactory
     {
         private readonly string[] m_extensions = new[] { ".vhd" };

@@ -112,7 +112,7 @@ namespace TalraRo.CloudXplorer.GoogleDrive.Mount
 
                     IEnumerable<ZipMountInfo> infos;
 
-                    if (!behavior.HasFlag(ListBehavior.Recursive))
+                    if (!behavior.HasFlag(ListBehavior.FlattenHierarchy))
                     {
                         infos = items
                             .Select(x =>
@@ -142,12 +142,12 @@ namespace TalraRo.CloudXplorer.GoogleDrive.Mount
                         infos = items.Select(x => new ZipMountInfo(this, x.IsDirectory, x.FileName));
                     }
 
-                    if (!(behavior.HasFlag(ListBehavior.Directory)))
+                    if (!(behavior.HasFlag(ListBehavior.Folders)))
                     {
                         infos = infos.Where(x => !x.IsDirectory);
                     }
 
-                    if (!(behavior.HasFlag(ListBehavior.File)))
+                    if (!(behavior.HasFlag(ListBehavior.Files)))
                     {
                         infos = infos.Where(x => x.IsDirectory);
                     }

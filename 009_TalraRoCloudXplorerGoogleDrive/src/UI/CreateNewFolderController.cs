@@ -36,7 +36,7 @@ namespace TalraRo.CloudXplorer.GoogleDrive.UI
                 // completes without notice.
                 if ((folder = await folder.CreateAsync(true)) != null)
                 {
-                    NotificationManager.ChangeNotify(NotificationEvent.Created, new FolderItem(folder));
+                    NotificationManager.ChangeNotify(NotificationEvent.ItemCreated, new FolderItem(folder));
                 }
             });
         }

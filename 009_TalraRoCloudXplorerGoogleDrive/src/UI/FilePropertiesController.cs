@@ -104,7 +104,7 @@ namespace TalraRo.CloudXplorer.GoogleDrive.UI
                     context.Send(_ =>
                     {
                         dialog.TotalCount = 1;
-                        dialog.Mode = OperationMode.Writing;
+                        dialog.Mode = OperationMode.Run;
                         dialog.ItemPath = string.Format("{0}:{1}", parent.Name,
                             new StorageManager().GetRelativePath(new FileItem(item), parent));
                     }, null);

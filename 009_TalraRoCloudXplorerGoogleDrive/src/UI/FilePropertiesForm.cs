@@ -308,8 +308,8 @@ namespace TalraRo.CloudXplorer.GoogleDrive.UI
 
             using (var dialog = new OperationsProgressDialog
                 {
-                    Action = OperationAction.CopyingItems,
-                    Mode = OperationMode.FileOperation,
+                    Action = OperationAction.ApplyingAttributes,
+                    Mode = OperationMode.Preflight,
                     ShowsTimeRemaining = false,
                     DisplaysTargetPath = false,
                     SourcePath = string.Format(
@@ -397,8 +397,8 @@ namespace TalraRo.CloudXplorer.GoogleDrive.UI
 
                 using (var dialog = new OperationsProgressDialog
                     {
-                        Action = OperationAction.CopyingItems,
-                        Mode = OperationMode.FileOperation,
+                        Action = OperationAction.ApplyingAttributes,
+                        Mode = OperationMode.Preflight,
                         ShowsTimeRemaining = false,
                         DisplaysTargetPath = false,
                         SourcePath = string.Format(

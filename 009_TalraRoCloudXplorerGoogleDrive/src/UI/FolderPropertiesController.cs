@@ -7,7 +7,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
-using RegistryHelper = TalraRo.CloudXplorer.Common.RegistryHelper;
 
 namespace TalraRo.CloudXplorer.GoogleDrive.UI
 {
@@ -146,7 +145,7 @@ namespace TalraRo.CloudXplorer.GoogleDrive.UI
                     context.Send((_) =>
                     {
                         dialog.TotalCount = 1ul;
-                        dialog.Mode = Common.Interop.OperationMode.Deleting;
+                        dialog.Mode = Common.Interop.OperationMode.Run;
                         dialog.ItemPath = string.Format("{0}:{1}", parent.Name,
                             new StorageManager().GetRelativePath(new FolderItem(folder), parent));
                     }, null);

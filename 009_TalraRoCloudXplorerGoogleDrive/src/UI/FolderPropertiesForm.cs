@@ -144,8 +144,8 @@ namespace TalraRo.CloudXplorer.GoogleDrive.UI
                     
                     using (var dialog = new OperationsProgressDialog
                         {
-                            Action = OperationAction.UploadFile,
-                            Mode = OperationMode.SingleFile,
+                            Action = OperationAction.ApplyingAttributes,
+                            Mode = OperationMode.Preflight,
                             ShowsTimeRemaining = false,
                             DisplaysTargetPath = false,
                             SourcePath = String.Format("{0}:{1}", folder.StorageAccount.AccountInfo,
@@ -247,8 +247,8 @@ namespace TalraRo.CloudXplorer.GoogleDrive.UI
 
                 using (var dialog = new OperationsProgressDialog
                     {
-                        Action = OperationAction.UploadFile,
-                        Mode = OperationMode.SingleFile,
+                        Action = OperationAction.ApplyingAttributes,
+                        Mode = OperationMode.Preflight,
                         ShowsTimeRemaining = false,
                         DisplaysTargetPath = false,
                         SourcePath = String.Format("{0}:{1}", folder.StorageAccount.AccountInfo,

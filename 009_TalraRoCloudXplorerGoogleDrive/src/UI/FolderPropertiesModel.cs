@@ -57,7 +57,7 @@ namespace TalraRo.CloudXplorer.GoogleDrive.UI
                 {
                     var shellInfo = new ShellInfo
                     {
-                        Attributes = ShellInfoAttributes.SFGAO_FLAGS | ShellInfoAttributes.SFGAO_FOLDER | ShellInfoAttributes.SFGAO_FILESYSTEM | ShellInfoAttributes.SFGAO_FILESYSANCESTOR,
+                        Attributes = ShellInfoAttributes.Icon | ShellInfoAttributes.DisplayName | ShellInfoAttributes.UseFileAttributes | ShellInfoAttributes.TypeName,
                         FileAttributes = System.IO.FileAttributes.Directory,
                     };
 

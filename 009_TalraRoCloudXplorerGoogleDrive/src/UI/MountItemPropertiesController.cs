@@ -78,7 +78,7 @@ namespace TalraRo.CloudXplorer.GoogleDrive.UI
 
                             // Folders are sized from their listed children rather than from the
                             // folder item itself.
-                            var children = await mountItem.GetMountPoint().ListAsync(mountItem.MountInfo.Prefix, Common.Storage.ListBehavior.GetCountOnly, token.Token);
+                            var children = await mountItem.GetMountPoint().ListAsync(mountItem.MountInfo.Prefix, Common.Storage.ListBehavior.Files | Common.Storage.ListBehavior.FlattenHierarchy, token.Token);
 
                             foreach (var childItem in children)
                             {

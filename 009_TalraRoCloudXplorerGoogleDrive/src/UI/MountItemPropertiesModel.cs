@@ -62,7 +62,7 @@ namespace TalraRo.CloudXplorer.GoogleDrive.UI
             {
                 this.m_shellInfo = new ShellInfo
                 {
-                    Attributes = ShellInfoAttributes.SFGAO_FLAGS | ShellInfoAttributes.SFGAO_FOLDER | ShellInfoAttributes.SFGAO_FILESYSTEM | ShellInfoAttributes.SFGAO_FILESYSANCESTOR,
+                    Attributes = ShellInfoAttributes.Icon | ShellInfoAttributes.DisplayName | ShellInfoAttributes.UseFileAttributes | ShellInfoAttributes.TypeName,
                     FileAttributes = (item is MountFolderItem ? System.IO.FileAttributes.Directory : System.IO.FileAttributes.Normal),
                 };
 

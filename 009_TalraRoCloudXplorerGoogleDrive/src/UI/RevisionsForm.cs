@@ -154,7 +154,7 @@ namespace TalraRo.CloudXplorer.GoogleDrive.UI
 					try
 					{
 						Common.IoC.Resolve<IStorageManager>(StorageAccountType.GoogleDrive)
-							 .DownloadAsync(new HandleRef(this, this.Handle), new ICloudItem[] { new FileItem(file) }, fbd.SelectedPath, Common.Storage.DownloadBehavior.ThrowIfExists, null);
+							 .DownloadAsync(new HandleRef(this, this.Handle), new ICloudItem[] { new FileItem(file) }, fbd.SelectedPath, Common.Storage.DownloadBehavior.IncludeVersions, null);
 					}
 					finally
 					{

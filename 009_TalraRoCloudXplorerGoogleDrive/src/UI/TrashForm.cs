@@ -40,7 +40,7 @@ namespace TalraRo.CloudXplorer.GoogleDrive.UI
         {
             InitializeComponent();
 
-            this.Init();
+            FormHelper.Init(this);
 
             this.Controller = new TrashController(account);
         }
@@ -73,8 +73,8 @@ namespace TalraRo.CloudXplorer.GoogleDrive.UI
 
             var dialog = new OperationsProgressDialog()
                         {
-                            Action = restore ? OperationAction.Undelete : OperationAction.Delete,
-                            Mode = OperationMode.Counting,
+                            Action = restore ? OperationAction.Moving : OperationAction.Deleting,
+                            Mode = OperationMode.Preflight,
                             ShowsTimeRemaining = false,
                             EstimatesTimeRemaining = false,
                             DisplaysTargetPath = false,
@@ -90,7 +90,7 @@ namespace TalraRo.CloudXplorer.GoogleDrive.UI
 
             try
             {
-                await items.ForEachAsync(TaskHelper.Dop, async x =>
+                await ParallelHelper.ForEachAsync(items, TaskHelper.Dop, async x =>
                     {
                         // Send, not Post: the counter update and cancel check finish on the UI
                         // thread before this item's work starts. Value++ from several items at
