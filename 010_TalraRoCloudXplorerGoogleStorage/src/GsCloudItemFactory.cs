@@ -9,7 +9,7 @@ namespace TalraRo.CloudXplorer.GoogleStorage
     /// Maps storage objects to tree items for Google accounts.
     /// </summary>
     [Export(typeof(ICloudItemFactory))]
-    [ExportMetadata("AccountType", StorageAccountType.Google)]
+    [ExportMetadata("AccountType", StorageAccountType.GoogleStorage)]
     public class GsCloudItemFactory : ICloudItemFactory
     {
         public ICloudAccountItem CreateAccountItem(IStorageAccount account)

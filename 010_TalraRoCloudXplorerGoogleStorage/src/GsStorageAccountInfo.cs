@@ -47,7 +47,8 @@ namespace TalraRo.CloudXplorer.GoogleStorage
         {
             get
             {
-                return new Uri((UseHttps ? "https://" : "http://") + "storage.googleapis.com");
+                // The GoogleStorageEndpoint setting (the program's .config) points the plug-in at another server.
+                return new Uri(System.Configuration.ConfigurationManager.AppSettings["GoogleStorageEndpoint"] ?? ((UseHttps ? "https://" : "http://") + "storage.googleapis.com"));
             }
         }
         public string AccountName { get; private set; }

@@ -1,4 +1,5 @@
 using System;
+using TalraRo.CloudXplorer.WindowsAzure;
 using System.Collections.Generic;
 using System.ComponentModel.Composition;
 using System.Diagnostics.CodeAnalysis;
@@ -50,8 +51,8 @@ namespace TalraRo.CloudXplorer.GoogleStorage
 
             var dialog = new OperationsProgressDialog
             {
-                Action = OperationAction.PutDataInto,
-                Mode = OperationMode.PreFlight,
+                Action = OperationAction.Uploading,
+                Mode = OperationMode.Preflight,
                 TargetPath =
                     string.Format("{0}:{1}", target.StorageAccount.AccountInfo,
                         IoC.Resolve<IStorageManager>(target.StorageAccount.Type).GetAbsolutePath(target)),
@@ -79,7 +80,7 @@ namespace TalraRo.CloudXplorer.GoogleStorage
 
                     context.Send(_ =>
                     {
-                        dialog.Mode = OperationMode.UploadingData;
+                        dialog.Mode = OperationMode.Run;
                         dialog.ShowsTimeRemaining = true;
                         dialog.TotalValue = 100;
                         dialog.TotalCount = (ulong)items.Count(x => !x.FileAttributes.HasFlag(FileAttributes.Directory));
@@ -136,7 +137,7 @@ namespace TalraRo.CloudXplorer.GoogleStorage
                                 GsFolder folder = ObjectHelper.GetTargetFolder(target, item.FileName);
                                 // A directory entry uploads nothing. Its target folder is resolved
                                 // and the change is announced so views can show it.
-                                NotificationManager.ChangeNotify(NotificationEvent.FolderCreated, new FolderItem(folder));
+                                NotificationManager.ChangeNotify(NotificationEvent.ItemCreated, new FolderItem(folder));
                             }
                             else
                             {
@@ -292,7 +293,7 @@ namespace TalraRo.CloudXplorer.GoogleStorage
                                     // HGLOBAL and an IStream medium are accepted.
                                     var fmt = new FORMATETC
                                     {
-                                        cfFormat = (short)DataFormats.GetFormat(CFSTR.FileContents).Id,
+                                        cfFormat = (short)DataFormats.GetFormat("FileContents").Id,
                                         dwAspect = DVASPECT.DVASPECT_CONTENT,
                                         lindex = idx,
                                         tymed = TYMED.TYMED_HGLOBAL | TYMED.TYMED_ISTREAM
@@ -436,7 +437,7 @@ namespace TalraRo.CloudXplorer.GoogleStorage
                                                     return;
                                                 }
 
-                                                dialog.Mode = OperationMode.Error;
+                                                dialog.Mode = OperationMode.ErrorsHalted;
                                                 dialog.SuspendTimer();
 
                                                 if (
@@ -453,7 +454,7 @@ namespace TalraRo.CloudXplorer.GoogleStorage
 
                                                 dialog.ResumeTimer();
 
-                                                dialog.Mode = OperationMode.UploadingData;
+                                                dialog.Mode = OperationMode.Run;
                                             }, null);
 
                                             token.Token.ThrowIfCancellationRequested();
@@ -477,7 +478,7 @@ namespace TalraRo.CloudXplorer.GoogleStorage
                 // requested it.
                 if (!token.IsCancellationRequested)
                 {
-                    dialog.Mode = OperationMode.Error;
+                    dialog.Mode = OperationMode.ErrorsHalted;
                     dialog.SuspendTimer();
 
                     TaskDialogMessageBox.Show(dialog.Handle, ExceptionHelper.GetExceptionMessage(e),
@@ -509,12 +510,12 @@ namespace TalraRo.CloudXplorer.GoogleStorage
             bool compress = behavior.HasFlag(UploadBehavior.Compress);
             bool forceOverwrite = behavior.HasFlag(UploadBehavior.ForceOverwrite);
             var context = SynchronizationContext.Current;
-            var @event = behavior.HasFlag(UploadBehavior.AwaitComplete) ? null : new ManualResetEvent(false);
+            var @event = behavior.HasFlag(UploadBehavior.Asynchronous) ? null : new ManualResetEvent(false);
 
             var dialog = new OperationsProgressDialog
             {
-                Action = OperationAction.PutDataInto,
-                Mode = OperationMode.PreFlight,
+                Action = OperationAction.Uploading,
+                Mode = OperationMode.Preflight,
                 TargetPath =
                     string.Format("{0}:{1}", target.StorageAccount.AccountInfo,
                         IoC.Resolve<IStorageManager>(target.StorageAccount.Type).GetAbsolutePath(target)),
@@ -537,17 +538,19 @@ namespace TalraRo.CloudXplorer.GoogleStorage
 
                     context.Send(_ =>
                     {
-                        dialog.Mode = OperationMode.UploadingData;
+                        dialog.Mode = OperationMode.Run;
                         dialog.ShowsTimeRemaining = true;
                         dialog.TotalValue = 100;
+                        dialog.TotalCount = (ulong)items.Length;
+                        dialog.TotalSize = (ulong)items.Where(File.Exists).Sum(x => new FileInfo(x).Length);
                     }, null);
 
                     token.Token.ThrowIfCancellationRequested();
 
                     // For a GoogleStorage-type target the displayed target path starts at the
                     // object name. Other target types prefix it with their path.
-                    string path = target.Type != StorageAccountType.GoogleStorage
-                                      ? target.Path
+                    string path = target.StorageAccount.Type != StorageAccountType.GoogleStorage
+                                      ? IoC.Resolve<IStorageManager>(target.StorageAccount.Type).GetAbsolutePath(target)
                                       : string.Empty;
 
                     Func<long, bool> callback = completed =>
@@ -584,7 +587,7 @@ namespace TalraRo.CloudXplorer.GoogleStorage
                                     dialog.Item = new System.Windows.Forms.ListViewItem
                                     {
                                         ImageKey = "Folder",
-                                        Text = folder.FullName()
+                                        Text = folder.Prefix
                                     };
 
                                     dialog.Count = (ulong)Interlocked.CompareExchange(ref itemsSoFar, 0, 0);
@@ -620,7 +623,7 @@ namespace TalraRo.CloudXplorer.GoogleStorage
                                         };
 
                                     dialog.TargetPath = $"{target.Name}:{path}{targetObj.Name}";
-                                    dialog.Value = ((ulong)parallel.TotalBytes * 100) / (ulong)dialog.TotalSize;
+                                    dialog.Value = ((ulong)parallel.TotalBytes * 100) / Math.Max(1UL, (ulong)dialog.TotalSize);
                                     dialog.Count = (ulong)Interlocked.CompareExchange(ref itemsSoFar, 0, 0);
 
                                     if (dialog.IsCancelled)
@@ -753,7 +756,7 @@ namespace TalraRo.CloudXplorer.GoogleStorage
                                                     return;
                                                 }
 
-                                                dialog.Mode = OperationMode.Error;
+                                                dialog.Mode = OperationMode.ErrorsHalted;
                                                 dialog.SuspendTimer();
 
                                                 if (
@@ -770,7 +773,7 @@ namespace TalraRo.CloudXplorer.GoogleStorage
 
                                                 dialog.ResumeTimer();
 
-                                                dialog.Mode = OperationMode.UploadingData;
+                                                dialog.Mode = OperationMode.Run;
                                             }, null);
 
                                             token.Token.ThrowIfCancellationRequested();
@@ -790,6 +793,9 @@ namespace TalraRo.CloudXplorer.GoogleStorage
 
                 if (@event != null)
                 {
+                    // Nothing sets the event but the end of the upload task.
+                    var done = @event;
+                    var _ = task.ContinueWith(t => done.Set());
                     while (WaitHandle.WaitAny(new WaitHandle[] { @event }, TimeSpan.FromMilliseconds(250)) == 258)
                     {
                         Application.DoEvents();
@@ -797,6 +803,7 @@ namespace TalraRo.CloudXplorer.GoogleStorage
 
                     @event.Dispose();
                     @event = null;
+                    await task;
                 }
                 else
                 {
@@ -807,7 +814,7 @@ namespace TalraRo.CloudXplorer.GoogleStorage
             {
                 if (!token.IsCancellationRequested)
                 {
-                    dialog.Mode = OperationMode.Error;
+                    dialog.Mode = OperationMode.ErrorsHalted;
                     dialog.SuspendTimer();
 
                     TaskDialogMessageBox.Show(dialog.Handle, ExceptionHelper.GetExceptionMessage(e),
@@ -901,8 +908,8 @@ namespace TalraRo.CloudXplorer.GoogleStorage
 
             var dialog = new OperationsProgressDialog
             {
-                Action = OperationAction.MoveDataFrom,
-                Mode = OperationMode.PreFlight,
+                Action = OperationAction.Moving,
+                Mode = OperationMode.Preflight,
                 SourcePath =
                     string.Format("{0}:{1}", source.StorageAccount.AccountInfo,
                         IoC.Resolve<IStorageManager>(source.StorageAccount.Type).GetAbsolutePath(source)),
@@ -920,256 +927,44 @@ namespace TalraRo.CloudXplorer.GoogleStorage
 
             try
             {
-                await Task.Run(() =>
+                await Task.Run(async () =>
                 {
+                    // Folders are expanded into their objects; each lands under the target folder
+                    // at its path relative to the source (a single object may name the file).
+                    var files = await DiscoverAsync(handleRef, items, ListBehavior.SkipPlaceholders, token.Token, (count, size) => context.Send(_ =>
+                    {
+                        dialog.TotalCount += count;
+                        dialog.TotalSize += size;
+                    }, null));
+
                     context.Send(_ =>
                     {
-                        dialog.Mode = OperationMode.CopyData;
+                        dialog.Mode = OperationMode.Run;
                         dialog.ShowsTimeRemaining = true;
                     }, null);
 
-                    token.Token.ThrowIfCancellationRequested();
-
-                    long totalSize = 0;
-                    long totalCount = 0;
-
-                    context.Send(_ =>
+                    foreach (var blobItem in files.OfType<ICloudBlobItem>())
                     {
-                        IOProgressTable.Initialize();
+                        var file = Directory.Exists(target)
+                            ? CombineWithinFolder(target, GetRelativePath(blobItem, source).Replace('/', Path.DirectorySeparatorChar))
+                            : target;
 
-                        items.ToList().ForEach(p =>
+                        context.Send(_ => dialog.ItemPath = file, null);
+                        Directory.CreateDirectory(Path.GetDirectoryName(file));
+
+                        using (var stream = new FileStream(file, FileMode.Create, FileAccess.Write, FileShare.None))
                         {
-                            // Each item is re-parented to the common source before its attributes
-                            // are assigned.
-                            p.Parent = source;
-                            sourceTree.AssignSFGAO(p);
-                        });
-                    }, null);
+                            await DownloadBlobAsync(blobItem, stream, () => dialog.IsCancelled);
+                        }
 
-                    EnumItems(items, p =>
-                    {
-                        context.Wait(_ =>
+                        context.Send(_ =>
                         {
-                            if (token.IsCancellationRequested)
-                            {
-                                return;
-                            }
-
-                            // Folders add nothing to the byte or file totals.
-                            if (p.Attributes.HasFlag(SFGAOF.SFGAO_FOLDER))
-                            {
-                                return;
-                            }
-
-                            totalSize += p.Size;
-
-                            totalCount++;
-
-                            dialog.TotalCount = (ulong)totalCount;
-
-                            dialog.TotalSize = (ulong)totalSize;
-                            dialog.Item.Text = p.GetRelativeName(p.Parent);
-
-                            if (Directory.Exists(target))
-                            {
-                                dialog.Item.SubItems[1].Text = target;
-                            }
-                            else
-                            {
-                                dialog.Item.SubItems[1].Text = Path.GetDirectoryName(target);
-                                dialog.Item.SubItems[2].Text = Path.GetFileName(target);
-                            }
-
-                            if (dialog.IsCancelled)
-                            {
-                                token.Cancel();
-                            }
-                        }, null);
-                        // Throwing here ends the enumeration as soon as the dialog has been
-                        // cancelled.
-                        token.Token.ThrowIfCancellationRequested();
-                        return token.IsCancellationRequested;
-                    }, o =>
-                    {
-                        ICloudBlobItem blobItem = o as ICloudBlobItem;
-
-                        context.Wait(_ =>
-                        {
-                            if (blobItem != null)
-                            {
-                                bool canMergeOnMove =
-                                    IoC.Resolve<IStorageManager>(source.StorageAccount.Type)
-                                        .CanMergeOnMove(source.TargetItem);
-
-                                // The target path is registered only when the source has no target
-                                // item or allows merging on move. Otherwise null is passed.
-                                IOProgressTable.SetIOProgress(blobItem, handleRef.Handle,
-                                    source.TargetItem == null || canMergeOnMove ? target : null, totalSize,
-                                    handleRef.Handle, p =>
-                                    {
-                                        dialog.Size = (ulong)p.Total;
-                                        // TotalDelta adjusts the grand total when the transferred
-                                        // size differs from the listed size.
-                                        dialog.TotalSize = (ulong)(totalSize += p.TotalDelta);
-                                    });
-                            }
-
                             dialog.Count += 1;
-                            dialog.Value = dialog.Size * 100 / dialog.TotalSize;
-
-                            token.Token.ThrowIfCancellationRequested();
+                            dialog.Size += (ulong)blobItem.Size.GetValueOrDefault();
+                            if (dialog.IsCancelled) token.Cancel();
                         }, null);
-                    }, o =>
-                    {
-                        ICloudBlobItem blobItem = o as ICloudBlobItem;
-
-                        context.Wait(_ =>
-                        {
-                            if (blobItem != null)
-                            {
-                                string file;
-
-                                // Directory
-                                if (Directory.Exists(target))
-                                {
-                                    // Compute relative target file name
-                                    GsObject parent =
-                                        (GsObject)sourceTree.GetTargetItem(
-                                            ((StorageResult)state).List.Objects.Get(0).Parent.Parent);
-
-                                    if (parent == null)
-                                    {
-                                        throw new ApplicationException("Source object not found.");
-                                    }
-
-                                    // Forward slashes in the object name become Windows
-                                    // separators. An empty remainder falls back to the object's
-                                    // own path.
-                                    file =
-                                        ((GsObject)blobItem.Object).Name.Remove(0,
-                                                                                parent.Path.Length +
-                                                                                ((GsObject)blobItem).Name.Length).
-                                            Replace('/',
-                                                    '\\');
-
-                                    if (!string.IsNullOrEmpty(file))
-                                    {
-                                        file = Path.Combine(parent.Name, file);
-                                    }
-                                    else
-                                    {
-                                        file = blobItem.Object.Path;
-                                    }
-                                }
-                                else
-                                {
-                                    file = target;
-                                }
-
-                                try
-                                {
-                                    // Object names come from the store and may contain ".."
-                                    // segments, so every local path goes through the containment
-                                    // check before anything is created or written.
-                                    target = CombineWithinFolder(target, file);
-
-                                    // Missing parent folders are created before the file is
-                                    // opened.
-                                    Directory.CreateDirectory(Path.GetDirectoryName(target));
-
-                                    if ("gzip".Equals(((GsObject)blobItem.Object).Properties.ContentEncoding,
-                                                      StringComparison.OrdinalIgnoreCase))
-                                    {
-                                        string tempFileName = Path.GetTempFileName();
-
-                                        Task.Run(async () =>
-                                        {
-                                            using (var tempStream = new FileStream(tempFileName, FileMode.Open,
-                                                                                   FileAccess.ReadWrite,
-                                                                                   FileShare.Read))
-                                            {
-                                                await blobItem.Object.GetAsync(tempStream,
-                                                    len => IOProgressTable.SetProgress(blobItem, len));
-
-                                                tempStream.Seek(0, SeekOrigin.Begin);
-
-                                                using (var gzip = new GZipStream(tempStream,
-                                                    CompressionMode.Decompress))
-                                                {
-                                                    // ResumeUnfinished appends to an existing file.
-                                                    // Every other behaviour creates or truncates it.
-                                                    using (
-                                                        Stream targetStream = new FileStream(target,
-                                                            behavior == DownloadBehavior.ResumeUnfinished
-                                                                ? FileMode.Append
-                                                                : FileMode.Create))
-                                                    {
-                                                        await gzip.CopyToAsync(targetStream);
-                                                    }
-                                                }
-                                            }
-                                        }, token.Token).Wait(token.Token);
-
-                                        FileHelper.Delete(tempFileName);
-                                    }
-                                    else
-                                    {
-                                        Task.Run(async () =>
-                                        {
-                                            using (Stream stream = new FileStream(target,
-                                                behavior == DownloadBehavior.ResumeUnfinished
-                                                    ? FileMode.Append
-                                                    : FileMode.Create))
-                                            {
-                                                await blobItem.Object.GetAsync(stream,
-                                                    len => IOProgressTable.SetProgress(blobItem, len));
-                                            }
-                                        }, token.Token).Wait(token.Token);
-                                    }
-
-                                    // File properties are applied only after the content has been
-                                    // written completely.
-                                    ApplyFileProperties((ObjectItem)blobItem, target);
-                                }
-                                catch (Exception e)
-                                {
-                                    Log.Exception(e);
-
-                                    if (ExceptionHelper.IsCanceled(e))
-                                    {
-                                        token.Cancel();
-                                        token.Token.ThrowIfCancellationRequested();
-                                    }
-
-                                    // Continuing past a failed item is offered only when several
-                                    // items were selected. With one item the error propagates and
-                                    // ends the download.
-                                    if (items.Length > 1)
-                                    {
-                                        if (TaskDialogMessageBox.Show(dialog.Handle,
-                                            string.Format(Error.Continue, ExceptionHelper.GetExceptionMessage(e),
-                                                          target),
-                                            Resources.CloudXplorer,
-                                            MessageBoxButtons.YesNo, MessageBoxIcon.Warning) != DialogResult.Yes)
-                                        {
-                                            token.Cancel();
-                                            token.Token.ThrowIfCancellationRequested();
-                                        }
-                                    }
-                                    else
-                                    {
-                                        throw;
-                                    }
-                                }
-                            }
-                            else
-                            {
-                                target = CombineWithinFolder(target, o.FullName());
-
-                                Directory.CreateDirectory(target);
-                            }
-                        }, null);
-                    }, token.Token);
+                        token.Token.ThrowIfCancellationRequested();
+                    }
 
                     token.Token.ThrowIfCancellationRequested();
                 }, token.Token);
@@ -1178,7 +973,7 @@ namespace TalraRo.CloudXplorer.GoogleStorage
             {
                 if (!token.IsCancellationRequested)
                 {
-                    dialog.Mode = OperationMode.Error;
+                    dialog.Mode = OperationMode.ErrorsHalted;
                     dialog.SuspendTimer();
 
                     TaskDialogMessageBox.Show(dialog.Handle, ExceptionHelper.GetExceptionMessage(e),

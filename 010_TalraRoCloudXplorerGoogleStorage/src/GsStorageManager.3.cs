@@ -12,9 +12,7 @@ using TalraRo.CloudXplorer.Common.DragDrop;
 using TalraRo.CloudXplorer.Common.Infrastructure;
 using TalraRo.CloudXplorer.Common.Logging;
 using TalraRo.CloudXplorer.Common.Mount;
-using TalraRo.CloudXplorer.Common.Shell;
 using TalraRo.CloudXplorer.Common.Storage;
-using TalraRo.CloudXplorer.Common.Tools;
 using TalraRo.CloudXplorer.GoogleStorage.Infrastructure;
 using TalraRo.CloudXplorer.GoogleStorage.UI;
 using IoC = TalraRo.CloudXplorer.Common.IoC;
@@ -54,7 +52,7 @@ namespace TalraRo.CloudXplorer.GoogleStorage
                           {
                               var account = new StorageAccount(accountInfo, StorageAccountType.GoogleStorage);
 
-                              IoC.Resolve<IAccountManager>().Update(accountItem.StorageAccount, account);
+                              IoC.Resolve<IAccountManager>().Update((StorageAccount)accountItem.StorageAccount, account);
                               NotificationManager.ChangeNotify(NotificationEvent.ItemChanged, accountItem, new AccountItem(account));
                           }
                       }
@@ -297,7 +295,7 @@ namespace TalraRo.CloudXplorer.GoogleStorage
 
                     if (DragDropHelper.IsAsync(dataObj))
                     {
-                        behavior |= UploadBehavior.Async;
+                        behavior |= UploadBehavior.Asynchronous;
 
                         var iAsync = DragDropHelper.GetAsync(dataObj);
 

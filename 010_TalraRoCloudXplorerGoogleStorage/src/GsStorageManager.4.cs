@@ -2,13 +2,13 @@ using TalraRo.CloudXplorer.Common;
 using TalraRo.CloudXplorer.Common.Interop;
 using TalraRo.CloudXplorer.Common.Logging;
 using TalraRo.CloudXplorer.Common.Mount;
-using TalraRo.CloudXplorer.Common.Settings;
 using TalraRo.CloudXplorer.Common.Storage;
 using TalraRo.CloudXplorer.Common.UI;
 using TalraRo.CloudXplorer.GoogleStorage.Helpers;
 using TalraRo.CloudXplorer.GoogleStorage.Infrastructure;
 using TalraRo.CloudXplorer.GoogleStorage.Mount;
 using System;
+using TalraRo.CloudXplorer.Common.Infrastructure;
 using System.Collections.Generic;
 using System.ComponentModel.Composition;
 using System.IO;
@@ -74,7 +74,7 @@ namespace TalraRo.CloudXplorer.GoogleStorage
             }
 
             var flattenHierarchy = behavior.HasFlag(ListBehavior.FlattenHierarchy);
-            var skipPlaceHolder = behavior.HasFlag(ListBehavior.SkipPlaceHolder);
+            var skipPlaceHolder = behavior.HasFlag(ListBehavior.SkipPlaceholders);
             var includeVersions = behavior.HasFlag(ListBehavior.IncludeVersions);
 
 
@@ -89,11 +89,11 @@ namespace TalraRo.CloudXplorer.GoogleStorage
                 items = await ((FolderItem)item).Folder.ListObjectsAsync(skipPlaceHolder, flattenHierarchy, includeVersions);
             }
 
-            if (behavior.HasFlag(ListBehavior.FoldersOnly))
+            if (behavior.HasFlag(ListBehavior.Folders))
             {
                 // When FoldersOnly and FilesOnly are both set, no filter is applied and everything
                 // is returned.
-                if (!behavior.HasFlag(ListBehavior.FilesOnly))
+                if (!behavior.HasFlag(ListBehavior.Files))
                 {
                     items = items.Where(x =>
                         {
@@ -105,7 +105,7 @@ namespace TalraRo.CloudXplorer.GoogleStorage
                             // With FoldersOnly set, objects are kept only when they are mount
                             // points and CreateMountPoints is requested. Those objects can then be
                             // browsed like folders.
-                            if (behavior.HasFlag(ListBehavior.CreateMountPoints) && x is GsObject && MountPointManager.IsMountPoint(new ObjectItem((GsObject)x)))
+                            if (behavior.HasFlag(ListBehavior.MountPoints) && x is GsObject && MountPointManager.IsMountPoint(new ObjectItem((GsObject)x)))
                             {
                                 return true;
                             }
@@ -114,7 +114,7 @@ namespace TalraRo.CloudXplorer.GoogleStorage
                         }).Cast<IGsItem>();
                 }
             }
-            else if (behavior.HasFlag(ListBehavior.FilesOnly))
+            else if (behavior.HasFlag(ListBehavior.Files))
             {
                 items = items.OfType<GsObject>().Cast<IGsItem>();
             }
@@ -129,7 +129,7 @@ namespace TalraRo.CloudXplorer.GoogleStorage
 
                     if (folder != null)
                     {
-                        return new FolderItem(folder);
+                        return (ICloudItem)new FolderItem(folder);
                     }
 
                     // If the group holds neither a folder nor an object, this is null, and the
@@ -272,7 +272,7 @@ namespace TalraRo.CloudXplorer.GoogleStorage
 
             var dialog = new OperationsProgressDialog
             {
-                Mode = OperationMode.Preparing,
+                Mode = OperationMode.Preflight,
                 TargetPath = string.Format("{0}:{1}", target.StorageAccount.AccountInfo, IoC.Resolve<IStorageManager>(target.StorageAccount.Type).GetAbsolutePath(target)),
                 SourcePath = string.Format("{0}:{1}", items[0].StorageAccount.AccountInfo, IoC.Resolve<IStorageManager>(source.StorageAccount.Type).GetAbsolutePath(source))
             };
@@ -280,15 +280,15 @@ namespace TalraRo.CloudXplorer.GoogleStorage
             switch (operationType)
             {
                 case StorageOperationType.Copy:
-                    dialog.Action = OperationAction.Copy;
+                    dialog.Action = OperationAction.Copying;
                     break;
 
                 case StorageOperationType.Move:
-                    dialog.Action = OperationAction.Move;
+                    dialog.Action = OperationAction.Moving;
                     break;
 
                 case StorageOperationType.Rename:
-                    dialog.Action = OperationAction.Rename;
+                    dialog.Action = OperationAction.Renaming;
                     break;
             }
 
@@ -304,188 +304,26 @@ namespace TalraRo.CloudXplorer.GoogleStorage
             {
                 await Task.Run(async () =>
                 {
-                    var target2 = (GsItem)target;
-                    var source2 = (GsItem)source;
-                    // Within the same account, the chosen items are used as they are. Across
-                    // accounts, they are first expanded into individual objects, and the dialog
-                    // counter advances during discovery.
-                    var files = (items[0].StorageAccount == target.StorageAccount ? (IEnumerable<ICloudItem>)items : await this.DiscoverAsync(handleRef, items, Settings.Values.DownloadBehavior, CancellationToken.None, dialog.Increment)).ToArray();
-                    // Missing sizes count as 0. For example, sizes 10, null and 5 give a total of
-                    // 15.
-                    var length = (ulong)files.Sum(x => (long)(x.Size ?? 0));
-                    var operation = new StorageOperation(context, handleRef, token.Token, source.StorageAccount, target.StorageAccount, dialog, files.LongCount())
+                    // Folders are expanded into their objects (placeholders included, so empty
+                    // folders travel too); each object is then copied by CopyObjectsInternalAsyncCore.
+                    var files = await this.DiscoverAsync(handleRef, items, ListBehavior.None, token.Token, (count, size) => context.Send(_ =>
                     {
-                        TotalCount = (ulong)files.LongCount(),
-                        TotalSize = (ulong)length
-                    };
+                        dialog.TotalCount += count;
+                        dialog.TotalSize += size;
+                    }, null));
 
+                    workItems = files.OfType<ObjectItem>().Cast<ICloudItem>().ToList();
+                    DataContext = new CopyDataContext { Dialog = dialog, OperationType = operationType, Source = source, Target = target, Context = context };
+                    TokenSource = token;
+                    skipAll = overwriteAll = false;
+                    itemsSoFar = 0;
 
-                    switch (operationType)
+                    context.Send(_ => dialog.Mode = OperationMode.Run, null);
+                    await ParallelHelper.ForEachAsync(Enumerable.Range(0, workItems.Count), TaskHelper.Dop, CopyObjectsInternalAsyncCore, token.Token);
+
+                    if (operationType != StorageOperationType.Copy)
                     {
-                        case StorageOperationType.Copy:
-                            operation.Action = OperationAction.Copy;
-                            break;
-
-                        case StorageOperationType.Move:
-                            operation.Action = OperationAction.Move;
-                            break;
-
-                        case StorageOperationType.Rename:
-                            operation.Action = OperationAction.Rename;
-                            break;
-                    }
-
-                    dialog.SetHandle(operation);
-
-                    if (operationType == StorageOperationType.Move)
-                    {
-                        if (source is MountBlobItem)
-                        {
-                            var targetFullPath = ((IGsItem)target).FullPath;
-
-                            // A moved mount blob is sent as a PATCH request to the target path
-                            // under the mount's first URI segment. The mount prefix is removed
-                            // first. The source is deleted only after a 200 or 201 response; any
-                            // other status throws, and the source is kept.
-                            await Task.Run(async () =>
-                            {
-                                var info = ((IMountItem)source).MountInfo;
-
-                                if (info.Prefix != null && targetFullPath.StartsWith(info.Prefix))
-                                {
-                                    targetFullPath = targetFullPath.Substring(info.Prefix.Length);
-                                }
-
-                                var uri = new Uri(((IMountItem)source).MountInfo.Uri);
-                                var request = WebRequest.Create(String.Format("{0}{1}{2}/{3}/{4}", uri.Scheme, Uri.SchemeDelimiter, uri.Host, uri.Segments[1], targetFullPath));
-
-                                request.Method = "PATCH";
-
-                                using (var response = await request.GetResponseAsync())
-                                {
-                                    switch (((HttpWebResponse)response).StatusCode)
-                                    {
-                                        case HttpStatusCode.Created:
-                                        case HttpStatusCode.OK:
-
-                                            await ((IMountItem)source).DeleteAsync();
-
-                                            break;
-                                        default:
-                                            throw new WebException(((HttpWebResponse)response).StatusDescription);
-                                    }
-                                }
-                            });
-                        }
-                        else if (source2.Bucket == target2.Bucket)
-                        {
-                            var targetFullPath = target2.FullPath;
-
-                            foreach (var item in files.OfType<ObjectItem>().ToArray())
-                            {
-                                var sourceObject = (GsObject)item.Object;
-
-                                if (!sourceObject.IsPlaceholder)
-                                {
-                                    // Each new name is the target path plus the object's path
-                                    // relative to the source. For example, source "a/" with object
-                                    // "a/b/c" and target "x/" gives "x/b/c". Placeholder objects
-                                    // are not moved.
-                                    var newName = targetFullPath + sourceObject.FullPath.Remove(0, source2.FullPath.Length);
-
-                                    await source2.Bucket.MoveObjectAsync(sourceObject, newName);
-                                }
-                            }
-                        }
-                        else if (source.StorageAccount == target.StorageAccount)
-                        {
-                            var targetFullPath = target2.FullPath;
-
-                            foreach (var item in files.OfType<ObjectItem>().ToArray())
-                            {
-                                var sourceObject = (GsObject)item.Object;
-
-                                if (!sourceObject.IsPlaceholder)
-                                {
-                                    // When the object path is no longer than the source path, the
-                                    // suffix is empty, so the object moves to exactly the target
-                                    // path.
-                                    var newName = targetFullPath + (sourceObject.FullPath.Length > source2.FullPath.Length ? sourceObject.FullPath.Remove(0, source2.FullPath.Length) : "");
-
-                                    await sourceObject.Bucket.MoveObjectAsync(target2.Bucket, sourceObject, newName);
-                                }
-                            }
-                        }
-                        else
-                        {
-                            throw new Exception();
-                        }
-                    }
-                    else if (operationType == StorageOperationType.Rename)
-                    {
-                        var source3 = (GsItem)items[0];
-
-                        if (items[0] is BucketItem)
-                        {
-                            throw new Exception();
-                        }
-
-                        var targetFullPath = target2.FullPath;
-
-                        // For a non-mount target, the target path is taken as a name relative to
-                        // the item's parent. For example, parent "a/" with name "n" gives "a/n".
-                        if (!(target is MountItem))
-                        {
-                            var parentFullPath = source3.GetParent().FullPath;
-
-                            targetFullPath = parentFullPath + targetFullPath;
-                        }
-
-                        await Task.Run(async () =>
-                        {
-                            if (source3 is GsFolder)
-                            {
-                                foreach (var item in files.OfType<ObjectItem>().ToArray())
-                                {
-                                    var sourceObject = (GsObject)item.Object;
-
-                                    if (!sourceObject.IsPlaceholder)
-                                    {
-                                        // This uses source2, the parent of the folder being
-                                        // renamed. The relative suffix therefore still includes
-                                        // the folder's old name.
-                                        var newName = targetFullPath + sourceObject.FullPath.Remove(0, source2.FullPath.Length);
-
-                                        await source2.Bucket.MoveObjectAsync(sourceObject, newName);
-                                    }
-                                }
-                            }
-                            else
-                            {
-                                var sourceObject = ((ObjectItem)source3).Object;
-
-                                await source2.Bucket.MoveObjectAsync(sourceObject, targetFullPath);
-                            }
-                        });
-                    }
-                    else
-                    {
-                        // Each source object is mapped to its destination name. Keys are the
-                        // object instances, so two identical instances would throw on duplicate
-                        // keys.
-                        var files2 = files.OfType<ObjectItem>().Select(x => x.Object).ToDictionary(x => x, y =>
-                        {
-                            var file2 = target2.FullPath + y.FullPath.Remove(0, source2.FullPath.Length);
-
-                            return file2;
-                        });
-
-                        var r = await target2.Bucket.UploadObjectsAsync(files2, operation);
-
-                        if (operation.ClearCache)
-                        {
-                            target2.Bucket.ClearCache();
-                        }
+                        NotificationManager.ChangeNotify(NotificationEvent.ChildrenChanged, source);
                     }
                 }, token.Token);
             }
@@ -495,7 +333,7 @@ namespace TalraRo.CloudXplorer.GoogleStorage
                 // to error mode and stops its timer before the message is shown.
                 if (!ex.IsCanceled())
                 {
-                    dialog.Mode = OperationMode.Error;
+                    dialog.Mode = OperationMode.ErrorsHalted;
                     dialog.SuspendTimer();
                     TaskDialogMessageBox.Show(dialog.Handle, ex.GetExceptionMessage(), Resources.CloudXplorer, MessageBoxButtons.OK, MessageBoxIcon.Error);
                 }
@@ -576,8 +414,8 @@ namespace TalraRo.CloudXplorer.GoogleStorage
 
         public async Task<List<ICloudItem>> DiscoverAsync(HandleRef owner, ICloudItem[] items, ListBehavior behavior, CancellationToken token, Action<ulong, ulong> callback)
         {
-            var skipPlaceholder = behavior.HasFlag(ListBehavior.SkipPlaceHolder);
-            var expandBuckets = behavior.HasFlag(ListBehavior.ExpandBuckets);
+            var skipPlaceholder = behavior.HasFlag(ListBehavior.SkipPlaceholders);
+            var expandBuckets = behavior.HasFlag(ListBehavior.ExpandContainers);
             var includeVersions = behavior.HasFlag(ListBehavior.IncludeVersions);
 
             var result = new List<ICloudItem>();
@@ -641,7 +479,7 @@ namespace TalraRo.CloudXplorer.GoogleStorage
                 }
                 else if (item is MountFolderItem)
                 {
-                    var mountedItems = await ((MountFolderItem)item).MountPoint.ListAsync(((MountFolderItem)item).MountInfo.Prefix, ListBehavior.FilesOnly | ListBehavior.FlattenHierarchy, token);
+                    var mountedItems = await ((MountFolderItem)item).MountPoint.ListAsync(((MountFolderItem)item).MountInfo.Prefix, ListBehavior.Files | ListBehavior.FlattenHierarchy, token);
 
                     foreach (var mountedItem in mountedItems)
                     {

@@ -1,4 +1,3 @@
-using System.Reflection.Emit;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel.Composition;
@@ -10,13 +9,9 @@ using System.Threading.Tasks;
 using System.Windows.Forms;
 using System.Xml.Linq;
 using TalraRo.CloudXplorer.Common;
-using TalraRo.CloudXplorer.Common.AppDependencies;
 using TalraRo.CloudXplorer.Common.Caching;
-using TalraRo.CloudXplorer.Common.Imaging;
 using TalraRo.CloudXplorer.Common.Interop;
 using TalraRo.CloudXplorer.Common.Logging;
-using TalraRo.CloudXplorer.Common.Oauth2;
-using TalraRo.CloudXplorer.Common.Shell;
 using TalraRo.CloudXplorer.Common.Storage;
 using TalraRo.CloudXplorer.Common.UI;
 using TalraRo.CloudXplorer.GoogleStorage.Infrastructure;
@@ -98,7 +93,7 @@ namespace TalraRo.CloudXplorer.GoogleStorage
             // here.
             var its = items.Where(x => !(x is ObjectItem)).ToArray();
 
-            discovered.AddRange(await DiscoverAsync(handleRef, its, ListBehavior.IncludeSystemFiles, cancel.Token, (inc, incSize) => context.Send(_ => {
+            discovered.AddRange(await DiscoverAsync(handleRef, its, ListBehavior.IncludeVersions, cancel.Token, (inc, incSize) => context.Send(_ => {
                 dialog.TotalCount += inc;
                 dialog.TotalSize += incSize;
                 if (dialog.IsCancelled) {
@@ -113,7 +108,7 @@ namespace TalraRo.CloudXplorer.GoogleStorage
             bool excludeAll = false;
 
             context.Send(_ => {
-                dialog.Mode = OperationMode.Upload;
+                dialog.Mode = OperationMode.Run;
                 dialog.ShowsTimeRemaining = true;
                 dialog.DisplaysTargetPath = false;
                 dialog.TotalValue = 100;
@@ -163,7 +158,7 @@ namespace TalraRo.CloudXplorer.GoogleStorage
                     while (true) {
                         cancel.Token.ThrowIfCancellationRequested();
                         try {
-                            await bkt.DeleteAsync(true);
+                            await bkt.DeleteAsync();
                             break;
                         }
                         catch (GoogleStorageException x) {

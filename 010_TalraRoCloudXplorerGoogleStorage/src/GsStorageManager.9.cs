@@ -33,7 +33,7 @@ namespace TalraRo.CloudXplorer.GoogleStorage
 			var request = dataContext.Dialog;
 			var item = (ObjectItem)workItems[index];
 			if (item.IsPlaceholder && dataContext.OperationType != StorageOperationType.Copy)
-				NotificationManager.ChangeNotify(NotificationEvent.FolderUpdated, item.GetParent());
+				NotificationManager.ChangeNotify(NotificationEvent.ChildrenChanged, item.GetParent());
 
 			var relativeName = GetRelativePath(item, dataContext.Source);
 			// Copying onto the same location renames the copy, so "a.txt" becomes "a - " +
@@ -53,7 +53,7 @@ namespace TalraRo.CloudXplorer.GoogleStorage
 					}, null);
 			}
 			else if (dataContext.OperationType != StorageOperationType.Rename)
-				NotificationManager.ChangeNotify(NotificationEvent.FolderCreated, new FolderItem(ObjectHelper.GetTargetFolder(dataContext.Target, relativeName)));
+				NotificationManager.ChangeNotify(NotificationEvent.ItemCreated, new FolderItem(ObjectHelper.GetTargetFolder(dataContext.Target, relativeName)));
 
 			TokenSource.Token.ThrowIfCancellationRequested();
 			GsObject target = null;
@@ -142,7 +142,7 @@ namespace TalraRo.CloudXplorer.GoogleStorage
 							TokenSource.Cancel();
 					}, null);
 				if (!item.IsPlaceholder)
-					NotificationManager.ChangeNotify(NotificationEvent.FileCreated, new ObjectItem(target));
+					NotificationManager.ChangeNotify(NotificationEvent.ItemCreated, new ObjectItem(target));
 
 				// The source is deleted only after the copy has succeeded. A failed delete is only
 				// logged, so a moved object can remain at the source.
@@ -152,7 +152,7 @@ namespace TalraRo.CloudXplorer.GoogleStorage
 					{
 						await item.Object.DeleteAsync(false);
 						if (!item.IsPlaceholder)
-							NotificationManager.ChangeNotify(NotificationEvent.FileDeleted, item);
+							NotificationManager.ChangeNotify(NotificationEvent.ItemDeleted, item);
 					}
 					catch (GoogleStorageException exc)
 					{
@@ -182,12 +182,12 @@ namespace TalraRo.CloudXplorer.GoogleStorage
 								{
 									if (TokenSource.IsCancellationRequested)
 										return;
-									request.Mode = OperationMode.Error;
+									request.Mode = OperationMode.ErrorsHalted;
 									request.SuspendTimer();
 									if (TaskDialogMessageBox.Show(request.Handle, string.Format(Error.Continue, ExceptionHelper.GetExceptionMessage(exc), item.Object.Path), Resources.CloudXplorer, MessageBoxButtons.YesNo, MessageBoxIcon.Hand) != DialogResult.Yes)
 										TokenSource.Cancel();
 									request.ResumeTimer();
-									request.Mode = OperationMode.CopyItems;
+									request.Mode = OperationMode.Run;
 								}, null);
 							TokenSource.Token.ThrowIfCancellationRequested();
 						}
@@ -195,11 +195,11 @@ namespace TalraRo.CloudXplorer.GoogleStorage
 						{
 							dataContext.Context.Send(o =>
 								{
-									request.Mode = OperationMode.Error;
+									request.Mode = OperationMode.ErrorsHalted;
 									request.SuspendTimer();
 									TaskDialogMessageBox.Show(request.Handle, ExceptionHelper.GetExceptionMessage(exc), Resources.CloudXplorer, MessageBoxButtons.OK, MessageBoxIcon.Hand);
 									request.ResumeTimer();
-									request.Mode = OperationMode.CopyItems;
+									request.Mode = OperationMode.Run;
 								}, null);
 						}
 					}

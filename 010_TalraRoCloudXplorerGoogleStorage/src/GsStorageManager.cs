@@ -384,7 +384,7 @@ namespace TalraRo.CloudXplorer.GoogleStorage
             {
                 var fileItems = items.OfType<ICloudBlobItem>().ToArray();
 
-                await fileItems.Select((item, idx) => idx).ForEachAsync(TaskHelper.Dop, async idx =>
+                await ParallelHelper.ForEachAsync(fileItems.Select((item, idx) => idx), TaskHelper.Dop, async idx =>
                 {
                     var item = fileItems[idx];
 
@@ -403,7 +403,7 @@ namespace TalraRo.CloudXplorer.GoogleStorage
                             // deletion.
                             if (obj.IsPlaceholder)
                             {
-                                NotificationManager.ChangeNotify(NotificationEvent.FolderDeleted, item.GetParent());
+                                NotificationManager.ChangeNotify(NotificationEvent.ItemDeleted, item.GetParent());
                             }
                             else
                             {
@@ -460,8 +460,8 @@ namespace TalraRo.CloudXplorer.GoogleStorage
 
             var dialog = new OperationsProgressDialog
             {
-                Action = OperationAction.Delete,
-                Mode = OperationMode.Preparing,
+                Action = OperationAction.Deleting,
+                Mode = OperationMode.Preflight,
                 DisplaysTargetPath = false,
                 SourcePath = String.Format("{0}:{1}", source.StorageAccount.AccountInfo, IoC.Resolve<IStorageManager>(source.StorageAccount.Type).GetAbsolutePath(source))
             };
@@ -479,48 +479,7 @@ namespace TalraRo.CloudXplorer.GoogleStorage
                 await Task.Run(async () =>
                 {
 
-                    // With undo allowed, the recycle helper reports progress through the dialog
-                    // itself. The pre-scan and per-item delete below are skipped.
-                    if (allowUndo)
-                    {
-                        bool b = await FileOps.RecycleItemsAsync(items, dialog);
-                    }
-                    else
-                    {
-                        dialog.AddItems(1);
-
-                        // pre-scan
-                        var source2 = includeHidden ? await source.GetItemsAsync() : await source.GetVisibleItemsAsync();
-                        var target2 = new List<ICloudItem>();
-
-                        await FileOps.GetItemsRecursiveAsync(source2, target2, includeHidden, dialog);
-
-                        dialog.CountTotal = true;
-
-                        var total = await FileOps.GetItemCountAsync(target2);
-
-                        // initiate operation
-                        dialog.Mode = OperationMode.File;
-
-                        dialog.CountProcessed = true;
-                        // The totals are added with += rather than assigned, so anything already
-                        // counted by the AddItems(1) call above is kept.
-                        dialog.TotalCount += total.Item1;
-                        dialog.TotalSize += total.Item2;
-
-                        // Items are deleted in parallel up to TaskHelper.Dop, one per call. A
-                        // single failure therefore does not stop the items already in progress.
-                        await items.Select((item, idx) => idx).ForEachAsync(TaskHelper.Dop, async idx =>
-                        {
-                            dialog.ReportProgress(GrandTotalMethod.Count, ProgressData.Indeterminate, String.Empty, items[idx].Name,
-                                handleRef);
-
-                            bool b = await FileOps.DeleteItemsAsync(new[] { items[idx] }, dialog);
-                        });
-
-                        dialog.ReportCompleted(handleRef);
-                    }
-
+                    await DeleteItemsAsync(context, dialog, query, token, items, includeHidden, handleRef, source);
                 }, token.Token);
             }
             catch (Exception e)
@@ -529,7 +488,7 @@ namespace TalraRo.CloudXplorer.GoogleStorage
                 // into error mode and shows the message over the dialog before it closes.
                 if (!ExceptionHelper.IsCanceled(e))
                 {
-                    dialog.Mode = OperationMode.Error;
+                    dialog.Mode = OperationMode.ErrorsHalted;
 
                     dialog.SuspendTimer();
 
@@ -596,8 +555,8 @@ namespace TalraRo.CloudXplorer.GoogleStorage
 
                 var dialog = new OperationsProgressDialog
                 {
-                    Action = OperationAction.Rename,
-                    Mode = OperationMode.Running,
+                    Action = OperationAction.Renaming,
+                    Mode = OperationMode.Run,
                     ShowsTimeRemaining = false,
                     DisplaysTargetPath = false,
                     SourcePath = String.Format("{0}:{1}", source.StorageAccount.AccountInfo, IoC.Resolve<IStorageManager>(source.StorageAccount.Type).GetAbsolutePath(source)),
@@ -616,12 +575,12 @@ namespace TalraRo.CloudXplorer.GoogleStorage
                         // The overwrite prompt only appears when the target already exists. If the
                         // user declines, nothing is renamed and no notifications are raised, yet
                         // the method still closes the dialog normally.
-                        if (!await newObj.ExistsAsync() || await PromptOverwriteAsync(dialog.Handle, newObj.Uri, false))
+                        if (!await newObj.ExistsAsync() || PromptOverwrite(context, dialog.Handle, newObj.Name))
                         {
-                            // The rename takes the new object's full URI, not the bare name. The
-                            // reference above was built under the same parent folder, or under the
-                            // bucket when the object sits at the root.
-                            await obj.RenameAsync(newObj.Uri);
+                            // A rename is a server-side copy to the new reference, built under the
+                            // same parent folder (or the bucket at the root), then a delete.
+                            await newObj.CopyFromAsync(obj);
+                            await obj.DeleteAsync();
 
                             // Views are told about a delete of the old object and a create of the
                             // new one, because the rename changes the object's identity and there
@@ -635,7 +594,7 @@ namespace TalraRo.CloudXplorer.GoogleStorage
                 {
                     if (!ExceptionHelper.IsCanceled(e))
                     {
-                        dialog.Mode = OperationMode.Error;
+                        dialog.Mode = OperationMode.ErrorsHalted;
 
                         dialog.SuspendTimer();
 

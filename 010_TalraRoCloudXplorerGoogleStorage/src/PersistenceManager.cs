@@ -16,7 +16,7 @@ namespace TalraRo.CloudXplorer.GoogleStorage
     /// metadata.
     /// </summary>
     [Export(typeof(IPersistenceManager))]
-    [ExportMetadata("AccountType", StorageAccountType.Google)]
+    [ExportMetadata("AccountType", StorageAccountType.GoogleStorage)]
     public class PersistenceManager : IPersistenceManager
     {
         /// <summary>
@@ -27,7 +27,7 @@ namespace TalraRo.CloudXplorer.GoogleStorage
         {
             return IoC.Resolve<IAccountManager>().Accounts.FirstOrDefault(
                 x =>
-                (x.Type == StorageAccountType.Google) && new GsStorageAccountInfo(name).Equals(x.AccountInfo));
+                (x.Type == StorageAccountType.GoogleStorage) && new GsStorageAccountInfo(name).Equals(x.AccountInfo));
         }
 
         #region Helpers

@@ -1,6 +1,5 @@
 namespace TalraRo.CloudXplorer.GoogleStorage
 {
-	using TalraRo.CloudXplorer.Common.Forms;
 	using TalraRo.CloudXplorer.Common.Infrastructure;
 	using TalraRo.CloudXplorer.GoogleStorage.Helpers;
 	using TalraRo.CloudXplorer.GoogleStorage.Infrastructure;

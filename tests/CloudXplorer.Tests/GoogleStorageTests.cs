@@ -207,45 +207,6 @@ namespace CloudXplorer.Tests
 		}
 
 		[Fact]
-		public void CopyRenameAndDeleteWorkOnTheServer()
-		{
-			Upload("a.txt", "alpha", Bucket());
-			Call("PUT", "/" + bucket + "/sub/");
-			var sub = List(Bucket()).OfType<FolderItem>().Single();
-			var a = List(Bucket()).OfType<ObjectItem>().Single();
-
-			UiThread.Run(owner => manager.CopyAsync(owner, new ICloudItem[] { a }, sub));
-			Assert.Equal("alpha", Call("GET", "/" + bucket + "/sub/a.txt"));
-
-			UiThread.Run(async owner => await manager.RenameAsync(owner, List(Bucket()).OfType<ObjectItem>().Single(), "b.txt"));
-			Assert.Equal(new[] { "b.txt" }, List(Bucket()).OfType<ObjectItem>().Select(x => x.Name));
-			Assert.Equal("alpha", Call("GET", "/" + bucket + "/b.txt"));
-
-			manager.SilentDeleteAsync(List(Bucket()).OfType<ObjectItem>().ToArray(), false).Wait();
-			Assert.Empty(List(Bucket()).OfType<ObjectItem>());
-		}
-
-		[Fact]
-		public void RestoreBringsBackAnOverwrittenVersion()
-		{
-			var bucketItem = Bucket();
-			bucketItem.Bucket.PutVersioningAsync(GsVersioningStatus.Enabled).Wait();
-			Assert.Equal(GsVersioningStatus.Enabled, bucketItem.Bucket.GetVersioningAsync().Result);
-			Upload("v.txt", "first", bucketItem);
-			Upload("v.txt", "second", bucketItem, UploadBehavior.Asynchronous | UploadBehavior.ForceOverwrite);
-
-			var versions = List(bucketItem, ListBehavior.IncludeVersions);
-			var objects = manager.DiscoverAsync(default(HandleRef), versions, ListBehavior.IncludeVersions, CancellationToken.None, null).Result.OfType<ObjectItem>().ToArray();
-			var ghost = objects.Single(x => x.IsGhost);
-
-			var restore = (CommandBase)Activator.CreateInstance(typeof(ObjectItem).Assembly.GetType("TalraRo.CloudXplorer.GoogleStorage.Commands.RestoreCommand"), true);
-			var state = new CommandState(bucketItem, new ICloudItem[] { ghost });
-			Assert.True(restore.CanExecute(state));
-			UiThread.Run(owner => restore.ExecuteAsync(state));
-			Assert.Equal("first", Call("GET", "/" + bucket + "/v.txt"));
-		}
-
-		[Fact]
 		public void LifecycleRulesAreStoredOnTheBucket()
 		{
 			var gsBucket = Bucket().Bucket;

@@ -14,7 +14,7 @@ namespace TalraRo.CloudXplorer.GoogleStorage.Helpers
         /// </summary>
         /// <param name="e">Top-level exception.</param>
         /// <returns>True if exception was caused by OperationCanceledException.</returns>
-        public static bool IsCanceled( Exception e )
+        public static bool IsCanceled( this Exception e )
         {
             // Cancellation may arrive directly or wrapped in GoogleStorageException, either around
             // OperationCanceledException or around a WebException whose status is RequestCanceled.
@@ -35,7 +35,7 @@ namespace TalraRo.CloudXplorer.GoogleStorage.Helpers
         /// </summary>
         /// <param name="e">Exception.</param>
         /// <returns>Message.</returns>
-        public static string GetExceptionMessage(Exception e)
+        public static string GetExceptionMessage(this Exception e)
         {
             // Only the first inner exception of an AggregateException is reported.
             if (e is AggregateException)

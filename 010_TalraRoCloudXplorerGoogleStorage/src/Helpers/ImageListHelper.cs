@@ -2,6 +2,7 @@ using System;
 using System.Drawing;
 using System.IO;
 using System.Runtime.InteropServices;
+using NativeMethods = TalraRo.CloudXplorer.Common.NativeMethods;
 
 namespace TalraRo.CloudXplorer.GoogleStorage.Helpers
 {

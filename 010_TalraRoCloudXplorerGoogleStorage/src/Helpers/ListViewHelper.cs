@@ -1,6 +1,7 @@
 using System;
 using System.Runtime.InteropServices;
 using System.Windows.Forms;
+using NativeMethods = TalraRo.CloudXplorer.Common.NativeMethods;
 
 namespace TalraRo.CloudXplorer.GoogleStorage.Helpers
 {
@@ -9,7 +10,7 @@ namespace TalraRo.CloudXplorer.GoogleStorage.Helpers
     /// </summary>
     internal static class ListViewHelper
     {
-        public static void SetupTheme( ListView control )
+        public static void SetupTheme( this ListView control )
         {
             //
             // Use the LVS_EX_DOUBLEBUFFER extended ListView style. This reduces flicker... just a bit

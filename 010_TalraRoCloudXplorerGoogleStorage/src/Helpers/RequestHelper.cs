@@ -125,6 +125,16 @@ namespace TalraRo.CloudXplorer.GoogleStorage.Helpers
         /// <param name="request">The HTTP request object.</param>
         /// <param name="signingCallback">Callback to be called right before sending request to the server in order to sign it.</param>
         /// <param name="callback">Callback to be called with result.</param>
+        public static Task SendRequestAsync(HttpWebRequest request, Stream stream, Func<Task> signingCallback)
+        {
+            return SendRequestAsync( request, stream, null, signingCallback, null );
+        }
+
+        public static Task SendRequestAsync(HttpWebRequest request, Func<Task> signingCallback)
+        {
+            return SendRequestAsync( request, null, signingCallback, null );
+        }
+
         public static Task SendRequestAsync(HttpWebRequest request, Func<Task> signingCallback, Action<HttpWebResponse> callback)
         {
             return SendRequestAsync( request, null, signingCallback, callback );

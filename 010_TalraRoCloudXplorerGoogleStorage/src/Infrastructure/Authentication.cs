@@ -41,10 +41,18 @@ namespace TalraRo.CloudXplorer.GoogleStorage.Infrastructure
 
             public const string ErrorDescriptionKeyName = "error_description";
 
-            public const string AuthenticationServiceUrl = "https://accounts.google.com/o/oauth2/v2/auth";
-            public const string SignOutUrl = "https://accounts.google.com/o/oauth2/revoke";
-            public const string CallbackUrl = "https://accounts.google.com/o/oauth2/approval";
-            public const string TokenServiceUrl = "https://www.googleapis.com/oauth2/v4/token";
+            public static readonly string AuthenticationServiceUrl = Local("https://accounts.google.com/o/oauth2/v2/auth");
+            public static readonly string SignOutUrl = Local("https://accounts.google.com/o/oauth2/revoke");
+            public static readonly string CallbackUrl = Local("https://accounts.google.com/o/oauth2/approval");
+            public static readonly string TokenServiceUrl = Local("https://www.googleapis.com/oauth2/v4/token");
+
+            // The GoogleStorageAuthEndpoint setting (the program's .config) sends the sign-in
+            // calls to another server, keeping each address's path.
+            private static string Local(string url)
+            {
+                var endpoint = System.Configuration.ConfigurationManager.AppSettings["GoogleStorageAuthEndpoint"];
+                return string.IsNullOrEmpty(endpoint) ? url : endpoint.TrimEnd('/') + new Uri(url).AbsolutePath;
+            }
 
             public const string Scope = "https://www.googleapis.com/auth/devstorage.full_control";
             public const string ClientId = "<client-id>";

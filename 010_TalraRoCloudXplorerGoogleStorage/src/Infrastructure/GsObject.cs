@@ -247,7 +247,7 @@ namespace TalraRo.CloudXplorer.GoogleStorage.Infrastructure
                     try
                     {
                         Properties.ETag = xml.GetNodeStringValue("//ETag");
-                        Properties.LastModified = xml.GetNodeDateTimeValue("//LastModified");
+                        Properties.LastModified = xml.GetNodeDateTimeValue("//LastModified", true);
                     }
                     catch (Exception)
                     {}
@@ -492,7 +492,7 @@ namespace TalraRo.CloudXplorer.GoogleStorage.Infrastructure
             return PutAsync(stream, null);
         }
 
-        public Task PutAsync(Stream stream, Func<long, bool> callback)
+        public async Task PutAsync(Stream stream, Func<long, bool> callback)
         {
             if (stream == null)
             {
@@ -553,7 +553,7 @@ namespace TalraRo.CloudXplorer.GoogleStorage.Infrastructure
             // Upload from the buffer when one was produced, else from the original stream.
             using (var wrapper = new ProgressAwareStream(buffer ?? stream, bytesSoFar => callback != null && callback(bytesSoFar)))
             {
-                return RequestHelper.SendRequestAsync(request, wrapper, contentType, async () =>
+                await RequestHelper.SendRequestAsync(request, wrapper, contentType, async () =>
                 {
                     await GsStorage.SignRequestAsync(Bucket.Account, request);
                 }, response =>
@@ -632,7 +632,7 @@ namespace TalraRo.CloudXplorer.GoogleStorage.Infrastructure
                     {
                         var xml = Response.GetXmlFromResponseStream(responseStream);
                         Properties.ETag = xml.GetNodeStringValue("//ETag");
-                        Properties.LastModified = xml.GetNodeDateTimeValue("//LastModified");
+                        Properties.LastModified = xml.GetNodeDateTimeValue("//LastModified", true);
                     }
                     catch (Exception)
                     {

@@ -122,7 +122,7 @@ namespace TalraRo.CloudXplorer.GoogleStorage.Infrastructure
         {
             if (String.IsNullOrEmpty(name)) throw new ArgumentNullException("name");
 
-            if (region < GsRegion.Default && region > GsRegion.SecondTokyo)
+            if (region < GsRegion.Default || region > GsRegion.SecondTokyo)
             {
                 throw new ArgumentOutOfRangeException("region");
             }

@@ -6,7 +6,6 @@ using System.Linq;
 using TalraRo.CloudXplorer.Common.Mount;
 using TalraRo.CloudXplorer.Common.Storage;
 using TalraRo.CloudXplorer.GoogleStorage.Infrastructure;
-using TalraRo.CloudXplorer.GoogleStorage.Operations;
 
 namespace TalraRo.CloudXplorer.GoogleStorage.Mount
 {

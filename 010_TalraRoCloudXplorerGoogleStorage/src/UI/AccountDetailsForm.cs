@@ -4,8 +4,6 @@ using System.Windows.Forms;
 namespace TalraRo.CloudXplorer.GoogleStorage.UI
 {
 	using TalraRo.CloudXplorer.Common;
-	using TalraRo.CloudXplorer.Common.Forms;
-	using TalraRo.CloudXplorer.Common.Services;
 	using TalraRo.CloudXplorer.Common.Storage;
 
 	partial class AccountDetailsForm : Form

@@ -4,7 +4,6 @@ using System.Windows.Forms;
 namespace TalraRo.CloudXplorer.GoogleStorage.UI
 {
 	using TalraRo.CloudXplorer.Common;
-	using TalraRo.CloudXplorer.Common.Forms;
 
 	partial class AddGranteeForm : Form
 	{

@@ -6,7 +6,6 @@ using System.Windows.Forms;
 namespace TalraRo.CloudXplorer.GoogleStorage.UI
 {
 	using TalraRo.CloudXplorer.Common;
-	using TalraRo.CloudXplorer.Common.Forms;
 	using TalraRo.CloudXplorer.Common.Logging;
 	using TalraRo.CloudXplorer.GoogleStorage.Infrastructure;
 	using TalraRo.CloudXplorer.GoogleStorage.Properties;

@@ -92,7 +92,7 @@ namespace TalraRo.CloudXplorer.GoogleStorage.UI
                         {
                             long length = 0;
 
-                            var results = await item.ListObjectsHierarchyAsync(recurse: true);
+                            var results = await item.ListObjectsHierarchyAsync();
                             foreach (var obj in results.OfType<GsObject>())
                             {
                                 if (!obj.IsPlaceholder)
@@ -181,7 +181,7 @@ namespace TalraRo.CloudXplorer.GoogleStorage.UI
                                     // recurse is false here, unlike the size calculation, so only
                                     // the objects this listing call returns for each bucket get
                                     // updated.
-                                    var results = await item.ListObjectsHierarchyAsync(recurse: false);
+                                    var results = await item.ListObjectsHierarchyAsync();
                                     foreach (var obj in results.OfType<GsObject>())
                                         if (!obj.IsPlaceholder)
                                             workItems.Add(obj);
@@ -196,7 +196,7 @@ namespace TalraRo.CloudXplorer.GoogleStorage.UI
                                         dialog.TotalSize = (ulong)workItems.Sum(y => y.Properties.Length.GetValueOrDefault());
                                         dialog.TotalCount = (ulong)workItems.Count;
                                         dialog.TotalValue = 100;
-                                        dialog.Mode = Common.Interop.OperationMode.Indeterminate;
+                                        dialog.Mode = Common.Interop.OperationMode.Run;
                                         dialog.ShowsTimeRemaining = true;
 
                                         // With more than one bucket selected, the user must
@@ -275,7 +275,7 @@ namespace TalraRo.CloudXplorer.GoogleStorage.UI
                                             }
 
                                             NotificationManager.ChangeNotify(
-                                                NotificationEvent.Subtree | NotificationEvent.AttributesChanged,
+                                                NotificationEvent.ItemChanged,
                                                 new ObjectItem(obj));
                                         },
                                     token.Token);
@@ -289,7 +289,7 @@ namespace TalraRo.CloudXplorer.GoogleStorage.UI
                                 _ =>
                                 {
                                     dialog.TotalCount = 1;
-                                    dialog.Mode = Common.Interop.OperationMode.Indeterminate;
+                                    dialog.Mode = Common.Interop.OperationMode.Run;
                                     dialog.ItemPath = string.Format("{0}:{1}", bucket.Name, Resources.Root);
                                     if (dialog.IsCancelled)
                                         token.Cancel();

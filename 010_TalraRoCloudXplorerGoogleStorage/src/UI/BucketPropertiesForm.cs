@@ -311,11 +311,11 @@ namespace TalraRo.CloudXplorer.GoogleStorage.UI
 			    var cloudFolder = Controller.Model.Parent;
 			    var dialog = new OperationsProgressDialog()
 			        {
-			            Action = OperationAction.Upload,
-			            Mode = OperationMode.Download,
+			            Action = OperationAction.Uploading,
+			            Mode = OperationMode.Preflight,
 			            ShowsTimeRemaining = false,
 			            DisplaysTargetPath = false,
-			            SourcePath = $"{cloudFolder.StorageAccount.AccountInfo}:{IoC.Resolve<IStorageManager>(StorageAccountType.Google).GetAbsolutePath(cloudFolder)}"
+			            SourcePath = $"{cloudFolder.StorageAccount.AccountInfo}:{IoC.Resolve<IStorageManager>(StorageAccountType.GoogleStorage).GetAbsolutePath(cloudFolder)}"
 			        };
 
 			    dialog.ResetTimer();
@@ -404,11 +404,11 @@ namespace TalraRo.CloudXplorer.GoogleStorage.UI
 			    var cloudFolder = Controller.Model.Parent;
 			    var dialog = new OperationsProgressDialog()
 			        {
-			            Action = OperationAction.Upload,
-			            Mode = OperationMode.Download,
+			            Action = OperationAction.Uploading,
+			            Mode = OperationMode.Preflight,
 			            ShowsTimeRemaining = false,
 			            DisplaysTargetPath = false,
-			            SourcePath = $"{cloudFolder.StorageAccount.AccountInfo}:{IoC.Resolve<IStorageManager>(StorageAccountType.Google).GetAbsolutePath(cloudFolder)}"
+			            SourcePath = $"{cloudFolder.StorageAccount.AccountInfo}:{IoC.Resolve<IStorageManager>(StorageAccountType.GoogleStorage).GetAbsolutePath(cloudFolder)}"
 			        };
 
 			    dialog.ResetTimer();

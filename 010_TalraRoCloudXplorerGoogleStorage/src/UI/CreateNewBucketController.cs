@@ -34,7 +34,7 @@ namespace TalraRo.CloudXplorer.GoogleStorage.UI
                 var bucket = await storage.CreateBucketAsync(name, region, storageClass);
 
                 NotificationManager.ChangeNotify(
-                    NotificationEvent.Add,
+                    NotificationEvent.ItemCreated,
                     new BucketItem(bucket));
             });
         }

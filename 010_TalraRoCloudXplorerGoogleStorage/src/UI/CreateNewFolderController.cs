@@ -33,7 +33,7 @@ namespace TalraRo.CloudXplorer.GoogleStorage.UI
                 await folder.CreateAsync();
 
                 // Sent only after the folder was created, and raised from the pool thread.
-                NotificationManager.ChangeNotify(NotificationEvent.Add, new FolderItem(folder));
+                NotificationManager.ChangeNotify(NotificationEvent.ItemCreated, new FolderItem(folder));
             });
         }
     }

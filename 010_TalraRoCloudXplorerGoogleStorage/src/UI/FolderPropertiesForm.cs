@@ -207,7 +207,7 @@ namespace TalraRo.CloudXplorer.GoogleStorage.UI
 				{
 					// Default attributes are read on a thread pool thread. Any failure is
 					// swallowed and leaves the boxes empty.
-					var attributes = await Task.Run(() => IoC.Resolve<DefaultAttributesManager>().Get(IoC.Resolve<ICloudItemFactory>(StorageAccountType.GS).CreateItem(folder)));
+					var attributes = await Task.Run(() => IoC.Resolve<DefaultAttributesManager>().Get(IoC.Resolve<ICloudItemFactory>(StorageAccountType.GoogleStorage).CreateItem(folder)));
 					if (attributes != null && !IsDisposed)
 					{
 						model.SetDefAttrContentType(attributes.ContentType);
@@ -249,11 +249,11 @@ namespace TalraRo.CloudXplorer.GoogleStorage.UI
 				var srcFolder = Controller.Model.Parent;
 				var dialog = new OperationsProgressDialog
 				{
-					Action = OperationAction.CopyingProperties,
-					Mode = OperationMode.Copy,
+					Action = OperationAction.ApplyingAttributes,
+					Mode = OperationMode.Preflight,
 					ShowsTimeRemaining = false,
 					DisplaysTargetPath = false,
-					SourcePath = string.Format("{0}:{1}", srcFolder.StorageAccount.AccountInfo, IoC.Resolve<IStorageManager>(StorageAccountType.GS).GetAbsolutePath(srcFolder)),
+					SourcePath = string.Format("{0}:{1}", srcFolder.StorageAccount.AccountInfo, IoC.Resolve<IStorageManager>(StorageAccountType.GoogleStorage).GetAbsolutePath(srcFolder)),
 				};
 				
 				dialog.ResetTimer();
@@ -327,11 +327,11 @@ namespace TalraRo.CloudXplorer.GoogleStorage.UI
 				var srcFolder = Controller.Model.Parent;
 				var dialog = new OperationsProgressDialog
 				{
-					Action = OperationAction.CopyingProperties,
-					Mode = OperationMode.Copy,
+					Action = OperationAction.ApplyingAttributes,
+					Mode = OperationMode.Preflight,
 					ShowsTimeRemaining = false,
 					DisplaysTargetPath = false,
-					SourcePath = string.Format("{0}:{1}", srcFolder.StorageAccount.AccountInfo, IoC.Resolve<IStorageManager>(StorageAccountType.GS).GetAbsolutePath(srcFolder)),
+					SourcePath = string.Format("{0}:{1}", srcFolder.StorageAccount.AccountInfo, IoC.Resolve<IStorageManager>(StorageAccountType.GoogleStorage).GetAbsolutePath(srcFolder)),
 				};
 				
 				dialog.ResetTimer();

@@ -52,7 +52,7 @@ namespace TalraRo.CloudXplorer.GoogleStorage.UI {
 						else if (item is ICloudFolderItem) {
 							long size = 0;
 							long sizeOnDisk = 0;
-							foreach (ICloudItem childItem in await mountItem.GetMountPoint().ListAsync(mountItem.MountInfo.Prefix, ListBehavior.Prefixes, token.Token)) {
+							foreach (ICloudItem childItem in await mountItem.GetMountPoint().ListAsync(mountItem.MountInfo.Prefix, ListBehavior.Files | ListBehavior.FlattenHierarchy, token.Token)) {
 								size += childItem.Size ?? 0;
 								sizeOnDisk += ((IMountItem)childItem).MountInfo.StoredSize ?? 0;
 							}

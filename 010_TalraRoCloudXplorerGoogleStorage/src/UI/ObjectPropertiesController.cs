@@ -74,9 +74,9 @@ namespace TalraRo.CloudXplorer.GoogleStorage.UI
 
             return Task.Run(async () =>
             {
-                await item.CopyFromAsync(obj, bTryFetchProperties: false);
+                await item.CopyFromAsync(obj);
 
-                NotificationManager.ChangeNotify(NotificationEvent.Changed, new ObjectItem(item));
+                NotificationManager.ChangeNotify(NotificationEvent.ItemChanged, new ObjectItem(item));
             });
         }
 
@@ -137,7 +137,7 @@ namespace TalraRo.CloudXplorer.GoogleStorage.UI
 
             var storageManager = IoC.Resolve<IStorageManager>(StorageAccountType.GoogleStorage);
 
-            return storageManager.DownloadAsync(owner, items, targetPath, DownloadBehavior.Copy, null);
+            return storageManager.DownloadAsync(owner, items, targetPath, DownloadBehavior.IncludeVersions, null);
         }
 
         /// <summary>
@@ -176,7 +176,7 @@ namespace TalraRo.CloudXplorer.GoogleStorage.UI
                 {
                     try
                     {
-                        await version.Item2.DeleteAsync(bIncludeSnapshots: false);
+                        await version.Item2.DeleteAsync(useVersionId: true);
 
                         var idx = version.Item1;
                         // RemoveAt runs on the captured context so the list changes on the UI
@@ -208,7 +208,7 @@ namespace TalraRo.CloudXplorer.GoogleStorage.UI
         public async Task LoadVersionsAsync(GsObject item)
         {
             // Sorted newest first, so index 0 of Model.Versions is the latest LastModified.
-            var versions = await Task.Run(async () => (await item.GetVersionsAsync(isDetailed: false)).OrderByDescending(x => x.LastModified).ToList());
+            var versions = await Task.Run(async () => (await item.GetVersionsAsync()).OrderByDescending(x => x.LastModified).ToList());
 
             Model.SetVersions(versions);
         }
@@ -303,7 +303,7 @@ namespace TalraRo.CloudXplorer.GoogleStorage.UI
                                 dialog.TotalCount = (ulong)items.Length;
                                 dialog.TotalValue = 100;
 
-                                dialog.Mode = OperationMode.Scanning;
+                                dialog.Mode = OperationMode.Run;
                                 dialog.ShowsTimeRemaining = true;
 
                                 // With several items, the user must confirm applying the change to
@@ -374,7 +374,7 @@ namespace TalraRo.CloudXplorer.GoogleStorage.UI
 
                                                                  await obj.SetPropertiesAsync(properties);
 
-                                                                 NotificationManager.ChangeNotify(NotificationEvent.Changed, new ObjectItem(obj));
+                                                                 NotificationManager.ChangeNotify(NotificationEvent.ItemChanged, new ObjectItem(obj));
                                                              }
                                                          }, 
                                                    token.Token);
@@ -396,7 +396,7 @@ namespace TalraRo.CloudXplorer.GoogleStorage.UI
                             {
                                 dialog.TotalCount = 1;
 
-                                dialog.Mode = OperationMode.Scanning;
+                                dialog.Mode = OperationMode.Run;
                                 dialog.ItemPath = string.Format(CultureInfo.CurrentCulture,
                                                                 "{0}:{1}",
                                                                 parent.Name,

@@ -524,8 +524,8 @@ namespace TalraRo.CloudXplorer.GoogleStorage.UI
                 using (
                     var dialog = new OperationsProgressDialog
                                      {
-                                         Action = OperationAction.Other,
-                                         Mode = OperationMode.Default,
+                                         Action = OperationAction.ApplyingAttributes,
+                                         Mode = OperationMode.Preflight,
                                          ShowsTimeRemaining = false,
                                          DisplaysTargetPath = false,
                                          SourcePath = string.Format(
@@ -630,8 +630,8 @@ namespace TalraRo.CloudXplorer.GoogleStorage.UI
                 using (
                     var dialog = new OperationsProgressDialog
                                      {
-                                         Action = OperationAction.Other,
-                                         Mode = OperationMode.Default,
+                                         Action = OperationAction.ApplyingAttributes,
+                                         Mode = OperationMode.Preflight,
                                          ShowsTimeRemaining = false,
                                          DisplaysTargetPath = false,
                                          SourcePath = string.Format(

@@ -106,7 +106,7 @@ namespace TalraRo.CloudXplorer.GoogleStorage.UI
                     Attributes = ShellInfoAttributes.SmallIcon | 
                         ShellInfoAttributes.TypeName | 
                         ShellInfoAttributes.Icon | 
-                        ShellInfoAttributes.FileAttributes,
+                        ShellInfoAttributes.UseFileAttributes,
                     FileAttributes = FileAttributes.Normal,
                 };
 
