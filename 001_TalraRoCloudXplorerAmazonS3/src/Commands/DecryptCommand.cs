@@ -226,7 +226,8 @@ namespace TalraRo.CloudXplorer.AmazonS3.Commands
 
                                             // Objects that are already unencrypted are counted in
                                             // progress but not copied, so they cost no request.
-                                            if (item.Object.Properties.Encryption != S3EncryptionMethod.None)
+                                            var target = GetTargetEncryption(item);
+                                            if (item.Object.Properties.Encryption != target.Method)
                                             { 
                                                 // Kept so the in-memory state can be restored if the
                                                 // copy fails.
@@ -237,7 +238,8 @@ namespace TalraRo.CloudXplorer.AmazonS3.Commands
                                                     // The copy takes its settings from the item's own
                                                     // properties. Setting Encryption to None first is
                                                     // what makes the self-copy remove encryption.
-                                                    item.Object.Properties.Encryption = S3EncryptionMethod.None;
+                                                    item.Object.Properties.Encryption = target.Method;
+                                                    item.Object.Properties.EncryptionKeyId = target.KeyId;
                                                     await item.Object.CopyFromAsync(item.Object, false);
 
                                                     NotificationManager.ChangeNotify(NotificationEvent.ItemChanged, item);
@@ -339,6 +341,14 @@ namespace TalraRo.CloudXplorer.AmazonS3.Commands
                     dialog.Dispose();
                 }
             }
+        }
+
+        /// <summary>
+        /// The encryption the self-copy gives an object: none, with its key id left as it is.
+        /// </summary>
+        protected virtual (S3EncryptionMethod Method, string KeyId) GetTargetEncryption(ObjectItem item)
+        {
+            return (S3EncryptionMethod.None, item.Object.Properties.EncryptionKeyId);
         }
     }
 }
