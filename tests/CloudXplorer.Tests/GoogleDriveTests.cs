@@ -14,7 +14,10 @@ using System.Xml;
 using Newtonsoft.Json.Linq;
 using TalraRo.CloudXplorer.Common;
 using TalraRo.CloudXplorer.Common.Auth;
+using TalraRo.CloudXplorer.Common.Behaviors;
+using TalraRo.CloudXplorer.Common.Commands;
 using TalraRo.CloudXplorer.Common.Infrastructure;
+using TalraRo.CloudXplorer.Common.Mount;
 using TalraRo.CloudXplorer.Common.Storage;
 using TalraRo.CloudXplorer.GoogleDrive;
 using TalraRo.CloudXplorer.Infrastructure;
@@ -38,6 +41,7 @@ namespace CloudXplorer.Tests
 		private readonly IStorageManager manager;
 		private readonly ICloudItem account;
 		private readonly string store;
+		private string accessToken;
 
 		private static TalraRo.Stubs.GoogleDriveServer.GoogleDriveServer StartServer()
 		{
@@ -87,6 +91,7 @@ namespace CloudXplorer.Tests
 				client.Headers[HttpRequestHeader.ContentType] = "application/x-www-form-urlencoded";
 				tokens = JObject.Parse(client.UploadString(Server.BaseUrl + "/oauth2/v4/token", "grant_type=authorization_code&client_id=test&code=" + Uri.EscapeDataString(code)));
 			}
+			accessToken = (string)tokens["access_token"];
 			Func<string, string> protect = x => Convert.ToBase64String(ProtectedData.Protect(Encoding.UTF8.GetBytes(x), null, DataProtectionScope.CurrentUser));
 			var doc = new XmlDocument();
 			doc.LoadXml(string.Format("<Contexts StorageAccountType=\"GoogleDrive\"><Context AccountName=\"{0}\"><AccessToken>{1}</AccessToken><RefreshToken>{2}</RefreshToken><Expires>{3}</Expires><TokenType>Bearer</TokenType></Context></Contexts>",
@@ -217,6 +222,262 @@ namespace CloudXplorer.Tests
 			Assert.Equal("writer", file.File.GetPermissionsAsync().Result.Single(x => x.Id == friend.Id).Role);
 			file.File.SetPermissionsAsync(null, null, new[] { friend }).Wait();
 			Assert.Equal(new[] { "owner" }, file.File.GetPermissionsAsync().Result.Select(x => x.Role).ToArray());
+		}
+
+		/// <summary>A Drive call made outside the plug-in, as another Drive client would (new content, a new document).</summary>
+		private JObject Drive(string method, string path, string contentType, byte[] body)
+		{
+			var request = (HttpWebRequest)WebRequest.Create(Server.BaseUrl + path);
+			request.Method = method;
+			request.Headers["Authorization"] = "Bearer " + accessToken;
+			request.ContentType = contentType;
+			using (var stream = request.GetRequestStream())
+			{
+				stream.Write(body, 0, body.Length);
+			}
+			using (var response = request.GetResponse())
+			using (var reader = new StreamReader(response.GetResponseStream()))
+			{
+				return JObject.Parse(reader.ReadToEnd());
+			}
+		}
+
+		private static async Task Until(Func<bool> condition)
+		{
+			for (int i = 0; i < 400 && !condition(); i++)
+			{
+				await Task.Delay(50);
+			}
+			Assert.True(condition());
+		}
+
+		private static void AnswerYes()
+		{
+			Answer(f => All(f).OfType<Button>().Any(x => x.Text == "Yes"), f => All(f).OfType<Button>().First(x => x.Text == "Yes").PerformClick());
+		}
+
+		/// <summary>Runs a script against a window once it shows, and hands back its failure after the window is closed.</summary>
+		private static Task Script(string formName, Func<Form, Task> script)
+		{
+			var done = new TaskCompletionSource<bool>();
+			Answer(f => f.GetType().Name == formName, async f =>
+			{
+				try { await script(f); done.SetResult(true); }
+				catch (Exception ex) { done.SetException(ex); }
+				finally { f.Close(); }
+			});
+			return done.Task;
+		}
+
+		private static void Select(ListView list, Func<ListViewItem, bool> match)
+		{
+			foreach (ListViewItem row in list.Items)
+			{
+				row.Selected = match(row);
+			}
+		}
+
+		private void Upload(string dir)
+		{
+			UiThread.Run(owner => manager.UploadAsync(owner, new[] { dir }, account, UploadBehavior.None));
+		}
+
+		[Fact]
+		public void RevisionsAreListedDownloadedAndDeleted()
+		{
+			var dir = NewLocalFolder("r.txt");
+			Upload(dir);
+			var folder = Item(account, Path.GetFileName(dir));
+			var file = (FileItem)Item(folder, "r.txt");
+			foreach (var text in new[] { "second", "third!" })
+			{
+				Drive("PUT", "/upload/drive/v2/files/" + file.File.Id + "?uploadType=media", "text/plain", Encoding.UTF8.GetBytes(text));
+			}
+
+			var target = Path.Combine(Path.GetTempPath(), "gdrev-" + Guid.NewGuid().ToString("N"));
+			UiThread.Run(async owner =>
+			{
+				var shown = Script("RevisionsForm", async f =>
+				{
+					// The head revision is the file itself: the older two are listed, newest first.
+					var list = Find<ListView>(f, "revisionsListView");
+					await Until(() => list.Enabled && list.Items.Count == 2);
+					var revisions = list.Items.Cast<ListViewItem>().Select(x => (TalraRo.CloudXplorer.GoogleDrive.Infrastructure.File)x.Tag).ToArray();
+					Assert.Equal(new long?[] { 6, 5 }, revisions.Select(x => x.Properties.Length).ToArray());
+
+					// What the download button hands the storage manager, once a folder is picked.
+					Assert.True(await manager.DownloadAsync(new HandleRef(f, f.Handle), new ICloudItem[] { new FileItem(revisions[1]) }, target, DownloadBehavior.IncludeVersions, null));
+
+					Select(list, x => x.Index == 1);
+					var delete = Find<Button>(f, "deleteButton");
+					await Until(() => delete.Enabled);
+					AnswerYes();
+					delete.PerformClick();
+					await Until(() => list.Items.Count == 1 && list.Enabled);
+				});
+				((IContextMenuBehavior)folder).GetMenuItems(new ICloudItem[] { file }, Keys.None).Single(x => x != null && x.Text == "Revisions").Execute(new CommandState(folder, new ICloudItem[] { file }));
+				await shown;
+			});
+			Assert.Equal("r.txt", File.ReadAllText(Path.Combine(target, "r.txt")));
+			Assert.Equal(new long?[] { 6, 6 }, file.File.ListRevisionsAsync().Result.Select(x => x.Properties.Length).ToArray());
+		}
+
+		[Fact]
+		public void TrashWindowRestoresDeletesForeverAndEmpties()
+		{
+			var dir = NewLocalFolder("back.txt", "gone.txt", "last.txt");
+			Upload(dir);
+			var folder = Item(account, Path.GetFileName(dir));
+			Func<string, ICloudItem> trash = name =>
+			{
+				var item = Item(folder, name);
+				UiThread.Run(owner => manager.SilentDeleteAsync(new[] { item }, true));
+				return item;
+			};
+			trash("back.txt");
+			var gone = trash("gone.txt");
+			var last = Item(folder, "last.txt");
+
+			UiThread.Run(async owner =>
+			{
+				var shown = Script("TrashForm", async f =>
+				{
+					var list = Find<ListView>(f, "itemsListView");
+					var menu = (ContextMenu)f.GetType().GetField("contextMenu", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(f);
+					Func<string, bool> listed = name => list.Items.Cast<ListViewItem>().Any(x => x.Text == name);
+					await Until(() => list.Enabled && listed("back.txt") && listed("gone.txt"));
+
+					Select(list, x => x.Text == "back.txt");
+					AnswerYes();
+					menu.MenuItems[0].PerformClick(); // restore
+					await Until(() => list.Enabled && !listed("back.txt"));
+					Assert.Contains(await manager.ListAsync(owner, folder, ListBehavior.Files, CancellationToken.None), x => x.Name == "back.txt");
+
+					Select(list, x => x.Text == "gone.txt");
+					AnswerYes();
+					menu.MenuItems[1].PerformClick(); // delete forever
+					await Until(() => list.Enabled && !listed("gone.txt"));
+
+					await manager.SilentDeleteAsync(new[] { last }, true);
+					Find<Button>(f, "refreshButton").PerformClick();
+					await Until(() => list.Enabled && listed("last.txt"));
+					AnswerYes();
+					Find<Button>(f, "emptyButton").PerformClick();
+					await Until(() => list.Enabled && list.Items.Count == 0);
+				});
+				((IContextMenuBehavior)account).GetMenuItems(null, Keys.None).Single(x => x != null && x.Text == "Trash").Execute(new CommandState(account));
+				await shown;
+			});
+			Assert.Equal(new[] { "back.txt" }, Names(folder));
+			var missing = Assert.Throws<WebException>(() => Drive("PATCH", "/drive/v2/files/" + ((FileItem)gone).File.Id, "application/json", Encoding.UTF8.GetBytes("{}")));
+			Assert.Equal(HttpStatusCode.NotFound, ((HttpWebResponse)missing.Response).StatusCode);
+		}
+
+		[Fact]
+		public void DocumentsAreExportedWhenDownloaded()
+		{
+			var dir = NewLocalFolder();
+			Upload(dir);
+			var folder = (FolderItem)Item(account, Path.GetFileName(dir));
+			foreach (var doc in new[] { Tuple.Create("notes", "document"), Tuple.Create("sums", "spreadsheet") })
+			{
+				var created = Drive("POST", "/drive/v2/files", "application/json", Encoding.UTF8.GetBytes(new JObject
+				{
+					["title"] = doc.Item1,
+					["mimeType"] = "application/vnd.google-apps." + doc.Item2,
+					["parents"] = new JArray(new JObject { ["id"] = folder.Folder.Properties.Id }),
+				}.ToString()));
+				Drive("PUT", "/upload/drive/v2/files/" + created["id"] + "?uploadType=media", "text/plain", Encoding.UTF8.GetBytes(doc.Item2 + " text"));
+			}
+
+			var target = Path.Combine(Path.GetTempPath(), "gdexp-" + Guid.NewGuid().ToString("N"));
+			UiThread.Run(async owner => Assert.True(await manager.DownloadAsync(owner, new ICloudItem[] { folder }, target, DownloadBehavior.None, null)));
+			Assert.Equal("document text", File.ReadAllText(Path.Combine(target, folder.Name, "notes.docx")));
+			Assert.Equal("spreadsheet text", File.ReadAllText(Path.Combine(target, folder.Name, "sums.xlsx")));
+		}
+
+		[Fact]
+		public void ArchivesAndDiskImagesAreMountedAsFolders()
+		{
+			var dir = NewLocalFolder();
+			using (var zip = new Ionic.Zip.ZipFile())
+			{
+				zip.AddEntry("inner/zip.txt", Encoding.ASCII.GetBytes("zipped"));
+				zip.Save(Path.Combine(dir, "pack.zip"));
+			}
+			var iso = new DiscUtils.Iso9660.CDBuilder { UseJoliet = true };
+			iso.AddFile("INNER\\ISO.TXT", Encoding.ASCII.GetBytes("on disc"));
+			iso.Build(Path.Combine(dir, "disc.iso"));
+			using (var stream = File.Create(Path.Combine(dir, "disk.vhd")))
+			using (var disk = DiscUtils.Vhd.Disk.InitializeDynamic(stream, DiscUtils.Streams.Ownership.None, 8 * 1024 * 1024))
+			{
+				DiscUtils.Partitions.BiosPartitionTable.Initialize(disk, DiscUtils.Partitions.WellKnownPartitionType.WindowsFat);
+				using (var fat = DiscUtils.Fat.FatFileSystem.FormatPartition(disk, 0, "DATA"))
+				{
+					fat.CreateDirectory("INNER");
+					using (var inner = fat.OpenFile("INNER\\VHD.TXT", FileMode.Create))
+					{
+						inner.Write(Encoding.ASCII.GetBytes("in vhd"), 0, 6);
+					}
+				}
+			}
+			File.WriteAllBytes(Path.Combine(dir, "box.cab"), Cabinet("CAB.TXT", Encoding.ASCII.GetBytes("in cab")));
+			Upload(dir);
+
+			var folder = Item(account, Path.GetFileName(dir));
+			// An image's names come as the disc holds them, with the ISO 9660 version suffix.
+			foreach (var mounted in new[] { new[] { "pack.zip", "inner", "zip.txt", "zipped" }, new[] { "disc.iso", "INNER", "ISO.TXT;1", "on disc" }, new[] { "disk.vhd", "INNER", "VHD.TXT", "in vhd" }, new[] { "box.cab", null, "CAB.TXT", "in cab" } })
+			{
+				ICloudItem inner = Assert.IsAssignableFrom<IMountPoint>(Item(folder, mounted[0]));
+				if (mounted[1] != null)
+				{
+					inner = Item(inner, mounted[1]);
+				}
+				var entry = (ICloudBlobItem)Item(inner, mounted[2]);
+				using (var content = new MemoryStream())
+				{
+					manager.DownloadBlobAsync(entry, content, null).Wait();
+					Assert.Equal(mounted[3], Encoding.ASCII.GetString(content.ToArray()));
+				}
+			}
+		}
+
+		/// <summary>A cabinet of one stored (uncompressed) file.</summary>
+		private static byte[] Cabinet(string name, byte[] data)
+		{
+			var fileName = Encoding.ASCII.GetBytes(name + "\0");
+			int filesOffset = 36 + 8, dataOffset = filesOffset + 16 + fileName.Length;
+			using (var stream = new MemoryStream())
+			using (var writer = new BinaryWriter(stream))
+			{
+				// Header: signature, size, where the files are, version 1.3, one folder, one file.
+				writer.Write(0x4643534D); writer.Write(0); writer.Write(dataOffset + 8 + data.Length); writer.Write(0); writer.Write(filesOffset); writer.Write(0);
+				writer.Write((byte)3); writer.Write((byte)1); writer.Write((ushort)1); writer.Write((ushort)1); writer.Write((ushort)0); writer.Write((ushort)0); writer.Write((ushort)0);
+				writer.Write(dataOffset); writer.Write((ushort)1); writer.Write((ushort)0);
+				writer.Write(data.Length); writer.Write(0); writer.Write((ushort)0); writer.Write((ushort)0x5021); writer.Write((ushort)0); writer.Write((ushort)0x20); writer.Write(fileName);
+				writer.Write(0); writer.Write((ushort)data.Length); writer.Write((ushort)data.Length); writer.Write(data);
+				return stream.ToArray();
+			}
+		}
+
+		[Fact]
+		public void DroppedItemsAreMoved()
+		{
+			var dir = NewLocalFolder("m.txt");
+			Directory.CreateDirectory(Path.Combine(dir, "sub"));
+			File.WriteAllText(Path.Combine(dir, "sub", "s.txt"), "s");
+			Directory.CreateDirectory(Path.Combine(dir, "dest"));
+			Upload(dir);
+			var folder = Item(account, Path.GetFileName(dir));
+			var dest = Item(folder, "dest");
+			var items = new[] { Item(folder, "m.txt"), Item(folder, "sub") };
+
+			var data = new DataObject(typeof(ICloudItem[]).ToString(), items);
+			Assert.Equal(DragDropEffects.Move, manager.GetDragDropEffects(data, DragDropEffects.Copy | DragDropEffects.Move, dest, 4));
+			UiThread.Run(owner => manager.DropAsync(owner, data, DragDropEffects.Move, dest));
+			Assert.Equal(new[] { "dest" }, Names(folder));
+			Assert.Equal(new[] { "m.txt", "sub" }, Names(dest));
+			Assert.Equal(new[] { "s.txt" }, Names(Item(dest, "sub")));
 		}
 	}
 }

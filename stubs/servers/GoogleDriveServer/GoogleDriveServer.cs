@@ -294,6 +294,20 @@ namespace TalraRo.Stubs.GoogleDriveServer
 				return Upload(method, query, headers, body);
 			}
 
+			var update = Regex.Match(path, @"^/upload/drive/v2/files/([^/]+)$");
+			if (update.Success && method == "PUT")
+			{
+				// files.update with uploadType=media: the content becomes the file's new head revision.
+				lock (sync)
+				{
+					var entry = Get(Uri.UnescapeDataString(update.Groups[1].Value));
+					if (entry.MimeType == FolderMime) throw new DriveException(400, "A folder has no content.");
+					AddRevision(entry, body);
+					Save();
+					return Item(entry, 200);
+				}
+			}
+
 			var m = Regex.Match(path, @"^/drive/v2/files(?:/([^/]+))?(?:/(copy|trash|untrash|properties|permissions|revisions|export)(?:/([^/]+))?)?/?$");
 			if (!m.Success)
 			{
