@@ -24,15 +24,15 @@ namespace AzureXplorer.Tests
     /// </summary>
     public class StorageJobTests : IDisposable
     {
-        static readonly Guid ExplorerCommands = new Guid("562B0146-2B3A-4258-96C2-0FFDFD15f89E");
-        static readonly Guid TableCommands = new Guid("2EDA92FD-8783-474E-BBF1-FFD74933EC8D");
+        internal static readonly Guid ExplorerCommands = new Guid("562B0146-2B3A-4258-96C2-0FFDFD15f89E");
+        internal static readonly Guid TableCommands = new Guid("2EDA92FD-8783-474E-BBF1-FFD74933EC8D");
 
-        readonly string settings = Path.Combine(Path.GetTempPath(), "axjobs-" + Guid.NewGuid().ToString("N"));
-        readonly List<IToolWindowPane> panes = new List<IToolWindowPane>();
-        readonly AzureXplorerPackage package;
-        readonly TreeView tree;
-        readonly TreeNode account;
-        static readonly StorageAccount Dev = StorageServicesTests.DevAccount();
+        internal readonly string settings = Path.Combine(Path.GetTempPath(), "axjobs-" + Guid.NewGuid().ToString("N"));
+        internal readonly List<IToolWindowPane> panes = new List<IToolWindowPane>();
+        internal readonly AzureXplorerPackage package;
+        internal readonly TreeView tree;
+        internal readonly TreeNode account;
+        internal static readonly StorageAccount Dev = StorageServicesTests.DevAccount();
 
         public StorageJobTests()
         {
@@ -55,12 +55,12 @@ namespace AzureXplorer.Tests
             if (Directory.Exists(settings)) Directory.Delete(settings, true);
         }
 
-        static string Unique(string prefix)
+        internal static string Unique(string prefix)
         {
             return prefix + Guid.NewGuid().ToString("N").Substring(0, 10);
         }
 
-        static void WaitFor(Func<bool> condition)
+        internal static void WaitFor(Func<bool> condition)
         {
             for (var i = 0; i < 200 && !condition(); i++)
             {
@@ -70,21 +70,21 @@ namespace AzureXplorer.Tests
             Assert.True(condition());
         }
 
-        TreeNode Folder(string text)
+        internal TreeNode Folder(string text)
         {
             var folder = account.Nodes.Cast<TreeNode>().Single(n => n.Text == text);
             folder.Expand();
             return folder;
         }
 
-        TreeNode Child(TreeNode parent, string text)
+        internal TreeNode Child(TreeNode parent, string text)
         {
             WaitFor(() => parent.Nodes.Cast<TreeNode>().Any(n => n.Text == text));
             return parent.Nodes.Cast<TreeNode>().Single(n => n.Text == text);
         }
 
         /// <summary>Runs the action while answer acts on each dialog it opens.</summary>
-        static void Answering(Action action, Action<Form> answer)
+        internal static void Answering(Action action, Action<Form> answer)
         {
             var seen = Application.OpenForms.Cast<Form>().ToList();
             var timer = new Timer { Interval = 100 };
@@ -106,7 +106,7 @@ namespace AzureXplorer.Tests
             }
         }
 
-        void Explorer(TreeNode node, int id, Action<Form> answer = null)
+        internal void Explorer(TreeNode node, int id, Action<Form> answer = null)
         {
             tree.SelectedNode = node;
             Action run = () => package.MenuCommandService.GlobalInvoke(new CommandID(ExplorerCommands, id));
@@ -114,7 +114,7 @@ namespace AzureXplorer.Tests
         }
 
         /// <summary>Double-clicks the node, as the user opens its tool window.</summary>
-        IToolWindowPane Open(TreeNode node)
+        internal IToolWindowPane Open(TreeNode node)
         {
             var count = panes.Count;
             typeof(TreeView).GetMethod("OnNodeMouseDoubleClick", BindingFlags.NonPublic | BindingFlags.Instance)
@@ -123,7 +123,7 @@ namespace AzureXplorer.Tests
             return panes.Last();
         }
 
-        static void Command(IToolWindowPane pane, Guid set, int id, Action<Form> answer = null)
+        internal static void Command(IToolWindowPane pane, Guid set, int id, Action<Form> answer = null)
         {
             var command = pane.Commands[new CommandID(set, id)];
             VSXtra.Commands.CommandBinder.UpdateStatus(command);
@@ -132,17 +132,17 @@ namespace AzureXplorer.Tests
             if (answer == null) run(); else Answering(run, answer);
         }
 
-        static IEnumerable<Control> Descendants(Control control)
+        internal static IEnumerable<Control> Descendants(Control control)
         {
             return control.Controls.Cast<Control>().SelectMany(c => new[] { c }.Concat(Descendants(c)));
         }
 
-        static T Find<T>(Control form, string name) where T : Control
+        internal static T Find<T>(Control form, string name) where T : Control
         {
             return (T)form.Controls.Find(name, true).Single();
         }
 
-        static TableEntity Entity(string pk, string rk, params object[] nameValues)
+        internal static TableEntity Entity(string pk, string rk, params object[] nameValues)
         {
             var e = new TableEntity { PartitionKey = pk, RowKey = rk };
             for (var i = 0; i < nameValues.Length; i += 2)
@@ -150,14 +150,14 @@ namespace AzureXplorer.Tests
             return e;
         }
 
-        static void Insert(string table, params TableEntity[] entities)
+        internal static void Insert(string table, params TableEntity[] entities)
         {
             var ctx = new TableStorageDataServiceContext(Dev);
             foreach (var e in entities) ctx.CreateEntity(table, e);
             ctx.SaveBatchChangesWithRetries();
         }
 
-        static List<TableEntity> Rows(string table)
+        internal static List<TableEntity> Rows(string table)
         {
             string pk = null, rk = null;
             var rows = new List<TableEntity>();
@@ -168,7 +168,7 @@ namespace AzureXplorer.Tests
         static readonly CommandID Delete = new CommandID(Microsoft.VisualStudio.VSConstants.GUID_VSStandardCommandSet97, (int)Microsoft.VisualStudio.VSConstants.VSStd97CmdID.Delete);
 
         /// <summary>Answers a message box with the given result; other dialogs go to form.</summary>
-        static Action<Form> Dialogs(DialogResult message, Action<Form> form = null)
+        internal static Action<Form> Dialogs(DialogResult message, Action<Form> form = null)
         {
             return f =>
             {
@@ -177,26 +177,26 @@ namespace AzureXplorer.Tests
             };
         }
 
-        static void Enter(Form form, string textBox, string text)
+        internal static void Enter(Form form, string textBox, string text)
         {
             var box = Find<TextBox>(form, textBox);
             box.Text = text;
             foreach (Binding binding in box.DataBindings) binding.WriteValue();
         }
 
-        static void Click(Form form, string button)
+        internal static void Click(Form form, string button)
         {
             Find<Button>(form, button).PerformClick();
         }
 
-        IToolWindowPane OpenTable(string table)
+        internal IToolWindowPane OpenTable(string table)
         {
             var pane = Open(Child(Folder("Table's Services"), table));
             WaitFor(() => Grid(pane).Rows.Count == Rows(table).Count);
             return pane;
         }
 
-        static DataGridView Grid(IToolWindowPane pane)
+        internal static DataGridView Grid(IToolWindowPane pane)
         {
             return Find<DataGridView>(pane.Frame.Form, "mainDataGridView");
         }
@@ -237,18 +237,11 @@ namespace AzureXplorer.Tests
             Assert.Equal("p|2", string.Join(",", Rows(table).Select(e => e.PartitionKey + "|" + e.RowKey)));
         }
 
-        /// <summary>
-        /// The export and import dialogs bind a combo box to a child BindingSource of a model type,
-        /// which Mono's BindingSource cannot reset; their controllers run the jobs as the dialogs
-        /// would after OK, with the settings the dialog fills in.
-        /// </summary>
-        static object Controller(Type manager, string name, string table, params object[] settings)
+        /// <summary>Picks the text format with the separator at index (0 comma, 1 semicolon).</summary>
+        static void Delimited(Form form, int separator)
         {
-            var controller = Activator.CreateInstance(manager.Assembly.GetType(name), BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null,
-                new object[] { Dev, new[] { table }, table }, null);
-            var model = controller.GetType().GetProperty("Model").GetValue(controller);
-            for (var i = 0; i < settings.Length; i += 2) model.GetType().GetProperty((string)settings[i]).SetValue(model, settings[i + 1]);
-            return controller;
+            Find<RadioButton>(form, "csvRadioButton").Checked = true;
+            Find<ComboBox>(form, "separatorComboBox").SelectedIndex = separator;
         }
 
         [Fact]
@@ -258,9 +251,9 @@ namespace AzureXplorer.Tests
             var file = Path.Combine(settings, "export.csv");
             new TableStorage(Dev).CreateTable(table);
             Insert(table, Entity("p", "1", "Name", "a \"quoted\", text", "N", 7));
-            var export = Controller(typeof(TalraRo.AzureXplorer.Export.FileExportManager), "TalraRo.AzureXplorer.Export.ExportController", table, "AsXml", false, "Separator", ";", "ExportPath", file);
+            var pane = OpenTable(table);
 
-            Answering(() => Assert.True((bool)export.GetType().GetMethod("PerformExport").Invoke(export, null)), Dialogs(DialogResult.OK));
+            Command(pane, TableCommands, 0x250, Dialogs(DialogResult.OK, f => { Delimited(f, 1); Enter(f, "destTextBox", file); Click(f, "exportButton"); }));
             var lines = File.ReadAllLines(file);
             Assert.Equal("PartitionKey;RowKey;Timestamp;Name;N", lines[0]);
             Assert.StartsWith("\"p\";\"1\";", lines[1]);
@@ -274,9 +267,9 @@ namespace AzureXplorer.Tests
             var file = Path.Combine(settings, "import.csv");
             File.WriteAllText(file, "PartitionKey,RowKey,Name,Extra\np,1,one\np,2,\"two, quoted\",x,ignored\n");
             new TableStorage(Dev).CreateTable(table);
-            var import = Controller(typeof(TalraRo.AzureXplorer.Import.FileImportManager), "TalraRo.AzureXplorer.Import.FileImportController", table, "AsXml", false, "Separator", ",", "ImportPath", file);
+            var pane = OpenTable(table);
 
-            Answering(() => import.GetType().GetMethod("PerformImport").Invoke(import, null), Dialogs(DialogResult.OK));
+            Command(pane, TableCommands, 0x251, Dialogs(DialogResult.OK, f => { Delimited(f, 0); Enter(f, "sourceTextBox", file); Click(f, "importButton"); }));
             var rows = Rows(table);
             Assert.Equal(new[] { "one", "two, quoted" }, rows.Select(e => e.Properties.Single(p => p.Name == "Name").Value).ToArray());
             Assert.Equal(new object[] { null, "x" }, rows.Select(e => e.Properties.SingleOrDefault(p => p.Name == "Extra")?.Value).ToArray());

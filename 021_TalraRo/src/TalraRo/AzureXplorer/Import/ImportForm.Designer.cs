@@ -139,7 +139,7 @@ namespace TalraRo.AzureXplorer.Import
             // 
             // tableComboBox
             // 
-            this.tableComboBox.DataBindings.Add(new System.Windows.Forms.Binding("SelectedValue", this.bindingSource, "Table", true));
+            this.tableComboBox.DataBindings.Add(new System.Windows.Forms.Binding("SelectedItem", this.bindingSource, "Table", true));
             this.tableComboBox.DataSource = tablesBindingSource;
             this.tableComboBox.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
             this.tableComboBox.FormattingEnabled = true;
