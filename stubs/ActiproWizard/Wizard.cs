@@ -106,8 +106,8 @@ namespace ActiproSoftware.Wizard
             Controls.Add(m_buttons);
             m_back.Click += (s, e) => Move(-1, WizardPageEventReason.BackButton);
             m_next.Click += (s, e) => Move(+1, WizardPageEventReason.NextButton);
-            m_finish.Click += (s, e) => FinishButtonClick?.Invoke(this, EventArgs.Empty);
-            m_cancel.Click += (s, e) => CancelButtonClick?.Invoke(this, EventArgs.Empty);
+            m_finish.Click += (s, e) => { FinishButtonClick?.Invoke(this, EventArgs.Empty); CloseForm(FormAcceptButton == WizardAcceptButtonDefault.Finish, DialogResult.OK); };
+            m_cancel.Click += (s, e) => { CancelButtonClick?.Invoke(this, EventArgs.Empty); CloseForm(FormCancelButton == WizardCancelButtonDefault.Cancel, DialogResult.Cancel); };
         }
 
         public WizardPageCollection Pages { get; }
@@ -173,6 +173,16 @@ namespace ActiproSoftware.Wizard
             if (!args.Cancel) SelectedPage = Pages[index];
         }
 
+        /// <summary>Finish and Cancel, when they are the form's accept and cancel buttons, close a form that their handlers left open.</summary>
+        private void CloseForm(bool isFormButton, DialogResult result)
+        {
+            var form = FindForm();
+            if (isFormButton && form != null && !form.IsDisposed && form.Visible)
+            {
+                form.DialogResult = result;
+            }
+        }
+
         private void UpdateHeader()
         {
             m_caption.Font = m_renderer.WizardPageCaptionFont ?? new Font(Font, FontStyle.Bold);
@@ -198,6 +208,7 @@ namespace ActiproSoftware.Wizard
             if (form != null)
             {
                 if (FormAcceptButton == WizardAcceptButtonDefault.Next) form.AcceptButton = m_next;
+                if (FormAcceptButton == WizardAcceptButtonDefault.Finish) form.AcceptButton = m_finish;
                 if (FormCancelButton == WizardCancelButtonDefault.Cancel) form.CancelButton = m_cancel;
             }
         }

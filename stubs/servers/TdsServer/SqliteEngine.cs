@@ -9,7 +9,7 @@ using Microsoft.Data.Sqlite;
 
 namespace TalraRo.Stubs.TdsServer
 {
-    internal class SqliteEngine
+    public class SqliteEngine
     {
         public const string Master = "master";
 

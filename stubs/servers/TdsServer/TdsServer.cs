@@ -13,7 +13,7 @@ using Microsoft.Data.Sqlite;
 
 namespace TalraRo.Stubs.TdsServer
 {
-    internal class TdsServer
+    public class TdsServer
     {
         private readonly TcpListener listener;
         private readonly SqliteEngine engine;
