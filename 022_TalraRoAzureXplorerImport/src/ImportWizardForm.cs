@@ -37,6 +37,8 @@ namespace TalraRo.AzureXplorer.Import {
         labelFont = new Font(this.Font.Name, this.Font.Size * 1.25f);
       }
       queryTextBox.Font = labelFont;
+      // The SqlServer setting names the server the wizard starts with.
+      serverTextBox.Text = System.Configuration.ConfigurationManager.AppSettings["SqlServer"] ?? serverTextBox.Text;
     }
 
     private void PushDataToModel() {

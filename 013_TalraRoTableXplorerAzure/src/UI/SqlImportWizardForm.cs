@@ -45,6 +45,9 @@ namespace TalraRo.TableXplorer.Azure.UI
             // The destination is always the table passed to the constructor. Binding a one-item
             // list selects index 0, which satisfies the keys page rule.
             destinationComboBox.DataSource = new[] {Controller.Model.Table};
+
+            // The SqlServer setting names the server the wizard starts with.
+            serverTextBox.Text = System.Configuration.ConfigurationManager.AppSettings["SqlServer"] ?? serverTextBox.Text;
         }
 
         private SqlConnectionProperties GetConnectionProperties(bool useMaster)

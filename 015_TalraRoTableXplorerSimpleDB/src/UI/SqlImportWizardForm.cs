@@ -43,6 +43,9 @@ namespace TalraRo.TableXplorer.SimpleDB.UI
 
 			// The destination can only be the table this dialog was opened for.
 			destinationComboBox.DataSource = new string[] { Controller.Model.Table };
+
+			// The SqlServer setting names the server the wizard starts with.
+			serverTextBox.Text = System.Configuration.ConfigurationManager.AppSettings["SqlServer"] ?? serverTextBox.Text;
 		}
 
 		/// <summary>
