@@ -35,6 +35,9 @@ namespace TalraRo.AzureXplorer.UI
         private void SharedAccessSignatureForm_Load(object sender, EventArgs e)
         {
             // Expire one hour from now.
+            // Checked first, so the value's ValueChanged finds the box checked and the expiry
+            // reaches the model (Mono's Checked setter raises no ValueChanged).
+            this.expiryDateTimePicker.Checked = true;
             this.expiryDateTimePicker.Value = DateTime.UtcNow.ToLocalTime().AddHours(1);
 
             // Attached after the default expiry is set and before the initial settings below, so
@@ -65,7 +68,6 @@ namespace TalraRo.AzureXplorer.UI
             };
 
             // Set initial value positive.
-            this.expiryDateTimePicker.Checked = true;
             this.processCheckBox.Checked = true;
         }
 

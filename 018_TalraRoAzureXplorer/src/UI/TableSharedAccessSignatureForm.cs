@@ -33,6 +33,9 @@ namespace TalraRo.AzureXplorer.UI
 		{
 			// Default expiry is one hour ahead in local time, e.g. opened at 14:00, it expires at
 			// 15:00.
+			// Checked first, so the value's ValueChanged finds the box checked and the expiry
+			// reaches the model (Mono's Checked setter raises no ValueChanged).
+			expiryDateTimePicker.Checked = true;
 			expiryDateTimePicker.Value = DateTime.UtcNow.ToLocalTime().AddHours(1);
 			startPkTextBox.Text = Controller.Model.StartPartitionKey;
 			startRkTextBox.Text = Controller.Model.StartRowKey;
@@ -60,8 +63,6 @@ namespace TalraRo.AzureXplorer.UI
 					}
 				};
 
-			// invoke event handlers
-			expiryDateTimePicker.Checked = true;
 			// readCheckBox starts unchecked in the designer, so this raises CheckedChanged and
 			// with it the first signature, with read access.
 			readCheckBox.Checked = true;

@@ -14,4 +14,15 @@ for (const file of ["blob/authentication/BlobSharedKeyAuthenticator", "queue/aut
       ? "0" : value;
   };
 }
+// Queue SAS before 2015-04-05 (AzureXplorer's 023 signs 2012-02-12) names the queue "/account/queue" and ends with
+// the identifier and version; azurite builds every version's string the newer way.
+const queueSas = require(path.join(dist, "queue/authentication/IQueueSASSignatureValues"));
+const generateQueueSASSignature = queueSas.generateQueueSASSignature;
+queueSas.generateQueueSASSignature = function (values, accountName, sharedKey) {
+  if (!values.version || values.version >= "2015-04-05") return generateQueueSASSignature.apply(this, arguments);
+  const utils = require(path.join(dist, "common/utils/utils"));
+  const stringToSign = [values.permissions || "", values.startTime || "", values.expiryTime || "",
+    `/${accountName}/${values.queueName}`, values.identifier || "", values.version].join("\n");
+  return [utils.computeHMACSHA256(stringToSign, sharedKey), stringToSign];
+};
 require(path.join(dist, "azurite.js"));

@@ -1,0 +1,155 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Windows.Forms;
+using TalraRo.AzureXplorer.Services.QueueService;
+using TalraRo.AzureXplorer.Services.TableService;
+using VSXtra.Windows;
+using Xunit;
+using static AzureXplorer.Tests.StorageJobTests;
+
+namespace AzureXplorer.Tests
+{
+    /// <summary>
+    /// The table and queue window jobs from the explorer, driven as StorageJobTests drives them:
+    /// the windows' commands open the dialogs, which the tests fill in and confirm.
+    /// </summary>
+    public class TableQueueJobTests : IDisposable
+    {
+        static readonly Guid QueueCommands = new Guid("D06C3952-BF20-401C-ABC4-FB01DF6CB546");
+        readonly StorageJobTests explorer = new StorageJobTests();
+
+        public void Dispose()
+        {
+            explorer.Dispose();
+        }
+
+        IToolWindowPane OpenQueue(string name)
+        {
+            return explorer.Open(explorer.Child(explorer.Folder("Queue's Services"), name));
+        }
+
+        [Fact]
+        public void XmlExport_IsImportedIntoAnotherTable()
+        {
+            string source = Unique("t"), target = Unique("t");
+            var file = Path.Combine(explorer.settings, "export.xml");
+            new TableStorage(Dev).CreateTable(source);
+            new TableStorage(Dev).CreateTable(target);
+            Insert(source, Entity("p", "1", "Name", "one", "N", 7));
+
+            Command(explorer.OpenTable(source), TableCommands, 0x250, Dialogs(DialogResult.OK, f => { Enter(f, "destTextBox", file); Click(f, "exportButton"); }));
+            Command(explorer.OpenTable(target), TableCommands, 0x251, Dialogs(DialogResult.OK, f => { Enter(f, "sourceTextBox", file); Click(f, "importButton"); }));
+            var row = Rows(target).Single();
+            Assert.Equal("p|1|one|7", string.Join("|", row.PartitionKey, row.RowKey, row.Properties.Single(p => p.Name == "Name").Value, row.Properties.Single(p => p.Name == "N").Value));
+        }
+
+        [Fact]
+        public void QueueWindow_AddsShowsAndClearsMessages()
+        {
+            var name = Unique("q");
+            var queue = new QueueStorage(Dev).CreateQueue(name);
+            var pane = OpenQueue(name);
+            var list = Find<ListView>(pane.Frame.Form, "queueListView");
+            WaitFor(() => Command0(pane, 513).Enabled);
+
+            Command(pane, QueueCommands, 512, Dialogs(DialogResult.OK, f => { Enter(f, "messageTextBox", "hello"); Click(f, "saveButton"); }));
+            WaitFor(() => list.Items.Count == 1);
+
+            string text = null, hex = null;
+            list.FocusedItem = list.Items[0];
+            var control = pane.Frame.Form.Controls.Find("queueListView", true).Single().Parent;
+            Answering(() => control.GetType().GetMethod("queueListView_MouseDoubleClick", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(control, new object[] { list, null }), f =>
+            {
+                Find<RadioButton>(f, "encodingUtf8RadioButton").Checked = true;
+                text = Find<TextBox>(f, "messageTextBox").Text;
+                Find<RadioButton>(f, "hexRadioButton").Checked = true;
+                hex = Find<TextBox>(f, "hexBox").Text;
+                f.Close();
+            });
+            Assert.Equal("hello", text);
+            Assert.Contains("68 65 6C 6C 6F", hex);
+
+            WaitFor(() => Command0(pane, 513).Enabled);
+            Command(pane, QueueCommands, 513, Dialogs(DialogResult.Yes));
+            WaitFor(() => list.Items.Count == 0 && !queue.PeekMessages().Any());
+        }
+
+        static Form OpenForm(string type)
+        {
+            WaitFor(() => Application.OpenForms.Cast<Form>().Any(f => f.GetType().Name == type && f.Visible));
+            return Application.OpenForms.Cast<Form>().Last(f => f.GetType().Name == type);
+        }
+
+        static object Property(object target, string name)
+        {
+            return target.GetType().GetProperty(name).GetValue(target);
+        }
+
+        static Button Button(Form form, string text)
+        {
+            return Descendants(form).OfType<Button>().Single(b => b.Text == text);
+        }
+
+        [Fact]
+        public void QueueProperties_SaveMetadataAndAStoredPolicy()
+        {
+            var name = Unique("q");
+            var queue = new QueueStorage(Dev).CreateQueue(name);
+            var pane = OpenQueue(name);
+            Command(pane, QueueCommands, 515);
+            var form = OpenForm("QueuePropertiesForm");
+            var grid = Find<DataGridView>(form, "metaDataGridView");
+            var model = Property(Property(form, "Controller"), "Model");
+            WaitFor(() => Property(model, "Policies") != null);
+
+            var row = grid.Rows[grid.Rows.Add()];
+            row.Cells[0].Value = "color";
+            row.Cells[1].Value = "blue";
+            Answering(() => Click(form, "policiesButton"), f =>
+            {
+                if (f.GetType().Name == "PolicyEditForm")
+                {
+                    Enter(f, "idTextBox", "readers");
+                    Click(f, "okButton");
+                }
+                else
+                {
+                    Button(f, "&New...").PerformClick();
+                    Button(f, "OK").PerformClick();
+                }
+            });
+            Click(form, "okButton");
+            int? count;
+            WaitFor(() => queue.GetMetadata(out count)["color"] == "blue" && queue.GetAcl().SharedAccessPolicies.Any(p => p.Id == "readers"));
+        }
+
+        [Fact]
+        public void QueueSignature_ReadsTheQueue()
+        {
+            var name = Unique("q");
+            var queue = new QueueStorage(Dev).CreateQueue(name);
+            queue.PutMessage("hello", TimeSpan.FromHours(1));
+            var pane = OpenQueue(name);
+            string url = null;
+            Command(pane, QueueCommands, 516, f =>
+            {
+                Find<CheckBox>(f, "readCheckBox").Checked = true;
+                url = Find<TextBox>(f, "signatureTextBox").Text;
+                f.Close();
+            });
+            Assert.Contains("sig=", url);
+            var uri = new Uri(url);
+            var messages = new System.Net.WebClient().DownloadString(uri.GetLeftPart(UriPartial.Path) + "/messages" + uri.Query + "&peekonly=true");
+            Assert.Contains("<MessageText>", messages);
+        }
+
+        static Microsoft.VisualStudio.Shell.OleMenuCommand Command0(IToolWindowPane pane, int id)
+        {
+            var command = pane.Commands[new System.ComponentModel.Design.CommandID(QueueCommands, id)];
+            VSXtra.Commands.CommandBinder.UpdateStatus(command);
+            return command;
+        }
+    }
+}
