@@ -460,6 +460,35 @@ namespace CloudXplorer.Tests
 			}
 		}
 
+		private string PersistedTokens()
+		{
+			var persisted = new StringBuilder();
+			using (var writer = XmlWriter.Create(persisted, new XmlWriterSettings { ConformanceLevel = ConformanceLevel.Fragment }))
+			{
+				IoC.Resolve<IAuthManager>(StorageAccountType.GoogleDrive).Persist(writer);
+			}
+			return persisted.ToString();
+		}
+
+		[Fact]
+		public void SignOutRevokesTheTokenAndForgetsIt()
+		{
+			Names(account); // the first request refreshes the expired token
+			var doc = new XmlDocument();
+			doc.LoadXml("<Contexts>" + PersistedTokens() + "</Contexts>");
+			var context = doc.SelectSingleNode("//Context[@AccountName='" + store + "']/AccessToken");
+			accessToken = Encoding.UTF8.GetString(ProtectedData.Unprotect(Convert.FromBase64String(context.InnerText), null, DataProtectionScope.CurrentUser));
+
+			UiThread.Run(async owner =>
+			{
+				AnswerYes();
+				await ((IContextMenuBehavior)account).GetMenuItems(null, Keys.None).Single(x => x != null && x.Text == "Signout").ExecuteAsync(new CommandState(account));
+			});
+			Assert.DoesNotContain(store, PersistedTokens());
+			var refused = Assert.Throws<WebException>(() => Drive("POST", "/drive/v2/files", "application/json", Encoding.UTF8.GetBytes("{}")));
+			Assert.Equal(HttpStatusCode.Unauthorized, ((HttpWebResponse)refused.Response).StatusCode);
+		}
+
 		[Fact]
 		public void DroppedItemsAreMoved()
 		{
