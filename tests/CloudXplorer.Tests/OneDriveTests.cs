@@ -14,11 +14,14 @@ using System.Xml;
 using Newtonsoft.Json.Linq;
 using TalraRo.CloudXplorer.Common;
 using TalraRo.CloudXplorer.Common.Auth;
+using TalraRo.CloudXplorer.Common.Behaviors;
+using TalraRo.CloudXplorer.Common.Commands;
 using TalraRo.CloudXplorer.Common.Infrastructure;
 using TalraRo.CloudXplorer.Common.Mount;
 using TalraRo.CloudXplorer.Common.Storage;
 using TalraRo.CloudXplorer.Infrastructure;
 using TalraRo.CloudXplorer.OneDrive;
+using TalraRo.CloudXplorer.UI;
 using Xunit;
 
 namespace CloudXplorer.Tests
@@ -184,12 +187,52 @@ namespace CloudXplorer.Tests
 				Assert.Equal("shared text", Encoding.UTF8.GetString(stream.ToArray()));
 			}
 			// The expired token was refreshed through the stand-in's token endpoint.
+			Assert.Contains("AccountName=\"" + user + "\"", Persisted());
+		}
+
+		/// <summary>The contexts the plug-in writes into the auth file.</summary>
+		private static string Persisted()
+		{
 			var persisted = new StringBuilder();
 			using (var writer = XmlWriter.Create(persisted, new XmlWriterSettings { ConformanceLevel = ConformanceLevel.Fragment }))
 			{
 				IoC.Resolve<IAuthManager>(StorageAccountType.OneDrive).Persist(writer);
 			}
-			Assert.Contains("AccountName=\"" + user + "\"", persisted.ToString());
+			return persisted.ToString();
+		}
+
+		/// <summary>
+		/// Sign-out from the account's menu in the main window: the window re-lists the account, which
+		/// asks for a new sign-in on the sign-in dialog's own thread; that thread's end must not end
+		/// the program's message loop.
+		/// </summary>
+		[Fact]
+		public void SignOutForgetsTheTokensAndLeavesTheMainWindowRunning()
+		{
+			MakeFolder("before");
+			IoC.Resolve<IAccountManager>().Save();
+			MainForm form = null;
+			UiThread.Run(async owner =>
+			{
+				form = new MainForm();
+				form.Show();
+				var tree = IoC.Resolve<HierarchyManager>().TreeView;
+				Func<TreeNode> node = () => tree.Nodes.Cast<TreeNode>().FirstOrDefault(x => account.Equals(x.Tag));
+				await Until(() => node() != null);
+				tree.SelectedNode = node();
+				await Until(() => IoC.Resolve<ListManager>().Items.Any(x => x.Name == "before"));
+				Answer(f => Yes(f) != null, f => Yes(f).PerformClick());
+				await ((IContextMenuBehavior)account).GetMenuItems(null, Keys.None).Single(x => x != null && x.Text == "Sign Out").ExecuteAsync(new CommandState(account));
+				await Task.Delay(3000);
+			});
+			UiThread.Run(owner =>
+			{
+				Assert.True(form.Visible);
+				form.Close();
+				ApplicationHelper.Initialize(owner.Handle);
+				return Task.FromResult(0);
+			});
+			Assert.DoesNotContain("AccountName=\"" + user + "\"", Persisted());
 		}
 
 		[Fact]

@@ -17,6 +17,10 @@ namespace TalraRo.CloudXplorer.Common.Infrastructure
             set;
         }
 
+        private Thread thread;
+
+        private ApplicationContext loopContext;
+
         public Action ThreadExecute
         {
             get;
@@ -39,7 +43,7 @@ namespace TalraRo.CloudXplorer.Common.Infrastructure
 
         public void Run()
         {            
-            var thread = new Thread(
+            var thread = this.thread = new Thread(
                 () =>
                     {                              
                         Log.Info("AppThread {0} started.", Thread.CurrentThread.ManagedThreadId);
@@ -48,7 +52,7 @@ namespace TalraRo.CloudXplorer.Common.Infrastructure
                         Application.Idle += this.Application_Idle;
                         Application.ThreadException += this.Application_ThreadException;
 
-                        Application.Run();
+                        Application.Run(this.loopContext = new ApplicationContext());
 
                         Log.Info("AppThread {0} finished.", Thread.CurrentThread.ManagedThreadId);
                     },                                             
@@ -66,6 +70,13 @@ namespace TalraRo.CloudXplorer.Common.Infrastructure
 
         private void Application_ThreadException(object sender, ThreadExceptionEventArgs e)
         {            
+            // Mono raises Idle and ThreadException on every UI thread: only this thread's are handled
+            // here, or the action, and the ExitThread that ends it, would run on the main loop too.
+            if (Thread.CurrentThread != this.thread)
+            {
+                return;
+            }
+
             Log.Error("AppThread {0} faulted.", Thread.CurrentThread.ManagedThreadId);
             Log.Exception(e.Exception);
             
@@ -82,10 +93,21 @@ namespace TalraRo.CloudXplorer.Common.Infrastructure
 
         private void Application_Idle(object sender, EventArgs e)
         {
+            if (Thread.CurrentThread != this.thread)
+            {
+                return;
+            }
+
             try
             {
                 // Unsubscribed first so the action runs only once even if it pumps messages.
                 Application.Idle -= this.Application_Idle;
+
+                // Mono's ExitThread on a loop without a main form ends the first UI thread's loop
+                // instead: a main form that is never shown keeps the action's ExitThread on this loop.
+                var mainForm = new Form();
+                IntPtr handle = mainForm.Handle;
+                this.loopContext.MainForm = mainForm;
 
                 var action = this.ThreadExecute;
                 if (action != null)
