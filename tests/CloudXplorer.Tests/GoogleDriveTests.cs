@@ -442,6 +442,39 @@ namespace CloudXplorer.Tests
 			}
 		}
 
+		[Fact]
+		public void MountEntryShowsItsPropertiesAndIsDraggedOutWithItsPath()
+		{
+			var dir = NewLocalFolder();
+			using (var zip = new Ionic.Zip.ZipFile())
+			{
+				zip.AddEntry("inner/zip.txt", Encoding.ASCII.GetBytes("zipped"));
+				zip.Save(Path.Combine(dir, "pack.zip"));
+			}
+			Upload(dir);
+			var mount = Item(Item(account, Path.GetFileName(dir)), "pack.zip");
+			var entry = Item(Item(mount, "inner"), "zip.txt");
+
+			UiThread.Run(async owner =>
+			{
+				var shown = Script("MountItemPropertiesForm", async f =>
+				{
+					var size = Find<TextBox>(f, "sizeTextBox");
+					await Until(() => size.Text.Contains("6 bytes"));
+					Assert.Equal("zip.txt", Find<TextBox>(f, "nameTextBox").Text);
+					Assert.Equal("inner/zip.txt", Find<TextBox>(f, "urlTextBox").Text);
+				});
+				manager.ShowProperties(owner, new[] { entry });
+				await shown;
+			});
+
+			// Copy Path gives the entry's address below its archive's; a drag hands out the entry to download only.
+			Assert.Equal(manager.GetUri(mount) + "/inner/zip.txt", manager.GetUri(entry));
+			var drag = manager.Drag(mount, new[] { entry }, DragDropEffects.Copy, "/tmp/drop").ToDictionary(x => x.Key, x => x.Value);
+			Assert.Equal(new[] { Path.Combine("/tmp/drop", "zip.txt") }, (string[])drag[DataFormats.FileDrop]);
+			Assert.Equal(DragDropEffects.None, manager.GetDragDropEffects(new DataObject("#DownloadOnly", drag["#DownloadOnly"]), DragDropEffects.Copy, account, 0));
+		}
+
 		/// <summary>A cabinet of one stored (uncompressed) file.</summary>
 		private static byte[] Cabinet(string name, byte[] data)
 		{
