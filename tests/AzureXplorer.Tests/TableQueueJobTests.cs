@@ -45,6 +45,75 @@ namespace AzureXplorer.Tests
             Assert.Equal("p|1|one|7", string.Join("|", row.PartitionKey, row.RowKey, row.Properties.Single(p => p.Name == "Name").Value, row.Properties.Single(p => p.Name == "N").Value));
         }
 
+        static Microsoft.VisualStudio.Shell.OleMenuCommand Status(IToolWindowPane pane, Guid set, int id)
+        {
+            var command = pane.Commands[new System.ComponentModel.Design.CommandID(set, id)];
+            VSXtra.Commands.CommandBinder.UpdateStatus(command);
+            return command;
+        }
+
+        /// <summary>Fills the entity dialog's last property row, adding one when asked.</summary>
+        static void Property(Form form, bool add, string name, string value)
+        {
+            if (add) Click(form, "addPropertyButton");
+            var row = Descendants(form).Last(c => c.GetType().Name == "EntityPropertyTemplate");
+            Find<TextBox>(row, "nameTextBox").Text = name;
+            Find<TextBox>(row, "valueTextBox").Text = value;
+            Click(form, "saveButton");
+        }
+
+        [Fact]
+        public void TableWindow_AddsAndEditsEntitiesUnlessReadOnly()
+        {
+            var table = Unique("t");
+            new TableStorage(Dev).CreateTable(table);
+            var pane = explorer.OpenTable(table);
+            var grid = Grid(pane);
+
+            Command(pane, TableCommands, 512, Dialogs(DialogResult.OK, f => { Enter(f, "partitionKeyTextBox", "p"); Enter(f, "rowKeyTextBox", "1"); Property(f, true, "Name", "one"); }));
+            WaitFor(() => grid.Rows.Count == 1);
+            Assert.Equal("one", Rows(table).Single().Properties.Single(p => p.Name == "Name").Value);
+
+            grid.CurrentCell = grid.Rows[0].Cells[0];
+            Command(pane, TableCommands, 513, Dialogs(DialogResult.OK, f => Property(f, false, "Name", "two")));
+            WaitFor(() => "two".Equals(Rows(table).Single().Properties.Single(p => p.Name == "Name").Value));
+
+            Command(pane, TableCommands, 519);
+            Assert.True(Status(pane, TableCommands, 519).Checked);
+            Assert.False(Status(pane, TableCommands, 513).Enabled);
+            var preview = Status(pane, TableCommands, 520).Checked;
+            Command(pane, TableCommands, 520);
+            Assert.NotEqual(preview, Status(pane, TableCommands, 520).Checked);
+        }
+
+        [Fact]
+        public void TableWindow_FetchesMoreAndAllAndKeepsSearches()
+        {
+            var table = Unique("t");
+            new TableStorage(Dev).CreateTable(table);
+            for (var batch = 0; batch < 11; batch++)
+                Insert(table, Enumerable.Range(batch * 100, batch < 10 ? 100 : 5).Select(i => Entity("p", i.ToString("D4"))).ToArray());
+            var pane = explorer.Open(explorer.Child(explorer.Folder("Table's Services"), table));
+            var grid = Grid(pane);
+            WaitFor(() => grid.Rows.Count == 1000 && Status(pane, TableCommands, 768).Enabled);
+
+            Command(pane, TableCommands, 768);
+            WaitFor(() => grid.Rows.Count == 1005 && Status(pane, TableCommands, 516).Enabled);
+            Assert.False(Status(pane, TableCommands, 768).Enabled);
+
+            Command(pane, TableCommands, 516);
+            WaitFor(() => grid.Rows.Count == 1000 && Status(pane, TableCommands, 769).Enabled);
+            Command(pane, TableCommands, 769, Dialogs(DialogResult.Yes));
+            WaitFor(() => grid.Rows.Count == 1005);
+
+            foreach (var term in new[] { "0001", "0002", "0001" })
+                pane.Commands[new System.ComponentModel.Design.CommandID(TableCommands, 1024)].Invoke(term, IntPtr.Zero);
+            var variant = System.Runtime.InteropServices.Marshal.AllocCoTaskMem(32);
+            pane.Commands[new System.ComponentModel.Design.CommandID(TableCommands, 1025)].Invoke(null, variant);
+            Assert.Equal(new[] { "0002", "0001" }, (string[])System.Runtime.InteropServices.Marshal.GetObjectForNativeVariant(variant));
+            System.Runtime.InteropServices.Marshal.FreeCoTaskMem(variant);
+        }
+
         [Fact]
         public void QueueWindow_AddsShowsAndClearsMessages()
         {
