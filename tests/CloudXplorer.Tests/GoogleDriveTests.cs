@@ -493,6 +493,29 @@ namespace CloudXplorer.Tests
 			}
 		}
 
+		[Fact]
+		public void AccountIsAddedAndEditedInItsDialog()
+		{
+			var accounts = IoC.Resolve<IStorageAccountManager>(StorageAccountType.GoogleDrive);
+			StorageAccount added = null, edited = null;
+			string shown = null;
+			UiThread.Run(owner =>
+			{
+				Answer(f => f.GetType().Name == "AccountDetailsForm", f => { Find<TextBox>(f, "displayNameTextBox").Text = "Work drive"; Find<CheckBox>(f, "readOnlyCheckBox").Checked = true; Find<Button>(f, "okButton").PerformClick(); });
+				added = accounts.ShowProperties(new Win32Window(owner), null);
+				Answer(f => f.GetType().Name == "AccountDetailsForm", f => { shown = Find<TextBox>(f, "displayNameTextBox").Text; Find<TextBox>(f, "displayNameTextBox").Text = "Home drive"; Find<Button>(f, "okButton").PerformClick(); });
+				edited = accounts.ShowProperties(new Win32Window(owner), added);
+				return Task.FromResult(0);
+			});
+			// A new account is named by a new GUID, which an edit keeps.
+			Assert.True(Guid.TryParse(added.AccountInfo.AccountName, out _));
+			Assert.True(added.IsReadOnly);
+			Assert.Equal("Work drive", shown);
+			Assert.Equal(StorageAccountType.GoogleDrive, edited.Type);
+			Assert.Equal("Home drive", edited.DisplayName);
+			Assert.Equal(added.AccountInfo.AccountName, edited.AccountInfo.AccountName);
+		}
+
 		private string PersistedTokens()
 		{
 			var persisted = new StringBuilder();
