@@ -35,6 +35,20 @@ namespace TalraRo.AzureXplorer.Services
         /// </summary>
         private static readonly string DevelopmentTableStoragePort = ConfigurationManager.AppSettings["DevelopmentTableStoragePort"];
 
+        /// <summary>
+        /// The setting ManagementServiceUrl moves the service management host
+        /// (https://management.core.windows.net); read once, like DevelopmentTableStoragePort.
+        /// </summary>
+        private static readonly string ManagementServiceUrl = ConfigurationManager.AppSettings["ManagementServiceUrl"];
+
+        /// <summary>
+        /// The settings BlobServiceUrl and TableServiceUrl move the blob and table hosts of accounts
+        /// outside development storage; such an account is then addressed path-style
+        /// (address/account/...), as the local storage services serve it. Read once.
+        /// </summary>
+        private static readonly string BlobServiceUrl = ConfigurationManager.AppSettings["BlobServiceUrl"];
+        private static readonly string TableServiceUrl = ConfigurationManager.AppSettings["TableServiceUrl"];
+
         private static int GetDevStoragePort(DevStorageServiceType serviceType)
         {
             return serviceType == DevStorageServiceType.Table && DevelopmentTableStoragePort != null
@@ -80,6 +94,10 @@ namespace TalraRo.AzureXplorer.Services
             if (acc.IsDevStorage)
             {
                 return ConstructPathStyleResourceUri(GetDevStorageUri(acc, DevStorageServiceType.Table), acc.AccountName, tableName, null);
+            }
+            if (TableServiceUrl != null)
+            {
+                return ConstructPathStyleResourceUri(new Uri(TableServiceUrl), acc.AccountName, tableName, null);
             }
 
             var baseUri = new Uri(acc.UseHttps ? "https://table.core.windows.net" : "http://table.core.windows.net");
@@ -132,6 +150,10 @@ namespace TalraRo.AzureXplorer.Services
             {
                 // Dev storage uses a path-style address: host:port/account/container/blob.
                 return ConstructPathStyleResourceUri(GetDevStorageUri(acc, DevStorageServiceType.Blob), acc.AccountName, container, blob);
+            }
+            if (BlobServiceUrl != null)
+            {
+                return ConstructPathStyleResourceUri(new Uri(BlobServiceUrl), acc.AccountName, container, blob);
             }
 
             var baseUri = new Uri(acc.UseHttps ? "https://blob.core.windows.net" : "http://blob.core.windows.net");
@@ -294,8 +316,12 @@ namespace TalraRo.AzureXplorer.Services
                 case ManagementRequestType.TrafficProfiles: uriFormat = "https://management.core.windows.net/{0}/services/WATM/profiles"; break;
                 case ManagementRequestType.TrafficProfile: uriFormat = "https://management.core.windows.net/{0}/services/WATM/profiles/{1}"; break;
                 case ManagementRequestType.TrafficProfileDefinitions: uriFormat = "https://management.core.windows.net/{0}/services/WATM/profiles/{1}/definitions"; break;
-                // Unknown request types get the bare management host, and uriParts are ignored.
-                default: return new Uri("https://management.core.windows.net");
+                // Unknown request types get the bare management host.
+                default: uriFormat = "https://management.core.windows.net"; break;
+            }
+            if (ManagementServiceUrl != null)
+            {
+                uriFormat = uriFormat.Replace("https://management.core.windows.net", ManagementServiceUrl.TrimEnd('/'));
             }
 
             // String.Format throws FormatException if fewer uriParts are given than the format has

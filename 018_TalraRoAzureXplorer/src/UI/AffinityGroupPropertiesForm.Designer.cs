@@ -143,8 +143,9 @@ namespace TalraRo.AzureXplorer.UI
             nameColumnHeader});
             this.servicesListView.FullRowSelect = true;
             this.servicesListView.Groups.AddRange(new System.Windows.Forms.ListViewGroup[] {
-            ((System.Windows.Forms.ListViewGroup)(resources.GetObject("servicesListView.Groups"))),
-            ((System.Windows.Forms.ListViewGroup)(resources.GetObject("servicesListView.Groups1")))});
+            // Made from their headers: Mono cannot add a group that was deserialized from resources.
+            new System.Windows.Forms.ListViewGroup(resources.GetString("servicesListView.Groups")),
+            new System.Windows.Forms.ListViewGroup(resources.GetString("servicesListView.Groups1"))});
             resources.ApplyResources(this.servicesListView, "servicesListView");
             this.servicesListView.Name = "servicesListView";
             this.servicesListView.UseCompatibleStateImageBehavior = false;

@@ -109,7 +109,7 @@ namespace TalraRo.AzureXplorer.Services.ManagementService
                 var definition = doc.SelectSingleNode("ns:Definition", ns);
                 if (definition != null)
                 {
-                    return XPathQueries.GetNodeStringValue(definition, "ns:Version");
+                    return XPathQueries.GetNodeStringValue(definition, "ns:Version", ns);
                 }
 
                 return string.Empty;

@@ -1,0 +1,372 @@
+using System;
+using System.Collections.Generic;
+using System.ComponentModel.Design;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Security.Cryptography.X509Certificates;
+using System.Threading;
+using System.Windows.Forms;
+using TalraRo.AzureXplorer;
+using TalraRo.AzureXplorer.Common;
+using TalraRo.AzureXplorer.Services.ManagementService;
+using VSXtra.Windows;
+using Xunit;
+
+namespace AzureXplorer.Tests
+{
+    /// <summary>
+    /// The subscription jobs from the explorer, as the host example runs them, against the service
+    /// management stand-in (stubs/servers/ManagementServer), which the class starts on its test port
+    /// (ManagementServiceUrl in App.config). Its storage account devstoreaccount1 has the keys of
+    /// azurite (blob 10000) and the Atom table stand-in (10012), where BlobServiceUrl and
+    /// TableServiceUrl send accounts outside development storage. Management certificates are made
+    /// with openssl at run time.
+    /// </summary>
+    public class ManagementJobTests : IDisposable
+    {
+        static readonly Guid ExplorerCommands = new Guid("562B0146-2B3A-4258-96C2-0FFDFD15f89E");
+        const int Properties = 0x1103, AddSubscription = 0x1110, ModifySubscription = 0x1111, ImportSubscriptions = 0x111D, AddAffinityGroup = 0x110A,
+            AddTrafficProfile = 0x1126, AddStorageAccount = 0x111C, AddToStorageServices = 0x1127, AddHostedService = 0x1115, ManageCertificates = 0x1113,
+            LogViewerProduction = 0x111A;
+
+        static readonly string Store = Path.Combine(Path.GetTempPath(), "axmgmt-" + Guid.NewGuid().ToString("N"));
+        static readonly bool Started = StartServer();
+
+        readonly string settings = Path.Combine(Path.GetTempPath(), "axmgmtjobs-" + Guid.NewGuid().ToString("N"));
+        readonly List<IToolWindowPane> panes = new List<IToolWindowPane>();
+        readonly string certificateFile;
+        readonly string subscriptionId = Guid.NewGuid().ToString();
+        AzureXplorerPackage package;
+        TreeView tree;
+
+        /// <summary>The stand-in runs in this process, with the storage stand-ins' development account.</summary>
+        static bool StartServer()
+        {
+            Environment.SetEnvironmentVariable("AZURITE_ACCOUNTS", "devstoreaccount1:" + StorageServicesTests.DevKey);
+            var address = new Uri(System.Configuration.ConfigurationManager.AppSettings["ManagementServiceUrl"]);
+            new Thread(() => TalraRo.Stubs.ManagementServer.Program.Main(new[] { address.Authority, Store })) { IsBackground = true }.Start();
+            Thread.Sleep(500);
+            return true;
+        }
+
+        public ManagementJobTests()
+        {
+            Assert.True(Started);
+            Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", settings);
+            Directory.CreateDirectory(settings);
+            certificateFile = Certificate("management", null).Item1;
+        }
+
+        public void Dispose()
+        {
+            foreach (var form in Application.OpenForms.Cast<Form>().ToList()) form.Dispose();
+            if (Directory.Exists(settings)) Directory.Delete(settings, true);
+        }
+
+        /// <summary>Makes a self-signed certificate: its DER file and a PFX with the password.</summary>
+        Tuple<string, string> Certificate(string name, string password)
+        {
+            var pem = Path.Combine(settings, name + ".pem");
+            Run("req -x509 -newkey rsa:2048 -nodes -keyout " + pem + ".key -out " + pem + " -days 30 -subj /CN=" + name);
+            Run("x509 -in " + pem + " -outform der -out " + pem + ".cer");
+            Run("pkcs12 -export -in " + pem + " -inkey " + pem + ".key -out " + pem + ".pfx -passout pass:" + password + " -certpbe PBE-SHA1-3DES -keypbe PBE-SHA1-3DES -macalg sha1");
+            return Tuple.Create(pem + ".cer", pem + ".pfx");
+        }
+
+        static void Run(string arguments)
+        {
+            using (var process = Process.Start(new ProcessStartInfo("openssl", arguments) { UseShellExecute = false, RedirectStandardError = true }))
+            {
+                process.StandardError.ReadToEnd();
+                process.WaitForExit();
+                Assert.Equal(0, process.ExitCode);
+            }
+        }
+
+        SubscriptionProperties Subscription(string id = null)
+        {
+            return new SubscriptionProperties { SubscriptionId = id ?? subscriptionId, DisplayName = "Test subscription", Certificate = new SubscriptionCertificate { Path = certificateFile } };
+        }
+
+        /// <summary>Starts the explorer; with a subscription, saved first as the explorer saves it.</summary>
+        void Open(bool withSubscription = true)
+        {
+            if (withSubscription)
+            {
+                var file = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "TalraRo Software", "AzureXplorer", "subscriptions.xml");
+                Directory.CreateDirectory(Path.GetDirectoryName(file));
+                File.WriteAllText(file, "<Subscriptions><Subscription><ID>" + subscriptionId + "</ID><DisplayName>Test subscription</DisplayName><Certificate><IsStore>false</IsStore><Path>" + certificateFile + "</Path></Certificate></Subscription></Subscriptions>");
+            }
+            package = new AzureXplorerPackage();
+            package.ToolWindowCreated += (s, e) => panes.Add(e.Pane);
+            package.SetSite(null);
+            package.MenuCommandService.GlobalInvoke(new CommandID(ExplorerCommands, 0x101));
+            tree = package.FindToolWindow<AzureXplorerToolWindow>(0, false).HierarchyWindow.TreeView;
+        }
+
+        TreeNode Subscriptions { get { return Child(tree.Nodes[0], "Subscription's Services"); } }
+
+        TreeNode Folder(string text)
+        {
+            var subscription = Child(Subscriptions, "Test subscription");
+            subscription.Expand();
+            var folder = Child(subscription, text);
+            folder.Expand();
+            return folder;
+        }
+
+        static TreeNode Child(TreeNode parent, string text)
+        {
+            WaitFor(() => parent.Nodes.Cast<TreeNode>().Any(n => n.Text == text));
+            return parent.Nodes.Cast<TreeNode>().Single(n => n.Text == text);
+        }
+
+        static void WaitFor(Func<bool> condition)
+        {
+            for (var i = 0; i < 200 && !condition(); i++)
+            {
+                Application.DoEvents();
+                Thread.Sleep(50);
+            }
+            Assert.True(condition());
+        }
+
+        /// <summary>Runs the action while answer acts on each dialog it opens.</summary>
+        static void Answering(Action action, Action<Form> answer)
+        {
+            var seen = Application.OpenForms.Cast<Form>().ToList();
+            var timer = new System.Windows.Forms.Timer { Interval = 100 };
+            timer.Tick += (s, e) =>
+            {
+                var form = Application.OpenForms.Cast<Form>().LastOrDefault(f => f.Visible && !seen.Contains(f));
+                if (form == null) return;
+                seen.Add(form);
+                form.BeginInvoke((Action)(() => answer(form)));
+            };
+            timer.Start();
+            try
+            {
+                action();
+            }
+            finally
+            {
+                timer.Dispose();
+            }
+        }
+
+        void Explorer(TreeNode node, int id, Action<Form> answer = null)
+        {
+            tree.SelectedNode = node;
+            Action run = () => package.MenuCommandService.GlobalInvoke(new CommandID(ExplorerCommands, id));
+            if (answer == null) run(); else Answering(run, answer);
+        }
+
+        void Delete(TreeNode node)
+        {
+            tree.SelectedNode = node;
+            Answering(() => package.MenuCommandService.GlobalInvoke(new CommandID(Microsoft.VisualStudio.VSConstants.GUID_VSStandardCommandSet97, (int)Microsoft.VisualStudio.VSConstants.VSStd97CmdID.Delete)), Dialogs(DialogResult.Yes));
+        }
+
+        /// <summary>Answers a message box with the given result; other dialogs go to form.</summary>
+        static Action<Form> Dialogs(DialogResult message, Action<Form> form = null)
+        {
+            return f =>
+            {
+                if (f.GetType().Name == "MessageBoxForm")
+                {
+                    Console.WriteLine("Message: " + f.GetType().GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance)?.GetValue(f));
+                    f.DialogResult = message;
+                }
+                else if (form != null && f.GetType().Name != "HourGlassForm") form(f);
+            };
+        }
+
+        static IEnumerable<Control> Descendants(Control control)
+        {
+            return control.Controls.Cast<Control>().SelectMany(c => new[] { c }.Concat(Descendants(c)));
+        }
+
+        static T Find<T>(Control form, string name) where T : Control
+        {
+            return (T)form.Controls.Find(name, true).Single();
+        }
+
+        /// <summary>Picks the item whose text is given, once the dialog has loaded the list.</summary>
+        static void Choose(ComboBox combo, string text)
+        {
+            WaitFor(() => combo.Items.Count > 0);
+            combo.SelectedIndex = Enumerable.Range(0, combo.Items.Count).First(i => combo.GetItemText(combo.Items[i]) == text);
+        }
+
+        /// <summary>Types into a bound text box as the user does: the binding writes the model when the box is left.</summary>
+        static void Enter(Control form, string textBox, string text)
+        {
+            var box = Find<TextBox>(form, textBox);
+            box.Text = text;
+            foreach (Binding binding in box.DataBindings) binding.WriteValue();
+        }
+
+        static void Click(Control form, string button)
+        {
+            Find<Button>(form, button).PerformClick();
+        }
+
+        [Fact]
+        public void Subscriptions_AreAddedModifiedAndImported()
+        {
+            Open(false);
+            var subscriptions = Subscriptions;
+
+            // Add: id, name and a certificate file, through the property grid of the dialog.
+            Explorer(subscriptions, AddSubscription, Dialogs(DialogResult.OK, f =>
+            {
+                var subscription = f.Controls.Find("propertyGrid", true).OfType<PropertyGrid>().Single().SelectedObject;
+                subscription.GetType().GetProperty("SubscriptionId").SetValue(subscription, " " + subscriptionId + " ");
+                subscription.GetType().GetProperty("DisplayName").SetValue(subscription, "Test subscription");
+                subscription.GetType().GetProperty("Certificate").SetValue(subscription, new SubscriptionCertificate { Path = certificateFile });
+                Click(f, "okButton");
+            }));
+            var node = Child(subscriptions, "Test subscription");
+            WaitFor(() => Saved(subscriptionId));
+
+            // Modify: the certificate now comes from the user's store, picked in the certificate dialog.
+            var store = Certificate("store", "");
+            var certificate = new X509Certificate2(store.Item2, "", X509KeyStorageFlags.PersistKeySet | X509KeyStorageFlags.UserKeySet);
+            var personal = new X509Store(StoreName.My, StoreLocation.CurrentUser);
+            personal.Open(OpenFlags.ReadWrite);
+            personal.Add(certificate);
+            personal.Close();
+            var picked = PickStoreCertificate(certificate.Thumbprint);
+            Explorer(node, ModifySubscription, Dialogs(DialogResult.OK, f =>
+            {
+                var subscription = f.Controls.Find("propertyGrid", true).OfType<PropertyGrid>().Single().SelectedObject;
+                subscription.GetType().GetProperty("DisplayName").SetValue(subscription, "Renamed subscription");
+                subscription.GetType().GetProperty("Certificate").SetValue(subscription, picked);
+                Click(f, "okButton");
+            }));
+            Child(subscriptions, "Renamed subscription");
+            WaitFor(() => Saved("<Thumbprint>" + certificate.Thumbprint));
+            var folder = Child(Child(subscriptions, "Renamed subscription"), "Affinity Group's Services");
+            folder.Expand();
+            WaitFor(() => folder.Nodes.Count == 0);
+
+            // Import: a .publishsettings file; its certificate goes into the user's store.
+            var imported = Guid.NewGuid().ToString();
+            var publish = Path.Combine(settings, "test.publishsettings");
+            File.WriteAllText(publish, "<PublishData><PublishProfile PublishMethod=\"AzureServiceManagementAPI\" Url=\"https://management.core.windows.net/\" ManagementCertificate=\""
+                + Convert.ToBase64String(File.ReadAllBytes(store.Item2)) + "\"><Subscription Id=\"" + imported + "\" Name=\"Imported\" /><Subscription Id=\"" + subscriptionId + "\" Name=\"Again\" /></PublishProfile></PublishData>");
+            Explorer(subscriptions, ImportSubscriptions, f =>
+            {
+                // Mono's file dialog: the file name box follows the file type box.
+                Descendants(f).Where(c => c.GetType() == typeof(ComboBox)).ElementAt(1).Text = publish;
+                Descendants(f).OfType<Button>().First(b => b.Text.Replace("&", "") == "Open").PerformClick();
+            });
+            Child(subscriptions, "Imported");
+            Assert.Equal(2, subscriptions.Nodes.Count);
+            WaitFor(() => Saved(imported));
+        }
+
+        /// <summary>The certificate dialog as the subscription's Certificate property opens it, on its store page.</summary>
+        static SubscriptionCertificate PickStoreCertificate(string thumbprint)
+        {
+            var assembly = typeof(AzureXplorerPackage).Assembly;
+            var controller = Activator.CreateInstance(assembly.GetType("TalraRo.AzureXplorer.UI.CertificateTypeEditorController"), new object[] { null });
+            var form = (Form)controller.GetType().GetProperty("View").GetValue(controller);
+            form.Show();
+            Find<TabControl>(form, "tabControl").SelectedIndex = 1;
+            Find<ComboBox>(form, "certStoreLocationComboBox").SelectedIndex = (int)StoreLocation.CurrentUser - 1;
+            Find<ComboBox>(form, "certStoreNameComboBox").SelectedIndex = (int)StoreName.My - 1;
+            Find<TextBox>(form, "certThumbprintTextBox").Text = thumbprint;
+            Click(form, "okButton");
+            Assert.Equal(DialogResult.OK, form.DialogResult);
+            var model = controller.GetType().GetProperty("Model").GetValue(controller);
+            return (SubscriptionCertificate)model.GetType().GetProperty("Certificate").GetValue(model);
+        }
+
+        bool Saved(string text)
+        {
+            try
+            {
+                return File.ReadAllText(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "TalraRo Software", "AzureXplorer", "subscriptions.xml")).Contains(text);
+            }
+            catch (IOException)
+            {
+                return false;
+            }
+        }
+
+        [Fact]
+        public void AffinityGroups_AreCreatedShownAndDeleted()
+        {
+            Open();
+            var folder = Folder("Affinity Group's Services");
+            WaitFor(() => folder.Nodes.Count == 0);
+            var name = "ag" + Guid.NewGuid().ToString("N").Substring(0, 8);
+            Explorer(folder, AddAffinityGroup, Dialogs(DialogResult.OK, f =>
+            {
+                Enter(f, "labelTextBox", name);
+                Enter(f, "descriptionTextBox", "for the tests");
+                Choose(Find<ComboBox>(f, "regionComboBox"), "West Europe");
+                Click(f, "okButton");
+            }));
+            var node = Child(folder, name);
+            Assert.Equal("West Europe", new AffinityGroupService(Subscription()).List().Single(g => g.Name == name).Location);
+
+            string location = null;
+            Explorer(node, Properties, f => { WaitFor(() => Find<TextBox>(f, "locTextBox").Text != ""); location = Find<TextBox>(f, "locTextBox").Text; f.Close(); });
+            Assert.Equal("West Europe", location);
+
+            Delete(node);
+            WaitFor(() => !new AffinityGroupService(Subscription()).List().Any(g => g.Name == name));
+        }
+
+        [Fact]
+        public void TrafficProfiles_AreCreatedListedAndDeleted()
+        {
+            Open();
+            var folder = Folder("Traffic Profile's Services");
+            var name = "tm" + Guid.NewGuid().ToString("N").Substring(0, 8);
+            Explorer(folder, AddTrafficProfile, Dialogs(DialogResult.OK, f =>
+            {
+                Enter(f, "nameTextBox", name);
+                Enter(f, "domainNameTextBox", name);
+                Click(f, "okButton");
+            }));
+            var node = Child(folder, name);
+            Assert.Equal(name + ".trafficmanager.net", new TrafficProfileService(Subscription()).List().Single(p => p.Name == name).DomainName);
+
+            Delete(node);
+            WaitFor(() => !new TrafficProfileService(Subscription()).List().Any(p => p.Name == name));
+        }
+
+        [Fact]
+        public void StorageAccounts_AreCreatedShownWithKeysAndAddedToStorageServices()
+        {
+            Open();
+            var folder = Folder("Subscription's Storage Services");
+            Explorer(folder, AddStorageAccount, Dialogs(DialogResult.OK, f =>
+            {
+                Descendants(f).OfType<TextBox>().First().Text = "devstoreaccount1";
+                Choose(Descendants(f).OfType<ComboBox>().First(), "West US");
+                ((Button)f.AcceptButton).PerformClick();
+            }));
+            var node = Child(folder, "devstoreaccount1");
+
+            string key = null;
+            Explorer(node, Properties, f => { WaitFor(() => Find<TextBox>(f, "primaryKeyTextBox").Text != ""); key = Find<TextBox>(f, "primaryKeyTextBox").Text; f.Close(); });
+            Assert.Equal(StorageServicesTests.DevKey, key);
+
+            // The added account reaches its blobs with the key the service returned.
+            var container = "sub" + Guid.NewGuid().ToString("N").Substring(0, 10);
+            StorageServicesTests.AzuritePut(10000, container, true);
+            Explorer(node, AddToStorageServices);
+            var account = Child(Child(tree.Nodes[0], "Storage's Services"), "devstoreaccount1");
+            account.Expand();
+            var blobs = Child(account, "Blob's Services");
+            blobs.Expand();
+            Child(blobs, container);
+        }
+    }
+}
