@@ -195,7 +195,7 @@ namespace CloudXplorer.Tests
 		}
 
 		[Fact]
-		public void FileIsCopiedAndGetsCustomPropertiesAndPermissions()
+		public void FileIsCopiedAndGetsPermissions()
 		{
 			var dir = NewLocalFolder("p.txt");
 			UiThread.Run(owner => manager.UploadAsync(owner, new[] { dir }, account, UploadBehavior.None));
@@ -205,10 +205,6 @@ namespace CloudXplorer.Tests
 			// A copy into its own folder is named "<name> - Copy".
 			UiThread.Run(owner => manager.CopyAsync(owner, new ICloudItem[] { file }, folder));
 			Assert.Equal(new[] { "p - Copy.txt", "p.txt" }, Names(folder));
-
-			file.File.SetMetadataAsync(new[] { new GdProperty("colour") { Value = "blue", Visibility = "private" } }, null, null).Wait();
-			var properties = file.File.GetMetadataAsync().Result.ToList();
-			Assert.Equal("blue", properties.Single(x => x.Key == "colour").Value);
 
 			file.File.SetPermissionsAsync(new[] { new GdPermission(null) { EmailAddress = "friend@example.com", Role = "reader", Type = "user" } }, null, null).Wait();
 			var permissions = file.File.GetPermissionsAsync().Result.ToList();
@@ -490,6 +486,42 @@ namespace CloudXplorer.Tests
 				writer.Write(data.Length); writer.Write(0); writer.Write((ushort)0); writer.Write((ushort)0x5021); writer.Write((ushort)0); writer.Write((ushort)0x20); writer.Write(fileName);
 				writer.Write(0); writer.Write((ushort)data.Length); writer.Write((ushort)data.Length); writer.Write(data);
 				return stream.ToArray();
+			}
+		}
+
+		[Fact]
+		public void CustomPropertiesAreEditedInTheFileAndFolderWindows()
+		{
+			var dir = NewLocalFolder("c.txt");
+			Upload(dir);
+			var folder = (FolderItem)Item(account, Path.GetFileName(dir));
+			var file = (FileItem)Item(folder, "c.txt");
+			var colour = new[] { new GdProperty("colour") { Value = "blue", Visibility = "private" } };
+			file.File.SetMetadataAsync(colour, null, null).Wait();
+			folder.Folder.SetMetadataAsync(colour, null, null).Wait();
+
+			foreach (var item in new ICloudItem[] { file, folder })
+			{
+				Func<Task<System.Collections.Generic.IEnumerable<GdProperty>>> saved = () => item is FileItem ? file.File.GetMetadataAsync() : folder.Folder.GetMetadataAsync();
+				UiThread.Run(async owner =>
+				{
+					var shown = Script(item is FileItem ? "FilePropertiesForm" : "FolderPropertiesForm", async f =>
+					{
+						var grid = Find<DataGridView>(f, "metaDataGridView");
+						Find<TabControl>(f, "tabControl").SelectedTab = (TabPage)grid.Parent;
+						await Until(() => grid.Enabled && grid.Rows.Cast<DataGridViewRow>().Any(x => (string)x.Cells[0].Value == "colour"));
+						grid.Rows[0].Cells[1].Value = "green";
+						grid.Rows.Add("my size", "large"); // a space in a key is saved as "_"
+						Find<Button>(f, "applyButton").PerformClick();
+						for (int i = 0; i < 200 && (await saved()).Count() < 2; i++)
+						{
+							await Task.Delay(50);
+						}
+					});
+					manager.ShowProperties(owner, new[] { item });
+					await shown;
+				});
+				Assert.Equal(new[] { "colour=green", "my_size=large" }, saved().Result.Select(x => x.Key + "=" + x.Value).OrderBy(x => x).ToArray());
 			}
 		}
 
