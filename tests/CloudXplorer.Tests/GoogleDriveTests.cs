@@ -22,7 +22,6 @@ using TalraRo.CloudXplorer.Common.Storage;
 using TalraRo.CloudXplorer.GoogleDrive;
 using TalraRo.CloudXplorer.Infrastructure;
 using Xunit;
-using GdPermission = TalraRo.CloudXplorer.GoogleDrive.Infrastructure.Permission;
 using GdProperty = TalraRo.CloudXplorer.GoogleDrive.Infrastructure.Property;
 
 namespace CloudXplorer.Tests
@@ -195,7 +194,7 @@ namespace CloudXplorer.Tests
 		}
 
 		[Fact]
-		public void FileIsCopiedAndGetsPermissions()
+		public void FileIsCopiedAndSharedInTheSharingWindow()
 		{
 			var dir = NewLocalFolder("p.txt");
 			UiThread.Run(owner => manager.UploadAsync(owner, new[] { dir }, account, UploadBehavior.None));
@@ -206,18 +205,54 @@ namespace CloudXplorer.Tests
 			UiThread.Run(owner => manager.CopyAsync(owner, new ICloudItem[] { file }, folder));
 			Assert.Equal(new[] { "p - Copy.txt", "p.txt" }, Names(folder));
 
-			file.File.SetPermissionsAsync(new[] { new GdPermission(null) { EmailAddress = "friend@example.com", Role = "reader", Type = "user" } }, null, null).Wait();
-			var permissions = file.File.GetPermissionsAsync().Result.ToList();
-			Assert.Equal(new[] { "owner", "reader" }, permissions.Select(x => x.Role).OrderBy(x => x).ToArray());
-			var friend = permissions.Single(x => x.Role == "reader");
-			Assert.Equal("friend@example.com", friend.EmailAddress);
+			// Sharing, from the folder's menu: two people are added, then one gets another role and
+			// the other is removed, each round saved in one batch when the window's OK is pressed.
+			Action<Func<Form, ListView, Task>> share = script => UiThread.Run(async owner =>
+			{
+				var shown = Script("PermissionsForm", async f =>
+				{
+					var list = Find<ListView>(f, "permissionsListView");
+					await Until(() => list.Items.Count > 0 && Find<Button>(f, "okButton").Enabled);
+					await script(f, list);
+					Find<Button>(f, "okButton").PerformClick();
+					await Until(() => !f.Visible);
+				});
+				((IContextMenuBehavior)folder).GetMenuItems(new ICloudItem[] { file }, Keys.None).Single(x => x != null && x.Text == "Sharing").Execute(new CommandState(folder, new ICloudItem[] { file }));
+				await shown;
+			});
+			Action<string, string, string> person = (email, type, role) => Answer(f => f.GetType().Name == "AddPermissionForm", f =>
+			{
+				if (email != null)
+				{
+					Find<TextBox>(f, "emailTextBox").Text = email;
+					Find<ComboBox>(f, "typeComboBox").SelectedItem = type;
+				}
+				Find<ComboBox>(f, "roleComboBox").SelectedItem = role;
+				Find<Button>(f, "okButton").PerformClick();
+			});
+			share(async (f, list) =>
+			{
+				foreach (var added in new[] { new[] { "friend@example.com", "user", "reader" }, new[] { "team@example.com", "group", "writer" } })
+				{
+					var count = list.Items.Count;
+					person(added[0], added[1], added[2]);
+					Find<Button>(f, "addButton").PerformClick();
+					await Until(() => list.Items.Count == count + 1);
+				}
+			});
+			Assert.Equal(new[] { "friend@example.com reader user", "team@example.com writer group", "user@example.com owner user" },
+				file.File.GetPermissionsAsync().Result.Select(x => x.EmailAddress + " " + x.Role + " " + x.Type).OrderBy(x => x).ToArray());
 
-			// A role change and a removal go in one batch.
-			friend.Role = "writer";
-			file.File.SetPermissionsAsync(null, new[] { friend }, null).Wait();
-			Assert.Equal("writer", file.File.GetPermissionsAsync().Result.Single(x => x.Id == friend.Id).Role);
-			file.File.SetPermissionsAsync(null, null, new[] { friend }).Wait();
-			Assert.Equal(new[] { "owner" }, file.File.GetPermissionsAsync().Result.Select(x => x.Role).ToArray());
+			share(async (f, list) =>
+			{
+				Select(list, x => x.SubItems[1].Text == "friend@example.com");
+				person(null, null, "writer");
+				Find<Button>(f, "editButton").PerformClick();
+				await Until(() => list.Items.Cast<ListViewItem>().Any(x => x.SubItems[2].Text == "writer" && x.SubItems[1].Text == "friend@example.com"));
+				Select(list, x => x.SubItems[1].Text == "team@example.com");
+				Find<Button>(f, "removeButton").PerformClick();
+			});
+			Assert.Equal(new[] { "friend@example.com writer", "user@example.com owner" }, file.File.GetPermissionsAsync().Result.Select(x => x.EmailAddress + " " + x.Role).OrderBy(x => x).ToArray());
 		}
 
 		/// <summary>A Drive call made outside the plug-in, as another Drive client would (new content, a new document).</summary>
@@ -260,7 +295,7 @@ namespace CloudXplorer.Tests
 			{
 				try { await script(f); done.SetResult(true); }
 				catch (Exception ex) { done.SetException(ex); }
-				finally { f.Close(); }
+				finally { if (!f.IsDisposed) f.Close(); }
 			});
 			return done.Task;
 		}
