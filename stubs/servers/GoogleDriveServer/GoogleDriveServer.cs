@@ -14,7 +14,7 @@ using Newtonsoft.Json.Linq;
 namespace TalraRo.Stubs.GoogleDriveServer
 {
 	/// <summary>
-	/// {base}/drive/v2/files[...], {base}/upload/drive/v2/files (multipart and resumable) and {base}/batch work on the
+	/// {base}/drive/v2/files[...], {base}/upload/drive/v2/files (multipart and resumable; PUT .../files/{id} for new content) and {base}/batch work on the
 	/// items kept in {store}/state.json and their contents in {store}/blobs; each call needs a bearer token this server
 	/// issued. Sign-in is a plain stand-in: {base}/o/oauth2/v2/auth signs anyone in and hands a code to the redirect
 	/// address (or to {base}/o/oauth2/approval, whose title carries it), {base}/oauth2/v4/token redeems codes and
