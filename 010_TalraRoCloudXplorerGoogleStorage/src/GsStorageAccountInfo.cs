@@ -1,6 +1,8 @@
 using System;
 using System.Runtime.CompilerServices;
 using System.Runtime.Serialization;
+using System.Security.Cryptography;
+using System.Text;
 using System.Xml.Linq;
 using TalraRo.CloudXplorer.Common.Storage;
 using TalraRo.CloudXplorer.GoogleStorage.Properties;
@@ -99,19 +101,30 @@ namespace TalraRo.CloudXplorer.GoogleStorage
         }
 
         /// <summary>
-        /// Only IsReadOnly and ProjectID are written; encrypt and userScope are ignored, and the
-        /// account name is rebuilt from ProjectID on load.
+        /// IsReadOnly, ProjectID and the signing key (encrypted for the user or the machine when
+        /// asked) are written; the account name is rebuilt from ProjectID on load.
         /// </summary>
         public void Save(XElement element, bool encrypt, bool userScope)
         {
             element.Add(new XElement("IsReadOnly", IsReadOnly));
             element.Add(new XElement("ProjectID", AdditionalInfo));
+            if (!string.IsNullOrEmpty(AccountKey))
+            {
+                var key = Encoding.UTF8.GetBytes(AccountKey);
+                element.Add(new XElement("Key", Convert.ToBase64String(encrypt ? ProtectedData.Protect(key, null, Scope(userScope)) : key)));
+            }
+        }
+
+        private static DataProtectionScope Scope(bool userScope)
+        {
+            return userScope ? DataProtectionScope.CurrentUser : DataProtectionScope.LocalMachine;
         }
 
         public static IStorageAccountInfo Load(XElement element, bool decrypt, bool userScope)
         {
             XElement xProjectID = element.Element("ProjectID");
             XElement xIsReadOnly = element.Element("IsReadOnly");
+            XElement xKey = element.Element("Key");
             // A missing or empty ProjectID yields null rather than an account, so callers must
             // handle null.
             if (xProjectID == null || string.IsNullOrEmpty(xProjectID.Value))
@@ -119,8 +132,10 @@ namespace TalraRo.CloudXplorer.GoogleStorage
                 return null;
             }
             GsStorageAccountInfoFactory factory = new GsStorageAccountInfoFactory();
-            // The project ID doubles as the account name, and no key is stored.
-            IStorageAccountInfo accountInfo = factory.CreateAccountInfo(xProjectID.Value, null, true);
+            // The project ID doubles as the account name; the key is there once one was entered.
+            var key = xKey == null || string.IsNullOrEmpty(xKey.Value) ? null : Convert.FromBase64String(xKey.Value);
+            IStorageAccountInfo accountInfo = factory.CreateAccountInfo(xProjectID.Value,
+                key == null ? null : Encoding.UTF8.GetString(decrypt ? ProtectedData.Unprotect(key, null, Scope(userScope)) : key), true);
             accountInfo.AdditionalInfo = xProjectID.Value;
             if (xIsReadOnly != null)
             {
@@ -133,8 +148,9 @@ namespace TalraRo.CloudXplorer.GoogleStorage
 
         public void Assign(IStorageAccountInfo accountInfo)
         {
-            // GroupName, DomainName, DisplayName and AccountKey are left unchanged.
+            // GroupName, DomainName and DisplayName are left unchanged.
             this.AccountName = accountInfo.AccountName;
+            this.AccountKey = accountInfo.AccountKey;
             this.UseHttps = accountInfo.UseHttps;
             this.IsReadOnly = accountInfo.IsReadOnly;
             this.AdditionalInfo = accountInfo.AdditionalInfo;

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Specialized;
 using System.ComponentModel.Composition.Hosting;
 using System.IO;
 using System.Linq;
@@ -11,11 +12,13 @@ using System.Threading;
 using System.Threading.Tasks;
 using System.Windows.Forms;
 using System.Xml;
+using System.Xml.Linq;
 using TalraRo.CloudXplorer.Common;
 using TalraRo.CloudXplorer.Common.Auth;
 using TalraRo.CloudXplorer.Common.Commands;
 using TalraRo.CloudXplorer.Common.Infrastructure;
 using TalraRo.CloudXplorer.Common.Storage;
+using TalraRo.CloudXplorer.Common.UI;
 using TalraRo.CloudXplorer.GoogleStorage;
 using TalraRo.CloudXplorer.GoogleStorage.Infrastructure;
 using TalraRo.CloudXplorer.Infrastructure;
@@ -164,6 +167,65 @@ namespace CloudXplorer.Tests
 			Assert.True(condition());
 		}
 
+		/// <summary>The response headers of an object, read straight from the stand-in.</summary>
+		private WebHeaderCollection Head(string path)
+		{
+			var request = (HttpWebRequest)WebRequest.Create(Server.BaseUrl + path);
+			request.Method = "HEAD";
+			request.Headers[HttpRequestHeader.Authorization] = "Bearer " + Server.IssueToken();
+			using (var response = request.GetResponse()) return response.Headers;
+		}
+
+		/// <summary>Runs an action on the UI thread and hands back its value.</summary>
+		private static T OnUi<T>(Func<T> func)
+		{
+			var result = default(T);
+			UiThread.Run(owner => { result = func(); return Task.CompletedTask; });
+			return result;
+		}
+
+		/// <summary>Answers the next Yes/No prompt with Yes; call on the UI thread before the job asks.</summary>
+		private static void AnswerYes()
+		{
+			var timer = new System.Windows.Forms.Timer { Interval = 50 };
+			timer.Tick += (s, e) =>
+			{
+				var yes = Application.OpenForms.Cast<Form>().Where(x => x.Visible).SelectMany(x => All(x)).OfType<Button>().FirstOrDefault(x => x.Text == "Yes");
+				if (yes != null)
+				{
+					timer.Stop();
+					yes.PerformClick();
+				}
+			};
+			timer.Start();
+		}
+
+		private static System.Collections.Generic.IEnumerable<Control> All(Control control)
+		{
+			return control.Controls.Cast<Control>().SelectMany(x => new[] { x }.Concat(All(x)));
+		}
+
+		/// <summary>An internal UI controller of the plug-in, made and driven as its form does.</summary>
+		private static object Controller(string name, params object[] args)
+		{
+			return Activator.CreateInstance(UiType(name), args);
+		}
+
+		private static object Invoke(object target, string method, params object[] args)
+		{
+			return target.GetType().GetMethod(method).Invoke(target, args);
+		}
+
+		private static object Model(object controller)
+		{
+			return controller.GetType().GetProperty("Model").GetValue(controller);
+		}
+
+		private static void Set(object target, string property, object value)
+		{
+			target.GetType().GetProperty(property).SetValue(target, value);
+		}
+
 		[Fact]
 		public void NewBucketGetsItsRegionAndStorageClassAndIsListed()
 		{
@@ -218,6 +280,205 @@ namespace CloudXplorer.Tests
 			var rules = gsBucket.GetLifecycleAsync().Result.Rules;
 			Assert.Equal(30, rules[0].Condition.Age);
 			Assert.Equal(2, rules[1].Condition.NumberOfNewerVersions);
+		}
+
+		[Fact]
+		public void CopyMoveAndRenameAreServerCopies()
+		{
+			Upload("a.txt", "alpha", Bucket());
+			Upload("b.txt", "beta", Bucket());
+			Call("PUT", "/" + bucket + "/dest/");
+			var items = List(Bucket());
+			var dest = items.OfType<FolderItem>().Single(x => x.Name == "dest");
+			UiThread.Run(owner => manager.CopyAsync(owner, new[] { items.Single(x => x.Name == "a.txt") }, dest));
+			UiThread.Run(owner => manager.DropAsync(owner, new DataObject(typeof(ICloudItem[]).ToString(), new[] { items.Single(x => x.Name == "b.txt") }), DragDropEffects.Move, dest));
+			UiThread.Run(owner => manager.RenameAsync(owner, items.Single(x => x.Name == "a.txt"), "c.txt"));
+			UiThread.Run(owner => manager.RenameAsync(owner, dest, "moved"));
+
+			Assert.Equal(new[] { "c.txt", "moved" }, List(Bucket()).Select(x => x.Name).OrderBy(x => x));
+			Assert.Equal("alpha", Call("GET", "/" + bucket + "/moved/a.txt"));
+			Assert.Equal("beta", Call("GET", "/" + bucket + "/moved/b.txt"));
+			Assert.Equal("alpha", Call("GET", "/" + bucket + "/c.txt"));
+		}
+
+		[Fact]
+		public void DeleteRemovesEveryVersionAndThenTheBucket()
+		{
+			var bucketItem = Bucket();
+			bucketItem.Bucket.PutVersioningAsync(GsVersioningStatus.Enabled).Wait();
+			foreach (var name in new[] { "v.txt", "w.txt" })
+			{
+				Upload(name, "1", bucketItem);
+				Upload(name, "2", bucketItem, UploadBehavior.Asynchronous | UploadBehavior.ForceOverwrite);
+			}
+			var v = List(bucketItem).Single(x => x.Name == "v.txt");
+			UiThread.Run(owner => { AnswerYes(); return manager.DeleteAsync(owner, new[] { v }, false, false); });
+			Assert.DoesNotContain("<Key>v.txt</Key>", Call("GET", "/" + bucket + "?versions"));
+			Assert.Contains("<Key>w.txt</Key>", Call("GET", "/" + bucket + "?versions"));
+
+			UiThread.Run(owner => { AnswerYes(); return manager.DeleteAsync(owner, new ICloudItem[] { bucketItem }, false, false); });
+			Assert.DoesNotContain(List(account), x => x.Name == bucket);
+		}
+
+		[Fact]
+		public void RestoreBringsBackADeletedObject()
+		{
+			var bucketItem = Bucket();
+			bucketItem.Bucket.PutVersioningAsync(GsVersioningStatus.Enabled).Wait();
+			Upload("v.txt", "first", bucketItem);
+			manager.SilentDeleteAsync(List(bucketItem).OfType<ObjectItem>().ToArray(), false).Wait();
+			Assert.Empty(List(bucketItem));
+
+			var ghost = List(bucketItem, ListBehavior.IncludeVersions).OfType<ObjectItem>().Single();
+			Assert.True(ghost.IsGhost);
+			var restore = (CommandBase)Activator.CreateInstance(typeof(ObjectItem).Assembly.GetType("TalraRo.CloudXplorer.GoogleStorage.Commands.RestoreCommand"), true);
+			var state = new CommandState(bucketItem, new ICloudItem[] { ghost });
+			Assert.True(restore.CanExecute(state));
+			UiThread.Run(owner => restore.ExecuteAsync(state));
+			Assert.Equal("first", Call("GET", "/" + bucket + "/v.txt"));
+		}
+
+		[Fact]
+		public void SignedUrlUsesTheKeyEnteredInTheAccountDialog()
+		{
+			Server.AddHmacKey(project, "s3cret");
+			Upload("s.txt", "signed", Bucket());
+			UiThread.Run(owner => { manager.ShowProperties(owner, new[] { account }); return Task.CompletedTask; });
+			Fill(UiType("AccountDetailsForm"), form => Field<TextBox>(form, "accountKeyTextBox").Text = "s3cret");
+			StorageAccount signer = null;
+			WaitFor(() => (signer = IoC.Resolve<IAccountManager>().Accounts.FirstOrDefault(x => Equals(x.AccountInfo, account.StorageAccount.AccountInfo) && x.AccountInfo.AccountKey != null)) != null);
+
+			var saved = new XElement("AccountInfo");
+			signer.AccountInfo.Save(saved, true, true);
+			Assert.Equal("s3cret", IoC.Resolve<IStorageAccountInfoFactory>(StorageAccountType.GoogleStorage).CreateAccountInfo(saved, true, true).AccountKey);
+
+			var signerBucket = List(IoC.Resolve<ICloudItemFactory>(StorageAccountType.GoogleStorage).CreateAccountItem(signer)).Single(x => x.Name == bucket);
+			var item = List(signerBucket).OfType<ObjectItem>().Single();
+			var url = (string)Invoke(Controller("SignaturesController", new object[] { new object[] { item.Object } }), "CreateSignatures", "http", "GET", DateTime.UtcNow.AddHours(1));
+			using (var client = new WebClient())
+			{
+				Assert.Equal("signed", client.DownloadString(url));
+				Assert.Throws<WebException>(() => client.DownloadString(url.Replace("Expires=", "Expires=1")));
+			}
+		}
+
+		[Fact]
+		public void BucketPropertiesSaveAclLoggingWebsiteAndVersioning()
+		{
+			var bucketItem = Bucket();
+			UiThread.Run(owner => { manager.ShowProperties(owner, new ICloudItem[] { bucketItem }); return Task.CompletedTask; });
+			Form form = null;
+			WaitFor(() => (form = OnUi(() => Application.OpenForms.Cast<Form>().FirstOrDefault(x => x.GetType() == UiType("BucketPropertiesForm") && x.Visible))) != null);
+			var tabs = Field<TabControl>(form, "tabControl");
+			// Each tab loads its settings when first shown; these are filled once the load is done.
+			var loaded = new Func<bool>[]
+			{
+				() => Field<ListView>(form, "granteesListView").Items.Count >= 3,
+				() => Field<ComboBox>(form, "logBucketComboBox").Items.Count > 0,
+				() => Field<TabPage>(form, "websiteTabPage").Tag != null && form.Cursor == Cursors.Default,
+			};
+			var pages = new[] { "securityTabPage", "advancedTabPage", "websiteTabPage" };
+			for (var i = 0; i < pages.Length; i++)
+			{
+				OnUi(() => tabs.SelectedTab = Field<TabPage>(form, pages[i]));
+				WaitFor(() => OnUi(loaded[i]));
+			}
+
+			OnUi(() =>
+			{
+				var grantees = Field<ListView>(form, "granteesListView");
+				grantees.Items.Cast<ListViewItem>().Single(x => ((GsGrantee)x.Tag).IsAllUsers).Selected = true;
+				var grid = Field<DataGridView>(form, "permissionsDataGridView");
+				var read = grid.Rows.Cast<DataGridViewRow>().Single(x => (GsPermission)x.DataBoundItem.GetType().GetProperty("Permission").GetValue(x.DataBoundItem) == GsPermission.Read);
+				grid.CurrentCell = read.Cells[0];
+				form.GetType().GetMethod("permissionsDataGridView_KeyDown", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(form, new object[] { grid, new KeyEventArgs(Keys.Space) });
+				Field<CheckBox>(form, "versioningCheckBox").Checked = true;
+				Field<CheckBox>(form, "loggingCheckBox").Checked = true;
+				Field<ComboBox>(form, "logBucketComboBox").SelectedItem = bucket;
+				Field<TextBox>(form, "logPrefixTextBox").Text = "log-";
+				Field<CheckBox>(form, "websiteCheckBox").Checked = true;
+				Field<TextBox>(form, "websiteIndexDocTextBox").Text = "index.html";
+				form.GetType().GetMethod("okButton_Click", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(form, new object[] { null, EventArgs.Empty });
+				return true;
+			});
+
+			WaitFor(() => Call("GET", "/" + bucket + "?versioning").Contains("Enabled"));
+			Assert.Contains("AllUsers", Call("GET", "/" + bucket + "?acl"));
+			Assert.Contains("log-", Call("GET", "/" + bucket + "?logging"));
+			Assert.Contains("index.html", Call("GET", "/" + bucket + "?websiteConfig"));
+		}
+
+		[Fact]
+		public void FolderPropertiesApplyAclAndHeadersToItsObjects()
+		{
+			Call("PUT", "/" + bucket + "/docs/");
+			var folder = List(Bucket()).OfType<FolderItem>().Single();
+			Upload("f.txt", "in folder", folder);
+
+			var controller = Controller("FolderPropertiesController", new object[] { new ICloudItem[] { folder } });
+			var model = Model(controller);
+			UiThread.Run(owner => (Task)Invoke(controller, "LoadPermissionsAsync", folder.Folder));
+			var acl = (GsAccessControlPolicy)model.GetType().GetProperty("Acl").GetValue(model);
+			var changed = new GsAccessControlPolicy(acl.Owner);
+			changed.Grants.AddRange(acl.Grants);
+			changed.Grants.Add(new GsGrant(new GsGrantee { IsAllUsers = true, IsGroup = true }) { Permission = GsPermission.Read });
+			Set(model, "Acl", changed);
+			Set(model, "ContentType", "text/x-folder");
+			var parent = Bucket();
+			UiThread.Run(owner => (Task)Invoke(controller, "SaveModel", new OperationsProgressDialog(), parent));
+
+			Assert.Equal("text/x-folder", Head("/" + bucket + "/docs/f.txt")["Content-Type"]);
+			Assert.Contains("AllUsers", Call("GET", "/" + bucket + "/docs/f.txt?acl"));
+		}
+
+		[Fact]
+		public void ObjectPropertiesSaveHeadersAndMetadataAndDeleteAnOlderVersion()
+		{
+			var bucketItem = Bucket();
+			bucketItem.Bucket.PutVersioningAsync(GsVersioningStatus.Enabled).Wait();
+			Upload("o.txt", "one", bucketItem);
+			Upload("o.txt", "two", bucketItem, UploadBehavior.Asynchronous | UploadBehavior.ForceOverwrite);
+			var item = List(bucketItem).OfType<ObjectItem>().Single();
+
+			var controller = Controller("ObjectPropertiesController", new object[] { new ICloudItem[] { item } });
+			var model = Model(controller);
+			UiThread.Run(owner => (Task)Invoke(controller, "LoadVersionsAsync", item.Object));
+			var versions = (System.Collections.IList)model.GetType().GetProperty("Versions").GetValue(model);
+			Assert.Single(versions.Cast<ObjectProperties>()); // the noncurrent generation
+			UiThread.Run(owner => (Task)Invoke(controller, "DeleteVersionsAsync", new[] { 0 }));
+			Assert.Single(System.Text.RegularExpressions.Regex.Matches(Call("GET", "/" + bucket + "?versions"), "<Key>o.txt</Key>"));
+
+			Set(model, "ContentType", "text/x-object");
+			Set(model, "Metadata", new NameValueCollection { { "color", "red" } });
+			UiThread.Run(owner => (Task)Invoke(controller, "SaveModel", new OperationsProgressDialog(), bucketItem));
+			var headers = Head("/" + bucket + "/o.txt");
+			Assert.Equal("text/x-object", headers["Content-Type"]);
+			Assert.Equal("red", headers["x-goog-meta-color"]);
+			Assert.Equal("two", Call("GET", "/" + bucket + "/o.txt"));
+		}
+
+		[Fact]
+		public void ZipObjectsMountAsFolders()
+		{
+			var zip = Path.Combine(local, "a.zip");
+			using (var archive = new Ionic.Zip.ZipFile())
+			{
+				archive.AddEntry("inner/readme.txt", Encoding.UTF8.GetBytes("zipped text"));
+				archive.Save(zip);
+			}
+			var bucketItem = Bucket();
+			UiThread.Run(owner => manager.UploadAsync(owner, new[] { zip }, bucketItem, UploadBehavior.Asynchronous, null));
+
+			var mount = List(bucketItem).Single(x => x.Name == "a.zip");
+			Assert.IsAssignableFrom<TalraRo.CloudXplorer.Common.Mount.IMountPoint>(mount);
+			var inner = List(mount, ListBehavior.Files | ListBehavior.Folders).Single();
+			Assert.Equal("inner", inner.Name);
+			var entry = (TalraRo.CloudXplorer.Common.Mount.IMountItem)List(inner, ListBehavior.Files | ListBehavior.Folders).Single();
+			using (var stream = new MemoryStream())
+			{
+				entry.DownloadAsync(stream).Wait();
+				Assert.Equal("zipped text", Encoding.UTF8.GetString(stream.ToArray()));
+			}
 		}
 	}
 }

@@ -353,7 +353,9 @@ namespace TalraRo.CloudXplorer.GoogleStorage.Infrastructure
 
                 UriQueryBuilder builder = null;
 
-                if (isLiveVersion && useVersionId)
+                // A noncurrent generation is only reachable by its number; the live one only when
+                // asked for (otherwise a versioned bucket keeps it as noncurrent).
+                if (!isLiveVersion || useVersionId)
                 {
                     builder = new UriQueryBuilder();
                     builder.Add("generation", Properties.VersionId);

@@ -8,6 +8,7 @@ namespace TalraRo.CloudXplorer.GoogleStorage.UI
 		private System.Windows.Forms.TextBox displayNameTextBox;
 		private System.Windows.Forms.ComboBox groupNameComboBox;
 		private System.Windows.Forms.TextBox projectIdTextBox;
+		private System.Windows.Forms.TextBox accountKeyTextBox;
 		private System.Windows.Forms.CheckBox readOnlyCheckBox;
 
 		protected override void Dispose(bool disposing)
@@ -25,6 +26,7 @@ namespace TalraRo.CloudXplorer.GoogleStorage.UI
 			System.ComponentModel.ComponentResourceManager resources = new System.ComponentModel.ComponentResourceManager(typeof(AccountDetailsForm));
 			this.readOnlyCheckBox = new System.Windows.Forms.CheckBox();
 			this.projectIdTextBox = new System.Windows.Forms.TextBox();
+			this.accountKeyTextBox = new System.Windows.Forms.TextBox();
 			this.groupNameComboBox = new System.Windows.Forms.ComboBox();
 			this.displayNameTextBox = new System.Windows.Forms.TextBox();
 			this.errorProvider = new System.Windows.Forms.ErrorProvider(this.components);
@@ -34,6 +36,7 @@ namespace TalraRo.CloudXplorer.GoogleStorage.UI
 			System.Windows.Forms.Label displayNameLabel = new System.Windows.Forms.Label();
 			System.Windows.Forms.GroupBox accGroupBox = new System.Windows.Forms.GroupBox();
 			System.Windows.Forms.Label projectIdLabel = new System.Windows.Forms.Label();
+			System.Windows.Forms.Label accountKeyLabel = new System.Windows.Forms.Label();
 			accGroupBox.SuspendLayout();
 			((System.ComponentModel.ISupportInitialize)(this.errorProvider)).BeginInit();
 			this.SuspendLayout();
@@ -61,6 +64,8 @@ namespace TalraRo.CloudXplorer.GoogleStorage.UI
 			accGroupBox.Controls.Add(this.readOnlyCheckBox);
 			accGroupBox.Controls.Add(projectIdLabel);
 			accGroupBox.Controls.Add(this.projectIdTextBox);
+			accGroupBox.Controls.Add(accountKeyLabel);
+			accGroupBox.Controls.Add(this.accountKeyTextBox);
 			resources.ApplyResources(accGroupBox, "accGroupBox");
 			accGroupBox.Name = "accGroupBox";
 			accGroupBox.TabStop = false;
@@ -81,6 +86,17 @@ namespace TalraRo.CloudXplorer.GoogleStorage.UI
 			resources.ApplyResources(this.projectIdTextBox, "projectIdTextBox");
 			this.projectIdTextBox.Name = "projectIdTextBox";
 			this.projectIdTextBox.TextChanged += new System.EventHandler(this.projectIdTextBox_TextChanged);
+			// 
+			// accountKeyLabel
+			// 
+			resources.ApplyResources(accountKeyLabel, "accountKeyLabel");
+			accountKeyLabel.Name = "accountKeyLabel";
+			// 
+			// accountKeyTextBox
+			// 
+			resources.ApplyResources(this.accountKeyTextBox, "accountKeyTextBox");
+			this.accountKeyTextBox.Name = "accountKeyTextBox";
+			this.accountKeyTextBox.UseSystemPasswordChar = true;
 			// 
 			// groupNameComboBox
 			// 

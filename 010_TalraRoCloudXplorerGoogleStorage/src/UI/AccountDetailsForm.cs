@@ -41,6 +41,7 @@ namespace TalraRo.CloudXplorer.GoogleStorage.UI
 
 			// Setting the text raises TextChanged, so the OK button follows the loaded project ID.
 			projectIdTextBox.Text = model.ProjectId;
+			accountKeyTextBox.Text = model.AccountKey;
 			readOnlyCheckBox.Checked = model.IsReadOnly;
 			displayNameTextBox.Text = model.DisplayName;
 			groupNameComboBox.Text = model.GroupName;
@@ -53,6 +54,7 @@ namespace TalraRo.CloudXplorer.GoogleStorage.UI
 		{
 			var model = Controller.Model;
 			model.ProjectId = projectIdTextBox.Text.Trim();
+			model.AccountKey = accountKeyTextBox.Text.Trim();
 			model.IsReadOnly = readOnlyCheckBox.Checked;
 			model.DisplayName = displayNameTextBox.Text.Trim();
 			model.GroupName = groupNameComboBox.Text.Trim();

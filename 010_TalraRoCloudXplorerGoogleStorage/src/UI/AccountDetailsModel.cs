@@ -14,6 +14,9 @@ namespace TalraRo.CloudXplorer.GoogleStorage.UI
 
 		public string ProjectId { get; set; }
 
+		/// <summary>The secret that signs the object URLs (GsObject.GetPresignedUrl).</summary>
+		public string AccountKey { get; set; }
+
 		public bool IsReadOnly { get; set; }
 
 		#endregion
@@ -30,6 +33,7 @@ namespace TalraRo.CloudXplorer.GoogleStorage.UI
 				GroupName = info.GroupName;
 				// The project ID is stored in AdditionalInfo.
 				ProjectId = info.AdditionalInfo;
+				AccountKey = info.AccountKey;
 				IsReadOnly = info.IsReadOnly;
 			}
 		}
@@ -40,7 +44,7 @@ namespace TalraRo.CloudXplorer.GoogleStorage.UI
 		public IStorageAccountInfo ToStorageAccountInfo()
 		{
 			var info = IoC.Resolve<IStorageAccountInfoFactory>(StorageAccountType.GoogleStorage)
-											.CreateAccountInfo(ProjectId, null, true);
+											.CreateAccountInfo(ProjectId, string.IsNullOrEmpty(AccountKey) ? null : AccountKey, true);
 			info.IsReadOnly = IsReadOnly;
 			info.AdditionalInfo = ProjectId;
 			// Blank names are not copied, so the values set by the factory stay.

@@ -25,6 +25,7 @@ namespace TalraRo.Stubs.GoogleStorageServer
 		private readonly Dictionary<string, Bucket> buckets = new Dictionary<string, Bucket>(StringComparer.Ordinal);
 		private readonly HashSet<string> codes = new HashSet<string>();
 		private readonly HashSet<string> tokens = new HashSet<string>();
+		private readonly Dictionary<string, string> hmacKeys = new Dictionary<string, string>(StringComparer.Ordinal);
 		private long lastGeneration;
 
 		public GoogleStorageServer(string hostPort)
@@ -92,6 +93,33 @@ namespace TalraRo.Stubs.GoogleStorageServer
 			return token;
 		}
 
+		/// <summary>Registers the secret that signed URLs of this GoogleAccessId (the project) are checked with.</summary>
+		public void AddHmacKey(string accessId, string secret)
+		{
+			lock (sync) hmacKeys[accessId] = secret;
+		}
+
+		/// <summary>
+		/// A signed URL stands for a token: HMAC-SHA1 with the access id's secret over the verb,
+		/// empty MD5 and content type, Expires and /bucket/object, not yet expired.
+		/// </summary>
+		private bool IsSignedUrl(HttpListenerRequest req, Dictionary<string, string> query)
+		{
+			string id, expires, signature, secret;
+			if (!query.TryGetValue("GoogleAccessId", out id) || !query.TryGetValue("Expires", out expires) || !query.TryGetValue("Signature", out signature))
+				return false;
+			lock (sync)
+				if (id == null || !hmacKeys.TryGetValue(id, out secret)) throw new GsError(403, "AccessDenied", "Unknown GoogleAccessId.");
+			long seconds;
+			if (!long.TryParse(expires, out seconds) || DateTimeOffset.FromUnixTimeSeconds(seconds) < DateTimeOffset.UtcNow)
+				throw new GsError(400, "ExpiredToken", "The signed URL has expired.");
+			var text = req.HttpMethod + "\n\n\n" + expires + "\n" + Uri.UnescapeDataString(req.Url.AbsolutePath);
+			using (var hmac = new HMACSHA1(Encoding.UTF8.GetBytes(secret)))
+				if (Convert.ToBase64String(hmac.ComputeHash(Encoding.UTF8.GetBytes(text))) != signature)
+					throw new GsError(403, "SignatureDoesNotMatch", "The signature does not match.");
+			return true;
+		}
+
 		private void Handle(HttpListenerContext ctx)
 		{
 			var req = ctx.Request;
@@ -110,9 +138,11 @@ namespace TalraRo.Stubs.GoogleStorageServer
 				var space = auth.IndexOf(' ');
 				lock (sync)
 				{
-					if (space < 0 || !tokens.Contains(auth.Substring(space + 1)))
+					if ((space < 0 || !tokens.Contains(auth.Substring(space + 1))) && auth.Length > 0)
 						throw new GsError(401, "AuthenticationRequired", "Authentication required.");
 				}
+				if (auth.Length == 0 && !IsSignedUrl(req, query))
+					throw new GsError(401, "AuthenticationRequired", "Authentication required.");
 
 				var parts = path.TrimStart('/').Split(new[] { '/' }, 2);
 				var bucket = Uri.UnescapeDataString(parts[0]);
@@ -226,7 +256,7 @@ namespace TalraRo.Stubs.GoogleStorageServer
 
 				if (req.HttpMethod == "DELETE")
 				{
-					if (b.Objects.Count > 0) throw new GsError(409, "BucketNotEmpty", "The bucket is not empty.");
+					if (b.Objects.Count > 0) throw new GsError(409, "BucketNotEmpty", "The bucket you tried to delete is not empty. You must delete all versions in the bucket.");
 					buckets.Remove(name);
 					SendText(res, 204, "text/plain", "");
 					return;
