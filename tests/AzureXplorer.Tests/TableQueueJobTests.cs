@@ -115,6 +115,36 @@ namespace AzureXplorer.Tests
         }
 
         [Fact]
+        public void TableSignature_WithAStoredPolicy_ReadsTheTable()
+        {
+            var table = Unique("t");
+            var tables = new TableStorage(Dev);
+            tables.CreateTable(table);
+            Insert(table, Entity("p", "1", "Name", "one"));
+            var acl = new TablePermissions();
+            acl.SharedAccessPolicies.Add(new TalraRo.AzureXplorer.Services.SharedAccessPolicy("readers") { ExpiryTime = DateTime.UtcNow.AddHours(1), Permissions = TalraRo.AzureXplorer.Services.SharedAccessPermissions.Read });
+            tables.SetAcl(table, acl);
+            string url = null;
+
+            Command(explorer.OpenTable(table), TableCommands, 521, f =>
+            {
+                if (f.GetType().Name == "TablePolicyForm")
+                {
+                    var list = Find<ListView>(f, "listView");
+                    WaitFor(() => list.Items.Count == 1);
+                    list.Items[0].Checked = true;
+                    Click(f, "okButton");
+                    return;
+                }
+                Click(f, "browseButton");
+                url = Find<TextBox>(f, "signatureTextBox").Text;
+                f.Close();
+            });
+            Assert.Contains("si=readers", url);
+            Assert.Contains("<d:Name>one</d:Name>", new System.Net.WebClient().DownloadString(url.Replace("?", "()?")));
+        }
+
+        [Fact]
         public void QueueWindow_AddsShowsAndClearsMessages()
         {
             var name = Unique("q");

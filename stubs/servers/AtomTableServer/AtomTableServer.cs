@@ -118,9 +118,9 @@ namespace TalraRo.Stubs.AtomTableServer
 					Body = body,
 					Header = name => request.Headers[name]
 				};
-				var account = Authenticate(req);
 				lock (Gate)
 				{
+					var account = HttpUtility.ParseQueryString(req.Query)["sig"] != null ? AuthenticateSignature(req) : Authenticate(req);
 					resp = Dispatch(account, req);
 				}
 			}
@@ -192,6 +192,47 @@ namespace TalraRo.Stubs.AtomTableServer
 			}
 			Console.WriteLine("signature mismatch, string to sign: " + toSign.Replace("\n", "\\n"));
 			throw new ServiceException(HttpStatusCode.Forbidden, "AuthenticationFailed", "Server failed to authenticate the request.");
+		}
+
+		/// <summary>
+		/// A shared access signature (version 2012-02-12) signs the permissions, start, expiry,
+		/// /account/table, the policy id, the version and the key range; a stored policy (si) gives
+		/// what the URL leaves out. The verb needs its letter: r query, a insert, u update, d delete.
+		/// </summary>
+		static string AuthenticateSignature(Req req)
+		{
+			var query = HttpUtility.ParseQueryString(req.Query);
+			var segments = req.Path.Split(new[] { '/' }, StringSplitOptions.RemoveEmptyEntries);
+			var account = segments.Length > 1 ? segments[0] : "";
+			var table = segments.Length > 1 ? Regex.Replace(Uri.UnescapeDataString(segments[1]), @"\(.*$", "") : "";
+			Func<string, string> v = name => query[name] ?? "";
+			var toSign = string.Join("\n", v("sp"), v("st"), v("se"), "/" + account + "/" + v("tn").ToLowerInvariant(), v("si"), v("sv"), v("startpk"), v("startrk"), v("endpk"), v("endrk"));
+			List<byte[]> keys;
+			Dictionary<string, Table> tables;
+			Table stored;
+			if (!Keys.TryGetValue(account, out keys) || !string.Equals(table, v("tn"), StringComparison.OrdinalIgnoreCase)
+				|| !keys.Any(key => { using (var hmac = new HMACSHA256(key)) return Convert.ToBase64String(hmac.ComputeHash(Encoding.UTF8.GetBytes(toSign))) == v("sig"); }))
+			{
+				throw new ServiceException(HttpStatusCode.Forbidden, "AuthenticationFailed", "Server failed to authenticate the request.");
+			}
+			string permissions = v("sp"), expiry = v("se");
+			if (v("si") != "")
+			{
+				var policy = Accounts.TryGetValue(account, out tables) && tables.TryGetValue(table, out stored) && stored.Acl != null
+					? XDocument.Parse(stored.Acl).Descendants("SignedIdentifier").FirstOrDefault(e => (string)e.Element("Id") == v("si")) : null;
+				if (policy == null)
+				{
+					throw new ServiceException(HttpStatusCode.Forbidden, "AuthenticationFailed", "Server failed to authenticate the request.");
+				}
+				permissions = permissions == "" ? (string)policy.Descendants("Permission").FirstOrDefault() ?? "" : permissions;
+				expiry = expiry == "" ? (string)policy.Descendants("Expiry").FirstOrDefault() ?? "" : expiry;
+			}
+			var letter = req.Method == "GET" ? "r" : req.Method == "POST" ? "a" : req.Method == "DELETE" ? "d" : "u";
+			if (!permissions.Contains(letter) || expiry == "" || DateTime.Parse(expiry, CultureInfo.InvariantCulture, DateTimeStyles.AdjustToUniversal) < DateTime.UtcNow)
+			{
+				throw new ServiceException(HttpStatusCode.Forbidden, "AuthorizationFailure", "This request is not authorized to perform this operation.");
+			}
+			return account;
 		}
 
 		static Resp Dispatch(string account, Req req)
