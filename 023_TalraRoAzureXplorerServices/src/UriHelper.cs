@@ -49,6 +49,9 @@ namespace TalraRo.AzureXplorer.Services
         private static readonly string BlobServiceUrl = ConfigurationManager.AppSettings["BlobServiceUrl"];
         private static readonly string TableServiceUrl = ConfigurationManager.AppSettings["TableServiceUrl"];
 
+        /// <summary>The setting QueueServiceUrl moves the queue host the same way.</summary>
+        private static readonly string QueueServiceUrl = ConfigurationManager.AppSettings["QueueServiceUrl"];
+
         private static int GetDevStoragePort(DevStorageServiceType serviceType)
         {
             return serviceType == DevStorageServiceType.Table && DevelopmentTableStoragePort != null
@@ -122,6 +125,10 @@ namespace TalraRo.AzureXplorer.Services
             if (acc.IsDevStorage)
             {
                 return ConstructPathStyleResourceUri(GetDevStorageUri(acc, DevStorageServiceType.Queue), acc.AccountName, queue, null);
+            }
+            if (QueueServiceUrl != null)
+            {
+                return ConstructPathStyleResourceUri(new Uri(QueueServiceUrl), acc.AccountName, queue, null);
             }
 
             var baseUri = new Uri(acc.UseHttps ? "https://queue.core.windows.net" : "http://queue.core.windows.net");

@@ -3,6 +3,7 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
+using TalraRo.AzureXplorer.Services;
 using TalraRo.AzureXplorer.Services.QueueService;
 using TalraRo.AzureXplorer.Services.TableService;
 using VSXtra.Windows;
@@ -142,6 +143,60 @@ namespace AzureXplorer.Tests
             });
             Assert.Contains("si=readers", url);
             Assert.Contains("<d:Name>one</d:Name>", new System.Net.WebClient().DownloadString(url.Replace("?", "()?")));
+        }
+
+        /// <summary>
+        /// Table properties and the services' analytics settings are offered for accounts outside
+        /// development storage: one is added for the same local services (TableServiceUrl,
+        /// QueueServiceUrl in App.config).
+        /// </summary>
+        [Fact]
+        public void AccountOutsideDevelopmentStorage_SavesTablePoliciesAndAnalytics()
+        {
+            var table = Unique("t");
+            new TableStorage(Dev).CreateTable(table);
+            var storage = explorer.tree.Nodes[0].Nodes.Cast<TreeNode>().Single(n => n.Text == "Storage's Services");
+            explorer.Explorer(storage, 0x1104, Dialogs(DialogResult.OK, f =>
+            {
+                var connection = f.Controls.OfType<PropertyGrid>().Single().SelectedObject;
+                connection.GetType().GetProperty("AccountName").SetValue(connection, "devstoreaccount1");
+                connection.GetType().GetProperty("AccountKey").SetValue(connection, StorageServicesTests.DevKey);
+                Click(f, "okButton");
+            }));
+            var account = storage.Nodes.Cast<TreeNode>().Last(n => n.Text == "devstoreaccount1");
+            account.Expand();
+            Func<string, TreeNode> folder = text => { var node = account.Nodes.Cast<TreeNode>().Single(n => n.Text == text); node.Expand(); return node; };
+
+            explorer.Explorer(explorer.Child(folder("Table's Services"), table), 0x1103);
+            var form = OpenForm("TablePropertiesForm");
+            WaitFor(() => Property(Property(Property(form, "Controller"), "Model"), "Policies") != null);
+            Answering(() => Click(form, "policiesButton"), f =>
+            {
+                if (f.GetType().Name == "PolicyEditForm")
+                {
+                    Enter(f, "idTextBox", "readers");
+                    Click(f, "okButton");
+                    return;
+                }
+                Button(f, "&New...").PerformClick();
+                Button(f, "OK").PerformClick();
+            });
+            Click(form, "okButton");
+            WaitFor(() => new TableStorage(Dev).GetAcl(table).SharedAccessPolicies.Any(p => p.Id == "readers"));
+
+            var cloud = new StorageAccount("devstoreaccount1", StorageServicesTests.DevKey);
+            foreach (var service in new[] { Tuple.Create("Table's Services", (Func<StorageServiceProperties>)(() => new TableStorage(cloud).GetProperties()), (Action<StorageServiceProperties>)new TableStorage(cloud).SetProperties),
+                                            Tuple.Create("Queue's Services", (Func<StorageServiceProperties>)(() => new QueueStorage(cloud).GetProperties()), (Action<StorageServiceProperties>)new QueueStorage(cloud).SetProperties) })
+            {
+                service.Item3(new StorageServiceProperties());
+                explorer.Explorer(folder(service.Item1), 0x1103, f =>
+                {
+                    WaitFor(() => Find<Button>(f, "okButton").Enabled);
+                    Find<CheckBox>(f, "logWriteReqsCheckBox").Checked = true;
+                    Click(f, "okButton");
+                });
+                WaitFor(() => service.Item2().LogWriteRequests);
+            }
         }
 
         [Fact]
