@@ -50,12 +50,7 @@ CREATE VIEW MexicanCustomers AS SELECT CustomerID, CompanyName FROM Customers WH
         /// </summary>
         public void ChooseSource(Form form, string tableOrView, string query = null)
         {
-            Find<TextBox>(form, "serverTextBox").Text = Server;
-            Find<RadioButton>(form, "sqlCredRadioButton").Checked = true;
-            Find<TextBox>(form, "userNameTextBox").Text = "sa";
-            Find<TextBox>(form, "passwordTextBox").Text = "secret";
-            var databases = Find<ComboBox>(form, "databaseComboBox");
-            DropDown(databases);
+            var databases = Connect(form, "secret");
             Assert.Equal(new object[] { "Sales" }, databases.Items.Cast<object>().ToArray());
             databases.SelectedIndex = 0;
             Next(form);
@@ -72,6 +67,18 @@ CREATE VIEW MexicanCustomers AS SELECT CustomerID, CompanyName FROM Customers WH
                 Find<TextBox>(form, "queryTextBox").Text = query;
             }
             Next(form);
+        }
+
+        /// <summary>Server and SQL login sa with the password, then the database list is dropped down.</summary>
+        public ComboBox Connect(Form form, string password)
+        {
+            Find<TextBox>(form, "serverTextBox").Text = Server;
+            Find<RadioButton>(form, "sqlCredRadioButton").Checked = true;
+            Find<TextBox>(form, "userNameTextBox").Text = "sa";
+            Find<TextBox>(form, "passwordTextBox").Text = password;
+            var databases = Find<ComboBox>(form, "databaseComboBox");
+            DropDown(databases);
+            return databases;
         }
 
         /// <summary>Checks the named columns in the properties list of the keys page.</summary>
@@ -150,6 +157,26 @@ CREATE VIEW MexicanCustomers AS SELECT CustomerID, CompanyName FROM Customers WH
             Assert.Equal(3.8, rows[1].Properties["Rating"].DoubleValue);
             Assert.False(rows[2].Properties.ContainsKey("Rating"));
             Assert.False(rows[2].Properties["Active"].BooleanValue);
+        }
+
+        [Fact]
+        public void AFailedLoginShowsTheServersMessageAndKeepsTheWizardOnItsFirstPage()
+        {
+            var texts = new List<string>();
+            int databases = -1;
+            bool nextEnabled = true;
+            Fixture.Answer("OK", texts);
+            Fixture.OnDialog<TalraRo.TableXplorer.Azure.UI.SqlImportWizardForm>(form =>
+            {
+                databases = m_sql.Connect(form, "wrong").Items.Count;
+                nextEnabled = Fixture.AllControls(form).OfType<Button>().First(b => b.Name == "nextButton").Enabled;
+                form.Close();
+            });
+            TalraRo.TableXplorer.Azure.SqlImportManager.PerformImport(m_simpleDB.Owner, m_azure.Account, "anytable");
+
+            Assert.Contains(texts, t => t.StartsWith("Login failed for user 'sa'."));
+            Assert.Equal(0, databases);
+            Assert.False(nextEnabled);
         }
 
         [Fact]
