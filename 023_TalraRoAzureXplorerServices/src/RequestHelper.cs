@@ -61,6 +61,10 @@ namespace TalraRo.AzureXplorer.Services
                 || stream != null) {
                 request.ContentType = "application/xml";
             }
+            if (stream == null && request.ContentLength < 0 && "POST".Equals(request.Method, StringComparison.OrdinalIgnoreCase)) {
+                // A POST without a body still says so: Mono sends no length of its own.
+                request.ContentLength = 0;
+            }
             if (stream != null) {
                 request.ContentLength = stream.Length;
                 using (Stream requestStream = request.GetRequestStream()) {

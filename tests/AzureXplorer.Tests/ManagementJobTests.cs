@@ -133,17 +133,29 @@ namespace AzureXplorer.Tests
             Assert.True(condition());
         }
 
-        /// <summary>Runs the action while answer acts on each dialog it opens.</summary>
+        /// <summary>Runs the action while answer acts on each dialog it opens; a failed answer closes its dialog and fails the test.</summary>
         static void Answering(Action action, Action<Form> answer)
         {
             var seen = Application.OpenForms.Cast<Form>().ToList();
             var timer = new System.Windows.Forms.Timer { Interval = 100 };
+            Exception failure = null;
             timer.Tick += (s, e) =>
             {
                 var form = Application.OpenForms.Cast<Form>().LastOrDefault(f => f.Visible && !seen.Contains(f));
                 if (form == null) return;
                 seen.Add(form);
-                form.BeginInvoke((Action)(() => answer(form)));
+                form.BeginInvoke((Action)(() =>
+                {
+                    try
+                    {
+                        answer(form);
+                    }
+                    catch (Exception exception)
+                    {
+                        failure = failure ?? exception;
+                        form.Close();
+                    }
+                }));
             };
             timer.Start();
             try
@@ -154,6 +166,7 @@ namespace AzureXplorer.Tests
             {
                 timer.Dispose();
             }
+            if (failure != null) throw new Exception("A dialog's answer failed", failure);
         }
 
         void Explorer(TreeNode node, int id, Action<Form> answer = null)
@@ -174,6 +187,7 @@ namespace AzureXplorer.Tests
         {
             return f =>
             {
+                if (f.GetType().Name == "BalloonWindow") return;
                 if (f.GetType().Name == "MessageBoxForm")
                 {
                     Console.WriteLine("Message: " + f.GetType().GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance)?.GetValue(f));
@@ -367,6 +381,183 @@ namespace AzureXplorer.Tests
             var blobs = Child(account, "Blob's Services");
             blobs.Expand();
             Child(blobs, container);
+        }
+
+        [Fact]
+        public void HostedServices_AreCreatedGivenCertificatesAndDeleted()
+        {
+            Open();
+            var folder = Folder("Hosted Service's Services");
+            var name = "hs" + Guid.NewGuid().ToString("N").Substring(0, 8);
+            Explorer(folder, AddHostedService, Dialogs(DialogResult.OK, f =>
+            {
+                Enter(f, "nameTextBox", name);
+                Enter(f, "labelTextBox", "Test service");
+                Choose(Find<ComboBox>(f, "regionComboBox"), "North Europe");
+                Click(f, "okButton");
+            }));
+            var node = Child(folder, name);
+            var service = new HostedServiceService(Subscription()).List().Single(h => h.Name == name);
+
+            // A PFX with its password is added, the list refreshed from the service, and the certificate deleted again.
+            var pfx = Certificate("service", "secret").Item2;
+            ListView certificates = null;
+            Explorer(node, ManageCertificates, Dialogs(DialogResult.Yes, f =>
+            {
+                if (f.GetType().Name == "ManageCertificatesForm")
+                {
+                    certificates = Find<ListView>(f, "certListView");
+                    WaitFor(() => Find<Button>(f, "addCertButton").Enabled);
+                    Click(f, "addCertButton");
+                    WaitFor(() => certificates.Items.Count == 1);
+                    Click(f, "refreshButton");
+                    WaitFor(() => service.ListCertificates().Count() == 1 && certificates.Items.Count == 1 && Find<Button>(f, "refreshButton").Enabled);
+                    certificates.Items[0].Selected = true;
+                    Click(f, "deleteCertButton");
+                    WaitFor(() => certificates.Items.Count == 0);
+                    f.Close();
+                }
+                else if (f.GetType().Name == "CertificatePasswordForm")
+                {
+                    Enter(f, "passwordTextBox", "secret");
+                    Click(f, "okButton");
+                }
+                else
+                {
+                    Descendants(f).Where(c => c.GetType() == typeof(ComboBox)).ElementAt(1).Text = pfx;
+                    Descendants(f).OfType<Button>().First(b => b.Text.Replace("&", "") == "Open").PerformClick();
+                }
+            }));
+            Assert.Empty(service.ListCertificates());
+
+            Delete(node);
+            WaitFor(() => !new HostedServiceService(Subscription()).List().Any(h => h.Name == name));
+        }
+
+        static string Configuration(int instances)
+        {
+            return "<ServiceConfiguration serviceName=\"svc\" osFamily=\"2\" osVersion=\"*\" xmlns=\"http://schemas.microsoft.com/ServiceHosting/2008/10/ServiceConfiguration\">"
+                + "<Role name=\"WebRole1\"><Instances count=\"" + instances + "\" /></Role></ServiceConfiguration>";
+        }
+
+        /// <summary>A hosted service of the subscription with the storage account that takes its packages.</summary>
+        HostedService NewHostedService()
+        {
+            var storage = new SubscriptionStorageAccountService(Subscription());
+            if (!storage.List().Any(a => a.Name == "devstoreaccount1")) storage.Create("devstoreaccount1", null, "dev", "West US", null);
+            var name = "hs" + Guid.NewGuid().ToString("N").Substring(0, 8);
+            return new HostedServiceService(Subscription()).Create(name, name, null, null, "West US", null);
+        }
+
+        /// <summary>Double-clicks the hosted service and gives its window's two slot panels.</summary>
+        Control[] OpenHostedService(string name)
+        {
+            Open();
+            var node = Child(Folder("Hosted Service's Services"), name);
+            var count = panes.Count;
+            typeof(TreeView).GetMethod("OnNodeMouseDoubleClick", BindingFlags.NonPublic | BindingFlags.Instance)
+                .Invoke(tree, new object[] { new TreeNodeMouseClickEventArgs(node, MouseButtons.Left, 2, 0, 0) });
+            Assert.Equal(count + 1, panes.Count);
+            var form = panes.Last().Frame.Form;
+            return new[] { Find<Control>(form, "productionDeployment"), Find<Control>(form, "stagingDeployment") };
+        }
+
+        /// <summary>Runs a slot panel's command as its command panel's button does.</summary>
+        static void Slot(Control panel, string command, Action<Form> answer = null)
+        {
+            Answering(() => panel.GetType().GetMethod(command).Invoke(panel, null), answer ?? Dialogs(DialogResult.Yes));
+        }
+
+        [Fact]
+        public void Deployments_AreCreatedFromAnUploadedPackageSwappedSuspendedAndDeleted()
+        {
+            var service = NewHostedService();
+            var package = Path.Combine(settings, "service.cspkg");
+            File.WriteAllText(package, "package");
+            var config = Path.Combine(settings, "service.cscfg");
+            File.WriteAllText(config, Configuration(2));
+            var slots = OpenHostedService(service.Name);
+
+            Slot(slots[1], "CreateDeployment", Dialogs(DialogResult.OK, f =>
+            {
+                var boxes = Descendants(f).OfType<TextBox>().ToList();
+                boxes[0].Text = "first";
+                boxes[1].Text = "First deployment";
+                boxes[2].Text = package;
+                boxes[3].Text = config;
+                ((Button)f.AcceptButton).PerformClick();
+            }));
+            WaitFor(() => service.GetDeployment(DeploymentSlot.Staging)?.Status == DeploymentStatus.Running);
+            Assert.Equal(2, service.GetDeployment(DeploymentSlot.Staging).RoleInstances.Count);
+
+            var swap = Find<Button>(slots[0].FindForm(), "swapButton");
+            WaitFor(() => swap.Visible);
+            Answering(swap.PerformClick, Dialogs(DialogResult.Yes));
+            WaitFor(() => service.GetDeployment(DeploymentSlot.Production)?.Name == "first" && service.GetDeployment(DeploymentSlot.Staging) == null);
+
+            WaitFor(() => slots[0].Controls.Find("statusLabel", true).Single().Text == "Running");
+            Slot(slots[0], "SuspendDeployment");
+            WaitFor(() => service.GetDeployment(DeploymentSlot.Production).Status == DeploymentStatus.Suspended);
+            Slot(slots[0], "RefreshDeployment");
+            WaitFor(() => slots[0].Controls.Find("statusLabel", true).Single().Text == "Suspended");
+            Slot(slots[0], "ResumeDeployment");
+            WaitFor(() => service.GetDeployment(DeploymentSlot.Production).Status == DeploymentStatus.Running);
+            WaitFor(() => slots[0].Controls.Find("statusLabel", true).Single().Text == "Running");
+
+            Slot(slots[0], "SuspendAndDeleteDeployment");
+            WaitFor(() => service.GetDeployment(DeploymentSlot.Production) == null);
+        }
+
+        [Fact]
+        public void Deployments_AreConfiguredUpgradedRolledBackAndTheirInstancesRebootedAndReimaged()
+        {
+            var service = NewHostedService();
+            service.CreateDeployment("first", "First", "http://127.0.0.1:10000/devstoreaccount1/packages/first.cspkg", Configuration(1), DeploymentSlot.Production, true);
+            var slots = OpenHostedService(service.Name);
+            WaitFor(() => slots[0].Controls.Find("statusLabel", true).Single().Text == "Running");
+
+            Slot(slots[0], "ConfigureDeployment", Dialogs(DialogResult.OK, f =>
+            {
+                Descendants(f).OfType<TextBox>().Single().Text = Configuration(3);
+                ((Button)f.AcceptButton).PerformClick();
+            }));
+            WaitFor(() => service.GetDeployment(DeploymentSlot.Production).RoleInstances.Count == 3);
+
+            Slot(slots[0], "RollbackDeployment");
+            WaitFor(() => service.GetDeployment(DeploymentSlot.Production).RoleInstances.Count == 1);
+
+            var config = Path.Combine(settings, "upgrade.cscfg");
+            File.WriteAllText(config, Configuration(2));
+            Slot(slots[0], "UpgradeDeployment", Dialogs(DialogResult.OK, f =>
+            {
+                var boxes = Descendants(f).OfType<TextBox>().ToList();
+                boxes[1].Text = "Upgraded";
+                boxes[2].Text = "http://127.0.0.1:10000/devstoreaccount1/packages/second.cspkg";
+                boxes[3].Text = config;
+                ((Button)f.AcceptButton).PerformClick();
+            }));
+            WaitFor(() => service.GetDeployment(DeploymentSlot.Production).Label == "Upgraded");
+            Assert.Equal(2, service.GetDeployment(DeploymentSlot.Production).RoleInstances.Count);
+
+            foreach (var command in new[] { "RebootRoleInstance", "ReimageRoleInstance" })
+            {
+                var operations = Operations();
+                Slot(slots[0], command, Dialogs(DialogResult.OK, f =>
+                {
+                    var instances = Find<ListView>(f, "roleInstancesListView");
+                    WaitFor(() => instances.Items.Count == 2);
+                    instances.Items[1].Selected = true;
+                    Click(f, "okButton");
+                }));
+                WaitFor(() => Operations() == operations + 1);
+            }
+        }
+
+        /// <summary>The asynchronous operations the stand-in has accepted for the subscription.</summary>
+        int Operations()
+        {
+            return System.Xml.Linq.XElement.Load(Path.Combine(Store, "management.xml")).Elements("Subscription").Where(x => (string)x.Attribute("Id") == subscriptionId)
+                .SelectMany(x => x.Descendants(System.Xml.Linq.XName.Get("Operation", "http://schemas.microsoft.com/windowsazure"))).Count();
         }
     }
 }
