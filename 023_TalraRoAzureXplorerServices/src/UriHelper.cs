@@ -36,6 +36,12 @@ namespace TalraRo.AzureXplorer.Services
         private static readonly string DevelopmentTableStoragePort = ConfigurationManager.AppSettings["DevelopmentTableStoragePort"];
 
         /// <summary>
+        /// The setting SqlAzureManagementUrl moves the SQL Azure management host (scheme, host and
+        /// port, no trailing slash); without it the real address is used.
+        /// </summary>
+        private static readonly string SqlAzureManagementUrl = ConfigurationManager.AppSettings["SqlAzureManagementUrl"] ?? "https://management.database.windows.net:8443";
+
+        /// <summary>
         /// The setting ManagementServiceUrl moves the service management host
         /// (https://management.core.windows.net); read once, like DevelopmentTableStoragePort.
         /// </summary>
@@ -316,10 +322,10 @@ namespace TalraRo.AzureXplorer.Services
                 case ManagementRequestType.Locations: uriFormat = "https://management.core.windows.net/{0}/locations"; break;
                 case ManagementRequestType.RebootRoleInstance: uriFormat = "https://management.core.windows.net/{0}/services/hostedservices/{1}/deploymentslots/{2}/roleinstances/{3}"; break;
                 case ManagementRequestType.ReimageRoleInstance: uriFormat = "https://management.core.windows.net/{0}/services/hostedservices/{1}/deploymentslots/{2}/roleinstances/{3}"; break;
-                case ManagementRequestType.SqlServers: uriFormat = "https://management.database.windows.net:8443/{0}/servers"; break;
-                case ManagementRequestType.SqlServer: uriFormat = "https://management.database.windows.net:8443/{0}/servers/{1}"; break;
-                case ManagementRequestType.SqlFirewallRules: uriFormat = "https://management.database.windows.net:8443/{0}/servers/{1}/firewallrules"; break;
-                case ManagementRequestType.SqlFirewallRule: uriFormat = "https://management.database.windows.net:8443/{0}/servers/{1}/firewallrules/{2}"; break;
+                case ManagementRequestType.SqlServers: uriFormat = SqlAzureManagementUrl + "/{0}/servers"; break;
+                case ManagementRequestType.SqlServer: uriFormat = SqlAzureManagementUrl + "/{0}/servers/{1}"; break;
+                case ManagementRequestType.SqlFirewallRules: uriFormat = SqlAzureManagementUrl + "/{0}/servers/{1}/firewallrules"; break;
+                case ManagementRequestType.SqlFirewallRule: uriFormat = SqlAzureManagementUrl + "/{0}/servers/{1}/firewallrules/{2}"; break;
                 case ManagementRequestType.TrafficProfiles: uriFormat = "https://management.core.windows.net/{0}/services/WATM/profiles"; break;
                 case ManagementRequestType.TrafficProfile: uriFormat = "https://management.core.windows.net/{0}/services/WATM/profiles/{1}"; break;
                 case ManagementRequestType.TrafficProfileDefinitions: uriFormat = "https://management.core.windows.net/{0}/services/WATM/profiles/{1}/definitions"; break;

@@ -1,7 +1,11 @@
-// Stand-in for Microsoft.ServiceBus entity management: queues, topics, subscriptions and rules kept in an in-memory store per namespace address, guarded by the issuer's shared secret.
+// Stand-in for Microsoft.ServiceBus entity management: queues, topics, subscriptions and rules of a namespace, kept by the Service Bus stand-in server (stubs/servers/ServiceBusServer), which checks the issuer's shared secret.
 using System;
 using System.Collections.Generic;
+using System.Configuration;
 using System.Linq;
+using System.Net;
+using System.Text;
+using System.Xml.Linq;
 using Microsoft.ServiceBus.Messaging;
 
 namespace Microsoft.ServiceBus
@@ -34,133 +38,174 @@ namespace Microsoft.ServiceBus
 
 	public class NetMessagingTransportSettings { }
 
-	/// <summary>The store of one namespace: its entities and the issuer credentials it accepts (the first ones seen).</summary>
-	internal sealed class NamespaceStore
+	/// <summary>
+	/// The connection of a namespace address to the Service Bus stand-in server: the setting
+	/// ServiceBusEndpoint (e.g. http://127.0.0.1:10125/) maps sb://{namespace}.servicebus.windows.net/
+	/// to {ServiceBusEndpoint}{namespace}/; without it the namespace's own host is called over https.
+	/// Entity paths are taken relative to the address's path. The issuer name and secret go with
+	/// every request, and the server checks them.
+	/// </summary>
+	internal sealed class NamespaceConnection
 	{
-		private static readonly Dictionary<string, NamespaceStore> Stores = new Dictionary<string, NamespaceStore>(StringComparer.OrdinalIgnoreCase);
+		private static readonly string Endpoint = ConfigurationManager.AppSettings["ServiceBusEndpoint"];
+		private readonly string baseUrl, prefix, authorization;
 
-		public readonly Dictionary<string, QueueDescription> Queues = new Dictionary<string, QueueDescription>(StringComparer.OrdinalIgnoreCase);
-		public readonly Dictionary<string, TopicDescription> Topics = new Dictionary<string, TopicDescription>(StringComparer.OrdinalIgnoreCase);
-		public readonly Dictionary<string, Dictionary<string, SubscriptionDescription>> Subscriptions = new Dictionary<string, Dictionary<string, SubscriptionDescription>>(StringComparer.OrdinalIgnoreCase);
-		public readonly Dictionary<string, Dictionary<string, RuleDescription>> Rules = new Dictionary<string, Dictionary<string, RuleDescription>>(StringComparer.OrdinalIgnoreCase);
-		private string issuer, secret;
-
-		public static NamespaceStore Open(Uri address, TokenProvider tokenProvider)
+		public NamespaceConnection(Uri address, TokenProvider tokenProvider)
 		{
-			lock (Stores)
+			var name = address.Host.Split('.')[0];
+			baseUrl = Endpoint != null ? Endpoint.TrimEnd('/') + "/" + Uri.EscapeDataString(name) + "/" : "https://" + address.Host + "/";
+			var path = address.AbsolutePath.Trim('/');
+			prefix = path.Length > 0 ? path + "/" : string.Empty;
+			authorization = "SharedSecret " + Convert.ToBase64String(Encoding.UTF8.GetBytes((tokenProvider?.IssuerName ?? string.Empty) + ":" + (tokenProvider?.IssuerSecret ?? string.Empty)));
+		}
+
+		/// <summary>The entity path as the server knows it (under the address's path).</summary>
+		public string Full(string path) { return prefix + path; }
+
+		/// <summary>The entity path relative to the address, or null if it is not under it.</summary>
+		public string Relative(string path) { return path.StartsWith(prefix, StringComparison.OrdinalIgnoreCase) ? path.Substring(prefix.Length) : null; }
+
+		/// <summary>Sends one request; route parts are escaped one by one. Answers the reply's elements.</summary>
+		public IEnumerable<XElement> Send(string method, XElement body, params string[] route)
+		{
+			var request = (HttpWebRequest)WebRequest.Create(baseUrl + string.Join("/", route.Select(Uri.EscapeDataString)));
+			request.Method = method;
+			request.Headers["Authorization"] = authorization;
+			try
 			{
-				var key = address.GetLeftPart(UriPartial.Path).TrimEnd('/');
-				if (!Stores.TryGetValue(key, out var store))
-					Stores[key] = store = new NamespaceStore { issuer = tokenProvider?.IssuerName, secret = tokenProvider?.IssuerSecret };
-				if (tokenProvider == null || tokenProvider.IssuerName != store.issuer || tokenProvider.IssuerSecret != store.secret)
-					throw new UnauthorizedAccessException("The token provider was unable to provide a security token for " + key + ".");
-				return store;
+				if (body != null)
+				{
+					var bytes = Encoding.UTF8.GetBytes(body.ToString());
+					request.ContentType = "application/xml";
+					request.ContentLength = bytes.Length;
+					using (var stream = request.GetRequestStream()) stream.Write(bytes, 0, bytes.Length);
+				}
+				else if (method != "GET")
+				{
+					request.ContentLength = 0;
+				}
+				using (var response = (HttpWebResponse)request.GetResponse())
+				using (var stream = response.GetResponseStream())
+				{
+					return method == "GET" ? XElement.Load(stream).Elements().ToList() : new List<XElement>();
+				}
 			}
+			catch (WebException e) when (e.Response is HttpWebResponse)
+			{
+				var entity = route[route.Length - 1];
+				switch (((HttpWebResponse)e.Response).StatusCode)
+				{
+					case HttpStatusCode.Unauthorized: throw new UnauthorizedAccessException("The token provider was unable to provide a security token for " + baseUrl + ".", e);
+					case HttpStatusCode.NotFound: throw new MessagingEntityNotFoundException(entity);
+					case HttpStatusCode.Conflict: throw new MessagingEntityAlreadyExistsException(entity);
+					default: throw new MessagingException(e.Message);
+				}
+			}
+		}
+
+		/// <summary>A description as XML: one element per property (filters and actions with their type and expression).</summary>
+		public static XElement ToXml(object description)
+		{
+			var element = new XElement("Entity");
+			foreach (var property in description.GetType().GetProperties())
+			{
+				var value = property.GetValue(description, null);
+				if (value is SqlFilter) element.Add(new XElement(property.Name, new XAttribute("Type", "SqlFilter"), ((SqlFilter)value).SqlExpression));
+				else if (value is CorrelationFilter) element.Add(new XElement(property.Name, new XAttribute("Type", "CorrelationFilter"), ((CorrelationFilter)value).CorrelationId));
+				else if (value is SqlRuleAction) element.Add(new XElement(property.Name, new XAttribute("Type", "SqlRuleAction"), ((SqlRuleAction)value).SqlExpression));
+				else if (value != null) element.Add(new XElement(property.Name, value));
+			}
+			return element;
+		}
+
+		/// <summary>Sets the description's settable properties from the XML that ToXml wrote.</summary>
+		public static T FromXml<T>(T description, XElement element)
+		{
+			foreach (var property in typeof(T).GetProperties())
+			{
+				var value = element.Element(property.Name);
+				var setter = property.GetSetMethod(true);
+				if (value == null || setter == null) continue;
+				var type = (string)value.Attribute("Type");
+				object result =
+					type == "SqlFilter" ? new SqlFilter(value.Value) :
+					type == "CorrelationFilter" ? new CorrelationFilter(value.Value) :
+					type == "SqlRuleAction" ? (object)new SqlRuleAction(value.Value) :
+					property.PropertyType == typeof(TimeSpan) ? (TimeSpan)value :
+					property.PropertyType == typeof(bool) ? (bool)value :
+					property.PropertyType == typeof(long) ? (long)value :
+					property.PropertyType == typeof(string) ? (object)value.Value : null;
+				if (result != null) setter.Invoke(description, new[] { result });
+			}
+			return description;
 		}
 	}
 
 	public class NamespaceManager
 	{
-		private readonly NamespaceStore store;
+		private readonly NamespaceConnection connection;
 
 		public NamespaceManager(Uri address, NamespaceManagerSettings settings)
 		{
 			Address = address;
-			store = NamespaceStore.Open(address, settings?.TokenProvider);
+			connection = new NamespaceConnection(address, settings?.TokenProvider);
 		}
 
 		public Uri Address { get; }
 
-		public IEnumerable<QueueDescription> GetQueues() { lock (store) return store.Queues.Values.ToList(); }
+		public IEnumerable<QueueDescription> GetQueues()
+		{
+			return connection.Send("GET", null, "queues")
+				.Select(x => new { Path = connection.Relative((string)x.Attribute("Path")), Element = x }).Where(x => x.Path != null)
+				.Select(x => NamespaceConnection.FromXml(new QueueDescription(x.Path), x.Element)).ToList();
+		}
 
-		public IEnumerable<TopicDescription> GetTopics() { lock (store) return store.Topics.Values.ToList(); }
+		public IEnumerable<TopicDescription> GetTopics()
+		{
+			return connection.Send("GET", null, "topics")
+				.Select(x => new { Path = connection.Relative((string)x.Attribute("Path")), Element = x }).Where(x => x.Path != null)
+				.Select(x => NamespaceConnection.FromXml(new TopicDescription(x.Path), x.Element)).ToList();
+		}
 
 		public IEnumerable<SubscriptionDescription> GetSubscriptions(string topicPath)
 		{
-			lock (store) return Subscriptions(topicPath).Values.ToList();
+			return connection.Send("GET", null, "topics", connection.Full(topicPath), "subscriptions")
+				.Select(x => NamespaceConnection.FromXml(new SubscriptionDescription(topicPath, (string)x.Attribute("Name")), x)).ToList();
 		}
 
 		public IEnumerable<RuleDescription> GetRules(string topicPath, string subscriptionName)
 		{
-			lock (store) return Rules(topicPath, subscriptionName).Values.ToList();
+			return connection.Send("GET", null, "topics", connection.Full(topicPath), "subscriptions", subscriptionName, "rules")
+				.Select(x => NamespaceConnection.FromXml(new RuleDescription(), x)).ToList();
 		}
 
 		public QueueDescription CreateQueue(QueueDescription description)
 		{
-			lock (store)
-			{
-				if (store.Queues.ContainsKey(description.Path) || store.Topics.ContainsKey(description.Path))
-					throw new MessagingEntityAlreadyExistsException(description.Path);
-				return store.Queues[description.Path] = description;
-			}
+			connection.Send("PUT", NamespaceConnection.ToXml(description), "queues", connection.Full(description.Path));
+			return description;
 		}
 
 		public QueueDescription CreateQueue(string path) { return CreateQueue(new QueueDescription(path)); }
 
 		public TopicDescription CreateTopic(TopicDescription description)
 		{
-			lock (store)
-			{
-				if (store.Queues.ContainsKey(description.Path) || store.Topics.ContainsKey(description.Path))
-					throw new MessagingEntityAlreadyExistsException(description.Path);
-				store.Subscriptions[description.Path] = new Dictionary<string, SubscriptionDescription>(StringComparer.OrdinalIgnoreCase);
-				return store.Topics[description.Path] = description;
-			}
+			connection.Send("PUT", NamespaceConnection.ToXml(description), "topics", connection.Full(description.Path));
+			return description;
 		}
 
 		public SubscriptionDescription CreateSubscription(SubscriptionDescription description)
 		{
-			lock (store)
-			{
-				var subscriptions = Subscriptions(description.TopicPath);
-				if (subscriptions.ContainsKey(description.Name))
-					throw new MessagingEntityAlreadyExistsException(description.Name);
-				store.Rules[description.TopicPath + "/" + description.Name] = new Dictionary<string, RuleDescription>(StringComparer.OrdinalIgnoreCase)
-				{
-					{ RuleDescription.DefaultRuleName, new RuleDescription(RuleDescription.DefaultRuleName, new SqlFilter("1=1")) }
-				};
-				return subscriptions[description.Name] = description;
-			}
+			connection.Send("PUT", NamespaceConnection.ToXml(description), "topics", connection.Full(description.TopicPath), "subscriptions", description.Name);
+			return description;
 		}
 
-		public void DeleteQueue(string path)
-		{
-			lock (store) if (!store.Queues.Remove(path)) throw new MessagingEntityNotFoundException(path);
-		}
+		public void DeleteQueue(string path) { connection.Send("DELETE", null, "queues", connection.Full(path)); }
 
-		public void DeleteTopic(string path)
-		{
-			lock (store)
-			{
-				if (!store.Topics.Remove(path)) throw new MessagingEntityNotFoundException(path);
-				store.Subscriptions.Remove(path);
-			}
-		}
+		public void DeleteTopic(string path) { connection.Send("DELETE", null, "topics", connection.Full(path)); }
 
 		public void DeleteSubscription(string topicPath, string name)
 		{
-			lock (store)
-			{
-				if (!Subscriptions(topicPath).Remove(name)) throw new MessagingEntityNotFoundException(name);
-				store.Rules.Remove(topicPath + "/" + name);
-			}
-		}
-
-		private Dictionary<string, SubscriptionDescription> Subscriptions(string topicPath)
-		{
-			if (!store.Subscriptions.TryGetValue(topicPath, out var subscriptions)) throw new MessagingEntityNotFoundException(topicPath);
-			return subscriptions;
-		}
-
-		internal Dictionary<string, RuleDescription> Rules(string topicPath, string subscriptionName)
-		{
-			return RulesOf(store, topicPath, subscriptionName);
-		}
-
-		internal static Dictionary<string, RuleDescription> RulesOf(NamespaceStore store, string topicPath, string subscriptionName)
-		{
-			if (!store.Rules.TryGetValue(topicPath + "/" + subscriptionName, out var rules)) throw new MessagingEntityNotFoundException(subscriptionName);
-			return rules;
+			connection.Send("DELETE", null, "topics", connection.Full(topicPath), "subscriptions", name);
 		}
 	}
 }
@@ -190,18 +235,18 @@ namespace Microsoft.ServiceBus.Messaging
 
 	public class MessagingFactory
 	{
-		private readonly NamespaceStore store;
+		private readonly NamespaceConnection connection;
 
-		private MessagingFactory(NamespaceStore store) { this.store = store; }
+		private MessagingFactory(NamespaceConnection connection) { this.connection = connection; }
 
 		public static MessagingFactory Create(Uri address, MessagingFactorySettings settings)
 		{
-			return new MessagingFactory(NamespaceStore.Open(address, settings?.TokenProvider));
+			return new MessagingFactory(new NamespaceConnection(address, settings?.TokenProvider));
 		}
 
 		public SubscriptionClient CreateSubscriptionClient(string topicPath, string name)
 		{
-			return new SubscriptionClient(store, topicPath, name);
+			return new SubscriptionClient(connection, topicPath, name);
 		}
 
 		public void Close() { }
@@ -209,11 +254,11 @@ namespace Microsoft.ServiceBus.Messaging
 
 	public class SubscriptionClient
 	{
-		private readonly NamespaceStore store;
+		private readonly NamespaceConnection connection;
 
-		internal SubscriptionClient(NamespaceStore store, string topicPath, string name)
+		internal SubscriptionClient(NamespaceConnection connection, string topicPath, string name)
 		{
-			this.store = store;
+			this.connection = connection;
 			TopicPath = topicPath;
 			Name = name;
 		}
@@ -223,19 +268,14 @@ namespace Microsoft.ServiceBus.Messaging
 
 		public void AddRule(RuleDescription description)
 		{
-			lock (store)
-			{
-				var rules = NamespaceManager.RulesOf(store, TopicPath, Name);
-				if (rules.ContainsKey(description.Name)) throw new MessagingEntityAlreadyExistsException(description.Name);
-				rules[description.Name] = description;
-			}
+			connection.Send("PUT", NamespaceConnection.ToXml(description), "topics", connection.Full(TopicPath), "subscriptions", Name, "rules", description.Name);
 		}
 
 		public void AddRule(string ruleName, Filter filter) { AddRule(new RuleDescription(ruleName, filter)); }
 
 		public void RemoveRule(string ruleName)
 		{
-			lock (store) if (!NamespaceManager.RulesOf(store, TopicPath, Name).Remove(ruleName)) throw new MessagingEntityNotFoundException(ruleName);
+			connection.Send("DELETE", null, "topics", connection.Full(TopicPath), "subscriptions", Name, "rules", ruleName);
 		}
 
 		public void Close() { }
