@@ -184,6 +184,15 @@ namespace CloudXplorer.Tests
 			return result;
 		}
 
+		/// <summary>Opens the plug-in's properties window of an item as the program does, and closes it once shown.</summary>
+		private void ShowAndClose(ICloudItem item, string formName)
+		{
+			UiThread.Run(owner => { manager.ShowProperties(owner, new[] { item }); return Task.CompletedTask; });
+			Form form = null;
+			WaitFor(() => (form = OnUi(() => Application.OpenForms.Cast<Form>().FirstOrDefault(x => x.GetType() == UiType(formName) && x.Visible))) != null);
+			OnUi(() => { form.Close(); return true; });
+		}
+
 		/// <summary>Answers the next Yes/No prompt with Yes; call on the UI thread before the job asks.</summary>
 		private static void AnswerYes()
 		{
@@ -429,6 +438,7 @@ namespace CloudXplorer.Tests
 
 			Assert.Equal("text/x-folder", Head("/" + bucket + "/docs/f.txt")["Content-Type"]);
 			Assert.Contains("AllUsers", Call("GET", "/" + bucket + "/docs/f.txt?acl"));
+			ShowAndClose(folder, "FolderPropertiesForm");
 		}
 
 		[Fact]
@@ -455,6 +465,7 @@ namespace CloudXplorer.Tests
 			Assert.Equal("text/x-object", headers["Content-Type"]);
 			Assert.Equal("red", headers["x-goog-meta-color"]);
 			Assert.Equal("two", Call("GET", "/" + bucket + "/o.txt"));
+			ShowAndClose(item, "ObjectPropertiesForm");
 		}
 
 		[Fact]
