@@ -6,17 +6,19 @@ namespace TalraRo.AzureXplorer.Common
         AddTree,
         Remove,
         RemoveTree,
-        Updated,
         Changed,
         Reserved1,
         Reserved2,
         Reserved3,
         Reserved4,
-        FolderCreated,
-        FolderDeleted,
-        FolderStructureChanged,
-        BlobCopied,
-        BlobDeleted,
-        LostFocus
+        LostFocus,
+
+        // The blob jobs send these names; the blob window's handlers read the ones above.
+        Updated = Changed,
+        FolderCreated = Changed,
+        FolderDeleted = Remove,
+        FolderStructureChanged = RemoveTree,
+        BlobCopied = Add,
+        BlobDeleted = Remove,
     }
 }
