@@ -336,7 +336,7 @@ namespace TalraRo.AzureXplorer
 
                                             if (!blob.IsPlaceHolder)
                                             {
-                                                var msg = string.Format(CultureInfo.InvariantCulture, move ? rename ? Resources.RenamingBlob : Resources.MovingBlob : Resources.CopyingBlob, relativeName);
+                                                var msg = string.Format(CultureInfo.InvariantCulture, move ? rename ? Resources.RenamingBlob : Resources.MovingBlob : Resources.CopyingBlob, blob.AbsolutePath, relativeName);
                                                 // Integer percent by item count. For example, i = 3
                                                 // of 8 blobs gives 37.
                                                 worker.ReportProgress(i * 100 / blobs.Count, msg);
@@ -629,7 +629,7 @@ namespace TalraRo.AzureXplorer
                                             var targetBlob = BlobHelper.GetTargetBlob(target, BlobHelper.FileNameToBlobName(relativeName), asPageBlob);
 
                                             if(totalBytes>0)
-                                                worker.ReportProgress((int)(bytesSoFar * 100.0 / totalBytes), string.Format(CultureInfo.InvariantCulture, Resources.UploadingFile, relativeName));
+                                                worker.ReportProgress((int)(bytesSoFar * 100.0 / totalBytes), string.Format(CultureInfo.InvariantCulture, Resources.UploadingFile, relativeName, targetBlob.AbsolutePath));
 
                                             try
                                             {
@@ -1456,7 +1456,7 @@ namespace TalraRo.AzureXplorer
                 var form = new HourGlassForm();
                 form.WorkCallback = (worker, e) =>
                 {
-                    worker.ReportProgress(100, string.Format(CultureInfo.CurrentCulture, Resources.RenamingBlob, blob.GetRelativePath((object)blob.Parent ?? blob.Container)));
+                    worker.ReportProgress(100, string.Format(CultureInfo.CurrentCulture, Resources.RenamingBlob, blob.GetRelativePath((object)blob.Parent ?? blob.Container), newName));
 
                     blob.Copy(newBlob);
                     AzureChangeNotificationManager.ChangeNotify(NotificationEvent.BlobCopied, newBlob);

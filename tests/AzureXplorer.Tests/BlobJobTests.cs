@@ -1,0 +1,260 @@
+using System;
+using System.Collections.Generic;
+using System.ComponentModel.Design;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Text;
+using System.Windows.Forms;
+using Microsoft.VisualStudio.Shell;
+using TalraRo.AzureXplorer;
+using TalraRo.AzureXplorer.Services;
+using TalraRo.AzureXplorer.Services.BlobService;
+using VSXtra.Windows;
+using Xunit;
+
+namespace AzureXplorer.Tests
+{
+    /// <summary>
+    /// The blob jobs, as the host example runs them: a container of the development account is
+    /// double-clicked in the explorer to open its blob window, whose commands are invoked as the
+    /// window's menu does; the dialogs they open are answered. Azurite serves the blobs.
+    /// </summary>
+    public class BlobJobTests : IDisposable
+    {
+        static readonly Guid BlobCommands = new Guid("C83DCDB2-4A78-442A-8D1B-F9118E4F9EDB");
+        static readonly StorageAccount Dev = StorageServicesTests.DevAccount();
+
+        readonly string settings = Path.Combine(Path.GetTempPath(), "axblobs-" + Guid.NewGuid().ToString("N"));
+        readonly List<IToolWindowPane> panes = new List<IToolWindowPane>();
+        readonly AzureXplorerPackage package;
+        readonly TreeView tree;
+        readonly TreeNode containers;
+        readonly Container container;
+        IToolWindowPane pane;
+
+        public BlobJobTests()
+        {
+            Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", settings);
+            var accounts = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "TalraRo Software", "AzureXplorer", "accounts.xml");
+            Directory.CreateDirectory(Path.GetDirectoryName(accounts));
+            File.WriteAllText(accounts, "<Accounts><Account><IsDevStorage>true</IsDevStorage><Host>127.0.0.1</Host></Account></Accounts>");
+            package = new AzureXplorerPackage();
+            package.ToolWindowCreated += (s, e) => panes.Add(e.Pane);
+            package.SetSite(null);
+            package.MenuCommandService.GlobalInvoke(new CommandID(new Guid("562B0146-2B3A-4258-96C2-0FFDFD15f89E"), 0x101));
+            tree = package.FindToolWindow<AzureXplorerToolWindow>(0, false).HierarchyWindow.TreeView;
+            var account = tree.Nodes[0].Nodes.Cast<TreeNode>().Single(n => n.Text == "Storage's Services").Nodes.Cast<TreeNode>().Single(n => n.Text == "devstoreaccount1");
+            account.Expand();
+            containers = account.Nodes.Cast<TreeNode>().Single(n => n.Text == "Blob's Services");
+            container = new BlobStorage(Dev).CreateContainer("b" + Guid.NewGuid().ToString("N").Substring(0, 10));
+        }
+
+        public void Dispose()
+        {
+            foreach (var form in Application.OpenForms.Cast<Form>().ToList()) form.Dispose();
+            new BlobStorage(Dev).DeleteContainer(container.Name);
+            if (Directory.Exists(settings)) Directory.Delete(settings, true);
+        }
+
+        static void WaitFor(Func<bool> condition, [System.Runtime.CompilerServices.CallerLineNumber] int line = 0)
+        {
+            for (var i = 0; i < 200 && !condition(); i++)
+            {
+                Application.DoEvents();
+                System.Threading.Thread.Sleep(50);
+            }
+            Assert.True(condition(), "line " + line);
+        }
+
+        void Put(params string[] names)
+        {
+            foreach (var name in names)
+                container.GetBlockBlobReference(name).Put(new MemoryStream(Encoding.UTF8.GetBytes(name)));
+        }
+
+        string[] Names(Func<IBlobItem, bool> where = null)
+        {
+            return container.ListBlobs().Cast<IBlobItem>().Where(where ?? (b => true)).Select(b => b.Name).OrderBy(n => n).ToArray();
+        }
+
+        /// <summary>Double-clicks the container in the explorer and waits for its listing.</summary>
+        void Open(int count)
+        {
+            containers.Expand();
+            WaitFor(() => containers.Nodes.Cast<TreeNode>().Any(n => n.Text == container.Name));
+            var node = containers.Nodes.Cast<TreeNode>().Single(n => n.Text == container.Name);
+            typeof(TreeView).GetMethod("OnNodeMouseDoubleClick", BindingFlags.NonPublic | BindingFlags.Instance)
+                .Invoke(tree, new object[] { new TreeNodeMouseClickEventArgs(node, MouseButtons.Left, 2, 0, 0) });
+            pane = panes.Last();
+            Assert.IsType<BlobToolWindow>(pane);
+            WaitFor(() => Listed().Length == count);
+        }
+
+        BlobUIControl Control { get { return ((BlobToolWindow)pane).UIControl; } }
+        ListView List { get { return (ListView)Control.Controls.Find("listView", true).Single(); } }
+        TreeView Tree { get { return (TreeView)Control.Controls.Find("treeView", true).Single(); } }
+
+        string[] Listed()
+        {
+            return Enumerable.Range(0, List.VirtualListSize).Select(i => List.Items[i].Text).ToArray();
+        }
+
+        /// <summary>Focuses the list and selects the named items, as a click does.</summary>
+        void Select(params string[] names)
+        {
+            List.Focus();
+            WaitFor(() => List.Focused);
+            List.SelectedIndices.Clear();
+            var items = Listed();
+            foreach (var name in names) List.SelectedIndices.Add(Array.IndexOf(items, name));
+            List.FocusedItem = List.Items[Array.IndexOf(items, names[0])];
+        }
+
+        OleMenuCommand Command(int id)
+        {
+            var command = pane.Commands[new CommandID(BlobCommands, id)];
+            VSXtra.Commands.CommandBinder.UpdateStatus(command);
+            return command;
+        }
+
+        OleMenuCommand Standard(Microsoft.VisualStudio.VSConstants.VSStd97CmdID id)
+        {
+            var command = pane.Commands[new CommandID(Microsoft.VisualStudio.VSConstants.GUID_VSStandardCommandSet97, (int)id)];
+            VSXtra.Commands.CommandBinder.UpdateStatus(command);
+            return command;
+        }
+
+        /// <summary>Runs the enabled command while answer acts on each dialog it opens.</summary>
+        static void Run(OleMenuCommand command, Action<Form> answer = null)
+        {
+            Assert.True(command.Enabled);
+            var seen = Application.OpenForms.Cast<Form>().ToList();
+            var timer = new Timer { Interval = 100 };
+            timer.Tick += (s, e) =>
+            {
+                var form = Application.OpenForms.Cast<Form>().LastOrDefault(f => f.Visible && !seen.Contains(f));
+                if (form == null || form.GetType().Name == "HourGlassForm") return;
+                seen.Add(form);
+                if (answer != null) form.BeginInvoke((Action)(() => answer(form)));
+            };
+            timer.Start();
+            try
+            {
+                command.Invoke(null, IntPtr.Zero);
+            }
+            finally
+            {
+                timer.Dispose();
+            }
+        }
+
+        [Fact]
+        public void Browser_OpensFoldersByPrefixAndGoesBackForwardAndUp()
+        {
+            Put("a.txt", "dir/b.txt", "dir/sub/c.txt");
+            Open(2);
+            Select("dir");
+            typeof(BlobUIControl).GetMethod("listView_MouseDoubleClick", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(Control, new object[] { List, null });
+            WaitFor(() => Listed().OrderBy(n => n).SequenceEqual(new[] { "b.txt", "sub" }));
+            Assert.Equal("dir", Tree.SelectedNode.Text);
+
+            Run(Command(0x202));
+            WaitFor(() => Listed().Contains("a.txt"));
+            Run(Command(0x200));
+            WaitFor(() => Listed().Contains("b.txt"));
+            Run(Command(0x201));
+            WaitFor(() => Listed().Contains("a.txt"));
+            Assert.False(Command(0x201).Enabled);
+
+            Run(Command(0x302));
+            Assert.Equal(View.List, List.View);
+            Assert.True(Command(0x302).Checked);
+            Assert.False(Command(0x301).Checked);
+        }
+            void OpenFolder(string name)
+        {
+            Select(name);
+            typeof(BlobUIControl).GetMethod("listView_MouseDoubleClick", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(Control, new object[] { List, null });
+            WaitFor(() => Tree.SelectedNode.Text == name && Command(0x203).Enabled);
+        }
+
+        static string[] Names(IEnumerable<IBlobItem> items)
+        {
+            return items.Select(b => b.Name).OrderBy(n => n).ToArray();
+        }
+
+        /// <summary>Answers a message box with the given result; other dialogs go to form.</summary>
+        static Action<Form> Dialogs(DialogResult message, Action<Form> form = null)
+        {
+            return f =>
+            {
+                if (f.GetType().Name == "MessageBoxForm") f.DialogResult = message;
+                else if (form != null) form(f);
+            };
+        }
+
+        [Fact]
+        public void Browser_CopiesCutsPastesRenamesMakesFoldersAndDeletes()
+        {
+            Put("a.txt", "b.txt");
+            Open(2);
+            Run(Command(628), f => { f.Controls.Find("textBox", true).Single().Text = "new"; ((Button)f.AcceptButton).PerformClick(); });
+            WaitFor(() => Listed().Contains("new"));
+
+            Select("a.txt");
+            Run(Standard(Microsoft.VisualStudio.VSConstants.VSStd97CmdID.Copy));
+            OpenFolder("new");
+            Run(Standard(Microsoft.VisualStudio.VSConstants.VSStd97CmdID.Paste));
+            WaitFor(() => container.GetBlockBlobReference("new/a.txt").Exists());
+            WaitFor(() => Listed().Contains("a.txt"));
+            Run(Command(0x202));
+            WaitFor(() => Listed().Contains("b.txt"));
+
+            Select("b.txt");
+            Run(Command(625));
+            typeof(BlobUIControl).GetMethod("listView_AfterLabelEdit", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(Control, new object[] { List, new LabelEditEventArgs(List.FocusedItem.Index, "c.txt") });
+            WaitFor(() => Listed().Contains("c.txt") && !Listed().Contains("b.txt"));
+
+            Select("c.txt");
+            Run(Standard(Microsoft.VisualStudio.VSConstants.VSStd97CmdID.Cut));
+            OpenFolder("new");
+            Run(Standard(Microsoft.VisualStudio.VSConstants.VSStd97CmdID.Paste));
+            WaitFor(() => Listed().Contains("c.txt"));
+            Assert.Equal(new[] { "a.txt", "new" }, Names(container.ListBlobs()));
+            Assert.True(container.GetBlockBlobReference("new/c.txt").Exists());
+
+            Run(Command(0x202));
+            WaitFor(() => Listed().Contains("a.txt"));
+            Select("a.txt");
+            Run(Standard(Microsoft.VisualStudio.VSConstants.VSStd97CmdID.Delete), Dialogs(DialogResult.Yes));
+            WaitFor(() => !Listed().Contains("a.txt"));
+            Assert.Equal(new[] { "new" }, Names(container.ListBlobs()));
+        }
+            T Opened<T>() where T : Form
+        {
+            WaitFor(() => Application.OpenForms.OfType<T>().Any());
+            return Application.OpenForms.OfType<T>().Single();
+        }
+
+        [Fact]
+        public void SearchAndSizeReport_ListTheMatchingAndAllBlobs()
+        {
+            Put("log1.txt", "dir/log2.txt", "dir/other.bin");
+            Open(2);
+            Run(Command(601));
+            var search = Application.OpenForms.Cast<Form>().Single(f => f.Name == "SearchForm");
+            search.Controls.Find("searchTextBox", true).Single().Text = "log*";
+            ((Button)search.Controls.Find("searchButton", true).Single()).PerformClick();
+            var found = (ListView)search.Controls.Find("resultsListView", true).Single();
+            WaitFor(() => (found.VirtualMode ? found.VirtualListSize : found.Items.Count) == 2);
+
+            Run(Command(600));
+            var report = Application.OpenForms.Cast<Form>().Single(f => f.Name == "ReportForm");
+            var rows = (ListView)report.Controls.Find("resultsListView", true).Single();
+            WaitFor(() => rows.VirtualListSize == 3);
+            var row = Enumerable.Range(0, 3).Select(i => rows.Items[i]).Single(i => i.Text.EndsWith("other.bin"));
+            Assert.Equal(new[] { "dir/other.bin", "1 KB" }, new[] { row.Text, row.SubItems[1].Text });
+        }
+    }
+}
