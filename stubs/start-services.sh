@@ -35,7 +35,7 @@ start clouddrive mono stubs/servers/CloudDriveServer/bin/Debug/CloudDriveServer.
 start b2 mono stubs/servers/B2Server/bin/Debug/B2Server.exe 127.0.0.1:10005 .services/b2
 start onedrive mono stubs/servers/OneDriveServer/bin/Debug/OneDriveServer.exe 127.0.0.1:10104 .services/onedrive
 start googledrive mono stubs/servers/GoogleDriveServer/bin/Debug/GoogleDriveServer.exe 127.0.0.1:10119 .services/googledrive
-start googlestorage mono stubs/servers/GoogleStorageServer/bin/Debug/GoogleStorageServer.exe 127.0.0.1:10116
+start googlestorage mono stubs/servers/GoogleStorageServer/bin/Debug/GoogleStorageServer.exe 127.0.0.1:10116 local-project=local-secret
 start tds mono stubs/servers/TdsServer/bin/Debug/TdsServer.exe 127.0.0.1:10433 stubs/servers/TdsServer/Sample.sql
 for port in 10000 10001 10002 10012 10004 10085 10090 10093 10097 10105 10005 10104 10119 10116 10433; do
 	for _ in $(seq 50); do (exec 3<>/dev/tcp/127.0.0.1/$port) 2>/dev/null && break; sleep 0.2; done
