@@ -559,5 +559,120 @@ namespace AzureXplorer.Tests
             return System.Xml.Linq.XElement.Load(Path.Combine(Store, "management.xml")).Elements("Subscription").Where(x => (string)x.Attribute("Id") == subscriptionId)
                 .SelectMany(x => x.Descendants(System.Xml.Linq.XName.Get("Operation", "http://schemas.microsoft.com/windowsazure"))).Count();
         }
+
+        /// <summary>
+        /// A running production deployment of one instance whose diagnostics agent has written its
+        /// configuration, as a role instance does when it starts.
+        /// </summary>
+        Tuple<HostedService, Deployment> RunningDeployment()
+        {
+            var service = NewHostedService();
+            service.CreateDeployment("first", "First", "http://127.0.0.1:10000/devstoreaccount1/packages/first.cspkg", Configuration(1), DeploymentSlot.Production, true);
+            var deployment = service.GetDeployment(DeploymentSlot.Production);
+            Agent(deployment).SetCurrentConfiguration(new Microsoft.WindowsAzure.Diagnostics.DiagnosticMonitorConfiguration());
+            return Tuple.Create(service, deployment);
+        }
+
+        static Microsoft.WindowsAzure.Diagnostics.Management.RoleInstanceDiagnosticManager Agent(Deployment deployment)
+        {
+            var account = new Microsoft.WindowsAzure.CloudStorageAccount(new Microsoft.WindowsAzure.StorageCredentialsAccountAndKey("devstoreaccount1", StorageServicesTests.DevKey), true);
+            return new Microsoft.WindowsAzure.Diagnostics.Management.RoleInstanceDiagnosticManager(account, deployment.PrivateId, "WebRole1", "WebRole1_IN_0");
+        }
+
+        static Action<Form> SelectingTheInstance(Action<Form> then)
+        {
+            return Dialogs(DialogResult.OK, f =>
+            {
+                if (f.GetType().Name == "SelectRoleInstanceForm")
+                {
+                    var instances = Find<ListView>(f, "roleInstancesListView");
+                    WaitFor(() => instances.Items.Count == 1);
+                    instances.Items[0].Selected = true;
+                    Click(f, "okButton");
+                }
+                else
+                {
+                    then(f);
+                }
+            });
+        }
+
+        [Fact]
+        public void Diagnostics_ConfigurationIsReadAndWrittenForTheInstance()
+        {
+            var running = RunningDeployment();
+            var slots = OpenHostedService(running.Item1.Name);
+            WaitFor(() => slots[0].Controls.Find("statusLabel", true).Single().Text == "Running");
+
+            Slot(slots[0], "Diagnostics", SelectingTheInstance(f =>
+            {
+                if (f.GetType().Name == "DiagnosticsForm")
+                {
+                    WaitFor(() => Find<Button>(f, "okButton").Enabled);
+                    Click(f, "adLogsConfigureButton");
+                    Click(f, "okButton");
+                }
+                else
+                {
+                    Descendants(f).OfType<NumericUpDown>().First().Value = 42;
+                    ((Button)f.AcceptButton).PerformClick();
+                }
+            }));
+            Assert.Equal(42, Agent(running.Item2).GetCurrentConfiguration().DiagnosticInfrastructureLogs.BufferQuotaInMB);
+        }
+
+        [Fact]
+        public void RemoteDesktop_WritesTheConnectionFileForTheInstance()
+        {
+            var running = RunningDeployment();
+            var slots = OpenHostedService(running.Item1.Name);
+            WaitFor(() => slots[0].Controls.Find("statusLabel", true).Single().Text == "Running");
+            var started = DateTime.Now.AddSeconds(-1);
+
+            // The connection program does not exist here: its start fails and says so, after the file is written.
+            Slot(slots[0], "RemoteDesktop", SelectingTheInstance(f => { }));
+            var file = new DirectoryInfo(Path.GetTempPath()).GetFiles("*.tmp").Where(f => f.LastWriteTime >= started)
+                .Single(f => File.ReadAllText(f.FullName).Contains("full address:s:" + running.Item1.Name + ".cloudapp.net"));
+            Assert.Contains("LoadBalanceInfo:s:Cookie: mstshash=WebRole1#WebRole1_IN_0#Microsoft.WindowsAzure.Plugins.RemoteAccess.Rdp", File.ReadAllText(file.FullName));
+            file.Delete();
+        }
+
+        [Fact]
+        public void LogViewer_ReadsTheDeploymentsLogsFromItsStorageAccount()
+        {
+            var running = RunningDeployment();
+            var context = new TalraRo.AzureXplorer.Services.TableService.TableStorageDataServiceContext(StorageServicesTests.DevAccount());
+            var tables = new TalraRo.AzureXplorer.Services.TableService.TableStorage(StorageServicesTests.DevAccount());
+            if (!tables.ListTables().Contains("WADLogsTable")) tables.CreateTable("WADLogsTable");
+            var now = DateTime.UtcNow;
+            foreach (var message in new[] { "started", "running" })
+            {
+                var entity = new TalraRo.AzureXplorer.Services.TableService.TableEntity { PartitionKey = now.Ticks.ToString("D19"), RowKey = running.Item2.PrivateId + message };
+                var pairs = new object[] { "DeploymentId", running.Item2.PrivateId, "Role", "WebRole1", "RoleInstance", "WebRole1_IN_0", "Level", 4, "EventId", 0, "EventTickCount", now.Ticks, "Message", message };
+                for (var i = 0; i < pairs.Length; i += 2)
+                    entity.Properties.Add(new TalraRo.AzureXplorer.Services.TableService.TableEntityProperty
+                    {
+                        Name = (string)pairs[i],
+                        Type = pairs[i + 1] is int ? TalraRo.AzureXplorer.Services.TableService.EntityPropertyType.Int32 : pairs[i + 1] is long ? TalraRo.AzureXplorer.Services.TableService.EntityPropertyType.Int64 : TalraRo.AzureXplorer.Services.TableService.EntityPropertyType.String,
+                        Value = pairs[i + 1]
+                    });
+                context.CreateEntity("WADLogsTable", entity);
+            }
+            context.SaveBatchChangesWithRetries();
+
+            Open();
+            var node = Child(Folder("Hosted Service's Services"), running.Item1.Name);
+            Explorer(node, LogViewerProduction);
+            var pane = panes.Last();
+            var grid = Find<DataGridView>(pane.Frame.Form, "mainDataGridView");
+            WaitFor(() => grid.RowCount == 2);
+
+            // Refresh, once the first load has ended, reads them again.
+            var refresh = pane.Commands[new CommandID(new Guid("86BE04E7-C30D-4CD0-B951-51AD74AA667A"), 0x201)];
+            WaitFor(() => { VSXtra.Commands.CommandBinder.UpdateStatus(refresh); return refresh.Enabled; });
+            refresh.Invoke(null, IntPtr.Zero);
+            WaitFor(() => { VSXtra.Commands.CommandBinder.UpdateStatus(refresh); return refresh.Enabled && grid.RowCount == 2; });
+            Assert.Equal(new[] { "started", "running" }.OrderBy(m => m), Enumerable.Range(0, 2).Select(i => (string)grid.Rows[i].Cells["Message"].Value).OrderBy(m => m));
+        }
     }
 }
