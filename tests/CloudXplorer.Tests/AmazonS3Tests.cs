@@ -125,6 +125,22 @@ namespace CloudXplorer.Tests
 			Sdk.PutObjectAsync(new PutObjectRequest { BucketName = bucket, Key = key, ContentBody = text }).Wait();
 		}
 
+		/// <summary>Opens an item's properties window as the program does; gives a text box's value once shown.</summary>
+		private string Shown(ICloudItem item, string formName, string textBox)
+		{
+			string value = null;
+			RunUi(async owner =>
+			{
+				Form form = null;
+				Answer(formName, f => form = f);
+				manager.ShowProperties(owner, new[] { item });
+				await Until(() => Task.FromResult(form != null));
+				value = Find<TextBox>(form, textBox).Text;
+				form.Close();
+			});
+			return value;
+		}
+
 		[Fact]
 		public void NewBucketIsCreatedAndListed()
 		{
@@ -226,6 +242,26 @@ namespace CloudXplorer.Tests
 			Assert.Empty(Sdk.ListObjectsAsync(bucket).Result.S3Objects);
 			RunUi(owner => manager.DeleteAsync(owner, new[] { Bucket }, false, false));
 			Assert.DoesNotContain(Sdk.ListBucketsAsync().Result.Buckets, x => x.BucketName == bucket);
+		}
+
+		[Fact]
+		public void BucketPropertiesShowTheBucket()
+		{
+			Assert.Equal(bucket, Shown(Bucket, "BucketPropertiesForm", "nameTextBox"));
+		}
+
+		[Fact]
+		public void FolderPropertiesShowTheFolder()
+		{
+			Put("docs/a.txt", "1");
+			Assert.Equal("docs", Shown(Item("docs"), "FolderPropertiesForm", "nameTextBox"));
+		}
+
+		[Fact]
+		public void ObjectPropertiesShowTheObject()
+		{
+			Put("o.txt", "object");
+			Assert.Equal(Sdk.GetObjectMetadataAsync(bucket, "o.txt").Result.ETag, Shown(Item("o.txt"), "ObjectPropertiesForm", "etagTextBox"));
 		}
 
 		[Fact]
