@@ -41,9 +41,9 @@ namespace TalraRo.Stubs.ManagementServer
 		/// <summary>
 		/// Arguments: host:port and the store folder. Storage accounts named in AZURITE_ACCOUNTS (name:key1:key2;...) get
 		/// the keys the storage stand-ins check, others new random keys.
-		/// It listens on plain http: Mono's HttpListener serves https only with a certificate installed in the user's
-		/// profile, and its client side does not offer a management certificate to such a listener, so the client
-		/// certificate that 023 attaches to every request (from its store or file) cannot be checked here.
+		/// It listens on plain http: Mono's HttpListener serves https only from a certificate and key pair installed in
+		/// the user's profile (.mono/httplistener), which the runs here do not set up, so the client certificate that
+		/// 023 loads from its store or file and attaches to every request is not checked here.
 		/// </summary>
 		public static void Main(string[] args)
 		{
