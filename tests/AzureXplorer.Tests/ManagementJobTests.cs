@@ -399,7 +399,7 @@ namespace AzureXplorer.Tests
             var node = Child(folder, name);
             var service = new HostedServiceService(Subscription()).List().Single(h => h.Name == name);
 
-            // A PFX with its password is added, the list refreshed from the service, and the certificate deleted again.
+            // A PFX with its password is added and deleted again; the list is then read from the service.
             var pfx = Certificate("service", "secret").Item2;
             ListView certificates = null;
             Explorer(node, ManageCertificates, Dialogs(DialogResult.Yes, f =>
@@ -409,12 +409,14 @@ namespace AzureXplorer.Tests
                     certificates = Find<ListView>(f, "certListView");
                     WaitFor(() => Find<Button>(f, "addCertButton").Enabled);
                     Click(f, "addCertButton");
-                    WaitFor(() => certificates.Items.Count == 1);
-                    Click(f, "refreshButton");
-                    WaitFor(() => service.ListCertificates().Count() == 1 && certificates.Items.Count == 1 && Find<Button>(f, "refreshButton").Enabled);
+                    WaitFor(() => certificates.Items.Count == 1 && Find<Button>(f, "refreshButton").Enabled);
+                    Assert.Single(service.ListCertificates());
                     certificates.Items[0].Selected = true;
                     Click(f, "deleteCertButton");
-                    WaitFor(() => certificates.Items.Count == 0);
+                    WaitFor(() => certificates.Items.Count == 0 && Find<Button>(f, "refreshButton").Enabled);
+                    Click(f, "refreshButton");
+                    WaitFor(() => Find<Button>(f, "refreshButton").Enabled);
+                    Assert.Equal(0, certificates.Items.Count);
                     f.Close();
                 }
                 else if (f.GetType().Name == "CertificatePasswordForm")

@@ -70,7 +70,9 @@ namespace TalraRo.AzureXplorer.UI
                         // service.
                         this.Model.Certificates.Add(new HostedServiceCertificate("url", cert.RawData)
                         {
-                            Thumbprint = cert.Thumbprint
+                            Thumbprint = cert.Thumbprint,
+                            // The service names certificates by their SHA-1 thumbprint, which Thumbprint is.
+                            ThumbprintAlgorithm = "sha1"
                         });
                     }
                     callback(e.Error);
