@@ -23,7 +23,7 @@ if ! python3 -c "import flask_cors" 2>/dev/null; then
 fi
 start moto moto_server -H 127.0.0.1 -p 10097
 # The C# stand-in servers (stubs/servers), each on its own port.
-for server in FeedbackServer AzureFilesServer DataLakeServer SimpleDBServer CloudDriveServer AtomTableServer B2Server OneDriveServer GoogleDriveServer GoogleStorageServer TdsServer SqlAzureServer ServiceBusServer; do
+for server in FeedbackServer AzureFilesServer DataLakeServer SimpleDBServer CloudDriveServer AtomTableServer B2Server OneDriveServer GoogleDriveServer GoogleStorageServer TdsServer SqlAzureServer ServiceBusServer ManagementServer; do
 	dotnet build stubs/servers/$server/$server.csproj -nologo -v q >/dev/null
 done
 start feedback mono stubs/servers/FeedbackServer/bin/Debug/FeedbackServer.exe 127.0.0.1:10090 .services/feedback.txt
@@ -36,9 +36,10 @@ start b2 mono stubs/servers/B2Server/bin/Debug/B2Server.exe 127.0.0.1:10005 .ser
 start onedrive mono stubs/servers/OneDriveServer/bin/Debug/OneDriveServer.exe 127.0.0.1:10104 .services/onedrive
 start googledrive mono stubs/servers/GoogleDriveServer/bin/Debug/GoogleDriveServer.exe 127.0.0.1:10119 .services/googledrive
 start googlestorage mono stubs/servers/GoogleStorageServer/bin/Debug/GoogleStorageServer.exe 127.0.0.1:10116 local-project=local-secret
+start management mono stubs/servers/ManagementServer/bin/Debug/ManagementServer.exe 127.0.0.1:10026 .services/management
 start sqlazure mono stubs/servers/SqlAzureServer/bin/Debug/SqlAzureServer.exe 127.0.0.1:10124 .services/sqlazure
 start servicebus mono stubs/servers/ServiceBusServer/bin/Debug/ServiceBusServer.exe 127.0.0.1:10125 .services/servicebus
 start tds mono stubs/servers/TdsServer/bin/Debug/TdsServer.exe 127.0.0.1:10433 stubs/servers/TdsServer/Sample.sql
-for port in 10000 10001 10002 10012 10004 10085 10090 10093 10097 10105 10005 10104 10119 10116 10124 10125 10433; do
+for port in 10000 10001 10002 10012 10004 10085 10090 10093 10097 10105 10005 10104 10119 10116 10026 10124 10125 10433; do
 	for _ in $(seq 50); do (exec 3<>/dev/tcp/127.0.0.1/$port) 2>/dev/null && break; sleep 0.2; done
 done
