@@ -88,7 +88,7 @@ namespace AzureXplorer.Tests
                 .Invoke(tree, new object[] { new TreeNodeMouseClickEventArgs(node, MouseButtons.Left, 2, 0, 0) });
             pane = panes.Last();
             Assert.IsType<BlobToolWindow>(pane);
-            WaitFor(() => Listed().Length == count);
+            WaitFor(() => Command(0x203).Enabled && Listed().Length == count);
         }
 
         BlobUIControl Control { get { return ((BlobToolWindow)pane).UIControl; } }
@@ -255,6 +255,76 @@ namespace AzureXplorer.Tests
             WaitFor(() => rows.VirtualListSize == 3);
             var row = Enumerable.Range(0, 3).Select(i => rows.Items[i]).Single(i => i.Text.EndsWith("other.bin"));
             Assert.Equal(new[] { "dir/other.bin", "1 KB" }, new[] { row.Text, row.SubItems[1].Text });
+        }
+            static IEnumerable<Control> Descendants(Control control)
+        {
+            return control.Controls.Cast<Control>().SelectMany(c => new[] { c }.Concat(Descendants(c)));
+        }
+
+        /// <summary>Answers Mono's file dialog with the path, as typed in its name box.</summary>
+        static Action<Form> FileDialog(string path)
+        {
+            return f =>
+            {
+                Descendants(f).OfType<ComboBox>().Single(c => c.DropDownStyle == ComboBoxStyle.DropDown).Text = path;
+                Descendants(f).OfType<Button>().Single(b => b.Text == "Open").PerformClick();
+            };
+        }
+
+        [Fact]
+        public void UploadAndDownload_BlockAndPageBlobs()
+        {
+            var local = Path.Combine(settings, "up");
+            Directory.CreateDirectory(local);
+            // Mono's file dialogs open on the desktop folder and warn when it is missing.
+            Directory.CreateDirectory(Path.Combine(Environment.GetEnvironmentVariable("HOME"), "Desktop"));
+            File.WriteAllText(Path.Combine(local, "block.txt"), "block");
+            File.WriteAllBytes(Path.Combine(local, "page.vhd"), Enumerable.Range(0, 1024).Select(i => (byte)i).ToArray());
+            Open(0);
+            Run(Command(0x250), FileDialog(Path.Combine(local, "block.txt")));
+            WaitFor(() => Listed().Contains("block.txt"));
+            Run(Command(0x251), FileDialog(Path.Combine(local, "page.vhd")));
+            WaitFor(() => Listed().Contains("page.vhd"));
+            Assert.Equal(new[] { BlobType.BlockBlob, BlobType.PageBlob }, container.ListBlobs().Cast<Blob>().OrderBy(b => b.Name).Select(b => b.Properties.BlobType).ToArray());
+
+            var target = Path.Combine(settings, "down");
+            Directory.CreateDirectory(target);
+            Select("block.txt", "page.vhd");
+            // The folder dialog opens on the path it holds, as after an earlier download there.
+            ((FolderBrowserDialog)typeof(BlobUIControl).GetField("folderBrowserDialog", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(Control)).SelectedPath = target;
+            Run(Command(0x252), f => Descendants(f).OfType<Button>().Single(b => b.Text == "OK").PerformClick());
+            WaitFor(() => File.Exists(Path.Combine(target, "page.vhd")));
+            Assert.Equal(File.ReadAllBytes(Path.Combine(local, "page.vhd")), File.ReadAllBytes(Path.Combine(target, "page.vhd")));
+            Assert.Equal("block", File.ReadAllText(Path.Combine(target, "block.txt")));
+        }
+            Control Preview(string type)
+        {
+            Func<Control> find = () => Descendants(Control).FirstOrDefault(c => c.GetType().Name == type && c.Visible);
+            WaitFor(() => find() != null);
+            return find();
+        }
+
+        [Fact]
+        public void Preview_ShowsTheBlobAsHexTextAndImage()
+        {
+            Put("a.txt");
+            var png = new MemoryStream();
+            using (var bitmap = new System.Drawing.Bitmap(4, 3)) bitmap.Save(png, System.Drawing.Imaging.ImageFormat.Png);
+            container.GetBlockBlobReference("i.png").Put(new MemoryStream(png.ToArray()));
+            Open(2);
+            Select("a.txt");
+            Run(Command(0x254));
+            var hex = Descendants(Preview("HexPreviewUI")).Single(c => c.GetType().Name == "HexBox");
+            WaitFor(() => hex.GetType().GetProperty("ByteProvider").GetValue(hex) != null);
+            Assert.Equal(5L, ((Be.Windows.Forms.IByteProvider)hex.GetType().GetProperty("ByteProvider").GetValue(hex)).Length);
+
+            Run(Command(0x255));
+            WaitFor(() => Preview("TextPreviewUI").Text == "a.txt");
+
+            Select("i.png");
+            Run(Command(0x256));
+            var image = (PictureBox)Preview("ImagePreviewUI");
+            WaitFor(() => image.Image != null && image.Image.Width == 4);
         }
     }
 }
