@@ -564,21 +564,28 @@ namespace AzureXplorer.Tests
 
         /// <summary>
         /// A running production deployment of one instance whose diagnostics agent has written its
-        /// configuration, as a role instance does when it starts.
+        /// configuration, as a role instance does when it starts: a blob of wad-control-container.
         /// </summary>
         Tuple<HostedService, Deployment> RunningDeployment()
         {
             var service = NewHostedService();
             service.CreateDeployment("first", "First", "http://127.0.0.1:10000/devstoreaccount1/packages/first.cspkg", Configuration(1), DeploymentSlot.Production, true);
             var deployment = service.GetDeployment(DeploymentSlot.Production);
-            Agent(deployment).SetCurrentConfiguration(new Microsoft.WindowsAzure.Diagnostics.DiagnosticMonitorConfiguration());
+            var configuration = new MemoryStream();
+            Agent.WriteObject(configuration, new Microsoft.WindowsAzure.Diagnostics.DiagnosticMonitorConfiguration());
+            configuration.Position = 0;
+            AgentBlob(deployment).Put(configuration);
             return Tuple.Create(service, deployment);
         }
 
-        static Microsoft.WindowsAzure.Diagnostics.Management.RoleInstanceDiagnosticManager Agent(Deployment deployment)
+        static readonly System.Runtime.Serialization.DataContractSerializer Agent = new System.Runtime.Serialization.DataContractSerializer(typeof(Microsoft.WindowsAzure.Diagnostics.DiagnosticMonitorConfiguration));
+
+        /// <summary>The instance's configuration blob in the deployment's storage account.</summary>
+        static TalraRo.AzureXplorer.Services.BlobService.Blob AgentBlob(Deployment deployment)
         {
-            var account = new Microsoft.WindowsAzure.CloudStorageAccount(new Microsoft.WindowsAzure.StorageCredentialsAccountAndKey("devstoreaccount1", StorageServicesTests.DevKey), true);
-            return new Microsoft.WindowsAzure.Diagnostics.Management.RoleInstanceDiagnosticManager(account, deployment.PrivateId, "WebRole1", "WebRole1_IN_0");
+            var blobs = new TalraRo.AzureXplorer.Services.BlobService.BlobStorage(StorageServicesTests.DevAccount());
+            var container = blobs.ListContainers().SingleOrDefault(c => c.Name == "wad-control-container") ?? blobs.CreateContainer("wad-control-container");
+            return container.GetBlockBlobReference(deployment.PrivateId + "/WebRole1/WebRole1_IN_0");
         }
 
         static Action<Form> SelectingTheInstance(Action<Form> then)
@@ -620,7 +627,10 @@ namespace AzureXplorer.Tests
                     ((Button)f.AcceptButton).PerformClick();
                 }
             }));
-            Assert.Equal(42, Agent(running.Item2).GetCurrentConfiguration().DiagnosticInfrastructureLogs.BufferQuotaInMB);
+            var written = new MemoryStream();
+            AgentBlob(running.Item2).Get(written, null);
+            written.Position = 0;
+            Assert.Equal(42, ((Microsoft.WindowsAzure.Diagnostics.DiagnosticMonitorConfiguration)Agent.ReadObject(written)).DiagnosticInfrastructureLogs.BufferQuotaInMB);
         }
 
         [Fact]
@@ -639,18 +649,16 @@ namespace AzureXplorer.Tests
             file.Delete();
         }
 
-        [Fact]
-        public void LogViewer_ReadsTheDeploymentsLogsFromItsStorageAccount()
+        /// <summary>Writes the deployment's trace log entries (message, level, role instance, time) into WADLogsTable, as the agent transfers them.</summary>
+        static void WriteLogs(Deployment deployment, params Tuple<string, int, string, DateTime>[] entries)
         {
-            var running = RunningDeployment();
             var context = new TalraRo.AzureXplorer.Services.TableService.TableStorageDataServiceContext(StorageServicesTests.DevAccount());
             var tables = new TalraRo.AzureXplorer.Services.TableService.TableStorage(StorageServicesTests.DevAccount());
             if (!tables.ListTables().Contains("WADLogsTable")) tables.CreateTable("WADLogsTable");
-            var now = DateTime.UtcNow;
-            foreach (var message in new[] { "started", "running" })
+            foreach (var log in entries)
             {
-                var entity = new TalraRo.AzureXplorer.Services.TableService.TableEntity { PartitionKey = now.Ticks.ToString("D19"), RowKey = running.Item2.PrivateId + message };
-                var pairs = new object[] { "DeploymentId", running.Item2.PrivateId, "Role", "WebRole1", "RoleInstance", "WebRole1_IN_0", "Level", 4, "EventId", 0, "EventTickCount", now.Ticks, "Message", message };
+                var entity = new TalraRo.AzureXplorer.Services.TableService.TableEntity { PartitionKey = log.Item4.Ticks.ToString("D19"), RowKey = deployment.PrivateId + log.Item1 };
+                var pairs = new object[] { "DeploymentId", deployment.PrivateId, "Role", "WebRole1", "RoleInstance", log.Item3, "Level", log.Item2, "EventId", 0, "EventTickCount", log.Item4.Ticks, "Message", log.Item1 };
                 for (var i = 0; i < pairs.Length; i += 2)
                     entity.Properties.Add(new TalraRo.AzureXplorer.Services.TableService.TableEntityProperty
                     {
@@ -661,20 +669,74 @@ namespace AzureXplorer.Tests
                 context.CreateEntity("WADLogsTable", entity);
             }
             context.SaveBatchChangesWithRetries();
+        }
 
+        /// <summary>Opens the production log viewer of the hosted service from the explorer.</summary>
+        IToolWindowPane OpenLogViewer(string service)
+        {
             Open();
-            var node = Child(Folder("Hosted Service's Services"), running.Item1.Name);
-            Explorer(node, LogViewerProduction);
-            var pane = panes.Last();
+            Explorer(Child(Folder("Hosted Service's Services"), service), LogViewerProduction);
+            return panes.Last();
+        }
+
+        /// <summary>Runs a command of the log viewer's toolbar once it is enabled (no load is running), with the combo's input.</summary>
+        static void LogCommand(IToolWindowPane pane, int id, object input)
+        {
+            var command = pane.Commands[new CommandID(new Guid("86BE04E7-C30D-4CD0-B951-51AD74AA667A"), id)];
+            WaitFor(() => { VSXtra.Commands.CommandBinder.UpdateStatus(command); return command.Enabled; });
+            command.Invoke(input, IntPtr.Zero);
+        }
+
+        static string[] Messages(DataGridView grid)
+        {
+            return Enumerable.Range(0, grid.RowCount).Select(i => (string)grid.Rows[i].Cells["Message"].Value).OrderBy(m => m).ToArray();
+        }
+
+        [Fact]
+        public void LogViewer_ReadsTheDeploymentsLogsFromItsStorageAccount()
+        {
+            var running = RunningDeployment();
+            WriteLogs(running.Item2, Tuple.Create("started", 4, "WebRole1_IN_0", DateTime.UtcNow), Tuple.Create("running", 4, "WebRole1_IN_0", DateTime.UtcNow));
+            var pane = OpenLogViewer(running.Item1.Name);
             var grid = Find<DataGridView>(pane.Frame.Form, "mainDataGridView");
             WaitFor(() => grid.RowCount == 2);
 
             // Refresh, once the first load has ended, reads them again.
-            var refresh = pane.Commands[new CommandID(new Guid("86BE04E7-C30D-4CD0-B951-51AD74AA667A"), 0x201)];
-            WaitFor(() => { VSXtra.Commands.CommandBinder.UpdateStatus(refresh); return refresh.Enabled; });
-            refresh.Invoke(null, IntPtr.Zero);
-            WaitFor(() => { VSXtra.Commands.CommandBinder.UpdateStatus(refresh); return refresh.Enabled && grid.RowCount == 2; });
-            Assert.Equal(new[] { "started", "running" }.OrderBy(m => m), Enumerable.Range(0, 2).Select(i => (string)grid.Rows[i].Cells["Message"].Value).OrderBy(m => m));
+            LogCommand(pane, 0x201, null);
+            Assert.Equal(0, grid.RowCount);
+            WaitFor(() => grid.RowCount == 2);
+            Assert.Equal(new[] { "running", "started" }, Messages(grid));
+        }
+
+        [Fact]
+        public void LogViewer_FiltersBySourceLevelAndTimeAndSearchesTheText()
+        {
+            var running = RunningDeployment();
+            WriteLogs(running.Item2, Tuple.Create("started", 4, "WebRole1_IN_0", DateTime.UtcNow), Tuple.Create("request failed", 2, "WebRole1_IN_0", DateTime.UtcNow),
+                Tuple.Create("other instance", 4, "WebRole1_IN_1", DateTime.UtcNow), Tuple.Create("earlier", 4, "WebRole1_IN_0", DateTime.UtcNow.AddHours(-2)));
+            var pane = OpenLogViewer(running.Item1.Name);
+            var grid = Find<DataGridView>(pane.Frame.Form, "mainDataGridView");
+            WaitFor(() => grid.RowCount == 3);
+
+            // The level combo gives the chosen index (Error), the source combo the typed text.
+            LogCommand(pane, 288, 2);
+            Assert.Equal(new[] { "request failed" }, Messages(grid));
+            LogCommand(pane, 288, 0);
+            LogCommand(pane, 272, "WebRole1_IN_1");
+            Assert.Equal(new[] { "other instance" }, Messages(grid));
+            LogCommand(pane, 272, "(All)");
+
+            // A search term marks the text; the filter button keeps only the entries that hold it.
+            LogCommand(pane, 280, "FAIL");
+            Assert.Equal(3, grid.RowCount);
+            LogCommand(pane, 516, null);
+            Assert.Equal(new[] { "request failed" }, Messages(grid));
+            LogCommand(pane, 516, null);
+
+            // From three hours ago, the earlier entry is read too.
+            LogCommand(pane, 276, 1);
+            WaitFor(() => grid.RowCount == 4);
+            Assert.Equal(new[] { "earlier", "other instance", "request failed", "started" }, Messages(grid));
         }
     }
 }
