@@ -107,7 +107,8 @@ namespace TalraRo.AzureXplorer.Host
             pane.Frame.Form.MainMenuStrip = strip;
         }
 
-        /// <summary>A combo command: typed text (or the chosen index) goes in as the command's input.</summary>
+        /// <summary>A combo command: typed text, or the chosen item, goes in as the command's input; as in the
+        /// shell, the source and search combos hand on the item's text, the others (index combos) its index.</summary>
         private static ToolStripItem ComboItem(IToolWindowPane pane, string text, CommandID id)
         {
             var combo = new ToolStripComboBox(text) { Tag = id, ToolTipText = text };
@@ -116,7 +117,8 @@ namespace TalraRo.AzureXplorer.Host
                 if (e.KeyCode == Keys.Enter)
                     Invoke(pane, id, combo.Text);
             };
-            combo.SelectedIndexChanged += (sender, e) => Invoke(pane, id, combo.SelectedIndex);
+            bool byText = text.EndsWith("Source") || text.EndsWith("Search");
+            combo.SelectedIndexChanged += (sender, e) => Invoke(pane, id, byText ? (object)combo.SelectedItem.ToString() : combo.SelectedIndex);
             combo.DropDown += (sender, e) =>
             {
                 var list = Query(pane, new CommandID(id.Guid, id.ID + 1)) as string[];
