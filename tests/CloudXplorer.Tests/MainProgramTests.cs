@@ -14,6 +14,7 @@ using System.Xml;
 using RibbonLib;
 using TalraRo.CloudXplorer;
 using TalraRo.CloudXplorer.Common;
+using TalraRo.CloudXplorer.Common.Commands;
 using TalraRo.CloudXplorer.Common.Events;
 using TalraRo.CloudXplorer.Common.Favorites;
 using TalraRo.CloudXplorer.Common.Infrastructure;
@@ -21,6 +22,8 @@ using TalraRo.CloudXplorer.Common.Logging;
 using TalraRo.CloudXplorer.Common.Storage;
 using TalraRo.CloudXplorer.Favorites;
 using TalraRo.CloudXplorer.Infrastructure;
+using TalraRo.CloudXplorer.Infrastructure.Commands;
+using TalraRo.CloudXplorer.Infrastructure.Menus;
 using TalraRo.CloudXplorer.UI;
 using TalraRo.CloudXplorer.UI.Ribbon;
 using Xunit;
@@ -48,7 +51,7 @@ namespace CloudXplorer.Tests
 		/// The resolver's catalog scans the program folder (Application.StartupPath), the test
 		/// runner's here, so the same scan is added for this folder, with this assembly's plug-in.
 		/// </summary>
-		private static void UseProgramContainer()
+		internal static void UseProgramContainer()
 		{
 			var resolver = new MefDependencyResolver();
 			var container = (CompositionContainer)typeof(MefDependencyResolver)
@@ -203,6 +206,24 @@ namespace CloudXplorer.Tests
 		}
 
 		[Fact]
+		public void ListRowsHaveSizeAndDateModified()
+		{
+			UseProgramContainer();
+			var info = ListManager.GetShellInfo(new TestBlob(), false, true);
+			Assert.Equal(FormatHelper.FormatSize(2048, true), info.Size);
+			Assert.Equal(new DateTime(2024, 5, 1, 12, 0, 0, DateTimeKind.Utc).ToLocalTime().ToString("g"), info.LastModified);
+		}
+
+		[Fact]
+		public void ListMenuOffersProperties()
+		{
+			UseProgramContainer();
+			var menu = IoC.Resolve<ListViewContextMenu>();
+			menu.Initialize(new FavAccountItem(new StorageAccount(new StorageAccountInfo(), StorageAccountType.Favorites)), null);
+			Assert.Equal("P&roperties", menu.MenuItems[menu.MenuItems.Count - 1].Text);
+		}
+
+		[Fact]
 		public async Task FeedbackIsPostedToTheConfiguredAddress()
 		{
 			var url = ConfigurationManager.AppSettings["FeedbackUrl"];
@@ -224,6 +245,104 @@ namespace CloudXplorer.Tests
 		}
 	}
 
+	/// <summary>
+	/// The main window's list on the favourites root, with rows of the favourites added to it: one
+	/// window for the class, on the one UI thread of the process, as the program has.
+	/// </summary>
+	[Collection("IoC")]
+	public class MainWindowListTests
+	{
+		private static MainForm form;
+
+		private static async Task Until(Func<bool> condition, string what)
+		{
+			for (var end = DateTime.UtcNow.AddSeconds(10); !condition() && DateTime.UtcNow < end;)
+			{
+				await Task.Delay(20);
+			}
+			Assert.True(condition(), what);
+		}
+
+		/// <summary>The list of the favourites root, once the program has loaded its favourites file.</summary>
+		private static async Task<ListManager> FavoritesList(params TestContainer[] containers)
+		{
+			if (form == null)
+			{
+				MainProgramTests.UseProgramContainer();
+				var start = new TestContainer("start");
+				new FavoritesStorageManager().AddFavorite(start);
+				await Until(() => { var saved = new FavoritesStorageManager(); saved.Load(); return saved.Contains(start); }, "favourites saved");
+				form = new MainForm();
+				form.Show();
+				await Until(() => ((FavoritesStorageManager)IoC.Resolve<IFavoritesManager>()).Contains(start), "favourites loaded");
+				var hierarchy = IoC.Resolve<HierarchyManager>();
+				hierarchy.AddFavoritesNode();
+				hierarchy.TreeView.SelectedNode = hierarchy.TreeView.Nodes.Cast<TreeNode>().First(x => x.Tag is FavAccountItem);
+				await Until(() => IoC.Resolve<ListManager>().Items.Any(x => x.Name == "start"), "favourites listed");
+				IoC.Resolve<IFavoritesManager>().RemoveFavorite(start);
+			}
+			Array.ForEach(containers, IoC.Resolve<IFavoritesManager>().AddFavorite);
+			return IoC.Resolve<ListManager>();
+		}
+
+		private static string[] Rows(ListManager listManager)
+		{
+			return Enumerable.Range(0, listManager.ListView.VirtualListSize).Select(x => listManager.ListView.Items[x].Text).ToArray();
+		}
+
+		/// <summary>Rename (F2, the menu or the ribbon) edits the focused row's label in place.</summary>
+		[Fact]
+		public void ListRowIsRenamedInPlace()
+		{
+			var containers = new[] { new TestContainer("north"), new TestContainer("south") };
+			UiThread.Run(async owner =>
+			{
+				try
+				{
+					var listManager = await FavoritesList(containers);
+					var south = listManager.Items.Single(x => x.Name == "south");
+					listManager.SelectedItems = new[] { south };
+					listManager.ListView.Items[listManager.Items.IndexOf(south)].Focused = true;
+
+					IoC.Resolve<RenameCommand>().Execute(new CommandState(listManager.Parent, listManager.SelectedItems));
+					// Mono's list keeps its label editor in an implicit child, which Controls leaves out.
+					var items = (Control)typeof(ListView).GetField("item_control", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(listManager.ListView);
+					var editor = items.Controls.OfType<TextBox>().Single(x => x.Visible);
+					Assert.Equal("south", editor.Text);
+					editor.Text = "west";
+					listManager.ListView.Focus();
+					await Until(() => south.Name == "west", "renamed");
+					Assert.Equal(new[] { "north", "west" }, Rows(listManager));
+				}
+				finally
+				{
+					Array.ForEach(containers, IoC.Resolve<IFavoritesManager>().RemoveFavorite);
+				}
+			});
+		}
+
+		[Fact]
+		public void DeletedRowLeavesTheOtherRowsInView()
+		{
+			var containers = new[] { new TestContainer("alpha"), new TestContainer("beta"), new TestContainer("gamma") };
+			UiThread.Run(async owner =>
+			{
+				try
+				{
+					var listManager = await FavoritesList(containers);
+					Assert.Equal(new[] { "alpha", "beta", "gamma" }, Rows(listManager));
+
+					IoC.Resolve<IFavoritesManager>().RemoveFavorite(containers[0]);
+					Assert.Equal(new[] { "beta", "gamma" }, Rows(listManager));
+				}
+				finally
+				{
+					Array.ForEach(containers, IoC.Resolve<IFavoritesManager>().RemoveFavorite);
+				}
+			});
+		}
+	}
+
 	/// <summary>A plug-in's container, persisted by its name, as a favourite's target (of a type no plug-in here has).</summary>
 	public class TestContainer : ICloudContainerItem
 	{
@@ -242,6 +361,21 @@ namespace CloudXplorer.Tests
 		public ICloudItem GetParent() => null;
 		public override bool Equals(object obj) => (obj as TestContainer)?.Name == Name;
 		public override int GetHashCode() => Name.GetHashCode();
+	}
+
+	/// <summary>A file of a plug-in, as the list shows it.</summary>
+	public class TestBlob : ICloudBlobItem
+	{
+		public IStorageAccount StorageAccount { get; } = new StorageAccount(new StorageAccountInfo(), StorageAccountType.Dropbox);
+		public string Name => "notes.txt";
+		public string Type => null;
+		public long? Size => 2048;
+		public DateTime? LastModifiedUtc => new DateTime(2024, 5, 1, 12, 0, 0, DateTimeKind.Utc);
+		public bool IsGhost => false;
+		public bool IsLink => false;
+		public bool IsPlaceholder => false;
+		public ICloudItem GetParent() => null;
+		public string GetRelativePath(ICloudItem parent) => Name;
 	}
 
 	[Export(typeof(IPersistenceManager))]

@@ -445,7 +445,9 @@ namespace TalraRo.CloudXplorer.Infrastructure {
         }
 
         private void ListViewBeforeLabelEdit(object sender, LabelEditEventArgs e) {
-            var item = this.Items[e.Item];
+            // Mono's virtual list gives -1 here (it seeks the edited row among rows retrieved
+            // anew); the row edited is the focused one, as the rename commands and clicks start it.
+            var item = this.Items[e.Item >= 0 ? e.Item : this.ListView.FocusedItem.Index];
             // Editing is cancelled when the storage manager refuses a rename for this item.
             if (item == null || !IoC.Resolve<IStorageManager>(item.StorageAccount.Type).CanRename(item)) {
                 e.CancelEdit = true;
@@ -851,7 +853,7 @@ namespace TalraRo.CloudXplorer.Infrastructure {
 
         internal static ShellInfo GetShellInfo(ICloudItem item, bool needIcon, bool smallIcon, bool returnIcon = false) {
             var shellInfo = new ShellInfo {
-                Attributes = ShellInfoAttributes.TypeName | ShellInfoAttributes.Icon | ShellInfoAttributes.DisplayName | ShellInfoAttributes.UseFileAttributes | ShellInfoAttributes.SysIconIndex,
+                Attributes = ShellInfoAttributes.TypeName | ShellInfoAttributes.Icon | ShellInfoAttributes.DisplayName | ShellInfoAttributes.UseFileAttributes | ShellInfoAttributes.SysIconIndex | ShellInfoAttributes.Size | ShellInfoAttributes.LastModified,
                 FileAttributes = (item is ICloudContainerItem || item is ICloudFolderItem) ? System.IO.FileAttributes.Directory : System.IO.FileAttributes.Normal,
             };
 
@@ -954,21 +956,21 @@ namespace TalraRo.CloudXplorer.Infrastructure {
                 this.ListView.DeleteItem(index);
                 this.ListView.ClearCache();
 
+                // Items is trimmed before the control is resized, since resizing asks for rows
+                // again. The index returned is the removed position, or -1 when the item was not
+                // listed.
+                this.Items.RemoveAt(index);
+
                 try {
                     var size = this.ListView.VirtualListSize;
 
                     // The size is set to zero first and then to one less than before, so the
-                    // virtual list is rebuilt at the new count. Any exception is swallowed so that
-                    // Items is still kept in step below.
+                    // virtual list is rebuilt at the new count. Any exception is swallowed.
                     this.ListView.VirtualListSize = 0;
                     this.ListView.VirtualListSize = size - 1;
                 }
                 catch (Exception) {
                 }
-
-                // Items is trimmed after the control is resized. The index returned is the removed
-                // position, or -1 when the item was not listed.
-                this.Items.RemoveAt(index);
 
                 if (item.IsGhost) {
                     // Clearing the cut state is posted to the message loop so it runs after the

@@ -141,7 +141,7 @@ namespace TalraRo.CloudXplorer.UI.Properties {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to P&amp;ropertoes.
+        ///   Looks up a localized string similar to P&amp;roperties.
         /// </summary>
         internal static string Properties {
             get {
