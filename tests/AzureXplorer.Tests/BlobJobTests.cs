@@ -129,6 +129,11 @@ namespace AzureXplorer.Tests
         static void Run(OleMenuCommand command, Action<Form> answer = null)
         {
             Assert.True(command.Enabled);
+            Answering(() => command.Invoke(null, IntPtr.Zero), answer);
+        }
+
+        static void Answering(Action action, Action<Form> answer)
+        {
             var seen = Application.OpenForms.Cast<Form>().ToList();
             var timer = new Timer { Interval = 100 };
             timer.Tick += (s, e) =>
@@ -141,7 +146,7 @@ namespace AzureXplorer.Tests
             timer.Start();
             try
             {
-                command.Invoke(null, IntPtr.Zero);
+                action();
             }
             finally
             {
@@ -325,6 +330,53 @@ namespace AzureXplorer.Tests
             Run(Command(0x256));
             var image = (PictureBox)Preview("ImagePreviewUI");
             WaitFor(() => image.Image != null && image.Image.Width == 4);
+        }
+            static T Find<T>(Control form, string name) where T : Control
+        {
+            return (T)form.Controls.Find(name, true).Single();
+        }
+
+        [Fact]
+        public void Properties_SetHeadersMetadataPublicAccessAndGiveASignedUrl()
+        {
+            Put("a.txt");
+            Open(1);
+            Select("a.txt");
+            Run(Command(0x204));
+            var form = Application.OpenForms.Cast<Form>().Single(f => f.Name == "BlobPropertiesForm");
+            Answering(() => Find<Button>(form, "advancedButton").PerformClick(), f => { Find<TextBox>(f, "contentTypeTextBox").Text = "text/x-test"; Find<Button>(f, "okButton").PerformClick(); });
+            var tabs = Find<TabControl>(form, "tabControl");
+            tabs.SelectedTab = Find<TabPage>(form, "metaDataTabPage");
+            var grid = Find<DataGridView>(form, "metaDataGridView");
+            WaitFor(() => grid.Enabled);
+            var row = grid.Rows[grid.Rows.Add()];
+            row.Cells[0].Value = "owner";
+            row.Cells[1].Value = "test";
+            string url = null;
+            tabs.SelectedTab = Find<TabPage>(form, "generalTabPage");
+            Answering(() => Find<Button>(form, "signaturesButton").PerformClick(), f =>
+            {
+                Find<DateTimePicker>(f, "expiryDateTimePicker").Value = DateTime.Now.AddHours(2);
+                var signature = ((BindingSource)Find<DataGridView>(f, "signaturesGridView").DataSource)[0];
+                url = (string)signature.GetType().GetProperty("Signature").GetValue(signature);
+                f.Close();
+            });
+            Assert.Equal("a.txt", new System.Net.WebClient().DownloadString(url));
+            Find<Button>(form, "okButton").PerformClick();
+            var blob = container.GetBlockBlobReference("a.txt");
+            WaitFor(() => blob.GetProperties() && blob.Properties.ContentType == "text/x-test");
+            Assert.Equal("test", blob.GetMetadata()["owner"]);
+
+            var node = containers.Nodes.Cast<TreeNode>().Single(n => n.Text == container.Name);
+            tree.SelectedNode = node;
+            package.MenuCommandService.GlobalInvoke(new CommandID(new Guid("562B0146-2B3A-4258-96C2-0FFDFD15f89E"), 0x1103));
+            form = Application.OpenForms.Cast<Form>().Last(f => f.Name == "BlobPropertiesForm" && !f.IsDisposed);
+            Find<TabControl>(form, "tabControl").SelectedTab = Find<TabPage>(form, "policiesTabPage");
+            var acl = Find<ComboBox>(form, "aclComboBox");
+            WaitFor(() => acl.Enabled);
+            acl.SelectedIndex = (int)ContainerAccessControl.Blob;
+            Find<Button>(form, "okButton").PerformClick();
+            WaitFor(() => container.GetAcl().PublicAccess == ContainerAccessControl.Blob);
         }
     }
 }

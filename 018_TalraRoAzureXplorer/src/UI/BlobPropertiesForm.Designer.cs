@@ -364,9 +364,9 @@ namespace TalraRo.AzureXplorer.UI
             columnName});
 			this.snapshotsListView.FullRowSelect = true;
 			this.snapshotsListView.Groups.AddRange(new System.Windows.Forms.ListViewGroup[] {
-            ((System.Windows.Forms.ListViewGroup)(resources.GetObject("snapshotsListView.Groups"))),
-            ((System.Windows.Forms.ListViewGroup)(resources.GetObject("snapshotsListView.Groups1"))),
-            ((System.Windows.Forms.ListViewGroup)(resources.GetObject("snapshotsListView.Groups2")))});
+            new System.Windows.Forms.ListViewGroup("Today", "Today"),
+            new System.Windows.Forms.ListViewGroup("Yesterday", "Yesterday"),
+            new System.Windows.Forms.ListViewGroup("Older", "Older")});
 			resources.ApplyResources(this.snapshotsListView, "snapshotsListView");
 			this.snapshotsListView.Name = "snapshotsListView";
 			this.snapshotsListView.ShowItemToolTips = true;
