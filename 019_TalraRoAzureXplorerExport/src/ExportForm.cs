@@ -61,6 +61,9 @@ namespace TalraRo.AzureXplorer.Export
             // Binding is set at load time, so the model's Tables, Table, ExportPath and
             // FilterExpression fill the controls.
             bindingSource.DataSource = _Controller.Model;
+            // The table list's DataMember is named again: Mono drops it when the list initializes before
+            // its parent source has any items.
+            ((BindingSource)tableComboBox.DataSource).DataMember = "Tables";
 
             // Selects the first table when the model's Table matched none of the bound Tables.
             if (tableComboBox.SelectedIndex < 0)

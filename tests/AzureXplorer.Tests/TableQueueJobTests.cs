@@ -40,7 +40,9 @@ namespace AzureXplorer.Tests
             new TableStorage(Dev).CreateTable(target);
             Insert(source, Entity("p", "1", "Name", "one", "N", 7));
 
-            Command(explorer.OpenTable(source), TableCommands, 0x250, Dialogs(DialogResult.OK, f => { Enter(f, "destTextBox", file); Click(f, "exportButton"); }));
+            string shown = null;
+            Command(explorer.OpenTable(source), TableCommands, 0x250, Dialogs(DialogResult.OK, f => { shown = Find<ComboBox>(f, "tableComboBox").Text; Enter(f, "destTextBox", file); Click(f, "exportButton"); }));
+            Assert.Equal(source, shown);
             Command(explorer.OpenTable(target), TableCommands, 0x251, Dialogs(DialogResult.OK, f => { Enter(f, "sourceTextBox", file); Click(f, "importButton"); }));
             var row = Rows(target).Single();
             Assert.Equal("p|1|one|7", string.Join("|", row.PartitionKey, row.RowKey, row.Properties.Single(p => p.Name == "Name").Value, row.Properties.Single(p => p.Name == "N").Value));
@@ -70,6 +72,7 @@ namespace AzureXplorer.Tests
             new TableStorage(Dev).CreateTable(table);
             var pane = explorer.OpenTable(table);
             var grid = Grid(pane);
+            WaitFor(() => Status(pane, TableCommands, 512).Enabled);
 
             Command(pane, TableCommands, 512, Dialogs(DialogResult.OK, f => { Enter(f, "partitionKeyTextBox", "p"); Enter(f, "rowKeyTextBox", "1"); Property(f, true, "Name", "one"); }));
             WaitFor(() => grid.Rows.Count == 1);

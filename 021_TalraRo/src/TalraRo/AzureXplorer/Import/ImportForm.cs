@@ -64,6 +64,9 @@ namespace TalraRo.AzureXplorer.Import
             // controller has built it; before this the binding source only knows the FileImportModel
             // type.
             bindingSource.DataSource = _Controller.Model;
+            // The table list's DataMember is named again: Mono drops it when the list initializes before
+            // its parent source has any items.
+            ((BindingSource)tableComboBox.DataSource).DataMember = "Tables";
 
             // We set the default value here and not Designer Visual Studio crashes... ;-)
             if (tableComboBox.SelectedIndex < 0) {
