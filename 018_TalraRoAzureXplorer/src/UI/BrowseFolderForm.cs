@@ -64,7 +64,7 @@ namespace TalraRo.AzureXplorer.UI
             }
             foreach (var item in (IEnumerable)items)
             {
-                var node = nodes.Add(item is IStorageAccount ? ((IStorageAccount)item).AccountName : item is IBlobItem ? ((IBlobItem)item).Name : item.ToString());
+                var node = nodes.Add(item is IStorageAccount ? ((IStorageAccount)item).AccountName : item is IBlobItem ? ((IBlobItem)item).Name : item is Container ? ((Container)item).Name : item.ToString());
                 node.Tag = item;
                 node.Nodes.Add(LoadingText);
             }
