@@ -25,4 +25,38 @@ queueSas.generateQueueSASSignature = function (values, accountName, sharedKey) {
     `/${accountName}/${values.queueName}`, values.identifier || "", values.version].join("\n");
   return [utils.computeHMACSHA256(stringToSign, sharedKey), stringToSign];
 };
+// Blob SAS before 2013-08-15 signs permissions, start, expiry, /account/container[/blob], the identifier and the
+// version; azurite builds every version's string the newer way.
+const blobSas = require(path.join(dist, "blob/authentication/IBlobSASSignatureValues"));
+const generateBlobSASSignature = blobSas.generateBlobSASSignature;
+blobSas.generateBlobSASSignature = function (values, resource, accountName, sharedKey) {
+  if (!values.version || values.version >= "2013-08-15") return generateBlobSASSignature.apply(this, arguments);
+  const utils = require(path.join(dist, "common/utils/utils"));
+  const stringToSign = [values.permissions || "", values.startTime || "", values.expiryTime || "",
+    `/${accountName}/${values.containerName}` + (resource === "b" ? `/${values.blobName}` : ""), values.identifier || "", values.version].join("\n");
+  return [utils.computeHMACSHA256(stringToSign, sharedKey), stringToSign];
+};
+// Copy Blob before 2012-02-12 names its source by path (/account/container/blob) and answers 201, the copy done;
+// azurite reads only a URL and answers 202.
+const blobHandler = require(path.join(dist, "blob/handlers/BlobHandler")).default;
+const BlobStorageContext = require(path.join(dist, "blob/context/BlobStorageContext")).default;
+const newUriFromCopySource = blobHandler.prototype.NewUriFromCopySource;
+blobHandler.prototype.NewUriFromCopySource = function (copySource, context) {
+  return copySource.startsWith("/") ? new URL(copySource, "http://" + new BlobStorageContext(context).request.getHeader("host"))
+    : newUriFromCopySource.call(this, copySource, context);
+};
+const startCopyFromURL = blobHandler.prototype.startCopyFromURL;
+blobHandler.prototype.startCopyFromURL = async function (copySource, options, context) {
+  const response = await startCopyFromURL.call(this, copySource, options, context);
+  return copySource.startsWith("/") ? { ...response, statusCode: 201 } : response;
+};
+const copySpec = require(path.join(dist, "blob/generated/artifacts/specifications")).default[44];
+copySpec.responses[201] = copySpec.responses[202];
+// The service reads x-ms-delete-snapshots without regard to case ("Include"); azurite only in lower case.
+const lokiBlobStore = require(path.join(dist, "blob/persistence/LokiBlobMetadataStore")).default;
+const deleteBlob = lokiBlobStore.prototype.deleteBlob;
+lokiBlobStore.prototype.deleteBlob = function (context, account, container, blob, options) {
+  if (options && options.deleteSnapshots) options.deleteSnapshots = options.deleteSnapshots.toLowerCase();
+  return deleteBlob.apply(this, arguments);
+};
 require(path.join(dist, "azurite.js"));
