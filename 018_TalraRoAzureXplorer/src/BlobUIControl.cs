@@ -676,18 +676,14 @@ namespace TalraRo.AzureXplorer
         {
             VsUIShell.SetWaitCursor();
 
+            // The items are taken before the dialog, which leaves the focus elsewhere when it closes.
+            var items = treeView.Focused && (treeView.SelectedNode != null) ? new[] { (IBlobItem)treeView.SelectedNode.Tag }
+                : listView.Focused && (listView.SelectedIndices.Count > 0) ? Controller.GetItems(listView.SelectedIndices.Cast<int>().ToArray()) : null;
             using (BrowseFolderForm form = new BrowseFolderForm())
             {
-                if (DialogHelper.ShowDialog(form) == DialogResult.OK)
+                if (items != null && DialogHelper.ShowDialog(form) == DialogResult.OK)
                 {
-                    if (treeView.Focused && (treeView.SelectedNode != null))
-                    {
-                        Controller.CopyItems(new[] { (IBlobItem)treeView.SelectedNode.Tag }, form.Controller.Model.Target, false, false);
-                    }
-                    else if (listView.Focused && (listView.SelectedIndices.Count > 0))
-                    {
-                        Controller.CopyItems(Controller.GetItems(listView.SelectedIndices.Cast<int>().ToArray()), form.Controller.Model.Target, false, false);
-                    }
+                    Controller.CopyItems(items, form.Controller.Model.Target, false, false);
                 }
             }
         }
@@ -705,18 +701,14 @@ namespace TalraRo.AzureXplorer
         {
             VsUIShell.SetWaitCursor();
 
+            // The items are taken before the dialog, which leaves the focus elsewhere when it closes.
+            var items = treeView.Focused && (treeView.SelectedNode != null) ? new[] { (IBlobItem)treeView.SelectedNode.Tag }
+                : listView.Focused && (listView.SelectedIndices.Count > 0) ? Controller.GetItems(listView.SelectedIndices.Cast<int>().ToArray()) : null;
             using (BrowseFolderForm form = new BrowseFolderForm())
             {
-                if (DialogHelper.ShowDialog(form) == DialogResult.OK)
+                if (items != null && DialogHelper.ShowDialog(form) == DialogResult.OK)
                 {
-                    if (treeView.Focused && (treeView.SelectedNode != null))
-                    {
-                        Controller.CopyItems(new[] { (IBlobItem)treeView.SelectedNode.Tag }, form.Controller.Model.Target, true, false);
-                    }
-                    else if (listView.Focused && (listView.SelectedIndices.Count > 0))
-                    {
-                        Controller.CopyItems(Controller.GetItems(listView.SelectedIndices.Cast<int>().ToArray()), form.Controller.Model.Target, true, false);
-                    }
+                    Controller.CopyItems(items, form.Controller.Model.Target, true, false);
                 }
             }
         }

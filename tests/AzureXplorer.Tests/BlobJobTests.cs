@@ -38,7 +38,11 @@ namespace AzureXplorer.Tests
             Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", settings);
             var accounts = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "TalraRo Software", "AzureXplorer", "accounts.xml");
             Directory.CreateDirectory(Path.GetDirectoryName(accounts));
-            File.WriteAllText(accounts, "<Accounts><Account><IsDevStorage>true</IsDevStorage><Host>127.0.0.1</Host></Account></Accounts>");
+            // A second account on azurite, reached as a cloud account by its host (stubs/start-services.sh names it).
+            var protect = Type.GetType("System.Security.Cryptography.ProtectedData, System.Security, Version=4.0.0.0, Culture=neutral, PublicKeyToken=b03f5f7f11d50a3a").GetMethod("Protect");
+            var key = Convert.ToBase64String((byte[])protect.Invoke(null, new object[] { Encoding.UTF8.GetBytes(Dev.AccountKey), null, 0 }));
+            File.WriteAllText(accounts, "<Accounts><Account><IsDevStorage>true</IsDevStorage><Host>127.0.0.1</Host></Account>" +
+                "<Account><Name>devstoreaccount2</Name><Key>" + key + "</Key><Host>127.0.0.1:10000/devstoreaccount2/</Host></Account></Accounts>");
             package = new AzureXplorerPackage();
             package.ToolWindowCreated += (s, e) => panes.Add(e.Pane);
             package.SetSite(null);
@@ -377,6 +381,43 @@ namespace AzureXplorer.Tests
             acl.SelectedIndex = (int)ContainerAccessControl.Blob;
             Find<Button>(form, "okButton").PerformClick();
             WaitFor(() => container.GetAcl().PublicAccess == ContainerAccessControl.Blob);
+        }
+            [Fact]
+        public void CopyAndMove_BlobsFromAnotherAccount()
+        {
+            var other = new StorageAccount("devstoreaccount2", Dev.AccountKey) { DomainName = "127.0.0.1:10000/devstoreaccount2/" };
+            var source = new BlobStorage(other).CreateContainer("b" + Guid.NewGuid().ToString("N").Substring(0, 10));
+            foreach (var name in new[] { "a.txt", "b.txt" })
+                source.GetBlockBlobReference(name).Put(new MemoryStream(Encoding.UTF8.GetBytes(name)));
+            var account = tree.Nodes[0].Nodes.Cast<TreeNode>().Single(n => n.Text == "Storage's Services").Nodes.Cast<TreeNode>().Single(n => n.Text == "devstoreaccount2");
+            account.Expand();
+            var folder = account.Nodes.Cast<TreeNode>().Single(n => n.Text == "Blob's Services");
+            folder.Expand();
+            WaitFor(() => folder.Nodes.Cast<TreeNode>().Any(n => n.Text == source.Name));
+            typeof(TreeView).GetMethod("OnNodeMouseDoubleClick", BindingFlags.NonPublic | BindingFlags.Instance)
+                .Invoke(tree, new object[] { new TreeNodeMouseClickEventArgs(folder.Nodes.Cast<TreeNode>().Single(n => n.Text == source.Name), MouseButtons.Left, 2, 0, 0) });
+            pane = panes.Last();
+            WaitFor(() => Command(0x203).Enabled && Listed().Length == 2);
+
+            Action<Form> target = f =>
+            {
+                if (f.GetType().Name == "MessageBoxForm") return;
+                var accounts = Descendants(f).OfType<TreeView>().Single();
+                WaitFor(() => accounts.Nodes.Cast<TreeNode>().Any(n => n.Text == "devstoreaccount1"));
+                var dev = accounts.Nodes.Cast<TreeNode>().Single(n => n.Text == "devstoreaccount1");
+                dev.Expand();
+                WaitFor(() => dev.Nodes.Cast<TreeNode>().Any(n => n.Text == container.Name));
+                accounts.SelectedNode = dev.Nodes.Cast<TreeNode>().Single(n => n.Text == container.Name);
+                ((Button)f.AcceptButton).PerformClick();
+            };
+            Select("a.txt");
+            Run(Command(0x260), target);
+            WaitFor(() => container.GetBlockBlobReference("a.txt").Exists());
+            Select("b.txt");
+            Run(Command(0x261), target);
+            WaitFor(() => container.GetBlockBlobReference("b.txt").Exists() && !source.GetBlockBlobReference("b.txt").Exists());
+            Assert.True(source.GetBlockBlobReference("a.txt").Exists());
+            new BlobStorage(other).DeleteContainer(source.Name);
         }
     }
 }
