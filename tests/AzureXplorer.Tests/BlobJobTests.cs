@@ -382,16 +382,48 @@ namespace AzureXplorer.Tests
             Find<Button>(form, "okButton").PerformClick();
             WaitFor(() => container.GetAcl().PublicAccess == ContainerAccessControl.Blob);
         }
-            [Fact]
-        public void CopyAndMove_BlobsFromAnotherAccount()
+        static readonly StorageAccount Other = new StorageAccount("devstoreaccount2", Dev.AccountKey) { DomainName = "127.0.0.1:10000/devstoreaccount2/" };
+
+        /// <summary>The blob services node of the second account, a cloud account on azurite.</summary>
+        TreeNode OtherBlobs()
         {
-            var other = new StorageAccount("devstoreaccount2", Dev.AccountKey) { DomainName = "127.0.0.1:10000/devstoreaccount2/" };
-            var source = new BlobStorage(other).CreateContainer("b" + Guid.NewGuid().ToString("N").Substring(0, 10));
-            foreach (var name in new[] { "a.txt", "b.txt" })
-                source.GetBlockBlobReference(name).Put(new MemoryStream(Encoding.UTF8.GetBytes(name)));
             var account = tree.Nodes[0].Nodes.Cast<TreeNode>().Single(n => n.Text == "Storage's Services").Nodes.Cast<TreeNode>().Single(n => n.Text == "devstoreaccount2");
             account.Expand();
-            var folder = account.Nodes.Cast<TreeNode>().Single(n => n.Text == "Blob's Services");
+            return account.Nodes.Cast<TreeNode>().Single(n => n.Text == "Blob's Services");
+        }
+
+        void Properties(TreeNode node, Action<Form> answer)
+        {
+            tree.SelectedNode = node;
+            Answering(() => package.MenuCommandService.GlobalInvoke(new CommandID(new Guid("562B0146-2B3A-4258-96C2-0FFDFD15f89E"), 0x1103)), answer);
+        }
+
+        [Fact]
+        public void Analytics_SetTheBlobServiceLogging()
+        {
+            var storage = new BlobStorage(Other);
+            storage.SetProperties(new StorageServiceProperties());
+            Properties(OtherBlobs(), f =>
+            {
+                var ok = Find<Button>(f, "okButton");
+                WaitFor(() => ok.Enabled);
+                Find<CheckBox>(f, "logReadReqsCheckBox").Checked = true;
+                Find<CheckBox>(f, "loggingRetentionCheckBox").Checked = true;
+                Find<NumericUpDown>(f, "loggingRetentionNumericUpDown").Value = 3;
+                ok.PerformClick();
+            });
+            var properties = storage.GetProperties();
+            // Azurite keeps the logging half; the Metrics element of this API version it drops.
+            Assert.Equal(new object[] { true, false, 3 }, new object[] { properties.LogReadRequests, properties.LogWriteRequests, properties.LogRetentionDays });
+        }
+
+        [Fact]
+        public void CopyAndMove_BlobsFromAnotherAccount()
+        {
+            var source = new BlobStorage(Other).CreateContainer("b" + Guid.NewGuid().ToString("N").Substring(0, 10));
+            foreach (var name in new[] { "a.txt", "b.txt" })
+                source.GetBlockBlobReference(name).Put(new MemoryStream(Encoding.UTF8.GetBytes(name)));
+            var folder = OtherBlobs();
             folder.Expand();
             WaitFor(() => folder.Nodes.Cast<TreeNode>().Any(n => n.Text == source.Name));
             typeof(TreeView).GetMethod("OnNodeMouseDoubleClick", BindingFlags.NonPublic | BindingFlags.Instance)
@@ -417,7 +449,7 @@ namespace AzureXplorer.Tests
             Run(Command(0x261), target);
             WaitFor(() => container.GetBlockBlobReference("b.txt").Exists() && !source.GetBlockBlobReference("b.txt").Exists());
             Assert.True(source.GetBlockBlobReference("a.txt").Exists());
-            new BlobStorage(other).DeleteContainer(source.Name);
+            new BlobStorage(Other).DeleteContainer(source.Name);
         }
     }
 }
