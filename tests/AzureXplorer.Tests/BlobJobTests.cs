@@ -360,6 +360,7 @@ namespace AzureXplorer.Tests
             tabs.SelectedTab = Find<TabPage>(form, "generalTabPage");
             Answering(() => Find<Button>(form, "signaturesButton").PerformClick(), f =>
             {
+                Find<DateTimePicker>(f, "expiryDateTimePicker").Checked = true;
                 Find<DateTimePicker>(f, "expiryDateTimePicker").Value = DateTime.Now.AddHours(2);
                 var signature = ((BindingSource)Find<DataGridView>(f, "signaturesGridView").DataSource)[0];
                 url = (string)signature.GetType().GetProperty("Signature").GetValue(signature);
@@ -382,6 +383,58 @@ namespace AzureXplorer.Tests
             Find<Button>(form, "okButton").PerformClick();
             WaitFor(() => container.GetAcl().PublicAccess == ContainerAccessControl.Blob);
         }
+        [Fact]
+        public void Policies_StoreAContainerPolicyThatSignsABlobUrl()
+        {
+            Put("a.txt");
+            Open(1);
+            containers.Expand();
+            tree.SelectedNode = containers.Nodes.Cast<TreeNode>().Single(n => n.Text == container.Name);
+            package.MenuCommandService.GlobalInvoke(new CommandID(new Guid("562B0146-2B3A-4258-96C2-0FFDFD15f89E"), 0x1103));
+            var form = Application.OpenForms.Cast<Form>().Last(f => f.Name == "BlobPropertiesForm");
+            Find<TabControl>(form, "tabControl").SelectedTab = Find<TabPage>(form, "policiesTabPage");
+            WaitFor(() => Find<ComboBox>(form, "aclComboBox").Enabled);
+            Answering(() => Find<Button>(form, "policiesButton").PerformClick(), f =>
+            {
+                if (f.GetType().Name == "PolicyEditForm")
+                {
+                    Find<TextBox>(f, "idTextBox").Text = "reader";
+                    Find<CheckBox>(f, "readBlobCheckBox").Checked = true;
+                    Find<Button>(f, "okButton").PerformClick();
+                    return;
+                }
+                Descendants(f).OfType<Button>().Single(b => b.Text == "&New...").PerformClick();
+                ((Button)f.AcceptButton).PerformClick();
+            });
+            Find<Button>(form, "okButton").PerformClick();
+            WaitFor(() => container.GetAcl().SharedAccessPolicies.Any(p => p.Id == "reader"));
+
+            Select("a.txt");
+            Run(Command(0x204));
+            form = Application.OpenForms.Cast<Form>().Last(f => f.Name == "BlobPropertiesForm" && !f.IsDisposed);
+            string url = null;
+            Answering(() => Find<Button>(form, "signaturesButton").PerformClick(), f =>
+            {
+                if (f.Name == "ContainerPolicyForm")
+                {
+                    var policies = Find<ListView>(f, "listView");
+                    WaitFor(() => policies.Items.Count == 1);
+                    policies.Items[0].Checked = true;
+                    Find<Button>(f, "okButton").PerformClick();
+                    return;
+                }
+                Find<Button>(f, "browseButton").PerformClick();
+                // The policy leaves the expiry open, so the signature gives it.
+                Find<DateTimePicker>(f, "expiryDateTimePicker").Checked = true;
+                Find<DateTimePicker>(f, "expiryDateTimePicker").Value = DateTime.Now.AddHours(2);
+                var signature = ((BindingSource)Find<DataGridView>(f, "signaturesGridView").DataSource)[0];
+                url = (string)signature.GetType().GetProperty("Signature").GetValue(signature);
+                f.Close();
+            });
+            Assert.Contains("si=reader", url);
+            Assert.Equal("a.txt", new System.Net.WebClient().DownloadString(url));
+        }
+
         static readonly StorageAccount Other = new StorageAccount("devstoreaccount2", Dev.AccountKey) { DomainName = "127.0.0.1:10000/devstoreaccount2/" };
 
         /// <summary>The blob services node of the second account, a cloud account on azurite.</summary>
