@@ -13,8 +13,9 @@ start() { # name, command...
 	echo $! > ".services/$name.pid"
 }
 [ -d node_modules/azurite ] || npm install --no-audit --no-fund --silent
-# AzureXplorer's development key (018 PersistenceHelper) beside the SDK's well-known one, by azurite's own account setting.
-export AZURITE_ACCOUNTS="devstoreaccount1:Eby8djF68fZOymErkQaUDKoiSdiMVHT9EHtVF86pTJU9HHzoVc5UWYiRs5R4dw/L4HSREFDoq/CQRLkqfkJDOg==:Eby8vdM02xNOcqFlqUwJPLlmEtlCDXJ1OUzFT50uSRZ6IFsuFq2UVErCz4I6tq/K1SZFPTOtr/KBHBeksoGMGw=="
+# AzureXplorer's development key (018 PersistenceHelper) beside the SDK's well-known one, by azurite's own account setting;
+# a second account, devstoreaccount2, is reached as a cloud account through AzureXplorer's BlobServiceUrl.
+export AZURITE_ACCOUNTS="devstoreaccount1:Eby8djF68fZOymErkQaUDKoiSdiMVHT9EHtVF86pTJU9HHzoVc5UWYiRs5R4dw/L4HSREFDoq/CQRLkqfkJDOg==:Eby8vdM02xNOcqFlqUwJPLlmEtlCDXJ1OUzFT50uSRZ6IFsuFq2UVErCz4I6tq/K1SZFPTOtr/KBHBeksoGMGw==;devstoreaccount2:Eby8djF68fZOymErkQaUDKoiSdiMVHT9EHtVF86pTJU9HHzoVc5UWYiRs5R4dw/L4HSREFDoq/CQRLkqfkJDOg=="
 start azurite node stubs/servers/AzuriteLegacySigning/azurite.js --silent --location .services/azurite --blobHost 127.0.0.1 --queueHost 127.0.0.1 --tableHost 127.0.0.1
 # Amazon S3: moto_server (Python moto, on the machine image); it needs flask_cors, a wheel of which the image holds.
 if ! python3 -c "import flask_cors" 2>/dev/null; then
