@@ -306,6 +306,38 @@ namespace AzureXplorer.Tests
             Assert.Equal(File.ReadAllBytes(Path.Combine(local, "page.vhd")), File.ReadAllBytes(Path.Combine(target, "page.vhd")));
             Assert.Equal("block", File.ReadAllText(Path.Combine(target, "block.txt")));
         }
+
+        [Fact]
+        public void ContentTypes_AMappedExtensionTypesTheUploadedBlob()
+        {
+            var local = Path.Combine(settings, "up");
+            Directory.CreateDirectory(local);
+            Directory.CreateDirectory(Path.Combine(Environment.GetEnvironmentVariable("HOME"), "Desktop"));
+            File.WriteAllText(Path.Combine(local, "data.tlx"), "tlx");
+            Open(0);
+            Run(Command(0x253), f =>
+            {
+                if (f.GetType().Name != "ContentTypesForm") return;
+                Answering(() => Descendants(f).OfType<Button>().Single(b => b.Text == "&Add...").PerformClick(), e =>
+                {
+                    // Typed as a user does: each box keeps the focus while it is filled, so leaving it
+                    // hands its text to the model.
+                    foreach (var box in new[] { Find<TextBox>(e, "extensionTextBox"), Find<TextBox>(e, "contentTypeTextBox") })
+                    {
+                        box.Focus();
+                        WaitFor(() => box.Focused);
+                        box.Text = box.Name == "extensionTextBox" ? ".tlx" : "application/x-tlx";
+                    }
+                    Find<Button>(e, "okButton").Focus();
+                    Find<Button>(e, "okButton").PerformClick();
+                });
+                Descendants(f).OfType<Button>().Single(b => b.Text == "OK").PerformClick();
+            });
+            Assert.Contains("application/x-tlx", File.ReadAllText(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "TalraRo Software", "AzureXplorer", "mimetypes.xml")));
+            Run(Command(0x250), FileDialog(Path.Combine(local, "data.tlx")));
+            var blob = container.GetBlockBlobReference("data.tlx");
+            WaitFor(() => blob.Exists() && blob.GetProperties() && blob.Properties.ContentType == "application/x-tlx");
+        }
             Control Preview(string type)
         {
             Func<Control> find = () => Descendants(Control).FirstOrDefault(c => c.GetType().Name == type && c.Visible);
