@@ -17,8 +17,13 @@ for project in tests/*/; do
 		done); do
 		echo "== $name $class"
 		log=$(mktemp)
-		HOME=$test_home timeout 300 xvfb-run -a mono "$runner" "$project/bin/Debug/$name.dll" -noshadow -class "$class" 2>&1 | tee "$log" | grep -E 'Total:|\[FAIL\]' || true
-		summary=$(grep -oP 'Total: \d+, Errors: \d+, Failed: \d+' "$log" || true)
+		# A class that hangs under Mono's WinForms (no summary by the time-out) names the test it hung in and runs once more.
+		for try in 1 2; do
+			HOME=$test_home timeout 300 xvfb-run -a mono "$runner" "$project/bin/Debug/$name.dll" -noshadow -verbose -class "$class" 2>&1 | tee "$log" | grep -E 'Total:|\[FAIL\]' || true
+			summary=$(grep -oP 'Total: \d+, Errors: \d+, Failed: \d+' "$log" || true)
+			[ -n "$summary" ] && break
+			echo "no summary, last started: $(grep -oP '\S+(?= \[STARTING\])' "$log" | tail -1)"
+		done
 		total=$(echo "$summary" | grep -oP 'Total: \K\d+' || echo 0)
 		bad=$(echo "$summary" | grep -oP 'Failed: \K\d+' || echo 0)
 		if [ -z "$summary" ] || grep -q 'Errors: [1-9]' "$log"; then status=1; bad=$((total > 0 ? total : 1)); fi

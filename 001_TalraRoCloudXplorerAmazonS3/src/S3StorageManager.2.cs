@@ -828,7 +828,7 @@ namespace TalraRo.CloudXplorer.AmazonS3
                                                  // per-file transfer callback.
                                                  foreach (var file in fol.GetFiles(true))
                                                  {
-                                                     var fileName = GetTargetFile(target, source, file);
+                                                     var fileName = GetTargetFile(target, source, new ObjectItem(file));
                                                      // skipAll and overwriteAll are passed by reference,
                                                      // so an "apply to all" answer given for one file
                                                      // affects the rest of the operation.
@@ -842,8 +842,7 @@ namespace TalraRo.CloudXplorer.AmazonS3
                                                  return;
                                              }
 
-                                             var obj = ((ObjectItem)item).Object;
-                                             var name = GetTargetFile(target, source, obj);
+                                             var name = GetTargetFile(target, source, (ICloudBlobItem)item);
 
                                              await DownloadFileAsync(handleRef, ref skipAll, ref overwriteAll, item, name, behavior, changeFunction, parallelState);
 

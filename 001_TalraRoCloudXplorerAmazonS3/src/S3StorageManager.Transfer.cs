@@ -296,9 +296,9 @@ namespace TalraRo.CloudXplorer.AmazonS3
         /// <summary>
         /// The local path of a downloaded object: its path below the source, under the target folder.
         /// </summary>
-        private string GetTargetFile(string target, ICloudItem source, S3Object obj)
+        private string GetTargetFile(string target, ICloudItem source, ICloudBlobItem item)
         {
-            var relative = GetRelativePath(new ObjectItem(obj), source) ?? obj.Name;
+            var relative = GetRelativePath(item, source) ?? item.Name;
             return Path.Combine(target, ObjectHelper.ObjectNameToFileName(relative));
         }
 

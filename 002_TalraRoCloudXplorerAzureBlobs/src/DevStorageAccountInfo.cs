@@ -34,7 +34,7 @@ namespace TalraRo.CloudXplorer.AzureBlobs
 
                 if (String.IsNullOrEmpty(endpoint))
                 {
-                    endpoint = "http://127.0.0.1:10000";
+                    endpoint = "http://127.0.0.1:10000/devstoreaccount1";
                 }
 
                 return new Uri(endpoint);

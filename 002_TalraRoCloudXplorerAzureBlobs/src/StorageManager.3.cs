@@ -990,6 +990,29 @@ namespace TalraRo.CloudXplorer.AzureBlobs
 
                                     NotificationManager.ChangeNotify(NotificationEvent.ItemCreated, new FolderItem(folder));
 
+                                    // The folder's subfolders and files follow under its name.
+                                    string parentDirectory = Path.GetDirectoryName(fileName.TrimEnd(Path.DirectorySeparatorChar, Path.AltDirectorySeparatorChar));
+                                    long folderBytes = 0;
+                                    foreach (var entry in (DiscoverFiles(new[] { fileName }, (c, s) => token.IsCancellationRequested) ?? Enumerable.Empty<FileSystemInfo>()).Skip(1))
+                                    {
+                                        string entryName = FileHelper.FileNameToBlobName(FileHelper.GetRelativePath(entry, parentDirectory));
+                                        if (entry is DirectoryInfo)
+                                        {
+                                            await BlobHelper.GetTargetFolder(target, entryName).CreateAsync();
+                                            continue;
+                                        }
+
+                                        bool skipEntry = false;
+                                        long bytesBefore = folderBytes;
+                                        await _UploadFileAsync(entryName, behavior.HasFlag(UploadBehavior.PageBlob), recycle, ref overwriteAll, ref skipAll, context, dialog, token,
+                                            target, (FileInfo)entry, entryName, ref skipEntry, ref snapshotOverwrite, totalBytes,
+                                            itemsSoFar, parallel, idx, items.Length, items,
+                                            (completed, source) => parallel.SetProgress(idx, bytesBefore + completed),
+                                            (blob, source) => NotificationManager.ChangeNotify(NotificationEvent.ItemCreated, new BlobItem(blob)));
+                                        folderBytes += ((FileInfo)entry).Length;
+                                        Interlocked.Increment(ref itemsSoFar);
+                                    }
+
                                     return;
                                 }
                                 else

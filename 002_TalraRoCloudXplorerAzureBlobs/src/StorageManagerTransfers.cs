@@ -16,6 +16,7 @@ using TalraRo.CloudXplorer.Common.Mount;
 using TalraRo.CloudXplorer.Common.Storage;
 using TalraRo.CloudXplorer.Common.UI;
 using Ionic.Zip;
+using TalraRo.CloudXplorer.WindowsAzure;
 
 namespace TalraRo.CloudXplorer.AzureBlobs
 {
@@ -81,6 +82,14 @@ namespace TalraRo.CloudXplorer.AzureBlobs
                 {
                     await BlobHelper.GetTargetFolder(entry.Target, source.Name).CreateAsync();
                 }
+            }
+            else if (source is ICloudBlobItem && source.StorageAccount.Type != entry.Target.StorageAccount.Type)
+            {
+                // Another account type's item: the target copies from its signed address, valid for 14 days.
+                var targetBlob = BlobHelper.GetTargetBlob(entry.Target, source.Name, BlobType.BlockBlob);
+                await targetBlob.CopyFromAsync(IoC.Resolve<IStorageManager>(source.StorageAccount.Type).GetSignature(source, DateTime.UtcNow.AddDays(14), null));
+                await WaitForCopyAsync(targetBlob, token);
+                NotificationManager.ChangeNotify(NotificationEvent.ItemCreated, new BlobItem(targetBlob));
             }
 
             foreach (var pair in pairs)
@@ -319,6 +328,29 @@ namespace TalraRo.CloudXplorer.AzureBlobs
                 }
 
                 context.Send(_ => dialog.ItemPath = displayName, null);
+
+                // The folder's default attributes, else the content type and cache control presets
+                // of the name, as the drag upload gives them.
+                var attributes = IoC.Resolve<DefaultAttributesManager>().GetRecursive(new BlobItem(blob));
+                if (attributes != null)
+                {
+                    blob.Properties.ContentType = attributes.ContentType;
+                    blob.Properties.ContentEncoding = attributes.ContentEncoding;
+                    blob.Properties.ContentLanguage = attributes.ContentLanguage;
+                    blob.Properties.CacheControl = attributes.CacheControl;
+                    blob.Properties.ContentDisposition = attributes.ContentDisposition?.Replace("$FILENAME", blob.Name);
+                }
+
+                if (string.IsNullOrEmpty(blob.Properties.ContentType))
+                {
+                    blob.Properties.ContentType = ContentTypeManager.GetContentType(blob.Name);
+                }
+
+                if (string.IsNullOrEmpty(blob.Properties.CacheControl))
+                {
+                    blob.Properties.CacheControl = CacheControlManager.GetCacheControl(blob.Name);
+                }
+
                 if (pageBlob && Vhd.VhdFile.Open(fileInfo.FullName) != null)
                 {
                     // A VHD becomes a fixed disk: its data, then the fixed-disk footer.

@@ -14,7 +14,7 @@ namespace TalraRo.CloudXplorer.Favorites
     /// Root node of the favorites tree, representing the Favorites account itself.
     /// </summary>
     [Serializable]
-    public class FavAccountItem : FavItemBase, ICloudAccountItem, IEquatable<FavAccountItem>
+    public class FavAccountItem : FavItemBase, ICloudAccountItem, IEquatable<FavAccountItem>, IContextMenuBehavior
     {
         #region Properties
 

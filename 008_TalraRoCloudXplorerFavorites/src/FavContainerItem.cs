@@ -13,7 +13,7 @@ namespace TalraRo.CloudXplorer.Favorites
     /// Favorite that wraps a pinned container from another account.
     /// </summary>
     [Serializable]
-    public class FavContainerItem : FavAggregatingItemBase, ICloudContainerItem
+    public class FavContainerItem : FavAggregatingItemBase, ICloudContainerItem, IContextMenuBehavior
     {
         #region ICloudContainerItem Members
 

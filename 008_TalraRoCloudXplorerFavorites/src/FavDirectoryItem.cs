@@ -14,7 +14,7 @@ namespace TalraRo.CloudXplorer.Favorites
     /// Favorite that wraps a pinned folder from another account.
     /// </summary>
     [Serializable]
-    public class FavDirectoryItem : FavAggregatingItemBase, ICloudFolderItem
+    public class FavDirectoryItem : FavAggregatingItemBase, ICloudFolderItem, IContextMenuBehavior
     {
         #region Constructors
 

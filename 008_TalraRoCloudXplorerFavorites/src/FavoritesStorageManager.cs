@@ -417,6 +417,7 @@ namespace TalraRo.CloudXplorer.Favorites
 
             // Saves before returning true, so the new name is on disk before the caller continues.
             await Task.Run(() => this.Save());
+            this.OnFavoritesChanged(EventArgs.Empty);
             return true;
         }
 

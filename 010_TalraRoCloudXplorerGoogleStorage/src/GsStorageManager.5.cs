@@ -156,6 +156,11 @@ namespace TalraRo.CloudXplorer.GoogleStorage
                     // when the service reports it as not empty, and it stops on any other storage
                     // error.
                     while (true) {
+                        context.Send(_ => {
+                            if (dialog.IsCancelled) {
+                                cancel.Cancel();
+                            }
+                        }, null);
                         cancel.Token.ThrowIfCancellationRequested();
                         try {
                             await bkt.DeleteAsync();
@@ -171,7 +176,7 @@ namespace TalraRo.CloudXplorer.GoogleStorage
                             }
                         }
 
-                        var objects = await bkt.ListObjectsAsync(null, null, true, false, true);
+                        var objects = await bkt.ListObjectsAsync(null, null, false, true, true);
                         var objVersions = objects.OfType<GsObject>().ToList();
                         await ParallelHelper.ForEachAsync(Enumerable.Range(0, objVersions.Count), TaskHelper.Dop, async idx => {
                             try {

@@ -76,6 +76,15 @@ namespace TalraRo.TableXplorer.Common.Logging
         }
 
 
+        /// <summary>
+        /// A request of a client that hands out no WebRequest (the SimpleDB client's request event).
+        /// </summary>
+        public static void LogRequest(string method, Uri uri, System.Collections.Generic.IDictionary<string, string> headers)
+        {
+            IoC.Resolve<LoggingManager>().LogRequest(method, uri, headers);
+        }
+
+
         public static void LogResponse(WebResponse response)
         {
             IoC.Resolve<LoggingManager>().LogResponse(response);

@@ -2,6 +2,7 @@ using System;
 using System.Linq;
 using System.Windows.Forms;
 using TalraRo.TableXplorer.Common;
+using TalraRo.TableXplorer.Common.Logging;
 using TalraRo.TableXplorer.Common.Storage;
 using TalraRo.TableXplorer.Common.UI;
 using TalraRo.TableXplorer.SimpleDB.Helpers;
@@ -39,12 +40,19 @@ namespace TalraRo.TableXplorer.SimpleDB
             // The SimpleDBEndpoint setting (host[:port]) replaces the region's host, e.g. to reach a local service.
             string endpoint = (acc.AccountInfo.UseHttps ? "https://" : "http://") + (System.Configuration.ConfigurationManager.AppSettings["SimpleDBEndpoint"] ?? region.Endpoint);
 
-            return new AmazonSimpleDBClient(acc.AccountInfo.AccountName, acc.AccountInfo.AccountKey,
+            var client = new AmazonSimpleDBClient(acc.AccountInfo.AccountName, acc.AccountInfo.AccountKey,
                 new AmazonSimpleDBConfig()
                 {
                     UseHttp = !acc.AccountInfo.UseHttps,
                     ServiceURL = endpoint
                 });
+            // Every request goes to the request log, as 013's operation context hands on the Azure ones.
+            client.BeforeRequestEvent += (sender, e) =>
+            {
+                var args = (Amazon.Runtime.WebServiceRequestEventArgs)e;
+                Log.LogRequest("POST", new Uri(args.Endpoint, "?Action=" + args.Parameters["Action"]), args.Headers);
+            };
+            return client;
         }
 
         /// <summary>

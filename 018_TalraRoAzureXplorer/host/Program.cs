@@ -108,17 +108,22 @@ namespace TalraRo.AzureXplorer.Host
         }
 
         /// <summary>A combo command: typed text, or the chosen item, goes in as the command's input; as in the
-        /// shell, the source and search combos hand on the item's text, the others (index combos) its index.</summary>
+        /// shell, the source and search combos (dynamic combos) hand on their text as it changes, the others
+        /// (index combos) the chosen item's index.</summary>
         private static ToolStripItem ComboItem(IToolWindowPane pane, string text, CommandID id)
         {
             var combo = new ToolStripComboBox(text) { Tag = id, ToolTipText = text };
-            combo.KeyDown += (sender, e) =>
+            bool byText = text.EndsWith("Source") || text.EndsWith("Search");
+            combo.TextChanged += (sender, e) =>
             {
-                if (e.KeyCode == Keys.Enter)
+                if (byText)
                     Invoke(pane, id, combo.Text);
             };
-            bool byText = text.EndsWith("Source") || text.EndsWith("Search");
-            combo.SelectedIndexChanged += (sender, e) => Invoke(pane, id, byText ? (object)combo.SelectedItem.ToString() : combo.SelectedIndex);
+            combo.SelectedIndexChanged += (sender, e) =>
+            {
+                if (!byText)
+                    Invoke(pane, id, combo.SelectedIndex);
+            };
             combo.DropDown += (sender, e) =>
             {
                 var list = Query(pane, new CommandID(id.Guid, id.ID + 1)) as string[];

@@ -168,6 +168,7 @@ namespace TalraRo.AzureXplorer
             this.listView.KeyUp += new System.Windows.Forms.KeyEventHandler(this.listView_KeyUp);
             this.listView.MouseDoubleClick += new System.Windows.Forms.MouseEventHandler(this.listView_MouseDoubleClick);
             this.listView.MouseUp += new System.Windows.Forms.MouseEventHandler(this.listView_MouseUp);
+            this.listView.MouseDown += new System.Windows.Forms.MouseEventHandler(this.listView_MouseDown);
             // 
             // listViewLargeImageList
             // 

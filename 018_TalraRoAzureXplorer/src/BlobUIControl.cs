@@ -1380,6 +1380,15 @@ namespace TalraRo.AzureXplorer
                 SynchronizationContext.Current.Post(_ => { ShowListViewContextMenu(e.Location); }, null);
         }
 
+        private void listView_MouseDown(object sender, MouseEventArgs e)
+        {
+            // A plain click on a row of a multiple selection selects that row alone. Mono's list
+            // (with LabelEdit) would deselect the others while it walks the selection, and fail.
+            var item = listView.GetItemAt(e.X, e.Y);
+            if (e.Button == MouseButtons.Left && Control.ModifierKeys == Keys.None && item != null && item.Selected && listView.SelectedIndices.Count > 1)
+                listView.SelectedIndices.Clear();
+        }
+
         private void listView_SelectedIndexChanged(object sender, EventArgs e)
         {
             // Restarting the timer debounces selection changes, so the preview and command state

@@ -61,7 +61,7 @@ namespace TalraRo.AzureXplorer {
         }
 
         /// <summary>
-        ///   Looks up a localized string similar to Affinity Group&apos;s Services.
+        ///   Looks up a localized string similar to Affinity Groups.
         /// </summary>
         public static string AffinityGroupServices {
             get {
@@ -143,7 +143,7 @@ namespace TalraRo.AzureXplorer {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Blob&apos;s Services.
+        ///   Looks up a localized string similar to Blob Containers.
         /// </summary>
         public static string BlobServices {
             get {
@@ -695,7 +695,7 @@ namespace TalraRo.AzureXplorer {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Deleting entities {0}/{1}....
+        ///   Looks up a localized string similar to Deleting entities ({0} deleted)....
         /// </summary>
         public static string DeletingEntitiesWithCount {
             get {
@@ -880,7 +880,7 @@ namespace TalraRo.AzureXplorer {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Hosted Service&apos;s Services.
+        ///   Looks up a localized string similar to Hosted Services.
         /// </summary>
         public static string HostedServiceServices {
             get {
@@ -1236,7 +1236,7 @@ namespace TalraRo.AzureXplorer {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Queue&apos;s Services.
+        ///   Looks up a localized string similar to Queues.
         /// </summary>
         public static string QueueServices {
             get {
@@ -1245,7 +1245,7 @@ namespace TalraRo.AzureXplorer {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Queue Explorer.
+        ///   Looks up a localized string similar to Queue Explorer - {0}/{1}.
         /// </summary>
         public static string QueueToolWindowTitle {
             get {
@@ -1488,7 +1488,7 @@ namespace TalraRo.AzureXplorer {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to SQL Server&apos;s Services.
+        ///   Looks up a localized string similar to SQL Servers.
         /// </summary>
         public static string SqlServersServices {
             get {
@@ -1506,7 +1506,7 @@ namespace TalraRo.AzureXplorer {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Storage&apos;s Services.
+        ///   Looks up a localized string similar to Storage Accounts.
         /// </summary>
         public static string StorageServices {
             get {
@@ -1535,7 +1535,7 @@ namespace TalraRo.AzureXplorer {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Subscription&apos;s Services.
+        ///   Looks up a localized string similar to Subscriptions.
         /// </summary>
         public static string SubscriptionServices {
             get {
@@ -1544,7 +1544,7 @@ namespace TalraRo.AzureXplorer {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Subscription&apos;s Storage Services.
+        ///   Looks up a localized string similar to Storage Accounts.
         /// </summary>
         public static string SubscriptionStorageServices {
             get {
@@ -1654,7 +1654,7 @@ namespace TalraRo.AzureXplorer {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Table&apos;s Services.
+        ///   Looks up a localized string similar to Tables.
         /// </summary>
         public static string TableServices {
             get {
@@ -1681,7 +1681,7 @@ namespace TalraRo.AzureXplorer {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Table Explorer.
+        ///   Looks up a localized string similar to Table Explorer - {0}/{1}.
         /// </summary>
         public static string TableToolWindowTitle {
             get {
@@ -1737,7 +1737,7 @@ namespace TalraRo.AzureXplorer {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Traffic Profile&apos;s Services.
+        ///   Looks up a localized string similar to Traffic Profiles.
         /// </summary>
         public static string TrafficProfileServices {
             get {

@@ -103,6 +103,7 @@ namespace TalraRo.AzureXplorer.Gen
             this.propsListView.BeforeLabelEdit += new System.Windows.Forms.LabelEditEventHandler(this.propsListView_BeforeLabelEdit);
             this.propsListView.SelectedIndexChanged += new System.EventHandler(this.propsListView_SelectedIndexChanged);
             this.propsListView.KeyDown += new System.Windows.Forms.KeyEventHandler(this.propsListView_KeyDown);
+            this.propsListView.MouseDown += new System.Windows.Forms.MouseEventHandler(this.propsListView_MouseDown);
             // 
             // nameColumnHeader
             // 

@@ -95,6 +95,7 @@ namespace TalraRo.AzureXplorer.Gen
 
             // Editing starts only after the preview is built, so a rename in AfterLabelEdit finds
             // its column at index - 1.
+            propsListView.LabelEdit = true;
             item.BeginEdit();
         }
 
@@ -419,6 +420,7 @@ namespace TalraRo.AzureXplorer.Gen
                     break;
 
                 case Keys.F2:
+                    propsListView.LabelEdit = true;
                     propsListView.Items[GetSelectedPropertyIndex()].BeginEdit();
                     break;
 
@@ -426,6 +428,15 @@ namespace TalraRo.AzureXplorer.Gen
                     e.Handled = false;
                     break;
             }
+        }
+
+        private void propsListView_MouseDown(object sender, MouseEventArgs e)
+        {
+            // Mono begins a label edit on any click of a selected row and ends one that is refused
+            // with DoEvents, which runs this click's mouse-up inside its mouse-down, and fails. Only
+            // a left click on a row that can be renamed edits it; F2 and a new property turn it on.
+            var item = propsListView.GetItemAt(e.X, e.Y);
+            propsListView.LabelEdit = e.Button == MouseButtons.Left && item != null && item.Index > 2;
         }
 
         private void propsListView_AfterLabelEdit(object sender, LabelEditEventArgs e)

@@ -27,6 +27,20 @@ namespace Amazon.SimpleDB
             m_config = config ?? new AmazonSimpleDBConfig();
         }
 
+        /// <summary>As the SDK's client: raised before each request is sent (WebServiceRequestEventArgs).</summary>
+        public event RequestEventHandler BeforeRequestEvent;
+
+        private class RequestEventArgs : WebServiceRequestEventArgs
+        {
+            public RequestEventArgs(Uri endpoint, IDictionary<string, string> headers, IDictionary<string, string> parameters)
+            {
+                ServiceName = "SimpleDB";
+                Endpoint = endpoint;
+                Headers = headers;
+                Parameters = parameters;
+            }
+        }
+
         public ListDomainsResponse ListDomains()
         {
             return ListDomains(new ListDomainsRequest());
@@ -189,12 +203,14 @@ namespace Amazon.SimpleDB
                 signature = Convert.ToBase64String(hmac.ComputeHash(Encoding.UTF8.GetBytes(stringToSign)));
             }
             var body = Encoding.UTF8.GetBytes(query + "&Signature=" + UrlEncode(signature));
+            var contentType = "application/x-www-form-urlencoded; charset=utf-8";
+            BeforeRequestEvent?.Invoke(this, new RequestEventArgs(uri, new Dictionary<string, string> { { "Content-Type", contentType } }, p));
 
             try
             {
                 var request = (HttpWebRequest)WebRequest.Create(uri);
                 request.Method = "POST";
-                request.ContentType = "application/x-www-form-urlencoded; charset=utf-8";
+                request.ContentType = contentType;
                 if (m_config.Timeout.HasValue) request.Timeout = (int)m_config.Timeout.Value.TotalMilliseconds;
                 request.ContentLength = body.Length;
                 using (var s = request.GetRequestStream())

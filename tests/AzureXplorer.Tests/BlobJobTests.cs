@@ -48,9 +48,9 @@ namespace AzureXplorer.Tests
             package.SetSite(null);
             package.MenuCommandService.GlobalInvoke(new CommandID(new Guid("562B0146-2B3A-4258-96C2-0FFDFD15f89E"), 0x101));
             tree = package.FindToolWindow<AzureXplorerToolWindow>(0, false).HierarchyWindow.TreeView;
-            var account = tree.Nodes[0].Nodes.Cast<TreeNode>().Single(n => n.Text == "Storage's Services").Nodes.Cast<TreeNode>().Single(n => n.Text == "devstoreaccount1");
+            var account = tree.Nodes[0].Nodes.Cast<TreeNode>().Single(n => n.Text == "Storage Accounts").Nodes.Cast<TreeNode>().Single(n => n.Text == "devstoreaccount1");
             account.Expand();
-            containers = account.Nodes.Cast<TreeNode>().Single(n => n.Text == "Blob's Services");
+            containers = account.Nodes.Cast<TreeNode>().Single(n => n.Text == "Blob Containers");
             container = new BlobStorage(Dev).CreateContainer("b" + Guid.NewGuid().ToString("N").Substring(0, 10));
         }
 
@@ -392,8 +392,7 @@ namespace AzureXplorer.Tests
             tabs.SelectedTab = Find<TabPage>(form, "generalTabPage");
             Answering(() => Find<Button>(form, "signaturesButton").PerformClick(), f =>
             {
-                Find<DateTimePicker>(f, "expiryDateTimePicker").Checked = true;
-                Find<DateTimePicker>(f, "expiryDateTimePicker").Value = DateTime.Now.AddHours(2);
+                // The default expiry, an hour on, signs the URL.
                 var signature = ((BindingSource)Find<DataGridView>(f, "signaturesGridView").DataSource)[0];
                 url = (string)signature.GetType().GetProperty("Signature").GetValue(signature);
                 f.Close();
@@ -472,9 +471,9 @@ namespace AzureXplorer.Tests
         /// <summary>The blob services node of the second account, a cloud account on azurite.</summary>
         TreeNode OtherBlobs()
         {
-            var account = tree.Nodes[0].Nodes.Cast<TreeNode>().Single(n => n.Text == "Storage's Services").Nodes.Cast<TreeNode>().Single(n => n.Text == "devstoreaccount2");
+            var account = tree.Nodes[0].Nodes.Cast<TreeNode>().Single(n => n.Text == "Storage Accounts").Nodes.Cast<TreeNode>().Single(n => n.Text == "devstoreaccount2");
             account.Expand();
-            return account.Nodes.Cast<TreeNode>().Single(n => n.Text == "Blob's Services");
+            return account.Nodes.Cast<TreeNode>().Single(n => n.Text == "Blob Containers");
         }
 
         void Properties(TreeNode node, Action<Form> answer)

@@ -126,10 +126,10 @@ namespace AzureXplorer.Tests
 
             var root = tree.Nodes[0];
             Assert.Equal("Windows Azure", root.Text);
-            Assert.Equal(new[] { "Service Bus", "Storage's Services", "Subscription's Services" }, root.Nodes.Cast<TreeNode>().Select(n => n.Text).ToArray());
-            var account = Child(Child(root, "Storage's Services"), "devstoreaccount1");
+            Assert.Equal(new[] { "Service Bus", "Storage Accounts", "Subscriptions" }, root.Nodes.Cast<TreeNode>().Select(n => n.Text).ToArray());
+            var account = Child(Child(root, "Storage Accounts"), "devstoreaccount1");
             account.Expand();
-            var blobs = Child(account, "Blob's Services");
+            var blobs = Child(account, "Blob Containers");
             Assert.Equal("Not loaded", blobs.Nodes[0].Text);
 
             blobs.Expand();
@@ -150,10 +150,27 @@ namespace AzureXplorer.Tests
         }
 
         [Fact]
+        public void StorageAccount_WithoutName_IsRefusedAndTheDialogStaysOpen()
+        {
+            Open();
+            bool? stayedOpen = null;
+            Exec(Child(tree.Nodes[0], "Storage Accounts"), AddAccount, form =>
+            {
+                if (form.GetType().Name == "MessageBoxForm") { form.DialogResult = DialogResult.OK; return; }
+                Click(form, "okButton");
+                var later = new Timer { Interval = 300 };
+                later.Tick += (s, e) => { later.Dispose(); stayedOpen = form.Visible; form.DialogResult = DialogResult.Cancel; };
+                later.Start();
+            });
+            WaitFor(() => stayedOpen.HasValue);
+            Assert.True(stayedOpen.Value);
+        }
+
+        [Fact]
         public void StorageAccounts_AreAddedModifiedAndRemovedAndSaved()
         {
             Open();
-            var storage = Child(tree.Nodes[0], "Storage's Services");
+            var storage = Child(tree.Nodes[0], "Storage Accounts");
 
             Exec(storage, AddAccount, form => EnterAccount(form, "myaccount", Convert.ToBase64String(new byte[] { 1, 2, 3 })));
             WaitFor(() => Saved("myaccount"));
@@ -177,10 +194,10 @@ namespace AzureXplorer.Tests
             StorageServicesTests.AzuritePut(10000, name, true);
             StorageServicesTests.AzuritePut(10001, name, false);
             Open("<Accounts><Account><IsDevStorage>true</IsDevStorage><Host>127.0.0.1</Host></Account></Accounts>");
-            var account = Child(Child(tree.Nodes[0], "Storage's Services"), "devstoreaccount1");
+            var account = Child(Child(tree.Nodes[0], "Storage Accounts"), "devstoreaccount1");
             account.Expand();
 
-            foreach (var folder in new[] { "Blob's Services", "Queue's Services" })
+            foreach (var folder in new[] { "Blob Containers", "Queues" })
             {
                 var node = Child(account, folder);
                 node.Expand();

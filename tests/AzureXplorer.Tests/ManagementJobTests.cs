@@ -106,7 +106,7 @@ namespace AzureXplorer.Tests
             tree = package.FindToolWindow<AzureXplorerToolWindow>(0, false).HierarchyWindow.TreeView;
         }
 
-        TreeNode Subscriptions { get { return Child(tree.Nodes[0], "Subscription's Services"); } }
+        TreeNode Subscriptions { get { return Child(tree.Nodes[0], "Subscriptions"); } }
 
         TreeNode Folder(string text)
         {
@@ -228,6 +228,22 @@ namespace AzureXplorer.Tests
         }
 
         [Fact]
+        public void Subscription_WithoutId_IsRefusedAndTheDialogStaysOpen()
+        {
+            Open(false);
+            bool? stayedOpen = null;
+            Explorer(Subscriptions, AddSubscription, Dialogs(DialogResult.OK, f =>
+            {
+                Click(f, "okButton");
+                var later = new System.Windows.Forms.Timer { Interval = 300 };
+                later.Tick += (s, e) => { later.Dispose(); stayedOpen = f.Visible; f.DialogResult = DialogResult.Cancel; };
+                later.Start();
+            }));
+            WaitFor(() => stayedOpen.HasValue);
+            Assert.True(stayedOpen.Value);
+        }
+
+        [Fact]
         public void Subscriptions_AreAddedModifiedAndImported()
         {
             Open(false);
@@ -262,7 +278,7 @@ namespace AzureXplorer.Tests
             }));
             Child(subscriptions, "Renamed subscription");
             WaitFor(() => Saved("<Thumbprint>" + certificate.Thumbprint));
-            var folder = Child(Child(subscriptions, "Renamed subscription"), "Affinity Group's Services");
+            var folder = Child(Child(subscriptions, "Renamed subscription"), "Affinity Groups");
             folder.Expand();
             WaitFor(() => folder.Nodes.Count == 0);
 
@@ -315,7 +331,7 @@ namespace AzureXplorer.Tests
         public void AffinityGroups_AreCreatedShownAndDeleted()
         {
             Open();
-            var folder = Folder("Affinity Group's Services");
+            var folder = Folder("Affinity Groups");
             WaitFor(() => folder.Nodes.Count == 0);
             var name = "ag" + Guid.NewGuid().ToString("N").Substring(0, 8);
             Explorer(folder, AddAffinityGroup, Dialogs(DialogResult.OK, f =>
@@ -340,7 +356,7 @@ namespace AzureXplorer.Tests
         public void TrafficProfiles_AreCreatedListedAndDeleted()
         {
             Open();
-            var folder = Folder("Traffic Profile's Services");
+            var folder = Folder("Traffic Profiles");
             var name = "tm" + Guid.NewGuid().ToString("N").Substring(0, 8);
             Explorer(folder, AddTrafficProfile, Dialogs(DialogResult.OK, f =>
             {
@@ -359,7 +375,7 @@ namespace AzureXplorer.Tests
         public void StorageAccounts_AreCreatedShownWithKeysAndAddedToStorageServices()
         {
             Open();
-            var folder = Folder("Subscription's Storage Services");
+            var folder = Folder("Storage Accounts");
             Explorer(folder, AddStorageAccount, Dialogs(DialogResult.OK, f =>
             {
                 Descendants(f).OfType<TextBox>().First().Text = "devstoreaccount1";
@@ -376,9 +392,9 @@ namespace AzureXplorer.Tests
             var container = "sub" + Guid.NewGuid().ToString("N").Substring(0, 10);
             StorageServicesTests.AzuritePut(10000, container, true);
             Explorer(node, AddToStorageServices);
-            var account = Child(Child(tree.Nodes[0], "Storage's Services"), "devstoreaccount1");
+            var account = Child(Child(tree.Nodes[0], "Storage Accounts"), "devstoreaccount1");
             account.Expand();
-            var blobs = Child(account, "Blob's Services");
+            var blobs = Child(account, "Blob Containers");
             blobs.Expand();
             Child(blobs, container);
         }
@@ -387,7 +403,7 @@ namespace AzureXplorer.Tests
         public void HostedServices_AreCreatedGivenCertificatesAndDeleted()
         {
             Open();
-            var folder = Folder("Hosted Service's Services");
+            var folder = Folder("Hosted Services");
             var name = "hs" + Guid.NewGuid().ToString("N").Substring(0, 8);
             Explorer(folder, AddHostedService, Dialogs(DialogResult.OK, f =>
             {
@@ -455,7 +471,7 @@ namespace AzureXplorer.Tests
         Control[] OpenHostedService(string name)
         {
             Open();
-            var node = Child(Folder("Hosted Service's Services"), name);
+            var node = Child(Folder("Hosted Services"), name);
             var count = panes.Count;
             typeof(TreeView).GetMethod("OnNodeMouseDoubleClick", BindingFlags.NonPublic | BindingFlags.Instance)
                 .Invoke(tree, new object[] { new TreeNodeMouseClickEventArgs(node, MouseButtons.Left, 2, 0, 0) });
@@ -675,7 +691,7 @@ namespace AzureXplorer.Tests
         IToolWindowPane OpenLogViewer(string service)
         {
             Open();
-            Explorer(Child(Folder("Hosted Service's Services"), service), LogViewerProduction);
+            Explorer(Child(Folder("Hosted Services"), service), LogViewerProduction);
             return panes.Last();
         }
 

@@ -161,8 +161,8 @@ namespace AzureXplorer.Tests
 
         TreeNode SqlServers()
         {
-            var subscription = Expanded(Child(tree.Nodes[0], "Subscription's Services").Nodes[0]);
-            return Expanded(Child(subscription, "SQL Server's Services"));
+            var subscription = Expanded(Child(tree.Nodes[0], "Subscriptions").Nodes[0]);
+            return Expanded(Child(subscription, "SQL Servers"));
         }
 
         /// <summary>A server made at the stand-in, as another program would; returns its name.</summary>
@@ -197,6 +197,7 @@ namespace AzureXplorer.Tests
 
             Exec(folder, AddSqlServer, form =>
             {
+                Assert.False(Field<Button>(form, "okButton").Enabled);
                 Field<TextBox>(form, "loginTextBox").Text = "boss";
                 Field<TextBox>(form, "passwordTextBox").Text = "Secret1!";
                 Field<ComboBox>(form, "locationComboBox").SelectedItem = "North Europe";
@@ -323,7 +324,7 @@ namespace AzureXplorer.Tests
             var saved = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "TalraRo Software", "AzureXplorer", "namespaces.xml");
             WaitFor(() => File.Exists(saved) && File.ReadAllText(saved).Contains("<Name>" + ns + "</Name>") && !File.ReadAllText(saved).Contains("wrong"));
 
-            var queues = Loaded(Child(node, "Queue's Services"));
+            var queues = Loaded(Child(node, "Queues"));
             Assert.Contains("security token", queues.Nodes.Cast<TreeNode>().Single().Text);
 
             Exec(node, ModifyNamespace, form => EnterNamespace(form, ns, "owner", "right"));
@@ -335,7 +336,7 @@ namespace AzureXplorer.Tests
         [Fact]
         public void ServiceBusQueues_AreCreatedListedShownAndDeleted()
         {
-            var queues = Loaded(Child(AddNamespaceNode("owner", "secret"), "Queue's Services"));
+            var queues = Loaded(Child(AddNamespaceNode("owner", "secret"), "Queues"));
             Assert.Empty(queues.Nodes);
 
             Exec(queues, AddQueue, form =>

@@ -45,7 +45,7 @@ namespace AzureXplorer.Tests
             package.SetSite(null);
             package.MenuCommandService.GlobalInvoke(new CommandID(ExplorerCommands, 0x101));
             tree = package.FindToolWindow<AzureXplorerToolWindow>(0, false).HierarchyWindow.TreeView;
-            account = tree.Nodes[0].Nodes.Cast<TreeNode>().Single(n => n.Text == "Storage's Services").Nodes.Cast<TreeNode>().Single(n => n.Text == "devstoreaccount1");
+            account = tree.Nodes[0].Nodes.Cast<TreeNode>().Single(n => n.Text == "Storage Accounts").Nodes.Cast<TreeNode>().Single(n => n.Text == "devstoreaccount1");
             account.Expand();
         }
 
@@ -191,7 +191,7 @@ namespace AzureXplorer.Tests
 
         internal IToolWindowPane OpenTable(string table)
         {
-            var pane = Open(Child(Folder("Table's Services"), table));
+            var pane = Open(Child(Folder("Tables"), table));
             WaitFor(() => Grid(pane).Rows.Count == Rows(table).Count);
             return pane;
         }
@@ -205,12 +205,14 @@ namespace AzureXplorer.Tests
         public void Tables_AreCreatedClearedAndDeletedFromTheExplorer()
         {
             var table = Unique("t");
-            var folder = Folder("Table's Services");
+            var folder = Folder("Tables");
             Explorer(folder, 0x1107, Dialogs(DialogResult.OK, f => { Find<TextBox>(f, "textBox").Text = table; Click(f, "okButton"); }));
             var node = Child(folder, table);
             Assert.Contains(table, new TableStorage(Dev).ListTables());
 
-            Insert(table, Entity("p", "1"), Entity("p", "2"));
+            // Past one batch of 100, so the progress after the first batch is reported.
+            Insert(table, Enumerable.Range(0, 100).Select(i => Entity("p", i.ToString())).ToArray());
+            Insert(table, Entity("q", "1"));
             Explorer(node, 0x1116, Dialogs(DialogResult.Yes));
             WaitFor(() => Rows(table).Count == 0);
 
@@ -281,11 +283,26 @@ namespace AzureXplorer.Tests
             var table = Unique("t");
             new TableStorage(Dev).CreateTable(table);
             var pane = OpenTable(table);
+            var editBegun = true;
 
-            Command(pane, TableCommands, 595, Dialogs(DialogResult.OK, f => { Click(f, "genButton"); f.BeginInvoke((Action)f.Close); }));
+            Command(pane, TableCommands, 595, Dialogs(DialogResult.OK, f =>
+            {
+                // The table settings' designer is shown whole inside the dialog.
+                var designer = Find<Panel>(f, "designerPanel").Controls[0];
+                Assert.True(f.ClientRectangle.Contains(f.RectangleToClient(designer.RectangleToScreen(designer.ClientRectangle))));
+                // A click on the selected Table row begins no label edit: Mono ends a refused one inside the click, and fails.
+                var props = Find<ListView>(f, "propsListView");
+                var items = (Control)typeof(ListView).GetField("item_control", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(props);
+                var at = items.PointToClient(props.PointToScreen(props.Items[0].Bounds.Location + new System.Drawing.Size(5, 5)));
+                typeof(Control).GetMethod("OnMouseDown", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(items, new object[] { new MouseEventArgs(MouseButtons.Left, 1, at.X, at.Y, 0) });
+                editBegun = items.Controls.OfType<TextBox>().Any();
+                Click(f, "genButton");
+                f.BeginInvoke((Action)f.Close);
+            }));
             var rows = Rows(table);
             Assert.Equal(1000, rows.Count);
             Assert.Equal(1000, rows.Select(e => e.RowKey).Distinct().Count());
+            Assert.False(editBegun);
         }
 
         [Fact]
@@ -294,8 +311,8 @@ namespace AzureXplorer.Tests
             var name = Unique("c");
             var blobs = new BlobStorage(Dev);
             var queues = new QueueStorage(Dev);
-            foreach (var kind in new[] { Tuple.Create("Blob's Services", 0x1106, (Func<bool>)(() => blobs.ListContainers(null).Any(c => c.Name == name))),
-                                         Tuple.Create("Queue's Services", 0x1108, (Func<bool>)(() => queues.ListQueues().Any(q => q.Name == name))) })
+            foreach (var kind in new[] { Tuple.Create("Blob Containers", 0x1106, (Func<bool>)(() => blobs.ListContainers(null).Any(c => c.Name == name))),
+                                         Tuple.Create("Queues", 0x1108, (Func<bool>)(() => queues.ListQueues().Any(q => q.Name == name))) })
             {
                 var folder = Folder(kind.Item1);
                 Explorer(folder, kind.Item2, Dialogs(DialogResult.OK, f =>
@@ -319,7 +336,7 @@ namespace AzureXplorer.Tests
             var queue = new QueueStorage(Dev).CreateQueue(name);
             queue.PutMessage("first", TimeSpan.FromHours(1));
             queue.PutMessage("second", TimeSpan.FromHours(1));
-            var pane = Open(Child(Folder("Queue's Services"), name));
+            var pane = Open(Child(Folder("Queues"), name));
             var list = Find<ListView>(pane.Frame.Form, "queueListView");
             WaitFor(() => list.Items.Count == 2);
         }
@@ -331,7 +348,7 @@ namespace AzureXplorer.Tests
             var container = new BlobStorage(Dev).CreateContainer(name);
             foreach (var blob in new[] { "a.txt", "dir/b.txt" })
                 container.GetBlockBlobReference(blob).Put(new MemoryStream(System.Text.Encoding.UTF8.GetBytes(blob)));
-            var pane = Open(Child(Folder("Blob's Services"), name));
+            var pane = Open(Child(Folder("Blob Containers"), name));
             var list = Descendants(pane.Frame.Form).OfType<ListView>().First();
             Func<int> count = () => list.VirtualMode ? list.VirtualListSize : list.Items.Count;
             WaitFor(() => count() == 2);

@@ -28,7 +28,7 @@ namespace AzureXplorer.Tests
 
         IToolWindowPane OpenQueue(string name)
         {
-            return explorer.Open(explorer.Child(explorer.Folder("Queue's Services"), name));
+            return explorer.Open(explorer.Child(explorer.Folder("Queues"), name));
         }
 
         [Fact]
@@ -97,7 +97,7 @@ namespace AzureXplorer.Tests
             new TableStorage(Dev).CreateTable(table);
             for (var batch = 0; batch < 11; batch++)
                 Insert(table, Enumerable.Range(batch * 100, batch < 10 ? 100 : 5).Select(i => Entity("p", i.ToString("D4"))).ToArray());
-            var pane = explorer.Open(explorer.Child(explorer.Folder("Table's Services"), table));
+            var pane = explorer.Open(explorer.Child(explorer.Folder("Tables"), table));
             var grid = Grid(pane);
             WaitFor(() => grid.Rows.Count == 1000 && Status(pane, TableCommands, 768).Enabled);
 
@@ -128,6 +128,8 @@ namespace AzureXplorer.Tests
             var acl = new TablePermissions();
             acl.SharedAccessPolicies.Add(new TalraRo.AzureXplorer.Services.SharedAccessPolicy("readers") { ExpiryTime = DateTime.UtcNow.AddHours(1), Permissions = TalraRo.AzureXplorer.Services.SharedAccessPermissions.Read });
             tables.SetAcl(table, acl);
+            // Read back as the service answers it, the stored expiry is kept.
+            Assert.NotNull(tables.GetAcl(table).SharedAccessPolicies.Single().ExpiryTime);
             string url = null;
 
             Command(explorer.OpenTable(table), TableCommands, 521, f =>
@@ -158,7 +160,7 @@ namespace AzureXplorer.Tests
         {
             var table = Unique("t");
             new TableStorage(Dev).CreateTable(table);
-            var storage = explorer.tree.Nodes[0].Nodes.Cast<TreeNode>().Single(n => n.Text == "Storage's Services");
+            var storage = explorer.tree.Nodes[0].Nodes.Cast<TreeNode>().Single(n => n.Text == "Storage Accounts");
             explorer.Explorer(storage, 0x1104, Dialogs(DialogResult.OK, f =>
             {
                 var connection = f.Controls.OfType<PropertyGrid>().Single().SelectedObject;
@@ -170,7 +172,7 @@ namespace AzureXplorer.Tests
             account.Expand();
             Func<string, TreeNode> folder = text => { var node = account.Nodes.Cast<TreeNode>().Single(n => n.Text == text); node.Expand(); return node; };
 
-            explorer.Explorer(explorer.Child(folder("Table's Services"), table), 0x1103);
+            explorer.Explorer(explorer.Child(folder("Tables"), table), 0x1103);
             var form = OpenForm("TablePropertiesForm");
             WaitFor(() => Property(Property(Property(form, "Controller"), "Model"), "Policies") != null);
             Answering(() => Click(form, "policiesButton"), f =>
@@ -188,8 +190,8 @@ namespace AzureXplorer.Tests
             WaitFor(() => new TableStorage(Dev).GetAcl(table).SharedAccessPolicies.Any(p => p.Id == "readers"));
 
             var cloud = new StorageAccount("devstoreaccount1", StorageServicesTests.DevKey);
-            foreach (var service in new[] { Tuple.Create("Table's Services", (Func<StorageServiceProperties>)(() => new TableStorage(cloud).GetProperties()), (Action<StorageServiceProperties>)new TableStorage(cloud).SetProperties),
-                                            Tuple.Create("Queue's Services", (Func<StorageServiceProperties>)(() => new QueueStorage(cloud).GetProperties()), (Action<StorageServiceProperties>)new QueueStorage(cloud).SetProperties) })
+            foreach (var service in new[] { Tuple.Create("Tables", (Func<StorageServiceProperties>)(() => new TableStorage(cloud).GetProperties()), (Action<StorageServiceProperties>)new TableStorage(cloud).SetProperties),
+                                            Tuple.Create("Queues", (Func<StorageServiceProperties>)(() => new QueueStorage(cloud).GetProperties()), (Action<StorageServiceProperties>)new QueueStorage(cloud).SetProperties) })
             {
                 service.Item3(new StorageServiceProperties());
                 explorer.Explorer(folder(service.Item1), 0x1103, f =>

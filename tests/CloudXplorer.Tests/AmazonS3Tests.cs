@@ -13,6 +13,7 @@ using System.Windows.Forms;
 using Amazon.S3;
 using Amazon.S3.Model;
 using TalraRo.CloudXplorer.Common;
+using TalraRo.CloudXplorer.Common.Commands;
 using TalraRo.CloudXplorer.Common.Mount;
 using TalraRo.CloudXplorer.Common.Storage;
 using TalraRo.CloudXplorer.Infrastructure;
@@ -265,6 +266,13 @@ namespace CloudXplorer.Tests
 		}
 
 		[Fact]
+		public void ObjectPropertiesShowTheFileType()
+		{
+			Put("t.txt", "text");
+			Assert.Equal("TXT File", Shown(Item("t.txt"), "ObjectPropertiesForm", "typeTextBox"));
+		}
+
+		[Fact]
 		public void PresignedUrlReadsObjectWithoutKey()
 		{
 			Put("s.txt", "shared");
@@ -287,16 +295,62 @@ namespace CloudXplorer.Tests
 			}
 
 			var mount = Assert.IsAssignableFrom<IMountPoint>(Item("pack.zip"));
+			var target = Path.Combine(Path.GetTempPath(), "down-" + Guid.NewGuid().ToString("N"));
 			RunUi(async owner =>
 			{
 				var dir = (await mount.ListAsync(null, ListBehavior.Folders | ListBehavior.Files, CancellationToken.None)).Single();
 				var file = (ICloudBlobItem)(await ((IMountItem)dir).MountPoint.ListAsync("dir/", ListBehavior.Files, CancellationToken.None)).Single();
-				using (var content = new MemoryStream())
-				{
-					await manager.DownloadBlobAsync(file, content, null);
-					Assert.Equal("zipped", Encoding.UTF8.GetString(content.ToArray()).TrimStart('\uFEFF'));
-				}
+				Assert.True(await manager.DownloadAsync(owner, new ICloudItem[] { file }, target, DownloadBehavior.None, null));
 			});
+			Assert.Equal("zipped", File.ReadAllText(Path.Combine(target, "readme.txt")));
+		}
+
+		/// <summary>Runs an Encryption menu command on one object, answering its question with Yes; gives the question.</summary>
+		private string RunEncryption(string command, ICloudItem item)
+		{
+			string question = null;
+			var type = typeof(TalraRo.CloudXplorer.AmazonS3.ObjectItem).Assembly.GetType("TalraRo.CloudXplorer.AmazonS3.Commands." + command);
+			Func<Control, Control[]> all = null;
+			all = c => c.Controls.Cast<Control>().SelectMany(x => new[] { x }.Concat(all(x))).ToArray();
+			RunUi(owner =>
+			{
+				var timer = new System.Windows.Forms.Timer { Interval = 50 };
+				timer.Tick += (s, e) =>
+				{
+					var yes = Application.OpenForms.Cast<Form>().Where(x => x.Visible).SelectMany(all).OfType<Button>().FirstOrDefault(x => x.Text == "Yes");
+					if (yes != null)
+					{
+						timer.Stop();
+						question = all(yes.FindForm()).OfType<Label>().Last().Text;
+						yes.PerformClick();
+					}
+				};
+				timer.Start();
+				return ((CommandBase)Activator.CreateInstance(type, true)).ExecuteAsync(new CommandState(item.GetParent(), new[] { item }));
+			});
+			return question;
+		}
+
+		[Fact]
+		public void EncryptAfterNewHeadersKeepsThemInVersionedBucket()
+		{
+			Sdk.PutBucketVersioningAsync(new PutBucketVersioningRequest { BucketName = bucket, VersioningConfig = new S3BucketVersioningConfig { Status = VersionStatus.Enabled } }).Wait();
+			Put("v.txt", "versioned");
+			var item = (TalraRo.CloudXplorer.AmazonS3.ObjectItem)Item("v.txt");
+			item.Object.GetPropertiesAsync().Wait();
+			item.Object.SetPropertiesAsync(new TalraRo.CloudXplorer.AmazonS3.Infrastructure.ObjectProperties("v.txt") { ContentType = "text/x-new" }).Wait();
+			Assert.StartsWith("Encrypt", RunEncryption("EncryptCommand", item));
+			var head = Sdk.GetObjectMetadataAsync(bucket, "v.txt").Result;
+			Assert.Equal(ServerSideEncryptionMethod.AES256, head.ServerSideEncryptionMethod);
+			Assert.Equal("text/x-new", head.Headers.ContentType);
+		}
+
+		[Fact]
+		public void ListedEncryptedObjectIsDecrypted()
+		{
+			Sdk.PutObjectAsync(new PutObjectRequest { BucketName = bucket, Key = "e.txt", ContentBody = "secret", ServerSideEncryptionMethod = ServerSideEncryptionMethod.AES256 }).Wait();
+			Assert.StartsWith("Remove the encryption", RunEncryption("DecryptCommand", Item("e.txt")));
+			Assert.NotEqual(ServerSideEncryptionMethod.AES256, Sdk.GetObjectMetadataAsync(bucket, "e.txt").Result.ServerSideEncryptionMethod);
 		}
 	}
 }

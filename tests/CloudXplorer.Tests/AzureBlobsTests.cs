@@ -48,7 +48,7 @@ namespace CloudXplorer.Tests
 			IoC.Resolve<SettingsManager>().LoadSettings();
 
 			var type = StorageAccountType.AzureDevStorage;
-			var info = IoC.Resolve<IStorageAccountInfoFactory>(type).CreateAccountInfo("devstoreaccount1", null, false);
+			var info = IoC.Resolve<IStorageAccountInfoFactory>(type).CreateAccountInfo("devstoreaccount1", Convert.ToBase64String(Sdk.Credentials.ExportKey()), false);
 			account = IoC.Resolve<ICloudItemFactory>(type).CreateAccountItem(new StorageAccount(info, type));
 			manager = IoC.Resolve<IStorageManager>(type);
 			container = Sdk.GetContainerReference("t" + Guid.NewGuid().ToString("N"));
@@ -155,6 +155,33 @@ namespace CloudXplorer.Tests
 				manager.CreateNewFolder(owner, parent);
 				await Until(async () => (await manager.ListAsync(owner, parent, ListBehavior.Folders, CancellationToken.None)).OfType<ICloudFolderItem>().Any(x => x.Name == "docs"));
 			});
+		}
+
+		[Fact]
+		public void FolderNameWithEmptyPartIsRefusedWithItsReason()
+		{
+			string shown = null;
+			System.Collections.Generic.IEnumerable<string> Texts(Control c) => new[] { c.Text }.Concat(c.Controls.Cast<Control>().SelectMany(Texts));
+			RunUi(async owner =>
+			{
+				Answer("CreateNewFolderForm", f => { Find<TextBox>(f, "textBox").Text = "a//b"; Find<Button>(f, "okButton").PerformClick(); });
+				var timer = new System.Windows.Forms.Timer { Interval = 50 };
+				timer.Tick += (s, e) =>
+				{
+					var box = Application.OpenForms.Cast<Form>().FirstOrDefault(x => x.Text == "CloudXplorer" && x.Visible);
+					if (box != null)
+					{
+						timer.Stop();
+						shown = string.Join(" ", Texts(box));
+						box.Close();
+						Answer("CreateNewFolderForm", g => g.Close());
+					}
+				};
+				timer.Start();
+				manager.CreateNewFolder(owner, manager.GetChild(account, container.Name));
+				await Until(() => Task.FromResult(shown != null));
+			});
+			Assert.Contains("must not be empty or have an empty part between slashes", shown);
 		}
 
 		[Fact]
@@ -411,6 +438,118 @@ namespace CloudXplorer.Tests
 			blob.FetchAttributesAsync().Wait();
 			Assert.Equal(LeaseState.Leased, blob.Properties.LeaseState);
 			blob.BreakLeaseAsync(TimeSpan.Zero).Wait();
+		}
+
+		[Fact]
+		public void FolderIsUploadedWithItsFiles()
+		{
+			var folder = Path.Combine(Path.GetTempPath(), "up-" + Guid.NewGuid().ToString("N"));
+			Directory.CreateDirectory(Path.Combine(folder, "sub"));
+			File.WriteAllText(Path.Combine(folder, "a.txt"), "top");
+			File.WriteAllText(Path.Combine(folder, "sub", "b.txt"), "deep");
+			RunUi(owner => manager.UploadAsync(owner, new[] { folder }, manager.GetChild(account, container.Name), UploadBehavior.ForceOverwrite));
+			Assert.Equal("top", Text(Path.GetFileName(folder) + "/a.txt"));
+			Assert.Equal("deep", Text(Path.GetFileName(folder) + "/sub/b.txt"));
+		}
+
+		[Fact]
+		public void UploadedBlobGetsContentTypeAndCacheControlPreset()
+		{
+			TalraRo.CloudXplorer.Common.Infrastructure.CacheControlManager.Assign(new[] { Tuple.Create(".txt", "max-age=60") });
+			var file = Path.Combine(Path.GetTempPath(), "up-" + Guid.NewGuid().ToString("N") + ".txt");
+			File.WriteAllText(file, "typed");
+			RunUi(owner => manager.UploadAsync(owner, new[] { file }, manager.GetChild(account, container.Name), UploadBehavior.ForceOverwrite));
+			var blob = container.GetBlockBlobReference(Path.GetFileName(file));
+			blob.FetchAttributesAsync().Wait();
+			Assert.Equal("text/plain", blob.Properties.ContentType);
+			Assert.Equal("max-age=60", blob.Properties.CacheControl);
+		}
+
+		[Fact]
+		public void S3ObjectIsPastedThroughItsSignedUrl()
+		{
+			var s3 = new Amazon.S3.AmazonS3Client("AKIDTEST", "secret", new Amazon.S3.AmazonS3Config { ServiceURL = "http://127.0.0.1:10097", ForcePathStyle = true, AuthenticationRegion = "us-east-1" });
+			s3.PutBucketAsync(container.Name).Wait();
+			s3.PutObjectAsync(new Amazon.S3.Model.PutObjectRequest { BucketName = container.Name, Key = "s3.txt", ContentBody = "from s3" }).Wait();
+			var type = StorageAccountType.AmazonS3;
+			var s3Account = IoC.Resolve<ICloudItemFactory>(type).CreateAccountItem(new StorageAccount(IoC.Resolve<IStorageAccountInfoFactory>(type).CreateAccountInfo("AKIDTEST", "secret", false), type));
+			var s3Manager = IoC.Resolve<IStorageManager>(type);
+			RunUi(async owner =>
+			{
+				var items = (await s3Manager.ListAsync(owner, s3Manager.GetChild(s3Account, container.Name), ListBehavior.Files, CancellationToken.None)).ToArray();
+				await manager.CopyAsync(owner, items, manager.GetChild(account, container.Name));
+			});
+			Assert.Equal("from s3", Text("s3.txt"));
+		}
+
+		[Fact]
+		public void DevelopmentStorageUrlNamesTheAccount()
+		{
+			Put("u.txt", "url");
+			Assert.Equal(container.Uri + "/u.txt", manager.GetUri(Item("u.txt").Result));
+		}
+
+		[Fact]
+		public void FirstSignatureOfTheFormExpiresAndReads()
+		{
+			Put("e.txt", "expiring");
+			string url = null;
+			RunUi(async owner =>
+			{
+				Answer("BlobPropertiesForm", f =>
+				{
+					Answer("ServiceSharedAccessSignatureForm", d =>
+					{
+						// Read once the form has loaded: the read permission it ticks last is in the signature.
+						var wait = new System.Windows.Forms.Timer { Interval = 50 };
+						wait.Tick += (s, e) =>
+						{
+							var rows = Find<DataGridView>(d, "signaturesGridView").Rows;
+							var signature = rows.Count == 0 ? null : (string)rows[0].DataBoundItem.GetType().GetProperty("Signature").GetValue(rows[0].DataBoundItem);
+							if (signature == null || !signature.Contains("sp=r")) return;
+							wait.Stop();
+							url = signature;
+							d.Close();
+							f.Close();
+						};
+						wait.Start();
+					});
+					Find<Button>(f, "signaturesButton").PerformClick();
+				});
+				manager.ShowProperties(owner, new[] { await Item("e.txt") });
+				await Until(() => Task.FromResult(url != null));
+			});
+			Assert.Contains("se=", url);
+			Assert.Equal("expiring", new WebClient().DownloadString(url));
+		}
+
+		[Fact]
+		public void PolicySavedInPropertiesOffersSignatureFromPolicy()
+		{
+			Put("p.txt", "policy");
+			RunUi(async owner =>
+			{
+				var closed = new TaskCompletionSource<bool>();
+				Answer("BlobPropertiesForm", f =>
+				{
+					f.FormClosed += (s, e) => closed.TrySetResult(true);
+					var acl = Find<ComboBox>(f, "aclComboBox");
+					var wait = new System.Windows.Forms.Timer { Interval = 50 };
+					wait.Tick += (s, e) =>
+					{
+						if (!acl.Enabled) return;
+						wait.Stop();
+						var model = f.GetType().GetProperty("Controller").GetValue(f).GetType().GetProperty("Model");
+						var policy = new TalraRo.CloudXplorer.AzureBlobs.Infrastructure.SharedAccessPolicy("readers") { ExpiryTime = DateTime.UtcNow.AddDays(1), Permissions = TalraRo.CloudXplorer.AzureBlobs.Infrastructure.SharedAccessPermissions.Read };
+						model.PropertyType.GetProperty("ContainerPolicies").SetValue(model.GetValue(f.GetType().GetProperty("Controller").GetValue(f)), new System.Collections.Generic.List<TalraRo.CloudXplorer.AzureBlobs.Infrastructure.SharedAccessPolicy> { policy });
+						Find<Button>(f, "okButton").PerformClick();
+					};
+					wait.Start();
+				});
+				manager.ShowProperties(owner, new[] { manager.GetChild(account, container.Name) });
+				await closed.Task;
+				Assert.NotNull(Command(await Item("p.txt"), "SharedAccessSignatureFromPolicy"));
+			});
 		}
 
 		/// <summary>A command of the item's context menu, as the program lists it.</summary>

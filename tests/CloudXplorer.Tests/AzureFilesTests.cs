@@ -15,6 +15,8 @@ using Microsoft.WindowsAzure.Storage;
 using Microsoft.WindowsAzure.Storage.Auth;
 using Microsoft.WindowsAzure.Storage.File;
 using TalraRo.CloudXplorer.Common;
+using TalraRo.CloudXplorer.Common.Behaviors;
+using TalraRo.CloudXplorer.Common.Commands;
 using TalraRo.CloudXplorer.Common.Mount;
 using TalraRo.CloudXplorer.Common.Storage;
 using TalraRo.CloudXplorer.Infrastructure;
@@ -242,6 +244,67 @@ namespace CloudXplorer.Tests
 			Assert.Contains("sig=", url);
 			Assert.Equal("shared", new WebClient().DownloadString(url));
 			Assert.Throws<WebException>(() => new WebClient().DownloadString(url.Replace("sig=", "sig=x")));
+		}
+
+		[Fact]
+		public void FirstSignatureOfTheFormExpiresAndReads()
+		{
+			Put("e.txt", "expiring");
+			string url = null;
+			RunUi(async owner =>
+			{
+				Answer(f => f.GetType().Name == "FilePropertiesForm", f =>
+				{
+					Answer(d => d.GetType().Name == "ServiceSharedAccessSignatureForm", d =>
+					{
+						// Read once the form has loaded: the read permission it ticks last is in the signature.
+						var wait = new System.Windows.Forms.Timer { Interval = 50 };
+						wait.Tick += (s, e) =>
+						{
+							var rows = Find<DataGridView>(d, "signaturesGridView").Rows;
+							var signature = rows.Count == 0 ? null : (string)rows[0].DataBoundItem.GetType().GetProperty("Signature").GetValue(rows[0].DataBoundItem);
+							if (signature == null || !signature.Contains("sp=r")) return;
+							wait.Stop();
+							url = signature;
+							d.Close();
+							f.Close();
+						};
+						wait.Start();
+					});
+					Find<Button>(f, "signaturesButton").PerformClick();
+				});
+				manager.ShowProperties(owner, new[] { await Item("e.txt") });
+				for (int i = 0; i < 200 && url == null; i++) await Task.Delay(50);
+			});
+			Assert.Contains("se=", url);
+			Assert.Equal("expiring", new WebClient().DownloadString(url));
+		}
+
+		[Fact]
+		public void UploadOpensTheFileDialog()
+		{
+			RunUi(owner =>
+			{
+				var command = ((IContextMenuBehavior)ShareItem).GetMenuItems(new ICloudItem[0], Keys.None).First(x => x != null);
+				Answer(f => f.GetType().Name == "DialogForm", f => f.Close());
+				command.Execute(new CommandState(ShareItem, new ICloudItem[0]));
+				return Task.FromResult(0);
+			});
+		}
+
+		[Fact]
+		public void SharedAccessAccountReachesTheEndpointSetting()
+		{
+			var sas = new CloudStorageAccount(new StorageCredentials(AccountName, TalraRo.Stubs.AzureFilesServer.AzureFilesServer.DevelopmentKey), true).GetSharedAccessSignature(new SharedAccessAccountPolicy
+			{
+				Permissions = SharedAccessAccountPermissions.Read | SharedAccessAccountPermissions.List, Services = SharedAccessAccountServices.File,
+				ResourceTypes = SharedAccessAccountResourceTypes.Service | SharedAccessAccountResourceTypes.Container | SharedAccessAccountResourceTypes.Object, SharedAccessExpiryTime = DateTime.UtcNow.AddHours(1)
+			});
+			var type = StorageAccountType.AzureFiles;
+			var info = IoC.Resolve<IStorageAccountInfoFactory>(type).CreateAccountInfo("https://" + AccountName + ".file.core.windows.net/" + sas);
+			var sasAccount = IoC.Resolve<ICloudItemFactory>(type).CreateAccountItem(new StorageAccount(info, type));
+			var shares = manager.ListAsync(default(HandleRef), sasAccount, ListBehavior.Folders, CancellationToken.None).Result;
+			Assert.Contains(shares, x => x.Name == share.Name);
 		}
 
 		[Fact]

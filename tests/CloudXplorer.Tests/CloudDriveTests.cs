@@ -71,7 +71,7 @@ namespace CloudXplorer.Tests
 		}
 
 		/// <summary>A code from the stand-in's sign-in, redeemed for tokens, handed to the plug-in's AuthManager as the auth file holds them.</summary>
-		private static void SignIn(string name)
+		private static void SignIn(string name, string refresh = null)
 		{
 			var authorize = (HttpWebRequest)WebRequest.Create(Server.BaseUrl + "/ap/oa?client_id=YOUR_CLIENT_ID&scope=clouddrive%3Aread_all&response_type=code&redirect_uri=https%3A%2F%2Flocalhost");
 			authorize.AllowAutoRedirect = false;
@@ -89,7 +89,7 @@ namespace CloudXplorer.Tests
 			Func<string, string> protect = x => Convert.ToBase64String(ProtectedData.Protect(Encoding.UTF8.GetBytes(x), null, DataProtectionScope.CurrentUser));
 			var doc = new XmlDocument();
 			doc.LoadXml(string.Format("<Contexts StorageAccountType=\"CloudDrive\"><Context AccountName=\"{0}\"><AccessToken>{1}</AccessToken><RefreshToken>{2}</RefreshToken><Expires>{3}</Expires></Context></Contexts>",
-				name, protect("expired"), protect((string)tokens["refresh_token"]), DateTimeHelper.ConvertDateTimeToIsoString(DateTime.UtcNow.AddHours(-1))));
+				name, protect("expired"), protect(refresh ?? (string)tokens["refresh_token"]), DateTimeHelper.ConvertDateTimeToIsoString(DateTime.UtcNow.AddHours(-1))));
 			IoC.Resolve<IAuthManager>(StorageAccountType.CloudDrive).UnPersist(doc.DocumentElement);
 		}
 
@@ -160,13 +160,15 @@ namespace CloudXplorer.Tests
 		{
 			var file = Path.Combine(Path.GetTempPath(), "cdnote-" + Guid.NewGuid().ToString("N") + ".txt");
 			File.WriteAllText(file, "note");
+			var okAtStart = true;
 			UiThread.Run(async owner =>
 			{
 				await manager.UploadAsync(owner, new[] { file }, account, UploadBehavior.None, null);
-				Answer(f => f.GetType().Name == "CreateNewFolderForm", f => { All(f).OfType<TextBox>().Single().Text = "docs"; All(f).OfType<Button>().First(x => x.Name == "okButton").PerformClick(); });
+				Answer(f => f.GetType().Name == "CreateNewFolderForm", f => { okAtStart = All(f).OfType<Button>().First(x => x.Name == "okButton").Enabled; All(f).OfType<TextBox>().Single().Text = "docs"; All(f).OfType<Button>().First(x => x.Name == "okButton").PerformClick(); });
 				manager.CreateNewFolder(owner, account);
 				for (int i = 0; i < 200 && !(await manager.ListAsync(owner, account, ListBehavior.None, CancellationToken.None)).Any(x => x.Name == "docs"); i++) await Task.Delay(50);
 			});
+			Assert.False(okAtStart);
 			var docs = Item(account, "docs");
 			UiThread.Run(owner => manager.RenameAsync(owner, docs, "papers"));
 			var papers = Item(account, "papers");
@@ -205,6 +207,49 @@ namespace CloudXplorer.Tests
 				entry.DownloadAsync(stream).Wait();
 				Assert.Equal("zipped text", Encoding.UTF8.GetString(stream.ToArray()));
 			}
+		}
+
+		[Fact]
+		public void FolderAndMountItemPropertiesCloseWithTheirButton()
+		{
+			var dir = Path.Combine(Path.GetTempPath(), "cdprop-" + Guid.NewGuid().ToString("N"));
+			Directory.CreateDirectory(dir);
+			using (var archive = new Ionic.Zip.ZipFile())
+			{
+				archive.AddEntry("inner/readme.txt", "zipped");
+				archive.Save(Path.Combine(dir, "a.zip"));
+			}
+			UiThread.Run(owner => manager.UploadAsync(owner, new[] { dir }, account, UploadBehavior.None, null));
+			var folder = Item(account, Path.GetFileName(dir));
+			foreach (var shown in new[] { Tuple.Create(folder, "FolderPropertiesForm"), Tuple.Create(Item(Item(folder, "a.zip"), "inner"), "MountItemPropertiesForm") })
+			{
+				Form form = null;
+				UiThread.Run(async owner =>
+				{
+					manager.ShowProperties(owner, new[] { shown.Item1 });
+					for (int i = 0; i < 100 && (form = Application.OpenForms.Cast<Form>().FirstOrDefault(x => x.Visible && x.GetType().Name == shown.Item2)) == null; i++) await Task.Delay(50);
+					All(form).OfType<Button>().Single().PerformClick();
+				});
+				Assert.True(form.IsDisposed);
+			}
+		}
+
+		[Fact]
+		public void RefusedTokenRefreshFailsAndTheNextCallSignsInAgain()
+		{
+			var type = StorageAccountType.CloudDrive;
+			var name = Guid.NewGuid().ToString();
+			var refused = new StorageAccount(IoC.Resolve<IStorageAccountInfoFactory>(type).CreateAccountInfo(name, null, true), type);
+			IoC.Resolve<IAccountManager>().Accounts.Add(refused);
+			SignIn(name, "refused");
+			var item = IoC.Resolve<ICloudItemFactory>(type).CreateAccountItem(refused);
+			UiThread.Run(owner => Task.CompletedTask); // the program's main window, which signs in
+			Assert.ThrowsAny<Exception>(() => List(item));
+
+			// Not left waiting on the refused tokens: the next call goes on to the sign-in window (which fails at once
+			// under Mono, whose browser has no ActiveX).
+			var again = manager.ListAsync(new HandleRef(), item, ListBehavior.None, CancellationToken.None);
+			Assert.True(again.ContinueWith(x => x.IsFaulted).Wait(TimeSpan.FromSeconds(30)));
 		}
 	}
 }

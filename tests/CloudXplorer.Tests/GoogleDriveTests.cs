@@ -605,7 +605,7 @@ namespace CloudXplorer.Tests
 			UiThread.Run(async owner =>
 			{
 				AnswerYes();
-				await ((IContextMenuBehavior)account).GetMenuItems(null, Keys.None).Single(x => x != null && x.Text == "Signout").ExecuteAsync(new CommandState(account));
+				await ((IContextMenuBehavior)account).GetMenuItems(null, Keys.None).Single(x => x != null && x.Text == "Sign out").ExecuteAsync(new CommandState(account));
 			});
 			Assert.DoesNotContain(store, PersistedTokens());
 			var refused = Assert.Throws<WebException>(() => Drive("POST", "/drive/v2/files", "application/json", Encoding.UTF8.GetBytes("{}")));

@@ -289,6 +289,14 @@ namespace CloudXplorer.Tests
 			var rules = gsBucket.GetLifecycleAsync().Result.Rules;
 			Assert.Equal(30, rules[0].Condition.Age);
 			Assert.Equal(2, rules[1].Condition.NumberOfNewerVersions);
+
+			// The rule window lists each rule by its description.
+			var form = OnUi(() => (Form)Activator.CreateInstance(UiType("LifecycleForm"), gsBucket));
+			var list = Field<ListBox>(form, "m_rules");
+			UiThread.Run(owner => { form.Show(); return Task.CompletedTask; });
+			WaitFor(() => OnUi(() => list.Items.Count) == 2);
+			Assert.EndsWith(" 30", OnUi(() => list.GetItemText(list.Items[0])));
+			OnUi(() => { form.Close(); return true; });
 		}
 
 		[Fact]
@@ -325,8 +333,36 @@ namespace CloudXplorer.Tests
 			Assert.DoesNotContain("<Key>v.txt</Key>", Call("GET", "/" + bucket + "?versions"));
 			Assert.Contains("<Key>w.txt</Key>", Call("GET", "/" + bucket + "?versions"));
 
+			Call("PUT", "/" + bucket + "/f/");
+			Call("PUT", "/" + bucket + "/f/g/deep.txt", "3");
 			UiThread.Run(owner => { AnswerYes(); return manager.DeleteAsync(owner, new ICloudItem[] { bucketItem }, false, false); });
 			Assert.DoesNotContain(List(account), x => x.Name == bucket);
+		}
+
+		[Fact]
+		public void PendingSignInLeavesTheSavedTokens()
+		{
+			var type = StorageAccountType.GoogleStorage;
+			var other = "p" + Guid.NewGuid().ToString("N").Substring(0, 12);
+			var info = IoC.Resolve<IStorageAccountInfoFactory>(type).CreateAccountInfo(other, null, true);
+			info.AdditionalInfo = other;
+			var pending = manager.ListAsync(default(HandleRef), IoC.Resolve<ICloudItemFactory>(type).CreateAccountItem(new StorageAccount(info, type)), ListBehavior.None, CancellationToken.None);
+			Form dialog = null;
+			WaitFor(() => (dialog = OnUi(() => Application.OpenForms.Cast<Form>().FirstOrDefault(x => x.Visible && x.GetType() == UiType("AuthDialog")))) != null);
+			var persisted = new StringBuilder();
+			try
+			{
+				using (var writer = XmlWriter.Create(persisted, new XmlWriterSettings { ConformanceLevel = ConformanceLevel.Fragment }))
+				{
+					IoC.Resolve<IAuthManager>(type).Persist(writer);
+				}
+			}
+			finally
+			{
+				dialog.Invoke((Action)dialog.Close);
+			}
+			Assert.Contains("ProjectId=\"" + project + "\"", persisted.ToString());
+			Assert.ThrowsAny<Exception>(() => pending.Wait());
 		}
 
 		[Fact]

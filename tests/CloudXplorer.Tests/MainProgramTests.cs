@@ -7,13 +7,18 @@ using System.IO;
 using System.Linq;
 using System.Net;
 using System.Reflection;
+using System.Runtime.InteropServices;
 using System.Threading;
 using System.Threading.Tasks;
 using System.Windows.Forms;
 using System.Xml;
+using Microsoft.WindowsAzure.Storage;
+using Microsoft.WindowsAzure.Storage.Blob;
 using RibbonLib;
 using TalraRo.CloudXplorer;
 using TalraRo.CloudXplorer.Common;
+using TalraRo.CloudXplorer.Common.Behaviors;
+using TalraRo.CloudXplorer.Common.Caching;
 using TalraRo.CloudXplorer.Common.Commands;
 using TalraRo.CloudXplorer.Common.Events;
 using TalraRo.CloudXplorer.Common.Favorites;
@@ -26,6 +31,7 @@ using TalraRo.CloudXplorer.Infrastructure.Commands;
 using TalraRo.CloudXplorer.Infrastructure.Menus;
 using TalraRo.CloudXplorer.UI;
 using TalraRo.CloudXplorer.UI.Ribbon;
+using TalraRo.Licensing.Helpers;
 using Xunit;
 
 namespace CloudXplorer.Tests
@@ -224,6 +230,18 @@ namespace CloudXplorer.Tests
 		}
 
 		[Fact]
+		public void AboutShowsTheEndOfTheEvaluation()
+		{
+			UseProgramContainer();
+			using (var about = new AboutForm())
+			{
+				about.Show();
+				var label = about.Controls.Find("evaluationLabel", true).Single();
+				Assert.Contains(LicenseHelper.GetEvaluationExpirationDate().ToShortDateString(), label.Text);
+			}
+		}
+
+		[Fact]
 		public async Task FeedbackIsPostedToTheConfiguredAddress()
 		{
 			var url = ConfigurationManager.AppSettings["FeedbackUrl"];
@@ -264,7 +282,7 @@ namespace CloudXplorer.Tests
 		}
 
 		/// <summary>The list of the favourites root, once the program has loaded its favourites file.</summary>
-		private static async Task<ListManager> FavoritesList(params TestContainer[] containers)
+		private static async Task<ListManager> FavoritesList(params ICloudItem[] containers)
 		{
 			if (form == null)
 			{
@@ -339,6 +357,187 @@ namespace CloudXplorer.Tests
 				{
 					Array.ForEach(containers, IoC.Resolve<IFavoritesManager>().RemoveFavorite);
 				}
+			});
+		}
+
+		/// <summary>A plain click on a row of a multiple selection, as Mono's list takes it (at the pointer).</summary>
+		[Fact]
+		public void ClickOnARowOfAMultipleSelectionSelectsItAlone()
+		{
+			var containers = new[] { new TestContainer("red"), new TestContainer("green") };
+			UiThread.Run(async owner =>
+			{
+				try
+				{
+					var listView = (await FavoritesList(containers)).ListView;
+					listView.SelectedIndices.Add(0);
+					listView.SelectedIndices.Add(1);
+					var bounds = listView.Items[1].Bounds;
+					Cursor.Position = listView.PointToScreen(new System.Drawing.Point(bounds.X + 5, bounds.Y + bounds.Height / 2));
+					var items = (Control)typeof(ListView).GetField("item_control", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(listView);
+					var at = items.PointToClient(Cursor.Position);
+					typeof(Control).GetMethod("OnMouseDown", BindingFlags.NonPublic | BindingFlags.Instance)
+						.Invoke(items, new object[] { new MouseEventArgs(MouseButtons.Left, 1, at.X, at.Y, 0) });
+					Assert.Equal(new[] { 1 }, listView.SelectedIndices.Cast<int>());
+				}
+				finally
+				{
+					Array.ForEach(containers, IoC.Resolve<IFavoritesManager>().RemoveFavorite);
+				}
+			});
+		}
+
+		/// <summary>
+		/// Mono begins a label edit on any click of a selected row and ends a refused one with
+		/// DoEvents, inside the click: a right click (as the context menu's) begins none.
+		/// </summary>
+		[Fact]
+		public void RightClickOnASelectedRowBeginsNoLabelEdit()
+		{
+			var containers = new[] { new TestContainer("amber") };
+			UiThread.Run(async owner =>
+			{
+				try
+				{
+					var listManager = await FavoritesList(containers);
+					var row = listManager.ListView.Items[listManager.Items.FindIndex(x => x.Name == "amber")];
+					row.Selected = row.Focused = true;
+					Cursor.Position = listManager.ListView.PointToScreen(new System.Drawing.Point(row.Bounds.X + 5, row.Bounds.Y + row.Bounds.Height / 2));
+					var items = (Control)typeof(ListView).GetField("item_control", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(listManager.ListView);
+					var at = items.PointToClient(Cursor.Position);
+					typeof(Control).GetMethod("OnMouseDown", BindingFlags.NonPublic | BindingFlags.Instance)
+						.Invoke(items, new object[] { new MouseEventArgs(MouseButtons.Right, 1, at.X, at.Y, 0) });
+					Assert.DoesNotContain(items.Controls.OfType<TextBox>(), x => x.Visible);
+				}
+				finally
+				{
+					Array.ForEach(containers, IoC.Resolve<IFavoritesManager>().RemoveFavorite);
+				}
+			});
+		}
+
+		/// <summary>Mono's label editor of the icon views hands Return back as a line break.</summary>
+		[Fact]
+		public void FavoriteRenamedInAnIconViewIsRenamedInTheTree()
+		{
+			var containers = new[] { new TestContainer("violet") };
+			UiThread.Run(async owner =>
+			{
+				try
+				{
+					var listManager = await FavoritesList(containers);
+					var index = listManager.Items.FindIndex(x => x.Name == "violet");
+					var favorite = listManager.Items[index];
+					typeof(ListView).GetMethod("OnAfterLabelEdit", BindingFlags.NonPublic | BindingFlags.Instance)
+						.Invoke(listManager.ListView, new object[] { new LabelEditEventArgs(index, "indigo\n") });
+					var favoritesNode = IoC.Resolve<HierarchyManager>().TreeView.Nodes.Cast<TreeNode>().First(x => x.Tag is FavAccountItem);
+					await Until(() => favoritesNode.Nodes.Cast<TreeNode>().Any(x => x.Text == "indigo"), "renamed in the tree");
+					Assert.Equal("indigo", favorite.Name);
+				}
+				finally
+				{
+					Array.ForEach(containers, IoC.Resolve<IFavoritesManager>().RemoveFavorite);
+				}
+			});
+		}
+
+		[Fact]
+		public void FavoriteIsRemovedFromItsMenu()
+		{
+			WithContainer(async (owner, container) =>
+			{
+				var listManager = await FavoritesList(container);
+				var menu = IoC.Resolve<ListViewContextMenu>();
+				menu.Initialize(listManager.Parent, listManager.Items.ToArray());
+				menu.MenuItems.Cast<MenuItem>().Single(x => x.Text == "Remove from Favorites").PerformClick();
+				await Until(() => listManager.Items.Count == 0, "removed");
+			});
+		}
+
+		[Fact]
+		public void StatusBarFollowsADeletedRow()
+		{
+			var containers = new[] { new TestContainer("cyan"), new TestContainer("teal") };
+			UiThread.Run(async owner =>
+			{
+				try
+				{
+					var listManager = await FavoritesList(containers);
+					var status = form.Controls.OfType<StatusBar>().Single().Panels[0];
+					await Until(() => status.Text == "Items: 2", "status");
+					NotificationManager.ChangeNotify(NotificationEvent.ItemDeleted, listManager.Items.First(x => x.Name == "cyan"));
+					await Until(() => status.Text == "Items: 1", "status after the deletion");
+				}
+				finally
+				{
+					Array.ForEach(containers, IoC.Resolve<IFavoritesManager>().RemoveFavorite);
+				}
+			});
+		}
+
+		[Fact]
+		public void OptionsSaveTheWindowLayout()
+		{
+			UiThread.Run(async owner =>
+			{
+				var listView = (await FavoritesList()).ListView;
+				listView.View = View.List;
+				try
+				{
+					new PreferencesModel().Save();
+					var settings = File.ReadAllText(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "TalraRo Software/CloudXplorer/settings.xml"));
+					Assert.Contains("<View>List</View>", settings);
+				}
+				finally
+				{
+					listView.View = View.Details;
+				}
+			});
+		}
+
+		/// <summary>A container of development storage (azurite) with a stored access policy and one blob, as the plug-in lists it.</summary>
+		private static void WithContainer(Func<HandleRef, ICloudContainerItem, Task> job)
+		{
+			var sdk = CloudStorageAccount.DevelopmentStorageAccount.CreateCloudBlobClient().GetContainerReference("t" + Guid.NewGuid().ToString("N"));
+			sdk.Create();
+			try
+			{
+				var permissions = new BlobContainerPermissions();
+				permissions.SharedAccessPolicies.Add("read", new SharedAccessBlobPolicy { Permissions = SharedAccessBlobPermissions.Read, SharedAccessExpiryTime = DateTimeOffset.UtcNow.AddDays(1) });
+				sdk.SetPermissions(permissions);
+				sdk.GetBlockBlobReference("moved.txt").UploadText("text");
+				UiThread.Run(async owner =>
+				{
+					var type = StorageAccountType.AzureDevStorage;
+					var info = IoC.Resolve<IStorageAccountInfoFactory>(type).CreateAccountInfo("devstoreaccount1", Convert.ToBase64String(sdk.ServiceClient.Credentials.ExportKey()), false);
+					var account = IoC.Resolve<ICloudItemFactory>(type).CreateAccountItem(new StorageAccount(info, type));
+					var items = await IoC.Resolve<IStorageManager>(type).ListAsync(owner, account, ListBehavior.None, CancellationToken.None);
+					await job(owner, items.OfType<ICloudContainerItem>().Single(x => x.Name == sdk.Name));
+				});
+			}
+			finally
+			{
+				sdk.DeleteIfExists();
+			}
+		}
+
+		/// <summary>
+		/// A container's listing asks for its stored access policies (the policy signature menu
+		/// reads them); a move of one of its blobs, while another folder is shown, drops that listing.
+		/// </summary>
+		[Fact]
+		public void ContainerListingReadsPoliciesAndAMoveDropsIt()
+		{
+			WithContainer(async (owner, container) =>
+			{
+				var listManager = await FavoritesList();
+				var listing = await (Task<List<ICloudItem>>)typeof(ListManager).GetMethod("LoadItemsAsync", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(listManager, new object[] { container });
+				await Until(() => ((IContextMenuBehavior)container).GetMenuItems(listing.ToArray(), Keys.None).Any(x => x != null && x.Text == "Shared access signature from policy..."), "policy menu");
+
+				var key = CacheHelper.GetCacheKey(container);
+				Assert.True(Cache.Contains(key));
+				NotificationManager.ChangeNotify(NotificationEvent.ItemDeleted, listing.Single());
+				Assert.False(Cache.Contains(key));
 			});
 		}
 	}

@@ -2,10 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
-using DryIoc;
 using Microsoft.WindowsAzure.Storage;
 using Microsoft.WindowsAzure.Storage.Table;
 using TalraRo.TableXplorer.Azure;
@@ -29,22 +27,6 @@ namespace TableXplorer.Tests
         public AzureFixture()
         {
             IoC.InitializeWith(new DryIocDependencyResolver());
-            // Another test class may have put a fake provider in place of the registrations: put the program's back.
-            var container = (Container)typeof(DryIocDependencyResolver).GetField("Container", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
-            var registrations = new Dictionary<Type, Type[]>
-            {
-                { typeof(IStorageAccountInfoFactory), new[] { typeof(StorageAccountInfoFactory), typeof(DevStorageAccountInfoFactory) } },
-                { typeof(IStorageTableManager), new[] { typeof(StorageTableManager), typeof(DevStorageTableManager) } },
-                { typeof(IStorageAccountManager), new[] { typeof(StorageAccountManager), typeof(DevStorageAccountManager) } },
-            };
-            foreach (var registration in registrations)
-            {
-                container.Unregister(registration.Key, null, FactoryType.Service, null);
-                foreach (var implementation in registration.Value)
-                {
-                    container.Register(new ReflectionFactory(implementation, Reuse.Singleton), registration.Key, null, IfAlreadyRegistered.AppendNotKeyed, false);
-                }
-            }
 
             var info = IoC.Resolve<IStorageAccountInfoFactory>(StorageAccountType.WindowsAzureDevStorage).CreateAccountInfo("devstoreaccount1", null, false);
             Account = new StorageAccount(info, StorageAccountType.WindowsAzureDevStorage);
@@ -164,8 +146,7 @@ namespace TableXplorer.Tests
                 form.UIControl.QueryManager.ExecuteQuery();
                 Fixture.PumpUntil(() => !manager.IsLoading && manager.Entities.Count > 0);
                 Assert.Equal(5, manager.Entities.Count);
-                // Without metadata the library reads every property as text.
-                Assert.All(manager.Entities, e => Assert.True(int.Parse((string)e.GetProperty("N").Value) >= 2));
+                Assert.All(manager.Entities, e => Assert.True((int)e.GetProperty("N").Value >= 2));
                 Assert.NotNull(manager.NextPartitionKey);
 
                 manager.QueryData(FetchActionType.FetchAll);
@@ -205,6 +186,25 @@ namespace TableXplorer.Tests
         }
 
         [Fact]
+        public void AnEntitySavedUnchangedKeepsItsTypes()
+        {
+            var table = m_fixture.NewTable(0);
+            var typed = new DynamicTableEntity("p", "r");
+            typed.Properties["Age"] = new EntityProperty(41);
+            typed.Properties["Score"] = new EntityProperty(7.25);
+            typed.Properties["Active"] = new EntityProperty(true);
+            m_fixture.Client.GetTableReference(table).Execute(TableOperation.Insert(typed));
+            var entity = new TableContext(m_fixture.Account).GetEntity(table, "p", "r");
+            Exception error = null;
+            bool done = false;
+            new EditEntityController(m_fixture.Account, table, entity).Save(entity, false, true, e => { error = e; done = true; });
+            Fixture.PumpUntil(() => done);
+            Assert.Null(error);
+            var saved = m_fixture.Rows(table).Single().Properties;
+            Assert.Equal(new[] { EdmType.Int32, EdmType.Double, EdmType.Boolean }, new[] { "Age", "Score", "Active" }.Select(n => saved[n].PropertyType).ToArray());
+        }
+
+        [Fact]
         public void DeletingTheSelectedRowsOfATableFormDeletesThemInBatches()
         {
             var table = m_fixture.NewTable(6);
@@ -238,7 +238,7 @@ namespace TableXplorer.Tests
             Assert.Equal(3L, import.ReadAndImportData(m_fixture.Account, target, path, true, null, false, true, CancellationToken.None, NoProgress, line => Assert.Null(line)));
             var rows = m_fixture.Rows(target);
             Assert.Equal(new[] { "r000", "r002", "r004" }, rows.Select(r => r.RowKey));
-            Assert.Equal("2", rows[1].Properties["N"].StringValue);
+            Assert.Equal(2, rows[1].Properties["N"].Int32Value);
             // Typed entries keep their types.
             var entry = ImportController.ReadEntity("<entry xmlns='http://www.w3.org/2005/Atom' xmlns:d='http://schemas.microsoft.com/ado/2007/08/dataservices' xmlns:m='http://schemas.microsoft.com/ado/2007/08/dataservices/metadata'>" +
                 "<content><m:properties><d:PartitionKey>a</d:PartitionKey><d:RowKey>b</d:RowKey><d:L m:type='Edm.Int64'>5</d:L><d:E m:null='true' /></m:properties></content></entry>");
@@ -369,6 +369,7 @@ namespace TableXplorer.Tests
         [InlineData("select * from $T where (D = datetime'2020-01-02')", "$T", null, null, "D eq datetime'2020-01-02T00:00:00Z'")]
         [InlineData("$top=3&$select=A%2CB&$filter=A eq 1", null, 3, "A,B", "A eq 1")]
         [InlineData("RowKey gt 'x'", null, null, null, "RowKey gt 'x'")]
+        [InlineData("select * from t where PartitionKey eq 't66p1'", "t", null, null, "PartitionKey eq 't66p1'")]
         public void QueriesParseToTableTopColumnsAndFilter(string text, string table, int? top, string columns, string where)
         {
             var query = SelectQuery.Parse(text);

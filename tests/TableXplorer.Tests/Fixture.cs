@@ -6,7 +6,9 @@ using System.Reflection;
 using System.Runtime.ExceptionServices;
 using System.Threading;
 using System.Windows.Forms;
-using DryIoc;
+using System.Xml.Linq;
+using Microsoft.WindowsAzure.Storage;
+using Microsoft.WindowsAzure.Storage.Table;
 using TalraRo.TableXplorer.Common;
 using TalraRo.TableXplorer.Common.Storage;
 using TalraRo.TableXplorer.Infrastructure;
@@ -18,7 +20,9 @@ using Xunit;
 namespace TableXplorer.Tests
 {
     // Starts the program as Program.Main does (the resolver, then the main window) on a private
-    // data folder, with the fake provider in place of the Azure one.
+    // data folder, with the providers the resolver registers: a development-storage account on
+    // azurite (127.0.0.1:10002) and a SimpleDB account on the SimpleDB stand-in (127.0.0.1:10085,
+    // the App.config's SimpleDBEndpoint).
     public class Fixture : IDisposable
     {
         public static readonly string DataFolder = Path.Combine(Path.GetTempPath(), "tablexplorer-tests-" + Guid.NewGuid().ToString("N"));
@@ -28,23 +32,23 @@ namespace TableXplorer.Tests
         public Fixture()
         {
             Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", DataFolder);
-            var accountsPath = Path.Combine(AppData, "accounts.xml");
             Directory.CreateDirectory(AppData);
-            File.WriteAllText(accountsPath,
-                "<Accounts>" +
-                "<Account><Type>WindowsAzure</Type><DisplayName>alpha</DisplayName><GroupName>Prod</GroupName><AccountInfo><Name>alpha</Name><Key>k1</Key></AccountInfo></Account>" +
-                "<Account><DisplayName>beta</DisplayName><AccountInfo><Name>beta</Name><Key>k2</Key></AccountInfo></Account>" +
-                "<Account><Type>NoSuchType</Type><AccountInfo><Name>gamma</Name><Key>k3</Key></AccountInfo></Account>" +
-                "</Accounts>");
-            FakeProvider.Tables["alpha"] = new List<string> { "Orders", "Customers" };
-
             IoC.InitializeWith(new DryIocDependencyResolver());
-            var container = (Container)typeof(DryIocDependencyResolver).GetField("Container", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
-            foreach (var serviceType in new[] { typeof(IStorageAccountInfoFactory), typeof(IStorageTableManager), typeof(IStorageAccountManager) })
+            var accounts = new[]
             {
-                container.Unregister(serviceType, null, FactoryType.Service, null);
-                container.Register(new ReflectionFactory(typeof(FakeProvider), Reuse.Singleton), serviceType, null, IfAlreadyRegistered.AppendNotKeyed, false);
+                Account(StorageAccountType.WindowsAzureDevStorage, "devstoreaccount1", CloudStorageAccount.DevelopmentStorageAccount.Credentials.ExportBase64EncodedKey(), null, "Prod"),
+                Account(StorageAccountType.WindowsAzure, "beta", Convert.ToBase64String(new byte[64]), "beta", null),
+                Account(StorageAccountType.AmazonSimpleDB, "AKIDMAIN", "secret", "sdb", null),
+            };
+            using (var writer = new StreamWriter(Path.Combine(AppData, "accounts.xml")))
+            {
+                AccountManager.Save(writer, accounts, true, true);
             }
+            // The account without a type (beta) is read as an Azure account; the one of an unknown type is dropped.
+            var document = XDocument.Load(Path.Combine(AppData, "accounts.xml"));
+            document.Root.Elements("Account").Single(a => a.Element("DisplayName").Value == "beta").Element("Type").Remove();
+            document.Root.Add(XElement.Parse("<Account><Type>NoSuchType</Type><AccountInfo><Name>gamma</Name></AccountInfo></Account>"));
+            document.Save(Path.Combine(AppData, "accounts.xml"));
 
             // Mono posts every WindowsFormsSynchronizationContext to the first thread that made a control:
             // that stays the runner's thread, as for the other test classes. The main window lives on a
@@ -65,7 +69,30 @@ namespace TableXplorer.Tests
             thread.IsBackground = true;
             thread.Start();
             shown.Wait();
-            Ui(() => PumpUntil(() => AccountTree(null).Nodes.Count == 2));
+            Ui(() => PumpUntil(() => AccountTree(null).Nodes.Count == 3));
+        }
+
+        private readonly List<string> m_tables = new List<string>();
+
+        /// <summary>A new azurite table with rows PK=p, RowKey=r{i}.</summary>
+        public string NewAzureTable(int rows)
+        {
+            var table = CloudStorageAccount.DevelopmentStorageAccount.CreateCloudTableClient().GetTableReference("m" + Guid.NewGuid().ToString("N").Substring(0, 12));
+            table.Create();
+            m_tables.Add(table.Name);
+            for (var i = 0; i < rows; i++)
+            {
+                table.Execute(TableOperation.Insert(new DynamicTableEntity("p", "r" + i)));
+            }
+            return table.Name;
+        }
+
+        internal static StorageAccount Account(StorageAccountType type, string name, string key, string displayName, string group)
+        {
+            var info = IoC.Resolve<IStorageAccountInfoFactory>(type).CreateAccountInfo(name, key, false);
+            info.DisplayName = displayName;
+            info.GroupName = group;
+            return new StorageAccount(info, type);
         }
 
         private static MainForm s_mainForm;
@@ -77,7 +104,7 @@ namespace TableXplorer.Tests
             public override SynchronizationContext CreateCopy() => this;
         }
 
-        /// <summary>Task continuations of the code under test go to the main window's thread (a new form resets the context).</summary>
+        /// <summary>Task continuations of the code under test go to the main window's thread.</summary>
         internal static void UseMainFormContext()
         {
             if (s_mainForm != null)
@@ -93,8 +120,11 @@ namespace TableXplorer.Tests
             MainForm.Invoke((MethodInvoker)(() =>
             {
                 UseMainFormContext();
+                // Forms made by the action keep that context.
+                WindowsFormsSynchronizationContext.AutoInstall = false;
                 try { action(); }
                 catch (Exception e) { error = e; }
+                finally { WindowsFormsSynchronizationContext.AutoInstall = true; }
             }));
             if (error != null)
             {
@@ -161,6 +191,10 @@ namespace TableXplorer.Tests
         {
             Ui(() => MainForm.Close());
             s_mainForm = null;
+            foreach (var name in m_tables)
+            {
+                CloudStorageAccount.DevelopmentStorageAccount.CreateCloudTableClient().GetTableReference(name).DeleteIfExists();
+            }
             try { Directory.Delete(DataFolder, true); } catch (IOException) { }
         }
     }

@@ -10,7 +10,6 @@ using System.Threading;
 using System.Windows.Forms;
 using Amazon.SimpleDB;
 using Amazon.SimpleDB.Model;
-using DryIoc;
 using TalraRo.Stubs.SimpleDBServer;
 using TalraRo.TableXplorer.Common;
 using TalraRo.TableXplorer.Common.Storage;
@@ -49,27 +48,12 @@ namespace TableXplorer.Tests
             // The setting that points the program at this machine. Mono builds AppSettings anew from the
             // cached configuration on every read, so the value goes there.
             var system = typeof(ConfigurationManager).GetProperty("ConfigurationSystem", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
-            var configuration = (Configuration)system.GetType().GetProperty("Configuration", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(system);
+            var configuration = m_configuration = (Configuration)system.GetType().GetProperty("Configuration", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(system);
+            m_endpoint = configuration.AppSettings.Settings["SimpleDBEndpoint"];
             configuration.AppSettings.Settings.Remove("SimpleDBEndpoint");
             configuration.AppSettings.Settings.Add("SimpleDBEndpoint", Address);
 
             IoC.InitializeWith(new DryIocDependencyResolver());
-            // Another test class may have put other providers in place of the registrations: put the program's back.
-            var container = (Container)typeof(DryIocDependencyResolver).GetField("Container", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
-            var registrations = new Dictionary<Type, Type[]>
-            {
-                { typeof(IStorageAccountInfoFactory), new[] { typeof(TalraRo.TableXplorer.Azure.StorageAccountInfoFactory), typeof(TalraRo.TableXplorer.Azure.DevStorageAccountInfoFactory), typeof(StorageAccountInfoFactory) } },
-                { typeof(IStorageTableManager), new[] { typeof(TalraRo.TableXplorer.Azure.StorageTableManager), typeof(TalraRo.TableXplorer.Azure.DevStorageTableManager), typeof(StorageTableManager) } },
-                { typeof(IStorageAccountManager), new[] { typeof(TalraRo.TableXplorer.Azure.StorageAccountManager), typeof(TalraRo.TableXplorer.Azure.DevStorageAccountManager), typeof(StorageAccountManager) } },
-            };
-            foreach (var registration in registrations)
-            {
-                container.Unregister(registration.Key, null, FactoryType.Service, null);
-                foreach (var implementation in registration.Value)
-                {
-                    container.Register(new ReflectionFactory(implementation, Reuse.Singleton), registration.Key, null, IfAlreadyRegistered.AppendNotKeyed, false);
-                }
-            }
 
             var info = IoC.Resolve<IStorageAccountInfoFactory>(StorageAccountType.AmazonSimpleDB).CreateAccountInfo(AccessKey, SecretKey, false);
             Account = new StorageAccount(info, StorageAccountType.AmazonSimpleDB);
@@ -79,6 +63,8 @@ namespace TableXplorer.Tests
             Owner.CreateControl();
         }
 
+        private readonly Configuration m_configuration;
+        private readonly KeyValueConfigurationElement m_endpoint;
         public string Address { get; }
         public SimpleDBServer Server { get; }
         public StorageAccount Account { get; }
@@ -128,6 +114,9 @@ namespace TableXplorer.Tests
         {
             Owner.Dispose();
             Server.Stop();
+            // The other classes use the stand-in of the App.config.
+            m_configuration.AppSettings.Settings.Remove("SimpleDBEndpoint");
+            m_configuration.AppSettings.Settings.Add(m_endpoint);
             try { Directory.Delete(Folder, true); } catch (IOException) { }
         }
     }
@@ -397,18 +386,16 @@ namespace TableXplorer.Tests
         }
 
         [Fact]
-        public void DomainProperties_ReadsItemCountAndSizeFromTheMetadata()
+        public void DomainProperties_ShowTheItemCountAndSizeOfTheMetadata()
         {
             var domain = m_fixture.NewDomain(12);
-            var controller = new DomainPropertiesController(m_fixture.Account, domain);
-            Exception error = new Exception("pending");
-            controller.LoadProperties(e => error = e);
-            Fixture.PumpUntil(() => error == null || error.Message != "pending");
-
-            Assert.Null(error);
-            Assert.Equal(12, controller.Model.RowCount);
-            // 12 names of 7 bytes; values: N 3 bytes, Name 5 or 6 bytes, Tag 1 byte twice on 2 items.
-            Assert.Equal(12 * 7 + 12 * 3 + (10 * 5 + 2 * 6) + 4, controller.Model.Size);
+            m_fixture.Manager.ShowProperties(m_fixture.Owner, m_fixture.Account, domain);
+            using (var form = Application.OpenForms.OfType<DomainPropertiesForm>().Single())
+            {
+                Fixture.PumpUntil(() => Find<TextBox>(form, "rowCountTextBox").Text == "12");
+                // 12 names of 7 bytes; values: N 3 bytes, Name 5 or 6 bytes, Tag 1 byte twice on 2 items.
+                Assert.Equal(12 * 7 + 12 * 3 + (10 * 5 + 2 * 6) + 4, form.Controller.Model.Size);
+            }
         }
 
         [Fact]

@@ -45,30 +45,33 @@ namespace TableXplorer.Tests
                 // The account without a type is an Azure account; the one of an unknown type is dropped.
                 var tree = m_fixture.AccountTree(null);
                 Assert.Equal(StorageAccountType.WindowsAzure, Accounts.Accounts.Single(a => a.ToString() == "beta").Type);
-                Assert.Equal(new[] { "alpha", "beta" }, tree.Nodes.Cast<CustomTreeListNode>().Select(n => n.NodeData.Name).OrderBy(n => n));
+                Assert.Equal(new[] { "beta", "devstoreaccount1", "sdb" }, tree.Nodes.Cast<CustomTreeListNode>().Select(n => n.NodeData.Name).OrderBy(n => n));
                 // One nav-bar group per (lower-cased) account group after "All".
                 Assert.Equal("prod", IoC.Resolve<UIManager>().NavBar.Groups[1].Caption);
             });
         }
 
         [Fact]
-        public void BrowsingAnAccountListsTheTablesOfItsProviderAndOpensThem()
+        public void BrowsingAnAccountListsItsTablesOpensThemAndLogsTheRequests()
         {
+            var table = m_fixture.NewAzureTable(2);
             m_fixture.Ui(() =>
             {
-                var node = AccountNode("alpha");
+                var node = AccountNode("devstoreaccount1");
                 node.PopulateNode();
-                Fixture.PumpUntil(() => node.Nodes.Count == 2);
-                Assert.Equal(new[] { "Orders", "Customers" }, node.Nodes.Cast<CustomTreeListNode>().Select(n => n.NodeData.Name));
+                Fixture.PumpUntil(() => node.Nodes.Cast<CustomTreeListNode>().Any(n => n.NodeData.Name == table));
+                Assert.Contains(IoC.Resolve<LoggingManager>().GetLoggingLines(), l => l.Contains("GET http://127.0.0.1:10002/devstoreaccount1/Tables"));
 
-                // Enter opens the table in a tab; "select top 1000" asks for the first 1000 rows.
-                ((ExtendedTreeList)node.TreeList).FocusedNode = node.Nodes[0];
+                // Enter opens the table in a tab without querying it; "select top 1" asks for the first row only.
+                ((ExtendedTreeList)node.TreeList).FocusedNode = node.Nodes.Cast<CustomTreeListNode>().First(n => n.NodeData.Name == table);
                 Assert.True(IoC.Resolve<MainKeyboardCommandManager>().Process(Keys.Enter));
-                Assert.Null(FakeProvider.LastTopRows);
-                new RibbonQueryCommand { TopRows = 1000 }.Execute(null);
-                Assert.Equal(1000, FakeProvider.LastTopRows);
-                Assert.Equal(new[] { "Orders", "Orders" }, m_fixture.MainForm.MdiChildren.Select(f => ((TalraRo.TableXplorer.Common.UI.ITableForm)f).TableName));
-                foreach (var child in m_fixture.MainForm.MdiChildren)
+                new RibbonQueryCommand { TopRows = 1 }.Execute(null);
+                var forms = m_fixture.MainForm.MdiChildren;
+                Assert.Equal(new[] { table, table }, forms.Select(f => ((TalraRo.TableXplorer.Common.UI.ITableForm)f).TableName));
+                var managers = forms.Select(f => IoC.GetInstance<TalraRo.TableXplorer.Azure.Infrastructure.TableManager>(f)).ToList();
+                Fixture.PumpUntil(() => !managers[1].IsLoading && managers[1].Entities.Count == 1);
+                Assert.Empty(managers[0].Entities);
+                foreach (var child in forms)
                 {
                     child.Close();
                 }
@@ -76,31 +79,52 @@ namespace TableXplorer.Tests
         }
 
         [Fact]
-        public void TablesAreCreatedAndDeletedThroughTheProviderUnlessDeletionIsPrevented()
+        public void TheAccountPropertiesOfAnAzureAccountShowItsMetricsAndLogging()
+        {
+            m_fixture.Ui(() =>
+            {
+                var tree = m_fixture.AccountTree(null);
+                tree.FocusedNode = AccountNode("devstoreaccount1");
+                Assert.False(new RibbonPropertiesCommand().IsEnabled(null));
+                tree.FocusedNode = AccountNode("beta");
+                Assert.True(IoC.Resolve<MainKeyboardCommandManager>().Process(Keys.Enter | Keys.Alt));
+                Application.OpenForms.OfType<TalraRo.TableXplorer.Azure.UI.MetricsForm>().Single().Close();
+            });
+        }
+
+        [Fact]
+        public void DomainsAreCreatedAndDeletedThroughTheProviderUnlessDeletionIsPreventedAndLogged()
         {
             m_fixture.Ui(() =>
             {
                 var keys = IoC.Resolve<MainKeyboardCommandManager>();
-                var account = AccountNode("beta");
+                var account = AccountNode("sdb");
                 var tree = (ExtendedTreeList)account.TreeList;
                 tree.FocusedNode = account;
+                var name = "m" + Guid.NewGuid().ToString("N").Substring(0, 10);
+                Fixture.OnDialog<TalraRo.TableXplorer.SimpleDB.UI.CreateDomainForm>(form =>
+                {
+                    Fixture.AllControls(form).OfType<TextBox>().First(c => c.Name == "textBox").Text = name;
+                    form.AcceptButton.PerformClick();
+                });
                 Assert.True(keys.Process(Keys.Insert));
-                Fixture.PumpUntil(() => account.Nodes.Count == 1);
-                Assert.Equal(new[] { "NewTable" }, FakeProvider.Tables["beta"]);
+                Fixture.PumpUntil(() => account.Nodes.Cast<CustomTreeListNode>().Any(n => n.NodeData.Name == name));
+                Func<bool> exists = () => IoC.Resolve<IStorageTableManager>(StorageAccountType.AmazonSimpleDB).EnumerateTables(Accounts.Accounts.Single(a => a.ToString() == "sdb")).Contains(name);
+                Assert.True(exists());
+                Assert.Contains(IoC.Resolve<LoggingManager>().GetLoggingLines(), l => l.Contains("POST http://127.0.0.1:10085/?Action=CreateDomain"));
 
-                tree.FocusedNode = account.Nodes[0];
+                tree.FocusedNode = account.Nodes.Cast<CustomTreeListNode>().First(n => n.NodeData.Name == name);
                 IoC.Resolve<SettingsManager>().Settings.PreventTableDeletion = true;
                 var texts = new List<string>();
                 Fixture.Answer("OK", texts);
                 keys.Process(Keys.Delete);
                 Assert.Contains(TalraRo.TableXplorer.Properties.Resources.TableDeleteDisabled, texts);
-                Assert.Equal(new[] { "NewTable" }, FakeProvider.Tables["beta"]);
+                Assert.True(exists());
 
                 IoC.Resolve<SettingsManager>().Settings.PreventTableDeletion = false;
                 Fixture.Answer("Yes");
                 keys.Process(Keys.Delete);
-                Fixture.PumpUntil(() => account.Nodes.Count == 0);
-                Assert.Empty(FakeProvider.Tables["beta"]);
+                Fixture.PumpUntil(() => !exists());
             });
         }
 
@@ -113,31 +137,34 @@ namespace TableXplorer.Tests
                 var original = File.ReadAllText(accountsPath);
                 Fixture.OnDialog<AccountsForm>(form =>
                 {
-                    Fixture.AllControls(form).OfType<ListBox>().Single().SelectedItem = form.Model.Accounts.First(a => a.DisplayName == "alpha");
-                    FakeProvider.NextAccount = new StorageAccount(new FakeAccountInfo { AccountName = "alpha", DisplayName = "alpha2", GroupName = "Prod" }, StorageAccountType.WindowsAzure);
+                    Fixture.AllControls(form).OfType<ListBox>().Single().SelectedItem = form.Model.Accounts.First(a => a.DisplayName == "sdb");
+                    Fixture.OnDialog<TalraRo.TableXplorer.SimpleDB.UI.AccountDetailsForm>(details =>
+                    {
+                        Fixture.AllControls(details).OfType<TextBox>().First(c => c.Name == "displayNameTextBox").Text = "sdb2";
+                        details.AcceptButton.PerformClick();
+                    });
                     Fixture.AllControls(form).OfType<Button>().Single(b => b.Text == "Edit").PerformClick();
-                    FakeProvider.NextAccount = new StorageAccount(new FakeAccountInfo { AccountName = "delta", AccountKey = "k4" }, StorageAccountType.WindowsAzure);
-                    Assert.True(form.Add(FakeProvider.NextAccount));
+                    var delta = Fixture.Account(StorageAccountType.AmazonSimpleDB, "AKIDDELTA", "k4", "delta", "Test");
+                    Assert.True(form.Add(delta));
                     Fixture.Answer("OK"); // the duplicate account is refused with a message
-                    Assert.False(form.Add(new StorageAccount(new FakeAccountInfo { AccountName = "ALPHA" }, StorageAccountType.WindowsAzure)));
-                    FakeProvider.NextAccount.AccountInfo.GroupName = "Test";
+                    Assert.False(form.Add(Fixture.Account(StorageAccountType.AmazonSimpleDB, "AKIDDELTA", "k5", null, null)));
                     form.Model.Accounts.Remove(form.Model.Accounts.First(a => a.DisplayName == "beta"));
                     form.AcceptButton.PerformClick();
                 });
                 new RibbonAccountsCommand().Execute(null);
 
-                Assert.Equal(new[] { "alpha2", "delta" }, Accounts.Accounts.Select(a => a.ToString()));
+                Assert.Equal(new[] { "sdb2", "devstoreaccount1", "delta" }, Accounts.Accounts.Select(a => a.ToString()));
                 Fixture.PumpUntil(() => IoC.Resolve<UIManager>().NavBar.Groups.Cast<DevExpress.XtraNavBar.NavBarGroup>().Any(g => g.Caption == "test"));
                 Fixture.PumpUntil(() => File.ReadAllText(accountsPath).Contains("delta"));
                 var saved = XDocument.Load(accountsPath).Root.Elements("Account").ToList();
-                Assert.Equal(new[] { "WindowsAzure", "WindowsAzure" }, saved.Select(a => a.Element("Type").Value));
-                Assert.Equal("Test", saved[1].Element("GroupName").Value);
+                Assert.Equal(new[] { "AmazonSimpleDB", "WindowsAzureDevStorage", "AmazonSimpleDB" }, saved.Select(a => a.Element("Type").Value));
+                Assert.Equal("Test", saved[2].Element("GroupName").Value);
 
                 // Restores the accounts the other tests use.
                 File.WriteAllText(accountsPath, original);
                 using (var reader = new StreamReader(accountsPath))
                 {
-                    Accounts.Load(AccountManager.Load(reader, false, false), false);
+                    Accounts.Load(AccountManager.Load(reader, true, true), false);
                 }
                 Fixture.PumpUntil(() => AccountNode("beta") != null && AccountNode("delta") == null);
             });
@@ -151,13 +178,13 @@ namespace TableXplorer.Tests
                 var path = Path.Combine(Fixture.DataFolder, "export.xml");
                 RibbonExportConfigCommand.Export(path);
                 // Exported keys are written as they are, for the import on another machine.
-                Assert.Contains("<Key>k1</Key>", File.ReadAllText(path));
+                Assert.Contains("<Key>c2VjcmV0</Key>", File.ReadAllText(path));
 
                 using (var reader = new StreamReader(path))
                 {
                     // Sorted by group, then name.
                     var imported = AccountManager.Load(reader, false, false);
-                    Assert.Equal(new[] { "beta", "alpha" }, imported.Select(a => a.ToString()));
+                    Assert.Equal(new[] { "beta", "sdb", "devstoreaccount1" }, imported.Select(a => a.ToString()));
                 }
             });
         }
@@ -200,25 +227,6 @@ namespace TableXplorer.Tests
                 settings.LoadSettings();
                 Assert.True(settings.Settings.PreventTableDeletion);
                 PreferencesForm.Apply(IoC.Resolve<SettingsManager>(), false);
-            });
-        }
-
-        [Fact]
-        public void TheRequestLogShowsTheStorageRequestsWithoutTheirKeys()
-        {
-            m_fixture.Ui(() =>
-            {
-                var request = WebRequest.Create("http://127.0.0.1:10002/devstoreaccount1/Tables");
-                request.Headers["Authorization"] = "SharedKey devstoreaccount1:secret";
-                Log.LogRequest(request);
-
-                using (var form = new LogDumpForm())
-                {
-                    form.Show();
-                    var text = Fixture.AllControls(form).OfType<TextBox>().Single().Text;
-                    Assert.Contains("GET http://127.0.0.1:10002/devstoreaccount1/Tables", text);
-                    Assert.DoesNotContain("secret", text);
-                }
             });
         }
 

@@ -114,7 +114,7 @@ namespace TalraRo.CloudXplorer.AmazonS3.Commands
                                             if (
                                                 TaskDialogMessageBox.Show(
                                                     dialog.Handle,
-                                                    Resources.EncryptBucket,
+                                                    this.Confirmations[0],
                                                     Resources.CloudXplorer,
                                                     MessageBoxButtons.YesNo,
                                                     MessageBoxIcon.Question) != DialogResult.Yes)
@@ -128,7 +128,7 @@ namespace TalraRo.CloudXplorer.AmazonS3.Commands
                                                 if (
                                                     TaskDialogMessageBox.Show(
                                                         dialog.Handle,
-                                                        Resources.EncryptFoldersAndObjects,
+                                                        this.Confirmations[1],
                                                         Resources.CloudXplorer,
                                                         MessageBoxButtons.YesNo,
                                                         MessageBoxIcon.Question) != DialogResult.Yes)
@@ -141,7 +141,7 @@ namespace TalraRo.CloudXplorer.AmazonS3.Commands
                                                 if (
                                                     TaskDialogMessageBox.Show(
                                                         dialog.Handle,
-                                                        Resources.EncryptObjects,
+                                                        this.Confirmations[2],
                                                         Resources.CloudXplorer,
                                                         MessageBoxButtons.YesNo,
                                                         MessageBoxIcon.Question) != DialogResult.Yes)
@@ -224,8 +224,11 @@ namespace TalraRo.CloudXplorer.AmazonS3.Commands
                                             // just above.
                                             token.Token.ThrowIfCancellationRequested();
 
+                                            // A listing carries no encryption; the headers tell it.
+                                            await item.Object.GetPropertiesAsync();
+
                                             // Objects that are already unencrypted are counted in
-                                            // progress but not copied, so they cost no request.
+                                            // progress but not copied.
                                             var target = GetTargetEncryption(item);
                                             if (item.Object.Properties.Encryption != target.Method)
                                             { 
@@ -341,6 +344,14 @@ namespace TalraRo.CloudXplorer.AmazonS3.Commands
                     dialog.Dispose();
                 }
             }
+        }
+
+        /// <summary>
+        /// The confirmation texts for buckets, for folders with objects and for objects.
+        /// </summary>
+        protected virtual string[] Confirmations
+        {
+            get { return new[] { Resources.DecryptBucket, Resources.DecryptFoldersAndObjects, Resources.DecryptObjects }; }
         }
 
         /// <summary>

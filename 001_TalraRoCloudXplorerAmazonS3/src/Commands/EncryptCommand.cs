@@ -3,6 +3,7 @@ namespace TalraRo.CloudXplorer.AmazonS3.Commands
     #region
 
     using TalraRo.CloudXplorer.AmazonS3.Infrastructure;
+    using TalraRo.CloudXplorer.AmazonS3.Properties;
     using TalraRo.CloudXplorer.Common;
 
     #endregion
@@ -13,6 +14,11 @@ namespace TalraRo.CloudXplorer.AmazonS3.Commands
     /// </summary>
     class EncryptCommand : DecryptCommand
     {
+        protected override string[] Confirmations
+        {
+            get { return new[] { Resources.EncryptBucket, Resources.EncryptFoldersAndObjects, Resources.EncryptObjects }; }
+        }
+
         /// <summary>
         /// The bucket's default policy decides the method and key; without one, AES256 is used.
         /// </summary>

@@ -1426,6 +1426,10 @@ namespace TalraRo.CloudXplorer.AmazonS3.Infrastructure
                 {
                     this.Properties.LastModified = DateTimeHelper.GetDateTimeFromIsoString(response.LastModified);
                 }
+                if (!string.IsNullOrEmpty(response.VersionId))
+                {
+                    this.Properties.VersionId = response.VersionId;
+                }
 
                 if (!string.IsNullOrEmpty(props.CacheControl))
                 {

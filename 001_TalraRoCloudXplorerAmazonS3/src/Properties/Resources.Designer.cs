@@ -239,6 +239,24 @@ namespace TalraRo.CloudXplorer.AmazonS3.Properties {
             }
         }
         
+        internal static string DecryptBucket {
+            get {
+                return ResourceManager.GetString("DecryptBucket", resourceCulture);
+            }
+        }
+        
+        internal static string DecryptFoldersAndObjects {
+            get {
+                return ResourceManager.GetString("DecryptFoldersAndObjects", resourceCulture);
+            }
+        }
+        
+        internal static string DecryptObjects {
+            get {
+                return ResourceManager.GetString("DecryptObjects", resourceCulture);
+            }
+        }
+        
         internal static string EncryptBucket {
             get {
                 return ResourceManager.GetString("EncryptBucket", resourceCulture);

@@ -90,6 +90,7 @@ namespace TalraRo.CloudXplorer.AmazonS3.UI
                 m_shellInfo = new ShellInfo
                 {
                     Attributes = ShellInfoAttributes.Icon |
+                                 ShellInfoAttributes.TypeName |
                                  ShellInfoAttributes.LinkOverlay,
                     FileAttributes = System.IO.FileAttributes.Normal
                 };

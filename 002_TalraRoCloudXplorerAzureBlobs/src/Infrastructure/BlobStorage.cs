@@ -74,7 +74,11 @@ namespace TalraRo.CloudXplorer.AzureBlobs.Infrastructure
                 if (accountInfo.IsSharedAccess)
                 {
                     var uri = new Uri(accountInfo.SharedAccessUri);
-                    client = new CloudBlobClient(new Uri(uri.GetLeftPart(UriPartial.Authority)), new StorageCredentials(uri.Query));
+                    // The endpoint setting serves these as it does key accounts, {0} the host's account label.
+                    var endpoint = string.IsNullOrEmpty(ConfigurationManager.AppSettings[BlobEndpointSetting])
+                        ? uri.GetLeftPart(UriPartial.Authority)
+                        : string.Format(ConfigurationManager.AppSettings[BlobEndpointSetting], uri.Host.Split('.')[0]);
+                    client = new CloudBlobClient(new Uri(endpoint), new StorageCredentials(uri.Query));
                 }
                 else if (!string.IsNullOrEmpty(ConfigurationManager.AppSettings[BlobEndpointSetting]))
                 {
@@ -104,7 +108,7 @@ namespace TalraRo.CloudXplorer.AzureBlobs.Infrastructure
             {
                 var accountInfo = (DevStorageAccountInfo)account.AccountInfo;
 
-                var endpoint = accountInfo.BaseUri.ToString().TrimEnd('/') + "/devstoreaccount1";
+                var endpoint = accountInfo.BaseUri.ToString().TrimEnd('/');
                 client = new CloudBlobClient(
                     new StorageUri(new Uri(endpoint), new Uri(endpoint + "-secondary")),
                     CloudStorageAccount.DevelopmentStorageAccount.Credentials);

@@ -237,6 +237,12 @@ namespace TalraRo.CloudXplorer.AzureBlobs.Properties {
             }
         }
         
+        internal static string InvalidFolderName {
+            get {
+                return ResourceManager.GetString("InvalidFolderName", resourceCulture);
+            }
+        }
+        
         /// <summary>
         ///   Looks up a localized string similar to Unable to read file {0} as a VHD..
         /// </summary>

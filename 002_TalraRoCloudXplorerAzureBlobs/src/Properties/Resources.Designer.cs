@@ -438,7 +438,7 @@ namespace TalraRo.CloudXplorer.AzureBlobs.Properties {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Promote snapshot.
+        ///   Looks up a localized string similar to Are you sure you want to promote the selected snapshot? It replaces the current contents of the blob..
         /// </summary>
         internal static string PromoteSnapshot {
             get {
@@ -447,7 +447,7 @@ namespace TalraRo.CloudXplorer.AzureBlobs.Properties {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Are you sure you want to break the lease of the item {0}?.
+        ///   Looks up a localized string similar to Are you sure you want to break the lease of the selected blob?.
         /// </summary>
         internal static string ReallyBreakLease {
             get {
@@ -474,7 +474,7 @@ namespace TalraRo.CloudXplorer.AzureBlobs.Properties {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Are you sure you want to delete the snapshots of the item {0}?.
+        ///   Looks up a localized string similar to Are you sure you want to delete the selected snapshots?.
         /// </summary>
         internal static string ReallyDeleteSnapshots {
             get {

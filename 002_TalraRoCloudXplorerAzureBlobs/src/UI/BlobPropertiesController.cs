@@ -293,6 +293,7 @@ namespace TalraRo.CloudXplorer.AzureBlobs.UI
 
                 Model.SetContainerAcl(Model.ContainerAcl);
                 Model.SetContainerPolicies(Model.ContainerPolicies);
+                ContainerPolicyManager.SetPolicies(container, permissions.SharedAccessPolicies);
             }
 
             if (Model.DefAttrModified)

@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using System.Runtime.ExceptionServices;
 using System.Runtime.Remoting.Messaging;
 using System.Threading.Tasks;
@@ -29,6 +30,13 @@ namespace TalraRo.CloudXplorer.AzureBlobs.UI
 
             return Task.Run(async () =>
             {
+                // An empty name, or one with an empty part between slashes, makes no folder; the
+                // storage client would reject it with its own raw message.
+                if (name.Split('/', '\\').Any(x => x.Length == 0))
+                {
+                    throw new ArgumentException(Error.InvalidFolderName);
+                }
+
                 // Parent must be a ContainerItem or a FolderItem. Any other item makes the cast
                 // throw inside the task.
                 Folder folder = parent is ContainerItem ?

@@ -63,6 +63,8 @@ namespace TalraRo.CloudXplorer.AzureBlobs.UI
 
       // Set after the subscription, so the model changes these cause produce the first signatures.
       expiryDateTimePicker.Checked = true;
+      // Ticking the box raises no ValueChanged under Mono, so the model takes the expiry here.
+      expiryDateTimePicker_ValueChanged(expiryDateTimePicker, EventArgs.Empty);
       readCheckBox.Checked = true;
     }
 

@@ -159,7 +159,7 @@ namespace TalraRo.CloudXplorer.AzureBlobs.UI {
 					Resources.BlobAlreadyExistsInstruction,
 					target
 				),
-				Text = Resources.BlobAlreadyExistsText,
+				Text = string.Format(Resources.BlobAlreadyExistsText, target),
 				FooterCheckBoxText = Resources.ApplyToAllConflicts,
 				StandardButtons = TaskDialogStandardButton.Cancel,
 				ExpansionMode = TaskDialogExpandedDetailsLocation.ExpandFooter

@@ -43,6 +43,11 @@ namespace TalraRo.CloudXplorer.Azure.DataLake.Infrastructure
             {
                 var acc = tuple.Item1;
                 var context = tuple.Item2;
+                // An empty placeholder marks a sign-in in progress: nothing to save yet.
+                if (string.IsNullOrEmpty(context.AccessToken) || string.IsNullOrEmpty(context.RefreshToken))
+                {
+                    continue;
+                }
 
                 writer.WriteStartElement("Context");
                 writer.WriteAttributeString("AccountName", acc.AccountInfo.AccountName);

@@ -26,7 +26,7 @@ namespace TalraRo.CloudXplorer.AzureFiles.Infrastructure
         /// The AzureFilesEndpoint app setting points the default cloud at another File service, e.g.
         /// "http://127.0.0.1:10004/{0}" ({0}: the account name); read once.
         /// </summary>
-        private static readonly string EndpointSetting = ConfigurationManager.AppSettings["AzureFilesEndpoint"];
+        internal static readonly string EndpointSetting = ConfigurationManager.AppSettings["AzureFilesEndpoint"];
 
         /// <summary>
         /// Each request gets a fresh context so every outgoing request and incoming response is
@@ -40,6 +40,18 @@ namespace TalraRo.CloudXplorer.AzureFiles.Infrastructure
             context.ResponseReceived += (sender, e) => Log.LogResponse(e.Response);
 
             return context;
+        }
+
+        /// <summary>
+        /// The endpoint setting serves the default cloud's hosts as it does key accounts, {0} the host's account label.
+        /// </summary>
+        internal static string GetAuthority(Uri uri)
+        {
+            if (!string.IsNullOrEmpty(EndpointSetting) && uri.Host.EndsWith(".core.windows.net", StringComparison.OrdinalIgnoreCase))
+            {
+                return string.Format(EndpointSetting, uri.Host.Split('.')[0]);
+            }
+            return uri.GetLeftPart(UriPartial.Authority);
         }
 
         /// <summary>
@@ -57,7 +69,7 @@ namespace TalraRo.CloudXplorer.AzureFiles.Infrastructure
             if (info.IsSharedAccess)
             {
                 Uri uri = new Uri(info.SharedAccessUri);
-                string authority = uri.GetLeftPart(UriPartial.Authority);
+                string authority = GetAuthority(uri);
 				//NOTE: AdditionalInfo and UseHttps not supported
                 client = new CloudFileClient(new Uri(authority), new StorageCredentials(uri.Query));
             }

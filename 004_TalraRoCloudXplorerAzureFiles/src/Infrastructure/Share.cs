@@ -93,22 +93,27 @@ namespace TalraRo.CloudXplorer.AzureFiles.Infrastructure
             get
             {
                 // With shared access the address comes from the stored signature URI, not from the
-                // account name.
+                // account name; its host goes where the client sends it (FileStorage.GetAuthority).
                 if (AccountHelper.IsSharedAccess(Account))
                 {
                     var info = (StorageAccountInfo)Account.AccountInfo;
+                    var uri = new Uri(info.SharedAccessUri);
+                    var path = FileStorage.GetAuthority(uri) + uri.AbsolutePath;
                     if (info.IsAccountSas)
                     {
-                        var uri = new Uri(info.SharedAccessUri);
-                        return $"{uri.GetLeftPart(UriPartial.Path).TrimEnd('/')}/{Name}{uri.Query}";
+                        return $"{path.TrimEnd('/')}/{Name}{uri.Query}";
                     }
-                    return info.SharedAccessUri;
+                    return path + uri.Query;
                 }
 
-                // Without a suffix the public endpoint is used; otherwise the suffix replaces
-                // "core.windows.net".
+                // Without a suffix the public endpoint is used, or the endpoint setting where it is
+                // given (as FileStorage's client); otherwise the suffix replaces "core.windows.net".
                 if (string.IsNullOrEmpty(Account.AccountInfo.AdditionalInfo))
                 {
+                    if (!string.IsNullOrEmpty(FileStorage.EndpointSetting))
+                    {
+                        return $"{string.Format(FileStorage.EndpointSetting, Account.AccountInfo.AccountName).TrimEnd('/')}/{Properties.Name}";
+                    }
                     return $"{(Account.AccountInfo.UseHttps ? "https://" : "http://")}{Account.AccountInfo.AccountName}.file.core.windows.net/{Properties.Name}";
                 }
                 return $"{(Account.AccountInfo.UseHttps ? "https://" : "http://")}{Account.AccountInfo.AccountName}.file.{Account.AccountInfo.AdditionalInfo}/{Properties.Name}";

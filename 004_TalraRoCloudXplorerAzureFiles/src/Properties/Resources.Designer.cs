@@ -48,7 +48,7 @@ namespace TalraRo.CloudXplorer.AzureFiles.Properties {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to All Files.
+        ///   Looks up a localized string similar to All Files|*.*.
         /// </summary>
         internal static string AllFiles {
             get {

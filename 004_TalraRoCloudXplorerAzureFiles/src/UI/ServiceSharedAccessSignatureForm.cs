@@ -53,6 +53,8 @@ namespace TalraRo.CloudXplorer.AzureFiles.UI {
 
       // By default, make sure that the expire time is sent.
       expiryDateTimePicker.Checked = true;
+      // Ticking the box raises no ValueChanged under Mono, so the model takes the expiry here.
+      expiryDateTimePicker_ValueChanged(expiryDateTimePicker, EventArgs.Empty);
 
       // Also always use read access as the default
       this.readCheckBox.Checked = true;

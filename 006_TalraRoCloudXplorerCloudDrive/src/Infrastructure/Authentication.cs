@@ -78,6 +78,10 @@ namespace TalraRo.CloudXplorer.CloudDrive.Infrastructure
 				var response = await client.PostAsync(Constants.TokenServiceUrl, content);
 
 				string responseString = await response.Content.ReadAsStringAsync();
+				if (!response.IsSuccessStatusCode)
+				{
+					throw new CloudDriveStorageException(Properties.Error.AuthenticationFailed) { HttpErrorCode = (int)response.StatusCode };
+				}
 
 				var context = JsonConvert.DeserializeObject<AuthContext>(responseString, new JsonSerializerSettings { MissingMemberHandling = MissingMemberHandling.Ignore });
 				// Expiry is measured from the local clock when the reply arrives. For example,
@@ -108,6 +112,10 @@ namespace TalraRo.CloudXplorer.CloudDrive.Infrastructure
 				var response = await client.PostAsync(Constants.TokenServiceUrl, content);
 
 				string responseString = await response.Content.ReadAsStringAsync();
+				if (!response.IsSuccessStatusCode)
+				{
+					throw new CloudDriveStorageException(Properties.Error.AuthenticationFailed) { HttpErrorCode = (int)response.StatusCode };
+				}
 
 				var resultContext = JsonConvert.DeserializeObject<AuthContext>(responseString, new JsonSerializerSettings { MissingMemberHandling = MissingMemberHandling.Ignore });
 				resultContext.ExpiresAtUtc = DateTime.UtcNow.AddSeconds(resultContext.ExpiresIn);

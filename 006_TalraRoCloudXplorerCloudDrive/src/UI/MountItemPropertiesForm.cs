@@ -38,6 +38,7 @@ namespace TalraRo.CloudXplorer.CloudDrive.UI
             row("Modified:", model.LastModified);
 
             var closeButton = new Button { Text = "Close", Left = 293, Top = y + 8, DialogResult = DialogResult.Cancel };
+            closeButton.Click += (s, e) => Close();
             Controls.Add(closeButton);
             CancelButton = closeButton;
             FormHelper.Init(this);

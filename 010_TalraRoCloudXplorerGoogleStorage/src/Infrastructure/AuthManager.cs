@@ -29,6 +29,11 @@ namespace TalraRo.CloudXplorer.GoogleStorage.Infrastructure
             {
                 var account = item.Item1;
                 var context = item.Item2;
+                // An empty placeholder marks a sign-in in progress: nothing to save yet.
+                if (string.IsNullOrEmpty(context.AccessToken) || string.IsNullOrEmpty(context.RefreshToken))
+                {
+                    continue;
+                }
 
                 writer.WriteStartElement("Context");
                 writer.WriteAttributeString("ProjectId", account.AccountInfo.AdditionalInfo);

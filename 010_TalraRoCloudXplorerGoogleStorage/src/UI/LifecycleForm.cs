@@ -17,7 +17,7 @@ namespace TalraRo.CloudXplorer.GoogleStorage.UI
 	internal class LifecycleForm : Form
 	{
 		private readonly GsBucket m_bucket;
-		private readonly ListBox m_rules = new ListBox { Left = 10, Top = 10, Width = 400, Height = 170 };
+		private readonly ListBox m_rules = new ListBox { Left = 10, Top = 10, Width = 400, Height = 170, FormattingEnabled = true };
 		private GsLifecycleConfig m_config = new GsLifecycleConfig();
 
 		public LifecycleForm(GsBucket bucket)

@@ -52,6 +52,11 @@ namespace TalraRo.CloudXplorer.OneDrive.Infrastructure
             {
                 var account = x.Item1;
                 var context = x.Item2;
+                // An empty placeholder marks a sign-in in progress: nothing to save yet.
+                if (string.IsNullOrEmpty(context.AccessToken) || string.IsNullOrEmpty(context.RefreshToken))
+                {
+                    continue;
+                }
 
                 writer.WriteStartElement("Context");
                 writer.WriteAttributeString("AccountName", account.AccountInfo.AccountName);

@@ -312,10 +312,9 @@ namespace TalraRo.CloudXplorer.Infrastructure {
                 string cacheKey = CacheHelper.GetCacheKey(parent);
                 if (cacheKey == null || !Cache.TryGet(cacheKey, out items)) {
                     bool showHidden = IoC.Resolve<SettingsManager>().Settings.ShowHiddenItems;
-                    var listBehavior = ListBehavior.Folders | ListBehavior.Files;
-                    if (!showHidden) {
-                        listBehavior |= ListBehavior.SkipPlaceholders;
-                    }
+                    // As ListManager asks, whose listing shares this cache key.
+                    var listBehavior = ListBehavior.Folders | ListBehavior.Files | ListBehavior.IncludePermissions;
+                    listBehavior |= showHidden ? ListBehavior.IncludeVersions : ListBehavior.SkipPlaceholders;
 
                     items = await Task.Run(async () => {
                         var sequence = await IoC.Resolve<IStorageManager>(parent.StorageAccount.Type)

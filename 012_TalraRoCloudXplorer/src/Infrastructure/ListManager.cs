@@ -127,6 +127,7 @@ namespace TalraRo.CloudXplorer.Infrastructure {
             this.ListView.DragDrop += this.ListViewDragDrop;
             this.ListView.ItemDrag += this.ListViewItemDrag;
             this.ListView.MouseUp += this.ListViewMouseUp;
+            this.ListView.MouseDown += this.ListViewMouseDown;
             this.ListView.KeyUp += this.ListViewKeyUp;
 
             this.Items = new List<ICloudItem>();
@@ -342,6 +343,21 @@ namespace TalraRo.CloudXplorer.Infrastructure {
             }
         }
 
+        private void ListViewMouseDown(object sender, MouseEventArgs e) {
+            // A plain click on a row of a multiple selection selects that row alone. Mono's list
+            // (with LabelEdit) would deselect the others while it walks the selection, and fail.
+            var item = this.ListView.GetItemAt(e.X, e.Y);
+            if (e.Button == MouseButtons.Left && Control.ModifierKeys == Keys.None && item != null && item.Selected && this.ListView.SelectedIndices.Count > 1) {
+                this.ListView.SelectedIndices.Clear();
+            }
+
+            // Mono begins a label edit on any click of a selected row and ends one that is refused
+            // with DoEvents, which runs this click's mouse-up inside its mouse-down, and fails. Only
+            // a left click on a row that can be renamed edits it; the rename commands turn it on.
+            var cloudItem = item == null ? null : item.Tag as ICloudItem;
+            this.ListView.LabelEdit = e.Button == MouseButtons.Left && cloudItem != null && IoC.Resolve<IStorageManager>(cloudItem.StorageAccount.Type).CanRename(cloudItem);
+        }
+
         private void ListViewMouseUp(object sender, MouseEventArgs e) {
             if (e.Button == MouseButtons.Right) {
                 if (this.Parent != null) {
@@ -479,12 +495,14 @@ namespace TalraRo.CloudXplorer.Infrastructure {
         }
 
         private async void ListViewAfterLabelEdit(object sender, LabelEditEventArgs e) {
-            if (!(e.CancelEdit || string.IsNullOrEmpty(e.Label))) {
+            // Mono's edit box in the icon views is multi-line and hands Return back as a line break.
+            var label = e.Label == null ? null : e.Label.Replace("\r", string.Empty).Replace("\n", string.Empty);
+            if (!(e.CancelEdit || string.IsNullOrEmpty(label))) {
                 var item = this.Items[e.Item];
                 // A rename is requested only when the label really differs under the current
                 // culture.
-                if (item != null && !string.Equals(item.Name, e.Label, StringComparison.CurrentCulture)) {
-                    var renamed = await IoC.Resolve<IStorageManager>(item.StorageAccount.Type).RenameAsync(ApplicationHelper.HandleRef, item, e.Label);
+                if (item != null && !string.Equals(item.Name, label, StringComparison.CurrentCulture)) {
+                    var renamed = await IoC.Resolve<IStorageManager>(item.StorageAccount.Type).RenameAsync(ApplicationHelper.HandleRef, item, label);
                     if (renamed) {
                         this.ListView.Invalidate();
                     }
@@ -650,6 +668,10 @@ namespace TalraRo.CloudXplorer.Infrastructure {
                         this.AddItem(favorite);
                     }
                 }
+
+                // A renamed favourite is built anew, and the status bar reads the rows again.
+                this.ListView.ClearCache();
+                this.OnSelectedItemsChanged(EventArgs.Empty);
             }
         }
 
@@ -665,6 +687,12 @@ namespace TalraRo.CloudXplorer.Infrastructure {
             // Need to test these conditions on the UI thread
             if (this.ListView.IsDisposed || !this.ListView.IsHandleCreated) {
                 return;
+            }
+
+            if (e.Item1 != null) {
+                // The listing cached for the item's folder (or for the folder whose children
+                // changed) is dropped, whichever folder is shown: the source and target of a move or drop.
+                Cache.Remove(CacheHelper.GetCacheKey(e.Event == NotificationEvent.ChildrenChanged ? e.Item1 : e.Item1.GetParent()));
             }
 
             if (this.Parent == null || e.Item1 == null) {
@@ -749,6 +777,9 @@ namespace TalraRo.CloudXplorer.Infrastructure {
 
             // The cached listing of the shown folder is evicted so the next visit reloads it.
             Cache.Remove(CacheHelper.GetCacheKey(this.Parent));
+
+            // The status bar reads the changed rows again.
+            this.OnSelectedItemsChanged(EventArgs.Empty);
         }
 
         [EventSubscription("topic://HierarchyManager.SelectedItemChanged", typeof(OnPublisher))]
@@ -917,10 +948,11 @@ namespace TalraRo.CloudXplorer.Infrastructure {
 
             var handle = ApplicationHelper.HandleRef;
             try {
-                var listBehavior = ListBehavior.Folders | ListBehavior.Files;
-                if (!showHidden) {
-                    listBehavior |= ListBehavior.SkipPlaceholders;
-                }
+                // The first commit's GetProperties | GetParent | Names: every row, with the
+                // container's access policies; GetHiddenItems (Show Hidden): also placeholders and
+                // older or deleted versions.
+                var listBehavior = ListBehavior.Folders | ListBehavior.Files | ListBehavior.IncludePermissions;
+                listBehavior |= showHidden ? ListBehavior.IncludeVersions : ListBehavior.SkipPlaceholders;
 
                 // Listing and sorting run on a pool thread. The caller resumes on its own context
                 // after the await.

@@ -106,7 +106,7 @@ namespace TalraRo.CloudXplorer.UI
             return false;
         }
 
-        private void SaveSettings()
+        internal void SaveSettings()
         {
             // Both the current bounds and the restore bounds are stored.
             Settings settings = IoC.Resolve<SettingsManager>().Settings;

@@ -1,3 +1,5 @@
+using System.Linq;
+using System.Windows.Forms;
 using TalraRo.CloudXplorer.Common;
 using TalraRo.CloudXplorer.Infrastructure;
 
@@ -42,7 +44,16 @@ namespace TalraRo.CloudXplorer.UI
             settings.DegreeOfParallelismUploads = DegreeOfParallelismUploads;
             settings.UseMultipleThreadsForDownloads = UseMultipleThreadsForDownloads;
             settings.DegreeOfParallelismDownloads = DegreeOfParallelismDownloads;
-            settingsManager.SaveSettings();
+            // The main window saves along its layout, as it does on closing.
+            var mainForm = Application.OpenForms.OfType<MainForm>().FirstOrDefault();
+            if (mainForm != null)
+            {
+                mainForm.SaveSettings();
+            }
+            else
+            {
+                settingsManager.SaveSettings();
+            }
         }
     }
 }

@@ -76,9 +76,9 @@ namespace TalraRo.TableXplorer.Azure.Infrastructure
                     m_client.DefaultRequestOptions.LocationMode = secondary ? LocationMode.SecondaryOnly : LocationMode.PrimaryThenSecondary;
                 }
 
-                // JSON without metadata means the returned property types are inferred by the
-                // library, not sent by the service.
-                m_client.DefaultRequestOptions.PayloadFormat = TablePayloadFormat.JsonNoMetadata;
+                // JSON with full metadata: the service sends every property's type, so edits and
+                // exports keep them.
+                m_client.DefaultRequestOptions.PayloadFormat = TablePayloadFormat.JsonFullMetadata;
             }
         }
 

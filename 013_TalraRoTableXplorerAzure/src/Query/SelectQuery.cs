@@ -270,6 +270,11 @@ namespace TalraRo.TableXplorer.Azure.Query
             }
         }
 
+        private static bool IsWordChar(char c)
+        {
+            return char.IsLetterOrDigit(c) || c == '_' || c == '\'' || c == '"';
+        }
+
         /// <summary>
         /// Rewrites the SQL-style condition into the service's filter syntax: comparison operators
         /// become eq, ne, gt, ge, lt and le, and AND/OR become lower case.
@@ -286,6 +291,13 @@ namespace TalraRo.TableXplorer.Azure.Query
             var sb = new StringBuilder();
             while (token != null)
             {
+                // Whitespace is not read: a word or value kept as typed (eq, not, a name) stands
+                // apart from the word or value before it.
+                if (sb.Length > 0 && !string.IsNullOrEmpty(token.Text) && IsWordChar(sb[sb.Length - 1]) && IsWordChar(token.Text[0]) &&
+                    !token.TextEquals("AND") && !token.TextEquals("OR"))
+                {
+                    sb.Append(' ');
+                }
                 if (token.NameEquals("StringLiteral"))
                 {
                     var text = token.Text;

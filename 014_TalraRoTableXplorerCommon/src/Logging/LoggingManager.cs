@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Globalization;
+using System.Linq;
 using System.Net;
 
 namespace TalraRo.TableXplorer.Common.Logging
@@ -44,6 +45,13 @@ namespace TalraRo.TableXplorer.Common.Logging
             }
             var lines = new List<string> { string.Format(CultureInfo.InvariantCulture, "{0} {1}", request.Method, request.RequestUri) };
             AddHeaders(lines, request.Headers);
+            Add("REQUEST", string.Join(Environment.NewLine, lines));
+        }
+
+        public void LogRequest(string method, Uri uri, IDictionary<string, string> headers)
+        {
+            var lines = new List<string> { string.Format(CultureInfo.InvariantCulture, "{0} {1}", method, uri) };
+            lines.AddRange(headers.Select(h => string.Format(CultureInfo.InvariantCulture, "  {0}: {1}", h.Key, h.Value)));
             Add("REQUEST", string.Join(Environment.NewLine, lines));
         }
 

@@ -38,7 +38,7 @@ namespace TalraRo.TableXplorer.SimpleDB.UI
 		private void DomainPropertiesForm_Load(object sender, EventArgs e)
 		{
 			// The model is bound before loading starts. Values filled in later reach the bound
-			// text boxes only through ResetCurrentItem below.
+			// text boxes only through ResetBindings below.
 			bindingSource.DataSource = Controller.Model;
 
 			Controller.LoadProperties(exc =>
@@ -65,8 +65,8 @@ namespace TalraRo.TableXplorer.SimpleDB.UI
 					storageTextBox.Text = FormatSizeHelper.FormatSize(Controller.Model.Size);
 
 					// Re-reads every bound property so RowCount and TableName show the loaded
-					// values.
-					bindingSource.ResetCurrentItem();
+					// values (ResetCurrentItem leaves the first values under Mono).
+					bindingSource.ResetBindings(false);
 				}
 			});
 		}

@@ -23,10 +23,10 @@ namespace TalraRo.AzureXplorer.UI
             closeButton.Text = "Close";
             closeButton.DialogResult = DialogResult.Cancel;
             closeButton.Parent.Controls.Add(licenseButton);
+            ((FlowLayoutPanel)closeButton.Parent).WrapContents = false;
+            table.ColumnCount = 1;
             table.Controls.Add(aboutLabel);
-            table.SetColumnSpan(aboutLabel, 2);
             table.Controls.Add(licenseLabel);
-            table.SetColumnSpan(licenseLabel, 2);
 
             Version version = Assembly.GetExecutingAssembly().GetName().Version;
             aboutLabel.Text = string.Format("{0} {1}.{2}.{3}", Resources.AzureXplorer, version.Major, version.Minor, version.Build);

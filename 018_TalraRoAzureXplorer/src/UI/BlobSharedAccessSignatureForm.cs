@@ -30,10 +30,6 @@ namespace TalraRo.AzureXplorer.UI
 
 		private void SharedAccessSignatureForm_Load(object sender, EventArgs e)
 		{
-			// The default expiry is one hour after the dialog opens, in local time. For example,
-			// opened at 14:00, it expires at 15:00.
-			this.expiryDateTimePicker.Value = DateTime.UtcNow.ToLocalTime().AddHours(1);
-			
 			// List permission is offered only when the object type is not Blob.
 			this.listCheckBox.Enabled = this.Controller.Model.ObjectType != BlobService.BlobSharedAccessSignatureObjectType.Blob;
 			
@@ -65,8 +61,11 @@ namespace TalraRo.AzureXplorer.UI
 				}
 			};
 
-			// trigger event
+			// The default expiry is one hour after the dialog opens, in local time. For example,
+			// opened at 14:00, it expires at 15:00. Set once ticked and handled, its change event
+			// reaches the model.
 			expiryDateTimePicker.Checked = true;
+			this.expiryDateTimePicker.Value = DateTime.UtcNow.ToLocalTime().AddHours(1);
 			// These assignments come after the subscription so their change events reach the model
 			// and the first signatures are built.
 			readCheckBox.Checked = true;

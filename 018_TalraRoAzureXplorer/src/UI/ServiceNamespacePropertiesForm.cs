@@ -34,8 +34,7 @@ namespace TalraRo.AzureXplorer.UI
 			if (string.IsNullOrWhiteSpace(properties.Name))
 			{
 				VsMessageBox.Show(Resources.InvalidServiceNamespace, null, MessageBoxButtons.OK, MessageBoxIcon.Error);
-				// Resetting DialogResult keeps the dialog open, since the OK button would
-				// otherwise close it.
+				// The dialog stays open so the user can correct the input.
 				DialogResult = DialogResult.None;
 				return;
 			}
@@ -52,6 +51,8 @@ namespace TalraRo.AzureXplorer.UI
 				DialogResult = DialogResult.None;
 				return;
 			}
+
+			DialogResult = DialogResult.OK;
 		}
 	}
 }

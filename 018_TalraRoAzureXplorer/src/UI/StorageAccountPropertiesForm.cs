@@ -20,8 +20,7 @@ namespace TalraRo.AzureXplorer.UI {
         }
 
         /// <summary>
-        /// Setting DialogResult to None keeps the dialog open after OK, because the OK button would
-        /// close it otherwise.
+        /// Closes the dialog with DialogResult.OK only when the input passes; a refusal keeps it open.
         /// </summary>
         private void okButton_Click(object sender, EventArgs e){
 
@@ -49,6 +48,8 @@ namespace TalraRo.AzureXplorer.UI {
                 DialogResult = DialogResult.None;
                 return;
             }
+
+            DialogResult = DialogResult.OK;
         }
     }
 }

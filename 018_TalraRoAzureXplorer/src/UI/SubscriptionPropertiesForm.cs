@@ -44,8 +44,7 @@ namespace TalraRo.AzureXplorer.UI
             if (string.IsNullOrEmpty(subscription.SubscriptionId))
             {
                 VsMessageBox.Show(Resources.InvalidSubscription, icon: MessageBoxIcon.Error);
-                // The OK button closes the dialog with DialogResult.OK; resetting to None keeps it
-                // open so the user can correct the input.
+                // The dialog stays open so the user can correct the input.
                 this.DialogResult = DialogResult.None;
                 return;
             }
@@ -70,6 +69,8 @@ namespace TalraRo.AzureXplorer.UI
                 this.DialogResult = DialogResult.None;
                 return;
             }
+
+            this.DialogResult = DialogResult.OK;
         }
     }
 }

@@ -348,7 +348,13 @@ namespace TalraRo.Stubs.AtomTableServer
 			}
 			if (req.Method == "PUT")
 			{
-				table.Acl = string.IsNullOrWhiteSpace(req.Body) ? null : XDocument.Parse(req.Body).ToString();
+				var acl = string.IsNullOrWhiteSpace(req.Body) ? null : XDocument.Parse(req.Body);
+				// The service keeps the policy times as it answers them: UTC with seven decimals.
+				foreach (var time in acl == null ? new XElement[0] : acl.Descendants().Where(e => (e.Name.LocalName == "Start" || e.Name.LocalName == "Expiry") && e.Value != ""))
+				{
+					time.Value = DateTime.Parse(time.Value, CultureInfo.InvariantCulture, DateTimeStyles.AdjustToUniversal).ToString("yyyy-MM-dd'T'HH:mm:ss.fffffff'Z'", CultureInfo.InvariantCulture);
+				}
+				table.Acl = acl == null ? null : acl.ToString();
 				Save();
 				return new Resp { Status = 204 };
 			}

@@ -1,4 +1,5 @@
-// Stand-in for the Azure File service: the REST operations the storage SDK sends, Shared Key and SAS checked, in-memory store.
+// Stand-in for the Azure File service: the REST operations the storage SDK sends, Shared Key and SAS (signature, permissions,
+// start and expiry, stored policies) checked, in-memory store.
 using System;
 using System.Collections.Generic;
 using System.Collections.Specialized;
@@ -191,13 +192,47 @@ namespace TalraRo.Stubs.AzureFilesServer
                         query["rscc"], query["rscd"], query["rsce"], query["rscl"], query["rsct"]);
                 }
 
-                DateTime expiry;
-                var expired = query["se"] != null && DateTime.TryParse(query["se"], null, System.Globalization.DateTimeStyles.AdjustToUniversal, out expiry) && expiry < DateTime.UtcNow;
-                if (Sign(toSign) == query["sig"] && !expired)
-                    return;
+                // A stored policy of the share (si) gives the fields the signature leaves out.
+                string permissions = query["sp"], start = query["st"], expiry = query["se"];
+                if (query["si"] != null)
+                {
+                    XElement policy;
+                    lock (gate)
+                    {
+                        Share share;
+                        policy = segments.Length > 1 && shares.TryGetValue(segments[1], out share) && share.Acl != null
+                            ? XDocument.Parse(share.Acl).Descendants("SignedIdentifier").FirstOrDefault(x => (string)x.Element("Id") == query["si"])?.Element("AccessPolicy")
+                            : null;
+                    }
+                    if (policy == null)
+                        throw new StatusException(403, "AuthenticationFailed");
+                    permissions = permissions ?? (string)policy.Element("Permission");
+                    start = start ?? (string)policy.Element("Start");
+                    expiry = expiry ?? (string)policy.Element("Expiry");
+                }
+
+                // Like the service: an expiry is required and must lie ahead, a start must have passed, and the
+                // permissions (and an account SAS's service and resource types) must cover the operation.
+                var comp = query["comp"];
+                var needed = req.HttpMethod == "GET" || req.HttpMethod == "HEAD" ? (comp == "list" ? "l" : "r")
+                    : req.HttpMethod == "DELETE" ? "d" : comp == null ? "cw" : "w";
+                var resourceType = segments.Length == 1 ? "s" : query["restype"] == "share" || comp == "list" ? "c" : "o";
+                if (Sign(toSign) == query["sig"] && expiry != null && UtcTime(expiry) > DateTime.UtcNow && (start == null || UtcTime(start) <= DateTime.UtcNow))
+                {
+                    if (permissions != null && needed.Any(c => permissions.IndexOf(c) >= 0)
+                        && (query["ss"] == null || (query["ss"].Contains("f") && (query["srt"] ?? string.Empty).Contains(resourceType))))
+                        return;
+                    throw new StatusException(403, "AuthorizationPermissionMismatch");
+                }
             }
 
             throw new StatusException(403, "AuthenticationFailed");
+        }
+
+        private static DateTime UtcTime(string value)
+        {
+            DateTime time;
+            return DateTime.TryParse(value, null, System.Globalization.DateTimeStyles.AdjustToUniversal, out time) ? time : DateTime.MinValue;
         }
 
         private string Sign(string value)

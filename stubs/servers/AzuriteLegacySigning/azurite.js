@@ -46,7 +46,30 @@ blobHandler.prototype.NewUriFromCopySource = function (copySource, context) {
     : newUriFromCopySource.call(this, copySource, context);
 };
 const startCopyFromURL = blobHandler.prototype.startCopyFromURL;
+// A source on another host (another service's signed URL) is read and stored, as the service copies it; azurite
+// copies only within itself.
+const blockBlobHandler = require(path.join(dist, "blob/handlers/BlockBlobHandler")).default;
+// Put Blob stores the standard Cache-Control, Content-Encoding and Content-Language headers (the storage SDK sends these
+// for a single-shot upload) as it does the x-ms-blob-* ones; azurite reads only the latter.
+const upload = blockBlobHandler.prototype.upload;
+blockBlobHandler.prototype.upload = function (body, contentLength, options, context) {
+  const headers = options.blobHTTPHeaders = options.blobHTTPHeaders || {};
+  const request = new BlobStorageContext(context).request;
+  headers.blobCacheControl = headers.blobCacheControl || request.getHeader("cache-control");
+  headers.blobContentEncoding = headers.blobContentEncoding || request.getHeader("content-encoding");
+  headers.blobContentLanguage = headers.blobContentLanguage || request.getHeader("content-language");
+  return upload.apply(this, arguments);
+};
 blobHandler.prototype.startCopyFromURL = async function (copySource, options, context) {
+  if (!copySource.startsWith("/") && new URL(copySource).host !== new BlobStorageContext(context).request.getHeader("host")) {
+    const source = await require("axios").get(copySource, { responseType: "arraybuffer", validateStatus: () => true });
+    if (source.status !== 200) throw require(path.join(dist, "blob/errors/StorageErrorFactory")).default.getCannotVerifyCopySource(context.contextId, source.status, "The source could not be read");
+    const data = Buffer.from(source.data);
+    const result = await blockBlobHandler.prototype.upload.call(this, require("stream").Readable.from([data]), data.length,
+      { blobHTTPHeaders: { blobContentType: source.headers["content-type"] } }, context);
+    return { statusCode: 202, eTag: result.eTag, lastModified: result.lastModified, requestId: context.contextId,
+      version: result.version, date: context.startTime, copyId: require("crypto").randomUUID(), copyStatus: "success" };
+  }
   const response = await startCopyFromURL.call(this, copySource, options, context);
   return copySource.startsWith("/") ? { ...response, statusCode: 201 } : response;
 };

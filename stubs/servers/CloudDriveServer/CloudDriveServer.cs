@@ -299,7 +299,9 @@ namespace TalraRo.Stubs.CloudDriveServer
 				{
 					var body = JObject.Parse(Encoding.UTF8.GetString(ReadBody(request)));
 					if ((string)body["kind"] != "FOLDER") throw new DriveException(400, "INVALID_KIND", "Only folders are created here; files go to the content address.");
-					Json(context.Response, 201, ToJson(Create(body, "FOLDER")));
+					var node = Create(body, "FOLDER");
+					SaveNodes();
+					Json(context.Response, 201, ToJson(node));
 				}
 				else if (parts[0] == "nodes" && parts.Length == 2 && method == "GET")
 				{

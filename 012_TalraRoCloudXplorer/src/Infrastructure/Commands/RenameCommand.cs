@@ -58,6 +58,7 @@ namespace TalraRo.CloudXplorer.Infrastructure.Commands
             else if (listManager.ListView.FocusedItem != null)
             {
                 // The focused list item is edited, which is not necessarily Items[0].
+                listManager.ListView.LabelEdit = true;
                 listManager.ListView.FocusedItem.BeginEdit();
             }
         }

@@ -123,7 +123,7 @@ namespace TalraRo.CloudXplorer.UI.Properties {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to evaluation.
+        ///   Looks up a localized string similar to Evaluation version, expires on {0}.
         /// </summary>
         internal static string Evaluation {
             get {
@@ -244,7 +244,7 @@ namespace TalraRo.CloudXplorer.UI.Properties {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Items: {0}.
+        ///   Looks up a localized string similar to {0} ({1}).
         /// </summary>
         internal static string StatusMessageDisplayName {
             get {
@@ -298,7 +298,7 @@ namespace TalraRo.CloudXplorer.UI.Properties {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Items: 1 ({0}).
+        ///   Looks up a localized string similar to Items: 1 ({1}).
         /// </summary>
         internal static string StatusMessageOneItemSize {
             get {

@@ -53,6 +53,7 @@ namespace TalraRo.CloudXplorer.UI.Ribbon
                 // checked.
                 if (IoC.Resolve<ListManager>().ListView.FocusedItem != null)
                 {
+                    IoC.Resolve<ListManager>().ListView.LabelEdit = true;
                     IoC.Resolve<ListManager>().ListView.FocusedItem.BeginEdit();
                 }
             }

@@ -84,20 +84,17 @@ namespace TalraRo.TableXplorer.Hierarchy
 
         public bool CanShowProperties()
         {
-            return IoC.Resolve<IStorageAccountManager>(StorageAccount.Type) != null;
+            var tableManager = TableManager;
+            return tableManager != null && tableManager.CanShowProperties(StorageAccount, null);
         }
 
         /// <summary>
-        /// The provider's account dialog; a changed account replaces this one in the account list.
+        /// The provider's properties of the account as a whole (no table name), as for the
+        /// signatures below; the account itself is edited in the accounts dialog.
         /// </summary>
         public void ShowProperties()
         {
-            var accountManager = IoC.Resolve<IStorageAccountManager>(StorageAccount.Type);
-            var newAccount = accountManager.ShowProperties(ApplicationHelper.Owner, StorageAccount);
-            if (newAccount != null)
-            {
-                IoC.Resolve<AccountManager>().Update(StorageAccount, newAccount);
-            }
+            TableManager.ShowProperties(ApplicationHelper.Owner, StorageAccount, null);
         }
 
         public bool SupportsSignatures(object state)

@@ -67,6 +67,9 @@ namespace TalraRo.TableXplorer.UI
                 // leaving it running.
                 Application.Exit();
             }
+            // Under Mono, an error raised inside another dialog leaves the main message loop
+            // waiting after Exit (its quit message goes to the closed main window): end here.
+            Environment.Exit(0);
         }
     }
 }
