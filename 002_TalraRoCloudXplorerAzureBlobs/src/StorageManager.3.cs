@@ -496,52 +496,7 @@ namespace TalraRo.CloudXplorer.AzureBlobs
                                             }
                                         }
 
-                                        // Attributes
-
-                                        var attributes = IoC.Resolve<DefaultAttributesManager>().GetRecursive(new BlobItem(targetBlob));
-
-                                        if (attributes != null)
-                                        {
-                                            if (!string.IsNullOrEmpty(attributes.ContentType))
-                                            {
-                                                targetBlob.Properties.ContentType = attributes.ContentType;
-                                            }
-
-                                            if (!string.IsNullOrEmpty(attributes.ContentEncoding))
-                                            {
-                                                targetBlob.Properties.ContentEncoding = attributes.ContentEncoding;
-                                            }
-
-                                            if (!string.IsNullOrEmpty(attributes.ContentLanguage))
-                                            {
-                                                targetBlob.Properties.ContentLanguage = attributes.ContentLanguage;
-                                            }
-
-                                            if (!string.IsNullOrEmpty(attributes.CacheControl))
-                                            {
-                                                targetBlob.Properties.CacheControl = attributes.CacheControl;
-                                            }
-
-                                            if (!string.IsNullOrEmpty(attributes.ContentDisposition))
-                                            {
-                                                // $FILENAME in the configured disposition is
-                                                // replaced with the target blob's name.
-                                                targetBlob.Properties.ContentDisposition = attributes.ContentDisposition.Replace("$FILENAME", targetBlob.Name);
-                                            }
-                                        }
-
-                                        // Content type and cache control are derived from the blob
-                                        // name only when neither the defaults nor the existing
-                                        // properties supplied one.
-                                        if (string.IsNullOrEmpty(targetBlob.Properties.ContentType))
-                                        {
-                                            targetBlob.Properties.ContentType = ContentTypeManager.GetContentType(targetBlob.Name);
-                                        }
-
-                                        if (string.IsNullOrEmpty(targetBlob.Properties.CacheControl))
-                                        {
-                                            targetBlob.Properties.CacheControl = CacheControlManager.GetCacheControl(targetBlob.Name);
-                                        }
+                                        ApplyDefaultAttributes(targetBlob);
 
                                         // Snapshot failure is logged but does not stop the
                                         // overwrite.
@@ -1108,6 +1063,58 @@ namespace TalraRo.CloudXplorer.AzureBlobs
 
                 dialog.CloseDialog();
                 dialog.Dispose();
+            }
+        }
+
+        /// <summary>
+        /// The folder's default attributes, then the content type and cache control that the blob
+        /// name gives where none is set, as an upload gives them.
+        /// </summary>
+        private static void ApplyDefaultAttributes(Blob targetBlob)
+        {
+            var attributes = IoC.Resolve<DefaultAttributesManager>().GetRecursive(new BlobItem(targetBlob));
+
+            if (attributes != null)
+            {
+                if (!string.IsNullOrEmpty(attributes.ContentType))
+                {
+                    targetBlob.Properties.ContentType = attributes.ContentType;
+                }
+
+                if (!string.IsNullOrEmpty(attributes.ContentEncoding))
+                {
+                    targetBlob.Properties.ContentEncoding = attributes.ContentEncoding;
+                }
+
+                if (!string.IsNullOrEmpty(attributes.ContentLanguage))
+                {
+                    targetBlob.Properties.ContentLanguage = attributes.ContentLanguage;
+                }
+
+                if (!string.IsNullOrEmpty(attributes.CacheControl))
+                {
+                    targetBlob.Properties.CacheControl = attributes.CacheControl;
+                }
+
+                if (!string.IsNullOrEmpty(attributes.ContentDisposition))
+                {
+                    // $FILENAME in the configured disposition is
+                    // replaced with the target blob's name.
+                    targetBlob.Properties.ContentDisposition = attributes.ContentDisposition.Replace("$FILENAME", targetBlob.Name);
+                }
+            }
+
+            // Content type and cache control are derived from the blob
+            // name only when neither the defaults nor the existing
+            // properties supplied one.
+            if (string.IsNullOrEmpty(targetBlob.Properties.ContentType))
+            {
+                targetBlob.Properties.ContentType = ContentTypeManager.GetContentType(targetBlob.Name);
+            }
+
+            if (string.IsNullOrEmpty(targetBlob.Properties.CacheControl))
+            {
+                targetBlob.Properties.CacheControl = CacheControlManager.GetCacheControl(targetBlob.Name);
             }
         }
     }

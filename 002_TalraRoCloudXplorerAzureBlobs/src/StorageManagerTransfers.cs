@@ -329,27 +329,8 @@ namespace TalraRo.CloudXplorer.AzureBlobs
 
                 context.Send(_ => dialog.ItemPath = displayName, null);
 
-                // The folder's default attributes, else the content type and cache control presets
-                // of the name, as the drag upload gives them.
-                var attributes = IoC.Resolve<DefaultAttributesManager>().GetRecursive(new BlobItem(blob));
-                if (attributes != null)
-                {
-                    blob.Properties.ContentType = attributes.ContentType;
-                    blob.Properties.ContentEncoding = attributes.ContentEncoding;
-                    blob.Properties.ContentLanguage = attributes.ContentLanguage;
-                    blob.Properties.CacheControl = attributes.CacheControl;
-                    blob.Properties.ContentDisposition = attributes.ContentDisposition?.Replace("$FILENAME", blob.Name);
-                }
-
-                if (string.IsNullOrEmpty(blob.Properties.ContentType))
-                {
-                    blob.Properties.ContentType = ContentTypeManager.GetContentType(blob.Name);
-                }
-
-                if (string.IsNullOrEmpty(blob.Properties.CacheControl))
-                {
-                    blob.Properties.CacheControl = CacheControlManager.GetCacheControl(blob.Name);
-                }
+                // The folder's default attributes and the name's content type and cache control presets.
+                ApplyDefaultAttributes(blob);
 
                 if (pageBlob && Vhd.VhdFile.Open(fileInfo.FullName) != null)
                 {
