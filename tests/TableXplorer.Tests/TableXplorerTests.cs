@@ -122,9 +122,11 @@ namespace TableXplorer.Tests
                 Assert.True(exists());
 
                 IoC.Resolve<SettingsManager>().Settings.PreventTableDeletion = false;
-                Fixture.Answer("Yes");
+                texts.Clear();
+                Fixture.Answer("Yes", texts);
                 keys.Process(Keys.Delete);
                 Fixture.PumpUntil(() => !exists());
+                Assert.Contains(string.Format(TalraRo.TableXplorer.Properties.Resources.ReallyDeleteDomain, name), texts);
             });
         }
 

@@ -5,6 +5,7 @@ using TalraRo.TableXplorer.Common.Storage;
 using TalraRo.TableXplorer.Common.UI;
 using TalraRo.TableXplorer.Infrastructure;
 using TalraRo.TableXplorer.Properties;
+using StorageAccountType = TalraRo.TableXplorer.Common.Storage.StorageAccountType;
 
 namespace TalraRo.TableXplorer.Hierarchy
 {
@@ -61,7 +62,8 @@ namespace TalraRo.TableXplorer.Hierarchy
                 }
                 if (TaskDialogMessageBox.Show(
                     ApplicationHelper.Owner,
-                    String.Format(Resources.ReallyDeleteTable, TableName),
+                    // SimpleDB's tables are domains, as the ribbon's Delete Domain names them.
+                    String.Format(StorageAccount.Type == StorageAccountType.AmazonSimpleDB ? Resources.ReallyDeleteDomain : Resources.ReallyDeleteTable, TableName),
                     Resources.TableXplorer,
                     MessageBoxButtons.YesNo,
                     MessageBoxIcon.Question) == DialogResult.Yes) {

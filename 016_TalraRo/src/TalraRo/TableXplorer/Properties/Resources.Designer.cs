@@ -140,6 +140,15 @@ namespace TalraRo.TableXplorer.Properties {
         }
         
         /// <summary>
+        ///   Looks up a localized string similar to Are you sure you want to delete the domain {0}? This operation cannot be undone..
+        /// </summary>
+        internal static string ReallyDeleteDomain {
+            get {
+                return ResourceManager.GetString("ReallyDeleteDomain", resourceCulture);
+            }
+        }
+        
+        /// <summary>
         ///   Looks up a localized string similar to Are you sure you want to delete {0} table(s)? This operation cannot be undone..
         /// </summary>
         internal static string ReallyDeleteTable {
