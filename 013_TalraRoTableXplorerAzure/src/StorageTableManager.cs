@@ -59,12 +59,7 @@ namespace TalraRo.TableXplorer.Azure
                 }
                 else
                 {
-                    var credentials = new StorageCredentials(info.AccountName, info.AccountKey);
-                    // AdditionalInfo is passed as the endpoint suffix, so non-default clouds are
-                    // reached through the same path.
-                    var storageAccount = new CloudStorageAccount(credentials, info.AdditionalInfo, info.UseHttps);
-
-                    client = storageAccount.CreateCloudTableClient();
+                    client = CreateKeyClient(info);
                     client.DefaultRequestOptions.LocationMode = info.UseSecondaryEndpoint ? LocationMode.SecondaryOnly : LocationMode.PrimaryThenSecondary;
                 }
             }
@@ -72,6 +67,26 @@ namespace TalraRo.TableXplorer.Azure
             // Applied after every branch, so each client gets a five-minute server-side timeout.
             client.DefaultRequestOptions.ServerTimeout = TimeSpan.FromMinutes(5);
             return client;
+        }
+
+        /// <summary>
+        /// App setting that points key accounts at another table endpoint; unset, the service's
+        /// address is used.
+        /// </summary>
+        public const string TableEndpointSetting = "AzureTableEndpoint";
+
+        /// <summary>The table client of a key account (name and key).</summary>
+        internal static CloudTableClient CreateKeyClient(IStorageAccountInfo info)
+        {
+            var credentials = new StorageCredentials(info.AccountName, info.AccountKey);
+            var endpoint = System.Configuration.ConfigurationManager.AppSettings[TableEndpointSetting];
+            // The setting (e.g. "http://127.0.0.1:10002/{0}", {0} the account name, "<name>-secondary"
+            // for the secondary) replaces the service's host-style addresses; without it AdditionalInfo
+            // is passed as the endpoint suffix, so non-default clouds are reached through the same path.
+            return string.IsNullOrEmpty(endpoint)
+                ? new CloudStorageAccount(credentials, info.AdditionalInfo, info.UseHttps).CreateCloudTableClient()
+                : new CloudTableClient(new StorageUri(new Uri(string.Format(endpoint, info.AccountName)),
+                    new Uri(string.Format(endpoint, info.AccountName + "-secondary"))), credentials);
         }
 
         public StorageAccountType Type

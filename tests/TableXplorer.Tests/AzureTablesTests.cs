@@ -352,6 +352,30 @@ namespace TableXplorer.Tests
         }
 
         [Fact]
+        public void TheTableEndpointSettingTakesACloudAccountsMetricsToAzurite()
+        {
+            // App.config's AzureTableEndpoint sends the key account devstoreaccount2 (azurite's second
+            // account, its key as stubs/start-services.sh gives it) to azurite.
+            const string key = "Eby8djF68fZOymErkQaUDKoiSdiMVHT9EHtVF86pTJU9HHzoVc5UWYiRs5R4dw/L4HSREFDoq/CQRLkqfkJDOg==";
+            var info = IoC.Resolve<IStorageAccountInfoFactory>(StorageAccountType.WindowsAzure).CreateAccountInfo("devstoreaccount2", key, false);
+            var controller = new MetricsController(new StorageAccount(info, StorageAccountType.WindowsAzure));
+            Exception error = null;
+            bool done = false;
+            controller.GetProperties(e => { error = e; done = true; });
+            Fixture.PumpUntil(() => done);
+            Assert.Null(error);
+            var days = controller.Model.LogRetentionDays % 9 + 1;
+            controller.Model.LogRetentionEnabled = true;
+            controller.Model.LogRetentionDays = days;
+            done = false;
+            controller.SetProperties(e => { error = e; done = true; });
+            Fixture.PumpUntil(() => done);
+            Assert.Null(error);
+            var stored = new CloudTableClient(new Uri("http://127.0.0.1:10002/devstoreaccount2"), new Microsoft.WindowsAzure.Storage.Auth.StorageCredentials("devstoreaccount2", key)).GetServiceProperties();
+            Assert.Equal(days, stored.Logging.RetentionDays);
+        }
+
+        [Fact]
         public void ATableSignatureGrantsTheChosenRightsOnTheTable()
         {
             var table = m_fixture.NewTable(2);

@@ -55,13 +55,9 @@ namespace TalraRo.TableXplorer.Azure.Infrastructure
                 {
                     // Emulator accounts always use the built-in development account, so the name
                     // and key entered are not used to connect.
-                    var acc = m_account.Type == StorageAccountType.WindowsAzureDevStorage ?
-                            CloudStorageAccount.DevelopmentStorageAccount :
-                            new CloudStorageAccount(
-                                new StorageCredentials(m_account.AccountInfo.AccountName, m_account.AccountInfo.AccountKey),
-                                m_account.AccountInfo.AdditionalInfo,
-                                m_account.AccountInfo.UseHttps);
-                    m_client = acc.CreateCloudTableClient();
+                    m_client = m_account.Type == StorageAccountType.WindowsAzureDevStorage ?
+                            CloudStorageAccount.DevelopmentStorageAccount.CreateCloudTableClient() :
+                            StorageTableManager.CreateKeyClient(m_account.AccountInfo);
                 }
 
                 // Shared access clients keep the library's default location mode.
