@@ -12,6 +12,7 @@ using System.Windows.Forms;
 using System.ComponentModel.Composition;
 using TalraRo.CloudXplorer.AmazonS3.Helpers;
 using TalraRo.CloudXplorer.AmazonS3.Infrastructure;
+using TalraRo.CloudXplorer.AmazonS3.Mount;
 using TalraRo.CloudXplorer.AmazonS3.UI;
 using TalraRo.CloudXplorer.Common.DragDrop;
 using TalraRo.CloudXplorer.Common.Infrastructure;
@@ -837,6 +838,22 @@ namespace TalraRo.CloudXplorer.AmazonS3
                                                      Interlocked.Increment(ref itemsSoFar);
 
                                                      parallelState.SetProgress(idx, 0);
+                                                 }
+
+                                                 return;
+                                             }
+
+                                             var mountFolder = item as MountFolderItem;
+                                             if (mountFolder != null)
+                                             {
+                                                 // A folder inside a mounted archive is expanded
+                                                 // into the files beneath it, as the mount point
+                                                 // lists them.
+                                                 foreach (ICloudBlobItem file in await mountFolder.MountPoint.ListAsync(mountFolder.Prefix, ListBehavior.Files | ListBehavior.FlattenHierarchy, token.Token))
+                                                 {
+                                                     await DownloadFileAsync(handleRef, ref skipAll, ref overwriteAll, file, GetTargetFile(target, source, file), behavior, changeFunction, parallelState);
+
+                                                     Interlocked.Increment(ref itemsSoFar);
                                                  }
 
                                                  return;

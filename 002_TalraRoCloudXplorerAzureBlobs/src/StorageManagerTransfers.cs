@@ -83,13 +83,39 @@ namespace TalraRo.CloudXplorer.AzureBlobs
                     await BlobHelper.GetTargetFolder(entry.Target, source.Name).CreateAsync();
                 }
             }
-            else if (source is ICloudBlobItem && source.StorageAccount.Type != entry.Target.StorageAccount.Type)
+            else if (source.StorageAccount.Type != entry.Target.StorageAccount.Type)
             {
-                // Another account type's item: the target copies from its signed address, valid for 14 days.
-                var targetBlob = BlobHelper.GetTargetBlob(entry.Target, source.Name, BlobType.BlockBlob);
-                await targetBlob.CopyFromAsync(IoC.Resolve<IStorageManager>(source.StorageAccount.Type).GetSignature(source, DateTime.UtcNow.AddDays(14), null));
-                await WaitForCopyAsync(targetBlob, token);
-                NotificationManager.ChangeNotify(NotificationEvent.ItemCreated, new BlobItem(targetBlob));
+                // Another account type's item, or each item its own storage manager discovers under
+                // its folder: folders and placeholders create the target folder, files are copied
+                // from their signed address, valid for 14 days; a move deletes each source through
+                // its own storage manager once its copy completed.
+                var manager = IoC.Resolve<IStorageManager>(source.StorageAccount.Type);
+                var baseName = entry.IntoTarget ? string.Empty : source.Name + "/";
+                var sourceItems = source is ICloudFolderItem ? await manager.DiscoverAsync(handleRef, new[] { source }, ListBehavior.None, token, null) : new List<ICloudItem> { source };
+                foreach (var item in sourceItems)
+                {
+                    token.ThrowIfCancellationRequested();
+                    var blobItem = item as ICloudBlobItem;
+                    var relativeName = item == source ? source.Name : baseName + (blobItem != null ? manager.GetRelativePath(blobItem, source) : manager.GetRelativePath((ICloudFolderItem)item, source) + "/");
+                    if (blobItem == null || blobItem.IsPlaceholder)
+                    {
+                        var targetFolder = BlobHelper.GetTargetFolder(entry.Target, Path.GetDirectoryName(relativeName));
+                        await targetFolder.CreateAsync();
+                        NotificationManager.ChangeNotify(NotificationEvent.ItemCreated, new FolderItem(targetFolder));
+                    }
+                    else
+                    {
+                        var targetBlob = BlobHelper.GetTargetBlob(entry.Target, relativeName, BlobType.BlockBlob);
+                        await targetBlob.CopyFromAsync(manager.GetSignature(item, DateTime.UtcNow.AddDays(14), null));
+                        await WaitForCopyAsync(targetBlob, token);
+                        NotificationManager.ChangeNotify(NotificationEvent.ItemCreated, new BlobItem(targetBlob));
+                    }
+
+                    if (entry.Operation == StorageOperationType.Move)
+                    {
+                        await manager.SilentDeleteAsync(new[] { item }, true);
+                    }
+                }
             }
 
             foreach (var pair in pairs)

@@ -281,20 +281,25 @@ namespace CloudXplorer.Tests
 			Assert.Equal("shared", new WebClient().DownloadString(url));
 		}
 
-		[Fact]
-		public void ZipObjectIsListedAsFolder()
+		/// <summary>Puts a zip holding the entry into the bucket; gives it as the listing mounts it.</summary>
+		private IMountPoint PutZip(string entry, string text)
 		{
 			using (var stream = new MemoryStream())
 			{
 				using (var zip = new Ionic.Zip.ZipFile())
 				{
-					zip.AddEntry("dir/readme.txt", "zipped");
+					zip.AddEntry(entry, text);
 					zip.Save(stream);
 				}
 				Sdk.PutObjectAsync(new PutObjectRequest { BucketName = bucket, Key = "pack.zip", InputStream = new MemoryStream(stream.ToArray()) }).Wait();
 			}
+			return Assert.IsAssignableFrom<IMountPoint>(Item("pack.zip"));
+		}
 
-			var mount = Assert.IsAssignableFrom<IMountPoint>(Item("pack.zip"));
+		[Fact]
+		public void ZipObjectIsListedAsFolder()
+		{
+			var mount = PutZip("dir/readme.txt", "zipped");
 			var target = Path.Combine(Path.GetTempPath(), "down-" + Guid.NewGuid().ToString("N"));
 			RunUi(async owner =>
 			{
@@ -303,6 +308,19 @@ namespace CloudXplorer.Tests
 				Assert.True(await manager.DownloadAsync(owner, new ICloudItem[] { file }, target, DownloadBehavior.None, null));
 			});
 			Assert.Equal("zipped", File.ReadAllText(Path.Combine(target, "readme.txt")));
+		}
+
+		[Fact]
+		public void ZipFolderIsDownloadedWithItsFiles()
+		{
+			var mount = PutZip("dir/sub/deep.txt", "zipped");
+			var target = Path.Combine(Path.GetTempPath(), "down-" + Guid.NewGuid().ToString("N"));
+			RunUi(async owner =>
+			{
+				var dir = (await mount.ListAsync(null, ListBehavior.Folders | ListBehavior.Files, CancellationToken.None)).Single();
+				Assert.True(await manager.DownloadAsync(owner, new[] { dir }, target, DownloadBehavior.None, null));
+			});
+			Assert.Equal("zipped", File.ReadAllText(Path.Combine(target, "dir", "sub", "deep.txt")));
 		}
 
 		/// <summary>Runs an Encryption menu command on one object, answering its question with Yes; gives the question.</summary>

@@ -30,6 +30,7 @@ namespace CloudXplorer.Tests
 	public class AzureBlobsTests : IDisposable
 	{
 		private static readonly CloudBlobClient Sdk = CloudStorageAccount.DevelopmentStorageAccount.CreateCloudBlobClient();
+		private static readonly Amazon.S3.AmazonS3Client S3 = new Amazon.S3.AmazonS3Client("AKIDTEST", "secret", new Amazon.S3.AmazonS3Config { ServiceURL = "http://127.0.0.1:10097", ForcePathStyle = true, AuthenticationRegion = "us-east-1" });
 
 		private readonly IStorageManager manager;
 		private readonly ICloudItem account;
@@ -465,21 +466,45 @@ namespace CloudXplorer.Tests
 			Assert.Equal("max-age=60", blob.Properties.CacheControl);
 		}
 
-		[Fact]
-		public void S3ObjectIsPastedThroughItsSignedUrl()
+		/// <summary>Puts objects ("key=text") into an S3 bucket named as the test container; gives the bucket's listing.</summary>
+		private ICloudItem[] S3Items(params string[] objects)
 		{
-			var s3 = new Amazon.S3.AmazonS3Client("AKIDTEST", "secret", new Amazon.S3.AmazonS3Config { ServiceURL = "http://127.0.0.1:10097", ForcePathStyle = true, AuthenticationRegion = "us-east-1" });
-			s3.PutBucketAsync(container.Name).Wait();
-			s3.PutObjectAsync(new Amazon.S3.Model.PutObjectRequest { BucketName = container.Name, Key = "s3.txt", ContentBody = "from s3" }).Wait();
+			S3.PutBucketAsync(container.Name).Wait();
+			foreach (var pair in objects.Select(x => x.Split('=')))
+			{
+				S3.PutObjectAsync(new Amazon.S3.Model.PutObjectRequest { BucketName = container.Name, Key = pair[0], ContentBody = pair[1] }).Wait();
+			}
 			var type = StorageAccountType.AmazonS3;
 			var s3Account = IoC.Resolve<ICloudItemFactory>(type).CreateAccountItem(new StorageAccount(IoC.Resolve<IStorageAccountInfoFactory>(type).CreateAccountInfo("AKIDTEST", "secret", false), type));
 			var s3Manager = IoC.Resolve<IStorageManager>(type);
-			RunUi(async owner =>
-			{
-				var items = (await s3Manager.ListAsync(owner, s3Manager.GetChild(s3Account, container.Name), ListBehavior.Files, CancellationToken.None)).ToArray();
-				await manager.CopyAsync(owner, items, manager.GetChild(account, container.Name));
-			});
+			return s3Manager.ListAsync(default(HandleRef), s3Manager.GetChild(s3Account, container.Name), ListBehavior.Folders | ListBehavior.Files, CancellationToken.None).Result.ToArray();
+		}
+
+		[Fact]
+		public void S3ObjectIsPastedThroughItsSignedUrl()
+		{
+			var items = S3Items("s3.txt=from s3");
+			RunUi(owner => manager.CopyAsync(owner, items, manager.GetChild(account, container.Name)));
 			Assert.Equal("from s3", Text("s3.txt"));
+		}
+
+		[Fact]
+		public void S3FolderIsPastedWithItsObjectsAndFolders()
+		{
+			var items = S3Items("f/a.txt=top", "f/empty/=");
+			RunUi(owner => manager.CopyAsync(owner, items, manager.GetChild(account, container.Name)));
+			Assert.Equal("top", Text("f/a.txt"));
+			Assert.NotEmpty(container.ListBlobsSegmentedAsync("f/empty/", null).Result.Results);
+		}
+
+		[Fact]
+		public void S3FolderIsMovedAndItsObjectsDeleted()
+		{
+			var data = new DataObject();
+			data.SetData(typeof(ICloudItem[]), S3Items("m/=", "m/x.txt=moved"));
+			RunUi(owner => manager.DropAsync(owner, data, DragDropEffects.Move, manager.GetChild(account, container.Name)));
+			Assert.Equal("moved", Text("m/x.txt"));
+			Assert.Empty(S3.ListObjectsAsync(container.Name).Result.S3Objects);
 		}
 
 		[Fact]
