@@ -116,6 +116,16 @@ namespace TalraRo.CloudXplorer.AzureBlobs
                         await manager.SilentDeleteAsync(new[] { item }, true);
                     }
                 }
+
+                // The folder itself shows at the target, and after a move no longer at the source.
+                if (source is ICloudFolderItem)
+                {
+                    NotificationManager.ChangeNotify(NotificationEvent.ItemCreated, new FolderItem(BlobHelper.GetTargetFolder(entry.Target, source.Name)));
+                    if (entry.Operation == StorageOperationType.Move)
+                    {
+                        NotificationManager.ChangeNotify(NotificationEvent.ItemDeleted, source);
+                    }
+                }
             }
 
             foreach (var pair in pairs)
