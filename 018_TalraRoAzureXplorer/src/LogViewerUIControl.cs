@@ -266,7 +266,7 @@ namespace TalraRo.AzureXplorer
           VsUIShell.SetWaitCursor();
           mainDataGridView.RowCount = Controller.Model.Data.Sum(x => x.Count);
           mainDataGridView.AutoResizeColumns(DataGridViewAutoSizeColumnsMode.DisplayedCells);
-          StatusBarHelper.SetText(string.Format(Resources.LoadingRows, mainDataGridView.RowCount));
+          StatusBarHelper.SetText(string.Format(Resources.LoadingRows, mainDataGridView.RowCount, Controller.Model.RawData.Sum(x => x.Count)));
           mainDataGridView.Invalidate();
         });
     }

@@ -18,7 +18,7 @@ namespace TalraRo.AzureXplorer.UI
         private readonly TextBox configTextBox = new TextBox();
         private readonly TextBox roleTextBox = new TextBox();
         private readonly CheckBox autoStartCheckBox = new CheckBox { Text = "Start the deployment", Checked = true };
-        private readonly Button okButton = new Button { DialogResult = DialogResult.OK };
+        private readonly Button okButton = new Button();
         private readonly Button cancelButton = new Button();
 
         public CreateUpgradeDeploymentController Controller { get; private set; }
@@ -64,9 +64,9 @@ namespace TalraRo.AzureXplorer.UI
                 model.ConfigFile = configTextBox.Text.Trim();
                 model.RoleName = roleTextBox.Text.Trim().Length > 0 ? roleTextBox.Text.Trim() : model.RoleName;
                 model.AutoStart = autoStartCheckBox.Checked;
-                if (!Controller.LoadConfig(model.ConfigFile, exc => VsMessageBox.Show(exc.Message, icon: MessageBoxIcon.Stop)))
+                if (Controller.LoadConfig(model.ConfigFile, exc => VsMessageBox.Show(exc.Message, icon: MessageBoxIcon.Stop)))
                 {
-                    DialogResult = DialogResult.None;
+                    DialogResult = DialogResult.OK;
                 }
             };
         }

@@ -484,14 +484,15 @@ namespace TalraRo.AzureXplorer.UI
                             // back to Marquee for the service call that follows.
                             progressBar.Style = ProgressBarStyle.Marquee;
                             // A cancelled preparation ends quietly without a message. An error
-                            // shows a message. In both cases busy state is cleared because the
-                            // create is never run.
+                            // shows a message. In both cases busy state is cleared and the
+                            // command panel restored, because the create is never run.
                             if ((exc != null) || cancelled)
                             {
                                 ShowProgress(false);
                                 ShowWaitCursor(false);
+                                UpdateState();
                                 if (exc != null)
-                                    VsMessageBox.Show(String.Format(Resources.CannotCreateDeployment, exc));
+                                    VsMessageBox.Show(String.Format(Resources.CannotCreateDeployment, Controller.Model.Slot, Controller.Model.HostedService.Name) + Environment.NewLine + (exc.InnerException ?? exc).Message);
                                 return;
                             }
 
@@ -583,8 +584,9 @@ namespace TalraRo.AzureXplorer.UI
                             {
                                 ShowProgress(false);
                                 ShowWaitCursor(false);
+                                UpdateState();
                                 if (exc != null)
-                                    VsMessageBox.Show(String.Format(Resources.CannotCreateDeployment, exc));
+                                    VsMessageBox.Show(String.Format(Resources.CannotCreateDeployment, Controller.Model.Slot, Controller.Model.HostedService.Name) + Environment.NewLine + (exc.InnerException ?? exc).Message);
                                 return;
                             }
 

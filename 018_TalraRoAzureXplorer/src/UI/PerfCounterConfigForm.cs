@@ -97,6 +97,7 @@ namespace TalraRo.AzureXplorer.UI
                         }
                     });
             }
+            this.EnableOKButton();
         }
 
         private void counterCategoryComboBox_SelectedIndexChanged(object sender, EventArgs e)

@@ -35,6 +35,7 @@ namespace TalraRo.AzureXplorer.UI {
 				listItem.SubItems.Add(item.SampleRate.ToString());
 				this.perfCounterListView.Items.Add(listItem);
 			}
+			perfCounterListView_SelectedIndexChanged(this, EventArgs.Empty);
 		}
 
 		private void perfCounterListView_SelectedIndexChanged(object sender, EventArgs e) {
