@@ -21,6 +21,9 @@ namespace TalraRo.AzureXplorer.UI {
 		private void PerfCountersConfigForm_Load(object sender, EventArgs e) {
 			Utils.SetExplorerTheme(this.perfCounterListView);
 			var config = this.Controller.Model.Config;
+			// Both boxes start at a designer value (quota 1, period 5), so that a quota of 0 still
+			// changes the box's text: Mono's NumericUpDown drops the first typed edit after a text
+			// refresh that changed nothing, and a typed 7 would come back as 0.
 			this.logsBufferQuotaNumericUpDown.Value = config.BufferQuotaInMB;
 			// Minutes are truncated, so 90 seconds shows as 1; a period above the control's 1440
 			// maximum throws.

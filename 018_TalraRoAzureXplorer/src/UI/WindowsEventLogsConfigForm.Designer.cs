@@ -102,6 +102,11 @@ namespace TalraRo.AzureXplorer.UI {
             0,
             0});
 			this.logsBufferQuotaNumericUpDown.Name = "logsBufferQuotaNumericUpDown";
+			this.logsBufferQuotaNumericUpDown.Value = new decimal(new int[] {
+            1,
+            0,
+            0,
+            0});
 			// 
 			// logsBufferQuotaLabel
 			// 
