@@ -527,6 +527,54 @@ namespace AzureXplorer.Tests
         }
 
         [Fact]
+        public void Deployment_WithAMissingConfiguration_IsRefusedAndTheDialogStaysOpen()
+        {
+            var slots = OpenHostedService(NewHostedService().Name);
+            bool? stayedOpen = null;
+            Slot(slots[1], "CreateDeployment", Dialogs(DialogResult.OK, f =>
+            {
+                Descendants(f).OfType<TextBox>().ElementAt(3).Text = Path.Combine(settings, "missing.cscfg");
+                ((Button)f.AcceptButton).PerformClick();
+                var later = new System.Windows.Forms.Timer { Interval = 300 };
+                later.Tick += (s, e) => { later.Dispose(); stayedOpen = f.Visible; f.DialogResult = DialogResult.Cancel; };
+                later.Start();
+            }));
+            WaitFor(() => stayedOpen.HasValue);
+            Assert.True(stayedOpen.Value);
+        }
+
+        [Fact]
+        public void Deployment_WhosePackageHasNoStorageAccount_SaysSoAndKeepsTheSlotsCommands()
+        {
+            // The subscription has no storage account to take the package.
+            var name = "hs" + Guid.NewGuid().ToString("N").Substring(0, 8);
+            new HostedServiceService(Subscription()).Create(name, name, null, null, "West US", null);
+            var package = Path.Combine(settings, "service.cspkg");
+            File.WriteAllText(package, "package");
+            var config = Path.Combine(settings, "service.cscfg");
+            File.WriteAllText(config, Configuration(1));
+            var slots = OpenHostedService(name);
+            string message = null;
+            Answering(() => { slots[0].GetType().GetMethod("CreateDeployment").Invoke(slots[0], null); WaitFor(() => message != null); }, f =>
+            {
+                if (f.GetType().Name == "MessageBoxForm")
+                {
+                    message = (string)f.GetType().GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(f);
+                    f.DialogResult = DialogResult.OK;
+                }
+                else if (f.GetType().Name == "CreateUpgradeDeploymentForm")
+                {
+                    var boxes = Descendants(f).OfType<TextBox>().ToList();
+                    boxes[2].Text = package;
+                    boxes[3].Text = config;
+                    ((Button)f.AcceptButton).PerformClick();
+                }
+            });
+            Assert.Equal("Cannot create Production deployment in '" + name + "'." + Environment.NewLine + "No storage accounts found.", message);
+            WaitFor(() => Find<Button>(slots[0], "createButton").Visible);
+        }
+
+        [Fact]
         public void Deployments_AreConfiguredUpgradedRolledBackAndTheirInstancesRebootedAndReimaged()
         {
             var service = NewHostedService();
@@ -647,6 +695,73 @@ namespace AzureXplorer.Tests
             AgentBlob(running.Item2).Get(written, null);
             written.Position = 0;
             Assert.Equal(42, ((Microsoft.WindowsAzure.Diagnostics.DiagnosticMonitorConfiguration)Agent.ReadObject(written)).DiagnosticInfrastructureLogs.BufferQuotaInMB);
+        }
+
+        [Fact]
+        public void Diagnostics_PerfCounterDialogsStartWithWhatTheirListAndFieldsAllow()
+        {
+            var running = RunningDeployment();
+            var slots = OpenHostedService(running.Item1.Name);
+            WaitFor(() => slots[0].Controls.Find("statusLabel", true).Single().Text == "Running");
+            var enabled = new List<bool>();
+            Slot(slots[0], "Diagnostics", SelectingTheInstance(f =>
+            {
+                if (f.GetType().Name == "DiagnosticsForm")
+                {
+                    WaitFor(() => Find<Button>(f, "okButton").Enabled);
+                    Click(f, "perfCountersConfigureButton");
+                }
+                else if (f.GetType().Name == "PerfCountersConfigForm")
+                {
+                    // The list is empty: nothing to edit or remove.
+                    enabled.Add(Find<Button>(f, "perfCounterEditButton").Enabled);
+                    enabled.Add(Find<Button>(f, "perfCounterRemoveButton").Enabled);
+                    Click(f, "perfCounterAddButton");
+                }
+                else
+                {
+                    // A new counter has neither category nor name yet.
+                    enabled.Add(Find<Button>(f, "okButton").Enabled);
+                }
+                f.DialogResult = DialogResult.Cancel;
+            }));
+            Assert.Equal(new[] { false, false, false }, enabled);
+        }
+
+        [Fact]
+        public void Diagnostics_EventLogQuotaTypedIntoItsBoxIsWritten()
+        {
+            var running = RunningDeployment();
+            var slots = OpenHostedService(running.Item1.Name);
+            WaitFor(() => slots[0].Controls.Find("statusLabel", true).Single().Text == "Running");
+
+            // Typed as the keyboard types: into the box's own text box.
+            Action<Form, string, string> type = (f, box, text) => Find<NumericUpDown>(f, box).Controls.OfType<TextBox>().Single().Text = text;
+            Slot(slots[0], "Diagnostics", SelectingTheInstance(f =>
+            {
+                if (f.GetType().Name == "DiagnosticsForm")
+                {
+                    WaitFor(() => Find<Button>(f, "okButton").Enabled);
+                    Click(f, "eventLogsConfigureButton");
+                    Click(f, "okButton");
+                }
+                else if (f.GetType().Name == "WindowsEventLogsConfigForm")
+                {
+                    type(f, "logsTransferPeriodNumericUpDown", "2");
+                    type(f, "logsBufferQuotaNumericUpDown", "7");
+                    Click(f, "addButton");
+                    ((Button)f.AcceptButton).PerformClick();
+                }
+                else
+                {
+                    Enter(f, "textBox", "System!*");
+                    Click(f, "okButton");
+                }
+            }));
+            var written = new MemoryStream();
+            AgentBlob(running.Item2).Get(written, null);
+            written.Position = 0;
+            Assert.Equal(7, ((Microsoft.WindowsAzure.Diagnostics.DiagnosticMonitorConfiguration)Agent.ReadObject(written)).WindowsEventLog.BufferQuotaInMB);
         }
 
         [Fact]
