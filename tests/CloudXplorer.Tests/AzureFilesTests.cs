@@ -142,10 +142,12 @@ namespace CloudXplorer.Tests
 		public void NewShareIsCreatedWithQuota()
 		{
 			var name = share.Name + "b";
+			var okAtStart = true;
 			RunUi(async owner =>
 			{
 				Answer(f => f.GetType().Name == "CreateNewShareForm", f =>
 				{
+					okAtStart = Find<Button>(f, "okButton").Enabled;
 					Find<TextBox>(f, "textBox").Text = name;
 					Find<NumericUpDown>(f, "quotaNumericUpDown").Value = 7;
 					Find<Button>(f, "okButton").PerformClick();
@@ -154,6 +156,7 @@ namespace CloudXplorer.Tests
 				for (int i = 0; i < 100 && !(await manager.ListAsync(owner, account, ListBehavior.Folders, CancellationToken.None)).Any(x => x.Name == name); i++)
 					await Task.Delay(50);
 			});
+			Assert.False(okAtStart);
 			var created = Sdk.GetShareReference(name);
 			created.FetchAttributesAsync().Wait();
 			Assert.Equal(7, created.Properties.Quota);
@@ -163,13 +166,15 @@ namespace CloudXplorer.Tests
 		[Fact]
 		public void NewFolderIsCreatedAndListed()
 		{
+			var okAtStart = true;
 			RunUi(async owner =>
 			{
-				Answer(f => f.GetType().Name == "CreateNewFolderForm", f => { Find<TextBox>(f, "textBox").Text = "docs"; Find<Button>(f, "okButton").PerformClick(); });
+				Answer(f => f.GetType().Name == "CreateNewFolderForm", f => { okAtStart = Find<Button>(f, "okButton").Enabled; Find<TextBox>(f, "textBox").Text = "docs"; Find<Button>(f, "okButton").PerformClick(); });
 				manager.CreateNewFolder(owner, ShareItem);
 				for (int i = 0; i < 100 && !(await manager.ListAsync(owner, ShareItem, ListBehavior.Folders, CancellationToken.None)).Any(x => x.Name == "docs"); i++)
 					await Task.Delay(50);
 			});
+			Assert.False(okAtStart);
 			Assert.True(share.GetRootDirectoryReference().GetDirectoryReference("docs").ExistsAsync().Result);
 		}
 

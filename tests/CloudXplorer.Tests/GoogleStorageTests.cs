@@ -256,7 +256,9 @@ namespace CloudXplorer.Tests
 		{
 			var bucketItem = Bucket();
 			UiThread.Run(owner => { manager.CreateNewFolder(owner, bucketItem); return Task.CompletedTask; });
-			Fill(UiType("CreateNewFolderForm"), form => Field<TextBox>(form, "textBox").Text = "docs");
+			var okAtStart = true;
+			Fill(UiType("CreateNewFolderForm"), form => { okAtStart = Field<Button>(form, "okButton").Enabled; Field<TextBox>(form, "textBox").Text = "docs"; });
+			Assert.False(okAtStart);
 			WaitFor(() => List(bucketItem).OfType<FolderItem>().Any(x => x.Name == "docs"));
 			Assert.Contains("<Key>docs/</Key>", Call("GET", "/" + bucket + "?prefix=docs/"));
 		}
