@@ -89,7 +89,7 @@ namespace TalraRo.CloudXplorer.AzureBlobs.Commands
                     // cannot start before the answer; any answer other than Yes cancels the token.
                     context.Send(_ =>
                     {
-                        var res = TaskDialogMessageBox.Show(dialog.Handle, Resources.ReallyDeleteAllSnapshots, Resources.CloudXplorer,
+                        var res = TaskDialogMessageBox.Show(dialog.Handle, string.Format(Resources.ReallyDeleteAllSnapshots, string.Join(", ", items.Select(i => i.Name))), Resources.CloudXplorer,
                                                   MessageBoxButtons.YesNo, MessageBoxIcon.Question);
                         if (res != System.Windows.Forms.DialogResult.Yes)
                         {

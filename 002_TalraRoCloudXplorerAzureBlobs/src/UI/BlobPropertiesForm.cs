@@ -103,8 +103,8 @@ namespace TalraRo.CloudXplorer.AzureBlobs.UI
         private void AddSnapshotListViewItem(BlobProperties snapshot)
         {
             // Snapshots are grouped by their UTC date against today's UTC date. The resource
-            // strings Today, Yesterday and Older must match the keys of the groups defined in the
-            // designer resources.
+            // strings Today, Yesterday and Older are the keys of the groups InitializeComponent
+            // builds.
             string groupKey = snapshot.Snapshot.Value.Date == DateTime.UtcNow.Date ? Properties.Resources.Today :
                     (snapshot.Snapshot.Value.Date == DateTime.UtcNow.Date.AddDays(-1) ? Properties.Resources.Yesterday : Properties.Resources.Older);
 
@@ -1537,9 +1537,9 @@ namespace TalraRo.CloudXplorer.AzureBlobs.UI
             columnName});
             this.snapshotsListView.FullRowSelect = true;
             this.snapshotsListView.Groups.AddRange(new System.Windows.Forms.ListViewGroup[] {
-            ((System.Windows.Forms.ListViewGroup)(resources.GetObject("snapshotsListView.Groups"))),
-            ((System.Windows.Forms.ListViewGroup)(resources.GetObject("snapshotsListView.Groups1"))),
-            ((System.Windows.Forms.ListViewGroup)(resources.GetObject("snapshotsListView.Groups2")))});
+            new System.Windows.Forms.ListViewGroup(Properties.Resources.Today, Properties.Resources.Today),
+            new System.Windows.Forms.ListViewGroup(Properties.Resources.Yesterday, Properties.Resources.Yesterday),
+            new System.Windows.Forms.ListViewGroup(Properties.Resources.Older, Properties.Resources.Older)});
             this.snapshotsListView.HideSelection = false;
             this.snapshotsListView.LabelEdit = true;
             this.snapshotsListView.Name = "snapshotsListView";
