@@ -86,6 +86,11 @@ namespace CloudXplorer.Tests
 			return (T)form.Controls.Find(name, true).Single();
 		}
 
+		private static System.Collections.Generic.IEnumerable<Control> All(Control control)
+		{
+			return control.Controls.Cast<Control>().SelectMany(x => new[] { x }.Concat(All(x)));
+		}
+
 		private static async Task Until(Func<Task<bool>> condition)
 		{
 			for (int i = 0; i < 200 && !await condition(); i++)
@@ -426,6 +431,67 @@ namespace CloudXplorer.Tests
 		}
 
 		[Fact]
+		public void SnapshotCreatedInPropertiesIsListedUnderToday()
+		{
+			Put("g.txt", "v1");
+			ListViewItem listed = null;
+			string[] more = null;
+			RunUi(async owner =>
+			{
+				Answer("BlobPropertiesForm", f =>
+				{
+					var list = Find<ListView>(f, "snapshotsListView");
+					var create = Find<Button>(f, "createSnapshotButton");
+					Find<TabControl>(f, "tabControl").SelectedTab = (TabPage)list.Parent;
+					var wait = new System.Windows.Forms.Timer { Interval = 50 };
+					wait.Tick += (s, e) =>
+					{
+						if (list.Items.Count == 0)
+						{
+							if (create.Enabled) create.PerformClick();
+							return;
+						}
+						wait.Stop();
+						listed = list.Items[0];
+						more = ((ContextMenu)f.GetType().GetField("contextMenu", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(f)).MenuItems.Cast<MenuItem>().Select(x => x.Text).ToArray();
+						f.Close();
+					};
+					wait.Start();
+				});
+				manager.ShowProperties(owner, new[] { await Item("g.txt") });
+				await Until(() => Task.FromResult(listed != null));
+			});
+			Assert.Equal("Today", listed.Group?.Header);
+			Assert.Equal(new[] { "Copy to...", "Download to..." }, more);
+		}
+
+		[Fact]
+		public void DeleteSnapshotsNamesTheItemAndDeletesItsSnapshots()
+		{
+			Put("d.txt", "v1");
+			container.GetBlockBlobReference("d.txt").SnapshotAsync().Wait();
+			string prompt = null;
+			RunUi(async owner =>
+			{
+				var timer = new System.Windows.Forms.Timer { Interval = 50 };
+				timer.Tick += (s, e) =>
+				{
+					var yes = Application.OpenForms.Cast<Form>().Where(x => x.Visible).SelectMany(All).OfType<Button>().FirstOrDefault(x => x.Text == "Yes");
+					if (yes == null) return;
+					timer.Stop();
+					prompt = string.Join(" ", All(yes.FindForm()).OfType<Label>().Select(x => x.Text));
+					yes.PerformClick();
+				};
+				timer.Start();
+				var item = await Item("d.txt");
+				await Command(item, "DeleteSnapshots").ExecuteAsync(new CommandState(item.GetParent(), new[] { item }));
+			});
+			Assert.Contains("snapshots of the item d.txt?", prompt);
+			var blobs = container.ListBlobsSegmentedAsync(null, true, BlobListingDetails.Snapshots, null, null, null, null).Result.Results.Cast<CloudBlob>();
+			Assert.DoesNotContain(blobs, x => x.IsSnapshot);
+		}
+
+		[Fact]
 		public void LeaseIsAcquired()
 		{
 			Put("l.txt", "leased");
@@ -550,6 +616,50 @@ namespace CloudXplorer.Tests
 				await closed.Task;
 				Assert.NotNull(Command(await Item("p.txt"), "SharedAccessSignatureFromPolicy"));
 			});
+		}
+
+		[Fact]
+		public void NewPolicyKeepsTheExpiryEnteredApartFromItsStart()
+		{
+			RunUi(async owner =>
+			{
+				var closed = new TaskCompletionSource<bool>();
+				Answer("BlobPropertiesForm", f =>
+				{
+					f.FormClosed += (s, e) => closed.TrySetResult(true);
+					var policies = Find<Button>(f, "policiesButton");
+					Find<TabControl>(f, "tabControl").SelectedTab = (TabPage)policies.Parent;
+					var wait = new System.Windows.Forms.Timer { Interval = 50 };
+					wait.Tick += (s, e) =>
+					{
+						if (!policies.CanSelect) return;
+						wait.Stop();
+						Answer("SharedAccessPolicyForm", p =>
+						{
+							Answer("PolicyEditForm", d =>
+							{
+								// The user names the policy, ticks Expiry, moves to its year and steps it up a year.
+								Find<TextBox>(d, "idTextBox").Text = "readers";
+								var expiry = Find<DateTimePicker>(d, "expiryDateTimePicker");
+								expiry.Checked = true;
+								var key = typeof(Control).GetMethod("OnKeyDown", BindingFlags.NonPublic | BindingFlags.Instance);
+								key.Invoke(expiry, new object[] { new KeyEventArgs(Keys.Right) });
+								key.Invoke(expiry, new object[] { new KeyEventArgs(Keys.Up) });
+								Find<Button>(d, "okButton").PerformClick();
+							});
+							Find<Button>(p, "newButton").PerformClick();
+							Find<Button>(p, "okButton").PerformClick();
+						});
+						policies.PerformClick();
+						Find<Button>(f, "okButton").PerformClick();
+					};
+					wait.Start();
+				});
+				manager.ShowProperties(owner, new[] { manager.GetChild(account, container.Name) });
+				await closed.Task;
+			});
+			var policy = container.GetPermissionsAsync().Result.SharedAccessPolicies.Values.Single();
+			Assert.InRange((policy.SharedAccessExpiryTime - policy.SharedAccessStartTime).Value.TotalDays, 364, 367);
 		}
 
 		/// <summary>A command of the item's context menu, as the program lists it.</summary>
