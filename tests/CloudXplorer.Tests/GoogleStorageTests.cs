@@ -278,6 +278,24 @@ namespace CloudXplorer.Tests
 		}
 
 		[Fact]
+		public void NewUploadIsAnnouncedWithItsSize()
+		{
+			var notifier = new ChangeNotifier();
+			ObjectItem created = null;
+			notifier.Received += (s, e) => created = e.Item1 as ObjectItem ?? created;
+			notifier.Install();
+			try
+			{
+				Upload("sized.txt", "12345", Bucket());
+			}
+			finally
+			{
+				notifier.Uninstall();
+			}
+			Assert.Equal(5L, created.Size);
+		}
+
+		[Fact]
 		public void LifecycleRulesAreStoredOnTheBucket()
 		{
 			var gsBucket = Bucket().Bucket;

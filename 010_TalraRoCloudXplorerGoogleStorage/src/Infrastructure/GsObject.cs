@@ -563,6 +563,12 @@ namespace TalraRo.CloudXplorer.GoogleStorage.Infrastructure
                     Properties.ETag = response.Headers["ETag"];
                     Properties.LastModified = DateTimeHelper.GetDateTimeFromHttpString(response.Headers["Date"]);
                     Properties.VersionId = response.Headers["x-goog-generation"];
+
+                    long length;
+                    if (long.TryParse(response.Headers["x-goog-stored-content-length"], out length))
+                    {
+                        Properties.Length = length;
+                    }
                 });
             }
         }
