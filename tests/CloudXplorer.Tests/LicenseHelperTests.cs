@@ -17,10 +17,22 @@ namespace CloudXplorer.Tests
 		[InlineData(30, false)]
 		public void TrialIsValidUpToDayThirtyOfUse(int daysSinceFirstUse, bool valid)
 		{
+			var firstUse = DateTime.Today.AddDays(-daysSinceFirstUse);
+			WithFirstUse(firstUse, () =>
+			{
+				Assert.Equal(valid, LicenseHelper.HasValidLicense());
+				Assert.True(LicenseHelper.IsEvaluation(out var licenseKey));
+				Assert.Null(licenseKey);
+				Assert.Equal(firstUse.AddDays(30), LicenseHelper.GetEvaluationExpirationDate());
+			});
+		}
+
+		/// <summary>Runs a check with the trial's first-use date set as a user's machine would have it.</summary>
+		internal static void WithFirstUse(DateTime firstUse, Action check)
+		{
 			// Mono's registry drops a key held open while another handle to it closes, so each
 			// access opens and closes its own handle.
 			object saved;
-			var firstUse = DateTime.Today.AddDays(-daysSinceFirstUse);
 			using (var key = Registry.CurrentUser.CreateSubKey(EvaluationKey))
 			{
 				saved = key.GetValue("FirstUse");
@@ -28,10 +40,7 @@ namespace CloudXplorer.Tests
 			}
 			try
 			{
-				Assert.Equal(valid, LicenseHelper.HasValidLicense());
-				Assert.True(LicenseHelper.IsEvaluation(out var licenseKey));
-				Assert.Null(licenseKey);
-				Assert.Equal(firstUse.AddDays(30), LicenseHelper.GetEvaluationExpirationDate());
+				check();
 			}
 			finally
 			{

@@ -242,6 +242,22 @@ namespace CloudXplorer.Tests
 		}
 
 		[Fact]
+		public void AboutShowsThatTheEvaluationHasEnded()
+		{
+			UseProgramContainer();
+			LicenseHelperTests.WithFirstUse(DateTime.Today.AddDays(-31), () =>
+			{
+				using (var about = new AboutForm())
+				{
+					about.Show();
+					var label = about.Controls.Find("expiredLabel", true).Single();
+					Assert.True(label.Visible);
+					Assert.Contains("expired", label.Text);
+				}
+			});
+		}
+
+		[Fact]
 		public async Task FeedbackIsPostedToTheConfiguredAddress()
 		{
 			var url = ConfigurationManager.AppSettings["FeedbackUrl"];
@@ -491,6 +507,41 @@ namespace CloudXplorer.Tests
 				finally
 				{
 					listView.View = View.Details;
+				}
+			});
+		}
+
+		/// <summary>
+		/// A reload of the shown container's parent (a restore in it reports its children changed)
+		/// keeps the container selected and shown.
+		/// </summary>
+		[Fact]
+		public void ReloadOfTheShownContainersParentKeepsItSelected()
+		{
+			WithContainer(async (owner, container) =>
+			{
+				var listManager = await FavoritesList();
+				var tree = IoC.Resolve<HierarchyManager>().TreeView;
+				var favoritesNode = tree.SelectedNode;
+				var accountNode = new TreeNode("account") { Tag = container.GetParent() };
+				var containerNode = new TreeNode(container.Name) { Tag = container };
+				var stale = new TreeNode("stale") { Tag = new TestContainer("stale") };
+				accountNode.Nodes.AddRange(new[] { containerNode, stale });
+				tree.Nodes.Add(accountNode);
+				try
+				{
+					tree.SelectedNode = containerNode;
+					await Until(() => Equals(listManager.Parent, container), "container shown");
+					NotificationManager.ChangeNotify(NotificationEvent.ChildrenChanged, container);
+					await Until(() => stale.TreeView == null, "account reloaded");
+					Assert.Same(containerNode, tree.SelectedNode);
+					Assert.Equal(container, listManager.Parent);
+				}
+				finally
+				{
+					tree.SelectedNode = favoritesNode;
+					accountNode.Remove();
+					await Until(() => listManager.Parent is FavAccountItem, "favourites shown");
 				}
 			});
 		}

@@ -342,6 +342,10 @@ namespace TalraRo.CloudXplorer.Infrastructure {
             var children = items.Where(IsTreeItem).ToList();
             children.Sort(new ListItemComparer(0, false, false));
 
+            // Clear moves the selection off a node it removes: a selected node that comes back
+            // is selected again, unannounced, so the shown folder stays.
+            var selected = this.TreeView.SelectedNode;
+            this.TreeView.AfterSelect -= this.TreeViewAfterSelect;
             this.TreeView.BeginUpdate();
             try {
                 var existing = node.Nodes.Cast<TreeNode>().Where(x => x.Tag != null).ToList();
@@ -349,9 +353,16 @@ namespace TalraRo.CloudXplorer.Infrastructure {
                 foreach (var child in children) {
                     node.Nodes.Add(existing.FirstOrDefault(x => x.Tag.Equals(child)) ?? this.CreateNode(child, null));
                 }
+                if (selected != null && selected.TreeView != null) {
+                    this.TreeView.SelectedNode = selected;
+                }
             }
             finally {
                 this.TreeView.EndUpdate();
+                this.TreeView.AfterSelect += this.TreeViewAfterSelect;
+            }
+            if (this.TreeView.SelectedNode != selected) {
+                this.OnSelectedItemChanged(EventArgs.Empty);
             }
         }
 
