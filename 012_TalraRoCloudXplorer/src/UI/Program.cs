@@ -157,6 +157,9 @@ namespace TalraRo.CloudXplorer.UI
                 // If the report itself fails, the application exits.
                 Application.Exit();
             }
+            // Under Mono, an error raised inside another dialog leaves the main message loop
+            // waiting after Exit (its quit message goes to the closed main window): end here.
+            Environment.Exit(0);
         }
 
         static void CurrentDomain_UnhandledException(object sender, UnhandledExceptionEventArgs e)
