@@ -1246,6 +1246,7 @@ namespace TalraRo.AzureXplorer
             if (item == null)
                 return;
 
+            listView.LabelEdit = true;
             item.BeginEdit();
 
             var blob = item.Tag as Blob;
@@ -1387,6 +1388,10 @@ namespace TalraRo.AzureXplorer
             var item = listView.GetItemAt(e.X, e.Y);
             if (e.Button == MouseButtons.Left && Control.ModifierKeys == Keys.None && item != null && item.Selected && listView.SelectedIndices.Count > 1)
                 listView.SelectedIndices.Clear();
+
+            // Mono begins a label edit on any click of a selected row (a right click for the menu, a
+            // ctrl-click that deselects it). Only a plain left click edits; the rename command turns it on.
+            listView.LabelEdit = e.Button == MouseButtons.Left && Control.ModifierKeys == Keys.None && item != null;
         }
 
         private void listView_SelectedIndexChanged(object sender, EventArgs e)

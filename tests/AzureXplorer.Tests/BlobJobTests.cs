@@ -247,6 +247,25 @@ namespace AzureXplorer.Tests
         }
 
         [Fact]
+        public void ListClicks_ARightClickOnASelectedBlobKeepsTheSelectionAndStartsNoRename()
+        {
+            Put("a.txt", "b.txt");
+            Open(2);
+            Select("a.txt", "b.txt");
+            // Mono's list takes the click in its item control, which raises the list's MouseDown first.
+            var items = (Control)typeof(ListView).GetField("item_control", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(List);
+            var edited = items.GetType().GetField("edit_item", BindingFlags.NonPublic | BindingFlags.Instance);
+            var row = List.GetItemRect(List.FocusedItem.Index);
+            items.GetType().GetMethod("ItemsMouseDown", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(items,
+                new object[] { items, new MouseEventArgs(MouseButtons.Right, 1, row.X + 5 - items.Left, row.Y + row.Height / 2 - items.Top, 0) });
+            Assert.Null(edited.GetValue(items));
+            Assert.Equal(2, List.SelectedIndices.Count);
+
+            Run(Command(625));
+            Assert.NotNull(edited.GetValue(items));
+        }
+
+        [Fact]
         public void SearchAndSizeReport_ListTheMatchingAndAllBlobs()
         {
             Put("log1.txt", "dir/log2.txt", "dir/other.bin");
@@ -431,6 +450,8 @@ namespace AzureXplorer.Tests
                 {
                     Find<TextBox>(f, "idTextBox").Text = "reader";
                     Find<CheckBox>(f, "readBlobCheckBox").Checked = true;
+                    Find<DateTimePicker>(f, "startDateTimePicker").Checked = true;
+                    Find<DateTimePicker>(f, "startDateTimePicker").Value = DateTime.Now.AddHours(-1);
                     Find<Button>(f, "okButton").PerformClick();
                     return;
                 }
@@ -438,7 +459,8 @@ namespace AzureXplorer.Tests
                 ((Button)f.AcceptButton).PerformClick();
             });
             Find<Button>(form, "okButton").PerformClick();
-            WaitFor(() => container.GetAcl().SharedAccessPolicies.Any(p => p.Id == "reader"));
+            // The start is read back, as the policy form shows it on reopening.
+            WaitFor(() => container.GetAcl().SharedAccessPolicies.Any(p => p.Id == "reader" && p.StartTime.HasValue));
 
             Select("a.txt");
             Run(Command(0x204));

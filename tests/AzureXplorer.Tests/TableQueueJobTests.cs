@@ -271,6 +271,7 @@ namespace AzureXplorer.Tests
                 if (f.GetType().Name == "PolicyEditForm")
                 {
                     Enter(f, "idTextBox", "readers");
+                    Find<DateTimePicker>(f, "expiryDateTimePicker").Checked = true;
                     Click(f, "okButton");
                 }
                 else
@@ -281,7 +282,7 @@ namespace AzureXplorer.Tests
             });
             Click(form, "okButton");
             int? count;
-            WaitFor(() => queue.GetMetadata(out count)["color"] == "blue" && queue.GetAcl().SharedAccessPolicies.Any(p => p.Id == "readers"));
+            WaitFor(() => queue.GetMetadata(out count)["color"] == "blue" && queue.GetAcl().SharedAccessPolicies.Any(p => p.Id == "readers" && p.ExpiryTime.HasValue));
         }
 
         [Fact]

@@ -82,4 +82,17 @@ lokiBlobStore.prototype.deleteBlob = function (context, account, container, blob
   if (options && options.deleteSnapshots) options.deleteSnapshots = options.deleteSnapshots.toLowerCase();
   return deleteBlob.apply(this, arguments);
 };
+// The service answers a stored access policy's start and expiry in UTC with seven decimals (2019-04-30T16:00:00.0000000Z),
+// the form 023 reads; azurite answers them as they were set.
+for (const file of ["blob/handlers/ContainerHandler", "queue/handlers/QueueHandler"]) {
+  const handler = require(path.join(dist, file)).default;
+  const getAccessPolicy = handler.prototype.getAccessPolicy;
+  const sevenDecimals = (time) => time ? new Date(time).toISOString().replace(/Z$/, "0000Z") : time;
+  handler.prototype.getAccessPolicy = async function () {
+    const response = await getAccessPolicy.apply(this, arguments);
+    response.forEach((identifier, i) => response[i] = identifier.accessPolicy ? { ...identifier, accessPolicy: { ...identifier.accessPolicy,
+      start: sevenDecimals(identifier.accessPolicy.start), expiry: sevenDecimals(identifier.accessPolicy.expiry) } } : identifier);
+    return response;
+  };
+}
 require(path.join(dist, "azurite.js"));
