@@ -174,7 +174,7 @@ namespace TalraRo.CloudXplorer.OneDrive
 
         public string ToQualifiedString()
         {
-            return string.Format("{0} ({1})", ToString(), IsBusiness ? Resources.OneDriveBusinessStorage : Resources.OneDriveStorage);
+            return string.Format("{0} ({1})", ToString(), IsBusiness ? Resources.OneDriveBusinessService : Resources.OneDriveService);
         }
 
         /// <summary>

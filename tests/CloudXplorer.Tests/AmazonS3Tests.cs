@@ -273,6 +273,20 @@ namespace CloudXplorer.Tests
 		}
 
 		[Fact]
+		public void LifecycleWindowIsTitledWithTheBucket()
+		{
+			string title = null;
+			RunUi(owner =>
+			{
+				var command = ((TalraRo.CloudXplorer.Common.Behaviors.IContextMenuBehavior)Bucket).GetMenuItems(null, Keys.None).First(x => x != null && x.Text == "Lifecycle policy...");
+				Answer("LifecycleForm", f => { title = f.Text; f.Close(); });
+				command.Execute(new CommandState(Bucket));
+				return Task.FromResult(0);
+			});
+			Assert.Equal("Lifecycle policy - " + bucket, title);
+		}
+
+		[Fact]
 		public void PresignedUrlReadsObjectWithoutKey()
 		{
 			Put("s.txt", "shared");

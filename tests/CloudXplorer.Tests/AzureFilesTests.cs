@@ -281,6 +281,38 @@ namespace CloudXplorer.Tests
 		}
 
 		[Fact]
+		public void FilePropertiesShowTheFileType()
+		{
+			Put("t.bin", "typed");
+			string type = null;
+			RunUi(async owner =>
+			{
+				Answer(f => f.GetType().Name == "FilePropertiesForm", f => { type = Find<TextBox>(f, "typeTextBox").Text; f.Close(); });
+				manager.ShowProperties(owner, new[] { await Item("t.bin") });
+				for (int i = 0; i < 100 && type == null; i++) await Task.Delay(50);
+			});
+			Assert.Equal("BIN File", type);
+		}
+
+		[Fact]
+		public void DownloadConflictNamesTheFile()
+		{
+			Put("d.txt", "new");
+			var target = Path.Combine(Path.GetTempPath(), "down-" + Guid.NewGuid().ToString("N"));
+			Directory.CreateDirectory(target);
+			File.WriteAllText(Path.Combine(target, "d.txt"), "old");
+			string texts = null;
+			Func<Form, Button> skip = f => ButtonOf(f, "Do not save the file");
+			RunUi(async owner =>
+			{
+				Answer(f => skip(f) != null, f => { texts = string.Join("\n", Descendants(f).OfType<Label>().Select(x => x.Text)); skip(f).PerformClick(); });
+				await manager.DownloadAsync(owner, new[] { await Item("d.txt") }, target, DownloadBehavior.None, null);
+			});
+			Assert.Contains(Path.Combine(target, "d.txt"), texts);
+			Assert.Equal("old", File.ReadAllText(Path.Combine(target, "d.txt")));
+		}
+
+		[Fact]
 		public void UploadOpensTheFileDialog()
 		{
 			RunUi(owner =>

@@ -205,5 +205,18 @@ namespace CloudXplorer.Tests
 			public bool IsMountPoint(ICloudItem item) => item == archive;
 			public IMountPoint CreateMountPoint(ICloudItem item) => mountPoint;
 		}
+
+		[Fact]
+		public void ProgressWindowNamesItsActionInWords()
+		{
+			UiThread.Run(owner =>
+			{
+				using (var dialog = new TalraRo.CloudXplorer.Common.UI.OperationsProgressDialog { Action = TalraRo.CloudXplorer.Common.Interop.OperationAction.ApplyingAttributes })
+				{
+					Assert.Equal("Applying attributes", ((System.Windows.Forms.Form)dialog.Handle).Text);
+				}
+				return Task.FromResult(0);
+			});
+		}
 	}
 }

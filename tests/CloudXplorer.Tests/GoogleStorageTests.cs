@@ -295,7 +295,7 @@ namespace CloudXplorer.Tests
 			var list = Field<ListBox>(form, "m_rules");
 			UiThread.Run(owner => { form.Show(); return Task.CompletedTask; });
 			WaitFor(() => OnUi(() => list.Items.Count) == 2);
-			Assert.EndsWith(" 30", OnUi(() => list.GetItemText(list.Items[0])));
+			Assert.Equal("Live objects: after 30 days", OnUi(() => list.GetItemText(list.Items[0])));
 			OnUi(() => { form.Close(); return true; });
 		}
 
@@ -474,6 +474,7 @@ namespace CloudXplorer.Tests
 
 			Assert.Equal("text/x-folder", Head("/" + bucket + "/docs/f.txt")["Content-Type"]);
 			Assert.Contains("AllUsers", Call("GET", "/" + bucket + "/docs/f.txt?acl"));
+			Assert.Equal("File folder", model.GetType().GetProperty("Type").GetValue(model));
 			ShowAndClose(folder, "FolderPropertiesForm");
 		}
 

@@ -127,6 +127,29 @@ namespace CloudXplorer.Tests
 		}
 
 		[Fact]
+		public void UploadFilesDialogIsTitledForTheUpload()
+		{
+			UseProgramContainer();
+			var form = new MainForm();
+			form.Show();
+			var ribbon = form.Controls.OfType<Ribbon>().Single();
+			var tree = IoC.Resolve<HierarchyManager>().TreeView;
+			if (tree.Nodes.Count == 0) ribbon.GetItem((uint)RibbonCommandKind.cmdButtonFavorites).PerformClick();
+			tree.SelectedNode = tree.Nodes[0];
+			string title = null;
+			var timer = new System.Windows.Forms.Timer { Interval = 50 };
+			timer.Tick += (s, e) =>
+			{
+				var dialog = Application.OpenForms.Cast<Form>().FirstOrDefault(x => x.GetType().Name == "DialogForm" && x.Visible);
+				if (dialog != null) { timer.Stop(); title = dialog.Text; dialog.Close(); }
+			};
+			timer.Start();
+			new RibbonUploadFilesCommand().Execute();
+			form.Close();
+			Assert.Equal("Upload files", title);
+		}
+
+		[Fact]
 		public void FavoritesAreSavedAndLoadedBack()
 		{
 			UseProgramContainer();

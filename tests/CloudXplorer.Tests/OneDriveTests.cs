@@ -251,6 +251,32 @@ namespace CloudXplorer.Tests
 		}
 
 		[Fact]
+		public void UploadConflictAsksToOverwriteOrSkip()
+		{
+			var file = LocalFile("twice.txt", Encoding.UTF8.GetBytes("one"));
+			Upload(account, file);
+			string text = null;
+			Func<Control, Control[]> all = null;
+			all = c => c.Controls.Cast<Control>().SelectMany(x => new[] { x }.Concat(all(x))).ToArray();
+			UiThread.Run(async owner =>
+			{
+				Answer(f => all(f).OfType<Button>().Any(x => x.Text.StartsWith("Skip")), f =>
+				{
+					text = string.Join("\n", all(f).OfType<Label>().Select(x => x.Text));
+					all(f).OfType<Button>().First(x => x.Text.StartsWith("Skip")).PerformClick();
+				});
+				await manager.UploadAsync(owner, new[] { file }, account, UploadBehavior.None, null);
+			});
+			Assert.Contains("Do you want to overwrite the file in the destination with the source file?", text);
+		}
+
+		[Fact]
+		public void SearchAndReportNameTheAccountByItsService()
+		{
+			Assert.Equal(user + " (OneDrive)", account.StorageAccount.ExtendedDisplayName);
+		}
+
+		[Fact]
 		public void FilesAreCopiedMovedAndRenamed()
 		{
 			MakeFolder("dest");

@@ -25,7 +25,7 @@ namespace TalraRo.CloudXplorer.AmazonS3.UI
         {
             Controller = new LifecycleController(bucket);
 
-            Text = Menus.LifecyclePolicy + " - " + bucket.Name;
+            Text = Menus.LifecyclePolicy.TrimEnd('.') + " - " + bucket.Name;
             StartPosition = FormStartPosition.CenterParent;
             MinimizeBox = ShowInTaskbar = false;
             ClientSize = new System.Drawing.Size(560, 320);

@@ -358,7 +358,7 @@ namespace TalraRo.CloudXplorer.AzureFiles.Infrastructure
 
 			CloudFile targetFile = to.GetFile();
 			if (failIfExists && await targetFile.ExistsAsync(null, FileStorage.GetOperationContext()))
-				throw new StorageException(new RequestResult() { HttpStatusCode = 409 }, Resources.FileAlreadyExists, null);
+				throw new StorageException(new RequestResult() { HttpStatusCode = 409 }, string.Format(Resources.FileAlreadyExists, to.Name), null);
 
 			var file = this.GetFile();
 			bool succeeded = false;

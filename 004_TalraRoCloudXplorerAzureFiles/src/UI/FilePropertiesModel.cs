@@ -92,7 +92,7 @@ namespace TalraRo.CloudXplorer.AzureFiles.UI
             {
                 this.m_shellInfo = new ShellInfo
                 {
-                    Attributes = ShellInfoAttributes.UseFileAttributes | ShellInfoAttributes.Icon,
+                    Attributes = ShellInfoAttributes.UseFileAttributes | ShellInfoAttributes.Icon | ShellInfoAttributes.TypeName,
                     FileAttributes = System.IO.FileAttributes.Normal
                 };
                 // UseFileAttributes with Normal asks the shell by name and attributes only, so no

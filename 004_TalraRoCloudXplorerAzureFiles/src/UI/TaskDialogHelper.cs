@@ -21,7 +21,7 @@ namespace TalraRo.CloudXplorer.AzureFiles.UI
                                     Icon = TaskDialogStandardIcon.Information,
                                     Caption = Resources.FileAlreadyExistsCaption,
                                     InstructionText = string.Format(
-                                        Resources.FileAlreadyExistsInstruction,
+                                        Resources.FileAlreadyExists,
                                         target),
                                     Text = Resources.FileAlreadyExistsText,
                                     FooterCheckBoxText = Resources.ApplyToAllConflicts,

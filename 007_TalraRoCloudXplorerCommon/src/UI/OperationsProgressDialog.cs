@@ -157,7 +157,8 @@ namespace TalraRo.CloudXplorer.Common.UI
 			{
 				return;
 			}
-			form.Text = action == OperationAction.None ? string.Empty : action.ToString();
+			// The title names the action in words, from the resource of the action's name.
+			form.Text = action == OperationAction.None ? string.Empty : Properties.Resources.ResourceManager.GetString(action.ToString(), Properties.Resources.Culture);
 			var where = DisplaysTargetPath && !string.IsNullOrEmpty(targetPath) ? sourcePath + " -> " + targetPath : sourcePath;
 			actionLabel.Text = mode == OperationMode.Preflight ? "Preparing... " + where : where;
 			itemLabel.Text = itemPath ?? string.Empty;

@@ -150,7 +150,16 @@ namespace TalraRo.CloudXplorer.GoogleStorage.UI
 
         public string Name { get { return Items.Length == 1 ? Items[0].Name : string.Join(", ", Items.Select(x => x.Name)); } }
 
-        public string Type { get { return string.Format(Properties.Resources.Folders, Items.Length); } }
+        public string Type
+        {
+            get
+            {
+                if (Items.Length != 1) return string.Format(Properties.Resources.Folders, Items.Length);
+                var info = new ShellInfo { Attributes = ShellInfoAttributes.UseFileAttributes | ShellInfoAttributes.TypeName, FileAttributes = System.IO.FileAttributes.Directory };
+                ShellInfoHelper.GetShellInfo(IoC.Resolve<ICloudItemFactory>(StorageAccountType.GoogleStorage).CreateItem(Items[0]), info);
+                return info.TypeName;
+            }
+        }
 
         public string Url { get { return Items.Length == 1 ? Items[0].Uri : string.Empty; } }
 

@@ -48,7 +48,7 @@ namespace TalraRo.CloudXplorer.GoogleStorage.UI
 			var c = rule.Condition;
 			if (c.NumberOfNewerVersions.HasValue) return string.Format("{0}: {1}", Resources.MaxVersions, c.NumberOfNewerVersions);
 			if (c.CreatedBefore.HasValue) return string.Format("{0}: {1:d}", Resources.CreatedBefore, c.CreatedBefore);
-			return string.Format("{0}: {1} {2}", c.IsLive == false ? Resources.ArchivedObjects : Resources.LiveObjects, Resources.AfterDays, c.Age);
+			return string.Format("{0}: {1}", c.IsLive == false ? Resources.ArchivedObjects : Resources.LiveObjects, string.Format(Resources.AfterDays, c.Age));
 		}
 
 		private async void LifecycleForm_Load(object sender, EventArgs e)

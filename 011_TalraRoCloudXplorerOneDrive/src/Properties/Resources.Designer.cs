@@ -313,6 +313,18 @@ namespace TalraRo.CloudXplorer.OneDrive.Properties {
             }
         }
         
+        internal static string OneDriveBusinessService {
+            get {
+                return ResourceManager.GetString("OneDriveBusinessService", resourceCulture);
+            }
+        }
+        
+        internal static string OneDriveService {
+            get {
+                return ResourceManager.GetString("OneDriveService", resourceCulture);
+            }
+        }
+        
         /// <summary>
         ///   Looks up a localized string similar to OneDrive account.
         /// </summary>

@@ -70,7 +70,8 @@ namespace TalraRo.CloudXplorer.OneDrive.UI
                 td.Icon = TaskDialogStandardIcon.Information;
                 td.Caption = Properties.Resources.ItemAlreadyExistsCaption;
                 td.InstructionText = string.Format(Properties.Resources.ItemAlreadyExistsInstruction, target);
-                td.Text = Properties.Resources.ItemAlreadyExistsText;
+                // Without Resume the text asks only to overwrite or skip, as for a file.
+                td.Text = resume ? Properties.Resources.ItemAlreadyExistsText : Properties.Resources.FileAlreadyExistsText;
 
                 td.FooterCheckBoxText = Properties.Resources.ApplyToAllConflicts;
                 td.ExpansionMode = TaskDialogExpandedDetailsLocation.ExpandFooter;

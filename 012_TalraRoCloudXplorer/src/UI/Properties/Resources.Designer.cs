@@ -342,6 +342,12 @@ namespace TalraRo.CloudXplorer.UI.Properties {
             }
         }
         
+        internal static string UploadFilesTitle {
+            get {
+                return ResourceManager.GetString("UploadFilesTitle", resourceCulture);
+            }
+        }
+        
         /// <summary>
         ///   Looks up a localized string similar to Select folder....
         /// </summary>

@@ -33,7 +33,7 @@ namespace TalraRo.CloudXplorer.UI.Ribbon
                     using (OpenFileDialog dialog = new OpenFileDialog())
                     {
                         dialog.Filter = Resources.AllFiles;
-                        dialog.Title = Resources.UploadFiles;
+                        dialog.Title = Resources.UploadFilesTitle;
                         // With DereferenceLinks off, a selected shortcut comes back as its own
                         // path instead of the path it points to.
                         dialog.DereferenceLinks = false;

@@ -27,7 +27,7 @@ namespace TalraRo.CloudXplorer.UI.Ribbon
                 {
                     // Links are not resolved, so a shortcut file itself is returned rather than
                     // the file it points to.
-                    using (var dialog = new OpenFileDialog { Filter = Properties.Resources.AllFiles, Title = Properties.Resources.UploadFiles, Multiselect = true, DereferenceLinks = false, SupportMultiDottedExtensions = true})
+                    using (var dialog = new OpenFileDialog { Filter = Properties.Resources.AllFiles, Title = Properties.Resources.UploadFilesTitle, Multiselect = true, DereferenceLinks = false, SupportMultiDottedExtensions = true})
                     {
                         if (dialog.ShowDialog(ApplicationHelper.Owner) == DialogResult.OK)
                         {
