@@ -132,10 +132,9 @@ namespace CloudXplorer.Tests
 			UseProgramContainer();
 			var form = new MainForm();
 			form.Show();
-			var ribbon = form.Controls.OfType<Ribbon>().Single();
 			var tree = IoC.Resolve<HierarchyManager>().TreeView;
-			if (tree.Nodes.Count == 0) ribbon.GetItem((uint)RibbonCommandKind.cmdButtonFavorites).PerformClick();
-			tree.SelectedNode = tree.Nodes[0];
+			tree.SelectedNode = tree.Nodes.Add("target");
+			tree.SelectedNode.Tag = new FavAccountItem(new StorageAccount(new StorageAccountInfo(), StorageAccountType.Favorites));
 			string title = null;
 			var timer = new System.Windows.Forms.Timer { Interval = 50 };
 			timer.Tick += (s, e) =>
