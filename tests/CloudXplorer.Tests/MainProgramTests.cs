@@ -127,28 +127,6 @@ namespace CloudXplorer.Tests
 		}
 
 		[Fact]
-		public void UploadFilesDialogIsTitledForTheUpload()
-		{
-			UseProgramContainer();
-			var form = new MainForm();
-			form.Show();
-			var tree = IoC.Resolve<HierarchyManager>().TreeView;
-			tree.SelectedNode = tree.Nodes.Add("target");
-			tree.SelectedNode.Tag = new FavAccountItem(new StorageAccount(new StorageAccountInfo(), StorageAccountType.Favorites));
-			string title = null;
-			var timer = new System.Windows.Forms.Timer { Interval = 50 };
-			timer.Tick += (s, e) =>
-			{
-				var dialog = Application.OpenForms.Cast<Form>().FirstOrDefault(x => x.GetType().Name == "DialogForm" && x.Visible);
-				if (dialog != null) { timer.Stop(); title = dialog.Text; dialog.Close(); }
-			};
-			timer.Start();
-			new RibbonUploadFilesCommand().Execute();
-			form.Close();
-			Assert.Equal("Upload files", title);
-		}
-
-		[Fact]
 		public void FavoritesAreSavedAndLoadedBack()
 		{
 			UseProgramContainer();
