@@ -286,6 +286,50 @@ namespace CloudXplorer.Tests
 		}
 
 		[Fact]
+		public void SignatureOfAStoredPolicyReads()
+		{
+			Put("p.txt", "stored");
+			var permissions = new TalraRo.CloudXplorer.AzureFiles.Infrastructure.SharePermissions();
+			permissions.SharedAccessPolicies.Add(new TalraRo.CloudXplorer.AzureFiles.Infrastructure.SharedAccessPolicy("reader")
+			{
+				ExpiryTime = DateTime.UtcNow.AddHours(1), Permissions = TalraRo.CloudXplorer.AzureFiles.Infrastructure.SharedAccessPermissions.Read
+			});
+			((TalraRo.CloudXplorer.AzureFiles.ShareItem)ShareItem).Share.SetAclAsync(permissions).Wait();
+			string url = null;
+			RunUi(async owner =>
+			{
+				Answer(f => f.GetType().Name == "FilePropertiesForm", f =>
+				{
+					Answer(d => d.GetType().Name == "ServiceSharedAccessSignatureForm", d =>
+					{
+						var wait = new System.Windows.Forms.Timer { Interval = 50 };
+						wait.Tick += (s, e) =>
+						{
+							var rows = Find<DataGridView>(d, "signaturesGridView").Rows;
+							var signature = rows.Count == 0 ? null : (string)rows[0].DataBoundItem.GetType().GetProperty("Signature").GetValue(rows[0].DataBoundItem);
+							if (signature == null || !signature.Contains("si=reader")) return;
+							wait.Stop();
+							url = signature;
+							d.Close();
+							f.Close();
+						};
+						wait.Start();
+						Answer(p => p.GetType().Name == "SharePolicyForm" && Find<ListView>(p, "listView").Items.Count > 0, p =>
+						{
+							Find<ListView>(p, "listView").Items[0].Checked = true;
+							Find<Button>(p, "okButton").PerformClick();
+						});
+						Find<Button>(d, "browseButton").PerformClick();
+					});
+					Find<Button>(f, "signaturesButton").PerformClick();
+				});
+				manager.ShowProperties(owner, new[] { await Item("p.txt") });
+				for (int i = 0; i < 200 && url == null; i++) await Task.Delay(50);
+			});
+			Assert.Equal("stored", new WebClient().DownloadString(url));
+		}
+
+		[Fact]
 		public void FilePropertiesShowTheFileType()
 		{
 			Put("t.bin", "typed");

@@ -356,7 +356,7 @@ namespace TalraRo.Stubs.AzureFilesServer
                     Send(ctx, Encoding.UTF8.GetBytes(share.Acl ?? "<?xml version=\"1.0\" encoding=\"utf-8\"?><SignedIdentifiers />"), "application/xml");
                     return;
                 case "PUT acl":
-                    share.Acl = body.Length > 0 ? Encoding.UTF8.GetString(body) : null;
+                    share.Acl = body.Length > 0 ? Encoding.UTF8.GetString(body).TrimStart('\uFEFF') : null;
                     Touch(share);
                     SendEmpty(ctx, 200, share);
                     return;
