@@ -205,6 +205,22 @@ namespace TableXplorer.Tests
         }
 
         [Fact]
+        public void PropertiesAddedInTheEntityDialogScrollIntoThePanel()
+        {
+            using (var form = new EditEntityForm(m_fixture.Account, "t", null))
+            {
+                form.Show();
+                var panel = (FlowLayoutPanel)form.Controls.Find("flowLayoutPanel", true).Single();
+                for (var i = 0; i < 3; i++)
+                {
+                    ((Button)form.Controls.Find("addPropertyButton", true).Single()).PerformClick();
+                }
+                Application.DoEvents();
+                Assert.InRange(panel.Controls.OfType<EntityPropertyTemplate>().Last().Bottom, 0, panel.ClientSize.Height);
+            }
+        }
+
+        [Fact]
         public void DeletingTheSelectedRowsOfATableFormDeletesThemInBatches()
         {
             var table = m_fixture.NewTable(6);
