@@ -167,6 +167,21 @@ namespace CloudXplorer.Tests
 		}
 
 		[Fact]
+		public void NewBucketAndNewFolderAreCancelled()
+		{
+			RunUi(async owner =>
+			{
+				Form bucketForm = null, folderForm = null;
+				Answer("CreateNewBucketForm", f => { bucketForm = f; ((Button)f.CancelButton).PerformClick(); });
+				manager.CreateNewContainer(owner, account);
+				await Until(() => Task.FromResult(bucketForm != null && bucketForm.IsDisposed));
+				Answer("CreateNewFolderForm", f => { folderForm = f; ((Button)f.CancelButton).PerformClick(); });
+				manager.CreateNewFolder(owner, Bucket);
+				await Until(() => Task.FromResult(folderForm != null && folderForm.IsDisposed));
+			});
+		}
+
+		[Fact]
 		public void FileIsUploadedCompressedAndGzipObjectIsDownloadedDecoded()
 		{
 			var file = Path.Combine(Path.GetTempPath(), "up-" + Guid.NewGuid().ToString("N") + ".txt");

@@ -57,6 +57,7 @@ namespace TalraRo.CloudXplorer.AmazonS3.UI
 
             nameTextBox.TextChanged += (s, e) => okButton.Enabled = nameTextBox.Text.Trim().Length >= 3;
             okButton.Click += okButton_Click;
+            cancelButton.Click += (s, e) => Close();
         }
 
         private async void okButton_Click(object sender, EventArgs e)
