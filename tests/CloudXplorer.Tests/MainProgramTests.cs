@@ -169,6 +169,18 @@ namespace CloudXplorer.Tests
 		}
 
 		[Fact]
+		public void AccountsWithNoRowSelectedOfferNoEditOrDelete()
+		{
+			UseProgramContainer();
+			using (var form = new AccountsForm(new List<StorageAccount>()))
+			{
+				form.Show();
+				Assert.False(form.Controls.Find("editButton", true).Single().Enabled);
+				Assert.False(form.Controls.Find("deleteButton", true).Single().Enabled);
+			}
+		}
+
+		[Fact]
 		public void OptionsAreWrittenToTheSettingsFile()
 		{
 			UseProgramContainer();
