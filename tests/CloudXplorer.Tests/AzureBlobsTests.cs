@@ -15,6 +15,7 @@ using Microsoft.WindowsAzure.Storage.Blob;
 using TalraRo.CloudXplorer.Common;
 using TalraRo.CloudXplorer.Common.Behaviors;
 using TalraRo.CloudXplorer.Common.Commands;
+using TalraRo.CloudXplorer.Common.Infrastructure;
 using TalraRo.CloudXplorer.Common.Mount;
 using TalraRo.CloudXplorer.Common.Storage;
 using TalraRo.CloudXplorer.Infrastructure;
@@ -464,6 +465,39 @@ namespace CloudXplorer.Tests
 			});
 			Assert.Equal("Today", listed.Group?.Header);
 			Assert.Equal(new[] { "Copy to...", "Download to..." }, more);
+		}
+
+		[Fact]
+		public void CopyTargetBrowserKeepsTheAccountNameOnceItsContainersLoad()
+		{
+			var accounts = IoC.Resolve<IAccountManager>();
+			if (accounts.Accounts == null)
+			{
+				((AccountManager)accounts).Load();
+			}
+			var type = StorageAccountType.AzureBlobs;
+			var cloud = new StorageAccount(IoC.Resolve<IStorageAccountInfoFactory>(type).CreateAccountInfo("devstoreaccount1", Convert.ToBase64String(Sdk.Credentials.ExportKey()), false), type);
+			accounts.Accounts.Add(cloud);
+			try
+			{
+				RunUi(async owner =>
+				{
+					using (var form = (Form)Activator.CreateInstance(Type.GetType("TalraRo.CloudXplorer.AzureBlobs.UI.BrowseFolderForm, TalraRo.CloudXplorer.AzureBlobs"), true))
+					{
+						form.Show();
+						var tree = Find<TreeView>(form, "treeView");
+						await Until(() => Task.FromResult(tree.Nodes.Count > 0));
+						var node = tree.Nodes.Cast<TreeNode>().Single(x => x.Tag == cloud);
+						node.Expand();
+						await Until(() => Task.FromResult(node.Nodes.Cast<TreeNode>().Any(x => x.Text == container.Name)));
+						Assert.Equal("devstoreaccount1", node.Text);
+					}
+				});
+			}
+			finally
+			{
+				accounts.Accounts.Remove(cloud);
+			}
 		}
 
 		[Fact]
