@@ -698,7 +698,7 @@ namespace AzureXplorer.Tests
         }
 
         [Fact]
-        public void Diagnostics_PerfCounterDialogsStartWithWhatTheirListAndFieldsAllow()
+        public void Diagnostics_PerfCounterAndEventLogDialogsStartWithWhatTheirListAndFieldsAllow()
         {
             var running = RunningDeployment();
             var slots = OpenHostedService(running.Item1.Name);
@@ -710,6 +710,7 @@ namespace AzureXplorer.Tests
                 {
                     WaitFor(() => Find<Button>(f, "okButton").Enabled);
                     Click(f, "perfCountersConfigureButton");
+                    Click(f, "eventLogsConfigureButton");
                 }
                 else if (f.GetType().Name == "PerfCountersConfigForm")
                 {
@@ -718,6 +719,10 @@ namespace AzureXplorer.Tests
                     enabled.Add(Find<Button>(f, "perfCounterRemoveButton").Enabled);
                     Click(f, "perfCounterAddButton");
                 }
+                else if (f.GetType().Name == "WindowsEventLogsConfigForm")
+                {
+                    enabled.Add(Find<Button>(f, "removeButton").Enabled);
+                }
                 else
                 {
                     // A new counter has neither category nor name yet.
@@ -725,7 +730,24 @@ namespace AzureXplorer.Tests
                 }
                 f.DialogResult = DialogResult.Cancel;
             }));
-            Assert.Equal(new[] { false, false, false }, enabled);
+            Assert.Equal(new[] { false, false, false, false }, enabled);
+        }
+
+        [Fact]
+        public void Diagnostics_EventLogAndCounterSummariesShowBothTheirLines()
+        {
+            var running = RunningDeployment();
+            var slots = OpenHostedService(running.Item1.Name);
+            WaitFor(() => slots[0].Controls.Find("statusLabel", true).Single().Text == "Running");
+            var fits = new List<bool>();
+            Slot(slots[0], "Diagnostics", SelectingTheInstance(f =>
+            {
+                WaitFor(() => Find<Button>(f, "okButton").Enabled);
+                foreach (var label in new[] { Find<Label>(f, "eventLogsLabel"), Find<Label>(f, "perfCountersLabel") })
+                    fits.Add(TextRenderer.MeasureText(label.Text, label.Font, new System.Drawing.Size(label.Width, int.MaxValue), TextFormatFlags.WordBreak).Height <= label.Height);
+                f.DialogResult = DialogResult.Cancel;
+            }));
+            Assert.Equal(new[] { true, true }, fits);
         }
 
         [Fact]

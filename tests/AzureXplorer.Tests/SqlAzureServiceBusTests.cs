@@ -341,6 +341,8 @@ namespace AzureXplorer.Tests
 
             Exec(queues, AddQueue, form =>
             {
+                // OK waits for a name.
+                Assert.False(Field<Button>(form, "okButton").Enabled);
                 Field<NumericUpDown>(form, "lockDurationNumericUpDown").Value = 45;
                 Enter("pathTextBox", "orders")(form);
             });

@@ -37,6 +37,7 @@ namespace TalraRo.AzureXplorer.UI {
 					Text = item
 				});
 			}
+			eventLogsDataSourcesListView_SelectedIndexChanged(this, EventArgs.Empty);
 		}
 
 		private void okButton_Click(object sender, EventArgs e) {
