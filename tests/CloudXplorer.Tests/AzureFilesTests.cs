@@ -255,32 +255,8 @@ namespace CloudXplorer.Tests
 		public void FirstSignatureOfTheFormExpiresAndReads()
 		{
 			Put("e.txt", "expiring");
-			string url = null;
-			RunUi(async owner =>
-			{
-				Answer(f => f.GetType().Name == "FilePropertiesForm", f =>
-				{
-					Answer(d => d.GetType().Name == "ServiceSharedAccessSignatureForm", d =>
-					{
-						// Read once the form has loaded: the read permission it ticks last is in the signature.
-						var wait = new System.Windows.Forms.Timer { Interval = 50 };
-						wait.Tick += (s, e) =>
-						{
-							var rows = Find<DataGridView>(d, "signaturesGridView").Rows;
-							var signature = rows.Count == 0 ? null : (string)rows[0].DataBoundItem.GetType().GetProperty("Signature").GetValue(rows[0].DataBoundItem);
-							if (signature == null || !signature.Contains("sp=r")) return;
-							wait.Stop();
-							url = signature;
-							d.Close();
-							f.Close();
-						};
-						wait.Start();
-					});
-					Find<Button>(f, "signaturesButton").PerformClick();
-				});
-				manager.ShowProperties(owner, new[] { await Item("e.txt") });
-				for (int i = 0; i < 200 && url == null; i++) await Task.Delay(50);
-			});
+			// Read once the form has loaded: the read permission it ticks last is in the signature.
+			string url = Signature("e.txt", "sp=r", d => { });
 			Assert.Contains("se=", url);
 			Assert.Equal("expiring", new WebClient().DownloadString(url));
 		}
@@ -295,6 +271,21 @@ namespace CloudXplorer.Tests
 				ExpiryTime = DateTime.UtcNow.AddHours(1), Permissions = TalraRo.CloudXplorer.AzureFiles.Infrastructure.SharedAccessPermissions.Read
 			});
 			((TalraRo.CloudXplorer.AzureFiles.ShareItem)ShareItem).Share.SetAclAsync(permissions).Wait();
+			string url = Signature("p.txt", "si=reader", d =>
+			{
+				Answer(p => p.GetType().Name == "SharePolicyForm" && Find<ListView>(p, "listView").Items.Count > 0, p =>
+				{
+					Find<ListView>(p, "listView").Items[0].Checked = true;
+					Find<Button>(p, "okButton").PerformClick();
+				});
+				Find<Button>(d, "browseButton").PerformClick();
+			});
+			Assert.Equal("stored", new WebClient().DownloadString(url));
+		}
+
+		/// <summary>Opens a file's signature dialog from its properties, lets <paramref name="act"/> work in it, and gives the first signature that holds <paramref name="mark"/>.</summary>
+		private string Signature(string name, string mark, Action<Form> act)
+		{
 			string url = null;
 			RunUi(async owner =>
 			{
@@ -307,26 +298,21 @@ namespace CloudXplorer.Tests
 						{
 							var rows = Find<DataGridView>(d, "signaturesGridView").Rows;
 							var signature = rows.Count == 0 ? null : (string)rows[0].DataBoundItem.GetType().GetProperty("Signature").GetValue(rows[0].DataBoundItem);
-							if (signature == null || !signature.Contains("si=reader")) return;
+							if (signature == null || !signature.Contains(mark)) return;
 							wait.Stop();
 							url = signature;
 							d.Close();
 							f.Close();
 						};
 						wait.Start();
-						Answer(p => p.GetType().Name == "SharePolicyForm" && Find<ListView>(p, "listView").Items.Count > 0, p =>
-						{
-							Find<ListView>(p, "listView").Items[0].Checked = true;
-							Find<Button>(p, "okButton").PerformClick();
-						});
-						Find<Button>(d, "browseButton").PerformClick();
+						act(d);
 					});
 					Find<Button>(f, "signaturesButton").PerformClick();
 				});
-				manager.ShowProperties(owner, new[] { await Item("p.txt") });
+				manager.ShowProperties(owner, new[] { await Item(name) });
 				for (int i = 0; i < 200 && url == null; i++) await Task.Delay(50);
 			});
-			Assert.Equal("stored", new WebClient().DownloadString(url));
+			return url;
 		}
 
 		[Fact]
