@@ -74,8 +74,21 @@ namespace AzureXplorer.Tests
             var grid = Grid(pane);
             WaitFor(() => Status(pane, TableCommands, 512).Enabled);
 
-            Command(pane, TableCommands, 512, Dialogs(DialogResult.OK, f => { Enter(f, "partitionKeyTextBox", "p"); Enter(f, "rowKeyTextBox", "1"); Property(f, true, "Name", "one"); }));
+            // Rows added past the panel's height, and Add property after them, never overlap.
+            var overlap = false;
+            Command(pane, TableCommands, 512, Dialogs(DialogResult.OK, f =>
+            {
+                Enter(f, "partitionKeyTextBox", "p"); Enter(f, "rowKeyTextBox", "1");
+                for (var i = 0; i < 12; i++)
+                {
+                    Click(f, "addPropertyButton");
+                    var rows = Find<FlowLayoutPanel>(f, "flowLayoutPanel").Controls.Cast<Control>().Select(c => c.Bounds).ToList();
+                    overlap |= rows.Any(a => rows.Count(a.IntersectsWith) > 1);
+                }
+                Property(f, true, "Name", "one");
+            }));
             WaitFor(() => grid.Rows.Count == 1);
+            Assert.False(overlap);
             Assert.Equal("one", Rows(table).Single().Properties.Single(p => p.Name == "Name").Value);
 
             grid.CurrentCell = grid.Rows[0].Cells[0];
