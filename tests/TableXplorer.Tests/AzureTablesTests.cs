@@ -211,12 +211,14 @@ namespace TableXplorer.Tests
             {
                 form.Show();
                 var panel = (FlowLayoutPanel)form.Controls.Find("flowLayoutPanel", true).Single();
-                for (var i = 0; i < 3; i++)
+                for (var i = 0; i < 9; i++)
                 {
                     ((Button)form.Controls.Find("addPropertyButton", true).Single()).PerformClick();
+                    Application.DoEvents();
                 }
-                Application.DoEvents();
-                Assert.InRange(panel.Controls.OfType<EntityPropertyTemplate>().Last().Bottom, 0, panel.ClientSize.Height);
+                // A row removed while the panel is scrolled lays the panel out again.
+                ((Button)panel.Controls[7].Controls.Find("removeButton", true).Single()).PerformClick();
+                Fixture.AssertEachControlScrollsIntoView(panel);
             }
         }
 

@@ -159,6 +159,21 @@ namespace TableXplorer.Tests
         public static IEnumerable<Control> AllControls(Control parent) =>
             parent.Controls.Cast<Control>().SelectMany(c => new[] { c }.Concat(AllControls(c)));
 
+        /// <summary>Each control of the panel, scrolled to, lies inside it (no part out to the side) and below the one before it.</summary>
+        public static void AssertEachControlScrollsIntoView(ScrollableControl panel)
+        {
+            var controls = panel.Controls.Cast<Control>().ToList();
+            for (var i = 0; i < controls.Count; i++)
+            {
+                panel.ScrollControlIntoView(controls[i]);
+                Application.DoEvents();
+                Assert.True(i == 0 || controls[i].Top >= controls[i - 1].Bottom, "control " + i + " overlaps the one before it");
+                Assert.InRange(controls[i].Top, 0, panel.ClientSize.Height - controls[i].Height);
+                Assert.InRange(controls[i].Right, 0, panel.ClientSize.Width);
+            }
+            Assert.False(panel.HorizontalScroll.Visible);
+        }
+
         /// <summary>Acts on the next dialog of type T once it is shown (modal dialogs block the caller).</summary>
         public static void OnDialog<T>(Action<T> action) where T : Form
         {

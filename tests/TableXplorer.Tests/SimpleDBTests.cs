@@ -291,6 +291,30 @@ namespace TableXplorer.Tests
         }
 
         [Fact]
+        public void EditItem_EightAttributesAddedInTheDialogAreReachedAndSaved()
+        {
+            var domain = m_fixture.NewDomain(0);
+            using (var form = new EditEntityForm(m_fixture.Account, domain, null))
+            {
+                form.Show();
+                Find<TextBox>(form, "nameTextBox").Text = "eight";
+                var panel = Find<FlowLayoutPanel>(form, "flowLayoutPanel");
+                for (var i = 0; i < 8; i++)
+                {
+                    Find<Button>(form, "addPropertyButton").PerformClick();
+                    Application.DoEvents();
+                    var row = panel.Controls.OfType<EntityPropertyTemplate>().Last();
+                    row.PropName = "A" + i;
+                    row.PropValue = "v" + i;
+                }
+                Fixture.AssertEachControlScrollsIntoView(panel);
+                Find<Button>(form, "saveButton").PerformClick();
+                Fixture.PumpUntil(() => form.DialogResult == DialogResult.OK);
+            }
+            Assert.Equal(Enumerable.Range(0, 8).Select(i => "A" + i + "=v" + i), m_fixture.Items(domain).Single().Attributes.Select(a => a.Name + "=" + a.Value).OrderBy(x => x));
+        }
+
+        [Fact]
         public void Import_CsvFileThroughTheImportDialog()
         {
             var domain = m_fixture.NewDomain(0);
