@@ -1,5 +1,5 @@
 // Stand-in for the DryIoc container (no registry serves DryIoc here), written on the interfaces in
-// 016_TalraRo/src/DryIoc: registrations of reflection and instance factories, singleton and
+// TalraRo.TableXplorer/src/DryIoc: registrations of reflection and instance factories, singleton and
 // transient reuse, Resolve and ResolveMany.
 using System;
 using System.Collections.Generic;
