@@ -13,7 +13,7 @@ start() { # name, command...
 	echo $! > ".services/$name.pid"
 }
 [ -d node_modules/azurite ] || npm install --no-audit --no-fund --silent
-# AzureXplorer's development key (018 PersistenceHelper) beside the SDK's well-known one, by azurite's own account setting;
+# AzureXplorer's development key (its PersistenceHelper) beside the SDK's well-known one, by azurite's own account setting;
 # a second account, devstoreaccount2, is reached as a cloud account through AzureXplorer's BlobServiceUrl.
 export AZURITE_ACCOUNTS="devstoreaccount1:Eby8djF68fZOymErkQaUDKoiSdiMVHT9EHtVF86pTJU9HHzoVc5UWYiRs5R4dw/L4HSREFDoq/CQRLkqfkJDOg==:Eby8vdM02xNOcqFlqUwJPLlmEtlCDXJ1OUzFT50uSRZ6IFsuFq2UVErCz4I6tq/K1SZFPTOtr/KBHBeksoGMGw==;devstoreaccount2:Eby8djF68fZOymErkQaUDKoiSdiMVHT9EHtVF86pTJU9HHzoVc5UWYiRs5R4dw/L4HSREFDoq/CQRLkqfkJDOg=="
 start azurite node stubs/servers/AzuriteLegacySigning/azurite.js --silent --location .services/azurite --blobHost 127.0.0.1 --queueHost 127.0.0.1 --tableHost 127.0.0.1

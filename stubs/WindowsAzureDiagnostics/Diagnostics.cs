@@ -90,7 +90,7 @@ namespace Microsoft.WindowsAzure.Diagnostics.Management
 		private static readonly DataContractSerializer Serializer = new DataContractSerializer(typeof(DiagnosticMonitorConfiguration));
 
 		/// <summary>
-		/// The setting BlobServiceUrl moves the blob host, path-style (address/account/...), as for AzureXplorer's 023; read once.
+		/// The setting BlobServiceUrl moves the blob host, path-style (address/account/...), as for AzureXplorer's storage services; read once.
 		/// Mono empties AppSettings once System.Web is loaded, so the configuration file is read when they come back empty.
 		/// </summary>
 		private static readonly string BlobServiceUrl = ConfigurationManager.AppSettings["BlobServiceUrl"] ?? Setting("BlobServiceUrl");

@@ -1,4 +1,4 @@
-// Stand-in for the Azure Table service's AtomPub (WCF Data Services) interface, for AzureXplorer's table client (023).
+// Stand-in for the Azure Table service's AtomPub (WCF Data Services) interface, for AzureXplorer's table client (AzureXplorer.Services).
 using System;
 using System.Collections.Generic;
 using System.Globalization;

@@ -1,5 +1,5 @@
 // Starts azurite (same arguments) with the Shared Key rule for Content-Length that each request's x-ms-version asks for.
-// From 2015-02-21 on a zero Content-Length signs as an empty line; before it (AzureXplorer's 023 sends 2009-09-19 to
+// From 2015-02-21 on a zero Content-Length signs as an empty line; before it (AzureXplorer.Services sends 2009-09-19 to
 // development storage) it signs as "0". Azurite applies the newer rule to every version.
 "use strict";
 const path = require("path");
@@ -14,7 +14,7 @@ for (const file of ["blob/authentication/BlobSharedKeyAuthenticator", "queue/aut
       ? "0" : value;
   };
 }
-// Queue SAS before 2015-04-05 (AzureXplorer's 023 signs 2012-02-12) names the queue "/account/queue" and ends with
+// Queue SAS before 2015-04-05 (AzureXplorer.Services signs 2012-02-12) names the queue "/account/queue" and ends with
 // the identifier and version; azurite builds every version's string the newer way.
 const queueSas = require(path.join(dist, "queue/authentication/IQueueSASSignatureValues"));
 const generateQueueSASSignature = queueSas.generateQueueSASSignature;
@@ -83,7 +83,7 @@ lokiBlobStore.prototype.deleteBlob = function (context, account, container, blob
   return deleteBlob.apply(this, arguments);
 };
 // The service answers a stored access policy's start and expiry in UTC with seven decimals (2019-04-30T16:00:00.0000000Z),
-// the form 023 reads; azurite answers them as they were set.
+// the form AzureXplorer.Services reads; azurite answers them as they were set.
 for (const file of ["blob/handlers/ContainerHandler", "queue/handlers/QueueHandler"]) {
   const handler = require(path.join(dist, file)).default;
   const getAccessPolicy = handler.prototype.getAccessPolicy;

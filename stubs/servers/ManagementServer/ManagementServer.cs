@@ -1,4 +1,4 @@
-// Stand-in for the Azure Service Management API (management.core.windows.net) as AzureXplorer's 023 client calls it:
+// Stand-in for the Azure Service Management API (management.core.windows.net) as AzureXplorer.Services' client calls it:
 // locations, affinity groups, storage services and keys, hosted services, their certificates and deployments per slot,
 // role instances, operation status and Traffic Manager profiles, kept in one XML store on disk.
 using System;
@@ -43,7 +43,7 @@ namespace TalraRo.Stubs.ManagementServer
 		/// the keys the storage stand-ins check, others new random keys.
 		/// It listens on plain http: Mono's HttpListener serves https only from a certificate and key pair installed in
 		/// the user's profile (.mono/httplistener), which the runs here do not set up, so the client certificate that
-		/// 023 loads from its store or file and attaches to every request is not checked here.
+		/// AzureXplorer.Services loads from its store or file and attaches to every request is not checked here.
 		/// </summary>
 		public static void Main(string[] args)
 		{
