@@ -1,7 +1,7 @@
 namespace TalraRo.AzureXplorer.Common
 {
     /// <summary>
-    /// A storage account as the storage clients read it; 023's StorageAccount implements it.
+    /// A storage account as the storage clients read it; AzureXplorer.Services' StorageAccount implements it.
     /// </summary>
     public interface IStorageAccount
     {

@@ -46,7 +46,7 @@ namespace TalraRo.TableXplorer.SimpleDB
                     UseHttp = !acc.AccountInfo.UseHttps,
                     ServiceURL = endpoint
                 });
-            // Every request goes to the request log, as 013's operation context hands on the Azure ones.
+            // Every request goes to the request log, as the Azure tables provider's operation context hands on the Azure ones.
             client.BeforeRequestEvent += (sender, e) =>
             {
                 var args = (Amazon.Runtime.WebServiceRequestEventArgs)e;

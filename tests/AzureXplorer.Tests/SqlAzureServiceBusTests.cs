@@ -15,7 +15,7 @@ namespace AzureXplorer.Tests
     /// <summary>
     /// The SQL Azure and Service Bus jobs from the explorer, as the host example runs them. The
     /// tests start their own SQL Azure management and Service Bus stand-ins on the ports that
-    /// App.config points 023 and the Service Bus stub at; the subscription's management
+    /// App.config points AzureXplorer.Services and the Service Bus stub at; the subscription's management
     /// certificate is made for the run with openssl.
     /// </summary>
     public class SqlAzureServiceBusTests : IDisposable

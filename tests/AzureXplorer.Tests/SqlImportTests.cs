@@ -13,7 +13,7 @@ using static AzureXplorer.Tests.StorageJobTests;
 namespace AzureXplorer.Tests
 {
     /// <summary>
-    /// The table window's SQL Server import (022) against the SQL Server stand-in (stubs/servers/TdsServer),
+    /// The table window's SQL Server import (AzureXplorer.Import) against the SQL Server stand-in (stubs/servers/TdsServer),
     /// started here on a free port with a database Sales and the SQL login sa/secret.
     /// </summary>
     public class SqlImportTests : IDisposable

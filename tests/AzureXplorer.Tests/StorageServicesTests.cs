@@ -10,13 +10,13 @@ using Xunit;
 namespace AzureXplorer.Tests
 {
     /// <summary>
-    /// 023's storage clients against azurite on this machine (blob 10000, queue 10001), which runs
+    /// AzureXplorer.Services' storage clients against azurite on this machine (blob 10000, queue 10001), which runs
     /// with the development key the explorer builds its development account with
     /// (AZURITE_ACCOUNTS, see .ci/run).
     /// </summary>
     public class StorageServicesTests
     {
-        // The development-storage key of 018 Helpers/PersistenceHelper.
+        // The development-storage key of AzureXplorer's Helpers/PersistenceHelper.
         internal const string DevKey = "Eby8djF68fZOymErkQaUDKoiSdiMVHT9EHtVF86pTJU9HHzoVc5UWYiRs5R4dw/L4HSREFDoq/CQRLkqfkJDOg==";
 
         // The development account as PersistenceHelper loads it: built-in name and key, Host 127.0.0.1.
@@ -30,7 +30,7 @@ namespace AzureXplorer.Tests
             return prefix + Guid.NewGuid().ToString("N").Substring(0, 12);
         }
 
-        // Creates a container or queue through 023 (x-ms-version 2009-09-19, Content-Length 0 signed as "0").
+        // Creates a container or queue through AzureXplorer.Services (x-ms-version 2009-09-19, Content-Length 0 signed as "0").
         internal static void AzuritePut(int port, string name, bool container)
         {
             if (container)

@@ -20,7 +20,7 @@ using TableEntity = TalraRo.TableXplorer.Azure.Infrastructure.TableEntity;
 
 namespace TableXplorer.Tests
 {
-    // The Azure tables provider (013) as the program joins it (the resolver's registrations), against azurite's
+    // The Azure tables provider (TableXplorer.Azure) as the program joins it (the resolver's registrations), against azurite's
     // table service on 127.0.0.1:10002 (the SDK's development account).
     public class AzureFixture : IDisposable
     {

@@ -27,7 +27,7 @@ using TableContext = TalraRo.TableXplorer.SimpleDB.Infrastructure.TableContext;
 
 namespace TableXplorer.Tests
 {
-    // The SimpleDB provider (015) as the program joins it (the resolver's registrations), against the
+    // The SimpleDB provider (TableXplorer.SimpleDB) as the program joins it (the resolver's registrations), against the
     // SimpleDB stand-in server started in-process on a free port; the SimpleDBEndpoint setting points
     // the client at it.
     public class SimpleDBFixture : IDisposable
