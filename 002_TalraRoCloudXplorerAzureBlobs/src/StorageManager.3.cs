@@ -805,7 +805,7 @@ namespace TalraRo.CloudXplorer.AzureBlobs
 
                             // InitUploadBehavior runs on the UI thread and may return an adjusted
                             // total, which replaces the counted one.
-                            context.Send(_ => totalBytes = (long)InitUploadBehavior(context, true, items, dialog, totalBytes, token), null);
+                            context.Send(_ => totalBytes = InitUploadBehavior(context, true, items, dialog, totalBytes, token), null);
 
                             // Upload items
 
@@ -845,9 +845,9 @@ namespace TalraRo.CloudXplorer.AzureBlobs
                                 string fileNameRelative = FileHelper.PathStripDirectory(fileName, ref relativePath);
 
                                 FileInfo fileInfo = new FileInfo(fileName);
-                                bool isDirectory = ((FileInfo)fileInfo).Attributes.HasFlag(FileAttributes.Directory);
+                                bool isDirectory = fileInfo.Attributes.HasFlag(FileAttributes.Directory);
                                 // The Temporary attribute is passed on as the recycle flag.
-                                bool recycle = ((FileInfo)fileInfo).Attributes.HasFlag(FileAttributes.Temporary);
+                                bool recycle = fileInfo.Attributes.HasFlag(FileAttributes.Temporary);
 
                                 if (isDirectory)
                                 {

@@ -43,18 +43,18 @@ namespace TalraRo.CloudXplorer.AzureFiles
 
                     operation.dialog.ItemPath = fi.FullName;
                     operation.dialog.TargetPath = 
-                        $"{operation.target.Name}:{operation.manager.GetRelativePath((ICloudBlobItem)new FileItem(targetFile), operation.target)}";
+                        $"{operation.target.Name}:{operation.manager.GetRelativePath(new FileItem(targetFile), operation.target)}";
                     
                     // The percentage is computed from the bytes sent by all workers. For example,
                     // 250 of 1000 bytes gives 25. It is skipped when totalBytes is 0 to avoid
                     // dividing by zero.
                     if (totalBytes > 0)
-                        ((OperationsProgressDialog)operation.dialog).Value = (ulong) 
+                        operation.dialog.Value = (ulong) 
                             (parallel.TotalBytes * 100) / (ulong) totalBytes;
                     
                     operation.dialog.Count = (ulong) Interlocked.Read(ref itemsSoFar);
                     
-                    if (((OperationsProgressDialog)operation.dialog).IsCancelled)
+                    if (operation.dialog.IsCancelled)
                         operation.token.Cancel();
 
                 }, null);
@@ -359,7 +359,7 @@ namespace TalraRo.CloudXplorer.AzureFiles
                         dialog.TotalCount += inc;
                         dialog.TotalSize += incSize;
 
-                        if (((OperationsProgressDialog)dialog).IsCancelled)
+                        if (dialog.IsCancelled)
                             token.Cancel();
 
                     }, null));
@@ -375,8 +375,8 @@ namespace TalraRo.CloudXplorer.AzureFiles
                 context.Send(_ => {
 
                     dialog.Mode = OperationMode.Run;
-                    ((OperationsProgressDialog)dialog).ShowsTimeRemaining = true;
-                    ((OperationsProgressDialog)dialog).TotalValue = 100;
+                    dialog.ShowsTimeRemaining = true;
+                    dialog.TotalValue = 100;
 
                 }, null);
 
@@ -406,13 +406,13 @@ namespace TalraRo.CloudXplorer.AzureFiles
                 operation.context.Send(_ => {
 
                     if (totalBytes > 0)
-                        ((OperationsProgressDialog)operation.dialog).Value = (ulong) 
+                        operation.dialog.Value = (ulong) 
                             (completed * 100) / (ulong) totalBytes;
                     
                     operation.dialog.Size = (ulong) completed;
                     operation.dialog.Count = (ulong) Interlocked.Read(ref itemsSoFar);
                     
-                    if (((OperationsProgressDialog)operation.dialog).IsCancelled)
+                    if (operation.dialog.IsCancelled)
                         operation.token.Cancel();
 
                 }, null);

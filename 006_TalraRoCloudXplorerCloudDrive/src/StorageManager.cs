@@ -2027,7 +2027,7 @@ namespace TalraRo.CloudXplorer.CloudDrive
                 string[] items = dataObj.GetData(DataFormats.FileDrop) as string[];
                 if (items != null && items.Length > 0)
                 {
-                    UploadBehavior behavior = (UploadBehavior)0;
+                    UploadBehavior behavior = UploadBehavior.None;
                     if (DragDropHelper.IsAsync(dataObj))
                     {
                         // For an asynchronous shell drag, the operation is started here, and

@@ -77,7 +77,7 @@ namespace TalraRo.CloudXplorer.AzureBlobs.Mount
                 }
                 else
                 {
-                    return ((MountInfo)this.MountInfo).Name;
+                    return this.MountInfo.Name;
                 }
             }
 		}

@@ -63,7 +63,7 @@ namespace TalraRo.CloudXplorer.AzureFiles.Infrastructure
         {
             // Account is compared through object.Equals, so equality follows the account's own
             // Equals. Passing null throws.
-            return ((object)Account).Equals(other.Account) && Properties.Equals(other.Properties);
+            return Account.Equals(other.Account) && Properties.Equals(other.Properties);
         }
 
         public override bool Equals(object obj)
@@ -80,7 +80,7 @@ namespace TalraRo.CloudXplorer.AzureFiles.Infrastructure
         {
             // Must stay consistent with Equals: ShareProperties hashes its name lower-cased,
             // matching its case-insensitive comparison.
-            return ((object)Account).GetHashCode() ^ Properties.GetHashCode();
+            return Account.GetHashCode() ^ Properties.GetHashCode();
         }
 
         public string Name

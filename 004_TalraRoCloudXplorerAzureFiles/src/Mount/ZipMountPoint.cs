@@ -172,7 +172,7 @@ namespace TalraRo.CloudXplorer.AzureFiles.Mount
                             ? (ICloudItem)new MountFolderItem(this, x)
                             : new MountBlobItem(this, x)).ToList();
 
-                    return Task.FromResult((IEnumerable<ICloudItem>)results.AsEnumerable());
+                    return Task.FromResult(results.AsEnumerable());
                 }
                 catch (Exception ex)
                 {

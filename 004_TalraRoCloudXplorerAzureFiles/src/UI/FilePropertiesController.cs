@@ -135,9 +135,9 @@ namespace TalraRo.CloudXplorer.AzureFiles.UI
                         {
                             context.Send(_ =>
                             {
-                                // Each length is widened to long before summing, then the total is
+                                // The lengths are summed as long, then the total is
                                 // cast to ulong for the dialog.
-                                dialog.TotalSize = (ulong)items.Sum(x => (long)x.Properties.Length);
+                                dialog.TotalSize = (ulong)items.Sum(x => x.Properties.Length);
                                 dialog.TotalCount = (ulong)items.Length;
                                 dialog.TotalValue = 100;
                                 dialog.Mode = OperationMode.Run;

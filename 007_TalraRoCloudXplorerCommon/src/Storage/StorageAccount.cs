@@ -127,7 +127,7 @@ namespace TalraRo.CloudXplorer.Common.Storage
         public object Clone()
         {
             var account = (StorageAccount)this.MemberwiseClone();
-            account.AccountInfo = (IStorageAccountInfo)((ICloneable)this.AccountInfo).Clone();
+            account.AccountInfo = (IStorageAccountInfo)this.AccountInfo.Clone();
             return account;
         }
 
