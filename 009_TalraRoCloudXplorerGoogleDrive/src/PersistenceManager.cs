@@ -28,7 +28,7 @@ namespace TalraRo.CloudXplorer.GoogleDrive
         /// </summary>
         private static IStorageAccount FindAccount()
         {
-            IAccountManager accountManager = (IAccountManager)IoC.Resolve<IAccountManager>();
+            IAccountManager accountManager = IoC.Resolve<IAccountManager>();
             return accountManager.Accounts.FirstOrDefault(x => x.Type == StorageAccountType.GoogleDrive);
         }
 

@@ -816,7 +816,7 @@ namespace TalraRo.CloudXplorer.GoogleDrive
                             var item = items[index];
                             var relativeName = item is FolderItem
                                                    ? GetRelativePath((ICloudFolderItem)item, source)
-                                                   : GetRelativePath((ICloudBlobItem)(FileItem)item, source);
+                                                   : GetRelativePath((FileItem)item, source);
 
                             context.Send((a) =>
                                              {

@@ -623,7 +623,7 @@ namespace TalraRo.CloudXplorer.GoogleStorage
                                         };
 
                                     dialog.TargetPath = $"{target.Name}:{path}{targetObj.Name}";
-                                    dialog.Value = ((ulong)parallel.TotalBytes * 100) / Math.Max(1UL, (ulong)dialog.TotalSize);
+                                    dialog.Value = ((ulong)parallel.TotalBytes * 100) / Math.Max(1UL, dialog.TotalSize);
                                     dialog.Count = (ulong)Interlocked.CompareExchange(ref itemsSoFar, 0, 0);
 
                                     if (dialog.IsCancelled)

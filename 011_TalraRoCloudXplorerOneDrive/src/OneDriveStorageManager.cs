@@ -904,7 +904,7 @@ namespace TalraRo.CloudXplorer.OneDrive
                         var item = items[idx];
                         // Items are assumed to be FolderItem or FileItem. Any other item type
                         // fails the cast.
-                        var relativeName = item is FolderItem ? GetRelativePath((ICloudFolderItem)(FolderItem)item, source) : GetRelativePath((ICloudBlobItem)(FileItem)item, source);
+                        var relativeName = item is FolderItem ? GetRelativePath((FolderItem)item, source) : GetRelativePath((FileItem)item, source);
 
                         context.Send(_ =>
                         {
@@ -1187,7 +1187,7 @@ namespace TalraRo.CloudXplorer.OneDrive
                             context.Send(_ =>
                                 {
                                     dialog.Item = DragDropHelper.CreateShellItemFromRelativeName(source, item.FileName);
-                                    dialog.TargetPath = string.Format("{0}:{1}", target.Name, GetRelativePath((ICloudBlobItem)new FileItem(targetFile), target));
+                                    dialog.TargetPath = string.Format("{0}:{1}", target.Name, GetRelativePath(new FileItem(targetFile), target));
 
                                     if (totalBytes > 0) dialog.Value = (ulong)(parallel.TotalBytes * 100 / totalBytes);
 

@@ -665,8 +665,8 @@ namespace TalraRo.CloudXplorer.GoogleDrive.Infrastructure
                 var ex = e as GoogleDriveStorageException ?? e.InnerException as GoogleDriveStorageException;
                 if (ex != null)
                 {
-                    if ((int)ex.HttpErrorCode == 404 || 
-                        (int)ex.HttpErrorCode == 410)
+                    if (ex.HttpErrorCode == 404 || 
+                        ex.HttpErrorCode == 410)
                     {
                         // A 404 or 410 means the file is gone, so the saved partial state is
                         // discarded instead of being kept for a later resume.
@@ -697,8 +697,8 @@ namespace TalraRo.CloudXplorer.GoogleDrive.Infrastructure
             catch (GoogleDriveStorageException e)
             {
                 // Ignore any errors where the item we're trying to restore doesn't exist.
-                if ((int)e.HttpErrorCode == 404 ||
-                    (int)e.HttpErrorCode == 410)
+                if (e.HttpErrorCode == 404 ||
+                    e.HttpErrorCode == 410)
                 {
                     return;
                 }
@@ -725,8 +725,8 @@ namespace TalraRo.CloudXplorer.GoogleDrive.Infrastructure
             catch (GoogleDriveStorageException e)
             {
                 // Ignore any errors where the item we're trying to delete doesn't exist.
-                if ((int)e.HttpErrorCode == 404 ||
-                    (int)e.HttpErrorCode == 410)
+                if (e.HttpErrorCode == 404 ||
+                    e.HttpErrorCode == 410)
                 {
                     return;
                 }
@@ -1015,8 +1015,8 @@ namespace TalraRo.CloudXplorer.GoogleDrive.Infrastructure
             catch (GoogleDriveStorageException e)
             {
                 // Ignore any errors where the item we're trying to delete doesn't exist.
-                if ((int)e.HttpErrorCode == 404 ||
-                    (int)e.HttpErrorCode == 410)
+                if (e.HttpErrorCode == 404 ||
+                    e.HttpErrorCode == 410)
                 {
                     return;
                 }

@@ -202,7 +202,7 @@ namespace TalraRo.CloudXplorer.GoogleStorage.UI
 
 			if (Controller.Model.Items.Length == 1)
 			{
-				var folder = (GsFolder) model.Items[0];
+				var folder = model.Items[0];
 				try
 				{
 					// Default attributes are read on a thread pool thread. Any failure is

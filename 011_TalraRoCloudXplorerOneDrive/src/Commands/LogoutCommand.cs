@@ -39,7 +39,7 @@ namespace TalraRo.CloudXplorer.OneDrive.Commands
                         await new OneDriveStorage(item.StorageAccount).SignOut();
 
                         IoC.Resolve<IListManager>().Reset();
-                        IoC.Resolve<IHierarchyManager>().ResetNode((ICloudItem)item);
+                        IoC.Resolve<IHierarchyManager>().ResetNode(item);
                     }
                     catch (Exception e)
                     {
