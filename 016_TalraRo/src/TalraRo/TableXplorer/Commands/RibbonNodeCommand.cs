@@ -16,8 +16,7 @@ namespace TalraRo.TableXplorer.Commands
 
             // A non-null Tag must be a StorageAccountHierarchyManager, otherwise the cast throws.
             var treeListManager = activeGroup == null ? null : (StorageAccountHierarchyManager)activeGroup.Tag;
-            var selectedNode = treeListManager == null ? null : treeListManager.SelectedNode;
-            return selectedNode == null ? null : (CustomTreeListNode)selectedNode;
+            return treeListManager == null ? null : treeListManager.SelectedNode;
         }
     }
 }
