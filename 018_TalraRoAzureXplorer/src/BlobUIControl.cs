@@ -259,7 +259,7 @@ namespace TalraRo.AzureXplorer
                     // For Add, the node sought is the new directory's parent, or the container
                     // when it has no parent; for Remove and Changed, it is the directory itself.
                     object path = (e.Event == NotificationEvent.Add) ?
-                        ((object)((BlobDirectory)item).Parent ?? ((BlobDirectory)item).Container) :
+                        ((object)item.Parent ?? item.Container) :
                         item;
 
                     node = FindNode(path);
@@ -270,7 +270,7 @@ namespace TalraRo.AzureXplorer
                     if (node == null || (e.Event == NotificationEvent.Changed))
                     {
                         eventType = NotificationEvent.Add;
-                        node = FindNode((object)((BlobDirectory)item).Parent ?? ((BlobDirectory)item).Container);
+                        node = FindNode((object)item.Parent ?? item.Container);
                     }
 
                     if (node != null)
@@ -289,7 +289,7 @@ namespace TalraRo.AzureXplorer
                             // New directories are inserted only under nodes already populated;
                             // unloaded nodes pick them up on their first expand.
                             if (IsNodePopulated(node))
-                                AddNode(node, (BlobDirectory)item, true);
+                                AddNode(node, item, true);
                         }
                         else
                         {

@@ -15,8 +15,8 @@ namespace TalraRo.AzureXplorer.Gen {
         /// </summary>
         protected override void _NotifyChanged() {
             var p = Parameters.As<DoubleGeneratorParameters>();
-            p.Low = (double)(decimal)minNumericUpDown.Value;
-            p.High = (double)(decimal)maxNumericUpDown.Value;
+            p.Low = (double)minNumericUpDown.Value;
+            p.High = (double)maxNumericUpDown.Value;
             p.IsSequential = sequentialRadioButton.Checked;
             if (p.IsSequential) {
                 p.Increment = (int)(long)deltaNumericUpDown.Value;

@@ -54,19 +54,17 @@ namespace TalraRo.AzureXplorer.Services
         /// <returns>The translated exception.</returns>
         public static System.Exception TranslateWebException(WebException e)
         {
-            // The parameter is already typed as WebException, so this cast only yields null when
-            // the argument itself is null, in which case null is returned.
-            WebException we = e as WebException;
-            if (we == null)
+            // A null argument is returned as null.
+            if (e == null)
             {
                 return e;
             }
 
             // Without a response (DNS, connect or cancel failures) only the transport status below
             // is available.
-            if (we.Response != null)
+            if (e.Response != null)
             {
-                HttpWebResponse response = (HttpWebResponse)we.Response;
+                HttpWebResponse response = (HttpWebResponse)e.Response;
                 // The body is read before the status code is consulted, because the service's
                 // error code is more specific than the HTTP status.
                 ExtendedErrorInformation extendedErrorInfo = GetExtendedErrorDetailsFromResponse(response.GetResponseStream(), response.ContentLength);
@@ -84,26 +82,26 @@ namespace TalraRo.AzureXplorer.Services
 
                 // The parsed details are still attached here even when their code was not
                 // recognised, so callers can inspect them.
-                System.Exception translatedError = TranslateFromHttpStatus(response.StatusCode, response.StatusDescription, extendedErrorInfo, we);
+                System.Exception translatedError = TranslateFromHttpStatus(response.StatusCode, response.StatusDescription, extendedErrorInfo, e);
                 if (translatedError != null)
                 {
                     return translatedError;
                 }
             }
 
-            switch (we.Status)
+            switch (e.Status)
             {
                 // Connection failures are returned untranslated so callers can tell "could not
                 // reach the service" apart from service errors.
                 case WebExceptionStatus.ConnectFailure:
-                    return we;
+                    return e;
                 case WebExceptionStatus.RequestCanceled:
-                    return new AzureServerException(AzureErrorCode.Canceled, null, HttpStatusCode.RequestTimeout, null, we);
+                    return new AzureServerException(AzureErrorCode.Canceled, null, HttpStatusCode.RequestTimeout, null, e);
             }
 
             // Anything not mapped above, including unexpected HTTP statuses, ends up as a generic
             // internal error that keeps the original message.
-            return new AzureServerException(AzureErrorCode.ServiceInternalError, string.Format(Resources.Error_UnknownFailure, e.Message), HttpStatusCode.InternalServerError, we);
+            return new AzureServerException(AzureErrorCode.ServiceInternalError, string.Format(Resources.Error_UnknownFailure, e.Message), HttpStatusCode.InternalServerError, e);
         }
 
         /// <summary>

@@ -2198,7 +2198,7 @@ namespace TalraRo.AzureXplorer.Commands
                 var subscriptionManager = node.NestedHierarchy as TalraRo.AzureXplorer.Hierarchy.SubscriptionHierarchyManager;
                 // The subscription is cloned through ICloneable so that the dialog can edit it
                 // without changing the live object before OK is pressed.
-                var properties = (TalraRo.AzureXplorer.Common.ISubscriptionProperties)((ICloneable)subscriptionManager.Subscription).Clone();
+                var properties = (TalraRo.AzureXplorer.Common.ISubscriptionProperties)subscriptionManager.Subscription.Clone();
                 var controller = new TalraRo.AzureXplorer.UI.SubscriptionPropertiesController(properties);
                 if (controller.ShowDialog() == DialogResult.OK)
                 {

@@ -42,7 +42,7 @@ namespace TalraRo.AzureXplorer.Helpers
 				{
 					// FOF_NO_UI which is FOF_NOCONFIRMATION | FOF_NOERRORUI | FOF_SILENT | FOF_NOCONFIRMMKDIR
 
-					operation.fFlags |= (NativeMethods.FILEOP_FLAGS)(NativeMethods.FILEOP_FLAGS.FOF_NOCONFIRMATION | NativeMethods.FILEOP_FLAGS.FOF_NOERRORUI | NativeMethods.FILEOP_FLAGS.FOF_SILENT | NativeMethods.FILEOP_FLAGS.FOF_NOCONFIRMMKDIR);
+					operation.fFlags |= NativeMethods.FILEOP_FLAGS.FOF_NOCONFIRMATION | NativeMethods.FILEOP_FLAGS.FOF_NOERRORUI | NativeMethods.FILEOP_FLAGS.FOF_SILENT | NativeMethods.FILEOP_FLAGS.FOF_NOCONFIRMMKDIR;
 				}
 
 				NativeMethods.SHFileOperation(ref operation);

@@ -55,7 +55,7 @@ namespace TalraRo.AzureXplorer.Hierarchy
                     {
                         EndUpdate();
                         // Runs in finally so the node is expanded even if adding a child throws.
-                        ManagerNode.UIHierarchyWindow.ExpandNode(ManagerNode, (uint)HierarchyId, false);
+                        ManagerNode.UIHierarchyWindow.ExpandNode(ManagerNode, HierarchyId, false);
                     }
                 });
         }

@@ -54,7 +54,7 @@ namespace TalraRo.AzureXplorer.Hierarchy
                 finally
                 {
                     EndUpdate();
-                    ManagerNode.UIHierarchyWindow.ExpandNode(ManagerNode, (uint)HierarchyId, false);
+                    ManagerNode.UIHierarchyWindow.ExpandNode(ManagerNode, HierarchyId, false);
                 }
             });
         }

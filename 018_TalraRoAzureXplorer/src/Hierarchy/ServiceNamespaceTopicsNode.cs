@@ -57,7 +57,7 @@ namespace TalraRo.AzureXplorer.Hierarchy
 						// EndUpdate sits in finally so the tree is not left suspended if adding a
 						// child throws.
 						EndUpdate();
-						ManagerNode.UIHierarchyWindow.ExpandNode(ManagerNode, (uint)HierarchyId, false);
+						ManagerNode.UIHierarchyWindow.ExpandNode(ManagerNode, HierarchyId, false);
 					}
 				}
 			);

@@ -55,7 +55,7 @@ namespace TalraRo.AzureXplorer.Hierarchy
                 {
                     // EndUpdate and the expand run even if adding a child throws.
                     this.EndUpdate();
-                    this.ManagerNode.UIHierarchyWindow.ExpandNode(this.ManagerNode, (uint)this.HierarchyId, false);
+                    this.ManagerNode.UIHierarchyWindow.ExpandNode(this.ManagerNode, this.HierarchyId, false);
                 }
             });
         }

@@ -58,7 +58,7 @@ namespace TalraRo.AzureXplorer.Hierarchy
                             this.EndUpdate();
                             // The node is expanded after the children are added, so the new
                             // children are shown.
-                            this.ManagerNode.UIHierarchyWindow.ExpandNode(this.ManagerNode, (uint)this.HierarchyId, false);
+                            this.ManagerNode.UIHierarchyWindow.ExpandNode(this.ManagerNode, this.HierarchyId, false);
                         }
                     });
         }

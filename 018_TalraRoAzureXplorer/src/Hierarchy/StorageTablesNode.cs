@@ -37,7 +37,7 @@ namespace TalraRo.AzureXplorer.Hierarchy {
 					EndUpdate();
 					// Runs after EndUpdate even when adding children throws, so the tree still
 					// shows this node expanded.
-					ManagerNode.UIHierarchyWindow.ExpandNode(ManagerNode, (uint)HierarchyId, false);
+					ManagerNode.UIHierarchyWindow.ExpandNode(ManagerNode, HierarchyId, false);
 				}
 			});
 		}
