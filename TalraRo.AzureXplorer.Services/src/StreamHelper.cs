@@ -15,13 +15,13 @@ namespace TalraRo.AzureXplorer.Services
             byte[] buffer = new byte[4096];
             while (true)
             {
-                int num = source.Read(buffer, 0, buffer.Length);
-                if (num == 0)
+                int bytesRead = source.Read(buffer, 0, buffer.Length);
+                if (bytesRead == 0)
                 {
                     return;
                 }
 
-                destination.Write(buffer, 0, num);
+                destination.Write(buffer, 0, bytesRead);
             }
         }
 
@@ -74,7 +74,7 @@ namespace TalraRo.AzureXplorer.Services
         /// </summary>
         public static long CopyStream(Stream source, Stream destination, long offset, string contentMD5, Func<long, bool> progressCallback)
         {
-            long num = 0L;
+            long totalCopied = 0L;
             byte[] buffer = new byte[4096];
             MD5 hashAlgorithm = null;
             // The MD5 is only computed when an expected hash is supplied.
@@ -87,27 +87,27 @@ namespace TalraRo.AzureXplorer.Services
             {
                 while (true)
                 {
-                    int num2 = source.Read(buffer, 0, buffer.Length);
-                    if (num2 == 0)
+                    int bytesRead = source.Read(buffer, 0, buffer.Length);
+                    if (bytesRead == 0)
                     {
                         break;
                     }
 
                     if (hashAlgorithm != null)
                     {
-                        hashAlgorithm.TransformBlock(buffer, 0, num2, buffer, 0);
+                        hashAlgorithm.TransformBlock(buffer, 0, bytesRead, buffer, 0);
                     }
 
                     // Seek and write must happen under the same lock, or another thread could move
                     // the position between them.
                     lock (destination)
                     {
-                        destination.Position = offset + num;
-                        destination.Write(buffer, 0, num2);
+                        destination.Position = offset + totalCopied;
+                        destination.Write(buffer, 0, bytesRead);
                     }
 
-                    num += num2;
-                    if (progressCallback != null && progressCallback(num))
+                    totalCopied += bytesRead;
+                    if (progressCallback != null && progressCallback(totalCopied))
                     {
                         return -1L;
                     }
@@ -124,7 +124,7 @@ namespace TalraRo.AzureXplorer.Services
                     }
                 }
 
-                return num;
+                return totalCopied;
             }
             finally
             {
@@ -141,7 +141,7 @@ namespace TalraRo.AzureXplorer.Services
         /// </summary>
         public static long CopyStream(Stream source, Stream destination, string contentMD5, Func<long, bool> progressCallback = null)
         {
-            long num = 0L;
+            long totalCopied = 0L;
             byte[] buffer = new byte[4096];
             MD5 hashAlgorithm = null;
             if (!string.IsNullOrEmpty(contentMD5))
@@ -152,20 +152,20 @@ namespace TalraRo.AzureXplorer.Services
             {
                 while (true)
                 {
-                    int num2 = source.Read(buffer, 0, buffer.Length);
-                    if (num2 == 0)
+                    int bytesRead = source.Read(buffer, 0, buffer.Length);
+                    if (bytesRead == 0)
                     {
                         break;
                     }
 
                     if (hashAlgorithm != null)
                     {
-                        hashAlgorithm.TransformBlock(buffer, 0, num2, buffer, 0);
+                        hashAlgorithm.TransformBlock(buffer, 0, bytesRead, buffer, 0);
                     }
 
-                    destination.Write(buffer, 0, num2);
-                    num += num2;
-                    if (progressCallback != null && progressCallback(num))
+                    destination.Write(buffer, 0, bytesRead);
+                    totalCopied += bytesRead;
+                    if (progressCallback != null && progressCallback(totalCopied))
                     {
                         return -1L;
                     }
@@ -180,7 +180,7 @@ namespace TalraRo.AzureXplorer.Services
                     }
                 }
 
-                return num;
+                return totalCopied;
             }
             finally
             {

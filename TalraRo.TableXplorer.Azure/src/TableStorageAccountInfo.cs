@@ -168,14 +168,14 @@ namespace TalraRo.TableXplorer.Azure
 
         public override bool Equals(object obj)
         {
-            var obj2 = obj as TableStorageAccountInfo;
-            if (obj2 != null)
+            var other = obj as TableStorageAccountInfo;
+            if (other != null)
             {
                 // Compared with the current culture ignoring case, while GetHashCode lowercases
                 // with the current culture; the two must stay consistent for use as dictionary
                 // keys.
                 return
-                    string.Compare(obj2.AccountName, this.AccountName, StringComparison.CurrentCultureIgnoreCase) ==
+                    string.Compare(other.AccountName, this.AccountName, StringComparison.CurrentCultureIgnoreCase) ==
                     0;
             }
 
