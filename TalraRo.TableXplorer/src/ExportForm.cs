@@ -84,14 +84,14 @@ internal sealed class ExportForm : Form
         return _filePathTextBox.Text.Trim();
     }
 
-    public bool IsPlainTextSelected()
+    public bool IsXmlSelected()
     {
         // Returns true when the XML option is checked. The export routine treats this flag as
         // choosing XML output.
         return _xmlRadioButton.Checked;
     }
 
-    public string GetFormat()
+    public string GetSeparator()
     {
         // Index 0 and "nothing selected" both fall to the default comma, as does index 2.
         switch (_delimiterComboBox.SelectedIndex)
@@ -255,25 +255,25 @@ internal sealed class ExportForm : Form
                 return;
             }
             Cursor = Cursors.WaitCursor;
-            ExportJob job = new ExportJob();
-            job.Text = string.Format(Messages.ExportTitleFormat(), GetStorageAccount().ToString(), GetSelectedTable());
-            job.DoWork = new Action<BackgroundWorker, DoWorkEventArgs>(ExportTable);
-            AssemblyInfo exportSettings = new AssemblyInfo();
-            exportSettings.SetEnabled(IsPlainTextSelected());
-            exportSettings.SetTitle(GetFilePath());
-            exportSettings.SetCompany(GetFormat());
-            exportSettings.SetVersion(GetSelectedTable());
-            exportSettings.SetProduct(GetFilter());
-            job.Run(this, exportSettings);
-            job.Dispose();
+            ProgressDialog progressDialog = new ProgressDialog();
+            progressDialog.Text = string.Format(Messages.ExportTitleFormat(), GetStorageAccount().ToString(), GetSelectedTable());
+            progressDialog.DoWork = new Action<BackgroundWorker, DoWorkEventArgs>(ExportTable);
+            ExportSettings exportSettings = new ExportSettings();
+            exportSettings.SetXmlFormat(IsXmlSelected());
+            exportSettings.SetFilePath(GetFilePath());
+            exportSettings.SetSeparator(GetSeparator());
+            exportSettings.SetTableName(GetSelectedTable());
+            exportSettings.SetFilter(GetFilter());
+            progressDialog.Run(this, exportSettings);
+            progressDialog.Dispose();
             Cursor = Cursors.Default;
-            switch (job.DialogResult)
+            switch (progressDialog.DialogResult)
             {
                 case DialogResult.Abort:
-                    MessageBox.Show(string.Format(Messages.FatalErrorMessage(), job.GetError().Message), Messages.ExportCaption(), MessageBoxButtons.OK, MessageBoxIcon.Hand);
+                    MessageBox.Show(string.Format(Messages.FatalErrorMessage(), progressDialog.GetError().Message), Messages.ExportCaption(), MessageBoxButtons.OK, MessageBoxIcon.Hand);
                     break;
                 case DialogResult.OK:
-                    MessageBox.Show(string.Format(Messages.ExportCompletedMessage(), job.GetResult()), Messages.ExportCaption(), MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
+                    MessageBox.Show(string.Format(Messages.ExportCompletedMessage(), progressDialog.GetResult()), Messages.ExportCaption(), MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
                     break;
             }
         };
@@ -321,19 +321,19 @@ internal sealed class ExportForm : Form
 
     private void ExportTable(BackgroundWorker worker, DoWorkEventArgs e)
     {
-        AssemblyInfo exportSettings = (AssemblyInfo)e.Argument;
+        ExportSettings exportSettings = (ExportSettings)e.Argument;
         // The storage factory is resolved by the account's type. Different account types can
         // therefore supply their own data context.
         IStorageFactory storageFactory = IoC.Resolve<IStorageFactory>(GetStorageAccount().Type);
         try
         {
-            using (FileStream fileStream = new FileStream(exportSettings.GetTitle(), FileMode.Create, FileAccess.Write, FileShare.Read))
+            using (FileStream fileStream = new FileStream(exportSettings.GetFilePath(), FileMode.Create, FileAccess.Write, FileShare.Read))
             {
-                // Exactly one of the two writers is created. When GetEnabled is true, the XML
+                // Exactly one of the two writers is created. When IsXmlFormat is true, the XML
                 // writer is used and the stream writer stays null. The same flag picks the branch
                 // everywhere below.
-                StreamWriter streamWriter = exportSettings.GetEnabled() ? null : new StreamWriter(fileStream, Encoding.UTF8);
-                XmlWriter xmlWriter = exportSettings.GetEnabled() ? XmlWriter.Create(fileStream, new XmlWriterSettings
+                StreamWriter streamWriter = exportSettings.IsXmlFormat() ? null : new StreamWriter(fileStream, Encoding.UTF8);
+                XmlWriter xmlWriter = exportSettings.IsXmlFormat() ? XmlWriter.Create(fileStream, new XmlWriterSettings
                 {
                     Encoding = Encoding.UTF8,
                     Indent = true,
@@ -343,7 +343,7 @@ internal sealed class ExportForm : Form
                 // Progress is reported before any rows are read, so the preparing message shows
                 // while the first query runs.
                 worker.ReportProgress(0, Messages.PreparingExportMessage());
-                if (exportSettings.GetEnabled())
+                if (exportSettings.IsXmlFormat())
                 {
                     xmlWriter.WriteStartDocument(true);
                     // The root element opened here stays open for all rows. It is closed only
@@ -354,7 +354,7 @@ internal sealed class ExportForm : Form
                     xmlWriter.WriteAttributeString("xmlns", "xsi", null, "http://www.w3.org/2001/XMLSchema-instance");
                     xmlWriter.WriteStartElement("query");
                     xmlWriter.WriteAttributeString("name", "filter");
-                    xmlWriter.WriteValue(exportSettings.GetVersion());
+                    xmlWriter.WriteValue(exportSettings.GetTableName());
                     xmlWriter.WriteEndElement();
                     xmlWriter.WriteStartElement("url");
                     xmlWriter.WriteValue(string.Join("?", new string[]
@@ -363,15 +363,15 @@ internal sealed class ExportForm : Form
                         {
                             '/'
                         }),
-                        exportSettings.GetVersion()
+                        exportSettings.GetTableName()
                     }));
                     xmlWriter.WriteEndElement();
                     xmlWriter.WriteStartElement("headers");
                     xmlWriter.WriteEndElement();
                     xmlWriter.WriteStartElement("results");
                     xmlWriter.WriteAttributeString("type", "collection");
-                    xmlWriter.WriteAttributeString("name", exportSettings.GetVersion());
-                    xmlWriter.WriteAttributeString("_filter", exportSettings.GetVersion());
+                    xmlWriter.WriteAttributeString("name", exportSettings.GetTableName());
+                    xmlWriter.WriteAttributeString("_filter", exportSettings.GetTableName());
                     xmlWriter.WriteEndElement();
                 }
                 ITableDataContext tableDataContext = storageFactory.CreateDataContext(GetStorageAccount().AccountInfo);
@@ -382,16 +382,16 @@ internal sealed class ExportForm : Form
                 string nextRowKey = null;
                 do
                 {
-                    foreach (ITableEntity entity in tableDataContext.GetEntities<ITableEntity>(exportSettings.GetVersion(), exportSettings.GetProduct(), ref nextPartitionKey, ref nextRowKey))
+                    foreach (ITableEntity entity in tableDataContext.GetEntities<ITableEntity>(exportSettings.GetTableName(), exportSettings.GetFilter(), ref nextPartitionKey, ref nextRowKey))
                     {
                         // The header and the column list come from the first entity only, and only
                         // in delimited mode. Later rows write just these columns. A property that
                         // the first entity lacks is never written.
-                        if (columns == null && !exportSettings.GetEnabled())
+                        if (columns == null && !exportSettings.IsXmlFormat())
                         {
                             columns = (from p in entity.Properties
                                        select p.Name).ToArray<string>();
-                            streamWriter.Write(string.Join(exportSettings.GetCompany(), new string[]
+                            streamWriter.Write(string.Join(exportSettings.GetSeparator(), new string[]
                             {
                                 "PartitionKey",
                                 "RowKey",
@@ -399,11 +399,11 @@ internal sealed class ExportForm : Form
                             }.Concat(columns).ToArray<string>()));
                             streamWriter.WriteLine();
                         }
-                        if (exportSettings.GetEnabled())
+                        if (exportSettings.IsXmlFormat())
                         {
                             // Single quotes in the keys are doubled inside the quoted key literal.
                             // For example, O'Brien becomes O''Brien.
-                            string entityPath = string.Format("{0}(PartitionKey='{1}',RowKey='{2}')", exportSettings.GetVersion(), entity.PartitionKey.Replace("'", "''"), entity.RowKey.Replace("'", "''"));
+                            string entityPath = string.Format("{0}(PartitionKey='{1}',RowKey='{2}')", exportSettings.GetTableName(), entity.PartitionKey.Replace("'", "''"), entity.RowKey.Replace("'", "''"));
                             xmlWriter.WriteStartElement("result");
                             xmlWriter.WriteStartElement("name");
                             xmlWriter.WriteAttributeString("type", "filter");
@@ -426,8 +426,8 @@ internal sealed class ExportForm : Form
                             xmlWriter.WriteEndElement();
                             xmlWriter.WriteStartElement("result");
                             xmlWriter.WriteAttributeString("type", "element");
-                            xmlWriter.WriteAttributeString("name", exportSettings.GetVersion());
-                            xmlWriter.WriteAttributeString("_url", string.Format("{0}(PartitionKey='{1}',RowKey='{2}')", exportSettings.GetVersion(), entity.PartitionKey.Replace("'", "''"), entity.RowKey.Replace("'", "''")));
+                            xmlWriter.WriteAttributeString("name", exportSettings.GetTableName());
+                            xmlWriter.WriteAttributeString("_url", string.Format("{0}(PartitionKey='{1}',RowKey='{2}')", exportSettings.GetTableName(), entity.PartitionKey.Replace("'", "''"), entity.RowKey.Replace("'", "''")));
                             xmlWriter.WriteEndElement();
                             xmlWriter.WriteStartElement("d:properties");
                             xmlWriter.WriteAttributeString("type", "preserve");
@@ -522,7 +522,7 @@ internal sealed class ExportForm : Form
                         }
                         else
                         {
-                            streamWriter.Write(string.Join(exportSettings.GetCompany(), new string[]
+                            streamWriter.Write(string.Join(exportSettings.GetSeparator(), new string[]
                             {
                                 AsCsvString(entity.PartitionKey),
                                 AsCsvString(entity.RowKey),
@@ -536,7 +536,7 @@ internal sealed class ExportForm : Form
                                 // The separator is written before every column, even when the
                                 // value is skipped below. This keeps each row's field count equal
                                 // to the header's.
-                                streamWriter.Write(exportSettings.GetCompany());
+                                streamWriter.Write(exportSettings.GetSeparator());
                                 ITableEntityProperty property;
                                 // A property that is missing or null leaves an empty field between
                                 // two separators.
@@ -618,7 +618,7 @@ internal sealed class ExportForm : Form
                     }
                 }
                 while (nextPartitionKey != null || nextRowKey != null);
-                if (exportSettings.GetEnabled())
+                if (exportSettings.IsXmlFormat())
                 {
                     xmlWriter.WriteEndElement();
                     xmlWriter.WriteEndDocument();
@@ -634,7 +634,7 @@ internal sealed class ExportForm : Form
                 {
                     xmlWriter.Close();
                 }
-                // The row count becomes the job result and is shown in the completion message.
+                // The row count becomes the dialog's result and is shown in the completion message.
                 e.Result = count;
             }
         }
@@ -645,12 +645,12 @@ internal sealed class ExportForm : Form
             // rethrown.
             try
             {
-                File.Delete(exportSettings.GetTitle());
+                File.Delete(exportSettings.GetFilePath());
             }
             catch
             {
             }
-            // Rethrowing lets the job see the failure. The click handler then shows the error
+            // Rethrowing lets the dialog see the failure. The click handler then shows the error
             // message for an Abort result.
             throw;
         }
