@@ -24,7 +24,7 @@ internal sealed partial class TableDataForm : Form {
         _sourceAccount = account;
     }
 
-    public bool IsOptionChecked() {
+    public bool IsDeleteExistingChecked() {
         return chkDeleteExisting.Checked;
     }
 
@@ -49,11 +49,11 @@ internal sealed partial class TableDataForm : Form {
         return this.txtFile.Text.Trim();
     }
 
-    public bool IsFullScanSelected() {
+    public bool IsXmlSelected() {
         return this.radioXml.Checked;
     }
 
-    public string GetFilterOperator() {
+    public string GetDelimiter() {
         // Indices follow the order of the cboDelimiter items. No selection (-1) and index 0 both
         // give a comma.
         switch(this.cboDelimiter.SelectedIndex) {
@@ -214,9 +214,9 @@ internal sealed partial class TableDataForm : Form {
     /// </summary>
     private void btnSample_Click( object sender, EventArgs e ) {
         this.Cursor = Cursors.WaitCursor;
-        ProgressDialog vPD = new ProgressDialog();
-        vPD.Text = MessageTexts.RetrievingSampleData();
-        vPD.DoWork = delegate(BackgroundWorker worker, DoWorkEventArgs evtArgs) {
+        ProgressDialog progressDialog = new ProgressDialog();
+        progressDialog.Text = MessageTexts.RetrievingSampleData();
+        progressDialog.DoWork = delegate(BackgroundWorker worker, DoWorkEventArgs evtArgs) {
             ImportOptions settings = (ImportOptions)evtArgs.Argument;
             IStorageFactory factory = IoC.Resolve<IStorageFactory>( this.SourceAccount.Type );
             worker.ReportProgress( 0, MessageTexts.ReadingSource() );
@@ -282,20 +282,20 @@ internal sealed partial class TableDataForm : Form {
             evtArgs.Result = result;
         };
         ImportOptions options = new ImportOptions();
-        options.SetXmlFormat( IsFullScanSelected() );
+        options.SetXmlFormat( IsXmlSelected() );
         options.SetFilePath( GetFilePath() );
-        options.SetDelimiter( GetFilterOperator() );
-        vPD.ShowDialog( this, options );
-        vPD.Dispose();
+        options.SetDelimiter( GetDelimiter() );
+        progressDialog.ShowDialog( this, options );
+        progressDialog.Dispose();
         this.Cursor = Cursors.Default;
         // Abort carries the worker's exception, OK carries the entity list, and Cancel shows
         // nothing.
-        switch(vPD.DialogResult) {
+        switch(progressDialog.DialogResult) {
             case DialogResult.Abort:
-                MessageBox.Show( String.Format( MessageTexts.FailedReadingEntitiesFormat(), vPD.GetError().Message ), MessageTexts.ImportCaption(), MessageBoxButtons.OK, MessageBoxIcon.Error );
+                MessageBox.Show( String.Format( MessageTexts.FailedReadingEntitiesFormat(), progressDialog.GetError().Message ), MessageTexts.ImportCaption(), MessageBoxButtons.OK, MessageBoxIcon.Error );
                 break;
             case DialogResult.OK:
-                List<ITableEntity> data = (List<ITableEntity>)vPD.GetResult();
+                List<ITableEntity> data = (List<ITableEntity>)progressDialog.GetResult();
                 using(ResultsForm dialog = new ResultsForm()) {
                     dialog.SetData( data );
                     dialog.ShowDialog( this );
@@ -312,10 +312,10 @@ internal sealed partial class TableDataForm : Form {
     /// </summary>
     private void btnImport_Click( object sender, EventArgs e ) {
         this.Cursor = Cursors.WaitCursor;
-        ProgressDialog confirmation = null;
-        confirmation = new ProgressDialog();
-        confirmation.Text = String.Format( MessageTexts.ImportingEntitiesToTableFormat(), this.SourceAccount.ToString(), this.GetSelectedTable() );
-        confirmation.DoWork = delegate(BackgroundWorker worker, DoWorkEventArgs evtArgs) {
+        ProgressDialog progressDialog = null;
+        progressDialog = new ProgressDialog();
+        progressDialog.Text = String.Format( MessageTexts.ImportingEntitiesToTableFormat(), this.SourceAccount.ToString(), this.GetSelectedTable() );
+        progressDialog.DoWork = delegate(BackgroundWorker worker, DoWorkEventArgs evtArgs) {
             ImportOptions settings = (ImportOptions)evtArgs.Argument;
             IStorageFactory factory = IoC.Resolve<IStorageFactory>( this.SourceAccount.Type );
             Dictionary<string, string> entities = null;
@@ -444,23 +444,23 @@ internal sealed partial class TableDataForm : Form {
             evtArgs.Result = i;
         };
         ImportOptions options = new ImportOptions();
-        options.SetXmlFormat( IsFullScanSelected() );
+        options.SetXmlFormat( IsXmlSelected() );
         options.SetFilePath( GetFilePath() );
-        options.SetDelimiter( GetFilterOperator() );
+        options.SetDelimiter( GetDelimiter() );
         options.SetTableName( GetSelectedTable() );
-        options.SetDeleteExisting( IsOptionChecked() );
+        options.SetDeleteExisting( IsDeleteExistingChecked() );
         // Skip is always requested. It only takes effect when delete is unchecked, because the
         // worker tests delete first.
         options.SetSkipExisting( true );
-        confirmation.ShowDialog( this, options );
-        confirmation.Dispose();
+        progressDialog.ShowDialog( this, options );
+        progressDialog.Dispose();
         this.Cursor = Cursors.Default;
-        switch(confirmation.DialogResult) {
+        switch(progressDialog.DialogResult) {
             case DialogResult.Abort:
-                MessageBox.Show( String.Format( MessageTexts.FailedImportingEntitiesFormat(), confirmation.GetError().Message ), MessageTexts.ImportCaption(), MessageBoxButtons.OK, MessageBoxIcon.Error );
+                MessageBox.Show( String.Format( MessageTexts.FailedImportingEntitiesFormat(), progressDialog.GetError().Message ), MessageTexts.ImportCaption(), MessageBoxButtons.OK, MessageBoxIcon.Error );
                 return;
             case DialogResult.OK:
-                MessageBox.Show( String.Format( MessageTexts.SuccessImportingEntitiesFormat(), confirmation.GetResult() ), MessageTexts.ImportCaption(), MessageBoxButtons.OK, MessageBoxIcon.Information );
+                MessageBox.Show( String.Format( MessageTexts.SuccessImportingEntitiesFormat(), progressDialog.GetResult() ), MessageTexts.ImportCaption(), MessageBoxButtons.OK, MessageBoxIcon.Information );
                 return;
             case DialogResult.Cancel:
                 return;
