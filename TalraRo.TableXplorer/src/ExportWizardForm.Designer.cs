@@ -163,15 +163,15 @@ partial class ExportWizardForm
 			CheckButton();
 			if (wz.SelectedPage == wpgFinish)
 			{
-				var settings = BuildExportOptions();
+				var settings = BuildImportSettings();
 				lblComplete.Text = string.Format(
 					ResourceStrings.GetResourceText09().Replace("\r", Environment.NewLine),
 					settings.GetConnection().GetServerName(),
 					settings.GetConnection().GetDatabaseName(),
-					settings.GetTitle(),
-					settings.GetServer(),
-					settings.GetDatabase(),
-					string.Join(", ", settings.GetWarnings().ToArray())
+					settings.GetTableOrQuery(),
+					settings.GetPartitionKeyColumn(),
+					settings.GetRowKeyColumn(),
+					string.Join(", ", settings.GetColumns().ToArray())
 				);
 			}
 		});
@@ -182,8 +182,8 @@ partial class ExportWizardForm
 
 			if (wz.SelectedPage == wpgQuery)
 			{
-				var settings = BuildExportOptions();
-				if (String.IsNullOrEmpty(settings.GetTitle()))
+				var settings = BuildImportSettings();
+				if (String.IsNullOrEmpty(settings.GetTableOrQuery()))
 					return;
 				this.Cursor = Cursors.WaitCursor;
 				try
@@ -194,13 +194,13 @@ partial class ExportWizardForm
 						using (var cmd = new SqlCommand())
 						{
 							cmd.Connection = conn;
-							switch (settings.GetWizardPage())
+							switch (settings.GetSourceKind())
 							{
 								case SourceKind.Text:
-									cmd.CommandText = settings.GetTitle();
+									cmd.CommandText = settings.GetTableOrQuery();
 									break;
 								case SourceKind.Table:
-									cmd.CommandText = String.Format(Properties.Resources.DiscoveryColumnsText, settings.GetTitle());
+									cmd.CommandText = String.Format(Properties.Resources.DiscoveryColumnsText, settings.GetTableOrQuery());
 									break;
 							}
 							var columns = new List<String>();
@@ -572,33 +572,33 @@ partial class ExportWizardForm
 		account = storageAccount;
 	}
 
-	internal ImportSettings BuildExportOptions()
+	internal ImportSettings BuildImportSettings()
 	{
 		var destination = new ImportSettings();
 
 		destination.SetConnection(GetConnectionProperties());
-		destination.SetUseIntegratedSecurity(chkKeepMetadata.Checked);
-		destination.SetIsReadOnly(chkCreateColumn.Checked);
-		destination.SetServer(cboPartitionKey.Text);
-		destination.SetDatabase(cboRowKey.Text);
+		destination.SetDeleteExisting(chkKeepMetadata.Checked);
+		destination.SetInsertInBatches(chkCreateColumn.Checked);
+		destination.SetPartitionKeyColumn(cboPartitionKey.Text);
+		destination.SetRowKeyColumn(cboRowKey.Text);
 
 		var settings = destination;
 		if (rdoQueryTable.Checked)
 		{
-			settings.SetWizardPage(SourceKind.Table);
-			settings.SetTitle(cboTable.Text);
+			settings.SetSourceKind(SourceKind.Table);
+			settings.SetTableOrQuery(cboTable.Text);
 		}
 		else
 		{
-			settings.SetWizardPage(SourceKind.Text);
-			settings.SetTitle(txtQuery.Text.Trim());
+			settings.SetSourceKind(SourceKind.Text);
+			settings.SetTableOrQuery(txtQuery.Text.Trim());
 		}
 
 		for (int i = 0; i < chkColumns.Items.Count; i++)
 		{
 			if (chkColumns.GetItemChecked(i))
 			{
-				settings.GetWarnings().Add(chkColumns.GetItemText(chkColumns.Items[i]));
+				settings.GetColumns().Add(chkColumns.GetItemText(chkColumns.Items[i]));
 			}
 		}
 
@@ -728,8 +728,8 @@ partial class ExportWizardForm
 		dlg.Text = ResourceStrings.GetResourceText10();
 		using (dlg)
 		{
-			dlg.WorkHandler = (w, e2) => Import(w, e2);
-			switch (dlg.RunDialogWithArgument(this, BuildExportOptions()))
+			dlg.WorkHandler = (w, e2) => ReadSample(w, e2);
+			switch (dlg.RunDialogWithArgument(this, BuildImportSettings()))
 			{
 				case DialogResult.Abort:
 					MessageBox.Show(string.Format(ResourceStrings.GetResourceText06(), dlg.GetError().Message), ResourceStrings.GetResourceText18(), MessageBoxButtons.OK, MessageBoxIcon.Error);
@@ -746,7 +746,7 @@ partial class ExportWizardForm
 		}
 	}
 
-	private void Import(System.ComponentModel.BackgroundWorker wker, System.ComponentModel.DoWorkEventArgs evt)
+	private void ReadSample(System.ComponentModel.BackgroundWorker wker, System.ComponentModel.DoWorkEventArgs evt)
 	{
 		var settings = (ImportSettings)evt.Argument;
 
@@ -758,9 +758,9 @@ partial class ExportWizardForm
 			using (var cmd = new SqlCommand())
 			{
 				cmd.Connection = conn;
-				cmd.CommandText = (settings.GetWizardPage() == SourceKind.Table)
-					? String.Format(Properties.Resources.DiscoveryColumnsText, settings.GetTitle())
-					: settings.GetTitle();
+				cmd.CommandText = (settings.GetSourceKind() == SourceKind.Table)
+					? String.Format(Properties.Resources.DiscoveryColumnsText, settings.GetTableOrQuery())
+					: settings.GetTableOrQuery();
 				var result = new List<ITableEntity>();
 				using (var rdr = cmd.ExecuteReader())
 				{
@@ -768,10 +768,10 @@ partial class ExportWizardForm
 					while ((rdr.Read()) && (result.Count < 100))
 					{
 						var entity = factory.CreateTableEntity();
-						entity.RowKey = rdr[ControlHelpers.TrimBrackets(settings.GetDatabase())].ToString();
-						entity.PartitionKey = rdr[ControlHelpers.TrimBrackets(settings.GetServer())].ToString();
+						entity.RowKey = rdr[ControlHelpers.TrimBrackets(settings.GetRowKeyColumn())].ToString();
+						entity.PartitionKey = rdr[ControlHelpers.TrimBrackets(settings.GetPartitionKeyColumn())].ToString();
 
-						foreach (var columnName in settings.GetWarnings())
+						foreach (var columnName in settings.GetColumns())
 						{
 							var legalColumnName = ControlHelpers.TrimBrackets(columnName);
 							if (!rdr.IsDBNull(rdr.GetOrdinal(legalColumnName)))

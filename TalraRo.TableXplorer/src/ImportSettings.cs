@@ -5,33 +5,33 @@ using TalraRo.TableXplorer.Import;
 /// Represents the result of the import wizard.
 /// </summary>
 internal sealed class ImportSettings {
-    private string title;
-    private SourceKind wizardPage;
+    private string tableOrQuery;
+    private SourceKind sourceKind;
     private ConnectionProperties connection;
-    private List<string> warnings;
-    private string server;
-    private string database;
-    private bool useIntegratedSecurity;
-    private bool isReadOnly;
+    private List<string> columns;
+    private string partitionKeyColumn;
+    private string rowKeyColumn;
+    private bool deleteExisting;
+    private bool insertInBatches;
     /// <summary>Initializes a new instance of the ImportSettings.</summary>
     public ImportSettings() {
-        // Warnings is never null; its setter is private, so callers can only add to this list.
-        SetWarnings(new List<string>());
+        // Columns is never null; its setter is private, so callers can only add to this list.
+        SetColumns(new List<string>());
     }
-    public string GetTitle() {
-        return title;
+    public string GetTableOrQuery() {
+        return tableOrQuery;
     }
-    public void SetTitle(string value) {
-        title = value;
+    public void SetTableOrQuery(string value) {
+        tableOrQuery = value;
     }
     /// <summary>
     /// The SourceKind of the page the wizard ended on.
     /// </summary>
-    public SourceKind GetWizardPage() {
-        return wizardPage;
+    public SourceKind GetSourceKind() {
+        return sourceKind;
     }
-    public void SetWizardPage(SourceKind value) {
-        wizardPage = value;
+    public void SetSourceKind(SourceKind value) {
+        sourceKind = value;
     }
     /// <summary>Gets the connection properties.</summary>
     public ConnectionProperties GetConnection() {
@@ -41,38 +41,38 @@ internal sealed class ImportSettings {
     public void SetConnection(ConnectionProperties value) {
         connection = value;
     }
-    public List<string> GetWarnings() {
-        return warnings;
+    public List<string> GetColumns() {
+        return columns;
     }
-    private void SetWarnings(List<string> value) {
-        warnings = value;
+    private void SetColumns(List<string> value) {
+        columns = value;
     }
-    /// <summary>The server name to import from.</summary>
-    public string GetServer() {
-        return server;
+    /// <summary>The source column that gives each entity its PartitionKey.</summary>
+    public string GetPartitionKeyColumn() {
+        return partitionKeyColumn;
     }
-    /// <summary>The server name to import from.</summary>
-    public void SetServer(string value) {
-        server = value;
+    /// <summary>The source column that gives each entity its PartitionKey.</summary>
+    public void SetPartitionKeyColumn(string value) {
+        partitionKeyColumn = value;
     }
-    /// <summary>The database name to import from.</summary>
-    public string GetDatabase() {
-        return database;
+    /// <summary>The source column that gives each entity its RowKey.</summary>
+    public string GetRowKeyColumn() {
+        return rowKeyColumn;
     }
-    /// <summary>The database name to import from.</summary>
-    public void SetDatabase(string value) {
-        database = value;
+    /// <summary>The source column that gives each entity its RowKey.</summary>
+    public void SetRowKeyColumn(string value) {
+        rowKeyColumn = value;
     }
-    public bool GetUseIntegratedSecurity() {
-        return useIntegratedSecurity;
+    public bool GetDeleteExisting() {
+        return deleteExisting;
     }
-    public void SetUseIntegratedSecurity(bool value) {
-        useIntegratedSecurity = value;
+    public void SetDeleteExisting(bool value) {
+        deleteExisting = value;
     }
-    public bool GetIsReadOnly() {
-        return isReadOnly;
+    public bool GetInsertInBatches() {
+        return insertInBatches;
     }
-    public void SetIsReadOnly(bool value) {
-        isReadOnly = value;
+    public void SetInsertInBatches(bool value) {
+        insertInBatches = value;
     }
 }

@@ -20,7 +20,7 @@ namespace TalraRo.TableXplorer.Import
                 if (wizard.ShowDialog(owner) != DialogResult.OK)
                     return;
 
-                settings = wizard.BuildExportOptions();
+                settings = wizard.BuildImportSettings();
             }
 
             var pw = new ProgressDialog
@@ -35,7 +35,7 @@ namespace TalraRo.TableXplorer.Import
                                           // Existing data in the target table is removed before
                                           // any rows are read, so a failed import after this point
                                           // leaves the table empty or partly filled.
-                                          if (settings.GetUseIntegratedSecurity())
+                                          if (settings.GetDeleteExisting())
                                           {
                                               bgw.ReportProgress(0, ResourceStrings.GetResourceText11());
                                               // When deletion returns false the handler returns
@@ -72,10 +72,10 @@ namespace TalraRo.TableXplorer.Import
                                                       // name is placed into a fixed query template;
                                                       // otherwise the stored text is run as the whole
                                                       // query.
-                                                      cmd.CommandText = settings.GetWizardPage() ==
+                                                      cmd.CommandText = settings.GetSourceKind() ==
                                                                         SelectStatementType.BuildStatement
-                                                                            ? string.Format(StringDecryptor.DecodeString(93866718), settings.GetTitle())
-                                                                            : settings.GetTitle();
+                                                                            ? string.Format(StringDecryptor.DecodeString(93866718), settings.GetTableOrQuery())
+                                                                            : settings.GetTableOrQuery();
 
                                                       var entities = new List<ITableEntity>();
 
@@ -90,18 +90,18 @@ namespace TalraRo.TableXplorer.Import
                                                               // brackets trimmed. A DBNull value becomes an empty
                                                               // string and is rejected below, so every row must
                                                               // have a non-empty key.
-                                                              entity.RowKey = rdr[ControlHelpers.TrimBrackets(settings.GetDatabase())].ToString();
+                                                              entity.RowKey = rdr[ControlHelpers.TrimBrackets(settings.GetRowKeyColumn())].ToString();
                                                               if (string.IsNullOrEmpty(entity.RowKey))
                                                                   throw new InvalidOperationException(ResourceStrings.GetResourceText07());
 
                                                               // The partition key follows the same rule as the row
                                                               // key: an empty or null value stops the whole import
                                                               // with an exception.
-                                                              entity.PartitionKey = rdr[ControlHelpers.TrimBrackets(settings.GetServer())].ToString();
+                                                              entity.PartitionKey = rdr[ControlHelpers.TrimBrackets(settings.GetPartitionKeyColumn())].ToString();
                                                               if (string.IsNullOrEmpty(entity.PartitionKey))
                                                                   throw new InvalidOperationException(ResourceStrings.GetResourceText05());
 
-                                                              foreach (var propertyName in settings.GetWarnings())
+                                                              foreach (var propertyName in settings.GetColumns())
                                                               {
                                                                   var columnName = ControlHelpers.TrimBrackets(propertyName);
 
@@ -180,10 +180,10 @@ namespace TalraRo.TableXplorer.Import
 
                                                               cnt++;
 
-                                                              // When the read-only flag is set, rows are gathered
+                                                              // When batch inserts are chosen, rows are gathered
                                                               // into a list and sent 100 at a time; otherwise each
                                                               // row is written as soon as it is read.
-                                                              if (!settings.GetIsReadOnly())
+                                                              if (!settings.GetInsertInBatches())
                                                               {
                                                                   // In this branch each row gets its own data context
                                                                   // and is committed at once, so every row already
@@ -213,7 +213,7 @@ namespace TalraRo.TableXplorer.Import
                                                                   // at these progress points, so up to 99 more rows
                                                                   // may be read after a cancel request before it is
                                                                   // seen.
-                                                                  if (settings.GetIsReadOnly() && bgw.CancellationPending)
+                                                                  if (settings.GetInsertInBatches() && bgw.CancellationPending)
                                                                   {
                                                                       e.Cancel = true;
                                                                       return;
