@@ -165,7 +165,7 @@ partial class ExportWizardForm
 			{
 				var settings = BuildImportSettings();
 				lblComplete.Text = string.Format(
-					ResourceStrings.GetResourceText09().Replace("\r", Environment.NewLine),
+					ResourceStrings.GetSummaryFormat().Replace("\r", Environment.NewLine),
 					settings.GetConnection().GetServerName(),
 					settings.GetConnection().GetDatabaseName(),
 					settings.GetTableOrQuery(),
@@ -222,7 +222,7 @@ partial class ExportWizardForm
 				}
 				catch (SqlException ex)
 				{
-					MessageBox.Show(string.Format(ResourceStrings.GetResourceText02(), ex.Message), ResourceStrings.GetResourceText18(), MessageBoxButtons.OK, MessageBoxIcon.Error);
+					MessageBox.Show(string.Format(ResourceStrings.GetColumnsFailedFormat(), ex.Message), ResourceStrings.GetImportCaption(), MessageBoxButtons.OK, MessageBoxIcon.Error);
 					e.Cancel = true;
 				}
 				finally
@@ -401,7 +401,7 @@ partial class ExportWizardForm
 			}
 			catch (SqlException x)
 			{
-				MessageBox.Show((x.InnerException ?? x).Message, ResourceStrings.GetResourceText18(), MessageBoxButtons.OK, MessageBoxIcon.Error);
+				MessageBox.Show((x.InnerException ?? x).Message, ResourceStrings.GetImportCaption(), MessageBoxButtons.OK, MessageBoxIcon.Error);
 			}
 		});
 		// 
@@ -692,7 +692,7 @@ partial class ExportWizardForm
 		}
 		catch (SqlException x)
 		{
-			MessageBox.Show((x.InnerException ?? x).Message, ResourceStrings.GetResourceText18(), MessageBoxButtons.OK, MessageBoxIcon.Error);
+			MessageBox.Show((x.InnerException ?? x).Message, ResourceStrings.GetImportCaption(), MessageBoxButtons.OK, MessageBoxIcon.Error);
 		}
 	}
 
@@ -725,14 +725,14 @@ partial class ExportWizardForm
 	private void btnImport_Click(object sender, EventArgs e)
 	{
 		var dlg = new ProgressDialog();
-		dlg.Text = ResourceStrings.GetResourceText10();
+		dlg.Text = ResourceStrings.GetSampleTitle();
 		using (dlg)
 		{
 			dlg.WorkHandler = (w, e2) => ReadSample(w, e2);
 			switch (dlg.RunDialogWithArgument(this, BuildImportSettings()))
 			{
 				case DialogResult.Abort:
-					MessageBox.Show(string.Format(ResourceStrings.GetResourceText06(), dlg.GetError().Message), ResourceStrings.GetResourceText18(), MessageBoxButtons.OK, MessageBoxIcon.Error);
+					MessageBox.Show(string.Format(ResourceStrings.GetSampleFailedFormat(), dlg.GetError().Message), ResourceStrings.GetImportCaption(), MessageBoxButtons.OK, MessageBoxIcon.Error);
 					break;
 				case DialogResult.OK:
 					var data = (List<ITableEntity>)dlg.GetResult();
@@ -750,11 +750,11 @@ partial class ExportWizardForm
 	{
 		var settings = (ImportSettings)evt.Argument;
 
-		wker.ReportProgress(0, ResourceStrings.GetResourceText12());
+		wker.ReportProgress(0, ResourceStrings.GetConnectingText());
 		using (var conn = new SqlConnection(settings.GetConnection().ToString()))
 		{
 			conn.Open();
-			wker.ReportProgress(0, ResourceStrings.GetResourceText13());
+			wker.ReportProgress(0, ResourceStrings.GetQueryingText());
 			using (var cmd = new SqlCommand())
 			{
 				cmd.Connection = conn;
@@ -791,7 +791,7 @@ partial class ExportWizardForm
 								evt.Cancel = true;
 								return;
 							}
-							wker.ReportProgress((result.Count * 100) / 100, String.Format(ResourceStrings.GetResourceText17(), result.Count));
+							wker.ReportProgress((result.Count * 100) / 100, String.Format(ResourceStrings.GetSampleCountFormat(), result.Count));
 						}
 					}
 				}

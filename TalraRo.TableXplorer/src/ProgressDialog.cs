@@ -130,7 +130,7 @@ internal sealed class ProgressDialog : Form {
         cancelButton.Name = StringDecryptor.DecodeString(93867509);
         cancelButton.UseVisualStyleBackColor = true;
         cancelButton.Click += (sender, e) => {
-            messageLabel.Text = ResourceStrings.GetResourceText01();
+            messageLabel.Text = ResourceStrings.GetCancellingText();
             cancelButton.Enabled = false;
             Taskbar.SetState(new HandleRef(this, Handle), TaskbarState.Indeterminate);
             backgroundWorker.CancelAsync();

@@ -25,7 +25,7 @@ namespace TalraRo.TableXplorer.Import
 
             var pw = new ProgressDialog
                          {
-                             Text = string.Format(ResourceStrings.GetResourceText08(), acc, tableName)
+                             Text = string.Format(ResourceStrings.GetImportTitleFormat(), acc, tableName)
                          };
 
             pw.WorkHandler = (bgw, e) =>
@@ -37,7 +37,7 @@ namespace TalraRo.TableXplorer.Import
                                           // leaves the table empty or partly filled.
                                           if (settings.GetDeleteExisting())
                                           {
-                                              bgw.ReportProgress(0, ResourceStrings.GetResourceText11());
+                                              bgw.ReportProgress(0, ResourceStrings.GetDeletingExistingText());
                                               // When deletion returns false the handler returns
                                               // without setting e.Cancel, so the dialog treats the
                                               // run as an ordinary finish and the import never
@@ -53,7 +53,7 @@ namespace TalraRo.TableXplorer.Import
                                               return;
                                           }
 
-                                          bgw.ReportProgress(0, ResourceStrings.GetResourceText12());
+                                          bgw.ReportProgress(0, ResourceStrings.GetConnectingText());
 
                                           using (var conn = new SqlConnection(settings.GetConnection().ToString()))
                                           {
@@ -63,7 +63,7 @@ namespace TalraRo.TableXplorer.Import
                                               {
                                                   var cnt = 0L;
 
-                                                  bgw.ReportProgress(0, ResourceStrings.GetResourceText13());
+                                                  bgw.ReportProgress(0, ResourceStrings.GetQueryingText());
 
                                                   using (var cmd = new SqlCommand())
                                                   {
@@ -81,7 +81,7 @@ namespace TalraRo.TableXplorer.Import
 
                                                       using (var rdr = cmd.ExecuteReader())
                                                       {
-                                                          bgw.ReportProgress(0, ResourceStrings.GetResourceText15());
+                                                          bgw.ReportProgress(0, ResourceStrings.GetImportingRowsText());
 
                                                           while (rdr.Read())
                                                           {
@@ -92,14 +92,14 @@ namespace TalraRo.TableXplorer.Import
                                                               // have a non-empty key.
                                                               entity.RowKey = rdr[ControlHelpers.TrimBrackets(settings.GetRowKeyColumn())].ToString();
                                                               if (string.IsNullOrEmpty(entity.RowKey))
-                                                                  throw new InvalidOperationException(ResourceStrings.GetResourceText07());
+                                                                  throw new InvalidOperationException(ResourceStrings.GetEmptyRowKeyText());
 
                                                               // The partition key follows the same rule as the row
                                                               // key: an empty or null value stops the whole import
                                                               // with an exception.
                                                               entity.PartitionKey = rdr[ControlHelpers.TrimBrackets(settings.GetPartitionKeyColumn())].ToString();
                                                               if (string.IsNullOrEmpty(entity.PartitionKey))
-                                                                  throw new InvalidOperationException(ResourceStrings.GetResourceText05());
+                                                                  throw new InvalidOperationException(ResourceStrings.GetEmptyPartitionKeyText());
 
                                                               foreach (var propertyName in settings.GetColumns())
                                                               {
@@ -219,7 +219,7 @@ namespace TalraRo.TableXplorer.Import
                                                                       return;
                                                                   }
 
-                                                                  bgw.ReportProgress(0, string.Format(ResourceStrings.GetResourceText16(), cnt));
+                                                                  bgw.ReportProgress(0, string.Format(ResourceStrings.GetImportedCountFormat(), cnt));
                                                               }
 
                                                               // The batch is sent once it holds exactly 100
@@ -248,7 +248,7 @@ namespace TalraRo.TableXplorer.Import
                                                           TableStorageHelper.InsertBatch(entities, tableName, factory, acc);
                                                       }
 
-                                                      bgw.ReportProgress(0, ResourceStrings.GetResourceText14());
+                                                      bgw.ReportProgress(0, ResourceStrings.GetFinishingText());
                                                   }
 
                                                   // The row count is the job result. In the batched
@@ -276,10 +276,10 @@ namespace TalraRo.TableXplorer.Import
                                          // Abort is shown as a failure using the stored exception
                                          // message. A cancel ends with neither message box.
                                          case DialogResult.Abort:
-                                             MessageBox.Show(string.Format(ResourceStrings.GetResourceText03(), pw.GetError().Message), ResourceStrings.GetResourceText18(), MessageBoxButtons.OK, MessageBoxIcon.Error);
+                                             MessageBox.Show(string.Format(ResourceStrings.GetImportFailedFormat(), pw.GetError().Message), ResourceStrings.GetImportCaption(), MessageBoxButtons.OK, MessageBoxIcon.Error);
                                              break;
                                          case DialogResult.OK:
-                                             MessageBox.Show(string.Format(ResourceStrings.GetResourceText04(), pw.GetResult()), ResourceStrings.GetResourceText18(), MessageBoxButtons.OK, MessageBoxIcon.Information);
+                                             MessageBox.Show(string.Format(ResourceStrings.GetImportCompletedFormat(), pw.GetResult()), ResourceStrings.GetImportCaption(), MessageBoxButtons.OK, MessageBoxIcon.Information);
                                              break;
                                      }
                                  };

@@ -682,92 +682,92 @@ internal sealed class ResourceStrings
     resourceCulture = value;
   }
   
-  internal static string GetResourceText01()
+  internal static string GetCancellingText()
   {
     return GetResourceManager().GetString(StringDecryptor.DecodeString(93866556), resourceCulture);
   }
   
-  internal static string GetResourceText02()
+  internal static string GetColumnsFailedFormat()
   {
     return GetResourceManager().GetString(StringDecryptor.DecodeString(93866541), resourceCulture);
   }
   
-  internal static string GetResourceText03()
+  internal static string GetImportFailedFormat()
   {
     return GetResourceManager().GetString(StringDecryptor.DecodeString(93866570), resourceCulture);
   }
   
-  internal static string GetResourceText04()
+  internal static string GetImportCompletedFormat()
   {
     return GetResourceManager().GetString(StringDecryptor.DecodeString(93866611), resourceCulture);
   }
   
-  internal static string GetResourceText05()
+  internal static string GetEmptyPartitionKeyText()
   {
     return GetResourceManager().GetString(StringDecryptor.DecodeString(93866903), resourceCulture);
   }
   
-  internal static string GetResourceText06()
+  internal static string GetSampleFailedFormat()
   {
     return GetResourceManager().GetString(StringDecryptor.DecodeString(93866921), resourceCulture);
   }
   
-  internal static string GetResourceText07()
+  internal static string GetEmptyRowKeyText()
   {
     return GetResourceManager().GetString(StringDecryptor.DecodeString(93866963), resourceCulture);
   }
   
-  internal static string GetResourceText08()
+  internal static string GetImportTitleFormat()
   {
     return GetResourceManager().GetString(StringDecryptor.DecodeString(93866991), resourceCulture);
   }
   
-  internal static string GetResourceText09()
+  internal static string GetSummaryFormat()
   {
     return GetResourceManager().GetString(StringDecryptor.DecodeString(93866767), resourceCulture);
   }
   
-  internal static string GetResourceText10()
+  internal static string GetSampleTitle()
   {
     return GetResourceManager().GetString(StringDecryptor.DecodeString(93866806), resourceCulture);
   }
   
-  internal static string GetResourceText11()
+  internal static string GetDeletingExistingText()
   {
     return GetResourceManager().GetString(StringDecryptor.DecodeString(93866839), resourceCulture);
   }
   
-  internal static string GetResourceText12()
+  internal static string GetConnectingText()
   {
     return GetResourceManager().GetString(StringDecryptor.DecodeString(93866867), resourceCulture);
   }
   
-  internal static string GetResourceText13()
+  internal static string GetQueryingText()
   {
     return GetResourceManager().GetString(StringDecryptor.DecodeString(93865097), resourceCulture);
   }
   
-  internal static string GetResourceText14()
+  internal static string GetFinishingText()
   {
     return GetResourceManager().GetString(StringDecryptor.DecodeString(93865135), resourceCulture);
   }
   
-  internal static string GetResourceText15()
+  internal static string GetImportingRowsText()
   {
     return GetResourceManager().GetString(StringDecryptor.DecodeString(93865168), resourceCulture);
   }
   
-  internal static string GetResourceText16()
+  internal static string GetImportedCountFormat()
   {
     return GetResourceManager().GetString(StringDecryptor.DecodeString(93865205), resourceCulture);
   }
   
-  internal static string GetResourceText17()
+  internal static string GetSampleCountFormat()
   {
     return GetResourceManager().GetString(StringDecryptor.DecodeString(93864982), resourceCulture);
   }
   
-  internal static string GetResourceText18()
+  internal static string GetImportCaption()
   {
     return GetResourceManager().GetString(StringDecryptor.DecodeString(93865013), resourceCulture);
   }
