@@ -177,8 +177,8 @@ internal static partial class StringDecryptor
     int di = 0;
     int flag = 0;
     int mask = 128;
-    int num4 = text.Length;
-    while (di < num4) {
+    int outputLength = text.Length;
+    while (di < outputLength) {
       if ((mask = (mask << 1)) == 256) {
         mask = 1;
         flag = buffer[sp++];
@@ -191,7 +191,7 @@ internal static partial class StringDecryptor
         if ((wpos < 0)) {
           return;
         }
-        while (((codeLength = (codeLength - 1)) >= 0) && (di < num4)) {
+        while (((codeLength = (codeLength - 1)) >= 0) && (di < outputLength)) {
           text[di++] = text[wpos++];
         }
       }
@@ -453,24 +453,24 @@ internal static partial class StringDecryptor
     
     private void FillBuffer(int count)
     {
-      int num = 0;
-      int num2 = 0;
+      int bytesFilled = 0;
+      int bytesRead = 0;
       if ((count == 1)) {
-        num2 = this.stream.ReadByte();
-        if ((num2 == -1)) {
+        bytesRead = this.stream.ReadByte();
+        if ((bytesRead == -1)) {
           this.ThrowEndOfStream();
         }
-        this.buffer[0] = ((byte)(num2));
+        this.buffer[0] = ((byte)(bytesRead));
         return;
       }
       do {
-        num2 = this.stream.Read(this.buffer, num, (count - num));
-        if ((num2 == 0)) {
+        bytesRead = this.stream.Read(this.buffer, bytesFilled, (count - bytesFilled));
+        if ((bytesRead == 0)) {
           this.ThrowEndOfStream();
         }
-        num += num2;
+        bytesFilled += bytesRead;
       }
-      while ((num < count));
+      while ((bytesFilled < count));
     }
     
     public void CloseStream()
@@ -489,24 +489,24 @@ internal static partial class StringDecryptor
       if ((count < 0)) {
         throw new ArgumentOutOfRangeException();
       }
-      byte[] numArray = new byte[count];
-      int num = 0;
+      byte[] bytes = new byte[count];
+      int totalRead = 0;
       do {
-        int num2 = this.stream.Read(numArray, num, count);
-        if ((num2 == 0)) {
+        int bytesRead = this.stream.Read(bytes, totalRead, count);
+        if ((bytesRead == 0)) {
           break;
         }
-        num += num2;
-        count -= num2;
+        totalRead += bytesRead;
+        count -= bytesRead;
       }
       while ((count > 0));
-      if ((num != numArray.Length)) {
+      if ((totalRead != bytes.Length)) {
         byte[] buffer;
-        buffer = new byte[num];
-        Buffer.BlockCopy(numArray, 0, buffer, 0, num);
-        numArray = buffer;
+        buffer = new byte[totalRead];
+        Buffer.BlockCopy(bytes, 0, buffer, 0, totalRead);
+        bytes = buffer;
       }
-      return numArray;
+      return bytes;
     }
   }
   
@@ -524,16 +524,16 @@ internal static partial class StringDecryptor
     
     public IntStringMap(int slots)
     {
-      int num;
-      num = 16;
+      int capacity;
+      capacity = 16;
       slots <<= 1;
-      while ((num < slots) && (num > 0)) {
-        num <<= 1;
+      while ((capacity < slots) && (capacity > 0)) {
+        capacity <<= 1;
       }
-      if ((num < 0)) {
-        num = 16;
+      if ((capacity < 0)) {
+        capacity = 16;
       }
-      this.slots = new Slot[num];
+      this.slots = new Slot[capacity];
     }
     
     public int GetCount()
@@ -543,67 +543,67 @@ internal static partial class StringDecryptor
     
     private void Grow()
     {
-      Slot[] cA;
-      int num;
-      cA = this.slots;
-      num = cA.Length;
-      int num2;
-      num2 = (num * 2);
-      if ((num2 <= 0)) {
+      Slot[] oldSlots;
+      int oldLength;
+      oldSlots = this.slots;
+      oldLength = oldSlots.Length;
+      int newLength;
+      newLength = (oldLength * 2);
+      if ((newLength <= 0)) {
         return;
       }
-      { Slot[] cD;
-        int num5;
-        cD = new Slot[num2];
-        num5 = 0;
-        for (int num6 = 0; (num6 < num); num6++) {
+      { Slot[] newSlots;
+        int newCount;
+        newSlots = new Slot[newLength];
+        newCount = 0;
+        for (int oldIndex = 0; (oldIndex < oldLength); oldIndex++) {
           string value;
-          value = cA[num6].value;
+          value = oldSlots[oldIndex].value;
           if ((value != null)) {
             int key;
-            int num4;
-            key = cA[num6].key;
-            num4 = (key & (num2 - 1));
+            int newIndex;
+            key = oldSlots[oldIndex].key;
+            newIndex = (key & (newLength - 1));
             while (true) {
-              if ((cD[num4].value == null)) {
-                cD[num4].value = value;
-                cD[num4].key = key;
-                num5 += 1;
+              if ((newSlots[newIndex].value == null)) {
+                newSlots[newIndex].value = value;
+                newSlots[newIndex].key = key;
+                newCount += 1;
                 break;
               }
-              num4 += 1;
-              if ((num4 >= num2)) {
-                num4 = 0;
+              newIndex += 1;
+              if ((newIndex >= newLength)) {
+                newIndex = 0;
               }
             }
           }
         }
-        this.slots = cD;
-        this.count = num5;
+        this.slots = newSlots;
+        this.count = newCount;
       }
     }
     
     public string Lookup(int key)
     {
       Slot[] slots;
-      int num;
+      int length;
       slots = this.slots;
-      num = slots.Length;
-      int num2;
-      num2 = ((key & (num - 1)));
+      length = slots.Length;
+      int index;
+      index = ((key & (length - 1)));
       string text;
       text = null;
       while (true) {
-        if ((slots[num2].key == key)) {
-          text = slots[num2].value;
+        if ((slots[index].key == key)) {
+          text = slots[index].value;
           break;
         }
-        if ((slots[num2].value == null)) {
+        if ((slots[index].value == null)) {
           break;
         }
-        num2 += 1;
-        if ((num2 >= num)) {
-          num2 = 0;
+        index += 1;
+        if ((index >= length)) {
+          index = 0;
         }
       }
       return text;
@@ -612,32 +612,32 @@ internal static partial class StringDecryptor
     public void Insert(int key, string value)
     {
       Slot[] slots;
-      int num;
-      int num2;
-      int num3;
+      int length;
+      int growThreshold;
+      int index;
       slots = this.slots;
-      num = slots.Length;
-      num2 = (num >> 1);
-      num3 = ((key & (num - 1)));
+      length = slots.Length;
+      growThreshold = (length >> 1);
+      index = ((key & (length - 1)));
       while (true) {
-        int num4;
-        num4 = slots[num3].key;
-        bool flag;
-        flag = (slots[num3].value == null);
-        if ((((num4 == key) || flag))) {
-          slots[num3].value = value;
-          if (flag) {
-            slots[num3].key = key;
+        int slotKey;
+        slotKey = slots[index].key;
+        bool isEmpty;
+        isEmpty = (slots[index].value == null);
+        if ((((slotKey == key) || isEmpty))) {
+          slots[index].value = value;
+          if (isEmpty) {
+            slots[index].key = key;
             this.count += 1;
-            if ((this.count > num2)) {
+            if ((this.count > growThreshold)) {
               this.Grow();
             }
           }
           return;
         }
-        num3 += 1;
-        if ((num3 >= num)) {
-          num3 = 0;
+        index += 1;
+        if ((index >= length)) {
+          index = 0;
         }
       }
     }
@@ -777,29 +777,29 @@ internal static class ByteCipher
 {
   public static byte[] Transform(byte[] restartKeyBlock, byte[] encData)
   {
-    byte num;
-    num = restartKeyBlock[1];
+    byte keyXor;
+    keyXor = restartKeyBlock[1];
     int flength;
     flength = encData.Length;
-    byte rembytes;
-    rembytes = ((byte)((((flength + 11) 
-                  ^ (num + 7)))));
+    byte previousByte;
+    previousByte = ((byte)((((flength + 11) 
+                  ^ (keyXor + 7)))));
     uint seed;
-    seed = ((restartKeyBlock[0] | (((uint)restartKeyBlock[2]) << 8)) + (((uint)rembytes) << 3));
+    seed = ((restartKeyBlock[0] | (((uint)restartKeyBlock[2]) << 8)) + (((uint)previousByte) << 3));
     ushort rndval;
     rndval = 0;
     for (int i = 0; (i < flength); i++) {
       byte keyByte;
-      byte bk;
+      byte cipherByte;
       if (((i & 1) == 0)) {
         seed = ((((seed * 214013) + 2531011)));
         rndval = ((ushort) ((seed >> 16)));
       }
       keyByte = ((byte)(rndval));
       rndval = ((ushort)((rndval >> 8)));
-      bk = encData[i];
-      encData[i] = ((byte) ((bk ^ num ^ (rembytes + 3) ^ keyByte)));
-      rembytes = bk;
+      cipherByte = encData[i];
+      encData[i] = ((byte) ((cipherByte ^ keyXor ^ (previousByte + 3) ^ keyByte)));
+      previousByte = cipherByte;
     }
     return encData;
   }
