@@ -20,12 +20,12 @@ namespace TalraRo.TableXplorer.Import
                 if (wizard.ShowDialog(owner) != DialogResult.OK)
                     return;
 
-                settings = wizard.BuildExportOptions();
+                settings = wizard.BuildImportSettings();
             }
 
             var pw = new ProgressDialog
                          {
-                             Text = string.Format(ResourceStrings.GetResourceText08(), acc, tableName)
+                             Text = string.Format(ResourceStrings.GetImportTitleFormat(), acc, tableName)
                          };
 
             pw.WorkHandler = (bgw, e) =>
@@ -35,9 +35,9 @@ namespace TalraRo.TableXplorer.Import
                                           // Existing data in the target table is removed before
                                           // any rows are read, so a failed import after this point
                                           // leaves the table empty or partly filled.
-                                          if (settings.GetUseIntegratedSecurity())
+                                          if (settings.GetDeleteExisting())
                                           {
-                                              bgw.ReportProgress(0, ResourceStrings.GetResourceText11());
+                                              bgw.ReportProgress(0, ResourceStrings.GetDeletingExistingText());
                                               // When deletion returns false the handler returns
                                               // without setting e.Cancel, so the dialog treats the
                                               // run as an ordinary finish and the import never
@@ -53,7 +53,7 @@ namespace TalraRo.TableXplorer.Import
                                               return;
                                           }
 
-                                          bgw.ReportProgress(0, ResourceStrings.GetResourceText12());
+                                          bgw.ReportProgress(0, ResourceStrings.GetConnectingText());
 
                                           using (var conn = new SqlConnection(settings.GetConnection().ToString()))
                                           {
@@ -63,7 +63,7 @@ namespace TalraRo.TableXplorer.Import
                                               {
                                                   var cnt = 0L;
 
-                                                  bgw.ReportProgress(0, ResourceStrings.GetResourceText13());
+                                                  bgw.ReportProgress(0, ResourceStrings.GetQueryingText());
 
                                                   using (var cmd = new SqlCommand())
                                                   {
@@ -72,16 +72,16 @@ namespace TalraRo.TableXplorer.Import
                                                       // name is placed into a fixed query template;
                                                       // otherwise the stored text is run as the whole
                                                       // query.
-                                                      cmd.CommandText = settings.GetWizardPage() ==
+                                                      cmd.CommandText = settings.GetSourceKind() ==
                                                                         SelectStatementType.BuildStatement
-                                                                            ? string.Format(StringDecryptor.DecodeString(93866718), settings.GetTitle())
-                                                                            : settings.GetTitle();
+                                                                            ? string.Format(StringDecryptor.DecodeString(93866718), settings.GetTableOrQuery())
+                                                                            : settings.GetTableOrQuery();
 
                                                       var entities = new List<ITableEntity>();
 
                                                       using (var rdr = cmd.ExecuteReader())
                                                       {
-                                                          bgw.ReportProgress(0, ResourceStrings.GetResourceText15());
+                                                          bgw.ReportProgress(0, ResourceStrings.GetImportingRowsText());
 
                                                           while (rdr.Read())
                                                           {
@@ -90,18 +90,18 @@ namespace TalraRo.TableXplorer.Import
                                                               // brackets trimmed. A DBNull value becomes an empty
                                                               // string and is rejected below, so every row must
                                                               // have a non-empty key.
-                                                              entity.RowKey = rdr[ControlHelpers.TrimBrackets(settings.GetDatabase())].ToString();
+                                                              entity.RowKey = rdr[ControlHelpers.TrimBrackets(settings.GetRowKeyColumn())].ToString();
                                                               if (string.IsNullOrEmpty(entity.RowKey))
-                                                                  throw new InvalidOperationException(ResourceStrings.GetResourceText07());
+                                                                  throw new InvalidOperationException(ResourceStrings.GetEmptyRowKeyText());
 
                                                               // The partition key follows the same rule as the row
                                                               // key: an empty or null value stops the whole import
                                                               // with an exception.
-                                                              entity.PartitionKey = rdr[ControlHelpers.TrimBrackets(settings.GetServer())].ToString();
+                                                              entity.PartitionKey = rdr[ControlHelpers.TrimBrackets(settings.GetPartitionKeyColumn())].ToString();
                                                               if (string.IsNullOrEmpty(entity.PartitionKey))
-                                                                  throw new InvalidOperationException(ResourceStrings.GetResourceText05());
+                                                                  throw new InvalidOperationException(ResourceStrings.GetEmptyPartitionKeyText());
 
-                                                              foreach (var propertyName in settings.GetWarnings())
+                                                              foreach (var propertyName in settings.GetColumns())
                                                               {
                                                                   var columnName = ControlHelpers.TrimBrackets(propertyName);
 
@@ -180,10 +180,10 @@ namespace TalraRo.TableXplorer.Import
 
                                                               cnt++;
 
-                                                              // When the read-only flag is set, rows are gathered
+                                                              // When batch inserts are chosen, rows are gathered
                                                               // into a list and sent 100 at a time; otherwise each
                                                               // row is written as soon as it is read.
-                                                              if (!settings.GetIsReadOnly())
+                                                              if (!settings.GetInsertInBatches())
                                                               {
                                                                   // In this branch each row gets its own data context
                                                                   // and is committed at once, so every row already
@@ -213,13 +213,13 @@ namespace TalraRo.TableXplorer.Import
                                                                   // at these progress points, so up to 99 more rows
                                                                   // may be read after a cancel request before it is
                                                                   // seen.
-                                                                  if (settings.GetIsReadOnly() && bgw.CancellationPending)
+                                                                  if (settings.GetInsertInBatches() && bgw.CancellationPending)
                                                                   {
                                                                       e.Cancel = true;
                                                                       return;
                                                                   }
 
-                                                                  bgw.ReportProgress(0, string.Format(ResourceStrings.GetResourceText16(), cnt));
+                                                                  bgw.ReportProgress(0, string.Format(ResourceStrings.GetImportedCountFormat(), cnt));
                                                               }
 
                                                               // The batch is sent once it holds exactly 100
@@ -248,7 +248,7 @@ namespace TalraRo.TableXplorer.Import
                                                           TableStorageHelper.InsertBatch(entities, tableName, factory, acc);
                                                       }
 
-                                                      bgw.ReportProgress(0, ResourceStrings.GetResourceText14());
+                                                      bgw.ReportProgress(0, ResourceStrings.GetFinishingText());
                                                   }
 
                                                   // The row count is the job result. In the batched
@@ -276,10 +276,10 @@ namespace TalraRo.TableXplorer.Import
                                          // Abort is shown as a failure using the stored exception
                                          // message. A cancel ends with neither message box.
                                          case DialogResult.Abort:
-                                             MessageBox.Show(string.Format(ResourceStrings.GetResourceText03(), pw.GetError().Message), ResourceStrings.GetResourceText18(), MessageBoxButtons.OK, MessageBoxIcon.Error);
+                                             MessageBox.Show(string.Format(ResourceStrings.GetImportFailedFormat(), pw.GetError().Message), ResourceStrings.GetImportCaption(), MessageBoxButtons.OK, MessageBoxIcon.Error);
                                              break;
                                          case DialogResult.OK:
-                                             MessageBox.Show(string.Format(ResourceStrings.GetResourceText04(), pw.GetResult()), ResourceStrings.GetResourceText18(), MessageBoxButtons.OK, MessageBoxIcon.Information);
+                                             MessageBox.Show(string.Format(ResourceStrings.GetImportCompletedFormat(), pw.GetResult()), ResourceStrings.GetImportCaption(), MessageBoxButtons.OK, MessageBoxIcon.Information);
                                              break;
                                      }
                                  };
