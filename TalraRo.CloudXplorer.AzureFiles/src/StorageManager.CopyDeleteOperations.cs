@@ -27,7 +27,7 @@ namespace TalraRo.CloudXplorer.AzureFiles
     {
         #region Private Methods
 
-        private sealed partial class l
+        private sealed partial class CopyFilesOperation
         {
             internal async Task CopyItemAsync(int idx)
             {
@@ -41,7 +41,7 @@ namespace TalraRo.CloudXplorer.AzureFiles
                 // source is deleted and its parent view is told that the folder is gone.
                 if (item.IsPlaceholder)
                 {
-                    if (kt.operationType != StorageOperationType.Copy)
+                    if (owner.operationType != StorageOperationType.Copy)
                     {
                         try
                         {
@@ -56,49 +56,49 @@ namespace TalraRo.CloudXplorer.AzureFiles
                     return;
                 }
 
-                var relativeName = IoC.Resolve<IStorageManager>(item.StorageAccount.Type).GetRelativePath(item, kt.source);
+                var relativeName = IoC.Resolve<IStorageManager>(item.StorageAccount.Type).GetRelativePath(item, owner.source);
                 // Copying into the same location would overwrite the source, so the name gets the
                 // localized "Copy" suffix before its extension, e.g. "a.txt" becomes "a -
                 // Copy.txt".
-                if (kt.source.Equals(kt.target))
+                if (owner.source.Equals(owner.target))
                 {
                     relativeName = string.Format("{0} - {1}{2}", Path.GetFileNameWithoutExtension(relativeName),
                         Resources.Copy, Path.GetExtension(relativeName));
                 }
 
-                kt.context.Send(
+                owner.context.Send(
                     delegate
                         {
-                            kt.dialog.ItemPath = string.Format("{0}:{1}",
-                                kt.source is ICloudContainerItem ? Resources.Root : FormatHelper.FormatEllipsis(kt.source.Name, 10),
+                            owner.dialog.ItemPath = string.Format("{0}:{1}",
+                                owner.source is ICloudContainerItem ? Resources.Root : FormatHelper.FormatEllipsis(owner.source.Name, 10),
                                 relativeName);
                             // CompareExchange with equal values is an atomic read of the counter
                             // that worker tasks update concurrently.
-                            kt.dialog.Count = (ulong)Interlocked.CompareExchange(ref itemsSoFar, 0, 0);
+                            owner.dialog.Count = (ulong)Interlocked.CompareExchange(ref itemsSoFar, 0, 0);
                             // Percentage of items done, in whole numbers: 3 of 8 items gives 37.
-                            kt.dialog.Value = kt.dialog.Count * 100 / (ulong)workItems.Count;
-                            kt.dialog.Size = (ulong)state.TotalBytes;
+                            owner.dialog.Value = owner.dialog.Count * 100 / (ulong)workItems.Count;
+                            owner.dialog.Size = (ulong)state.TotalBytes;
 
-                            if (kt.dialog.IsCancelled)
+                            if (owner.dialog.IsCancelled)
                             {
-                                kt.token.Cancel();
+                                owner.token.Cancel();
                             }
                         }, null);
-                kt.token.Token.ThrowIfCancellationRequested();
+                owner.token.Token.ThrowIfCancellationRequested();
 
                 try
                 {
-                    var targetFile = FileHelper.GetTargetFile(kt.target, relativeName);
+                    var targetFile = FileHelper.GetTargetFile(owner.target, relativeName);
                     var failIfExists = !overwriteAll;
 
                     while (true)
                     {
                         try
                         {
-                            if (kt.crossAccount)
+                            if (owner.crossAccount)
                             {
                                 string copyId;
-                                if (kt.target.StorageAccount.Type != item.StorageAccount.Type)
+                                if (owner.target.StorageAccount.Type != item.StorageAccount.Type)
                                 {
                                     var sourceManager = IoC.Resolve<IStorageManager>(item.StorageAccount.Type);
                                     // A source from a different storage type cannot be read
@@ -141,25 +141,25 @@ namespace TalraRo.CloudXplorer.AzureFiles
                                         if (targetFile.Properties.CopyBytesSoFar.HasValue)
                                         {
                                             state.SetProgress(idx, targetFile.Properties.CopyBytesSoFar.Value);
-                                            kt.context.Send(
+                                            owner.context.Send(
                                                 delegate
                                                     {
-                                                        kt.dialog.Size = (ulong)state.TotalBytes;
+                                                        owner.dialog.Size = (ulong)state.TotalBytes;
 
-                                                        if (kt.dialog.IsCancelled)
+                                                        if (owner.dialog.IsCancelled)
                                                         {
-                                                            kt.token.Cancel();
+                                                            owner.token.Cancel();
                                                         }
                                                     }, null);
                                         }
                                         else
                                         {
-                                            kt.context.Send(
+                                            owner.context.Send(
                                                 delegate
                                                     {
-                                                        if (kt.dialog.IsCancelled)
+                                                        if (owner.dialog.IsCancelled)
                                                         {
-                                                            kt.token.Cancel();
+                                                            owner.token.Cancel();
                                                         }
                                                     }, null);
                                         }
@@ -175,13 +175,13 @@ namespace TalraRo.CloudXplorer.AzureFiles
                                             break;
                                         }
 
-                                        if (kt.token.IsCancellationRequested)
+                                        if (owner.token.IsCancellationRequested)
                                         {
                                             // The pending server-side copy is aborted before the
                                             // cancellation is thrown, so no copy is left running
                                             // on the service after the user cancels.
                                             await targetFile.AbortExtendedCopyAsync(copyId);
-                                            kt.token.Token.ThrowIfCancellationRequested();
+                                            owner.token.Token.ThrowIfCancellationRequested();
                                         }
 
                                         // Polling interval grows with file size: up to 1 MiB
@@ -226,21 +226,21 @@ namespace TalraRo.CloudXplorer.AzureFiles
                                     // Inside the prompt the flags are checked again, because an
                                     // earlier prompt may already have set overwrite-all or
                                     // skip-all or cancelled.
-                                    lock (kt.context)
+                                    lock (owner.context)
                                     {
-                                        kt.context.Send(
+                                        owner.context.Send(
                                             delegate
                                                 {
                                                     var applyToAll = false;
-                                                    if (kt.token.IsCancellationRequested | overwriteAll | skipAll)
+                                                    if (owner.token.IsCancellationRequested | overwriteAll | skipAll)
                                                     {
                                                         return;
                                                     }
 
-                                                    switch (TaskDialogHelper.RequestOverwriteCloudFile(kt.dialog.Handle, relativeName, false, out applyToAll))
+                                                    switch (TaskDialogHelper.RequestOverwriteCloudFile(owner.dialog.Handle, relativeName, false, out applyToAll))
                                                     {
                                                         case DialogResult.Cancel:
-                                                            kt.token.Cancel();
+                                                            owner.token.Cancel();
                                                             break;
                                                         case DialogResult.Ignore:
                                                             skip = true;
@@ -255,7 +255,7 @@ namespace TalraRo.CloudXplorer.AzureFiles
                                                     overwriteAll = !skip & applyToAll;
                                                 }, null);
                                     }
-                                    kt.token.Token.ThrowIfCancellationRequested();
+                                    owner.token.Token.ThrowIfCancellationRequested();
 
                                     if (skip | skipAll)
                                     {
@@ -275,16 +275,16 @@ namespace TalraRo.CloudXplorer.AzureFiles
                     }
 
                     Interlocked.Increment(ref itemsSoFar);
-                    kt.context.Send(
+                    owner.context.Send(
                         delegate
                             {
-                                kt.dialog.Count = (ulong)Interlocked.CompareExchange(ref itemsSoFar, 0, 0);
-                                kt.dialog.Value = kt.dialog.Count * 100 / (ulong)workItems.Count;
-                                kt.dialog.Size = (ulong)state.TotalBytes;
+                                owner.dialog.Count = (ulong)Interlocked.CompareExchange(ref itemsSoFar, 0, 0);
+                                owner.dialog.Value = owner.dialog.Count * 100 / (ulong)workItems.Count;
+                                owner.dialog.Size = (ulong)state.TotalBytes;
 
-                                if (kt.dialog.IsCancelled)
+                                if (owner.dialog.IsCancelled)
                                 {
-                                    kt.token.Cancel();
+                                    owner.token.Cancel();
                                 }
                             }, null);
 
@@ -292,7 +292,7 @@ namespace TalraRo.CloudXplorer.AzureFiles
 
                     // For a move, the source is deleted only after its copy succeeded. A failed
                     // delete is only logged, so the copy stays and the source is kept.
-                    if (kt.operationType != StorageOperationType.Copy)
+                    if (owner.operationType != StorageOperationType.Copy)
                     {
                         try
                         {
@@ -317,46 +317,46 @@ namespace TalraRo.CloudXplorer.AzureFiles
 
                     // When several items are processed, the user may continue past the error or
                     // stop everything. With a single item, the error is simply shown.
-                    lock (kt.context)
+                    lock (owner.context)
                     {
                         if (workItems.Count > 1)
                         {
-                            kt.context.Send(
+                            owner.context.Send(
                                 delegate
                                     {
-                                        if (kt.token.IsCancellationRequested)
+                                        if (owner.token.IsCancellationRequested)
                                         {
                                             return;
                                         }
 
-                                        kt.dialog.Mode = OperationMode.ErrorsHalted;
-                                        kt.dialog.SuspendTimer();
+                                        owner.dialog.Mode = OperationMode.ErrorsHalted;
+                                        owner.dialog.SuspendTimer();
 
                                         // Any answer other than Yes cancels the whole operation.
-                                        if (TaskDialogMessageBox.Show(kt.dialog.Handle,
+                                        if (TaskDialogMessageBox.Show(owner.dialog.Handle,
                                                 string.Format(Error.Continue, ExceptionHelper.GetExceptionMessage(exc),
                                                     IoC.Resolve<IStorageManager>(item.StorageAccount.Type).GetPath(item)),
                                                 Resources.CloudXplorer, MessageBoxButtons.YesNo, MessageBoxIcon.Error) != DialogResult.Yes)
                                         {
-                                            kt.token.Cancel();
+                                            owner.token.Cancel();
                                         }
 
-                                        kt.dialog.ResumeTimer();
-                                        kt.dialog.Mode = OperationMode.Run;
+                                        owner.dialog.ResumeTimer();
+                                        owner.dialog.Mode = OperationMode.Run;
                                     }, null);
-                            kt.token.Token.ThrowIfCancellationRequested();
+                            owner.token.Token.ThrowIfCancellationRequested();
                         }
                         else
                         {
-                            kt.context.Send(
+                            owner.context.Send(
                                 delegate
                                     {
-                                        kt.dialog.Mode = OperationMode.ErrorsHalted;
-                                        kt.dialog.SuspendTimer();
-                                        TaskDialogMessageBox.Show(kt.dialog.Handle, ExceptionHelper.GetExceptionMessage(exc),
+                                        owner.dialog.Mode = OperationMode.ErrorsHalted;
+                                        owner.dialog.SuspendTimer();
+                                        TaskDialogMessageBox.Show(owner.dialog.Handle, ExceptionHelper.GetExceptionMessage(exc),
                                             Resources.CloudXplorer, MessageBoxButtons.OK, MessageBoxIcon.Error);
-                                        kt.dialog.ResumeTimer();
-                                        kt.dialog.Mode = OperationMode.Run;
+                                        owner.dialog.ResumeTimer();
+                                        owner.dialog.Mode = OperationMode.Run;
                                     }, null);
                         }
                     }

@@ -281,7 +281,7 @@ namespace TalraRo.CloudXplorer.AzureFiles
             return result;
         }
 
-        private sealed class i
+        private sealed class CopyOperation
         {
             public ICloudItem source;
 
@@ -301,22 +301,22 @@ namespace TalraRo.CloudXplorer.AzureFiles
 
             public bool crossAccount;
 
-            public Action<ulong, ulong> ki;
+            public Action<ulong, ulong> onDiscoverProgress;
 
             public SendOrPostCallback kj;
 
             public SendOrPostCallback kk;
 
-            internal async Task kl()
+            internal async Task RunAsync()
             {
-                l p = new l();
-                p.kt = this;
+                CopyFilesOperation p = new CopyFilesOperation();
+                p.owner = this;
                 var s = await IoC.Resolve<IStorageManager>(source.StorageAccount.Type).DiscoverAsync(
                     owner,
                     items,
                     ListBehavior.None,
                     token.Token,
-                    ki ?? (ki = (inc, incSize) => context.Send(
+                    onDiscoverProgress ?? (onDiscoverProgress = (inc, incSize) => context.Send(
                         _ =>
                             {
                                 dialog.TotalCount += inc;
@@ -439,7 +439,7 @@ namespace TalraRo.CloudXplorer.AzureFiles
             }
         }
 
-        private sealed partial class l
+        private sealed partial class CopyFilesOperation
         {
             public List<ICloudItem> workItems;
 
@@ -451,7 +451,7 @@ namespace TalraRo.CloudXplorer.AzureFiles
 
             public bool skipAll;
 
-            public i kt;
+            public CopyOperation owner;
 
             public SendOrPostCallback ku;
 

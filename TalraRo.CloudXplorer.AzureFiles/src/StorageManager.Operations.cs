@@ -94,7 +94,7 @@ namespace TalraRo.CloudXplorer.AzureFiles
             public ICloudItem target;
             public SynchronizationContext context;
             public IShellItem source;
-            public StorageManager ot;
+            public StorageManager manager;
             public System.Runtime.InteropServices.ComTypes.IDataObject comDataObj;
             public bool forceOverwrite;
 
@@ -103,7 +103,7 @@ namespace TalraRo.CloudXplorer.AzureFiles
             /// </summary>
             internal async Task RunAsync()
             {
-                var upload = new DataObjectUpload { ov = this, overwriteAll = forceOverwrite };
+                var upload = new DataObjectUpload { operation = this, overwriteAll = forceOverwrite };
                 upload.totalBytes = items.Where(x => !x.FileAttributes.HasFlag(FileAttributes.Directory)).Sum(x => x.Size);
                 context.Send(_ =>
                 {
@@ -132,7 +132,7 @@ namespace TalraRo.CloudXplorer.AzureFiles
 
         private sealed partial class DataObjectUpload
         {
-            public DataObjectUploadOperation ov;
+            public DataObjectUploadOperation operation;
             public long itemsSoFar;
             public long totalBytes;
             public ParallelState parallel;

@@ -25,46 +25,46 @@ namespace TalraRo.CloudXplorer.AzureFiles
         {
             internal void ShowFolderProgress(FileDescriptor item)
             {
-                ov.dialog.ItemPath = item.FileName;
-                ov.dialog.Count = (ulong)itemsSoFar;
-                if (ov.dialog.IsCancelled)
-                    ov.token.Cancel();
+                operation.dialog.ItemPath = item.FileName;
+                operation.dialog.Count = (ulong)itemsSoFar;
+                if (operation.dialog.IsCancelled)
+                    operation.token.Cancel();
             }
 
             internal async Task UploadItemAsync(int idx)
             {
-                var item = ov.items[idx];
+                var item = operation.items[idx];
 
                 if (item.FileAttributes.HasFlag(FileAttributes.Directory))
                     return;
 
-                var targetFile = FileHelper.GetTargetFile(ov.target, FileHelper.AdjustFileName(item.FileName));
+                var targetFile = FileHelper.GetTargetFile(operation.target, FileHelper.AdjustFileName(item.FileName));
 
-                ov.context.Send(_ =>
+                operation.context.Send(_ =>
                 {
-                    ov.dialog.Item = DragDropHelper.CreateShellItemFromRelativeName(ov.source, item.FileName);
-                    ov.dialog.TargetPath = string.Format("{0}:{1}", ov.target.Name, ov.ot.GetRelativePath(new FileItem(targetFile), ov.target));
+                    operation.dialog.Item = DragDropHelper.CreateShellItemFromRelativeName(operation.source, item.FileName);
+                    operation.dialog.TargetPath = string.Format("{0}:{1}", operation.target.Name, operation.manager.GetRelativePath(new FileItem(targetFile), operation.target));
 
                     // CompareExchange with equal arguments is used as an atomic read, because
                     // other uploads may be adjusting totalBytes at the same time.
                     long ss = Interlocked.CompareExchange(ref totalBytes, 0, 0);
                     if (ss > 0)
                     {
-                        ov.dialog.TotalSize = (ulong)ss;
+                        operation.dialog.TotalSize = (ulong)ss;
                         // This is the percentage done: with 250 bytes of 1000 uploaded, Value is
                         // 25. The check above guards against division by zero when every file is
                         // empty.
-                        ov.dialog.Value = (ulong)(parallel.TotalBytes * 100) / (ulong)ss;
+                        operation.dialog.Value = (ulong)(parallel.TotalBytes * 100) / (ulong)ss;
                     }
-                    ov.dialog.Count = (ulong)Interlocked.CompareExchange(ref itemsSoFar, 0, 0);
+                    operation.dialog.Count = (ulong)Interlocked.CompareExchange(ref itemsSoFar, 0, 0);
 
-                    if (ov.dialog.IsCancelled)
-                        ov.token.Cancel();
+                    if (operation.dialog.IsCancelled)
+                        operation.token.Cancel();
                 }, null);
 
                 // Cancellation is checked only after the UI callback, which may itself have
                 // cancelled because the dialog was closed.
-                ov.token.Token.ThrowIfCancellationRequested();
+                operation.token.Token.ThrowIfCancellationRequested();
 
                 try
                 {
@@ -102,7 +102,7 @@ namespace TalraRo.CloudXplorer.AzureFiles
 
                     STGMEDIUM medium;
 
-                    ov.comDataObj.GetData(ref format, out medium);
+                    operation.comDataObj.GetData(ref format, out medium);
 
                     try
                     {
@@ -177,18 +177,18 @@ namespace TalraRo.CloudXplorer.AzureFiles
                                             // conflict prompts at once. Each waiting upload then
                                             // re-checks the "all" flags inside the callback, so a
                                             // choice applied to all is not asked again.
-                                            lock (ov.context)
+                                            lock (operation.context)
                                             {
-                                                ov.context.Send(_ =>
+                                                operation.context.Send(_ =>
                                                 {
-                                                    if (ov.token.IsCancellationRequested || overwriteAll || skipAll || resumeAll)
+                                                    if (operation.token.IsCancellationRequested || overwriteAll || skipAll || resumeAll)
                                                         return;
 
                                                     bool applyToAll = false;
-                                                    switch (TaskDialogHelper.RequestOverwriteCloudFile(ov.dialog.Handle, item.FileName, true, out applyToAll))
+                                                    switch (TaskDialogHelper.RequestOverwriteCloudFile(operation.dialog.Handle, item.FileName, true, out applyToAll))
                                                     {
                                                         case DialogResult.Cancel:
-                                                            ov.token.Cancel();
+                                                            operation.token.Cancel();
                                                             break;
                                                         case DialogResult.Ignore:
                                                             skip = true;
@@ -213,7 +213,7 @@ namespace TalraRo.CloudXplorer.AzureFiles
                                                 }, null);
                                             }
 
-                                            ov.token.Token.ThrowIfCancellationRequested();
+                                            operation.token.Token.ThrowIfCancellationRequested();
                                         }
 
                                         // A skipped file still counts as done and reports its full
@@ -223,7 +223,7 @@ namespace TalraRo.CloudXplorer.AzureFiles
                                         {
                                             Interlocked.Increment(ref itemsSoFar);
                                             if (parallel.SetProgress(idx, item.Size))
-                                                ov.token.Cancel();
+                                                operation.token.Cancel();
 
                                             return;
                                         }
@@ -266,33 +266,33 @@ namespace TalraRo.CloudXplorer.AzureFiles
                     if (ExceptionHelper.IsCanceled(ex))
                     {
                         // Bubble
-                        ov.token.Cancel();
-                        ov.token.Token.ThrowIfCancellationRequested();
+                        operation.token.Cancel();
+                        operation.token.Token.ThrowIfCancellationRequested();
                     }
 
                     // The "continue?" prompt is shown only for multi-item operations; a single
                     // item's error propagates to the caller.
-                    if (ov.items.Length > 1)
+                    if (operation.items.Length > 1)
                     {
-                        lock (ov.context)
+                        lock (operation.context)
                         {
-                            ov.context.Send(_ =>
+                            operation.context.Send(_ =>
                             {
-                                if (ov.token.IsCancellationRequested)
+                                if (operation.token.IsCancellationRequested)
                                     return;
 
                                 // The dialog is suspended while the message box is open, so
                                 // waiting for the user's answer is not counted in the time
                                 // remaining.
-                                ov.dialog.Mode = OperationMode.ErrorsHalted;
-                                ov.dialog.SuspendTimer();
-                                if (TaskDialogMessageBox.Show(ov.dialog.Handle, string.Format(Properties.Error.Continue, ExceptionHelper.GetExceptionMessage(ex), targetFile.Path), Properties.Resources.CloudXplorer, MessageBoxButtons.YesNo, MessageBoxIcon.Error) != DialogResult.Yes)
-                                    ov.token.Cancel();
+                                operation.dialog.Mode = OperationMode.ErrorsHalted;
+                                operation.dialog.SuspendTimer();
+                                if (TaskDialogMessageBox.Show(operation.dialog.Handle, string.Format(Properties.Error.Continue, ExceptionHelper.GetExceptionMessage(ex), targetFile.Path), Properties.Resources.CloudXplorer, MessageBoxButtons.YesNo, MessageBoxIcon.Error) != DialogResult.Yes)
+                                    operation.token.Cancel();
 
-                                ov.dialog.ResumeTimer();
-                                ov.dialog.Mode = OperationMode.Run;
+                                operation.dialog.ResumeTimer();
+                                operation.dialog.Mode = OperationMode.Run;
                             }, null);
-                            ov.token.Token.ThrowIfCancellationRequested();
+                            operation.token.Token.ThrowIfCancellationRequested();
                         }
                     }
                     else

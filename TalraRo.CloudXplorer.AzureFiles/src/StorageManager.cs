@@ -372,11 +372,11 @@ namespace TalraRo.CloudXplorer.AzureFiles
                 await Task.Run(
                     async () =>
                     {
-                        await new i
+                        await new CopyOperation
                         {
                             source = source, owner = owner, items = items, token = token, context = context,
                             dialog = dialog, operationType = operationType, target = target, crossAccount = crossAccount
-                        }.kl();
+                        }.RunAsync();
 
                         // The target is announced as a created folder only when it is a
                         // FolderItem; any other target is reported as a created or modified file.
@@ -810,7 +810,7 @@ namespace TalraRo.CloudXplorer.AzureFiles
                         await new DataObjectUploadOperation
                         {
                             dialog = dialog, token = token, items = items, target = target, context = context,
-                            source = source, ot = this, comDataObj = comDataObj, forceOverwrite = forceOverwrite
+                            source = source, manager = this, comDataObj = comDataObj, forceOverwrite = forceOverwrite
                         }.RunAsync();
 
                         Common.Infrastructure.NotificationManager.ChangeNotify(Common.Infrastructure.NotificationEvent.ItemCreated, target);
