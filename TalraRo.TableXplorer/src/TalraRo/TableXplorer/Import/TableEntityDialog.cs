@@ -177,8 +177,8 @@ internal static partial class StringDecryptor
     int di = 0;
     int flag = 0;
     int mask = 128;
-    int outputLength = text.Length;
-    while (di < outputLength) {
+    int num4 = text.Length;
+    while (di < num4) {
       if ((mask = (mask << 1)) == 256) {
         mask = 1;
         flag = buffer[sp++];
@@ -191,7 +191,7 @@ internal static partial class StringDecryptor
         if ((wpos < 0)) {
           return;
         }
-        while (((codeLength = (codeLength - 1)) >= 0) && (di < outputLength)) {
+        while (((codeLength = (codeLength - 1)) >= 0) && (di < num4)) {
           text[di++] = text[wpos++];
         }
       }
@@ -453,24 +453,24 @@ internal static partial class StringDecryptor
     
     private void FillBuffer(int count)
     {
-      int bytesFilled = 0;
-      int bytesRead = 0;
+      int num = 0;
+      int num2 = 0;
       if ((count == 1)) {
-        bytesRead = this.stream.ReadByte();
-        if ((bytesRead == -1)) {
+        num2 = this.stream.ReadByte();
+        if ((num2 == -1)) {
           this.ThrowEndOfStream();
         }
-        this.buffer[0] = ((byte)(bytesRead));
+        this.buffer[0] = ((byte)(num2));
         return;
       }
       do {
-        bytesRead = this.stream.Read(this.buffer, bytesFilled, (count - bytesFilled));
-        if ((bytesRead == 0)) {
+        num2 = this.stream.Read(this.buffer, num, (count - num));
+        if ((num2 == 0)) {
           this.ThrowEndOfStream();
         }
-        bytesFilled += bytesRead;
+        num += num2;
       }
-      while ((bytesFilled < count));
+      while ((num < count));
     }
     
     public void CloseStream()
@@ -489,24 +489,24 @@ internal static partial class StringDecryptor
       if ((count < 0)) {
         throw new ArgumentOutOfRangeException();
       }
-      byte[] bytes = new byte[count];
-      int totalRead = 0;
+      byte[] numArray = new byte[count];
+      int num = 0;
       do {
-        int bytesRead = this.stream.Read(bytes, totalRead, count);
-        if ((bytesRead == 0)) {
+        int num2 = this.stream.Read(numArray, num, count);
+        if ((num2 == 0)) {
           break;
         }
-        totalRead += bytesRead;
-        count -= bytesRead;
+        num += num2;
+        count -= num2;
       }
       while ((count > 0));
-      if ((totalRead != bytes.Length)) {
+      if ((num != numArray.Length)) {
         byte[] buffer;
-        buffer = new byte[totalRead];
-        Buffer.BlockCopy(bytes, 0, buffer, 0, totalRead);
-        bytes = buffer;
+        buffer = new byte[num];
+        Buffer.BlockCopy(numArray, 0, buffer, 0, num);
+        numArray = buffer;
       }
-      return bytes;
+      return numArray;
     }
   }
   
@@ -524,16 +524,16 @@ internal static partial class StringDecryptor
     
     public IntStringMap(int slots)
     {
-      int capacity;
-      capacity = 16;
+      int num;
+      num = 16;
       slots <<= 1;
-      while ((capacity < slots) && (capacity > 0)) {
-        capacity <<= 1;
+      while ((num < slots) && (num > 0)) {
+        num <<= 1;
       }
-      if ((capacity < 0)) {
-        capacity = 16;
+      if ((num < 0)) {
+        num = 16;
       }
-      this.slots = new Slot[capacity];
+      this.slots = new Slot[num];
     }
     
     public int GetCount()
@@ -543,67 +543,67 @@ internal static partial class StringDecryptor
     
     private void Grow()
     {
-      Slot[] oldSlots;
-      int oldLength;
-      oldSlots = this.slots;
-      oldLength = oldSlots.Length;
-      int newLength;
-      newLength = (oldLength * 2);
-      if ((newLength <= 0)) {
+      Slot[] cA;
+      int num;
+      cA = this.slots;
+      num = cA.Length;
+      int num2;
+      num2 = (num * 2);
+      if ((num2 <= 0)) {
         return;
       }
-      { Slot[] newSlots;
-        int newCount;
-        newSlots = new Slot[newLength];
-        newCount = 0;
-        for (int oldIndex = 0; (oldIndex < oldLength); oldIndex++) {
+      { Slot[] cD;
+        int num5;
+        cD = new Slot[num2];
+        num5 = 0;
+        for (int num6 = 0; (num6 < num); num6++) {
           string value;
-          value = oldSlots[oldIndex].value;
+          value = cA[num6].value;
           if ((value != null)) {
             int key;
-            int newIndex;
-            key = oldSlots[oldIndex].key;
-            newIndex = (key & (newLength - 1));
+            int num4;
+            key = cA[num6].key;
+            num4 = (key & (num2 - 1));
             while (true) {
-              if ((newSlots[newIndex].value == null)) {
-                newSlots[newIndex].value = value;
-                newSlots[newIndex].key = key;
-                newCount += 1;
+              if ((cD[num4].value == null)) {
+                cD[num4].value = value;
+                cD[num4].key = key;
+                num5 += 1;
                 break;
               }
-              newIndex += 1;
-              if ((newIndex >= newLength)) {
-                newIndex = 0;
+              num4 += 1;
+              if ((num4 >= num2)) {
+                num4 = 0;
               }
             }
           }
         }
-        this.slots = newSlots;
-        this.count = newCount;
+        this.slots = cD;
+        this.count = num5;
       }
     }
     
     public string Lookup(int key)
     {
       Slot[] slots;
-      int length;
+      int num;
       slots = this.slots;
-      length = slots.Length;
-      int index;
-      index = ((key & (length - 1)));
+      num = slots.Length;
+      int num2;
+      num2 = ((key & (num - 1)));
       string text;
       text = null;
       while (true) {
-        if ((slots[index].key == key)) {
-          text = slots[index].value;
+        if ((slots[num2].key == key)) {
+          text = slots[num2].value;
           break;
         }
-        if ((slots[index].value == null)) {
+        if ((slots[num2].value == null)) {
           break;
         }
-        index += 1;
-        if ((index >= length)) {
-          index = 0;
+        num2 += 1;
+        if ((num2 >= num)) {
+          num2 = 0;
         }
       }
       return text;
@@ -612,32 +612,32 @@ internal static partial class StringDecryptor
     public void Insert(int key, string value)
     {
       Slot[] slots;
-      int length;
-      int growThreshold;
-      int index;
+      int num;
+      int num2;
+      int num3;
       slots = this.slots;
-      length = slots.Length;
-      growThreshold = (length >> 1);
-      index = ((key & (length - 1)));
+      num = slots.Length;
+      num2 = (num >> 1);
+      num3 = ((key & (num - 1)));
       while (true) {
-        int slotKey;
-        slotKey = slots[index].key;
-        bool isEmpty;
-        isEmpty = (slots[index].value == null);
-        if ((((slotKey == key) || isEmpty))) {
-          slots[index].value = value;
-          if (isEmpty) {
-            slots[index].key = key;
+        int num4;
+        num4 = slots[num3].key;
+        bool flag;
+        flag = (slots[num3].value == null);
+        if ((((num4 == key) || flag))) {
+          slots[num3].value = value;
+          if (flag) {
+            slots[num3].key = key;
             this.count += 1;
-            if ((this.count > growThreshold)) {
+            if ((this.count > num2)) {
               this.Grow();
             }
           }
           return;
         }
-        index += 1;
-        if ((index >= length)) {
-          index = 0;
+        num3 += 1;
+        if ((num3 >= num)) {
+          num3 = 0;
         }
       }
     }
@@ -777,29 +777,29 @@ internal static class ByteCipher
 {
   public static byte[] Transform(byte[] restartKeyBlock, byte[] encData)
   {
-    byte keyXor;
-    keyXor = restartKeyBlock[1];
+    byte num;
+    num = restartKeyBlock[1];
     int flength;
     flength = encData.Length;
-    byte previousByte;
-    previousByte = ((byte)((((flength + 11) 
-                  ^ (keyXor + 7)))));
+    byte rembytes;
+    rembytes = ((byte)((((flength + 11) 
+                  ^ (num + 7)))));
     uint seed;
-    seed = ((restartKeyBlock[0] | (((uint)restartKeyBlock[2]) << 8)) + (((uint)previousByte) << 3));
+    seed = ((restartKeyBlock[0] | (((uint)restartKeyBlock[2]) << 8)) + (((uint)rembytes) << 3));
     ushort rndval;
     rndval = 0;
     for (int i = 0; (i < flength); i++) {
       byte keyByte;
-      byte cipherByte;
+      byte bk;
       if (((i & 1) == 0)) {
         seed = ((((seed * 214013) + 2531011)));
         rndval = ((ushort) ((seed >> 16)));
       }
       keyByte = ((byte)(rndval));
       rndval = ((ushort)((rndval >> 8)));
-      cipherByte = encData[i];
-      encData[i] = ((byte) ((cipherByte ^ keyXor ^ (previousByte + 3) ^ keyByte)));
-      previousByte = cipherByte;
+      bk = encData[i];
+      encData[i] = ((byte) ((bk ^ num ^ (rembytes + 3) ^ keyByte)));
+      rembytes = bk;
     }
     return encData;
   }
