@@ -283,7 +283,7 @@ namespace AzureXplorer.Tests
             var table = Unique("t");
             new TableStorage(Dev).CreateTable(table);
             var pane = OpenTable(table);
-            var editBegun = true;
+            bool editBegun = true, laidOut = false;
 
             Command(pane, TableCommands, 595, Dialogs(DialogResult.OK, f =>
             {
@@ -296,12 +296,28 @@ namespace AzureXplorer.Tests
                 var at = items.PointToClient(props.PointToScreen(props.Items[0].Bounds.Location + new System.Drawing.Size(5, 5)));
                 typeof(Control).GetMethod("OnMouseDown", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(items, new object[] { new MouseEventArgs(MouseButtons.Left, 1, at.X, at.Y, 0) });
                 editBegun = items.Controls.OfType<TextBox>().Any();
+                // A Double column named Value; its designer's controls each lie inside their group box, clear of the others. Sequential, delta 3, from 10.
+                f.GetType().GetMethod("AddProperty", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(f, null);
+                var name = items.Controls.OfType<TextBox>().Single();
+                name.Text = "Value";
+                typeof(Control).GetMethod("OnKeyDown", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(name, new object[] { new KeyEventArgs(Keys.Return) });
+                props.Items[3].Selected = true;
+                Find<ComboBox>(f, "propTypeComboBox").SelectedIndex = (int)EntityPropertyType.Double;
+                var doubles = Find<Panel>(f, "designerPanel").Controls[0];
+                laidOut = doubles.Controls.OfType<GroupBox>().Select(box => box.Controls.Cast<Control>().ToList()).All(inner =>
+                    inner.All(c => c.Parent.ClientRectangle.Contains(c.Bounds) && !inner.Any(o => o != c && o.Bounds.IntersectsWith(c.Bounds))));
+                Find<RadioButton>(doubles, "sequentialRadioButton").Checked = true;
+                Find<NumericUpDown>(doubles, "deltaNumericUpDown").Value = 3;
+                Find<NumericUpDown>(doubles, "maxNumericUpDown").Value = 100000;
+                Find<NumericUpDown>(doubles, "minNumericUpDown").Value = 10;
                 Click(f, "genButton");
                 f.BeginInvoke((Action)f.Close);
             }));
             var rows = Rows(table);
             Assert.Equal(1000, rows.Count);
             Assert.Equal(1000, rows.Select(e => e.RowKey).Distinct().Count());
+            Assert.True(laidOut);
+            Assert.Equal(Enumerable.Range(0, 1000).Select(i => 10.0 + 3 * i), rows.Select(e => (double)e.Properties.Single(p => p.Name == "Value").Value).OrderBy(v => v));
             Assert.False(editBegun);
         }
 

@@ -315,6 +315,19 @@ namespace TableXplorer.Tests
         }
 
         [Fact]
+        public void GeneratedDoublesFollowTheSequenceTheirDesignerSets()
+        {
+            var table = m_fixture.NewTable(0);
+            var gen = new GenController(m_fixture.Account, table);
+            var value = gen.Model.Properties[gen.AddProperty()];
+            value.Parameters = new DoubleGeneratorParameters();
+            value.Type = EntityPropertyType.Double;
+            Fixture.SetDoubleDesigner(gen.CreateDesigner(value.Parameters), true, 3, 10, 1000);
+            gen.GenerateData(m_fixture.Account, table, 5, gen.Model.Properties.Skip(1).ToList(), false, true, CancellationToken.None, line => Assert.Null(line), NoProgress);
+            Assert.Equal(new[] { 10.0, 13, 16, 19, 22 }, m_fixture.Rows(table).Select(r => r.Properties[value.Name].DoubleValue.Value).OrderBy(v => v));
+        }
+
+        [Fact]
         public void TruncateDeletesTheRowsTheQueryMatches()
         {
             var table = m_fixture.NewTable(10);

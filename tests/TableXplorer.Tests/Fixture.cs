@@ -174,6 +174,21 @@ namespace TableXplorer.Tests
             Assert.False(panel.HorizontalScroll.Visible);
         }
 
+        /// <summary>Sets a Double designer as a user would, once each of its controls is found inside its group box, clear of the others.</summary>
+        public static void SetDoubleDesigner(Control designer, bool sequential, decimal delta, decimal min, decimal max)
+        {
+            foreach (var box in designer.Controls.OfType<GroupBox>())
+            {
+                var inner = box.Controls.Cast<Control>().ToList();
+                Assert.All(inner, c => Assert.True(box.ClientRectangle.Contains(c.Bounds) && !inner.Any(o => o != c && o.Bounds.IntersectsWith(c.Bounds)), c.Name));
+            }
+            Func<string, Control> find = name => designer.Controls.Find(name, true).Single();
+            ((RadioButton)find(sequential ? "sequentialRadioButton" : "randomRadioButton")).Checked = true;
+            ((NumericUpDown)find("deltaNumericUpDown")).Value = delta;
+            ((NumericUpDown)find("maxNumericUpDown")).Value = max;
+            ((NumericUpDown)find("minNumericUpDown")).Value = min;
+        }
+
         /// <summary>Acts on the next dialog of type T once it is shown (modal dialogs block the caller).</summary>
         public static void OnDialog<T>(Action<T> action) where T : Form
         {

@@ -398,6 +398,19 @@ namespace TableXplorer.Tests
         }
 
         [Fact]
+        public void GenerateData_PutsRandomDoublesBetweenTheDesignersMinAndMax()
+        {
+            var domain = m_fixture.NewDomain(0);
+            var gen = new GenController(m_fixture.Account, domain);
+            var value = gen.Model.Properties[gen.AddProperty()];
+            value.Name = "Value";
+            value.Parameters = new DoubleGeneratorParameters();
+            Fixture.SetDoubleDesigner(gen.CreateDesigner(value.Parameters), false, 1, 40, 50);
+            gen.GenerateData(m_fixture.Account, domain, 30, gen.Model.Properties.Skip(1).ToList(), false, true, CancellationToken.None, s => { }, (p, s) => { });
+            Assert.All(m_fixture.Items(domain), x => Assert.InRange(double.Parse(x.Attributes.Single(a => a.Name == value.Name).Value), 40, 50));
+        }
+
+        [Fact]
         public void Truncate_DeletesWhatTheQuerySelects()
         {
             var domain = m_fixture.NewDomain(60);
