@@ -406,7 +406,7 @@ namespace TableXplorer.Tests
             value.Name = "Value";
             value.Parameters = new DoubleGeneratorParameters();
             Fixture.SetDoubleDesigner(gen.CreateDesigner(value.Parameters), false, 1, 40, 50);
-            gen.GenerateData(m_fixture.Account, domain, 30, gen.Model.Properties.Skip(1).ToList(), false, true, CancellationToken.None, s => { }, (p, s) => { });
+            Assert.Equal(30, gen.GenerateData(m_fixture.Account, domain, 30, gen.Model.Properties.Skip(1).ToList(), false, true, CancellationToken.None, s => { }, (p, s) => { }));
             Assert.All(m_fixture.Items(domain), x => Assert.InRange(double.Parse(x.Attributes.Single(a => a.Name == value.Name).Value), 40, 50));
         }
 
