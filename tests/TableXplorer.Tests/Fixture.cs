@@ -182,11 +182,15 @@ namespace TableXplorer.Tests
                 var inner = box.Controls.Cast<Control>().ToList();
                 Assert.All(inner, c => Assert.True(box.ClientRectangle.Contains(c.Bounds) && !inner.Any(o => o != c && o.Bounds.IntersectsWith(c.Bounds)), c.Name));
             }
-            Func<string, Control> find = name => designer.Controls.Find(name, true).Single();
-            ((RadioButton)find(sequential ? "sequentialRadioButton" : "randomRadioButton")).Checked = true;
-            ((NumericUpDown)find("deltaNumericUpDown")).Value = delta;
-            ((NumericUpDown)find("maxNumericUpDown")).Value = max;
-            ((NumericUpDown)find("minNumericUpDown")).Value = min;
+            Find<RadioButton>(designer, sequential ? "sequentialRadioButton" : "randomRadioButton").Checked = true;
+            Find<NumericUpDown>(designer, "deltaNumericUpDown").Value = delta;
+            Find<NumericUpDown>(designer, "maxNumericUpDown").Value = max;
+            Find<NumericUpDown>(designer, "minNumericUpDown").Value = min;
+        }
+
+        public static T Find<T>(Control form, string name) where T : Control
+        {
+            return AllControls(form).OfType<T>().First(c => c.Name == name);
         }
 
         /// <summary>Acts on the next dialog of type T once it is shown (modal dialogs block the caller).</summary>

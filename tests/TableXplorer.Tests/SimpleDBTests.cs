@@ -130,21 +130,16 @@ namespace TableXplorer.Tests
             m_fixture = fixture;
         }
 
-        private static T Find<T>(Control form, string name) where T : Control
-        {
-            return Fixture.AllControls(form).OfType<T>().First(c => c.Name == name);
-        }
-
         [Fact]
         public void AccountDialog_MakesASimpleDBAccountWithItsRegion()
         {
             Fixture.OnDialog<AccountDetailsForm>(form =>
             {
-                Find<TextBox>(form, "accNameTextBox").Text = "AKID2";
-                Find<TextBox>(form, "accKeyTextBox").Text = "key2";
-                var region = Find<ComboBox>(form, "regionComboBox");
+                Fixture.Find<TextBox>(form, "accNameTextBox").Text = "AKID2";
+                Fixture.Find<TextBox>(form, "accKeyTextBox").Text = "key2";
+                var region = Fixture.Find<ComboBox>(form, "regionComboBox");
                 region.SelectedIndex = region.Items.Cast<object>().ToList().FindIndex(x => x.ToString() == "EU West (Ireland)");
-                Find<Button>(form, "okButton").PerformClick();
+                Fixture.Find<Button>(form, "okButton").PerformClick();
             });
             var account = IoC.Resolve<IStorageAccountManager>(StorageAccountType.AmazonSimpleDB).ShowProperties(null, null);
 
@@ -160,8 +155,8 @@ namespace TableXplorer.Tests
             var name = "c" + Guid.NewGuid().ToString("N").Substring(0, 10);
             Fixture.OnDialog<CreateDomainForm>(form =>
             {
-                Find<TextBox>(form, "textBox").Text = name;
-                Find<Button>(form, "okButton").PerformClick();
+                Fixture.Find<TextBox>(form, "textBox").Text = name;
+                Fixture.Find<Button>(form, "okButton").PerformClick();
             });
             Assert.Equal(name, m_fixture.Manager.CreateTable(null, m_fixture.Account));
             Assert.Contains(name, m_fixture.Manager.EnumerateTables(m_fixture.Account));
@@ -297,18 +292,18 @@ namespace TableXplorer.Tests
             using (var form = new EditEntityForm(m_fixture.Account, domain, null))
             {
                 form.Show();
-                Find<TextBox>(form, "nameTextBox").Text = "eight";
-                var panel = Find<FlowLayoutPanel>(form, "flowLayoutPanel");
+                Fixture.Find<TextBox>(form, "nameTextBox").Text = "eight";
+                var panel = Fixture.Find<FlowLayoutPanel>(form, "flowLayoutPanel");
                 for (var i = 0; i < 8; i++)
                 {
-                    Find<Button>(form, "addPropertyButton").PerformClick();
+                    Fixture.Find<Button>(form, "addPropertyButton").PerformClick();
                     Application.DoEvents();
                     var row = panel.Controls.OfType<EntityPropertyTemplate>().Last();
                     row.PropName = "A" + i;
                     row.PropValue = "v" + i;
                 }
                 Fixture.AssertEachControlScrollsIntoView(panel);
-                Find<Button>(form, "saveButton").PerformClick();
+                Fixture.Find<Button>(form, "saveButton").PerformClick();
                 Fixture.PumpUntil(() => form.DialogResult == DialogResult.OK);
             }
             Assert.Equal(Enumerable.Range(0, 8).Select(i => "A" + i + "=v" + i), m_fixture.Items(domain).Single().Attributes.Select(a => a.Name + "=" + a.Value).OrderBy(x => x));
@@ -324,10 +319,10 @@ namespace TableXplorer.Tests
             Fixture.Answer("OK", texts);
             Fixture.OnDialog<ImportForm>(form =>
             {
-                Find<RadioButton>(form, "csvRadioButton").Checked = true;
-                Find<ComboBox>(form, "separatorComboBox").SelectedIndex = 1;
-                Find<TextBox>(form, "sourceTextBox").Text = path;
-                Find<Button>(form, "importButton").PerformClick();
+                Fixture.Find<RadioButton>(form, "csvRadioButton").Checked = true;
+                Fixture.Find<ComboBox>(form, "separatorComboBox").SelectedIndex = 1;
+                Fixture.Find<TextBox>(form, "sourceTextBox").Text = path;
+                Fixture.Find<Button>(form, "importButton").PerformClick();
             });
             FileImportManager.PerformImport(m_fixture.Owner, m_fixture.Account, domain);
             Assert.Equal(string.Format("Import successful! {0} items were imported.", 2), texts.Last());
@@ -429,7 +424,7 @@ namespace TableXplorer.Tests
             m_fixture.Manager.ShowProperties(m_fixture.Owner, m_fixture.Account, domain);
             using (var form = Application.OpenForms.OfType<DomainPropertiesForm>().Single())
             {
-                Fixture.PumpUntil(() => Find<TextBox>(form, "rowCountTextBox").Text == "12");
+                Fixture.PumpUntil(() => Fixture.Find<TextBox>(form, "rowCountTextBox").Text == "12");
                 // 12 names of 7 bytes; values: N 3 bytes, Name 5 or 6 bytes, Tag 1 byte twice on 2 items.
                 Assert.Equal(12 * 7 + 12 * 3 + (10 * 5 + 2 * 6) + 4, form.Controller.Model.Size);
             }
