@@ -69,14 +69,22 @@ namespace TalraRo.CloudXplorer.AmazonS3.Helpers
             // "a//b/" becomes "a\b".
             var parts = value.Split(new[] { Path.AltDirectorySeparatorChar, Path.DirectorySeparatorChar }, StringSplitOptions.RemoveEmptyEntries);
 
-            // Folder segments only replace characters invalid in paths, while the last segment
-            // uses the stricter file-name set.
+            // Folder segments and the last segment both use the stricter file-name set.
             for (int i = 0; i < parts.Length - 1; i++)
             {
-                parts[i] = ReplaceInvalidChars(parts[i], Path.GetInvalidPathChars());
+                parts[i] = ReplaceInvalidChars(parts[i], Path.GetInvalidFileNameChars());
             }
 
             parts[parts.Length - 1] = ReplaceInvalidChars(parts[parts.Length - 1], Path.GetInvalidFileNameChars());
+
+            // Segments made only of dots and spaces would refer to the current or parent folder.
+            for (int i = 0; i < parts.Length; i++)
+            {
+                if (parts[i].Trim('.', ' ').Length == 0)
+                {
+                    parts[i] = "_";
+                }
+            }
 
             return String.Join(Path.DirectorySeparatorChar.ToString(), parts);
         }
