@@ -38,13 +38,13 @@ namespace TalraRo.CloudXplorer.AmazonS3.Infrastructure
 
         public override int GetHashCode()
         {
-            return Name.GetHashCode();
+            return StringComparer.CurrentCultureIgnoreCase.GetHashCode(Name);
         }
 
         public bool Equals(BucketProperties other)
         {
-            // Names compare ignoring case under the current culture, while GetHashCode hashes the
-            // name case-sensitively, so two names equal here can hash differently.
+            // Names compare ignoring case under the current culture, and GetHashCode hashes the
+            // name with the same comparer, so two names equal here hash alike.
             return string.Equals(this.Name, other.Name, StringComparison.CurrentCultureIgnoreCase);
         }
     }
