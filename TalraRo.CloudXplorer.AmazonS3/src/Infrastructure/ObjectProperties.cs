@@ -21,12 +21,14 @@ namespace TalraRo.CloudXplorer.AmazonS3.Infrastructure
         protected ObjectProperties(SerializationInfo info, StreamingContext context)
             : base(info, context)
         {
+            LastModified = (DateTime?)info.GetValue("LastModified", typeof(DateTime?));
+            ETag = info.GetString("ETag");
             CacheControl = info.GetString("CacheControl");
             ContentEncoding = info.GetString("ContentEncoding");
             ContentType = info.GetString("ContentType");
             ContentDisposition = info.GetString("ContentDisposition");
             ContentLanguage = info.GetString("ContentLanguage");
-            Length = info.GetInt64("Length");
+            Length = (long?)info.GetValue("Length", typeof(long?));
             VersionId = info.GetString("VersionId");
             // Nullable values are read with GetValue and the nullable type, so a stored null comes
             // back as null rather than throwing.
