@@ -30,6 +30,7 @@ namespace TalraRo.CloudXplorer.AmazonS3.Infrastructure
         /// file are not picked up.
         /// </summary>
         private List<S3BucketEncryptionPolicy> m_policies;
+        private Task m_saveTask;
 
         public S3BucketEncryptionPolicyManager()
         {
@@ -55,13 +56,13 @@ namespace TalraRo.CloudXplorer.AmazonS3.Infrastructure
         /// </summary>
         private void Save(List<S3BucketEncryptionPolicy> policies)
         {
-            Task.Run(
-                () =>
+            m_saveTask = (m_saveTask ?? Task.FromResult(0)).ContinueWith(
+                _ =>
                     {
                         try
                         {
-                            // Overwrites the whole file each time; two quick saves may race and
-                            // the last one to finish wins.
+                            // Overwrites the whole file each time; saves run one after another
+                            // in the order they were requested.
                             using (var stream = new StreamWriter(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), PersistFileName), false))
                             {
                                 var rootElement = new XElement("Policies");
@@ -87,7 +88,7 @@ namespace TalraRo.CloudXplorer.AmazonS3.Infrastructure
                         {
                             // Could be IO problem or don't have permissions to write to ApplicationData.
                         }
-                    });
+                    }, TaskScheduler.Default);
         }
 
         /// <summary>
