@@ -182,7 +182,7 @@ namespace TalraRo.CloudXplorer.AmazonS3.Infrastructure
         {
             // Prefix comparison uses the current culture, while GetHashCode uses the default
             // string hash.
-            return Bucket.Equals(other.Bucket) && string.Equals(Prefix, other.Prefix, StringComparison.CurrentCulture);
+            return other != null && Bucket.Equals(other.Bucket) && string.Equals(Prefix, other.Prefix, StringComparison.CurrentCulture);
         }
 
         #endregion
