@@ -480,7 +480,7 @@ namespace TalraRo.CloudXplorer.AmazonS3.Infrastructure
                 return client.ListMultipartUploadsAsync(request);
             });
 
-            return response.MultipartUploads.Select(x =>
+            return response.MultipartUploads.Where(x => x.Key == this.Properties.Name).Select(x =>
             {
                 var upload = new S3MultipartUpload(x.UploadId)
                 {
@@ -1010,9 +1010,12 @@ namespace TalraRo.CloudXplorer.AmazonS3.Infrastructure
             });
 
             this.Properties.ETag = result.ETag;
-            // The class is always recorded as Standard here, even when the request asked for
-            // Reduced or StandardInfrequentAccess.
-            this.Properties.StorageClass = S3StorageClass.Standard;
+            // A newly written object with no explicit class is recorded as Standard, which matches
+            // what the request sent.
+            if (this.Properties.StorageClass == S3StorageClass.Default)
+            {
+                this.Properties.StorageClass = S3StorageClass.Standard;
+            }
             this.Properties.LastModified = DateTimeHelper.GetDateTimeFromHttpString(result.HttpHeaders["Date"]);
 
             if (string.IsNullOrEmpty(this.Properties.ContentEncoding))
@@ -1053,8 +1056,8 @@ namespace TalraRo.CloudXplorer.AmazonS3.Infrastructure
             // check for pending uploads
             var pendingForThisKey =
                 (await GetMultipartUploadsAsync()).OrderByDescending(x => x.CreatedAt);
-            // Only the most recently created pending upload whose key starts with this object's
-            // name is considered.
+            // Only the most recently created pending upload whose key is this object's name is
+            // considered.
             var pending = pendingForThisKey.FirstOrDefault();
             if (pending != null)
             {
