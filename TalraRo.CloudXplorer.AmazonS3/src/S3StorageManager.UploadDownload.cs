@@ -618,8 +618,9 @@ namespace TalraRo.CloudXplorer.AmazonS3
                     @event.Dispose();
                     @event = null;
 
-                    // In blocking mode, the task is never awaited, so an exception inside it does
-                    // not reach the catch below.
+                    // In blocking mode, the task is waited on synchronously, so an exception inside
+                    // it still reaches the catch below.
+                    task.GetAwaiter().GetResult();
                     return;
                 }
 
