@@ -274,9 +274,9 @@ namespace TalraRo.CloudXplorer.AmazonS3
                     return sortDescending ? yProperties.StorageClass.CompareTo(xProperties.StorageClass) : xProperties.StorageClass.CompareTo(yProperties.StorageClass);
 
                 case 1:
-                    // Owner is compared without a null check, although GetColumnValue treats a
-                    // null owner as possible.
-                    return sortDescending ? yProperties.Owner.CompareTo(xProperties.Owner) : xProperties.Owner.CompareTo(yProperties.Owner);
+                    // A null owner, which GetColumnValue also treats as possible, sorts ahead of
+                    // any owner.
+                    return sortDescending ? Comparer<S3Owner>.Default.Compare(yProperties.Owner, xProperties.Owner) : Comparer<S3Owner>.Default.Compare(xProperties.Owner, yProperties.Owner);
             }
 
             // Column indexes other than 0 and 1 leave objects unordered.
