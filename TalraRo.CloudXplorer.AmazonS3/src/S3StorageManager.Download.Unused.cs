@@ -105,7 +105,7 @@ namespace TalraRo.CloudXplorer.AmazonS3
             bool skipAll = false;
             // Progress from the workers is gathered per item index, and the combined total feeds
             // the progress callback.
-            var parallel = new ParallelState(items.Length, progress);
+            var parallel = new ParallelState(workItems.Count, progress);
 
             await
                 ParallelHelper.ForEachAsync(Enumerable.Range(0, workItems.Count), TaskHelper.DownloadDop, async idx =>
@@ -227,9 +227,9 @@ namespace TalraRo.CloudXplorer.AmazonS3
                         }
 
                         // Data goes to a ".download" side file first, so the existing file stays
-                        // untouched until the transfer succeeds. OpenOrCreate does not truncate,
-                        // so data already in a leftover side file past the new length is kept.
-                        using (var targetStream = new FileStream(targetFileName + ".download", FileMode.OpenOrCreate,
+                        // untouched until the transfer succeeds. Create truncates any leftover
+                        // side file, so no earlier data past the new length is kept.
+                        using (var targetStream = new FileStream(targetFileName + ".download", FileMode.Create,
                                     FileAccess.Write, FileShare.ReadWrite | FileShare.Delete))
                             if (item is ObjectItem)
                                 await ((ObjectItem)item).Object.GetAsync(targetStream, p => parallel.SetProgress(idx, p));
@@ -267,9 +267,10 @@ namespace TalraRo.CloudXplorer.AmazonS3
                                 FileHelper.Delete(targetFileName + ".download");
                             } catch (Exception exception)
                             {
-                                // A failed decompression is only logged. The item still counts as
-                                // done, and the ".download" file may stay on disk.
+                                // A failed decompression is logged and passed on, so the item is
+                                // handled as a failed download. The ".download" file may stay on disk.
                                 Log.Exception(exception);
+                                throw;
                             }
                         }
                         else
