@@ -69,8 +69,9 @@ namespace TalraRo.CloudXplorer.AmazonS3
                 // becomes "report - " + Resources.Copy + ".txt".
                 if (source.Equals(target))
                 {
-                    relativeName = String.Format("{0} - {1}{2}", Path.GetFileNameWithoutExtension(relativeName),
-                        Properties.Resources.Copy, Path.GetExtension(relativeName));
+                    int nameStart = relativeName.LastIndexOfAny(new[] { '/', '\\' }) + 1;
+                    relativeName = String.Format("{0}{1} - {2}{3}", relativeName.Substring(0, nameStart),
+                        Path.GetFileNameWithoutExtension(relativeName), Properties.Resources.Copy, Path.GetExtension(relativeName));
                 }
 
                 if (!item.IsPlaceholder)
