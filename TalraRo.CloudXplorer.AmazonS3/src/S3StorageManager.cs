@@ -487,6 +487,11 @@ namespace TalraRo.CloudXplorer.AmazonS3
                     q = String.Format(Resources.DeleteObject, item.Name);
                 }
             }
+            if (TaskDialogMessageBox.Show(new Win32Window(owner), q, Resources.CloudXplorer, MessageBoxButtons.YesNo,
+                                          MessageBoxIcon.Question) != DialogResult.Yes)
+            {
+                return;
+            }
             // The dialog's source path comes from the first item's parent, so a selection spanning
             // several parents shows only the first one.
             var source = items[0].GetParent();

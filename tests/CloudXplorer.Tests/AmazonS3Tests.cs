@@ -254,9 +254,9 @@ namespace CloudXplorer.Tests
 			Put("gone.txt", "1");
 			Put("f/gone.txt", "2");
 			var items = new[] { Item("gone.txt"), Item("f") };
-			RunUi(owner => manager.DeleteAsync(owner, items, false, false));
+			RunUi(owner => { AnswerQuestion("Yes", q => { }); return manager.DeleteAsync(owner, items, false, false); });
 			Assert.Empty(Sdk.ListObjectsAsync(bucket).Result.S3Objects);
-			RunUi(owner => manager.DeleteAsync(owner, new[] { Bucket }, false, false));
+			RunUi(owner => { AnswerQuestion("Yes", q => { }); return manager.DeleteAsync(owner, new[] { Bucket }, false, false); });
 			Assert.DoesNotContain(Sdk.ListBucketsAsync().Result.Buckets, x => x.BucketName == bucket);
 		}
 
@@ -352,27 +352,33 @@ namespace CloudXplorer.Tests
 			Assert.Equal("zipped", File.ReadAllText(Path.Combine(target, "dir", "sub", "deep.txt")));
 		}
 
+		/// <summary>Answers the next question shown with the button named; gives the question to asked.</summary>
+		private static void AnswerQuestion(string button, Action<string> asked)
+		{
+			Func<Control, Control[]> all = null;
+			all = c => c.Controls.Cast<Control>().SelectMany(x => new[] { x }.Concat(all(x))).ToArray();
+			var timer = new System.Windows.Forms.Timer { Interval = 50 };
+			timer.Tick += (s, e) =>
+			{
+				var answer = Application.OpenForms.Cast<Form>().Where(x => x.Visible).SelectMany(all).OfType<Button>().FirstOrDefault(x => x.Text == button);
+				if (answer != null)
+				{
+					timer.Stop();
+					asked(all(answer.FindForm()).OfType<Label>().Last().Text);
+					answer.PerformClick();
+				}
+			};
+			timer.Start();
+		}
+
 		/// <summary>Runs an Encryption menu command on one object, answering its question with Yes; gives the question.</summary>
 		private string RunEncryption(string command, ICloudItem item)
 		{
 			string question = null;
 			var type = typeof(TalraRo.CloudXplorer.AmazonS3.ObjectItem).Assembly.GetType("TalraRo.CloudXplorer.AmazonS3.Commands." + command);
-			Func<Control, Control[]> all = null;
-			all = c => c.Controls.Cast<Control>().SelectMany(x => new[] { x }.Concat(all(x))).ToArray();
 			RunUi(owner =>
 			{
-				var timer = new System.Windows.Forms.Timer { Interval = 50 };
-				timer.Tick += (s, e) =>
-				{
-					var yes = Application.OpenForms.Cast<Form>().Where(x => x.Visible).SelectMany(all).OfType<Button>().FirstOrDefault(x => x.Text == "Yes");
-					if (yes != null)
-					{
-						timer.Stop();
-						question = all(yes.FindForm()).OfType<Label>().Last().Text;
-						yes.PerformClick();
-					}
-				};
-				timer.Start();
+				AnswerQuestion("Yes", q => question = q);
 				return ((CommandBase)Activator.CreateInstance(type, true)).ExecuteAsync(new CommandState(item.GetParent(), new[] { item }));
 			});
 			return question;
