@@ -251,7 +251,7 @@ namespace TalraRo.CloudXplorer.AmazonS3.UI
                                     });
                                 }
 
-                                if (Model.AclModified)
+                                if (Model.AclModified && Model.PermissionsApplyAll)
                                 {
                                     await obj.SetAclAsync(Model.Acl);
                                 }
