@@ -96,6 +96,7 @@ namespace TalraRo.CloudXplorer.AmazonS3.UI
                 .Select(x => new Tuple<int, S3Object>(x.Item1, item.Parent == null
                     ? item.Bucket.GetObjectReference(x.Item2)
                     : item.Parent.GetObjectReference(x.Item2)))
+                    .OrderByDescending(x => x.Item1)
                     .ToArray();
 
             return Task.Run(async () =>
@@ -265,9 +266,9 @@ namespace TalraRo.CloudXplorer.AmazonS3.UI
                                 {
                                     ObjectProperties properties;
 
-                                    // Even with no header edits a fresh properties object is sent,
-                                    // so a metadata-only save does not carry over the old headers
-                                    // from obj.Properties.
+                                    // Even with no header edits a fresh properties object is sent;
+                                    // SetPropertiesAsync keeps the object's own value for each
+                                    // header left empty, so a metadata-only save keeps them.
                                     if (!Model.PropertiesModified)
                                         properties = new ObjectProperties("properties");
                                     else
@@ -320,6 +321,11 @@ namespace TalraRo.CloudXplorer.AmazonS3.UI
                         }
                     }, token.Token);
                 }
+                catch (OperationCanceledException)
+                {
+                    if (!token.IsCancellationRequested)
+                        throw;
+                }
                 finally
                 {
                     if (token.IsCancellationRequested)
@@ -327,9 +333,10 @@ namespace TalraRo.CloudXplorer.AmazonS3.UI
 
                     token.Dispose();
                 }
-                // Runs only when no exception escapes, so a failed or cancelled save stays marked
+                // Runs only when the save completes, so a failed or cancelled save stays marked
                 // as modified.
-                Model.IsModified = false;
+                if (!canceled)
+                    Model.IsModified = false;
             }
 
             return canceled;
