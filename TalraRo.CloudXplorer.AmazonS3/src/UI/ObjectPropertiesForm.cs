@@ -424,7 +424,13 @@ namespace TalraRo.CloudXplorer.AmazonS3.UI
                 }
                 catch (Exception)
                 {
-                    ;
+                    // Without the stored metadata, saving the grid would replace it, so the
+                    // metadata tab is withdrawn.
+                    if (!IsDisposed)
+                    {
+                        metaDataGridView.Tag = null;
+                        tabControl.TabPages.Remove(metaDataTabPage);
+                    }
                 }
 
                 // The list view mirrors model.Versions through ListChanged. ItemDeleted removes
@@ -1033,7 +1039,8 @@ namespace TalraRo.CloudXplorer.AmazonS3.UI
                     }
                     break;
                 case Keys.F2:
-                    if (versionsListView.FocusedItem != null)
+                    if (versionsListView.FocusedItem != null
+                        && versionsListView.LabelEdit)
                     {
                         versionsListView.FocusedItem.BeginEdit();
                     }
