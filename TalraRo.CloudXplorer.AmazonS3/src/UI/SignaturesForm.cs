@@ -37,7 +37,9 @@ namespace TalraRo.CloudXplorer.AmazonS3.UI
             // Each assignment that changes the value raises ValueChanged, which rebuilds the link
             // text. The value left in place is one hour from now.
             expiryTimePicker.Value = DateTime.Now.Date;
-            expiryTimePicker.Value = DateTime.Now.AddHours(1);
+            DateTime expiry = DateTime.Now.AddHours(1);
+            expiryDatePicker.Value = expiry;
+            expiryTimePicker.Value = expiry;
         }
 
         private void expiryDatePicker_ValueChanged(object sender, EventArgs e)
