@@ -371,11 +371,12 @@ namespace TalraRo.CloudXplorer.AmazonS3
                         string relativeName = GetRelativePath(item, source);
 
                         // Copying onto the source itself needs a new name, e.g. "report.txt"
-                        // becomes "report - Copy.txt".
+                        // becomes "report - Copy.txt"; the subfolders of the name are kept.
                         if (source.Equals(target))
                         {
-                            relativeName = string.Format("{0} - {1}{2}", Path.GetFileNameWithoutExtension(relativeName),
-                                Resources.Copy, Path.GetExtension(relativeName));
+                            int nameStart = relativeName.LastIndexOfAny(new[] { '/', '\\' }) + 1;
+                            relativeName = string.Format("{0}{1} - {2}{3}", relativeName.Substring(0, nameStart),
+                                Path.GetFileNameWithoutExtension(relativeName), Resources.Copy, Path.GetExtension(relativeName));
                         }
 
                         context.Post(_ => dialog.ItemPath = string.Format("{0}:{1}", source is BucketItem ? Resources.Root : source.Name, relativeName), null);
