@@ -261,6 +261,40 @@ namespace CloudXplorer.Tests
 		}
 
 		[Fact]
+		public void DeleteAsksFirstAndNoKeepsTheObject()
+		{
+			Put("kept.txt", "1");
+			string question = null;
+			var item = Item("kept.txt");
+			RunUi(owner => { AnswerQuestion("No", q => question = q); return manager.DeleteAsync(owner, new[] { item }, false, false); });
+			Assert.Contains("kept.txt", question);
+			Assert.True(Exists("kept.txt"));
+		}
+
+		[Fact]
+		public void FolderCopiedOntoItsParentKeepsItsSubfolders()
+		{
+			Put("top/sub/c.txt", "nested");
+			var folder = Item("top");
+			RunUi(owner => manager.CopyAsync(owner, new[] { folder }, Bucket));
+			Assert.Equal("nested", Text("top/sub/c - Copy.txt"));
+		}
+
+		[Fact]
+		public void FailedUploadThatWaitsShowsTheError()
+		{
+			var file = Path.Combine(Path.GetTempPath(), "up-" + Guid.NewGuid().ToString("N") + ".txt");
+			File.WriteAllText(file, "lost");
+			string error = null;
+			RunUi(owner =>
+			{
+				AnswerQuestion("OK", q => error = q);
+				return manager.UploadAsync(owner, new[] { file }, manager.GetChild(account, bucket + "gone"), UploadBehavior.ForceOverwrite);
+			});
+			Assert.NotNull(error);
+		}
+
+		[Fact]
 		public void BucketPropertiesShowTheBucket()
 		{
 			Assert.Equal(bucket, Shown(Bucket, "BucketPropertiesForm", "nameTextBox"));
