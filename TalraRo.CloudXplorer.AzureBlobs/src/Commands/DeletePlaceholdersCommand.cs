@@ -59,7 +59,7 @@ namespace TalraRo.CloudXplorer.AzureBlobs.Commands
             {
                 // With no selection the parent itself is processed, so a container can be cleared
                 // in one step.
-                var items = state.Items ?? new ICloudItem[] { state.Parent };
+                var items = state.Items != null && state.Items.Length > 0 ? state.Items : new ICloudItem[] { state.Parent };
                 var source = items[0].GetParent();
                 // Captured on the UI thread so the background work can update the dialog through
                 // it.
