@@ -51,9 +51,9 @@ namespace TalraRo.CloudXplorer.AzureBlobs.Commands
         public override async Task ExecuteAsync(CommandState state)
         {
             if (!CanExecute(state)) return;
-            // With no item array the container itself becomes the single item, so discovery walks
-            // the whole container.
-            var items = state.Items ?? new[] { state.Parent };
+            // With no item array, or an empty one, the container itself becomes the single item, so
+            // discovery walks the whole container.
+            var items = state.Items != null && state.Items.Length > 0 ? state.Items : new[] { state.Parent };
             // The source path shown in the dialog is built from the first item's parent, so with
             // several items it shows only that first parent.
             var root = items[0].GetParent(); // we have to handle things on container level anyways
