@@ -49,9 +49,9 @@ namespace TalraRo.CloudXplorer.AzureBlobs.Commands
         public override async Task ExecuteAsync(CommandState state)
         {
             if (!CanExecute(state)) return;
-            // Without an item array the parent container is used as the only item, so the whole
+            // Without any items the parent container is used as the only item, so the whole
             // container is snapshotted.
-            var items = state.Items ?? new[] { state.Parent };
+            var items = state.Items != null && state.Items.Length > 0 ? state.Items : new[] { state.Parent };
             var root = items[0].GetParent(); // we have to handle things on container level anyways
             var context = SynchronizationContext.Current;
             var dialog = new OperationsProgressDialog
