@@ -122,8 +122,8 @@ namespace TalraRo.CloudXplorer.AzureBlobs.Infrastructure
             {
                 // With failIfExists, a 412 (blob already there) is swallowed and the properties
                 // stay unchanged; any other status is rethrown. Without failIfExists every
-                // StorageException is swallowed.
-                if (failIfExists && ex.RequestInformation.HttpStatusCode != 412)
+                // StorageException is rethrown.
+                if (!failIfExists || ex.RequestInformation.HttpStatusCode != 412)
                 {
                     throw;
                 }
