@@ -141,9 +141,12 @@ namespace TalraRo.CloudXplorer.AzureBlobs.Infrastructure
 
         public bool Equals(BlobProperties other)
         {
-            // Equality ignores Snapshot, so a snapshot equals its base blob of the same type and
-            // name.
+            // Equality includes Snapshot, so a snapshot differs from its base blob and from other
+            // snapshots of the same type and name.
             if (BlobType != other.BlobType)
+                return false;
+
+            if (Snapshot != other.Snapshot)
                 return false;
 
             if (!String.Equals(Name, other.Name, StringComparison.CurrentCulture))
