@@ -176,9 +176,13 @@ namespace TalraRo.CloudXplorer.AzureBlobs.Infrastructure
             var length = Properties.Length;
             var blockSize = LargeBlockSize;
             var numBlocks = (int) Math.Ceiling((double) length/blockSize);
-            // When the large block size would need more blocks than the service allows, the count
-            // is recomputed by dividing the length by 50000 instead.
-            if (numBlocks > MaxNumberOfBlocks) numBlocks = (int) Math.Ceiling(length/50000d);
+            // When the large block size would need more blocks than the service allows, the block
+            // size is raised so the length fits in the allowed count, and the count is recomputed.
+            if (numBlocks > MaxNumberOfBlocks)
+            {
+                blockSize = (int) Math.Ceiling((double) length/MaxNumberOfBlocks);
+                numBlocks = (int) Math.Ceiling((double) length/blockSize);
+            }
 
             var blockIds = new string[numBlocks];
             var uncommittedBlocks = new List<Block>();
@@ -203,9 +207,8 @@ namespace TalraRo.CloudXplorer.AzureBlobs.Infrastructure
             await
                 ParallelHelper.ForEachAsync(Enumerable.Range(0, numBlocks), TaskHelper.UploadDop, async idx =>
                 {
-                    // Offsets are computed from idx and blockSize even when numBlocks was raised
-                    // past the large-block split, so each block covers idx*LargeBlockSize bytes of
-                    // the source.
+                    // Offsets are computed from idx and blockSize, so each block starts
+                    // idx*blockSize bytes into the source.
                     var fileOffset = idx*blockSize;
                     var currentLength = Math.Min(blockSize, length - fileOffset);
 
@@ -366,6 +369,9 @@ namespace TalraRo.CloudXplorer.AzureBlobs.Infrastructure
         public override async Task PutAsync(string path, long length, bool failIfExists, Func<long, bool> callback)
         {
             Properties.Length = length;
+
+            if (failIfExists && await ((CloudBlockBlob) GetBlob()).ExistsAsync())
+                throw new IOException("The blob already exists.");
 
             // Files longer than one large block go through the resumable block path; smaller ones
             // are sent in one request.
