@@ -364,19 +364,20 @@ namespace TalraRo.CloudXplorer.AzureBlobs.Infrastructure {
             return ListBlobsAsync(null, null, false, true, includes);
         }
 
-        internal Task<IEnumerable<IBlobItem>> ListBlobsAsync(string prefix, Folder parent, bool skipPlaceHolder, bool flattenHierarchy, ListInclude includes) {
+        internal async Task<IEnumerable<IBlobItem>> ListBlobsAsync(string prefix, Folder parent, bool skipPlaceHolder, bool flattenHierarchy, ListInclude includes) {
             try {
-                return ListBlobsWithFallbackAsync(prefix, parent, skipPlaceHolder, flattenHierarchy, includes);
+                return await ListBlobsWithFallbackAsync(prefix, parent, skipPlaceHolder, flattenHierarchy, includes);
             } catch(StorageException ex) {
                 // Prior DevStorage emulator used invalid prefix option
                 // so use 2012-02-12 api.
                 Microsoft.WindowsAzure.Storage.RequestResult result = ex.RequestInformation;
                 if(result != null && result.HttpStatusCode == 400 && Account.Type == StorageAccountType.AzureDevStorage) {
                     BlobStorage.DevStorageApiVersion = "2012-02-12";
-                    return ListBlobsWithFallbackAsync(prefix, parent, skipPlaceHolder, flattenHierarchy, includes);
+                } else {
+                    throw;
                 }
-                throw;
             }
+            return await ListBlobsWithFallbackAsync(prefix, parent, skipPlaceHolder, flattenHierarchy, includes);
         }
 
         internal async Task<IEnumerable<IBlobItem>> ListBlobsWithFallbackAsync(string prefix, Folder parent, bool skipPlaceHolder, bool flattenHierarchy, ListInclude includes) {
