@@ -124,10 +124,9 @@ namespace TalraRo.CloudXplorer.AzureBlobs.Infrastructure
                 // propagates.
                 if (e.RequestInformation.HttpStatusCode != 409)
                     throw;
-                // A negative Length is treated as unknown, so properties are fetched before the
+                // Length holds the requested size, so the stored properties are fetched before the
                 // sizes are compared.
-                if (Properties.Length < 0)
-                    await GetPropertiesAsync();
+                await GetPropertiesAsync();
                 if (Properties.Length != length)
                     await ResizeAsync(length);
                 if (!resume)
@@ -161,8 +160,8 @@ namespace TalraRo.CloudXplorer.AzureBlobs.Infrastructure
                 
             }
 
-            // When written ranges exist, only this branch's result is returned and length is not
-            // used. A range that starts at or before offset only moves offset past its end.
+            // When written ranges exist, the loop after this branch continues from the end of the
+            // last one up to length. A range that starts at or before offset only moves offset past its end.
             if (ranges.Count > 0)
             {
                 foreach (var range in ranges)
@@ -187,8 +186,6 @@ namespace TalraRo.CloudXplorer.AzureBlobs.Infrastructure
                         offset = range.End + 1;
                     }
                 }
-
-                return result;
             }
             
             while (offset < length)
@@ -453,7 +450,7 @@ namespace TalraRo.CloudXplorer.AzureBlobs.Infrastructure
             catch (StorageException e)
             {
                 // With failIfExists, a 412 is swallowed and Properties are left unchanged.
-                if (failIfExists && e.RequestInformation.HttpStatusCode != 412)
+                if (!failIfExists || e.RequestInformation.HttpStatusCode != 412)
                     throw;
             }
         }
@@ -522,7 +519,7 @@ namespace TalraRo.CloudXplorer.AzureBlobs.Infrastructure
 
                     if (Properties.Length != vhd.MaxSize + 512)
                     {
-                        await ClearPageAsync(Properties.Length/512 + 1);
+                        await ClearPageAsync(Properties.Length/512 - 1);
                         await ResizeAsync(vhd.MaxSize + 512);
                         await PutPageAsync(vhd.MaxSize/512, (vhd.DiskType == DiskType.Fixed
                             ? vhd.Footer
