@@ -224,13 +224,16 @@ namespace TalraRo.CloudXplorer.AzureBlobs.Mount
                     ZipMountInfo zipInfo = (ZipMountInfo)((MountBlobItem)item).MountInfo;
                     if (!zipInfo.IsDirectory)
                     {
-                        ZipFile zip = ZipFile.Read(new ObjectStream<BlobItem>(new BlobItem(this.Blob), true));
-                        if (zip != null)
+                        using (Stream blobStream = new ObjectStream<BlobItem>(new BlobItem(this.Blob), true))
+                        using (ZipFile zip = ZipFile.Read(blobStream))
                         {
-                            ZipEntry entry = zip.Entries.FirstOrDefault(x => string.Equals(x.FileName, zipInfo.Prefix, StringComparison.CurrentCulture));
-                            if (entry != null)
+                            if (zip != null)
                             {
-                                entry.Extract(stream);
+                                ZipEntry entry = zip.Entries.FirstOrDefault(x => string.Equals(x.FileName, zipInfo.Prefix, StringComparison.CurrentCulture));
+                                if (entry != null)
+                                {
+                                    entry.Extract(stream);
+                                }
                             }
                         }
                     }
