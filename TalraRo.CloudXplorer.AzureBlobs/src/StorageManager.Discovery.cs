@@ -236,12 +236,13 @@ namespace TalraRo.CloudXplorer.AzureBlobs
                     result.Add(directoryInfo);
 
                     // Discovery recursive
+                    ulong baseCount = totalCount, baseSize = totalSize;
                     var discovery = DiscoverFiles(directoryInfo.GetFileSystemInfos().Select(x => x.FullName).ToArray(), (count, size) =>
                         {
-                            // The child call reports its own totals, which are folded into this
-                            // level's totals before asking the outer callback whether to stop.
-                            totalCount += count;
-                            totalSize += size;
+                            // The child call reports its own running totals, which are added to this
+                            // level's totals from before the walk before asking the outer callback whether to stop.
+                            totalCount = baseCount + count;
+                            totalSize = baseSize + size;
 
                             // Stop running if a user aborted
                             return callback(totalCount, totalSize);
