@@ -312,15 +312,15 @@ namespace TalraRo.CloudXplorer.AzureBlobs
                                                     }, null);
                                             }
 
-                                            if (targetBlob.Properties.CopyStatus == CopyStatus.Failed)
+                                            if (targetBlob.Properties.CopyStatus == CopyStatus.Failed ||
+                                                targetBlob.Properties.CopyStatus == CopyStatus.Aborted)
                                             {
                                                 throw new ApplicationException(targetBlob.Properties.CopyStatusDescription);
                                             }
 
-                                            // An aborted copy counts as done here, just like a
-                                            // successful one.
-                                            if (targetBlob.Properties.CopyStatus == CopyStatus.Success ||
-                                                targetBlob.Properties.CopyStatus == CopyStatus.Aborted)
+                                            // An aborted copy is handled like a failed one; only
+                                            // a successful one counts as done.
+                                            if (targetBlob.Properties.CopyStatus == CopyStatus.Success)
                                             {
                                                 break;
                                             }
