@@ -202,7 +202,7 @@ namespace TalraRo.CloudXplorer.AzureBlobs
                 return (token != null) && token.IsCancellationRequested;
             };
 
-            ParallelState parallel = new ParallelState(items.Length, OnProgress);
+            ParallelState parallel = new ParallelState(workItems.Count, OnProgress);
             async Task Task(int idx)
             {
                 MountBlobItem mountBlobItem;
@@ -309,6 +309,9 @@ namespace TalraRo.CloudXplorer.AzureBlobs
                     fileStream = new FileStream(target1 + ".download", FileMode.OpenOrCreate, FileAccess.Write, FileShare.ReadWrite | FileShare.Delete);
                     try
                     {
+                        // A longer leftover side file is cut to the blob's length; the blocks a
+                        // resumed download already holds stay.
+                        fileStream.SetLength(item is BlobItem ? ((BlobItem)item).Blob.Properties.Length : 0);
                         if (item is BlobItem blobItem2)
                         {
                             await blobItem2.Blob.GetAsync(fileStream, blobItem2.Blob.Properties.Snapshot, OnProgress);
@@ -379,6 +382,7 @@ namespace TalraRo.CloudXplorer.AzureBlobs
                         catch (Exception ex)
                         {
                             Log.Exception(ex);
+                            throw;
                         }
                     }
                     else
