@@ -517,7 +517,7 @@ namespace TalraRo.CloudXplorer.AzureBlobs
                                         {
                                             Log.Exception(firstStorageException);
                                             // something stopped us creating a temporary block blob, so just drop out to report that
-                                            break;
+                                            throw exception;
                                         }
                                     }
                                     else
