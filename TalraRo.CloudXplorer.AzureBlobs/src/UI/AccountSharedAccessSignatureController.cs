@@ -79,7 +79,7 @@ namespace TalraRo.CloudXplorer.AzureBlobs.UI
             string uri;
 
             // The scheme is https if the account uses https or the link is restricted to https. A
-            // non-empty AdditionalInfo switches the host to the "file" label with that suffix.
+            // non-empty AdditionalInfo switches the host to the "blob" label with that suffix.
             if(String.IsNullOrEmpty(accountInfo.AdditionalInfo))
             {
                 uri =
@@ -90,7 +90,7 @@ namespace TalraRo.CloudXplorer.AzureBlobs.UI
             {
                 uri =
                     String.Format("{0}{1}.{2}.{3}", (accountInfo.UseHttps || Model.IsHttpsOnly) ? "https://" : "http://", accountInfo.AccountName,
-                                  "file", accountInfo.AdditionalInfo);
+                                  "blob", accountInfo.AdditionalInfo);
             }
 
 
