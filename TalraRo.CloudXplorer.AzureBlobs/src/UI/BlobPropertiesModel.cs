@@ -592,8 +592,8 @@ namespace TalraRo.CloudXplorer.AzureBlobs.UI
 
         /// <summary>
         /// Tests the backing fields rather than the *Modified flags, so an edit back to null does
-        /// not count here. ResetProperties clears the fields but leaves the flags set, so the
-        /// getters keep returning the now-null values.
+        /// not count here. ResetProperties clears both the fields and the flags, so the getters
+        /// return the loaded values again.
         /// </summary>
         public bool PropertiesModified
         {
@@ -611,6 +611,7 @@ namespace TalraRo.CloudXplorer.AzureBlobs.UI
         public void ResetProperties()
         {
             m_contentType = m_contentEncoding = m_contentDisposition = m_contentLanguage = m_cacheControl = null;
+            ContentTypeModified = ContentEncodingModified = ContentDispositionModified = ContentLanguageModified = CacheControlModified = false;
         }
 
         /// <summary>
