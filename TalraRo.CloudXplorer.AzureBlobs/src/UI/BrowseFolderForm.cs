@@ -198,8 +198,15 @@ namespace TalraRo.CloudXplorer.AzureBlobs.UI
                     treeView.EndUpdate();
                 }
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                if (!IsDisposed && node.TreeView != null)
+                {
+                    node.Nodes.Clear();
+                    node.Nodes.Add(new NotLoadedNode());
+                    node.Collapse();
+                    TaskDialogMessageBox.Show(this, ExceptionHelper.GetExceptionMessage(ex), Resources.CloudXplorer, MessageBoxButtons.OK, MessageBoxIcon.Error);
+                }
             }
             finally
             {
