@@ -184,8 +184,12 @@ namespace TalraRo.CloudXplorer.AzureBlobs.UI
                 if (e.Item.Checked)
                 {
                     this.Controller.Model.SelectedPolicy = (SharedAccessPolicy)e.Item.Tag;
-                    this.EnableOkButton();
                 }
+                else
+                {
+                    this.Controller.Model.SelectedPolicy = null;
+                }
+                this.EnableOkButton();
             }
             finally
             {
