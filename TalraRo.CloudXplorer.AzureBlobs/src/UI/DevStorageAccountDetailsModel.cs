@@ -23,6 +23,7 @@ namespace TalraRo.CloudXplorer.AzureBlobs.UI
 
             AccountName = info.AccountName;
             AccountKey = info.AccountKey;
+            GroupName = info.GroupName;
             IsReadOnly = info.IsReadOnly;
             UseSecondaryEndpoint = info.UseSecondaryEndpoint;
         }
