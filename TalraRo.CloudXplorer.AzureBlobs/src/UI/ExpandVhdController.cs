@@ -34,7 +34,7 @@ namespace TalraRo.CloudXplorer.AzureBlobs.UI
                     long size = blob.Properties.Length;
                     await blob.ResizeAsync(newSize + 512L);
 
-                    await blob.ClearPageAsync(size / 512L);
+                    await blob.ClearPageAsync((size - 512L) / 512L);
 
                     // The footer is written at byte offset newSize, the last 512 bytes of the
                     // blob. For newSize 2147483648, that is page index 4194304.
