@@ -140,6 +140,22 @@ namespace CloudXplorer.Tests
 		}
 
 		[Fact]
+		public void DevelopmentAccountKeepsItsGroupWhenEdited()
+		{
+			var type = StorageAccountType.AzureDevStorage;
+			var info = IoC.Resolve<IStorageAccountInfoFactory>(type).CreateAccountInfo("devstoreaccount1", Convert.ToBase64String(Sdk.Credentials.ExportKey()), false);
+			info.GroupName = "local";
+			StorageAccount edited = null;
+			RunUi(owner =>
+			{
+				Answer("DevStorageAccountDetailsForm", f => Find<Button>(f, "okButton").PerformClick());
+				edited = IoC.Resolve<IStorageAccountManager>(type).ShowProperties(new Win32Window(owner), new StorageAccount(info, type));
+				return Task.FromResult(0);
+			});
+			Assert.Equal("local", edited.AccountInfo.GroupName);
+		}
+
+		[Fact]
 		public void NewContainerIsCreatedAndListed()
 		{
 			var name = container.Name + "b";
@@ -719,6 +735,105 @@ namespace CloudXplorer.Tests
 			});
 			var policy = container.GetPermissionsAsync().Result.SharedAccessPolicies.Values.Single();
 			Assert.InRange((policy.SharedAccessExpiryTime - policy.SharedAccessStartTime).Value.TotalDays, 364, 367);
+		}
+
+		[Fact]
+		public void ContentTypeAppliedInPropertiesShowsAgain()
+		{
+			Put("t.txt", "typed");
+			string shown = null;
+			RunUi(async owner =>
+			{
+				Answer("BlobPropertiesForm", f =>
+				{
+					var advanced = Find<Button>(f, "advancedButton");
+					var apply = Find<Button>(f, "applyButton");
+					Answer("AdvancedBlobPropertiesForm", a => { Find<TextBox>(a, "contentTypeTextBox").Text = "text/html"; Find<Button>(a, "okButton").PerformClick(); });
+					advanced.PerformClick();
+					apply.PerformClick();
+					var wait = new System.Windows.Forms.Timer { Interval = 50 };
+					wait.Tick += (s, e) =>
+					{
+						if (apply.Enabled || !advanced.Enabled) return;
+						wait.Stop();
+						Answer("AdvancedBlobPropertiesForm", a => { shown = Find<TextBox>(a, "contentTypeTextBox").Text; a.Close(); });
+						advanced.PerformClick();
+						f.Close();
+					};
+					wait.Start();
+				});
+				manager.ShowProperties(owner, new[] { await Item("t.txt") });
+				await Until(() => Task.FromResult(shown != null));
+			});
+			var blob = container.GetBlockBlobReference("t.txt");
+			blob.FetchAttributesAsync().Wait();
+			Assert.Equal("text/html", blob.Properties.ContentType);
+			Assert.Equal("text/html", shown);
+		}
+
+		[Fact]
+		public void AccountSignatureOfAnAccountWithEndpointSuffixLinksItsBlobHost()
+		{
+			var type = StorageAccountType.AzureBlobs;
+			var info = IoC.Resolve<IStorageAccountInfoFactory>(type).CreateAccountInfo("myaccount", Convert.ToBase64String(Encoding.ASCII.GetBytes("secret key")), true);
+			info.GetType().GetProperty("AdditionalInfo").SetValue(info, "core.chinacloudapi.cn");
+			var item = IoC.Resolve<ICloudItemFactory>(type).CreateAccountItem(new StorageAccount(info, type));
+			string link = null;
+			RunUi(owner =>
+			{
+				Answer("AccountSharedAccessSignatureForm", f =>
+				{
+					var wait = new System.Windows.Forms.Timer { Interval = 50 };
+					wait.Tick += (s, e) =>
+					{
+						link = Find<TextBox>(f, "signatureTextBox").Text;
+						if (string.IsNullOrEmpty(link)) return;
+						wait.Stop();
+						f.Close();
+					};
+					wait.Start();
+				});
+				((IContextMenuBehavior)item).GetMenuItems(null, Keys.None).Single(x => x != null && x.Text == TextOf("Signatures")).Execute(new CommandState(item));
+				return Task.FromResult(0);
+			});
+			Assert.StartsWith("https://myaccount.blob.core.chinacloudapi.cn/?", link);
+		}
+
+		[Fact]
+		public void FileIsUploadedOverASmallerPageBlob()
+		{
+			var file = Path.Combine(Path.GetTempPath(), "p" + Guid.NewGuid().ToString("N") + ".bin");
+			File.WriteAllBytes(file, Enumerable.Range(0, 2048).Select(x => (byte)(x % 251 + 1)).ToArray());
+			container.GetPageBlobReference(Path.GetFileName(file)).CreateAsync(512).Wait();
+			RunUi(owner => manager.UploadAsync(owner, new[] { file }, manager.GetChild(account, container.Name), UploadBehavior.PageBlob | UploadBehavior.ForceOverwrite));
+			var bytes = new byte[2048];
+			container.GetPageBlobReference(Path.GetFileName(file)).DownloadToByteArrayAsync(bytes, 0).Wait();
+			Assert.Equal(File.ReadAllBytes(file), bytes);
+		}
+
+		[Fact]
+		public void VhdExpandedClearsItsOldFooter()
+		{
+			var blob = container.GetPageBlobReference("f.vhd");
+			blob.CreateAsync(1024 * 1024 + 512).Wait();
+			var footer = new byte[512];
+			Encoding.ASCII.GetBytes("conectix").CopyTo(footer, 0);
+			blob.WritePagesAsync(new MemoryStream(footer), 1024 * 1024, null).Wait();
+			RunUi(async owner =>
+			{
+				var item = await Item("f.vhd");
+				Answer("ExpandVhdForm", f =>
+				{
+					f.Controls.OfType<ComboBox>().Single().SelectedIndex = 0;
+					f.Controls.OfType<NumericUpDown>().Single().Value = 2;
+					f.Controls.OfType<Button>().Single(x => x.Text == "OK").PerformClick();
+				});
+				Command(item, "ExpandVhd").Execute(new CommandState(item.GetParent(), new[] { item }));
+			});
+			AssertFixedVhd("f.vhd", 2 * 1024 * 1024);
+			var old = new byte[512];
+			blob.DownloadRangeToByteArrayAsync(old, 0, 1024 * 1024, 512).Wait();
+			Assert.All(old, x => Assert.Equal(0, x));
 		}
 
 		/// <summary>A command of the item's context menu, as the program lists it.</summary>
