@@ -425,8 +425,7 @@ namespace TalraRo.CloudXplorer.AzureBlobs
             string query;
 
             #region Localize confirm delete message
-            // The confirmation text is built, but this method shows no confirmation before
-            // deleting.
+            // The confirmation text is built and asked before deleting.
             if (items.Length > 1)
             {
                 query = string.Format(Resources.DeleteMultipleItems, items.Length);
@@ -448,6 +447,11 @@ namespace TalraRo.CloudXplorer.AzureBlobs
                 }
             } 
             #endregion
+            if (TaskDialogMessageBox.Show(new Win32Window(owner), query, Resources.CloudXplorer, MessageBoxButtons.YesNo,
+                                          MessageBoxIcon.Question) != DialogResult.Yes)
+            {
+                return;
+            }
 
             // The dialog's source path is taken from the first item's parent, with the root label
             // used when that parent is the account.

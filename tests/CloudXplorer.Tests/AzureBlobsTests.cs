@@ -83,6 +83,22 @@ namespace CloudXplorer.Tests
 			timer.Start();
 		}
 
+		/// <summary>Answers the next question shown with Yes.</summary>
+		private static void AnswerYes()
+		{
+			var timer = new System.Windows.Forms.Timer { Interval = 50 };
+			timer.Tick += (s, e) =>
+			{
+				var yes = Application.OpenForms.Cast<Form>().Where(x => x.Visible).SelectMany(All).OfType<Button>().FirstOrDefault(x => x.Text == "Yes");
+				if (yes != null)
+				{
+					timer.Stop();
+					yes.PerformClick();
+				}
+			};
+			timer.Start();
+		}
+
 		private static T Find<T>(Form form, string name) where T : Control
 		{
 			return (T)form.Controls.Find(name, true).Single();
@@ -257,9 +273,9 @@ namespace CloudXplorer.Tests
 		{
 			Put("gone.txt", "1");
 			Put("f/gone.txt", "2");
-			RunUi(async owner => await manager.DeleteAsync(owner, new[] { await Item("gone.txt"), await Item("f") }, false, false));
+			RunUi(async owner => { AnswerYes(); await manager.DeleteAsync(owner, new[] { await Item("gone.txt"), await Item("f") }, false, false); });
 			Assert.Empty(container.ListBlobsSegmentedAsync(null, true, BlobListingDetails.None, null, null, null, null).Result.Results);
-			RunUi(owner => manager.DeleteAsync(owner, new[] { manager.GetChild(account, container.Name) }, false, false));
+			RunUi(owner => { AnswerYes(); return manager.DeleteAsync(owner, new[] { manager.GetChild(account, container.Name) }, false, false); });
 			Assert.False(container.ExistsAsync().Result);
 		}
 
