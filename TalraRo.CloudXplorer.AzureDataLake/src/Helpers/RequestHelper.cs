@@ -134,6 +134,7 @@ namespace TalraRo.CloudXplorer.Azure.DataLake.Helpers
                         DataLakeStorageException e2 = new DataLakeStorageException(e.Message, e);
 
                         HttpWebResponse httpResponse = ((WebException)e).Response as HttpWebResponse;
+                        using (httpResponse)
                         if (httpResponse != null)
                         {
                             Log.LogResponse(httpResponse);
