@@ -19,9 +19,8 @@ namespace TalraRo.CloudXplorer.Azure.DataLake.Infrastructure
         {
             // Keys here must match GetObjectData: "LastModified" and "Length".
             this.LastModifiedUtc = (DateTime?)info.GetValue("LastModified", typeof(DateTime?));
-            // GetInt64 cannot hold a null length; a file saved with a null Length fails to
-            // deserialize here.
-            this.Length = info.GetInt64("Length");
+            // Length may be null, so it is read back as a nullable value.
+            this.Length = (long?)info.GetValue("Length", typeof(long?));
         }
 
         public override bool Equals(object obj)
@@ -40,9 +39,8 @@ namespace TalraRo.CloudXplorer.Azure.DataLake.Infrastructure
 
         public override int GetHashCode()
         {
-            // Hash uses case-sensitive Name while Equals ignores case, so names differing only in
-            // case can be equal but hash differently.
-            return base.Name.GetHashCode();
+            // Hash uses the same case-insensitive comparison of Name as Equals.
+            return StringComparer.CurrentCultureIgnoreCase.GetHashCode(base.Name);
         }
 
         public bool Equals(FileProperties other)
