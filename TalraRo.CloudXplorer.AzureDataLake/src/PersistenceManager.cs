@@ -64,10 +64,8 @@ namespace TalraRo.CloudXplorer.Azure.DataLake
         /// <returns></returns>
         public IEnumerable<ICloudItem> UnPersist(XmlNode doc)
         {
-            // Only the first Folder child is read, so at most one item comes back even if Persist
-            // wrote several.
-            XmlNode node = doc.SelectSingleNode("Folder");
-            if (node != null)
+            // Every Folder child is read, so each item Persist wrote comes back.
+            foreach (XmlNode node in doc.SelectNodes("Folder"))
             {
                 string accountName = XmlHelper.GetNodeStringValue(node, "Account");
                 string subscription = XmlHelper.GetNodeStringValue(node, "Subscription");
