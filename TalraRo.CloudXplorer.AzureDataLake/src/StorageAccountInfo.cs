@@ -198,9 +198,9 @@ namespace TalraRo.CloudXplorer.Azure.DataLake
         /// </returns>
         public override int GetHashCode()
         {
-            // Throws if AdditionalInfo is null. Names that differ only in case can hash
-            // differently even though Equals treats them as equal.
-            return this.AccountName.GetHashCode() ^ this.AdditionalInfo.GetHashCode();
+            // Hashes case-insensitively, matching Equals; a null AdditionalInfo hashes as zero.
+            return StringComparer.InvariantCultureIgnoreCase.GetHashCode(this.AccountName) ^
+                   (this.AdditionalInfo == null ? 0 : StringComparer.InvariantCultureIgnoreCase.GetHashCode(this.AdditionalInfo));
         }
 
         /// <summary>
