@@ -1099,10 +1099,12 @@ namespace TalraRo.CloudXplorer.Azure.DataLake
                            WaitHandle.WaitTimeout)
                         Application.DoEvents();
 
-                    // In this branch the task is never awaited, so an error in it does not reach
+                    // In this branch the task is awaited after the wait, so an error in it reaches
                     // the catch below.
                     @event.Dispose();
                     @event = null;
+
+                    await task;
                     }
                 else
                     {
@@ -1228,10 +1230,9 @@ namespace TalraRo.CloudXplorer.Azure.DataLake
                         return token.IsCancellationRequested;
                         };
 
-                    // ParallelState is sized by items.Length while indexes run over
-                    // workItems.Count, so it relies on the helper accepting idx values up to the
-                    // discovered count.
-                    var parallel = new ParallelState(items.Length, callback);
+                    // ParallelState is sized by workItems.Count, the same range the indexes run
+                    // over.
+                    var parallel = new ParallelState(workItems.Count, callback);
 
                     // Create work tasks.
                     await ParallelHelper.ForEachAsync(Enumerable.Range(0, workItems.Count), TaskHelper.DownloadDop, async idx =>
@@ -1328,6 +1329,10 @@ namespace TalraRo.CloudXplorer.Azure.DataLake
                             using (var stream = new FileStream(targetFileName + ".download", FileMode.OpenOrCreate, FileAccess.Write,
                                     FileShare.ReadWrite | FileShare.Delete))
                                 {
+                                // The side file is cut to the item's length: blocks kept for a
+                                // resume stay, and no bytes of a longer leftover remain past the end.
+                                stream.SetLength(item is FileItem ? item.Size.GetValueOrDefault() : 0);
+
                                 if (item is FileItem)
                                     {
                                     await ((FileItem) item).File.GetAsync(stream, bytesDownloaded =>
@@ -1606,7 +1611,19 @@ namespace TalraRo.CloudXplorer.Azure.DataLake
 
                     // The last argument fills the object state parameter and is not read by
                     // UploadAsync.
-                    await UploadAsync(owner, items, target, behavior, false);
+                    try
+                        {
+                        await UploadAsync(owner, items, target, behavior, false);
+                        }
+                    finally
+                        {
+                        if (behavior.HasFlag(UploadBehavior.Asynchronous))
+                            {
+                            var async = dataObj.GetAsync();
+                            if (async != null)
+                                async.EndOperation(0, IntPtr.Zero, DragDropEffects.Copy);
+                            }
+                        }
                     }
                 }
             else if (dataObj.GetDataPresent("FileGroupDescriptorW"))
@@ -1617,8 +1634,9 @@ namespace TalraRo.CloudXplorer.Azure.DataLake
                     var stream = dataObj.GetData("FileGroupDescriptorW") as System.IO.MemoryStream;
                     if (stream != null)
                         {
-                        // Descriptors whose attributes are 0 are dropped here.
-                        var items = DragDropHelper.EnumDescriptors(stream).Where(x => (int) x.FileAttributes > 0).ToArray();
+                        // All descriptors are kept, so each index matches its position in the
+                        // group.
+                        var items = DragDropHelper.EnumDescriptors(stream).ToArray();
                         if (items.Length > 0)
                             {
                             var async = dataObj.GetAsync();
