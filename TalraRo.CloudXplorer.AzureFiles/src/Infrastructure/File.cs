@@ -116,7 +116,7 @@ namespace TalraRo.CloudXplorer.AzureFiles.Infrastructure
 
 		/// <summary>
 		/// Splits the file into ranges of at most blockSize bytes for upload. With resume, only the
-		/// gaps before each range the service already holds are returned, and nothing after the
+		/// gaps before each range the service already holds are returned, plus whatever follows the
 		/// last existing range. If listing fails, or the service reports no ranges, it falls back
 		/// to chunking the whole length.
 		/// </summary>
@@ -164,6 +164,16 @@ namespace TalraRo.CloudXplorer.AzureFiles.Infrastructure
 							// and the next gap starts at End + 1.
 							offset = range.End + 1;
 						}
+					}
+					while (offset < length)
+					{
+						long len = Math.Min(blockSize, length - offset);
+						result.Add(new FileRange
+						{
+							Start = offset,
+							End = offset + len - 1
+						});
+						offset += len;
 					}
 					return result;
 				}
