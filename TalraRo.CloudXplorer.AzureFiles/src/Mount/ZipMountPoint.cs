@@ -260,15 +260,17 @@ namespace TalraRo.CloudXplorer.AzureFiles.Mount
                     {
                         // Now open a new zip file instance so we don't have to lock when downloading.
 
-                        var zip = ZipFile.Read(new ObjectStream<FileItem>(new FileItem(File), true));
-
-                        if (zip != null)
+                        using (var zipStream = new ObjectStream<FileItem>(new FileItem(File), true))
+                        using (var zip = ZipFile.Read(zipStream))
                         {
-                            var zipEntry = zip.Entries.FirstOrDefault(
-                                    x => string.Equals(x.FileName, zipInfo.Prefix, StringComparison.CurrentCulture));
+                            if (zip != null)
+                            {
+                                var zipEntry = zip.Entries.FirstOrDefault(
+                                        x => string.Equals(x.FileName, zipInfo.Prefix, StringComparison.CurrentCulture));
 
-                            if (zipEntry != null)
-                                zipEntry.Extract(stream);
+                                if (zipEntry != null)
+                                    zipEntry.Extract(stream);
+                            }
                         }
                     }
                 }
