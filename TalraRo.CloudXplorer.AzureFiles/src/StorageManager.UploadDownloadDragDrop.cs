@@ -51,13 +51,15 @@ namespace TalraRo.CloudXplorer.AzureFiles {
         if (@event != null) {
           // The synchronous path pumps the message loop while it waits, so the progress dialog
           // stays responsive. It polls every 250 ms instead of blocking the UI thread. The task
-          // itself is not awaited on this path.
+          // signals the event when it ends and is then awaited so its errors reach the catch.
           while (WaitHandle.WaitAny(new WaitHandle[] { @event }, TimeSpan.FromMilliseconds(250)) == WaitHandle.WaitTimeout) {
             Application.DoEvents();
           }
 
           @event.Dispose();
           @event = null;
+
+          await task;
         } else {
           await task;
         }
