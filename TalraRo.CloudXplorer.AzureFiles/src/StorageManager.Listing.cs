@@ -482,12 +482,16 @@ namespace TalraRo.CloudXplorer.AzureFiles
                     var dir = new DirectoryInfo(item);
                     result.Add(dir);
 
-                    // The nested callback adds the child's reported totals into this level's
-                    // totals before passing them on. A true result from the callback means cancel.
+                    // The nested callback adds the growth of the child's running totals into this
+                    // level's totals before passing them on. A true result from the callback means cancel.
+                    ulong reportedCount = 0;
+                    ulong reportedSize = 0;
                     var subcontent = DiscoverFiles(dir.GetFileSystemInfos().Select(x => x.FullName).ToArray(), (count, size) =>
                     {
-                        totalCount += count;
-                        totalSize += size;
+                        totalCount += count - reportedCount;
+                        totalSize += size - reportedSize;
+                        reportedCount = count;
+                        reportedSize = size;
 
                         return callback(totalCount, totalSize);
                     });
