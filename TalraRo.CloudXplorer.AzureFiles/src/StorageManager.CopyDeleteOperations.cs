@@ -62,7 +62,9 @@ namespace TalraRo.CloudXplorer.AzureFiles
                 // Copy.txt".
                 if (owner.source.Equals(owner.target))
                 {
-                    relativeName = string.Format("{0} - {1}{2}", Path.GetFileNameWithoutExtension(relativeName),
+                    relativeName = string.Format("{0}{1} - {2}{3}",
+                        relativeName.Substring(0, relativeName.Length - Path.GetFileName(relativeName).Length),
+                        Path.GetFileNameWithoutExtension(relativeName),
                         Resources.Copy, Path.GetExtension(relativeName));
                 }
 
@@ -129,12 +131,12 @@ namespace TalraRo.CloudXplorer.AzureFiles
                                             Log.Exception(ex);
                                             var statusCode = ex.RequestInformation.HttpStatusCode;
                                             // A 404 or 410 means the target file is gone, so
-                                            // polling stops without error. Any other storage error
+                                            // polling stops with an error. Any other storage error
                                             // is logged and polling continues with the properties
                                             // from the last successful fetch.
                                             if (statusCode == 404 || statusCode == 410)
                                             {
-                                                break;
+                                                throw;
                                             }
                                         }
 
@@ -164,13 +166,13 @@ namespace TalraRo.CloudXplorer.AzureFiles
                                                     }, null);
                                         }
 
-                                        if (targetFile.Properties.CopyStatus == CopyStatus.Failed)
+                                        if (targetFile.Properties.CopyStatus == CopyStatus.Failed ||
+                                            targetFile.Properties.CopyStatus == CopyStatus.Aborted)
                                         {
                                             throw new ApplicationException(targetFile.Properties.CopyStatusDescription);
                                         }
 
-                                        if (targetFile.Properties.CopyStatus == CopyStatus.Success ||
-                                            targetFile.Properties.CopyStatus == CopyStatus.Aborted)
+                                        if (targetFile.Properties.CopyStatus == CopyStatus.Success)
                                         {
                                             break;
                                         }
