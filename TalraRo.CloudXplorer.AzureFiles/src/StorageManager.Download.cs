@@ -139,8 +139,8 @@ namespace TalraRo.CloudXplorer.AzureFiles
                 }
                 #endregion
 
-                // OpenOrCreate does not truncate, so a longer leftover ".download" file would keep
-                // its extra bytes past the new data.
+                // The ".download" file is cut to the item's length, so blocks kept for a resume
+                // stay and no bytes of a longer leftover remain past the new data.
                 using (FileStream targetStream = new FileStream(targetFileName + ".download", FileMode.OpenOrCreate, FileAccess.Write, FileShare.Read | FileShare.Write | FileShare.Delete))
                 {
                     if (item is FileItem)
@@ -148,12 +148,14 @@ namespace TalraRo.CloudXplorer.AzureFiles
                         var file = ((FileItem)item).File;
                         // A listing gives only the length: the content encoding (gzip, below) and the ETag come with the properties.
                         await file.GetPropertiesAsync();
+                        targetStream.SetLength(file.Properties.Length);
                         await file.GetAsync(targetStream, bytesDownloaded =>
                                                               downloadState.parallel.SetProgress(idx, bytesDownloaded));
                     }
                     else if (item is MountBlobItem)
                     {
                         MountBlobItem blob = (MountBlobItem)item;
+                        targetStream.SetLength(0);
                         using (ProgressAwareStream progressAwareStream = new ProgressAwareStream(targetStream, bytesDownloaded => downloadState.parallel.SetProgress(idx, bytesDownloaded)))
                         {
                             await blob.DownloadAsync(progressAwareStream);
@@ -184,9 +186,10 @@ namespace TalraRo.CloudXplorer.AzureFiles
                     }
                     catch (Exception exc)
                     {
-                        // A failed decompression is only logged. The ".download" file then stays
-                        // and the item still counts as finished.
+                        // A failed decompression is logged and passed on to the error handling
+                        // below. The ".download" file then stays.
                         Log.Exception(exc);
+                        throw;
                     }
                 }
                 #endregion
