@@ -156,8 +156,8 @@ namespace TalraRo.CloudXplorer.AzureFiles.UI
                                 }
                             }, null);
 
-                            // Throws out of Task.Run, so the exception reaches the caller after
-                            // the finally block runs.
+                            // Throws out of Task.Run. The catch below turns it into a canceled
+                            // result after the finally block runs.
                             token.Token.ThrowIfCancellationRequested();
 
                             await ParallelHelper.ForEachAsync(
@@ -258,6 +258,13 @@ namespace TalraRo.CloudXplorer.AzureFiles.UI
 
                     // Reached only if every step completed without throwing.
                     Model.IsModified = false;
+                }
+                catch (OperationCanceledException)
+                {
+                    if (!token.IsCancellationRequested)
+                    {
+                        throw;
+                    }
                 }
                 finally
                 {
