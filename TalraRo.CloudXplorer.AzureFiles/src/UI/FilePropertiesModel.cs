@@ -369,7 +369,7 @@ namespace TalraRo.CloudXplorer.AzureFiles.UI
         }
 
         /// <summary>
-        /// Only the override values are cleared; the *Modified flags and IsModified keep their
+        /// The override values and the *Modified flags are cleared; IsModified keeps its
         /// state.
         /// </summary>
         public void ResetProperties()
@@ -379,6 +379,11 @@ namespace TalraRo.CloudXplorer.AzureFiles.UI
                 this.m_contentEncoding =
                 this.m_contentDisposition =
                 this.m_contentLanguage = null;
+            this.CacheControlModified =
+                this.ContentTypeModified =
+                this.ContentEncodingModified =
+                this.ContentDispositionModified =
+                this.ContentLanguageModified = false;
         }
 
         // Metadata-related
