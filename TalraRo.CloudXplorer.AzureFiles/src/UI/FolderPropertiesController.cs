@@ -321,11 +321,18 @@ namespace TalraRo.CloudXplorer.AzureFiles.UI
                         }
                     }, token.Token);
                 }
+                catch (OperationCanceledException)
+                {
+                    if (!token.IsCancellationRequested)
+                    {
+                        throw;
+                    }
+                }
                 finally
                 {
-                    // Unlike CalcLength, exceptions are not caught here. A cancellation or a
-                    // storage error propagates to the caller after the token is disposed, so the
-                    // return value reports a cancel only when the call completes without throwing.
+                    // Unlike CalcLength, only a requested cancellation is caught here. A storage
+                    // error propagates to the caller after the token is disposed, so the return
+                    // value reports a cancel when the user cancelled the operation.
                     if (token.IsCancellationRequested)
                     {
                         // Operation canceled.
