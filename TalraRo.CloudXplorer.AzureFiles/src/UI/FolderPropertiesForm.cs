@@ -253,7 +253,7 @@ namespace TalraRo.CloudXplorer.AzureFiles.UI
           }
         }
 
-        DialogResult = DialogResult.Cancel;
+        DialogResult = DialogResult.OK;
         Close();       
       }
     }
@@ -425,8 +425,6 @@ namespace TalraRo.CloudXplorer.AzureFiles.UI
             if (IsDisposed)
               return;
 
-            metaDataGridView.Enabled = true;
-            
             var metadata = m_controller.Model.Metadata;
             if (metadata != null)
             {
@@ -435,6 +433,8 @@ namespace TalraRo.CloudXplorer.AzureFiles.UI
                 metaDataGridView.Rows.Add(new object[] { key, metadata[key] });
               }
             }
+
+            metaDataGridView.Enabled = true;
           }
           finally
           {
