@@ -48,7 +48,7 @@ namespace TalraRo.CloudXplorer.AzureFiles.UI
             {
                 this.m_shellInfo = new ShellInfo
                 {
-                    Attributes = ShellInfoAttributes.UseFileAttributes | ShellInfoAttributes.Icon,
+                    Attributes = ShellInfoAttributes.UseFileAttributes | ShellInfoAttributes.Icon | ShellInfoAttributes.TypeName,
                     FileAttributes = item is MountFolderItem ? System.IO.FileAttributes.Directory : System.IO.FileAttributes.Normal
                 };
                 ShellInfoHelper.GetShellInfo(item, this.m_shellInfo);
