@@ -386,15 +386,22 @@ namespace TalraRo.CloudXplorer.AzureFiles {
             behavior |= UploadBehavior.Move;
           }
 
-          // Move drops set the Delete flag, so the sources are removed after upload.
-          await UploadAsync(owner, paths, target, behavior, false);
+          // Move drops set the Delete flag, so the sources are removed after upload. An
+          // asynchronous drop started above is ended whatever the outcome.
+          try {
+            await UploadAsync(owner, paths, target, behavior, false);
+          } finally {
+            if (behavior.HasFlag(UploadBehavior.Asynchronous)) {
+              DragDropHelper.GetAsync(dataObj)?.EndOperation(0, IntPtr.Zero, DragDropEffects.Copy);
+            }
+          }
         }
       } else if (dataObj.GetDataPresent("FileGroupDescriptorW")) {
         try {
           var fileGroupDescriptor = dataObj.GetData("FileGroupDescriptorW") as MemoryStream;
           if (fileGroupDescriptor != null) {
-            // Descriptors whose FileAttributes are zero are skipped.
-            var items = DragDropHelper.EnumDescriptors(fileGroupDescriptor).Where(x => x.FileAttributes > 0).ToArray();
+            // All descriptors are kept, so each index matches its position in the group.
+            var items = DragDropHelper.EnumDescriptors(fileGroupDescriptor).ToArray();
             if (items.Length > 0) {
               var asyncOperation = DragDropHelper.GetAsync(dataObj);
               if (asyncOperation != null) {
