@@ -1813,14 +1813,17 @@ namespace TalraRo.CloudXplorer.Azure.DataLake
                     var dirInfo = new DirectoryInfo(item);
                     workItems.Add(dirInfo);
 
-                    // The nested callback adds the child's running totals to this level's totals.
-                    // The child reports its full totals at its end, so they are added once per
-                    // child directory.
+                    // The nested callback adds the growth of the child's running totals to this
+                    // level's totals, so a child that reports several times is counted once.
+                    var reportedCount = 0ul;
+                    var reportedSize = 0ul;
                     var childDirs = DiscoverFiles(dirInfo.GetFileSystemInfos().Select(x => x.FullName).ToArray(),
                         (count, size) =>
                             {
-                            totalCount += count;
-                            totalSize += size;
+                            totalCount += count - reportedCount;
+                            totalSize += size - reportedSize;
+                            reportedCount = count;
+                            reportedSize = size;
 
                             return callback(totalCount, totalSize);
                             });
