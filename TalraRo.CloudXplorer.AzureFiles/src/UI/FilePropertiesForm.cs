@@ -259,8 +259,7 @@ namespace TalraRo.CloudXplorer.AzureFiles.UI
 
                 if (!cancelled && !IsDisposed)
                 {
-                    // Cancel is returned even after a successful save.
-                    DialogResult = DialogResult.Cancel;
+                    DialogResult = DialogResult.OK;
                     Close();
                 }
             }
@@ -394,9 +393,8 @@ namespace TalraRo.CloudXplorer.AzureFiles.UI
                         await Controller.LoadMetadataAsync(file);
                         if (IsDisposed) return;
 
-                        // The grid is enabled before the rows are added. Each Rows.Add can still
-                        // raise CellValueChanged, which would then mark the metadata modified.
-                        metaDataGridView.Enabled = true;
+                        // The grid is enabled after the rows are added, so the CellValueChanged
+                        // that Rows.Add raises does not mark the metadata modified.
                         var metadata = Controller.Model.Metadata;
                         if (metadata != null)
                         {
@@ -405,6 +403,7 @@ namespace TalraRo.CloudXplorer.AzureFiles.UI
                                 metaDataGridView.Rows.Add(key, metadata[key]);
                             }
                         }
+                        metaDataGridView.Enabled = true;
                     }
                     finally
                     {
