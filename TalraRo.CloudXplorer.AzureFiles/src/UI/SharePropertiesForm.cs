@@ -263,7 +263,7 @@ namespace TalraRo.CloudXplorer.AzureFiles.UI
             }
 
             // Reached only when SaveModel returned false and the form is still alive.
-            DialogResult = DialogResult.Cancel;
+            DialogResult = DialogResult.OK;
             Close();
         }
 
@@ -473,8 +473,6 @@ namespace TalraRo.CloudXplorer.AzureFiles.UI
                             return;
                         }
 
-                        metaDataGridView.Enabled = true;
-
                         NameValueCollection meta = Controller.Model.Metadata;
 
                         if (meta != null)
@@ -484,6 +482,8 @@ namespace TalraRo.CloudXplorer.AzureFiles.UI
                                 metaDataGridView.Rows.Add(key, meta[key]);
                             }
                         }
+
+                        metaDataGridView.Enabled = true;
                     }
                     finally
                     {
