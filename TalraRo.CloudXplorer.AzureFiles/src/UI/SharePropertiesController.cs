@@ -269,10 +269,17 @@ namespace TalraRo.CloudXplorer.AzureFiles.UI
                     // line and leaves the model marked as modified.
                     Model.IsModified = false;
                 }
+                catch (OperationCanceledException)
+                {
+                    if (!token.IsCancellationRequested)
+                    {
+                        throw;
+                    }
+                }
                 finally
                 {
-                    // Exceptions are not caught here, so the caller gets them; the result is true
-                    // only when the token was cancelled.
+                    // Only a requested cancellation is caught above, so the caller gets other
+                    // exceptions; the result is true only when the token was cancelled.
                     if (token.IsCancellationRequested)
                     {
                         canceled = true;
