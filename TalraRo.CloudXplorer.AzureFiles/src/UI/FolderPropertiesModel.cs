@@ -329,7 +329,7 @@ namespace TalraRo.CloudXplorer.AzureFiles.UI
 
         /// <summary>
         /// Tests the fields rather than the Modified flags, so a header explicitly set to null does
-        /// not count, and ResetProperties makes this false while the flags stay true.
+        /// not count, and ResetProperties makes this false together with the flags.
         /// </summary>
         public bool PropertiesModified
         {
@@ -343,6 +343,7 @@ namespace TalraRo.CloudXplorer.AzureFiles.UI
             m_contentDisposition = null;
             m_contentLanguage = null;
             m_cacheControl = null;
+            ContentTypeModified = ContentEncodingModified = ContentDispositionModified = ContentLanguageModified = CacheControlModified = false;
         }
 
         #endregion
