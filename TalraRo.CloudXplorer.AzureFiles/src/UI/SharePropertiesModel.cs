@@ -411,12 +411,13 @@ namespace TalraRo.CloudXplorer.AzureFiles.UI
         }
 
         /// <summary>
-        /// Clears only the stored values. The per-header Modified flags and IsModified keep their
+        /// Clears the stored values and the per-header Modified flags. IsModified keeps its
         /// current state.
         /// </summary>
         public void ResetProperties()
         {
             m_contentType = m_contentEncoding = m_contentDisposition = m_contentLanguage = m_cacheControl = null;
+            ContentTypeModified = ContentEncodingModified = ContentDispositionModified = ContentLanguageModified = CacheControlModified = false;
         }
 
         #endregion
