@@ -348,6 +348,71 @@ namespace CloudXplorer.Tests
 		}
 
 		[Fact]
+		public void LeftoverDownloadFileIsCut()
+		{
+			Put("s.txt", "short");
+			var target = Path.Combine(Path.GetTempPath(), "down-" + Guid.NewGuid().ToString("N"));
+			Directory.CreateDirectory(target);
+			File.WriteAllText(Path.Combine(target, "s.txt.download"), "a much longer leftover");
+			RunUi(async owner => Assert.True(await manager.DownloadAsync(owner, new[] { await Item("s.txt") }, target, DownloadBehavior.None, null)));
+			Assert.Equal("short", File.ReadAllText(Path.Combine(target, "s.txt")));
+		}
+
+		[Fact]
+		public void BrokenGzipDownloadIsReported()
+		{
+			Put("z.txt", "not gzip");
+			var file = FileOf("z.txt");
+			file.Properties.ContentEncoding = "gzip";
+			file.SetPropertiesAsync().Wait();
+			var target = Path.Combine(Path.GetTempPath(), "down-" + Guid.NewGuid().ToString("N"));
+			Directory.CreateDirectory(target);
+			var done = true;
+			RunUi(async owner =>
+			{
+				Answer(f => ButtonOf(f, "OK") != null, f => ButtonOf(f, "OK").PerformClick());
+				done = await manager.DownloadAsync(owner, new[] { await Item("z.txt") }, target, DownloadBehavior.None, null);
+			});
+			Assert.False(done);
+		}
+
+		[Fact]
+		public void FailedUploadIsReported()
+		{
+			var path = Path.Combine(Path.GetTempPath(), "up-" + Guid.NewGuid().ToString("N") + ".txt");
+			File.WriteAllText(path, "lost");
+			share.DeleteAsync().Wait();
+			string texts = null;
+			RunUi(async owner =>
+			{
+				Answer(f => ButtonOf(f, "OK") != null, f => { texts = string.Join("\n", Descendants(f).OfType<Label>().Select(x => x.Text)); ButtonOf(f, "OK").PerformClick(); });
+				await manager.UploadAsync(owner, new[] { path }, ShareItem, UploadBehavior.None);
+			});
+			Assert.NotNull(texts);
+		}
+
+		[Fact]
+		public void InterruptedUploadIsResumedToTheEnd()
+		{
+			var data = new byte[4 * 1024 * 1024 + 100];
+			new Random(2).NextBytes(data);
+			var path = Path.Combine(Path.GetTempPath(), "up-" + Guid.NewGuid().ToString("N"), "r.bin");
+			Directory.CreateDirectory(Path.GetDirectoryName(path));
+			File.WriteAllBytes(path, data);
+			var remote = FileOf("r.bin");
+			remote.CreateAsync(data.Length).Wait();
+			remote.WriteRangeAsync(new MemoryStream(data, 0, 4 * 1024 * 1024), 0, null).Wait();
+			RunUi(async owner =>
+			{
+				Answer(f => ButtonOf(f, "Upload file next to it") != null, f => ButtonOf(f, "Upload file next to it").PerformClick());
+				await manager.UploadAsync(owner, new[] { path }, ShareItem, UploadBehavior.None);
+			});
+			var stored = new byte[data.Length];
+			remote.DownloadToByteArrayAsync(stored, 0).Wait();
+			Assert.Equal(data, stored);
+		}
+
+		[Fact]
 		public void UploadOpensTheFileDialog()
 		{
 			RunUi(owner =>

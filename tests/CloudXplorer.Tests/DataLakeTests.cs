@@ -159,6 +159,38 @@ namespace CloudXplorer.Tests
 		}
 
 		[Fact]
+		public void LeftoverDownloadFileIsCut()
+		{
+			var dir = Path.Combine(Path.GetTempPath(), "adll-" + Guid.NewGuid().ToString("N"));
+			Directory.CreateDirectory(dir);
+			File.WriteAllText(Path.Combine(dir, "s.txt"), "short");
+			UiThread.Run(owner => manager.UploadAsync(owner, new[] { Path.Combine(dir, "s.txt") }, account, UploadBehavior.None));
+			var file = Item(account, "s.txt");
+			var target = Path.Combine(dir, "down");
+			Directory.CreateDirectory(target);
+			File.WriteAllText(Path.Combine(target, "s.txt.download"), "a much longer leftover");
+			UiThread.Run(async owner => Assert.True(await manager.DownloadAsync(owner, new[] { file }, target, DownloadBehavior.None, null)));
+			Assert.Equal("short", File.ReadAllText(Path.Combine(target, "s.txt")));
+		}
+
+		[Fact]
+		public void FailedUploadIsReported()
+		{
+			var dir = Path.Combine(Path.GetTempPath(), "adlf-" + Guid.NewGuid().ToString("N"));
+			Directory.CreateDirectory(Path.Combine(dir, "folder", "clash"));
+			File.WriteAllText(Path.Combine(dir, "folder", "clash", "a.txt"), "a");
+			File.WriteAllText(Path.Combine(dir, "clash"), "a file where a folder is");
+			UiThread.Run(owner => manager.UploadAsync(owner, new[] { Path.Combine(dir, "folder", "clash") }, account, UploadBehavior.None));
+			string texts = null;
+			UiThread.Run(async owner =>
+			{
+				Answer(f => All(f).OfType<Button>().Any(x => x.Text == "OK"), f => { texts = string.Join("\n", All(f).OfType<Label>().Select(x => x.Text)); All(f).OfType<Button>().First(x => x.Text == "OK").PerformClick(); });
+				await manager.UploadAsync(owner, new[] { Path.Combine(dir, "clash") }, account, UploadBehavior.ForceOverwrite);
+			});
+			Assert.NotNull(texts);
+		}
+
+		[Fact]
 		public void NewFolderIsCreatedRenamedAndDeleted()
 		{
 			UiThread.Run(async owner =>
