@@ -123,6 +123,7 @@ namespace TalraRo.CloudXplorer.BackBlaze.Helpers
                     var b2e = new BackBlazeStorageException(e.Message, e);
                     var errorResponse = ((WebException)e).Response as HttpWebResponse;
                     if (errorResponse != null)
+                    using (errorResponse)
                     {
                         Log.LogResponse(errorResponse);
                         b2e.HttpErrorCode = (int)errorResponse.StatusCode;
