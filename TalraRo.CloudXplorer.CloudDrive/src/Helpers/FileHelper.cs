@@ -97,7 +97,7 @@ namespace TalraRo.CloudXplorer.CloudDrive.Helpers
         {
             if (String.IsNullOrEmpty(path))
             {
-                return ((FolderItem)target).Folder;
+                return target is AccountItem ? null : ((FolderItem)target).Folder;
             }
 
             var folders = path.Split(new char[] { Path.DirectorySeparatorChar, Path.AltDirectorySeparatorChar }, StringSplitOptions.RemoveEmptyEntries);
