@@ -400,9 +400,11 @@ namespace TalraRo.CloudXplorer.CloudDrive.Infrastructure
                     new Uri(uri.TrimEnd('/') + string.Format("/trash/{0}", Properties.Id)), 
                     null);
 
-                await RequestHelper.SendRequestAsync(
+                using (var response = await RequestHelper.SendRequestAsync(
                     request,
-                    () => CloudDriveStorage.SignRequestAsync(Account, request));
+                    () => CloudDriveStorage.SignRequestAsync(Account, request)))
+                {
+                }
             }
             catch (CloudDriveStorageException ex)
             {
