@@ -890,6 +890,7 @@ namespace TalraRo.CloudXplorer.CloudDrive
                     //                      file1
                     //                      file2
 
+                    var allDescriptors = DragDropHelper.EnumDescriptors(dataObj.GetData("FileGroupDescriptorW") as MemoryStream).ToArray();
                     items = items.OrderBy(x => x.FileName.Length).ToArray();
 
                     // First we need to create all of the folders. The folders won't have a parent id until
@@ -998,7 +999,7 @@ namespace TalraRo.CloudXplorer.CloudDrive
                             {
                                 cfFormat = (short)DataFormats.GetFormat("FileContents").Id,
                                 dwAspect = System.Runtime.InteropServices.ComTypes.DVASPECT.DVASPECT_CONTENT,
-                                lindex = idx,
+                                lindex = Array.FindIndex(allDescriptors, d => d.FileName == item.FileName),
                                 tymed = System.Runtime.InteropServices.ComTypes.TYMED.TYMED_HGLOBAL | System.Runtime.InteropServices.ComTypes.TYMED.TYMED_ISTREAM
                             };
 
@@ -1538,6 +1539,7 @@ namespace TalraRo.CloudXplorer.CloudDrive
 
                     e.Dispose();
                     e = null;
+                    await t;
                 }
                 else
                     await t;
@@ -1656,9 +1658,8 @@ namespace TalraRo.CloudXplorer.CloudDrive
                         return token.IsCancellationRequested;
                     };
 
-                    // ParallelState is sized from the original selection, not from the expanded
-                    // work items.
-                    ParallelState parallel = new ParallelState(items.Length, callback);
+                    // ParallelState is sized from the expanded work items.
+                    ParallelState parallel = new ParallelState(workItems.Count, callback);
                     await ParallelHelper.ForEachAsync(Enumerable.Range(0, workItems.Count), TaskHelper.DownloadDop, async idx =>
                     {
                         var item = workItems[idx];
@@ -1752,6 +1753,10 @@ namespace TalraRo.CloudXplorer.CloudDrive
                                     }))
                                         await mbi.DownloadAsync(wrapper);
                                 }
+
+                                // OpenOrCreate keeps the blocks a resumed download skips; bytes
+                                // left past the new content by an earlier attempt are cut off.
+                                stream.SetLength(Math.Max(stream.Position, item.Size ?? 0));
                             }
 
                             // Transfer to the local file
