@@ -40,9 +40,9 @@ namespace TalraRo.CloudXplorer.Favorites.Commands
             if (CanExecute(state) == false)
                 return;
 
-            // Whenever Items is non-null, the selection decides what is removed and Parent is not
-            // looked at.
-            if (state.Items != null)
+            // Whenever Items is non-null and holds only favorites, the selection decides what is
+            // removed and Parent is not looked at.
+            if (state.Items != null && state.Items.All(x => (x is FavContainerItem || x is FavDirectoryItem)))
             {
                 IoC.Resolve<IFavoritesManager>().RemoveFavorites(state.Items
                     .Cast<FavAggregatingItemBase>()
@@ -51,7 +51,7 @@ namespace TalraRo.CloudXplorer.Favorites.Commands
             }
             else if (state.Parent != null)
             {
-                // Removes the parent location's own bookmark, for when no item list is supplied.
+                // Removes the parent location's own bookmark, for when no favorite item list is supplied.
                 IoC.Resolve<IFavoritesManager>().RemoveFavorite(((FavAggregatingItemBase)state.Parent).Item);
             }
         }
