@@ -41,6 +41,16 @@ namespace TalraRo.CloudXplorer.Favorites
         /// </summary>
         private const string PersistFavoritesFileName = @"TalraRo Software\CloudXplorer\favorites.xml";
 
+        /// <summary>
+        /// Guards changes to the favorites list and the copy taken for saving.
+        /// </summary>
+        private readonly object syncRoot = new object();
+
+        /// <summary>
+        /// Lets only one save write the file at a time.
+        /// </summary>
+        private readonly object saveLock = new object();
+
         #endregion fields
 
         #region constructor
@@ -137,9 +147,12 @@ namespace TalraRo.CloudXplorer.Favorites
                         .UnPersist(doc.SelectSingleNode("//Favorites"));
 
                     // Items are appended, not replaced, so calling Load twice duplicates entries.
-                    foreach (var item in items)
+                    lock (this.syncRoot)
                     {
-                        this.Favorites.Add(item);
+                        foreach (var item in items)
+                        {
+                            this.Favorites.Add(item);
+                        }
                     }
 
                     this.OnFavoritesChanged(EventArgs.Empty);
@@ -152,13 +165,20 @@ namespace TalraRo.CloudXplorer.Favorites
         }
 
         /// <summary>
-        /// Called on a pool thread after each change, so it can enumerate Favorites while the UI
-        /// thread changes it; failures are only logged.
+        /// Called on a pool thread after each change; it writes a copy of Favorites taken under
+        /// the list lock, one save at a time. Failures are only logged.
         /// </summary>
         public void Save()
         {
+            lock (this.saveLock)
             try
             {
+                List<ICloudItem> snapshot;
+                lock (this.syncRoot)
+                {
+                    snapshot = this.Favorites.ToList();
+                }
+
                 var location = Path.Combine(
                     Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), PersistFavoritesFileName);
                 // Creates the vendor and product folders on first save; FileMode.Create then
@@ -172,7 +192,7 @@ namespace TalraRo.CloudXplorer.Favorites
                     // by name.
                     wr.WriteStartElement("Favorites");
                     IoC.Resolve<IPersistenceManager>(StorageAccountType.Favorites)
-                        .Persist(wr, this.Favorites);
+                        .Persist(wr, snapshot);
 
                     wr.WriteEndElement();
                 }
@@ -198,7 +218,11 @@ namespace TalraRo.CloudXplorer.Favorites
             // adds a null entry.
             if (!this.Favorites.Contains(fav))
             {
-                this.Favorites.Add(fav);
+                lock (this.syncRoot)
+                {
+                    this.Favorites.Add(fav);
+                }
+
                 this.OnFavoritesChanged(EventArgs.Empty);
                 Task.Run(() => this.Save());
             }
@@ -209,7 +233,13 @@ namespace TalraRo.CloudXplorer.Favorites
             var fav = CreateFavItem(item);
             // Remove compares by the wrapped item, so a freshly built wrapper finds the stored
             // one.
-            if (this.Favorites.Remove(fav))
+            bool removed;
+            lock (this.syncRoot)
+            {
+                removed = this.Favorites.Remove(fav);
+            }
+
+            if (removed)
             {
                 Task.Run(() => this.Save());
                 this.OnFavoritesChanged(EventArgs.Empty);
@@ -223,12 +253,15 @@ namespace TalraRo.CloudXplorer.Favorites
         public void RemoveFavorites(ICloudItem[] items)
         {
             var found = false;
-            foreach (var item in items)
+            lock (this.syncRoot)
             {
-                var fav = CreateFavItem(item);
-                if (this.Favorites.Remove(fav))
+                foreach (var item in items)
                 {
-                    found = true;
+                    var fav = CreateFavItem(item);
+                    if (this.Favorites.Remove(fav))
+                    {
+                        found = true;
+                    }
                 }
             }
 
