@@ -168,6 +168,8 @@ namespace TalraRo.CloudXplorer.OneDrive.Helpers
                                 }
                             }
                         }
+
+                        httpResponse.Close();
                     }
 
                     throw exception;
