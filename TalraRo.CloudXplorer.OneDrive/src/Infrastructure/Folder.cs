@@ -238,7 +238,8 @@ namespace TalraRo.CloudXplorer.OneDrive.Infrastructure
         {
             string requestUri;
             var remoteFolder = GetRemoteParent();
-            if (remoteFolder != null)
+            // A shared folder itself is its link in this drive, addressed as RenameAsync does.
+            if (remoteFolder != null && !ReferenceEquals(remoteFolder, this))
             {
                 requestUri = OneDriveStorage.GetEndpoint(Account) +
                              string.Format("/drives/{0}/items/{1}:/{2}", remoteFolder.Properties.RemoteDriveId,
@@ -352,7 +353,8 @@ namespace TalraRo.CloudXplorer.OneDrive.Infrastructure
         {
             string requestUri;
             var remoteFolder = GetRemoteParent();
-            if (remoteFolder != null)
+            // A shared folder itself is its link in this drive, addressed as RenameAsync does.
+            if (remoteFolder != null && !ReferenceEquals(remoteFolder, this))
             {
                 requestUri = OneDriveStorage.GetEndpoint(Account) + string.Format("/drives/{0}/items/{1}:/{2}", remoteFolder.Properties.RemoteDriveId,
                         remoteFolder.Equals(Parent) ? remoteFolder.Properties.RemoteId : Parent.Id, Name);
@@ -505,8 +507,8 @@ namespace TalraRo.CloudXplorer.OneDrive.Infrastructure
         public bool Equals(Folder other)
         {
             // Folders are equal when they share the same account and equal properties, regardless
-            // of Parent or Tag. Passing null throws because other is dereferenced.
-            return Account.Equals(other.Account) && Properties.Equals(other.Properties);
+            // of Parent or Tag. Passing null returns false.
+            return other != null && Account.Equals(other.Account) && Properties.Equals(other.Properties);
         }
 
         public override bool Equals(object obj)
