@@ -183,9 +183,8 @@ namespace TalraRo.CloudXplorer.OneDrive
         /// <returns>A hash code for the current <see cref="System.Object" />.</returns>
         public override int GetHashCode()
         {
-            // This hash is case-sensitive while Equals ignores case, so "A" and "a" are equal but
-            // may hash differently. A null AccountName throws.
-            return AccountName.GetHashCode();
+            // This hash ignores case, matching Equals. A null AccountName throws.
+            return StringComparer.OrdinalIgnoreCase.GetHashCode(AccountName);
         }
 
         /// <summary>
