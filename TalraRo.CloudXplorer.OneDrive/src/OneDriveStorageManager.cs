@@ -1134,6 +1134,7 @@ namespace TalraRo.CloudXplorer.OneDrive
 
                     // Order entries ... Fastest to Slowest
 
+                    var allDescriptors = DragDropHelper.EnumDescriptors(dataObj.GetData("FileGroupDescriptorW") as MemoryStream).ToArray();
                     items = items.OrderBy(x => x.FileName.Length).ToArray();
 
                     // This progress callback reads totalBytes atomically, because workers change
@@ -1160,9 +1161,8 @@ namespace TalraRo.CloudXplorer.OneDrive
                     };
 
                     // ParallelState is sized by the descriptor count, and the loop index idx is
-                    // both its slot and the FileContents lindex. Because the sort just above
-                    // reorders items, the index used for GetData no longer matches the
-                    // descriptor's original position.
+                    // its slot. The FileContents lindex is the descriptor's position among all
+                    // descriptors, so GetData still finds it after the filter and the sort above.
                     var parallel = new ParallelState(items.Length, progress);
 
                     await ParallelHelper.ForEachAsync(Enumerable.Range(0, items.Length), TaskHelper.UploadDop, async idx =>
@@ -1206,7 +1206,7 @@ namespace TalraRo.CloudXplorer.OneDrive
                                 {
                                     cfFormat = (short)DataFormats.GetFormat("FileContents").Id,
                                     dwAspect = DVASPECT.DVASPECT_CONTENT,
-                                    lindex = idx,
+                                    lindex = Array.FindIndex(allDescriptors, d => d.FileName == item.FileName),
                                     tymed = TYMED.TYMED_HGLOBAL | TYMED.TYMED_ISTREAM
                                 };
 
@@ -1707,7 +1707,7 @@ namespace TalraRo.CloudXplorer.OneDrive
                 {
                     // Non-synchronous uploads pump the message loop every 250 ms while the worker
                     // runs, so the modeless dialog stays responsive. Exceptions from the task are
-                    // not observed on this path.
+                    // observed once it has finished.
                     while (ManualResetEvent.WaitAny(new WaitHandle[] { @event }, TimeSpan.FromMilliseconds(250)) == System.Threading.WaitHandle.WaitTimeout)
                     {
                         Application.DoEvents();
@@ -1715,6 +1715,8 @@ namespace TalraRo.CloudXplorer.OneDrive
 
                     @event.Dispose();
                     @event = null;
+
+                    await task;
                 }
                 else
                 {
@@ -1831,9 +1833,9 @@ namespace TalraRo.CloudXplorer.OneDrive
                         return token.IsCancellationRequested;
                     };
 
-                    // ParallelState is sized by items.Length, while the loop index runs over
-                    // workItems.Count.
-                    var parallel = new ParallelState(items.Length, progress);
+                    // ParallelState is sized by workItems.Count, the same range the loop index
+                    // runs over.
+                    var parallel = new ParallelState(workItems.Count, progress);
 
                     await ParallelHelper.ForEachAsync(Enumerable.Range(0, workItems.Count), TaskHelper.DownloadDop, async idx =>
                     {
@@ -1914,7 +1916,7 @@ namespace TalraRo.CloudXplorer.OneDrive
 
                             // Data goes into "<name>.download" first, so the real file is replaced
                             // only after the whole download has finished.
-                            var targetStream = new FileStream(targetFileName + ".download", FileMode.OpenOrCreate, FileAccess.Write, FileShare.Read | FileShare.Write | FileShare.Delete);
+                            var targetStream = new FileStream(targetFileName + ".download", FileMode.Create, FileAccess.Write, FileShare.Read | FileShare.Write | FileShare.Delete);
 
                             try
                             {
@@ -2219,7 +2221,16 @@ namespace TalraRo.CloudXplorer.OneDrive
                         behavior |= UploadBehavior.Move;
                     }
 
-                    await UploadAsync(owner, items, target, behavior, false);
+                    try
+                    {
+                        await UploadAsync(owner, items, target, behavior, false);
+                    }
+                    finally
+                    {
+                        var asyncOperation = DragDropHelper.GetAsync(dataObj);
+
+                        if (asyncOperation != null && behavior.HasFlag(UploadBehavior.Asynchronous)) asyncOperation.EndOperation(0, IntPtr.Zero, DragDropEffects.Copy);
+                    }
                 }
             }
             else
