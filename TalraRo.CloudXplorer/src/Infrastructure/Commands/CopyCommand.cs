@@ -62,7 +62,7 @@ namespace TalraRo.CloudXplorer.Infrastructure.Commands
                         // on as Drag produced it.
                         if (pair.Key == "Preferred DropEffect")
                         {
-                            pair = new KeyValuePair<string, object>(pair.Key, new MemoryStream(System.BitConverter.GetBytes((int)DragDropEffects.Move)));
+                            pair = new KeyValuePair<string, object>(pair.Key, new MemoryStream(System.BitConverter.GetBytes((int)DragDropEffects.Copy)));
                         }
 
                         dataObject.SetDataEx(pair.Key, pair.Value);
