@@ -85,8 +85,10 @@ namespace TalraRo.CloudXplorer.Infrastructure.Commands
                                         ev.Wait();
                                         watcher.Dispose();
                                     }
-                                    catch (Exception)
+                                    catch (Exception ex)
                                     {
+                                        context.Post(_ => TaskDialogMessageBox.Show(ApplicationHelper.Owner, (ex.InnerException ?? ex).Message, UI.Properties.Resources.CloudXplorer,
+                                            MessageBoxButtons.OK, MessageBoxIcon.Error), null);
 
                                     }
                                 })
