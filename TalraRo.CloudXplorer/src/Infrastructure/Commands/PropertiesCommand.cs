@@ -14,6 +14,10 @@ namespace TalraRo.CloudXplorer.Infrastructure.Commands
             // With no selection, the command falls back to the parent. Only the first item's
             // account type picks the storage manager, even for mixed selections.
             ICloudItem[] items = state.Items == null || state.Items.Length == 0 ? new[] { state.Parent } : state.Items;
+            if (items[0] == null)
+            {
+                return false;
+            }
             return IoC.Resolve<IStorageManager>(items[0].StorageAccount.Type).CanShowProperties(items[0]);
         }
 
