@@ -163,6 +163,9 @@ namespace TalraRo.CloudXplorer.Infrastructure
             var pop = back ? BackItems : ForwardItems;
             var push = back ? ForwardItems : BackItems;
 
+            if (CurrentItem != null)
+                push.Add(CurrentItem);
+
             // Keeps at least one item in pop so the final removal below never runs on an empty
             // list; a length beyond the list size stops at its end.
             while (--length > 0 && pop.Count > 1)
@@ -179,7 +182,6 @@ namespace TalraRo.CloudXplorer.Infrastructure
             // null.
             if (CurrentItem != null)
             {
-                push.Add(CurrentItem);
                 CurrentItem = item;
             }
             OnChanged(EventArgs.Empty);
