@@ -93,8 +93,19 @@ namespace TalraRo.CloudXplorer.Infrastructure
 
         public void RemoveByKey(string key)
         {
+            int removedIndex = this.ImageList.Images.IndexOfKey(key);
             m_keyIndexMap.Remove(key);
             this.ImageList.Images.RemoveByKey(key);
+            if (removedIndex >= 0)
+            {
+                foreach (string k in new List<string>(m_keyIndexMap.Keys))
+                {
+                    if (m_keyIndexMap[k] > removedIndex)
+                    {
+                        m_keyIndexMap[k]--;
+                    }
+                }
+            }
         }
     }
 }
