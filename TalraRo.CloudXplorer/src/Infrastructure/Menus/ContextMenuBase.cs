@@ -114,7 +114,7 @@ namespace TalraRo.CloudXplorer.Infrastructure.Menus
 			}
 
 			// After the loop, a separator left first in the list is removed.
-			if (lastIsBreak && menuItems.Count > 0) menuItems.RemoveAt(0);
+			if (lastIsBreak && menuItems.Count > 0 && !(menuItems[0].Tag is MenuItemCommandBase)) menuItems.RemoveAt(0);
 		}
 
 		private void MenuItemClick(object sender, System.EventArgs e)
