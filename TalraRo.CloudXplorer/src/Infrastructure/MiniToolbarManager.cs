@@ -120,6 +120,7 @@ namespace TalraRo.CloudXplorer.Infrastructure
 
         private void MainForm_KeyUp(object sender, KeyEventArgs e)
         {
+            this.Ribbon.FindForm().KeyUp -= this.MainForm_KeyUp;
             this.ShowRibbonMiniToolbar();
         }
 
