@@ -64,8 +64,8 @@ namespace TalraRo.CloudXplorer.Infrastructure
 									Image thumbnail = null;
 									// Larger images are scaled down to fit; smaller ones are
 									// centred on a transparent icon-sized canvas. An image of
-									// exactly icon size gets no thumbnail, and the original is
-									// used instead.
+									// exactly icon size is copied, so that nothing depends on the
+									// stream once it is closed.
 									if (image.Width > ImageManager.LargeIconSize.Width || image.Height > ImageManager.LargeIconSize.Height)
 									{
 										thumbnail = CreateThumbnail(image, ImageManager.LargeIconSize.Width, ImageManager.LargeIconSize.Height);
@@ -77,6 +77,10 @@ namespace TalraRo.CloudXplorer.Infrastructure
 										{
 											graphics.DrawImageUnscaled(image, new Rectangle { X = (thumbnail.Width - image.Width) / 2, Y = (thumbnail.Height - image.Height) / 2, Width = image.Width, Height = image.Height });
 										}
+									}
+									else
+									{
+										thumbnail = new Bitmap(image);
 									}
 
 									m_context.Post(_ =>
