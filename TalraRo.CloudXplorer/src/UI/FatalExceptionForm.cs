@@ -45,6 +45,10 @@ namespace TalraRo.CloudXplorer.UI {
                         this.messageTextBox.Enabled = true;
                     }
                 }
+
+                if (!this.IsDisposed) {
+                    TaskDialogMessageBox.Show(this, Resources.FeedbackSubmittedSuccessfully, Resources.CloudXplorer, MessageBoxButtons.OK, MessageBoxIcon.Information);
+                }
             } catch (Exception exc) {
                 // Errors from sending end here, because an async void handler would otherwise let
                 // them escape to the message loop.
