@@ -47,7 +47,7 @@ namespace TalraRo.CloudXplorer.UI
                     // The wildcard becomes an anchored, case-insensitive pattern, e.g. "a*.txt"
                     // gives ^a.*\.txt$. A ? becomes .?, so it matches zero or one character.
                     var regex = new Regex(
-                      "^" + term.Replace(".", @"\.").Replace("*", ".*").Replace("?", ".?") + "$",
+                      "^" + Regex.Escape(term).Replace(@"\*", ".*").Replace(@"\?", ".?") + "$",
                       RegexOptions.IgnoreCase | RegexOptions.Singleline);
 
                     foreach (var p in parents)
@@ -143,7 +143,7 @@ namespace TalraRo.CloudXplorer.UI
             Model.Result.Clear();
 
             var regex = new Regex(
-               term.Replace(".", @"\.").Replace("*", ".*").Replace("?", ".?"),
+               Regex.Escape(term).Replace(@"\*", ".*").Replace(@"\?", ".?"),
                RegexOptions.IgnoreCase | RegexOptions.Singleline);
 
             try
