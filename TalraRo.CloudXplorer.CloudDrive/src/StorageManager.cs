@@ -2044,7 +2044,16 @@ namespace TalraRo.CloudXplorer.CloudDrive
                     if (effects.HasFlag(DragDropEffects.Move))
                         behavior |= UploadBehavior.Move;
 
-                    await this.UploadAsync(owner, items, target, behavior, false);
+                    try
+                    {
+                        await this.UploadAsync(owner, items, target, behavior, false);
+                    }
+                    finally
+                    {
+                        // The operation started above is ended once the upload is over.
+                        if (behavior.HasFlag(UploadBehavior.Asynchronous))
+                            DragDropHelper.GetAsync(dataObj)?.EndOperation(0, IntPtr.Zero, DragDropEffects.Copy);
+                    }
                 }
             }
             else if (dataObj.GetDataPresent("FileGroupDescriptorW"))
