@@ -126,6 +126,7 @@ namespace TalraRo.CloudXplorer.CloudDrive.Helpers
                     var httpWebResponse = ((WebException)e).Response as HttpWebResponse;
 
                     if (httpWebResponse != null)
+                    using (httpWebResponse)
                     {
                         Logging.Log.LogResponse(httpWebResponse);
 
