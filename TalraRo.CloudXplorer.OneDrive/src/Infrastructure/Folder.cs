@@ -253,10 +253,12 @@ namespace TalraRo.CloudXplorer.OneDrive.Infrastructure
             var request = Request.Head(new System.Uri(requestUri));
             try
             {
-                await request.SendRequestAsync(async () =>
+                using (await request.SendRequestAsync(async () =>
                 {
                     await OneDriveStorage.SignRequestAsync(Account, request);
-                });
+                }))
+                {
+                }
                 return true;
             }
             catch (OneDriveStorageException onEx)
@@ -370,10 +372,12 @@ namespace TalraRo.CloudXplorer.OneDrive.Infrastructure
             var request = Request.Delete(new System.Uri(requestUri));
             try
             {
-                await request.SendRequestAsync(async () =>
+                using (await request.SendRequestAsync(async () =>
                 {
                     await OneDriveStorage.SignRequestAsync(Account, request);
-                });
+                }))
+                {
+                }
             }
             catch (OneDriveStorageException onEx)
             {
