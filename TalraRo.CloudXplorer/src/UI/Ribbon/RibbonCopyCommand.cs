@@ -95,14 +95,14 @@ namespace TalraRo.CloudXplorer.UI.Ribbon
                     foreach (KeyValuePair<string, object> pair in enumerable)
                     {
                         KeyValuePair<string, object> pair2 = pair;
-                        // Only "Preferred DropEffect" is replaced, and it is set to Move;
+                        // Only "Preferred DropEffect" is replaced, and it is set to Copy;
                         // "#DropEffect" keeps the value the storage manager supplied, and paste
                         // reads it first.
                         if (pair2.Key ==  "Preferred DropEffect")
                         {
                             pair2 = new KeyValuePair<string,object>(
                                 pair2.Key, 
-                                new MemoryStream(BitConverter.GetBytes((int)DragDropEffects.Move)));
+                                new MemoryStream(BitConverter.GetBytes((int)DragDropEffects.Copy)));
                         }
 
                         data.SetDataEx(pair2.Key, pair2.Value);
