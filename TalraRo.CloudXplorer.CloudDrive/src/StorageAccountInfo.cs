@@ -79,8 +79,7 @@ namespace TalraRo.CloudXplorer.CloudDrive
 
         public bool Equals(StorageAccountInfo other)
         {
-            // Case is ignored here, but GetHashCode uses the case-sensitive string hash, so names
-            // that differ only in case can compare equal yet hash apart.
+            // Case is ignored here, and GetHashCode ignores it too.
             return string.Equals(AccountName, other.AccountName, StringComparison.OrdinalIgnoreCase);
         }
 
@@ -98,7 +97,7 @@ namespace TalraRo.CloudXplorer.CloudDrive
 
         public override int GetHashCode()
         {
-            return AccountName.GetHashCode();
+            return StringComparer.OrdinalIgnoreCase.GetHashCode(AccountName);
         }
 
         /// <summary>
