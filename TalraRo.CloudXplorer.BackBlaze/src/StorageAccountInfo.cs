@@ -165,7 +165,7 @@ namespace TalraRo.CloudXplorer.BackBlaze
 
 		public override int GetHashCode()
 		{
-			return AccountName.GetHashCode();
+			return StringComparer.InvariantCultureIgnoreCase.GetHashCode(AccountName);
 		}
 
 		#region ICloneable Members
