@@ -156,6 +156,22 @@ namespace CloudXplorer.Tests
 		}
 
 		[Fact]
+		public void DownloadReplacesALongerLeftoverPartialFile()
+		{
+			var file = Path.Combine(Path.GetTempPath(), "cdleft-" + Guid.NewGuid().ToString("N") + ".txt");
+			File.WriteAllText(file, "fresh");
+			UiThread.Run(owner => manager.UploadAsync(owner, new[] { file }, account, UploadBehavior.None, null));
+
+			// An earlier download that failed left its partial file behind.
+			var target = Path.Combine(Path.GetTempPath(), "cdleftdown-" + Guid.NewGuid().ToString("N"));
+			Directory.CreateDirectory(target);
+			File.WriteAllText(Path.Combine(target, Path.GetFileName(file) + ".download"), "stale and longer content");
+			var item = Item(account, Path.GetFileName(file));
+			UiThread.Run(async owner => Assert.True(await manager.DownloadAsync(owner, new[] { item }, target, DownloadBehavior.None, null)));
+			Assert.Equal("fresh", File.ReadAllText(Path.Combine(target, Path.GetFileName(file))));
+		}
+
+		[Fact]
 		public void NewFolderIsRenamedFilledByMoveAndTrashed()
 		{
 			var file = Path.Combine(Path.GetTempPath(), "cdnote-" + Guid.NewGuid().ToString("N") + ".txt");

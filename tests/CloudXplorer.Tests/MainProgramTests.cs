@@ -146,6 +146,19 @@ namespace CloudXplorer.Tests
 		}
 
 		[Fact]
+		public void FavoriteIsRemovedFromItsMenuWithAFileOfItSelected()
+		{
+			UseProgramContainer();
+			var favorites = IoC.Resolve<IFavoritesManager>();
+			var container = new TestContainer("archive");
+			favorites.AddFavorite(container);
+			var favorite = favorites.Favorites.Single(x => x.Name == "archive");
+			var remove = ((IContextMenuBehavior)favorite).GetMenuItems(null, Keys.None).Single();
+			remove.Execute(new CommandState(favorite, new ICloudItem[] { new TestBlob() }));
+			Assert.False(favorites.Contains(container));
+		}
+
+		[Fact]
 		public void AccountConfigurationIsExportedImportedAndEdited()
 		{
 			UseProgramContainer();

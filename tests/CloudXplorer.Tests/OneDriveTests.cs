@@ -251,6 +251,20 @@ namespace CloudXplorer.Tests
 		}
 
 		[Fact]
+		public void DownloadReplacesALongerLeftoverPartialFile()
+		{
+			Upload(account, LocalFile("fresh.txt", Encoding.UTF8.GetBytes("fresh")));
+
+			// An earlier download that failed left its partial file behind.
+			var target = Path.Combine(Path.GetTempPath(), "odleft-" + Guid.NewGuid().ToString("N"));
+			Directory.CreateDirectory(target);
+			File.WriteAllText(Path.Combine(target, "fresh.txt.download"), "stale and longer content");
+			var item = Item(account, "fresh.txt");
+			UiThread.Run(async owner => Assert.True(await manager.DownloadAsync(owner, new[] { item }, target, DownloadBehavior.None, null)));
+			Assert.Equal("fresh", File.ReadAllText(Path.Combine(target, "fresh.txt")));
+		}
+
+		[Fact]
 		public void UploadConflictAsksToOverwriteOrSkip()
 		{
 			var file = LocalFile("twice.txt", Encoding.UTF8.GetBytes("one"));
@@ -308,6 +322,23 @@ namespace CloudXplorer.Tests
 				await manager.DeleteAsync(owner, items, false, false);
 			});
 			Assert.Empty(Names("/drive/root/children"));
+		}
+
+		[Fact]
+		public void SharedFolderIsTakenOffTheDriveAndStaysWithItsOwner()
+		{
+			var other = "o" + Guid.NewGuid().ToString("N");
+			var otherToken = (string)Tokens(other)["access_token"];
+			var shared = Call(otherToken, "POST", "/drive/root/children", "{\"name\":\"team\",\"folder\":{}}");
+			Call(otherToken, "POST", "/drive/items/" + shared["id"] + "/invite", new JObject { ["recipients"] = new JArray(new JObject { ["email"] = user }) }.ToString());
+			var team = Item(account, "team");
+			UiThread.Run(async owner =>
+			{
+				Answer(f => Yes(f) != null, f => Yes(f).PerformClick());
+				await manager.DeleteAsync(owner, new[] { team }, false, false);
+			});
+			Assert.Empty(Names("/drive/root/children"));
+			Assert.Equal(new[] { "team" }, Call(otherToken, "GET", "/drive/root/children")["value"].Select(x => (string)x["name"]));
 		}
 
 		[Fact]
