@@ -37,7 +37,7 @@ namespace TalraRo.CloudXplorer.GoogleDrive.Commands
             {
                 // A selected item takes precedence over the parent, matching the order tested in
                 // CanExecute.
-                var item = state.Items != null && state.Items.Length > 0 ? state.Items[0] : state.Parent;
+                var item = state.Items != null && state.Items.Length == 1 && (state.Items[0] is FolderItem || state.Items[0] is FileItem) ? state.Items[0] : state.Parent;
                 ApplicationHelper.SetWaitCursor(true);
                 try
                 {
