@@ -58,6 +58,7 @@ namespace TalraRo.CloudXplorer.GoogleDrive.Infrastructure
                     });
 
                 var response = await client.PostAsync(Constants.TokenServiceUrl, tokenParams);
+                response.EnsureSuccessStatusCode();
                 string jsonResult = await response.Content.ReadAsStringAsync();
 
                 // Response fields with no matching member are ignored rather than failing the
@@ -88,6 +89,7 @@ namespace TalraRo.CloudXplorer.GoogleDrive.Infrastructure
                 var response = await client.PostAsync(Constants.TokenServiceUrl, tokenParams);
                 string jsonResult = await response.Content.ReadAsStringAsync();
 
+                response.EnsureSuccessStatusCode();
                 var refreshedContext = JsonConvert.DeserializeObject<AuthContext>(jsonResult,
                     new JsonSerializerSettings { MissingMemberHandling = MissingMemberHandling.Ignore });
                 refreshedContext.ExpiresAtUtc = DateTime.UtcNow.AddSeconds(refreshedContext.ExpiresIn);
@@ -197,6 +199,8 @@ namespace TalraRo.CloudXplorer.GoogleDrive.Infrastructure
                     try
                     {
                         var auth = await RefreshToken(context);
+                        if (String.IsNullOrEmpty(auth.RefreshToken))
+                            auth.RefreshToken = context.RefreshToken;
                         context = auth;
                         lock (m_contextCache)
                         {
