@@ -876,7 +876,7 @@ namespace TalraRo.CloudXplorer.GoogleDrive.Infrastructure
                                     long receivedLength;
 
                                     // Parse the range header, expecting something like: 0-2097151
-                                    var parts = response.Headers["Range"].Split('-');
+                                    var parts = (response.Headers["Range"] ?? string.Empty).Split('-');
                                     if (parts.Length > 1 && long.TryParse(parts[1], out receivedLength))
                                     {
                                         receivedLength += 1;
@@ -951,6 +951,7 @@ namespace TalraRo.CloudXplorer.GoogleDrive.Infrastructure
                         if (response.StatusCode == HttpStatusCode.OK ||
                             response.StatusCode == HttpStatusCode.Created)
                         {
+                            IoC.Resolve<UploadSessionManager>(StorageAccountType.GoogleDrive).Remove(session);
                             if (response.ContentType != null &&
                                 response.ContentType.StartsWith(
                                     "application/json",
