@@ -137,9 +137,9 @@ namespace TalraRo.CloudXplorer.GoogleDrive.Infrastructure
         /// <inheritdoc />
         public override int GetHashCode()
         {
-            // The hash uses Name alone while Equals may compare by Id, so instances that are equal
-            // by Id but carry different names get different hash codes.
-            return Name.GetHashCode();
+            // Equals may compare by Id or by Name depending on which Ids are known, so no single
+            // property gives equal hash codes for all equal instances; a constant keeps them equal.
+            return 0;
         }
 
         /// <summary>
