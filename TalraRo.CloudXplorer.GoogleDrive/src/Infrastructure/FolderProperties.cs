@@ -75,9 +75,9 @@ namespace TalraRo.CloudXplorer.GoogleDrive.Infrastructure
         /// <inheritdoc />
         public override int GetHashCode()
         {
-            // Uses Name only, while Equals may compare by Id, so Id-equal folders whose names
-            // differ hash differently.
-            return Name.GetHashCode();
+            // Equals may compare by Id or by a culture-sensitive Name, so only a constant
+            // value hashes every pair of equal folders alike.
+            return 0;
         }
 
         /// <inheritdoc />
