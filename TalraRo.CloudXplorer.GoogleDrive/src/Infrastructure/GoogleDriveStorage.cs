@@ -225,6 +225,7 @@ namespace TalraRo.CloudXplorer.GoogleDrive.Infrastructure
                 // A new request is built for every page, because each request carries its own
                 // query and signature.
                 var response = await RequestHelper.GetResponseAsync<ListItemsResponse>(request, async () => await SignRequestAsync(owner, this.Account, request));
+                if (response == null) { break; }
                 if (response != null)
                 {
                     if (response.Value != null)
@@ -255,8 +256,8 @@ namespace TalraRo.CloudXplorer.GoogleDrive.Infrastructure
                     // Parse continuation
 
                     nextToken = response.NextPageToken;
-                    // A missing or empty token marks the last page. A null response leaves the
-                    // token unchanged and asks for the same page again.
+                    // A missing or empty token marks the last page. A null response ends the
+                    // listing early.
                     if (string.IsNullOrEmpty(nextToken))
                     {
                         // Reached end of children
@@ -309,6 +310,7 @@ namespace TalraRo.CloudXplorer.GoogleDrive.Infrastructure
                 // This overload signs with the application handle as owner, unlike
                 // ListTrashedAsync, which takes the owner as a parameter.
                 var response = await RequestHelper.GetResponseAsync<ListItemsResponse>(request, async () => await SignRequestAsync(this.Account, request));
+                if (response == null) { break; }
                 if (response != null)
                 {
                     if (response.Value != null)
@@ -337,8 +339,7 @@ namespace TalraRo.CloudXplorer.GoogleDrive.Infrastructure
                     // Parse continuation
 
                     nextToken = response.NextPageToken;
-                    // The loop ends only on a missing or empty token. A null response repeats the
-                    // same request.
+                    // The loop ends on a missing or empty token, or on a null response.
                     if (string.IsNullOrEmpty(nextToken))
                     {
                         // Reached end of children
