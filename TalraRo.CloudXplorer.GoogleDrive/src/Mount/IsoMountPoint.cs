@@ -145,7 +145,7 @@ namespace TalraRo.CloudXplorer.GoogleDrive.Mount
 
                     // Uses its own reader so that copying a large file does not hold m_lockObj
                     // against listing.
-                    var reader = new CDReader(new Common.Storage.ObjectStream<FileItem>(new FileItem(File), true), true);
+                    using (var reader = new CDReader(new Common.Storage.ObjectStream<FileItem>(new FileItem(File), true), true))
                     using (var entryStream = reader.OpenFile(mountInfo.Prefix, FileMode.Open, FileAccess.Read))
                     {
                         if (entryStream != null)
