@@ -241,7 +241,14 @@ namespace TalraRo.CloudXplorer.GoogleDrive.Mount
                 // when the parent is not a prefix of the path.
                 if (path.Length > parentPath.Length && path.StartsWith(parentPath, StringComparison.CurrentCulture))
                 {
-                    return path.Substring(parentPath.Length);
+                    var start = parentPath.Length;
+                    if (start > 0 && parentPath[start - 1] != '/' && parentPath[start - 1] != '\\')
+                    {
+                        if (path[start] != '/' && path[start] != '\\')
+                            return null;
+                        start++;
+                    }
+                    return path.Substring(start);
                 }
             }
             return null;
