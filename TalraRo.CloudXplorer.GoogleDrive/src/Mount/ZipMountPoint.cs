@@ -242,8 +242,8 @@ namespace TalraRo.CloudXplorer.GoogleDrive.Mount
 
                     if (!zipInfo.IsDirectory)
                     {
-                        var zip = ZipFile.Read(new ObjectStream<FileItem>(new FileItem(File), true));
-
+                        using (var zipStream = new ObjectStream<FileItem>(new FileItem(File), true))
+                        using (var zip = ZipFile.Read(zipStream))
                         if (zip != null)
                         {
                             var entry = zip.Entries.FirstOrDefault(x => string.Equals(x.FileName, zipInfo.Prefix, StringComparison.CurrentCulture));
