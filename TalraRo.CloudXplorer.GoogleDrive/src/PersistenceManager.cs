@@ -101,10 +101,9 @@ namespace TalraRo.CloudXplorer.GoogleDrive
 
         public IEnumerable<ICloudItem> UnPersist(XmlNode doc)
         {
-            // Only the first Folder child is read, so at most one item comes back even when
-            // several were written.
-            XmlNode node = doc.SelectSingleNode("Folder");
-            if (node != null)
+            // Every top-level Folder child is read, so one item comes back for each folder
+            // that was written.
+            foreach (XmlNode node in doc.SelectNodes("Folder"))
             {
                 IStorageAccount account = FindAccount();
                 if (account != null)
