@@ -142,7 +142,7 @@ namespace TalraRo.CloudXplorer.GoogleDrive
 
         public override int GetHashCode()
         {
-            return this.AccountName.GetHashCode();
+            return StringComparer.OrdinalIgnoreCase.GetHashCode(this.AccountName);
         }
 
         public object Clone()
