@@ -122,7 +122,7 @@ namespace TalraRo.CloudXplorer.GoogleDrive.UI
                     }
                     foreach (var property in metadata)
                     {
-                        if (!existing.Contains(property)) { edit.Add(property); }
+                        if (!existing.Contains(property)) { add.Add(property); }
                     }
                     await item.SetMetadataAsync(add, edit, remove);
                     // Replaced only after SetMetadataAsync succeeds, so a failed save leaves the
