@@ -155,7 +155,7 @@ namespace TalraRo.CloudXplorer.GoogleDrive.UI
                     var deleted = new List<Property>();
 
                     // Old entries still present count as edited, missing ones as deleted, and new
-                    // entries are also sent as edited; the added list stays empty.
+                    // entries go to the added list.
                     var old = this.Model.Metadata; 
                     foreach (var item in old)
                     {
@@ -173,7 +173,7 @@ namespace TalraRo.CloudXplorer.GoogleDrive.UI
                     {
                         if (!old.Contains(item))
                         {
-                            edited.Add(item); 
+                            added.Add(item); 
                         }
                     }
 
