@@ -30,6 +30,11 @@ namespace TalraRo.CloudXplorer.GoogleDrive.UI
         /// </summary>
         private const ShellInfoAttributes ShellAttributes = (ShellInfoAttributes)245;
 
+        /// <summary>
+        /// Items the last ExecuteAsync run finished; only their rows are removed afterwards.
+        /// </summary>
+        private readonly List<ICloudItem> completedItems = new List<ICloudItem>();
+
         #region Construction
 
         /// <summary>
@@ -70,6 +75,8 @@ namespace TalraRo.CloudXplorer.GoogleDrive.UI
             // Captured before any await so the per-item callbacks, which may run off the UI
             // thread, can still reach the dialog.
             var context = SynchronizationContext.Current;
+
+            this.completedItems.Clear();
 
             var dialog = new OperationsProgressDialog()
                         {
@@ -129,6 +136,11 @@ namespace TalraRo.CloudXplorer.GoogleDrive.UI
                             {
                                 await ((FileItem)x).File.DeleteAsync(false);
                             }
+                        }
+
+                        lock (this.completedItems)
+                        {
+                            this.completedItems.Add(x);
                         }
                     }, token.Token);
             }
@@ -466,7 +478,7 @@ namespace TalraRo.CloudXplorer.GoogleDrive.UI
                             // Removed from highest index down so earlier removals don't shift
                             // later ones. For selected indexes 2 and 5, removing 2 first would
                             // move the old 5 to 4.
-                            foreach (var idx in idxs.OrderByDescending(x => x))
+                            foreach (var idx in idxs.Where(x => this.completedItems.Contains((ICloudItem)this.itemsListView.Items[x].Tag)).OrderByDescending(x => x))
                             {
                                 this.itemsListView.Items.RemoveAt(idx);
                             }
@@ -546,7 +558,7 @@ namespace TalraRo.CloudXplorer.GoogleDrive.UI
 
                         try
                         {
-                            foreach (var idx in idxs.OrderByDescending(x => x))
+                            foreach (var idx in idxs.Where(x => this.completedItems.Contains((ICloudItem)this.itemsListView.Items[x].Tag)).OrderByDescending(x => x))
                             {
                                 this.itemsListView.Items.RemoveAt(idx);
                             }
