@@ -245,6 +245,7 @@ namespace TalraRo.CloudXplorer.GoogleStorage
             });
             // The modal dialog pumps UI messages while the worker runs, which lets the worker's
             // context.Send calls complete.
+            worker.ContinueWith(t => context.Post(e => dialog.Close(), null));
             dialog.ShowDialog((IWin32Window)null);
             await worker;
         }
