@@ -73,9 +73,8 @@ namespace TalraRo.CloudXplorer.GoogleStorage
                 return token.IsCancellationRequested;
             };
 
-            // This state is sized by items.Length, whereas the loop indexes workItems with indices
-            // up to workItems.Count.
-            ParallelState parallel = new ParallelState(items.Length, onProgress);
+            // This state is sized by workItems.Count, matching the indices the loop uses.
+            ParallelState parallel = new ParallelState(workItems.Count, onProgress);
 
             await ParallelHelper.ForEachAsync(Enumerable.Range(0, workItems.Count), TaskHelper.DownloadDop, async idx =>
             {
