@@ -45,7 +45,8 @@ namespace TalraRo.CloudXplorer.GoogleStorage
                         obj.Properties.IsLive.HasValue && !obj.Properties.IsLive.Value &&
                         !String.IsNullOrEmpty(obj.Properties.VersionId))
                     {
-                        relativeName = $"{Path.GetFileNameWithoutExtension(relativeName)}-{obj.Properties.VersionId.ObjectNameToFileName()}{Path.GetExtension(relativeName)}";
+                        var nameStart = relativeName.LastIndexOfAny(new[] { '/', '\\' }) + 1;
+                        relativeName = $"{relativeName.Substring(0, nameStart)}{Path.GetFileNameWithoutExtension(relativeName)}-{obj.Properties.VersionId.ObjectNameToFileName()}{Path.GetExtension(relativeName)}";
                     }
                 }
 
@@ -135,6 +136,10 @@ namespace TalraRo.CloudXplorer.GoogleStorage
 
                     using (var fs = new FileStream($"{targetFileName}.download", FileMode.OpenOrCreate, FileAccess.Write, FileShare.Read | FileShare.Write | FileShare.Delete))
                     {
+                        // A longer file left by an earlier download is cut to this item's size; the
+                        // blocks a resumed download keeps all lie within it.
+                        fs.SetLength(Math.Min(fs.Length, item.Size ?? 0));
+
                         if (item is ObjectItem obj)
                         {
                             await obj.Object.GetAsync(fs, bytes => parallel.SetProgress(index, bytes));
@@ -182,6 +187,8 @@ namespace TalraRo.CloudXplorer.GoogleStorage
                         catch (Exception ex)
                         {
                             Log.Exception(ex);
+                            FileHelper.Delete($"{targetFileName}.download");
+                            throw;
                         }
                     }
                 }
