@@ -98,6 +98,7 @@ namespace TalraRo.CloudXplorer.GoogleStorage.Infrastructure
                 var response = await client.PostAsync(Constants.TokenServiceUrl, content);
 
                 var json =await response.Content.ReadAsStringAsync();
+                response.EnsureSuccessStatusCode();
 
                 // Fields the model lacks are ignored, so extra response fields do not break
                 // deserialization.
@@ -134,12 +135,18 @@ namespace TalraRo.CloudXplorer.GoogleStorage.Infrastructure
 
                 var response = await client.PostAsync(Constants.TokenServiceUrl, content);
                 var json = await response.Content.ReadAsStringAsync();
+                response.EnsureSuccessStatusCode();
 
                 var authContext =
                     JsonConvert.DeserializeObject<AuthContext>(json, new JsonSerializerSettings()
                     {
                         MissingMemberHandling = MissingMemberHandling.Ignore
                     });
+
+                if (string.IsNullOrEmpty(authContext.RefreshToken))
+                {
+                    authContext.RefreshToken = context.RefreshToken;
+                }
 
                 // Same expiry calculation as RedeemAuthorizationCode.
                 authContext.ExpiresAtUtc = DateTime.UtcNow.AddSeconds(authContext.ExpiresIn);
