@@ -141,7 +141,7 @@ namespace TalraRo.CloudXplorer.GoogleStorage.Infrastructure
                                                               new GsLifecycleRuleCondition
                                                                   {
                                                                       Age = XmlHelper.GetNodeIntValue(condition, "Age"),
-                                                                      IsLive = "true".Equals(XmlHelper.GetNodeStringValue(condition, "IsLive"), StringComparison.OrdinalIgnoreCase),
+                                                                      IsLive = string.IsNullOrEmpty(XmlHelper.GetNodeStringValue(condition, "IsLive")) ? (bool?)null : "true".Equals(XmlHelper.GetNodeStringValue(condition, "IsLive"), StringComparison.OrdinalIgnoreCase),
                                                                       NumberOfNewerVersions = XmlHelper.GetNodeIntValue(condition, "NumberOfNewerVersions"),
                                                                       CreatedBefore = XmlHelper.GetNodeDateTimeValue(condition, "CreatedBefore", true)
                                                                   });
@@ -770,6 +770,7 @@ namespace TalraRo.CloudXplorer.GoogleStorage.Infrastructure
             var objects = new List<ObjectProperties>();
 
             string marker = null;
+            string generationMarker = null;
 
             do
             {
@@ -788,6 +789,11 @@ namespace TalraRo.CloudXplorer.GoogleStorage.Infrastructure
                 if (!string.IsNullOrEmpty(marker))
                 {
                     parameters.Add("marker", marker);
+                }
+
+                if (!string.IsNullOrEmpty(generationMarker))
+                {
+                    parameters.Add("generation-marker", generationMarker);
                 }
 
                 if (includeVersions)
@@ -809,6 +815,7 @@ namespace TalraRo.CloudXplorer.GoogleStorage.Infrastructure
                                                   // The marker is replaced from each page, so a page
                                                   // without NextMarker stops the loop.
                                                   marker = XmlHelper.GetNodeStringValue(doc, "//ns:NextMarker", ns);
+                                                  generationMarker = XmlHelper.GetNodeStringValue(doc, "//ns:NextGenerationMarker", ns);
 
                                                   foreach (XmlNode node in doc.SelectNodes("//ns:CommonPrefixes", ns))
                                                   {
