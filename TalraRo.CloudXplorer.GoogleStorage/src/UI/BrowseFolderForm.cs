@@ -129,8 +129,20 @@ namespace TalraRo.CloudXplorer.GoogleStorage.UI
                     }
                 }
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                if (!IsDisposed)
+                {
+                    if (parent != null)
+                    {
+                        // Puts the placeholder back so the node loads again when next expanded.
+                        parent.Nodes.Clear();
+                        parent.Nodes.Add(new NotLoadedNode());
+                        parent.Collapse();
+                    }
+
+                    TaskDialogMessageBox.Show(this, ex.GetExceptionMessage(), Resources.CloudXplorer, MessageBoxButtons.OK, MessageBoxIcon.Error);
+                }
             }
             finally
             {
