@@ -168,6 +168,7 @@ namespace TalraRo.CloudXplorer.GoogleStorage.UI
 
                     return new Tuple<int, GsObject>(x.Item1, obj);
                 })
+                .OrderByDescending(x => x.Item1)
                 .ToArray();
 
             return Task.Run(async () =>
@@ -180,10 +181,8 @@ namespace TalraRo.CloudXplorer.GoogleStorage.UI
 
                         var idx = version.Item1;
                         // RemoveAt runs on the captured context so the list changes on the UI
-                        // thread. Deletes run in array order, and each removal shifts later
-                        // entries down by one. For example, indices {1,3} delete and remove slot
-                        // 1, and then slot 3 of the shortened list is removed, which was
-                        // originally slot 4.
+                        // thread. Deletes run from the highest index down, so a removal never
+                        // shifts a slot that is still to be removed.
                         context.Send(_ => Model.Versions.RemoveAt(idx), null);
                     }
                     catch (Exception)
@@ -419,10 +418,17 @@ namespace TalraRo.CloudXplorer.GoogleStorage.UI
     
                     Model.IsModified = false;
                 }
+                catch (OperationCanceledException)
+                {
+                    if (!token.IsCancellationRequested)
+                    {
+                        throw;
+                    }
+                }
                 finally
                 {
                     // The token's state is the only cancel signal, and it is read in finally
-                    // because the cancel exception propagates to the caller.
+                    // after the cancel exception has been caught.
                     if (token.IsCancellationRequested)
                     {
                         canceled = true;
