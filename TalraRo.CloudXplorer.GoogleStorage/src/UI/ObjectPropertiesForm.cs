@@ -459,7 +459,15 @@ namespace TalraRo.CloudXplorer.GoogleStorage.UI
                         }
                     }
                 }
-                catch (Exception) { }
+                catch (Exception)
+                {
+                    // Without the stored metadata an edit here would replace it, so the tab is not
+                    // offered.
+                    if (!IsDisposed)
+                    {
+                        tabControl.TabPages.Remove(metaDataTabPage);
+                    }
+                }
 
                 // Mirrors model.Versions into the list view. The list indices must match the
                 // model's order, because later button handlers pass selected indices straight to
@@ -996,7 +1004,7 @@ namespace TalraRo.CloudXplorer.GoogleStorage.UI
                     }
                     break;
                 case Keys.F2:
-                    if (versionsListView.FocusedItem != null)
+                    if (versionsListView.FocusedItem != null && versionsListView.LabelEdit)
                     {
                         versionsListView.FocusedItem.BeginEdit();
                     }
