@@ -196,7 +196,8 @@ namespace TalraRo.CloudXplorer.GoogleStorage.Mount
                         // Extraction opens its own ZipFile, separate from the shared m_zip and
                         // outside the lock. Items that are not blobs, and names that are not
                         // found, write nothing to the stream.
-                        var zip = ZipFile.Read(new ObjectStream<ObjectItem>(new ObjectItem(this.Object), true));
+                        using (var zipStream = new ObjectStream<ObjectItem>(new ObjectItem(this.Object), true))
+                        using (var zip = ZipFile.Read(zipStream))
                         if (zip != null)
                         {
                             var entry = zip.Entries.FirstOrDefault(x => string.Equals(x.FileName, zipInfo.Prefix, StringComparison.CurrentCulture));
