@@ -2066,6 +2066,10 @@ namespace TalraRo.CloudXplorer.GoogleDrive
                                 // leaves an existing file in place.
                                 using (var tempFile = new FileStream(targetFileName + ".download", FileMode.OpenOrCreate, FileAccess.Write, FileShare.Read | FileShare.Write | FileShare.Delete))
                                 {
+                                    // A longer side file left by an earlier download is cut to this item's size;
+                                    // the blocks a resumed download keeps all lie within it.
+                                    tempFile.SetLength(Math.Min(tempFile.Length, item.Size.GetValueOrDefault()));
+
                                     if (item is FileItem)
                                     {
                                         var file = ((FileItem)item).File;
