@@ -106,47 +106,50 @@ namespace TalraRo.CloudXplorer.GoogleStorage
         }
 
         /// <summary>
-        /// Yields at most one item: a Folder child takes precedence over a Bucket child.
+        /// Yields one item for each Folder or Bucket child, in the order they were written.
         /// </summary>
         public IEnumerable<ICloudItem> UnPersist(XmlNode doc)
         {            
-            var dirNode = doc.SelectSingleNode("Folder");
-
-            if (dirNode == null)
+            foreach (XmlNode node in doc.SelectNodes("Folder|" + PersistanceNodes.Bucket))
             {
-                var bucketNode = doc.SelectSingleNode(PersistanceNodes.Bucket);
-                if (bucketNode != null)
-                {
-                    var bucket = UnpersistBucket(bucketNode);
-                    if (bucket != null)
-                    {
-                        yield return new BucketItem(bucket);
-                    }
-                }
-            }
-            else
-            {
-                var prefix = XmlHelper.GetNodeStringValue(dirNode, PersistanceNodes.Prefix);
-                // A folder with an empty prefix is dropped instead of restored.
-                if (!string.IsNullOrEmpty(prefix))
-                {
-                    var bucketNode = dirNode.SelectSingleNode(PersistanceNodes.Bucket);
+                var dirNode = node.Name == "Folder" ? node : null;
 
+                if (dirNode == null)
+                {
+                    var bucketNode = node;
                     if (bucketNode != null)
                     {
                         var bucket = UnpersistBucket(bucketNode);
-
                         if (bucket != null)
                         {
-                            // Splitting on both slash kinds and dropping empty parts rebuilds the
-                            // chain one level at a time; e.g. "a/b/" gives a then b.
-                            var parts = prefix.Split(new[] { '/', '\\' }, StringSplitOptions.RemoveEmptyEntries);
-                            var folder = bucket.GetFolderReference(parts[0]);
-                            foreach (var part in parts.Skip(1))
+                            yield return new BucketItem(bucket);
+                        }
+                    }
+                }
+                else
+                {
+                    var prefix = XmlHelper.GetNodeStringValue(dirNode, PersistanceNodes.Prefix);
+                    // A folder with an empty prefix is dropped instead of restored.
+                    if (!string.IsNullOrEmpty(prefix))
+                    {
+                        var bucketNode = dirNode.SelectSingleNode(PersistanceNodes.Bucket);
+
+                        if (bucketNode != null)
+                        {
+                            var bucket = UnpersistBucket(bucketNode);
+
+                            if (bucket != null)
                             {
-                                folder = folder.GetFolderReference(part);
+                                // Splitting on both slash kinds and dropping empty parts rebuilds the
+                                // chain one level at a time; e.g. "a/b/" gives a then b.
+                                var parts = prefix.Split(new[] { '/', '\\' }, StringSplitOptions.RemoveEmptyEntries);
+                                var folder = bucket.GetFolderReference(parts[0]);
+                                foreach (var part in parts.Skip(1))
+                                {
+                                    folder = folder.GetFolderReference(part);
+                                }
+                                yield return new FolderItem(folder);
                             }
-                            yield return new FolderItem(folder);
                         }
                     }
                 }
