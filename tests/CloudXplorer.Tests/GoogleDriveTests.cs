@@ -631,5 +631,68 @@ namespace CloudXplorer.Tests
 			Assert.Equal(new[] { "m.txt", "sub" }, Names(dest));
 			Assert.Equal(new[] { "s.txt" }, Names(Item(dest, "sub")));
 		}
+
+		[Fact]
+		public void LargeUploadStartsAgainWhenItsSavedSessionGotNoBytes()
+		{
+			var dir = NewLocalFolder();
+			Upload(dir);
+			var folder = Item(account, Path.GetFileName(dir));
+			var length = 9 * 1024 * 1024 + 17;
+			var path = Path.Combine(NewLocalFolder(), "fresh.bin");
+			File.WriteAllBytes(path, new byte[length]);
+
+			// An earlier upload of the same name and length, whose session the service opened but got no bytes for.
+			using (var client = new WebClient())
+			{
+				client.Headers[HttpRequestHeader.Authorization] = "Bearer " + accessToken;
+				client.Headers[HttpRequestHeader.ContentType] = "application/json";
+				client.UploadString(Server.BaseUrl + "/upload/drive/v2/files?uploadType=resumable", "{}");
+				IoC.Resolve<TalraRo.CloudXplorer.GoogleDrive.Infrastructure.UploadSessionManager>(StorageAccountType.GoogleDrive).Set(
+					new TalraRo.CloudXplorer.GoogleDrive.Infrastructure.UploadSession { TargetPath = Path.GetFileName(dir) + "/fresh.bin", UploadId = client.ResponseHeaders["Location"], Length = length });
+			}
+			UiThread.Run(owner => manager.UploadAsync(owner, new[] { path }, folder, UploadBehavior.None));
+			Assert.Equal(length, Item(folder, "fresh.bin").Size);
+		}
+
+		[Fact]
+		public void DownloadOverALongerLeftoverFileGivesTheFileAsItIs()
+		{
+			var dir = NewLocalFolder("short.txt");
+			Upload(dir);
+			var target = Path.Combine(Path.GetTempPath(), "gddown-" + Guid.NewGuid().ToString("N"));
+			Directory.CreateDirectory(target);
+			File.WriteAllText(Path.Combine(target, "short.txt.download"), "what an earlier, longer download left");
+
+			var file = Item(Item(account, Path.GetFileName(dir)), "short.txt");
+			UiThread.Run(async owner => Assert.True(await manager.DownloadAsync(owner, new[] { file }, target, DownloadBehavior.None, null)));
+			Assert.Equal("short.txt", File.ReadAllText(Path.Combine(target, "short.txt")));
+		}
+
+		[Fact]
+		public void RejectedRefreshTokenAsksToSignInAgain()
+		{
+			var type = StorageAccountType.GoogleDrive;
+			var name = Guid.NewGuid().ToString();
+			var other = new StorageAccount(IoC.Resolve<IStorageAccountInfoFactory>(type).CreateAccountInfo(name, null, true), type);
+			IoC.Resolve<IAccountManager>().Accounts.Add(other);
+			Func<string, string> protect = x => Convert.ToBase64String(ProtectedData.Protect(Encoding.UTF8.GetBytes(x), null, DataProtectionScope.CurrentUser));
+			var doc = new XmlDocument();
+			doc.LoadXml(string.Format("<Contexts StorageAccountType=\"GoogleDrive\"><Context AccountName=\"{0}\"><AccessToken>{1}</AccessToken><RefreshToken>{2}</RefreshToken><Expires>{3}</Expires><TokenType>Bearer</TokenType></Context></Contexts>",
+				name, protect("expired"), protect("revoked"), DateTimeHelper.ConvertDateTimeToIsoString(DateTime.UtcNow.AddHours(-1))));
+			IoC.Resolve<IAuthManager>(type).UnPersist(doc.DocumentElement);
+
+			UiThread.Run(owner => Task.CompletedTask); // the sign-in window's owner is the program's main window
+			var pending = manager.ListAsync(new HandleRef(), IoC.Resolve<ICloudItemFactory>(type).CreateAccountItem(other), ListBehavior.Folders, CancellationToken.None);
+			Form dialog = null;
+			for (int i = 0; i < 100 && dialog == null; i++)
+			{
+				Thread.Sleep(100);
+				UiThread.Run(owner => { dialog = Application.OpenForms.Cast<Form>().FirstOrDefault(x => x.Visible && x.GetType().Name == "AuthDialog"); return Task.CompletedTask; });
+			}
+			Assert.NotNull(dialog);
+			dialog.Invoke((Action)dialog.Close);
+			Assert.ThrowsAny<Exception>(() => pending.Wait());
+		}
 	}
 }

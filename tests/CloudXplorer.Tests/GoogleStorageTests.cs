@@ -548,5 +548,62 @@ namespace CloudXplorer.Tests
 				Assert.Equal("zipped text", Encoding.UTF8.GetString(stream.ToArray()));
 			}
 		}
+
+		[Fact]
+		public void RejectedRefreshTokenAsksToSignInAgain()
+		{
+			var type = StorageAccountType.GoogleStorage;
+			var other = "p" + Guid.NewGuid().ToString("N").Substring(0, 12);
+			var info = IoC.Resolve<IStorageAccountInfoFactory>(type).CreateAccountInfo(other, null, true);
+			info.AdditionalInfo = other;
+			var storageAccount = new StorageAccount(info, type);
+			IoC.Resolve<IAccountManager>().Accounts.Add(storageAccount);
+			Func<string, string> protect = x => Convert.ToBase64String(ProtectedData.Protect(Encoding.UTF8.GetBytes(x), null, DataProtectionScope.CurrentUser));
+			var doc = new XmlDocument();
+			// The stand-in refuses an empty refresh token.
+			doc.LoadXml(string.Format("<Contexts StorageAccountType=\"GoogleStorage\"><Context ProjectId=\"{0}\"><AccessToken>{1}</AccessToken><RefreshToken>{2}</RefreshToken><Expires>{3}</Expires><TokenType>Bearer</TokenType></Context></Contexts>",
+				other, protect("expired"), protect(string.Empty), DateTimeHelper.ConvertDateTimeToIsoString(DateTime.UtcNow.AddHours(-1))));
+			IoC.Resolve<IAuthManager>(type).UnPersist(doc.DocumentElement);
+
+			var pending = manager.ListAsync(default(HandleRef), IoC.Resolve<ICloudItemFactory>(type).CreateAccountItem(storageAccount), ListBehavior.None, CancellationToken.None);
+			Form dialog = null;
+			WaitFor(() => (dialog = OnUi(() => Application.OpenForms.Cast<Form>().FirstOrDefault(x => x.Visible && x.GetType() == UiType("AuthDialog")))) != null);
+			dialog.Invoke((Action)dialog.Close);
+			Assert.ThrowsAny<Exception>(() => pending.Wait());
+		}
+
+		[Fact]
+		public void LifecycleRuleWithoutLiveStateKeepsItUnsetWhenSavedAgain()
+		{
+			var gsBucket = Bucket().Bucket;
+			var config = new GsLifecycleConfig();
+			config.Rules.Add(new GsLifecycleRule(new GsLifecycleRuleCondition { NumberOfNewerVersions = 2 }));
+			gsBucket.PutLifecycleAsync(config).Wait();
+			gsBucket.PutLifecycleAsync(gsBucket.GetLifecycleAsync().Result).Wait();
+
+			var condition = gsBucket.GetLifecycleAsync().Result.Rules.Single().Condition;
+			Assert.Equal(2, condition.NumberOfNewerVersions);
+			Assert.Null(condition.IsLive);
+		}
+
+		[Fact]
+		public void DeletingTwoVersionsTakesTheirRowsFromTheVersionList()
+		{
+			var bucketItem = Bucket();
+			bucketItem.Bucket.PutVersioningAsync(GsVersioningStatus.Enabled).Wait();
+			foreach (var text in new[] { "one", "two", "three", "four" })
+			{
+				Upload("d.txt", text, bucketItem, UploadBehavior.Asynchronous | UploadBehavior.ForceOverwrite);
+			}
+			var item = List(bucketItem).OfType<ObjectItem>().Single();
+
+			var controller = Controller("ObjectPropertiesController", new object[] { new ICloudItem[] { item } });
+			UiThread.Run(owner => (Task)Invoke(controller, "LoadVersionsAsync", item.Object));
+			var versions = (System.Collections.IList)Model(controller).GetType().GetProperty("Versions").GetValue(Model(controller));
+			Assert.Equal(3, versions.Count); // the noncurrent generations
+			var kept = versions[1];
+			UiThread.Run(owner => (Task)Invoke(controller, "DeleteVersionsAsync", new[] { 0, 2 }));
+			Assert.Same(kept, versions.Cast<object>().Single());
+		}
 	}
 }
