@@ -996,8 +996,9 @@ namespace TalraRo.CloudXplorer.GoogleDrive
                         token.Token.ThrowIfCancellationRequested();
 
                         // Sorting by name length puts each parent folder before its children, so
-                        // the folder pass below creates parents first; lindex later refers to this
-                        // new order.
+                        // the folder pass below creates parents first; lindex later is the
+                        // descriptor's position among all descriptors, not in this new order.
+                        var allDescriptors = DragDropHelper.EnumDescriptors(dataObj.GetData("FileGroupDescriptorW") as MemoryStream).ToArray();
                         items = items.OrderBy(x => x.FileName.Length).ToArray();
 
                         var parentIdLookup = new Dictionary<Folder, string>();
@@ -1110,14 +1111,14 @@ namespace TalraRo.CloudXplorer.GoogleDrive
 
                             try
                             {
-                                // Each "FileContents" entry is fetched by lindex, which matches
-                                // the item's position in the descriptor array.
+                                // Each "FileContents" entry is fetched by lindex, the item's
+                                // position in the descriptor array.
                                 const string ContentsFormat = "FileContents";
                                 var formatEtc = new FORMATETC
                                                     {
                                                         cfFormat = (short)DataFormats.GetFormat(ContentsFormat).Id,
                                                         dwAspect = DVASPECT.DVASPECT_CONTENT,
-                                                        lindex = idx,
+                                                        lindex = Array.FindIndex(allDescriptors, d => d.FileName == item.FileName),
                                                         tymed = TYMED.TYMED_HGLOBAL | TYMED.TYMED_ISTREAM
                                                     };
 
