@@ -115,17 +115,25 @@ namespace TalraRo.TableXplorer.Azure.Commands
             catch (Exception)
             {
                 ParallelOptions options = new ParallelOptions { MaxDegreeOfParallelism = Environment.ProcessorCount };
+                List<int> deleted = new List<int>();
                 Parallel.ForEach(batch, options, item =>
                 {
                     try
                     {
                         new TableContext(account).DeleteEntity(tableName, item.Key, "*");
-                        callback(item.Value);
+                        lock (deleted)
+                        {
+                            deleted.Add(item.Value);
+                        }
                     }
                     catch
                     {
                     }
                 });
+                foreach (int index in deleted.OrderByDescending(x => x))
+                {
+                    callback(index);
+                }
             }
         }
 
