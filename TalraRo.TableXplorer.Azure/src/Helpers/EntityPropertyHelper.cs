@@ -187,9 +187,9 @@ namespace TalraRo.TableXplorer.Azure.Helpers
                         }
                         catch (FormatException)
                         {
-                            // Bad base64 yields an empty string rather than falling back to raw
+                            // Bad base64 yields an empty buffer rather than falling back to raw
                             // text.
-                            return string.Empty;
+                            return new byte[0];
                         }
                     }
 
