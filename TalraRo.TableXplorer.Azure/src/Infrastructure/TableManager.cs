@@ -293,6 +293,18 @@ namespace TalraRo.TableXplorer.Azure.Infrastructure {
                         }
                         catch (StorageException exc) {
                             RequestResult result = exc.RequestInformation;
+                            if (result == null || result.HttpStatusCode != 404 && result.HttpStatusCode != 412) {
+                                form.BeginInvoke(
+                                    new Action(() => {
+                                        TaskDialogMessageBox.Show(
+                                            (IWin32Window)form,
+                                            String.Format(Error.CannotSaveEntity, ExceptionHelper.GetExceptionMessage(exc)),
+                                            Resources.TableXplorer,
+                                            MessageBoxButtons.OK,
+                                            MessageBoxIcon.Error);
+                                    }));
+                                return;
+                            }
                             if (result != null) {
                                 // 404 means the entity no longer exists. Ignore drops the row
                                 // locally. Retry inserts the copy as a new entity and then falls
@@ -312,6 +324,10 @@ namespace TalraRo.TableXplorer.Azure.Infrastructure {
                                                     new Action(() => {
                                                         this.m_editCache.Remove(rowIndex);
                                                         this.Entities.RemoveAt(rowIndex);
+                                                        foreach (int key in this.m_editCache.Keys.Where(k => k > rowIndex).OrderBy(k => k).ToList()) {
+                                                            this.m_editCache[key - 1] = this.m_editCache[key];
+                                                            this.m_editCache.Remove(key);
+                                                        }
                                                         this.GridView.ClearSelection();
                                                     }));
                                                 return;
@@ -396,9 +412,9 @@ namespace TalraRo.TableXplorer.Azure.Infrastructure {
                                                         new Action(() => {
                                                             // The grid shows the server copy until the merged
                                                             // save completes. At that point the completion step
-                                                            // assigns newEntity onto the original entity object,
-                                                            // not onto this replacement.
+                                                            // assigns newEntity onto this replacement.
                                                             this.Entities[rowIndex] = existingEntity;
+                                                            entity = existingEntity;
                                                             this.InvalidateRow(rowHandle);
                                                         }));
                                                 }
@@ -424,9 +440,7 @@ namespace TalraRo.TableXplorer.Azure.Infrastructure {
                                 }
                             }
                         }
-                        // Reached after a successful update, after a successful insert on Retry,
-                        // or after a storage error whose status is neither 404 nor 412. In the
-                        // last case the cached edits are still applied locally.
+                        // Reached after a successful update or after a successful insert on Retry.
                         break;
                     }
                     form.BeginInvoke(
@@ -1087,6 +1101,7 @@ namespace TalraRo.TableXplorer.Azure.Infrastructure {
         }
 
         public void SetEntities(List<TableEntity> entities) {
+            this.m_editCache.Clear();
             this.m_allEntities = entities;
             this.ApplyCriteria();
         }
