@@ -200,6 +200,10 @@ namespace TalraRo.TableXplorer.Azure.Query
                         if (token.NameEquals(","))
                         {
                             token = reader.Read();
+                            if (token == null)
+                            {
+                                ThrowParseException(Error.ListOfColumnsExpected);
+                            }
                             continue;
                         }
 
@@ -323,7 +327,7 @@ namespace TalraRo.TableXplorer.Azure.Query
                         // The date is parsed with invariant culture and treated as UTC, then
                         // written back in a fixed UTC form, e.g. datetime'2020-01-02' becomes
                         // datetime'2020-01-02T00:00:00Z'.
-                        if (!DateTime.TryParse(text, DateTimeFormatInfo.InvariantInfo, DateTimeStyles.AssumeUniversal, out result))
+                        if (!DateTime.TryParse(text, DateTimeFormatInfo.InvariantInfo, DateTimeStyles.AssumeUniversal | DateTimeStyles.AdjustToUniversal, out result))
                         {
                             ThrowParseException(Error.InvalidDateTimeValue1, token);
                         }
@@ -394,13 +398,40 @@ namespace TalraRo.TableXplorer.Azure.Query
             }
 
             Where = sb.ToString();
-            // One outer pair of parentheses is removed, so "(A eq 1)" becomes "A eq 1". This
-            // checks only the first and last characters, so "(a) and (b)" also loses its outer
-            // ones.
-            if (Where.StartsWith("(", StringComparison.Ordinal) && Where.EndsWith(")", StringComparison.Ordinal))
+            // One outer pair of parentheses is removed, so "(A eq 1)" becomes "A eq 1". The pair
+            // is removed only when the first parenthesis closes at the last character, so
+            // "(a) and (b)" is kept as it is.
+            if (Where.StartsWith("(", StringComparison.Ordinal) && Where.EndsWith(")", StringComparison.Ordinal) && HasOuterParentheses(Where))
             {
                 Where = Where.Substring(1, Where.Length - 2);
             }
+        }
+
+        private static bool HasOuterParentheses(string text)
+        {
+            var depth = 0;
+            var inQuote = false;
+            for (var i = 0; i < text.Length; i++)
+            {
+                var c = text[i];
+                if (c == '\'')
+                {
+                    inQuote = !inQuote;
+                }
+                else if (!inQuote && c == '(')
+                {
+                    depth++;
+                }
+                else if (!inQuote && c == ')')
+                {
+                    depth--;
+                    if (depth == 0 && i < text.Length - 1)
+                    {
+                        return false;
+                    }
+                }
+            }
+            return true;
         }
 
     }
