@@ -28,6 +28,7 @@ namespace TalraRo.TableXplorer.Azure.UI
                 AccountName = devInfo.AccountName;
                 AccountKey = devInfo.AccountKey;
                 UseSecondaryEndpoint = devInfo.UseSecondaryEndpoint;
+                GroupName = devInfo.GroupName;
             }
         }
 
