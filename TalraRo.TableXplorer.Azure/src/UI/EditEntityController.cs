@@ -25,10 +25,10 @@ namespace TalraRo.TableXplorer.Azure.UI
             Task.Factory.StartNew(() =>
             {
                 var ctx = new TableContext(account);
-                // The "*" ETag deletes whatever version exists; the result is never reported to
-                // the caller.
+                // The "*" ETag deletes whatever version exists; a failure is rethrown to the
+                // caller.
                 ctx.DeleteEntity(tableName, new TableEntity(partitionKey, rowKey), "*");
-            });
+            }).Wait();
         }
 
         public void Merge(TableEntity origEntity, TableEntity newEntity, bool save, Action<Exception> callback)

@@ -337,7 +337,14 @@ namespace TalraRo.TableXplorer.Azure.UI
                             if ((origEntity.PartitionKey != newEntity.PartitionKey) ||
                                 (origEntity.RowKey != newEntity.RowKey))
                             {
-                                Controller.Delete(prevPartitionKey, prevRowKey);
+                                try
+                                {
+                                    Controller.Delete(prevPartitionKey, prevRowKey);
+                                }
+                                catch (AggregateException ae)
+                                {
+                                    TaskDialogMessageBox.Show(this, ExceptionHelper.GetExceptionMessage(ae), Resources.TableXplorer, MessageBoxButtons.OK, MessageBoxIcon.Error);
+                                }
                             }
                         }
 
