@@ -134,7 +134,7 @@ namespace TalraRo.TableXplorer.Azure.UI
 
         private void MetricsForm_Load(object sender, EventArgs e)
         {
-            // OK is disabled until the load completes, so the designer defaults cannot be saved
+            // OK is disabled until the load succeeds, so the designer defaults cannot be saved
             // over the account's settings.
             okButton.Enabled = false;
             this.Cursor = Cursors.WaitCursor;
@@ -149,7 +149,7 @@ namespace TalraRo.TableXplorer.Azure.UI
                 }
 
                 this.Cursor = Cursors.Default;
-                okButton.Enabled = true;
+                okButton.Enabled = exc == null;
 
                 if (exc == null)
                 {
