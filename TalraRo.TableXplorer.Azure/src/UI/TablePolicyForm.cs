@@ -58,6 +58,7 @@ namespace TalraRo.TableXplorer.Azure.UI {
 		}
 
 		private void BindModel( TablePolicyModel model ) {
+			var selected = this.Controller.Model.SelectedPolicy;
 			this.listView.BeginUpdate();
 			try {
 				this.listView.Items.Clear();
@@ -65,9 +66,9 @@ namespace TalraRo.TableXplorer.Azure.UI {
 					this.AddListViewItem( p );
 				// After a rebuild, tick the row whose policy equals the selected one. Equals lets
 				// a reloaded copy match.
-				if ( this.Controller.Model.SelectedPolicy != null ) {
+				if ( selected != null ) {
 					for ( int i = 0;i < model.AllPolicies.Count;i++ ) {
-						if ( this.Controller.Model.SelectedPolicy.Equals( model.AllPolicies[i] ) )
+						if ( selected.Equals( model.AllPolicies[i] ) )
 							this.listView.Items[i].Checked = true;
 					}
 				}
@@ -133,8 +134,11 @@ namespace TalraRo.TableXplorer.Azure.UI {
 
 				if ( e.Item.Checked ) {
 					this.Controller.Model.SelectedPolicy = (SharedAccessPolicy) e.Item.Tag;
-					this.EnableOkButton();
 				}
+				else {
+					this.Controller.Model.SelectedPolicy = null;
+				}
+				this.EnableOkButton();
 			}
 			finally {
 				this.listView.Tag = null;
