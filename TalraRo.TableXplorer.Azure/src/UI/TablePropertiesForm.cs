@@ -126,10 +126,12 @@ namespace TalraRo.TableXplorer.Azure.UI
 
                             TaskDialogMessageBox.Show(this, string.Format(Error.CannotSaveProperties, ExceptionHelper.GetExceptionMessage(exc)), Resources.TableXplorer, MessageBoxButtons.OK, MessageBoxIcon.Error);
                         }
+                        else
+                        {
+                            cancelButton_Click(sender, e);
+                        }
                     });
             }
-
-            cancelButton_Click(sender, e);
         }
 
         private void policiesButton_Click(object sender, EventArgs e)
