@@ -335,6 +335,7 @@ namespace TalraRo.TableXplorer.Azure.UI
 
         private void TableUIForm_FormClosed(object sender, FormClosedEventArgs e)
         {
+            IoC.Resolve<IQueryManager>().QueriesChanged -= QueryManager_OnQueriesChanged;
             IoC.Release(this);
         }
 
