@@ -131,6 +131,7 @@ namespace TalraRo.TableXplorer.Azure.UI
                 }
                 catch (Exception)
                 {
+                    entitySource.CompleteAdding();
                 }
             }, token);
 
@@ -219,8 +220,12 @@ namespace TalraRo.TableXplorer.Azure.UI
                         catch (Exception)
                         {
                             // Take(token) throws OperationCanceledException on cancel and ends up
-                            // here. The outer loop then sees the token and returns.
-                            Monitor.Exit(lockObj);
+                            // here, and so does a cancelled delete, which has released the lock
+                            // already. The outer loop then sees the token and returns.
+                            if (Monitor.IsEntered(lockObj))
+                            {
+                                Monitor.Exit(lockObj);
+                            }
                             break;
                         }
                     }
