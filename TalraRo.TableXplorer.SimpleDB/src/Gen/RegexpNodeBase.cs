@@ -357,6 +357,7 @@ namespace TalraRo.TableXplorer.SimpleDB.Gen
         private static void ParseSet( RegexpStringReader reader, RegexpNodeBase node )
         {
             var sb = new StringBuilder();
+            var escaped = new HashSet<int>();
 
             while ( true )
             {
@@ -386,6 +387,7 @@ namespace TalraRo.TableXplorer.SimpleDB.Gen
                     if ( ch == '\\' )
                     {
                         ch = ParseEscaped( reader );
+                        escaped.Add( sb.Length );
                     }
 
                     sb.Append( ch );
@@ -400,7 +402,7 @@ namespace TalraRo.TableXplorer.SimpleDB.Gen
 
             for ( int i = 0; i < set.Length; i++ )
             {
-                if ( ( i + 1 < set.Length ) && set[i + 1] == '-' )
+                if ( ( i + 1 < set.Length ) && set[i + 1] == '-' && !escaped.Contains( i + 1 ) )
                 {
                     // INCLUSIVE RANGE...
                     if ( ( i + 2 ) < set.Length )
