@@ -318,8 +318,8 @@ namespace TalraRo.TableXplorer.SimpleDB.Infrastructure
                         newProp.Value = value;
                     }
                 }
-                // The edit cache entry is removed before the background update, so a failure in
-                // UpdateEntity does not restore the pending edits and the red markers disappear.
+                // The edit cache entry is removed before the background update; a failure in
+                // UpdateEntity restores the pending edits and shows the error.
                 m_editCache.Remove(rowIndex);
 
                 ITableForm form = (ITableForm)Grid.FindForm();
@@ -328,7 +328,24 @@ namespace TalraRo.TableXplorer.SimpleDB.Infrastructure
                 System.Threading.Tasks.Task.Factory.StartNew(() =>
                     {
                         var context = new TableContext(account);
-                        context.UpdateEntity(tableName, newEntity);
+                        try
+                        {
+                            context.UpdateEntity(tableName, newEntity);
+                        }
+                        catch (Exception exc)
+                        {
+                            form.BeginInvoke(new Action(() =>
+                                {
+                                    if (Grid.IsDisposed) { return; }
+                                    if (!m_editCache.ContainsKey(rowIndex))
+                                    {
+                                        m_editCache[rowIndex] = changedCells;
+                                    }
+                                    InvalidateRow(rowHandle);
+                                    TaskDialogMessageBox.Show(Grid.FindForm().GetOwner(), ExceptionHelper.GetExceptionMessage(exc), Resources.TableXplorer, MessageBoxButtons.OK, MessageBoxIcon.Error);
+                                }));
+                            return;
+                        }
                         // The grid must be changed on the UI thread, so the result is marshalled
                         // back through the form.
                         form.BeginInvoke(new Action(() =>
