@@ -125,8 +125,8 @@ namespace TalraRo.TableXplorer.SimpleDB
 
 			// Here the key is always protected with CurrentUser scope. Save instead lets the
 			// caller choose the scope.
-			byte[] rawAccountKey = Encoding.UTF8.GetBytes(this.AccountKey);
-			string encodedAccountKey = Convert.ToBase64String(ProtectedData.Protect(rawAccountKey, null, DataProtectionScope.CurrentUser));
+			byte[] rawAccountKey = Encoding.UTF8.GetBytes(this.AccountKey ?? string.Empty);
+			string encodedAccountKey = this.AccountKey == null ? string.Empty : Convert.ToBase64String(ProtectedData.Protect(rawAccountKey, null, DataProtectionScope.CurrentUser));
 			info.AddValue("Key", encodedAccountKey);
 
 			info.AddValue("UseHttps", this.UseHttps);
@@ -143,7 +143,7 @@ namespace TalraRo.TableXplorer.SimpleDB
 		{
 			element.Add(new XElement("Name", this.AccountName));
 
-			byte[] rawAccountKey = Encoding.UTF8.GetBytes(this.AccountKey);
+			byte[] rawAccountKey = Encoding.UTF8.GetBytes(this.AccountKey ?? string.Empty);
 			string encodedAccountKey = Convert.ToBase64String(encrypt ? ProtectedData.Protect(rawAccountKey, null, userScope ? DataProtectionScope.CurrentUser : DataProtectionScope.LocalMachine) : rawAccountKey);
 			element.Add(new XElement("Key", encodedAccountKey));
 
