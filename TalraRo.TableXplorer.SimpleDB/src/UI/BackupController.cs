@@ -86,6 +86,7 @@ namespace TalraRo.TableXplorer.SimpleDB.UI
                     }
                     catch (Exception exc)
                     {
+                        token.ThrowIfCancellationRequested();
                         // Ask to continue in case of fatal exception for individual table
                         var @continue = true;
                         ((Form)owner).Invoke((MethodInvoker)(() =>
