@@ -425,8 +425,8 @@ namespace TableXplorer.Tests
             using (var form = Application.OpenForms.OfType<DomainPropertiesForm>().Single())
             {
                 Fixture.PumpUntil(() => Fixture.Find<TextBox>(form, "rowCountTextBox").Text == "12");
-                // 12 names of 7 bytes; values: N 3 bytes, Name 5 or 6 bytes, Tag 1 byte twice on 2 items.
-                Assert.Equal(12 * 7 + 12 * 3 + (10 * 5 + 2 * 6) + 4, form.Controller.Model.Size);
+                // 12 names of 7 bytes; attribute names N, Name, Tag; values: N 3 bytes, Name 5 or 6 bytes, Tag 1 byte twice on 2 items.
+                Assert.Equal(12 * 7 + (1 + 4 + 3) + 12 * 3 + (10 * 5 + 2 * 6) + 4, form.Controller.Model.Size);
             }
         }
 

@@ -31,9 +31,9 @@ namespace TalraRo.TableXplorer.SimpleDB.UI
                 // when there is no error.
                 if (e.Exception == null && e.Result != null) {
                     Model.RowCount = e.Result.ItemCount;
-                    // Size counts item names plus attribute values, e.g. 200 + 1000 bytes gives
-                    // 1200.
-                    Model.Size = e.Result.ItemNamesSizeBytes + e.Result.AttributeValuesSizeBytes;
+                    // Size counts item names, attribute names and attribute values, e.g. 200 + 300 +
+                    // 1000 bytes gives 1500.
+                    Model.Size = e.Result.ItemNamesSizeBytes + e.Result.AttributeNamesSizeBytes + e.Result.AttributeValuesSizeBytes;
                 }
                 callback(e.Exception);
             }, TaskScheduler.FromCurrentSynchronizationContext());
