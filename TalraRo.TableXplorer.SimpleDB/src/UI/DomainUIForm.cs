@@ -284,6 +284,7 @@ namespace TalraRo.TableXplorer.SimpleDB.UI
         private void DomainUIForm_FormClosed(object sender, FormClosedEventArgs e)
         {
             // Frees the per-form instances that IoC.GetInstance resolved against this form.
+            IoC.Resolve<IQueryManager>().QueriesChanged -= QueryManager_OnQueriesChanged;
             IoC.Release(this);
         }
 
