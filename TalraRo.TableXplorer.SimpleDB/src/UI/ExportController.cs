@@ -235,8 +235,8 @@ namespace TalraRo.TableXplorer.SimpleDB.UI
             TableEntity entity, string separator, string[] columns)
         {
             writer.Write(Quote(entity.ItemName, separator));
-            // ToDictionary throws if an item has two properties with the same name.
-            Dictionary<string, TableEntityProperty> dict = entity.Properties.ToDictionary(x => x.Name, x => x, StringComparer.CurrentCulture);
+            // Only the first value of a multi-valued attribute is written to its column.
+            Dictionary<string, TableEntityProperty> dict = entity.Properties.GroupBy(x => x.Name, StringComparer.CurrentCulture).ToDictionary(g => g.Key, g => g.First(), StringComparer.CurrentCulture);
 
             TableEntityProperty prop;
             foreach (string column in columns)
