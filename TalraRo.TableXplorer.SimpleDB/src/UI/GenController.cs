@@ -210,7 +210,11 @@ namespace TalraRo.TableXplorer.SimpleDB.UI
 						}
 						catch (Exception)
 						{
-							Monitor.Exit(lockObj);
+							if (Monitor.IsEntered(lockObj))
+							{
+								Monitor.Exit(lockObj);
+							}
+							return;
 						}
 					}
 				}
@@ -511,8 +515,12 @@ namespace TalraRo.TableXplorer.SimpleDB.UI
 
 					source.CompleteAdding();
 				}
-				catch (Exception)
+				catch (Exception ex)
 				{
+					if (!(ex is OperationCanceledException))
+					{
+						logCallback(ex.ToString());
+					}
 					source.CompleteAdding();
 				}
 			}, token);
@@ -581,7 +589,11 @@ namespace TalraRo.TableXplorer.SimpleDB.UI
 						}
 						catch (Exception)
 						{
-							Monitor.Exit(lockObj);
+							if (Monitor.IsEntered(lockObj))
+							{
+								Monitor.Exit(lockObj);
+							}
+							return;
 						}
 					}
 				}
