@@ -240,8 +240,14 @@ namespace TalraRo.TableXplorer.SimpleDB.UI
 
                     source.CompleteAdding();
                 }
-                catch (Exception)
+                catch (OperationCanceledException)
                 {
+                    source.CompleteAdding();
+                }
+                catch (Exception ex)
+                {
+                    logCallback(ex.ToString());
+                    source.CompleteAdding();
                 }
             }, token);
 
@@ -271,6 +277,7 @@ namespace TalraRo.TableXplorer.SimpleDB.UI
                     // batch takes consecutive items from the queue. Every path out of the inner
                     // loop must call Monitor.Exit exactly once, or the other workers wait forever.
                     Monitor.Enter(lockObj);
+                    Boolean held = true;
 
                     while (true)
                     {
@@ -286,6 +293,7 @@ namespace TalraRo.TableXplorer.SimpleDB.UI
                                 // The lock is released before the network call, so other workers
                                 // can start filling their own batches while this one is deleted.
                                 Monitor.Exit(lockObj);
+                                held = false;
                                 if (token.IsCancellationRequested)
                                 {
                                     return;
@@ -316,7 +324,10 @@ namespace TalraRo.TableXplorer.SimpleDB.UI
                         }
                         catch (Exception)
                         {
-                            Monitor.Exit(lockObj);
+                            if (held)
+                            {
+                                Monitor.Exit(lockObj);
+                            }
                             return;
                         }
                     }
@@ -512,6 +523,7 @@ namespace TalraRo.TableXplorer.SimpleDB.UI
                     }
 
                     Monitor.Enter(lockObj);
+                    Boolean held = true;
 
                     while (true)
                     {
@@ -525,6 +537,7 @@ namespace TalraRo.TableXplorer.SimpleDB.UI
                             if (entities.Count >= BatchSize)
                             {
                                 Monitor.Exit(lockObj);
+                                held = false;
                                 if (token.IsCancellationRequested)
                                 {
                                     return;
@@ -556,7 +569,10 @@ namespace TalraRo.TableXplorer.SimpleDB.UI
                         }
                         catch (Exception)
                         {
-                            Monitor.Exit(lockObj);
+                            if (held)
+                            {
+                                Monitor.Exit(lockObj);
+                            }
                             return;
                         }
                     }
