@@ -122,6 +122,8 @@ namespace TalraRo.TableXplorer.SimpleDB.UI
                 {
                     Monitor.Enter(lockObj);
 
+                    bool lockHeld = true;
+
                     try
                     {
                         do
@@ -133,6 +135,8 @@ namespace TalraRo.TableXplorer.SimpleDB.UI
                         while (entities.Count < BatchSize);
 
                         Monitor.Exit(lockObj);
+
+                        lockHeld = false;
 
                         if (token.IsCancellationRequested)
                         {
@@ -172,7 +176,10 @@ namespace TalraRo.TableXplorer.SimpleDB.UI
                     {
                         // Other errors, such as cancellation thrown from Take, release the lock
                         // and let the loop test the token again.
-                        Monitor.Exit(lockObj);
+                        if (lockHeld)
+                        {
+                            Monitor.Exit(lockObj);
+                        }
                     }
                 }
             });
