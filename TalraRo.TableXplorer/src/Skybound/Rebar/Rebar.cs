@@ -74,6 +74,8 @@ namespace Skybound.Rebar
 						band.Dispose();
 					}
 				}
+
+				RebarTheme.DefaultThemeChanged -= Theme_DefaultThemeChanged;
 			}
 
 			base.Dispose(disposing);
@@ -148,9 +150,9 @@ namespace Skybound.Rebar
 			int rowIndex = 0;
 			foreach (RebarRow row in Rows)
 			{
-				rowIndex++;
 				if (row.LayoutForWidth())
 					LayoutRowsFrom(rowIndex);
+				rowIndex++;
 			}
 
 			RecalcHeight();
@@ -561,7 +563,7 @@ namespace Skybound.Rebar
 				lockBandsItem = new MenuItem(LockBandsText);
 				// The lock state is read from the first band alone. Locking always applies to
 				// every band, so they agree.
-				lockBandsItem.Checked = !Bands[0].HasSizeGrip;
+				lockBandsItem.Checked = Bands.Count != 0 && !Bands[0].HasSizeGrip;
 				menuItems.Add(lockBandsItem);
 			}
 
@@ -892,6 +894,13 @@ namespace Skybound.Rebar
 				}
 			}
 
+			// Bands that are in no row follow, in their current order.
+			foreach (RebarBand band in Bands)
+			{
+				if (Array.IndexOf(list, band, 0, index) < 0)
+					list[index++] = band;
+			}
+
 			Bands.ReOrder(list);
 		}
 
@@ -1061,7 +1070,7 @@ namespace Skybound.Rebar
 							// A button outside the band, or one reaching into the area reserved
 							// when a chevron is shown, ends painting. The buttons after it are
 							// treated as overflow.
-							if (!button.Bounds.IntersectsWith(band.Bounds) || (band.HasChevron && button.Bounds.IntersectsWith(availableButtonRegion)))
+							if (!button.Bounds.IntersectsWith(band.Bounds) || (band.HasChevron && !availableButtonRegion.Contains(button.Bounds)))
 							{
 								break;
 							}
