@@ -38,6 +38,7 @@ namespace Skybound.Rebar
 					((IDisposable)bandInner).Dispose();
 				}
 			}
+			base.Dispose(disposing);
 		}
 
 		internal RebarBandInner BandInner
