@@ -743,10 +743,10 @@ namespace Skybound.Rebar
 		/// </summary>
 		private void ResetChildRegion()
 		{
-			if (Child.Region != null)
+			if (this.child != null && this.child.Region != null)
 			{
-				Region oldRegion = Child.Region;
-				Child.Region = null;
+				Region oldRegion = this.child.Region;
+				this.child.Region = null;
 				oldRegion.Dispose();
 			}
 		}
