@@ -113,7 +113,7 @@ namespace Skybound.Rebar {
 						return i;
 					}
 				}
-				return 0;
+				return -1;
 			}
 
 			internal void Insert(int index, BandToolStripState value) {
@@ -260,9 +260,9 @@ namespace Skybound.Rebar {
 			// element first, which is why the file and string loaders call MoveToContent.
 			xmlDoc.LoadXml(reader.ReadOuterXml());
 
-			// The XPath is relative to the document, so only a root element named rebarState
-			// matches; otherwise Locked keeps its default of false.
-			XmlNode rebarNode = xmlDoc.SelectSingleNode("rebarState");
+			// The XPath is relative to the document, so only the bands child of a root element
+			// named rebarState matches; otherwise Locked keeps its default of false.
+			XmlNode rebarNode = xmlDoc.SelectSingleNode("rebarState/bands");
 			if (rebarNode != null) {
 				this.Locked = ParseBool(rebarNode, "locked");
 			}
