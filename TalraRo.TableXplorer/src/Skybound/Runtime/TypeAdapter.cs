@@ -212,7 +212,7 @@ namespace Skybound.Runtime
 				// push a type converted instance for each parameter
 				for (int j = 1; j <= pre.Length; j++)
 				{
-					ixl.Emit(OpCodes.Ldarg, j);
+					ixl.Emit(OpCodes.Ldarg, (short)j);
 					// An imported-interface argument must be an adapter produced here; it is
 					// unwrapped through IObjectHandle and cast or unboxed to the concrete type.
 					if (IsImportedType(pre[j-1].ParameterType))
@@ -244,6 +244,8 @@ namespace Skybound.Runtime
 				{
 					// The raw result is wrapped by calling the public CreateAdapter with the
 					// interface type, so callers only see the interface.
+					if (o.ReturnType.IsValueType)
+						ixl.Emit(OpCodes.Box, o.ReturnType);
 					ixl.Emit(OpCodes.Ldtoken, m.ReturnType);
 					ixl.Emit(OpCodes.Call, typeof(Type).GetMethod("GetTypeFromHandle"));
 					ixl.Emit(OpCodes.Call, typeof(TypeAdapter).GetMethod("CreateAdapter", BindingFlags.Static | BindingFlags.Public));
