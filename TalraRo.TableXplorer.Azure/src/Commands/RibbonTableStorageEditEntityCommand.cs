@@ -48,7 +48,9 @@ namespace TalraRo.TableXplorer.Azure.Commands
                                 if (newEntity == null)
                                 {
                                     // Entity deleted.
-                                    GetInstance<TableManager>(state.Context).Entities.Remove(entity);
+                                    int index = GetInstance<TableManager>(state.Context).Entities.IndexOf(entity);
+                                    GetInstance<TableManager>(state.Context).Entities.RemoveAt(index);
+                                    GetInstance<TableManager>(state.Context).RemoveCached(index);
                                     GetInstance<TableManager>(state.Context).ClearSelection();
                                 }
                                 else

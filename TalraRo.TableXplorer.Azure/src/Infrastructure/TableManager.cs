@@ -214,6 +214,10 @@ namespace TalraRo.TableXplorer.Azure.Infrastructure {
 
         public void RemoveCached(int index) {
             this.m_editCache.Remove(index);
+            foreach (int key in this.m_editCache.Keys.Where(k => k > index).OrderBy(k => k).ToList()) {
+                this.m_editCache[key - 1] = this.m_editCache[key];
+                this.m_editCache.Remove(key);
+            }
         }
 
         /// <summary>
@@ -322,12 +326,8 @@ namespace TalraRo.TableXplorer.Azure.Infrastructure {
                                             case DialogResult.Ignore:
                                                 form.BeginInvoke(
                                                     new Action(() => {
-                                                        this.m_editCache.Remove(rowIndex);
                                                         this.Entities.RemoveAt(rowIndex);
-                                                        foreach (int key in this.m_editCache.Keys.Where(k => k > rowIndex).OrderBy(k => k).ToList()) {
-                                                            this.m_editCache[key - 1] = this.m_editCache[key];
-                                                            this.m_editCache.Remove(key);
-                                                        }
+                                                        this.RemoveCached(rowIndex);
                                                         this.GridView.ClearSelection();
                                                     }));
                                                 return;
