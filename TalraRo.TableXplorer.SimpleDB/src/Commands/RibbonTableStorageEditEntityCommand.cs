@@ -37,7 +37,9 @@ namespace TalraRo.TableXplorer.SimpleDB.Commands
                                 if (newEntity == null)
                                 {
                                     // delete marker
-                                    tableManager.Entities.Remove(clickedEntity);
+                                    int index = tableManager.Entities.IndexOf(clickedEntity);
+                                    tableManager.Entities.RemoveAt(index);
+                                    tableManager.RemoveCached(index);
                                     // Selection is cleared because the removed entity may still be
                                     // referenced by it.
                                     tableManager.ClearSelection();

@@ -248,6 +248,11 @@ namespace TalraRo.TableXplorer.SimpleDB.Infrastructure
         public void RemoveCached(int index)
         {
             m_editCache.Remove(index);
+            foreach (int key in m_editCache.Keys.Where(k => k > index).OrderBy(k => k).ToList())
+            {
+                m_editCache[key - 1] = m_editCache[key];
+                m_editCache.Remove(key);
+            }
         }
 
         public void InvalidateRow(int rowHandle = -1)
@@ -362,6 +367,7 @@ namespace TalraRo.TableXplorer.SimpleDB.Infrastructure
                                     // points at the intended row only if the list has not been
                                     // reordered or cleared meanwhile.
                                     Entities.RemoveAt(rowIndex);
+                                    RemoveCached(rowIndex);
                                 }
                             }));
                     });
@@ -943,6 +949,7 @@ namespace TalraRo.TableXplorer.SimpleDB.Infrastructure
 
         public void SetEntities(List<TableEntity> entities)
         {
+            m_editCache.Clear();
             m_allEntities = entities;
             ApplyCriteria(0);
         }
