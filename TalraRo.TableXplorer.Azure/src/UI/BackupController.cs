@@ -83,6 +83,7 @@ namespace TalraRo.TableXplorer.Azure.UI
                     }
                     catch (Exception exc)
                     {
+                        token.ThrowIfCancellationRequested();
                         // The dialog runs on the UI thread through Invoke, which blocks until the
                         // user answers, so the flag is set before it is read below.
                         bool @continue = true;
