@@ -65,7 +65,9 @@ namespace TalraRo.TableXplorer.SimpleDB.Gen {
                 // High 10:30 and step 20, the values are 10:00, 10:20, then 10:40 wraps to 10:10.
                 // A zero step repeats the same value.
                 var ticks = value.Ticks + 600000000L * p.Increment;
-                if (p.Increment > 0)
+                if (p.High.Ticks == p.Low.Ticks)
+                    ticks = p.Low.Ticks;
+                else if (p.Increment > 0)
                     while (ticks > p.High.Ticks)
                         ticks = ticks - p.High.Ticks + p.Low.Ticks;
                 else
