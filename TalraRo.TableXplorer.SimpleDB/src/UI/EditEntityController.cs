@@ -20,10 +20,10 @@ namespace TalraRo.TableXplorer.SimpleDB.UI
         public void Delete(string itemName) {
             var acc = Model.Account;
             var tableName = Model.TableName;
-            // Fire-and-forget: the caller gets no completion or error notice from this delete.
+            // A failure is rethrown to the caller.
             Task.Factory.StartNew(() => {
                 new TableContext(acc).DeleteEntity(tableName, new TableEntity(itemName));
-            });
+            }).Wait();
         }
 
         public void Save(TableEntity entity, bool isNew, Action<Exception> callback) {

@@ -184,7 +184,14 @@ namespace TalraRo.TableXplorer.SimpleDB.UI
                             // successfully. A failed save leaves the original in place.
                             if ((origEntity != null) && (origEntity.ItemName != newEntity.ItemName))
                             {
-                                Controller.Delete(prevName);
+                                try
+                                {
+                                    Controller.Delete(prevName);
+                                }
+                                catch (AggregateException ae)
+                                {
+                                    TaskDialogMessageBox.Show(this, ExceptionHelper.GetExceptionMessage(ae), Resources.TableXplorer, MessageBoxButtons.OK, MessageBoxIcon.Error);
+                                }
                             }
 
                             DialogResult = DialogResult.OK;
