@@ -328,6 +328,27 @@ namespace TableXplorer.Tests
         }
 
         [Fact]
+        public void SequentialDatesBetweenEqualBoundsRepeatTheBound()
+        {
+            var day = new DateTime(2020, 1, 2, 0, 0, 0, DateTimeKind.Utc);
+            var gen = new DateTimeGenerator();
+            gen.Initialize(new DateTimeGeneratorParameters { Low = day, High = day, IsSequential = true });
+            var next = System.Threading.Tasks.Task.Run(() => { gen.Next(); return gen.Next(); });
+            Assert.True(next.Wait(10000));
+            Assert.Equal(day, next.Result);
+        }
+
+        [Fact]
+        public void TruncateOfATableThatIsGoneEnds()
+        {
+            var table = "gone" + Guid.NewGuid().ToString("N");
+            var truncate = new TruncateController(m_fixture.Account, table);
+            var run = System.Threading.Tasks.Task.Run(() => truncate.TruncateData(m_fixture.Account, table, null, CancellationToken.None, NoProgress));
+            Assert.True(run.Wait(30000));
+            Assert.Equal(0, run.Result);
+        }
+
+        [Fact]
         public void TruncateDeletesTheRowsTheQueryMatches()
         {
             var table = m_fixture.NewTable(10);
@@ -425,6 +446,7 @@ namespace TableXplorer.Tests
         [InlineData("$top=3&$select=A%2CB&$filter=A eq 1", null, 3, "A,B", "A eq 1")]
         [InlineData("RowKey gt 'x'", null, null, null, "RowKey gt 'x'")]
         [InlineData("select * from t where PartitionKey eq 't66p1'", "t", null, null, "PartitionKey eq 't66p1'")]
+        [InlineData("select * from T where (A = 1) or (B = 2)", "T", null, null, "(A eq 1) or (B eq 2)")]
         public void QueriesParseToTableTopColumnsAndFilter(string text, string table, int? top, string columns, string where)
         {
             var query = SelectQuery.Parse(text);

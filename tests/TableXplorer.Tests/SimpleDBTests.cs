@@ -360,6 +360,15 @@ namespace TableXplorer.Tests
         }
 
         [Fact]
+        public void ExportCsv_WritesItemsWithMultiValuedAttributes()
+        {
+            var domain = m_fixture.NewDomain(11);
+            var csv = Path.Combine(m_fixture.Folder, domain + ".csv");
+            Assert.Equal(11, ExportController.WriteCsvData(m_fixture.Account, domain, "select * from `" + domain + "`", ",", csv, CancellationToken.None, (p, s) => { }));
+            Assert.Equal(13, File.ReadAllLines(csv).Length);
+        }
+
+        [Fact]
         public void Backup_WritesOneFilePerDomainOfTheAccount()
         {
             var first = m_fixture.NewDomain(3);
