@@ -1148,6 +1148,7 @@ namespace TalraRo.AzureXplorer
                 // The blob is downloaded to the temp folder and opened with its associated
                 // program.
                 string path = Path.GetTempPath();
+                var downloadBlob = listView.FocusedItem.Tag as Blob;
                 Controller.DownloadItems(
                     new[] { listView.FocusedItem.Index }, // zero-based index to object
                     path,
@@ -1157,9 +1158,8 @@ namespace TalraRo.AzureXplorer
                         if (!success)
                             return;
 
-                        // FocusedItem is read again when the download finishes, so it must still
-                        // be the same item at that point.
-                        var blob = listView.FocusedItem.Tag as Blob;
+                        // The blob was taken from FocusedItem when the download started.
+                        var blob = downloadBlob;
                         bool isCompressed = "gzip".Equals(blob.Properties.ContentEncoding, StringComparison.OrdinalIgnoreCase);
 
                         try
@@ -1187,6 +1187,7 @@ namespace TalraRo.AzureXplorer
                                 object currentDirectory = Controller.Model.CurrentDirectory;
                                 process.Exited += (ss, ee) =>
                                 {
+                                    bool keepFile = false;
                                     try
                                     {
                                         if ((new FileInfo(fileName).LastWriteTimeUtc > lastChanged) && VsMessageBox.Show(
@@ -1196,13 +1197,20 @@ namespace TalraRo.AzureXplorer
                                         {
                                             // The blob is uploaded again with its original gzip
                                             // state, judged by ContentEncoding. The temp file is
-                                            // deleted whatever happens.
+                                            // kept: the upload reads it in the background after
+                                            // this returns, and the edits stay in it if it fails.
+                                            keepFile = true;
                                             Controller.UploadItems(new[] { fileName }, currentDirectory, false, false, true, isCompressed);
                                         }
                                     }
-                                    catch { }
+                                    catch (Exception ex)
+                                    {
+                                        keepFile = true;
+                                        VsMessageBox.Show(ex.ToString(), null, MessageBoxButtons.OK, MessageBoxIcon.Error);
+                                    }
                                     finally
                                     {
+                                        if (!keepFile)
                                         try
                                         {
                                             File.Delete(fileName);
