@@ -85,6 +85,7 @@ namespace TalraRo.AzureXplorer.Helpers
 
 			// nodes are equal to at least 1
 
+			int insertAt = toNodes.Count;
 			while ((--length > 0) && (fromNodes.Count > 1))
 			{
 				node = fromNodes[fromNodes.Count - 1];
@@ -97,7 +98,7 @@ namespace TalraRo.AzureXplorer.Helpers
 
 			if (this.CurrentNode != null)
 			{
-				toNodes.Add(this.CurrentNode);
+				toNodes.Insert(insertAt, this.CurrentNode);
 				this.CurrentNode = node;
 			}
 
