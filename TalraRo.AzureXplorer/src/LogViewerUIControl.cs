@@ -263,6 +263,10 @@ namespace TalraRo.AzureXplorer
         },
         () =>
         {
+          if (IsDisposed)
+          {
+            return;
+          }
           VsUIShell.SetWaitCursor();
           mainDataGridView.RowCount = Controller.Model.Data.Sum(x => x.Count);
           mainDataGridView.AutoResizeColumns(DataGridViewAutoSizeColumnsMode.DisplayedCells);
