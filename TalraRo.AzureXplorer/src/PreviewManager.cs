@@ -91,8 +91,11 @@ namespace TalraRo.AzureXplorer {
 
 		public void Preview(IBlobItem item, bool removeData) {
 			// Null items, directories and blobs over MaxPreviewSize dispose the preview UI and
-			// hide the container.
+			// hide the container. A new selection (removeData) also makes a running download
+			// stale; a mode change keeps it for the new mode's UI.
 			if(item == null || item is BlobDirectory || item is Blob && ((Blob)item).Properties.Length > MaxPreviewSize) {
+				if(removeData)
+					Abort();
 				if(PreviewUI != null) {
 					PreviewUI.Dispose();
 					if(removeData)
