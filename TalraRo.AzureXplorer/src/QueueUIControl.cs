@@ -48,28 +48,33 @@ namespace TalraRo.AzureXplorer
             Controller = new QueueToolWindowController(queue);
             // Refresh and ClearAll run on a BackgroundWorker thread, so list changes may be raised
             // off the UI thread. BeginInvoke moves every list view update onto the UI thread.
-            Controller.Model.Messages.ListChanged += (sender, e) => this.BeginInvoke((MethodInvoker)(() =>
+            Controller.Model.Messages.ListChanged += (sender, e) =>
+            {
+            var added = e.ListChangedType == ListChangedType.ItemAdded ? Controller.Model.Messages[e.NewIndex] : default(Message);
+            var snapshot = e.ListChangedType == ListChangedType.Reset ? Controller.Model.Messages.ToList() : null;
+            this.BeginInvoke((MethodInvoker)(() =>
             {
                 switch (e.ListChangedType)
                 {
                     case ListChangedType.ItemAdded:
-                        AddListViewItem(Controller.Model.Messages[e.NewIndex]);
+                        AddListViewItem(added);
                         break;
                     case ListChangedType.ItemDeleted:
                         // Removing by index works only while the list view rows stay in the same
                         // order as Model.Messages.
                         queueListView.Items.RemoveAt(e.NewIndex);
                         break;
-                    // A reset rebuilds every row from the current contents of the model.
+                    // A reset rebuilds every row from the contents of the model at the time of the reset.
                     case ListChangedType.Reset:
                         queueListView.Items.Clear();
-                        foreach (var row in Controller.Model.Messages)
+                        foreach (var row in snapshot)
                         {
                             AddListViewItem(row);
                         }
                         break;
                 }
             }));
+            };
         }
 
         /// <summary>
