@@ -1095,6 +1095,10 @@ namespace TalraRo.AzureXplorer
             // Runs only once per restart, so moving quickly through cells loads the preview only
             // for the final cell.
             PreviewTimer.Stop();
+            if (mainDataGridView.CurrentCell == null)
+            {
+                return;
+            }
 
             var value = GetCellValue(mainDataGridView.CurrentCell.RowIndex, mainDataGridView.CurrentCell.ColumnIndex, true, false);
             previewTextBox.Text = value == null ? string.Empty : value.ToString();
