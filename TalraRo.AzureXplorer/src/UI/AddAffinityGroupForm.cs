@@ -56,6 +56,19 @@ namespace TalraRo.AzureXplorer.UI
                     // SelectedIndexChanged, which re-evaluates the OK button.
                     this.regionComboBox.DataSource = this.Controller.Model.Locations;
                 }
+                else
+                {
+                    string message = (exc.InnerException ?? exc).Message;
+
+                    var azureExc = exc as AzureException;
+                    if (azureExc != null && azureExc.ExtendedErrorInformation != null)
+                    {
+                        message = azureExc.ExtendedErrorInformation.ErrorMessage;
+                    }
+
+                    VsMessageBox.Show(message, (string)null,
+                        MessageBoxButtons.OK, MessageBoxIcon.Error);
+                }
             });
         }
 
