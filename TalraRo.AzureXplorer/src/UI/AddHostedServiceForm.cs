@@ -39,6 +39,9 @@ namespace TalraRo.AzureXplorer.UI
 				if (exc == null) {
 					this.regionComboBox.DataSource = this.Controller.Model.Locations;
 				}
+				else {
+					VsMessageBox.Show((exc.InnerException ?? exc).Message, icon: MessageBoxIcon.Stop);
+				}
 			});
 			this.Controller.LoadAffinityGroups(exc => {
 				if (this.IsDisposed)
@@ -46,6 +49,9 @@ namespace TalraRo.AzureXplorer.UI
 				this.Cursor = Cursors.Default;
 				if (exc == null) {
 					this.affinityGroupComboBox.DataSource = this.Controller.Model.AffinityGroups;
+				}
+				else {
+					VsMessageBox.Show((exc.InnerException ?? exc).Message, icon: MessageBoxIcon.Stop);
 				}
 			});
 		}
