@@ -57,9 +57,9 @@ namespace TalraRo.AzureXplorer.UI
                         (Model.Policy == null && Model.ListAccess) ||
                         (Model.Policy != null && (Model.Policy.HasPermission(SharedAccessPermissions.List) || (!Model.Policy.HasPermission(SharedAccessPermissions.List) && Model.ListAccess)));
                     bool hasAtLeastOneOtherAccess = Model.ReadAccess || Model.WriteAccess || Model.DeleteAccess;
-                    // List is the highest SharedAccessPermissions flag. So this holds when the
-                    // policy grants some of Read, Write or Delete without List.
-                    bool hasPolicyWithAtLeastOneOtherAccess = Model.Policy != null && Model.Policy.Permissions > SharedAccessPermissions.None && Model.Policy.Permissions < SharedAccessPermissions.List;
+                    // This holds when the policy grants some of Read, Write or Delete, with or
+                    // without List.
+                    bool hasPolicyWithAtLeastOneOtherAccess = Model.Policy != null && (Model.Policy.Permissions & (SharedAccessPermissions.Read | SharedAccessPermissions.Write | SharedAccessPermissions.Delete)) != SharedAccessPermissions.None;
                     bool showBlobSignature =
                         (Model.Policy == null && hasAtLeastOneOtherAccess) ||
                         (Model.Policy != null && (hasPolicyWithAtLeastOneOtherAccess || hasAtLeastOneOtherAccess));
