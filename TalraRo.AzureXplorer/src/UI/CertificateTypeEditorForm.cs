@@ -1,4 +1,5 @@
 using System;
+using System.Security.Cryptography;
 using System.Security.Cryptography.X509Certificates;
 using System.Windows.Forms;
 using TalraRo.AzureXplorer.Common;
@@ -120,7 +121,15 @@ namespace TalraRo.AzureXplorer.UI
         {
             var s = new X509Store((StoreName)(this.certStoreNameComboBox.SelectedIndex + 1), (StoreLocation)(this.certStoreLocationComboBox.SelectedIndex + 1));
             // OpenExistingOnly never creates a store, so opening a missing store throws.
-            s.Open(OpenFlags.OpenExistingOnly);
+            try
+            {
+                s.Open(OpenFlags.OpenExistingOnly);
+            }
+            catch (CryptographicException ex)
+            {
+                MessageBox.Show(this, ex.Message, this.Text, MessageBoxButtons.OK, MessageBoxIcon.Error);
+                return;
+            }
             try
             {
                 // Cancelling returns an empty collection, so FirstOrDefault yields null and the
