@@ -46,9 +46,11 @@ namespace TalraRo.AzureXplorer.UI
 
             // Both spinners are read as seconds; lock duration is capped at 1000000 by the
             // designer.
+            decimal ttlTicks = this.ttlNumericUpDown.Value * TimeSpan.TicksPerSecond;
+            TimeSpan ttl = ttlTicks >= TimeSpan.MaxValue.Ticks ? TimeSpan.MaxValue : TimeSpan.FromTicks((long)ttlTicks);
             this.Controller.CreateSubscription(
                 this.pathTextBox.Text.Trim(),
-                TimeSpan.FromSeconds((double)this.ttlNumericUpDown.Value),
+                ttl,
                 TimeSpan.FromSeconds((double)this.lockDurationNumericUpDown.Value),
                 this.deadLetteringCheckBox.Checked,
                 this.deadLetteringFilterCheckBox.Checked,
