@@ -483,6 +483,12 @@ namespace TalraRo.AzureXplorer.UI
 			Model.PackageBlob = blob;
 			Model.PackageUrl = blob.Uri;
 
+			// A cancel that came as Put finished rolls the uploaded blob back.
+			if (worker.CancellationPending)
+			{
+				return false;
+			}
+
 			return true;
 		}
 
