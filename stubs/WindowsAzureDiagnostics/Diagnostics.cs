@@ -71,8 +71,22 @@ namespace Microsoft.WindowsAzure.Diagnostics
 		public List<PerformanceCounterConfiguration> DataSources { get; set; } = new List<PerformanceCounterConfiguration>();
 	}
 
+	public class DirectoryConfiguration
+	{
+		public string Container { get; set; }
+		public string Path { get; set; }
+		public int DirectoryQuotaInMB { get; set; }
+	}
+
+	public class DirectoriesBufferConfiguration : DiagnosticDataBufferConfiguration
+	{
+		public List<DirectoryConfiguration> DataSources { get; set; } = new List<DirectoryConfiguration>();
+	}
+
 	public class DiagnosticMonitorConfiguration
 	{
+		public DirectoriesBufferConfiguration Directories { get; set; } = new DirectoriesBufferConfiguration();
+		public int OverallQuotaInMB { get; set; }
 		public TimeSpan ConfigurationChangePollInterval { get; set; } = TimeSpan.FromMinutes(1);
 		public BasicLogsBufferConfiguration Logs { get; set; } = new BasicLogsBufferConfiguration();
 		public BasicLogsBufferConfiguration DiagnosticInfrastructureLogs { get; set; } = new BasicLogsBufferConfiguration();

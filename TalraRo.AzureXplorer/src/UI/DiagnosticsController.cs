@@ -76,7 +76,9 @@ namespace TalraRo.AzureXplorer.UI
                              ScheduledTransferPeriod = model.Config.DiagnosticInfrastructureLogs.ScheduledTransferPeriod,
                              ScheduledTransferLogLevelFilter =model.Config.DiagnosticInfrastructureLogs.ScheduledTransferLogLevelFilter
                          },
-                         ConfigurationChangePollInterval=model.Config.ConfigurationChangePollInterval
+                         ConfigurationChangePollInterval=model.Config.ConfigurationChangePollInterval,
+                         Directories=model.Config.Directories,
+                         OverallQuotaInMB=model.Config.OverallQuotaInMB
                     };
 
             if (model.Config.WindowsEventLog.ScheduledTransferPeriod > TimeSpan.Zero && model.Config.WindowsEventLog.DataSources.Count>0)
