@@ -105,6 +105,14 @@ namespace TalraRo.AzureXplorer.UI
 
                 var model = this.Controller.Model;
 
+                if (exc != null)
+                {
+                    System.Windows.Forms.MessageBox.Show(exc.Message, Resources.AzureXplorer, System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Hand);
+                    this.DialogResult = System.Windows.Forms.DialogResult.Cancel;
+                    this.Close();
+                    return;
+                }
+
                 // With no configuration there is nothing to edit, so the dialog closes as
                 // cancelled rather than showing empty sections.
                 if (model.Config == null)
