@@ -117,7 +117,7 @@ namespace TalraRo.AzureXplorer.UI
                 }
 
                 this.Cursor = Cursors.Default;
-                this.okButton.Enabled = true;
+                this.okButton.Enabled = exc == null;
 
                 if (exc == null)
                 {
