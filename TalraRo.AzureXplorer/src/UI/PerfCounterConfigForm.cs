@@ -13,6 +13,7 @@ namespace TalraRo.AzureXplorer.UI
     internal partial class PerfCounterConfigForm : Form
     {
         private bool IsNew { get; set; }
+        private int namesLoadVersion;
         public PerfCounterConfigController Controller { get; private set; }
 
         public PerfCounterConfigForm(PerformanceCounterConfiguration counter)
@@ -114,9 +115,10 @@ namespace TalraRo.AzureXplorer.UI
             this.counterNameComboBox.Items.Clear();
 
             this.Cursor = Cursors.WaitCursor;
+            var loadVersion = ++this.namesLoadVersion;
             this.Controller.LoadNames(category, exc =>
             {
-                if (this.IsDisposed)
+                if (this.IsDisposed || loadVersion != this.namesLoadVersion)
                     return;
 
                 this.Cursor = Cursors.Default;
