@@ -130,8 +130,11 @@ namespace TalraRo.AzureXplorer.UI {
 						listView.Items[i].Checked = false;
 				if(e.Item.Checked) {
 					Controller.Model.SelectedPolicy = (SharedAccessPolicy)e.Item.Tag;
-					EnableOkButton();
 				}
+				else {
+					Controller.Model.SelectedPolicy = null;
+				}
+				EnableOkButton();
 			} finally {
 				listView.Tag = null;
 			}
