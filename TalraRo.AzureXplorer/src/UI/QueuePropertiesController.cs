@@ -70,23 +70,22 @@ namespace TalraRo.AzureXplorer.UI
 			if (Model.Modified)
 			{
 				var bw = new BackgroundWorker();
+				var metadataModified = Model.MetadataModified;
+				var policiesModified = Model.PoliciesModified;
 				bw.DoWork += (sender, e) =>
 					{
 						var queue = (QueueService.Queue)e.Argument;
 
-						if (Model.MetadataModified)
+						if (metadataModified)
 						{
 							queue.SetMetadata(Model.Metadata);
-							Model.SetMetadata(Model.Metadata);
 						}
 
-						if (Model.PoliciesModified)
+						if (policiesModified)
 						{
 							var permissions = new QueueService.QueuePermissions();
 							permissions.SharedAccessPolicies.AddRange(Model.Policies);
 							queue.SetAcl(permissions);
-
-							Model.SetPolicies(Model.Policies);
 						}
 					};
 
@@ -96,6 +95,16 @@ namespace TalraRo.AzureXplorer.UI
 						{
 							// Cleared only on success, so a failed save stays pending and can be
 							// retried.
+							if (metadataModified)
+							{
+								Model.SetMetadata(Model.Metadata);
+							}
+
+							if (policiesModified)
+							{
+								Model.SetPolicies(Model.Policies);
+							}
+
 							Model.Modified = false;
 						}
 
