@@ -184,8 +184,8 @@ namespace TalraRo.AzureXplorer.UI {
                 EnableControls(false);
                 Cursor = Cursors.AppStarting;
 
-                // The dialog closes right after the save starts, so the IsDisposed check below
-                // usually returns early and a save error may never be shown.
+                // The dialog closes only after the save succeeds, so a save error is shown to the
+                // user and the dialog stays open.
                 Controller.SaveModel(
                     delegate(Exception exc)
                     {
@@ -203,10 +203,15 @@ namespace TalraRo.AzureXplorer.UI {
                             EnableControls(true);
                             Helpers.MessageBoxHelper.ShowErrorMessage(this, Resources.CannotSaveMetadata, exc);
                         }
+                        else
+                        {
+                            cancelButton_Click(sender, e);
+                        }
                     });
+                return;
             }
             
-            // Runs whether or not a save was started, so OK always closes the dialog.
+            // Runs when a save was already running, so OK still closes the dialog.
             cancelButton_Click(sender, e);
         }
 
