@@ -84,6 +84,7 @@ namespace TalraRo.AzureXplorer.UI
             // okButton
             // 
             resources.ApplyResources(this.okButton, "okButton");
+            this.okButton.Enabled = false;
             this.okButton.Name = "okButton";
             this.okButton.UseVisualStyleBackColor = true;
             this.okButton.Click += new EventHandler(this.okButton_Click);
