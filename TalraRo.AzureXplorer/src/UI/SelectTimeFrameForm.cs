@@ -24,16 +24,18 @@ namespace TalraRo.AzureXplorer.UI
                 }
                 if (fromRelativeRadioButton.Checked)
                 {
-                    // SelectedIndex 0 means hours and any other index means days. The instant is
-                    // fixed when the property is read, not when the function is called. For
-                    // example, reading it at 12:00 UTC with 3 hours gives 09:00 UTC every time.
-                    var relativeFromTime = fromRelativeComboBox.SelectedIndex == 0
-                        ? (DateTime.UtcNow.AddHours(-(int) fromRelativeNumericUpDown.Value))
-                        : (DateTime.UtcNow.AddDays(-(int) fromRelativeNumericUpDown.Value));
+                    // SelectedIndex 0 means hours and any other index means days. The unit and
+                    // amount are fixed when the property is read, and the instant is computed when
+                    // the function is called. For example, calling it at 12:00 UTC with 3 hours
+                    // gives 09:00 UTC.
+                    var relativeFromHours = fromRelativeComboBox.SelectedIndex == 0;
+                    var relativeFromValue = (int) fromRelativeNumericUpDown.Value;
                     return new Tuple<string, Func<DateTime>>(
                         string.Format(fromRelativeComboBox.SelectedIndex == 0 ? Resources.HoursAgo : Resources.DaysAgo,
                                       (int) fromRelativeNumericUpDown.Value),
-                        () => relativeFromTime);
+                        () => relativeFromHours
+                                  ? DateTime.UtcNow.AddHours(-relativeFromValue)
+                                  : DateTime.UtcNow.AddDays(-relativeFromValue));
                 }
 
                 // Only the date part is kept, so 14:30 on a chosen day becomes local midnight of
@@ -58,14 +60,17 @@ namespace TalraRo.AzureXplorer.UI
                 }
                 if (toRelativeRadioButton.Checked)
                 {
-                    // The value is captured once at read time, the same as in FromTime. Index 0
-                    // means hours and any other index means days.
-                    var relativeToTime = toRelativeComboBox.SelectedIndex == 0
-                        ? (DateTime.UtcNow.AddHours(-(int) toRelativeNumericUpDown.Value))
-                        : (DateTime.UtcNow.AddDays(-(int) toRelativeNumericUpDown.Value));
+                    // The unit and amount are captured at read time and the instant is computed
+                    // on each call, the same as in FromTime. Index 0 means hours and any other
+                    // index means days.
+                    var relativeToHours = toRelativeComboBox.SelectedIndex == 0;
+                    var relativeToValue = (int) toRelativeNumericUpDown.Value;
                     return new Tuple<string, Func<DateTime>>(
                         string.Format(toRelativeComboBox.SelectedIndex == 0 ? Resources.HoursAgo : Resources.DaysAgo,
-                                      (int) toRelativeNumericUpDown.Value), () => relativeToTime);
+                                      (int) toRelativeNumericUpDown.Value),
+                        () => relativeToHours
+                                  ? DateTime.UtcNow.AddHours(-relativeToValue)
+                                  : DateTime.UtcNow.AddDays(-relativeToValue));
                 }
 
                 // Only the local midnight of the picked day is used. An end date therefore
