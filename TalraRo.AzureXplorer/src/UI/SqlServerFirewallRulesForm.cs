@@ -170,6 +170,7 @@ namespace TalraRo.AzureXplorer.UI
                         }
                         else
                         {
+                            rule.AutoDetect = false;
                             rule.StartIpAddress = IPAddress.Parse(ruleForm.Controller.Model.StartIpAddress.Trim());
                             rule.EndIpAddress = IPAddress.Parse(ruleForm.Controller.Model.EndIpAddress.Trim());
                         }
