@@ -67,6 +67,12 @@ namespace TalraRo.AzureXplorer.UI
 			var rule = this.FirewallRules[index];
 			this.FirewallRules.RemoveAt(index);
 
+			// an unsaved rule only needs to leave the added list
+			if (this.AddedRules != null && this.AddedRules.Remove(rule))
+			{
+				return;
+			}
+
 			if (this.DeletedRules == null)
 			{
 				this.DeletedRules = new List<SqlAzureFirewallRule>();
