@@ -229,12 +229,16 @@ namespace TalraRo.AzureXplorer.UI
                         listView.Items[i].Checked = false;
                 }
 
-                // Unchecking a row does not clear SelectedPolicy.
+                // Unchecking the checked row clears SelectedPolicy.
                 if (e.Item.Checked)
                 {
                     Controller.Model.SelectedPolicy = (SharedAccessPolicy)e.Item.Tag;
-                    EnableOkButton();
                 }
+                else
+                {
+                    Controller.Model.SelectedPolicy = null;
+                }
+                EnableOkButton();
             }
             finally
             {
