@@ -121,13 +121,12 @@ namespace TalraRo.AzureXplorer.UI {
 					if (exc != null) {
 						this.EnableControls(true);
 						Helpers.MessageBoxHelper.ShowErrorMessage(this, Resources.CannotSaveMetadata, exc);
+					} else {
+						// Closes only once the save has succeeded.
+						this.cancelButton_Click(sender, e);
 					}
 				});
 			}
-
-			// Closes without waiting for the save; the save callback returns early once the form
-			// is disposed.
-			this.cancelButton_Click(sender, e);
 		}
 
 		private void policiesButton_Click(object sender, EventArgs e) {
