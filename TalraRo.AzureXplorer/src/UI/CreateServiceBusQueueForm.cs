@@ -49,7 +49,10 @@ namespace TalraRo.AzureXplorer.UI
             okButton.Enabled = false;
             Cursor = Cursors.AppStarting;
 
-            Controller.CreateQueue(pathTextBox.Text.Trim(), TimeSpan.FromSeconds((double)ttlNumericUpDown.Value), 
+            // The time to live's spinner goes past TimeSpan's range, which caps it.
+            decimal ttlTicks = ttlNumericUpDown.Value * TimeSpan.TicksPerSecond;
+            TimeSpan ttl = ttlTicks >= TimeSpan.MaxValue.Ticks ? TimeSpan.MaxValue : TimeSpan.FromTicks((long)ttlTicks);
+            Controller.CreateQueue(pathTextBox.Text.Trim(), ttl, 
                 TimeSpan.FromSeconds((double)timeWindowNumericUpDown.Value),
                 TimeSpan.FromSeconds((double)lockDurationNumericUpDown.Value),
                 (long)maxQueueSizeNumericUpDown.Value, 
