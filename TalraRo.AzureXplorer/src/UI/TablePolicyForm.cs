@@ -164,12 +164,14 @@ namespace TalraRo.AzureXplorer.UI {
 					}
 				}
 
-				// Unchecking the only checked item leaves SelectedPolicy and the OK button as they
-				// were.
+				// Unchecking the only checked item clears SelectedPolicy.
 				if (e.Item.Checked) {
 					Controller.Model.SelectedPolicy = (SharedAccessPolicy) e.Item.Tag;
-					EnableOkButton();
 				}
+				else {
+					Controller.Model.SelectedPolicy = null;
+				}
+				EnableOkButton();
 			}
 			finally {
 				listView.Tag = null;
