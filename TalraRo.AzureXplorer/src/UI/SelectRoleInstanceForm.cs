@@ -169,6 +169,10 @@ namespace TalraRo.AzureXplorer.UI
                     }
 
                 }
+                else
+                {
+                    VsMessageBox.Show((exc.InnerException ?? exc).Message, icon: MessageBoxIcon.Stop);
+                }
             });
         }
 
