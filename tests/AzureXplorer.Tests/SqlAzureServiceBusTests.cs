@@ -267,6 +267,35 @@ namespace AzureXplorer.Tests
             Assert.Equal("192.168.1.10-192.168.1.20", rules["lab"]);
         }
 
+        [Fact]
+        public void SqlServer_AFirewallRuleAddedAndDeletedBeforeSavingIsNotSent()
+        {
+            var server = SeedServer();
+            Call("PUT", "/" + server + "/firewallrules/office", new XElement(Sql + "FirewallRule", new XElement(Sql + "StartIpAddress", "10.0.0.1"), new XElement(Sql + "EndIpAddress", "10.0.0.9")));
+            var folder = SqlServers();
+            WaitFor(() => Child(folder, server + " (West Europe)") != null);
+            Exec(Child(folder, server + " (West Europe)"), FirewallRules, form =>
+            {
+                if (form.GetType().Name == "EditFirewallRuleForm")
+                {
+                    Field<TextBox>(form, "nameTextBox").Text = "lab";
+                    Field<TextBox>(form, "startTextBox").Text = "192.168.1.10";
+                    Field<TextBox>(form, "endTextBox").Text = "192.168.1.20";
+                    Field<Button>(form, "okButton").PerformClick();
+                    return;
+                }
+                var list = Field<ListView>(form, "listView");
+                When(form, () => list.Items.Count == 1, () =>
+                {
+                    Field<Button>(form, "addButton").PerformClick();
+                    list.Items[1].Selected = true;
+                    Field<Button>(form, "deleteButton").PerformClick();
+                    Field<Button>(form, "okButton").PerformClick();
+                });
+            });
+            Assert.Equal(new[] { "office" }, XElement.Parse(Call("GET", "/" + server + "/firewallrules")).Elements(Sql + "FirewallRule").Select(x => (string)x.Element(Sql + "Name")));
+        }
+
         /// <summary>Fills the namespace dialog's model and confirms it.</summary>
         static void EnterNamespace(Form form, string name, string issuer, string secret)
         {
@@ -386,6 +415,20 @@ namespace AzureXplorer.Tests
             Exec(topic, 0, form => form.DialogResult = DialogResult.Yes);
             Assert.Null(Child(topics, "events"));
             Assert.Empty(Bus().Elements("Topic"));
+        }
+
+        [Fact]
+        public void ServiceBusSubscription_WithATimeToLivePastTimeSpansRangeIsCreated()
+        {
+            var topics = Loaded(Child(AddNamespaceNode("owner", "secret"), "Topics"));
+            Exec(topics, AddTopic, Enter("pathTextBox", "events"));
+            Exec(Child(topics, "events"), AddSubscription, form =>
+            {
+                // The spinner starts at TimeSpan's last whole second; the next one is past it.
+                Field<NumericUpDown>(form, "ttlNumericUpDown").Value += 1;
+                Enter("pathTextBox", "audit")(form);
+            });
+            Assert.NotNull(Child(Loaded(Child(topics, "events")), "audit"));
         }
     }
 }
