@@ -159,6 +159,7 @@ namespace TalraRo.AzureXplorer.Gen
         static void ParseSet(RegexpStringReader reader, RegexpNodeBase node)
         {
             var sb = new StringBuilder();
+            var escaped = new HashSet<int>();
             while (true)
             {
                 EatWhitespaces(reader);
@@ -170,18 +171,21 @@ namespace TalraRo.AzureXplorer.Gen
                 if (ReservedChars.Contains(ch))
                     throw new ApplicationException(string.Format(Resources.RegexpInvalidUseOfReservedCharacter, ch));
                 if (ch == '\\')
+                {
                     ch = ParseEscaped(reader);
+                    escaped.Add(sb.Length);
+                }
                 sb.Append(ch);
             }
             var set = sb.ToString();
             if (set.Length == 0)
                 throw new ApplicationException(Resources.RegexpInvalidSetDefn);
 
-            // Ranges are found after escapes are resolved. A '-' at the start is literal, one at
-            // the end is an error, and a-c adds a, b and c.
+            // Ranges are found after escapes are resolved; an escaped '-' is literal. A '-' at the
+            // start is literal, one at the end is an error, and a-c adds a, b and c.
             for (var i = 0; i < set.Length; i++)
             {
-                if (i + 1 < set.Length && set[i + 1] == '-')
+                if (i + 1 < set.Length && set[i + 1] == '-' && !escaped.Contains(i + 1))
                 {
                     if (i + 2 < set.Length)
                     {
