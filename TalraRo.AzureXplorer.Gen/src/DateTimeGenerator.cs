@@ -78,7 +78,9 @@ namespace TalraRo.AzureXplorer.Gen
                 // 3,000,000,000 ticks.
                 long nextVal = val.Ticks + ((10L * 1000 * 1000) * 60 * @params.Increment);
 
-                if (@params.Increment > 0)
+                if (@params.High.Ticks == @params.Low.Ticks)
+                    nextVal = @params.Low.Ticks;
+                else if (@params.Increment > 0)
                 {
                     // Overshooting High by one minute wraps to one minute after Low.
                     while (nextVal > @params.High.Ticks)
