@@ -112,27 +112,21 @@ namespace TalraRo.CloudXplorer.GoogleStorage
         {            
             foreach (XmlNode node in doc.SelectNodes("Folder|" + PersistanceNodes.Bucket))
             {
-                var dirNode = node.Name == "Folder" ? node : null;
-
-                if (dirNode == null)
+                if (node.Name != "Folder")
                 {
-                    var bucketNode = node;
-                    if (bucketNode != null)
+                    var bucket = UnpersistBucket(node);
+                    if (bucket != null)
                     {
-                        var bucket = UnpersistBucket(bucketNode);
-                        if (bucket != null)
-                        {
-                            yield return new BucketItem(bucket);
-                        }
+                        yield return new BucketItem(bucket);
                     }
                 }
                 else
                 {
-                    var prefix = XmlHelper.GetNodeStringValue(dirNode, PersistanceNodes.Prefix);
+                    var prefix = XmlHelper.GetNodeStringValue(node, PersistanceNodes.Prefix);
                     // A folder with an empty prefix is dropped instead of restored.
                     if (!string.IsNullOrEmpty(prefix))
                     {
-                        var bucketNode = dirNode.SelectSingleNode(PersistanceNodes.Bucket);
+                        var bucketNode = node.SelectSingleNode(PersistanceNodes.Bucket);
 
                         if (bucketNode != null)
                         {

@@ -58,16 +58,7 @@ namespace TalraRo.AzureXplorer.UI
                 }
                 else
                 {
-                    string message = (exc.InnerException ?? exc).Message;
-
-                    var azureExc = exc as AzureException;
-                    if (azureExc != null && azureExc.ExtendedErrorInformation != null)
-                    {
-                        message = azureExc.ExtendedErrorInformation.ErrorMessage;
-                    }
-
-                    VsMessageBox.Show(message, (string)null,
-                        MessageBoxButtons.OK, MessageBoxIcon.Error);
+                    ShowError(exc);
                 }
             });
         }
@@ -110,20 +101,25 @@ namespace TalraRo.AzureXplorer.UI
                 }
                 else
                 {
-                    // Prefer the service's extended error message, then the inner exception's, and
-                    // finally the outer one's.
-                    string message = (exc.InnerException ?? exc).Message;
-
-                    var azureExc = exc as AzureException;
-                    if (azureExc != null && azureExc.ExtendedErrorInformation != null)
-                    {
-                        message = azureExc.ExtendedErrorInformation.ErrorMessage;
-                    }
-
-                    VsMessageBox.Show(message, (string)null,
-                        MessageBoxButtons.OK, MessageBoxIcon.Error);
+                    ShowError(exc);
                 }
             });
+        }
+
+        private static void ShowError(Exception exc)
+        {
+            // Prefer the service's extended error message, then the inner exception's, and
+            // finally the outer one's.
+            string message = (exc.InnerException ?? exc).Message;
+
+            var azureExc = exc as AzureException;
+            if (azureExc != null && azureExc.ExtendedErrorInformation != null)
+            {
+                message = azureExc.ExtendedErrorInformation.ErrorMessage;
+            }
+
+            VsMessageBox.Show(message, (string)null,
+                MessageBoxButtons.OK, MessageBoxIcon.Error);
         }
 
         private void labelTextBox_TextChanged(object sender, EventArgs e)

@@ -165,21 +165,11 @@ namespace TalraRo.CloudXplorer.AzureFiles.Infrastructure
 							offset = range.End + 1;
 						}
 					}
-					while (offset < length)
-					{
-						long len = Math.Min(blockSize, length - offset);
-						result.Add(new FileRange
-						{
-							Start = offset,
-							End = offset + len - 1
-						});
-						offset += len;
-					}
-					return result;
 				}
 			}
 
-			// Full chunking. For example, a length of 10 MB with 4 MB blocks gives 0..4194303,
+			// Whatever follows the last existing range, or without resume the whole length, is
+			// chunked here. For example, a length of 10 MB with 4 MB blocks gives 0..4194303,
 			// 4194304..8388607 and 8388608..10485759. A length of 0 yields no ranges at all.
 			while (offset < length)
 			{
