@@ -321,7 +321,8 @@ namespace AzureXplorer.Tests
             // The folder dialog opens on the path it holds, as after an earlier download there.
             ((FolderBrowserDialog)typeof(BlobUIControl).GetField("folderBrowserDialog", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(Control)).SelectedPath = target;
             Run(Command(0x252), f => Descendants(f).OfType<Button>().Single(b => b.Text == "OK").PerformClick());
-            WaitFor(() => File.Exists(Path.Combine(target, "page.vhd")));
+            // The file appears when its download starts; the hourglass window hides once all have ended.
+            WaitFor(() => File.Exists(Path.Combine(target, "page.vhd")) && !Application.OpenForms.Cast<Form>().Any(f => f.Visible && f.GetType().Name == "HourGlassForm"));
             Assert.Equal(File.ReadAllBytes(Path.Combine(local, "page.vhd")), File.ReadAllBytes(Path.Combine(target, "page.vhd")));
             Assert.Equal("block", File.ReadAllText(Path.Combine(target, "block.txt")));
         }
