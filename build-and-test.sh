@@ -17,10 +17,10 @@ for project in tests/*/; do
 		done); do
 		echo "== $name $class"
 		log=$(mktemp)
-		# A failed test prints the two lines after its name, its message.
+		# A failed test prints the seven lines after its name: its message and the start of its stack trace.
 		# A class that hangs under Mono's WinForms (no summary by the time-out) names the test it hung in and runs once more.
 		for try in 1 2; do
-			HOME=$test_home timeout 300 xvfb-run -a mono "$runner" "$project/bin/Debug/$name.dll" -noshadow -verbose -class "$class" 2>&1 | tee "$log" | awk '/\[FAIL\]/ {n = 3} /Total:/ || n-- > 0' || true
+			HOME=$test_home timeout 300 xvfb-run -a mono "$runner" "$project/bin/Debug/$name.dll" -noshadow -verbose -class "$class" 2>&1 | tee "$log" | awk '/\[FAIL\]/ {n = 8} /Total:/ || n-- > 0' || true
 			summary=$(grep -oP 'Total: \d+, Errors: \d+, Failed: \d+' "$log" || true)
 			[ -n "$summary" ] && break
 			echo "no summary, last started: $(grep -oP '\S+(?= \[STARTING\])' "$log" | tail -1)"

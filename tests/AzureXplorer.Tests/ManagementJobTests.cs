@@ -123,9 +123,10 @@ namespace AzureXplorer.Tests
             return parent.Nodes.Cast<TreeNode>().Single(n => n.Text == text);
         }
 
+        /// <summary>Up to 30 s: a slot's commands wait for the stand-in's status, 8-10 s here, and a save runs on a pool thread.</summary>
         static void WaitFor(Func<bool> condition)
         {
-            for (var i = 0; i < 200 && !condition(); i++)
+            for (var i = 0; i < 600 && !condition(); i++)
             {
                 Application.DoEvents();
                 Thread.Sleep(50);

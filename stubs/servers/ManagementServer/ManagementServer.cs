@@ -87,7 +87,9 @@ namespace TalraRo.Stubs.ManagementServer
 				lock (Gate)
 				{
 					resp = Dispatch(request.HttpMethod, segments, request.QueryString, input);
-					Store.Save(StoreFile);
+					// Written beside it and put in its place, so that a reader never sees the store half written.
+					Store.Save(StoreFile + ".new");
+					if (File.Exists(StoreFile)) File.Replace(StoreFile + ".new", StoreFile, null); else File.Move(StoreFile + ".new", StoreFile);
 				}
 			}
 			catch (ServiceException e)
