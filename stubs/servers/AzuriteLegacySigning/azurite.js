@@ -98,8 +98,9 @@ for (const file of ["blob/handlers/ContainerHandler", "queue/handlers/QueueHandl
 // Mono's HttpWebRequest can lose an answer that comes before it has finished writing its request ("Error writing
 // headers"); the storage SDK then sends the request again, and a delete or insert that was done answers 404 or 409. An
 // answer with no body (a 204, or a 201 or 202 with no content) is sent 10 ms late.
-const end = require("http").ServerResponse.prototype.end;
-require("http").ServerResponse.prototype.end = function (chunk, ...rest) {
+const response = require("http").ServerResponse.prototype;
+const end = response.end;
+response.end = function (chunk, ...rest) {
   if (this.headersSent || (chunk && typeof chunk !== "function" && chunk.length)) return end.call(this, chunk, ...rest);
   setTimeout(() => end.call(this, chunk, ...rest), 10);
   return this;

@@ -88,8 +88,9 @@ namespace TalraRo.Stubs.ManagementServer
 				{
 					resp = Dispatch(request.HttpMethod, segments, request.QueryString, input);
 					// Written beside it and put in its place, so that a reader never sees the store half written.
-					Store.Save(StoreFile + ".new");
-					if (File.Exists(StoreFile)) File.Replace(StoreFile + ".new", StoreFile, null); else File.Move(StoreFile + ".new", StoreFile);
+					var written = StoreFile + ".new";
+					Store.Save(written);
+					if (File.Exists(StoreFile)) File.Replace(written, StoreFile, null); else File.Move(written, StoreFile);
 				}
 			}
 			catch (ServiceException e)
