@@ -69,7 +69,7 @@ namespace TalraRo.AzureXplorer.UI {
 					var config = this.Controller.Model.Config;
 					var dataSource = form.Controller.Model.DataSource;
 					// Names that differ only in case count as duplicates and are not added again.
-					if (!config.DataSources.Contains(dataSource, StringComparer.InvariantCultureIgnoreCase)) {
+					if (!this.eventLogsDataSourcesListView.Items.Cast<ListViewItem>().Select(x => (string) x.Tag).Contains(dataSource, StringComparer.InvariantCultureIgnoreCase)) {
 						config.DataSources.Add(dataSource);
 						this.eventLogsDataSourcesListView.Items.Add(new ListViewItem {
 							Tag = dataSource,
