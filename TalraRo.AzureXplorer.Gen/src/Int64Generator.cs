@@ -65,9 +65,10 @@ namespace TalraRo.AzureXplorer.Gen {
             // In the default unchecked context the subtraction may wrap, but the ulong cast
             // restores the true width. For example, long.MinValue to long.MaxValue gives 2^64 - 1.
             var d = (ulong)(p.High - p.Low);
-            // NextDouble is below 1, so results run from Low up to about High. The cast to long
-            // truncates toward zero.
-            long n = (long)((Random.NextDouble() * d) + p.Low);
+            // NextDouble is below 1, so the offset runs from 0 to d and results run from Low to
+            // High inclusive. The offset is never negative, so truncation rounds it down.
+            ulong offset = Math.Min((ulong)(Random.NextDouble() * ((double)d + 1)), d);
+            long n = p.Low + (long)offset;
             return n;
         }
     }
