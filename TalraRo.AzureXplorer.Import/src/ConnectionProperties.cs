@@ -140,6 +140,7 @@ namespace TalraRo.AzureXplorer.Import
                                                   String.Format("User Id = {0}; Password = {1}", Quote(_UserName), Quote(_Password)));
         }
 
+        [field: NonSerialized]
         public event PropertyChangedEventHandler PropertyChanged;
 
         #endregion ////////////////////////////////////////////////////////////
