@@ -260,7 +260,7 @@ namespace TalraRo.AzureXplorer.Services.BlobService
                     this.RetryPolicy(action ?? (action = () =>
                     {
                         stream.Position = startPosition + (i * blockSize);
-                        long count = Math.Min(blockSize, length - stream.Position);
+                        long count = Math.Min(blockSize, length - (i * blockSize));
                         // A short final block is rounded up to whole pages; CopyStream pads it
                         // with zeros.
                         if (count != blockSize && count % 512L > 0)
@@ -268,7 +268,7 @@ namespace TalraRo.AzureXplorer.Services.BlobService
                             count = (count / 512L + 1) * 512L;
                         }
 
-                        this.UploadPages(stream, (i * blockSize), (i * blockSize), count, (i * blockSize), progressCallback);
+                        this.UploadPages(stream, startPosition + (i * blockSize), (i * blockSize), count, (i * blockSize), progressCallback);
                     }));
                 }
             }
@@ -319,8 +319,8 @@ namespace TalraRo.AzureXplorer.Services.BlobService
 
                 Parallel.For(0, blockCount, options, (index, state) =>
                 {
-                // openStreamCallback is called once per block, so each parallel iteration needs
-                // its own stream.
+                // openStreamCallback is called once per block; a stream returned to several
+                // iterations is shared, and _PartialReadStream locks it around each seek and read.
                 _PartialReadStream stream = new _PartialReadStream(openStreamCallback(), (long)index * blockSize, blockSize);
                     try
                     {

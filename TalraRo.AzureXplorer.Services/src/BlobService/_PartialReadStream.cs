@@ -44,8 +44,12 @@ namespace TalraRo.AzureXplorer.Services.BlobService
         {
             long remaining = length - position;
             if (remaining <= 0) return 0;
-            inner.Position = offset + position;
-            int read = inner.Read(buffer, index, (int)Math.Min(count, remaining));
+            int read;
+            lock (inner)
+            {
+                inner.Position = offset + position;
+                read = inner.Read(buffer, index, (int)Math.Min(count, remaining));
+            }
             position += read;
             return read;
         }
