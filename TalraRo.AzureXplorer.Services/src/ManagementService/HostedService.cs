@@ -182,6 +182,8 @@ namespace TalraRo.AzureXplorer.Services.ManagementService
                 {
                     return null;
                 }
+
+                throw;
             }
 
             return deployment;
