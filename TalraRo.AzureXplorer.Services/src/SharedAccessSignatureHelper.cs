@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Text;
 
 namespace TalraRo.AzureXplorer.Services
@@ -17,7 +18,7 @@ namespace TalraRo.AzureXplorer.Services
 
             // The time is converted to UTC and truncated to whole seconds, for example
             // "2013-05-01T08:30:00Z".
-            return value.Value.ToUniversalTime().ToString("yyyy-MM-ddTHH:mm:ssZ");
+            return value.Value.ToUniversalTime().ToString("yyyy-MM-ddTHH:mm:ssZ", CultureInfo.InvariantCulture);
         }
 
         public static SharedAccessPermissions StringToPermissions(string value)
