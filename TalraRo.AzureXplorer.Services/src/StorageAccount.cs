@@ -84,10 +84,10 @@ namespace TalraRo.AzureXplorer.Services {
 
         /// <summary>
         /// Uses only the name and the dev flag, both of which Equals also checks. The name is
-        /// hashed with case, so names differing only by case can land in different buckets.
+        /// hashed ignoring case, matching the comparison in Equals.
         /// </summary>
         public override int GetHashCode() {
-            return AccountName.GetHashCode() ^ IsDevStorage.GetHashCode();
+            return StringComparer.CurrentCultureIgnoreCase.GetHashCode(AccountName) ^ IsDevStorage.GetHashCode();
         }
 
         /// <summary>
