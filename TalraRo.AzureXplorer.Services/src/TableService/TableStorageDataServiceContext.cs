@@ -438,7 +438,7 @@ namespace TalraRo.AzureXplorer.Services.TableService
 							{
 								HttpStatusCode statusCode;
 								ExtendedErrorInformation extendedInformation;
-								if (TableExceptionPolicy.EvaluateException(ex, out statusCode, out extendedInformation))
+								if (TableExceptionPolicy.EvaluateException(ex, out statusCode, out extendedInformation) && extendedInformation != null)
 								{
 									throw new AzureServerException(extendedInformation.ErrorCode, extendedInformation.ErrorMessage, statusCode, extendedInformation, null);
 								}
