@@ -236,13 +236,15 @@ namespace TalraRo.AzureXplorer.Services
                 return baseUri;
             }
 
-            // A domain that already starts with a scheme is left as it is, and because it is still
+            // A domain that already starts with a scheme is used as it is, and because it is
             // non-empty it is also not prefixed with the account name below.
-            if (!string.IsNullOrEmpty(domainName) &&
-                 !domainName.StartsWith("http://", StringComparison.OrdinalIgnoreCase) &&
-                 !domainName.StartsWith("https://", StringComparison.OrdinalIgnoreCase))
+            if (!string.IsNullOrEmpty(domainName))
             {
-                domainName = baseUri.Scheme + "://" + domainName.TrimStart(':', '/', '\\');
+                if (!domainName.StartsWith("http://", StringComparison.OrdinalIgnoreCase) &&
+                    !domainName.StartsWith("https://", StringComparison.OrdinalIgnoreCase))
+                {
+                    domainName = baseUri.Scheme + "://" + domainName.TrimStart(':', '/', '\\');
+                }
                 try
                 {
                     baseUri = new Uri(domainName);
