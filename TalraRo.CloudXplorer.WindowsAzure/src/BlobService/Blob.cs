@@ -616,7 +616,7 @@ namespace TalraRo.CloudXplorer.WindowsAzure.BlobService
                 marker = response.Marker;
                 foreach (var blob in response.Blobs)
                 {
-                    if (blob.Snapshot != null)
+                    if (blob.Snapshot != null && string.CompareOrdinal(blob.Name, Properties.Name) == 0)
                     {
                         yield return blob;
                     }
@@ -819,9 +819,13 @@ namespace TalraRo.CloudXplorer.WindowsAzure.BlobService
                     Properties : new BlobProperties("properties") { BlobType = Properties.BlobType };
             // The MD5 of exactly this slice of the source is sent with the request, so the service
             // can reject a chunk that was corrupted on the way.
-            blobProperties.ContentMD5 = IntegrityVerificationHelper.ComputeHash(stream, offset, length);
+            var contentMD5 = IntegrityVerificationHelper.ComputeHash(stream, offset, length);
 
-            var request = BlobRequest.Create(MakeRequestUri(), blobProperties, blockId, length);
+            var request = InvokeLocked(blobProperties, () =>
+            {
+                blobProperties.ContentMD5 = contentMD5;
+                return BlobRequest.Create(MakeRequestUri(), blobProperties, blockId, length);
+            });
             Credentials.SignRequest(request);
 
             bool aborted = false;
@@ -879,6 +883,14 @@ namespace TalraRo.CloudXplorer.WindowsAzure.BlobService
 
 
 
+
+        private static T InvokeLocked<T>(object gate, Func<T> action)
+        {
+            lock (gate)
+            {
+                return action();
+            }
+        }
 
         /// <summary>
         /// Retrieves committed block IDs for a blob.
