@@ -106,7 +106,7 @@ namespace TalraRo.CloudXplorer.WindowsAzure.BlobService
                     AddBlobProperties(request, properties);
                 }
             }
-            else if (!string.IsNullOrEmpty(properties.ContentMD5))
+            else if (properties != null && !string.IsNullOrEmpty(properties.ContentMD5))
             {
                 request.Headers.Add(HttpRequestHeader.ContentMd5, properties.ContentMD5);
             }
@@ -335,7 +335,7 @@ namespace TalraRo.CloudXplorer.WindowsAzure.BlobService
             // query after '?'.
             if (snapshot.HasValue)
             {
-                copySourceUriString += "&x-ms-snapshot=" + DateTimeHelper.DateTimeToSnapshotString(snapshot.Value.ToUniversalTime());
+                copySourceUriString += "&snapshot=" + DateTimeHelper.DateTimeToSnapshotString(snapshot.Value.ToUniversalTime());
             }
 
             request.Headers.Add("x-ms-copy-source", copySourceUriString);
