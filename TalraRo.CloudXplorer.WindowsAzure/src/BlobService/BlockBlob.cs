@@ -119,7 +119,7 @@ namespace TalraRo.CloudXplorer.WindowsAzure.BlobService
                 {
                     // Before each retry the stream is rewound, so a failed attempt that advanced
                     // it does not leave partial data.
-                    if (stream.Position != originalPosition)
+                    if (stream.CanSeek && stream.Position != originalPosition)
                     {
                         stream.Position = originalPosition; // reset stream, if original implementation failed without reporting error, but did advance stream
                     }
