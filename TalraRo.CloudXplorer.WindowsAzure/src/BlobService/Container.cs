@@ -109,7 +109,10 @@ namespace TalraRo.CloudXplorer.WindowsAzure.BlobService
                         if (response.StatusCode == HttpStatusCode.NotFound ||
                             response.StatusCode == HttpStatusCode.Gone ||
                             response.StatusCode == HttpStatusCode.Conflict)
+                        {
+                            response.Close();
                             return;
+                        }
                     }
                     // Any other web failure, including one with no response at all, is translated
                     // and left to the retry policy.
