@@ -102,7 +102,7 @@ namespace TalraRo.CloudXplorer.WindowsAzure.BlobService
               // fetched again.
               if (partialDownloadState.HasIndex(chunk.Item1))
               {
-                if(parallelState.SetProgress(chunk.Item1, nBytes))
+                if(parallelState != null && parallelState.SetProgress(chunk.Item1, nBytes))
                 {
                   state.Stop();
                   ThrowCancelled();
@@ -219,21 +219,23 @@ namespace TalraRo.CloudXplorer.WindowsAzure.BlobService
         try
         {
           var startPosition = stream.Position;
+          // Offsets below are relative to the start position, both in the stream and in the blob.
+          var window = new _PartialReadStream(stream, startPosition, length);
           long blockSize = 1 * 1024 * 1024;
           var numBlocks = (int)Math.Ceiling((double)length / blockSize);
           for (var i = 0; i < numBlocks; i++)
           {
             RetryPolicy.Invoke(() =>
             {
-              stream.Position = startPosition + i * blockSize;
-              long l = Math.Min(blockSize, length - stream.Position);
+              window.Position = i * blockSize;
+              long l = Math.Min(blockSize, length - window.Position);
               // Only the last short piece is padded to a whole page, e.g. 1000 bytes are sent as
               // 1024.
               if(l != blockSize && (l % 512) > 0)
               {
                 l = ((l / 512) + 1) * 512;
               }
-              UploadPages(stream, startPosition + i * blockSize, l, i * blockSize, progressCallback);
+              UploadPages(window, i * blockSize, l, i * blockSize, progressCallback);
             });
           }
         }
@@ -291,11 +293,10 @@ namespace TalraRo.CloudXplorer.WindowsAzure.BlobService
               }
 
               var baseOffset = (long)index * blockSize;
-              // The window's start is checked instead of offset, so the test is relative to the
-              // window base.
-              if (chunks.Any(x => x.Start <= baseOffset && x.End >= baseOffset + chunkLength))
+              // The chunk's blob position is the window base plus its offset in the window.
+              if (chunks.Any(x => x.Start <= baseOffset + offset && x.End >= baseOffset + offset + chunkLength - 1))
               {
-                break;
+                continue;
               }
 
               RetryPolicy.Invoke(() =>
