@@ -200,19 +200,24 @@ namespace TalraRo.CloudXplorer.WindowsAzure.BlobService
     {
       if (Response != null)
       {
-        if (Md5 != null)
+        try
         {
-          // Closing after a read that was not aborted still checks the hash of the data received.
-          if (!Aborted)
+          if (Md5 != null)
           {
-            PerformIntegrityCheck();
+            // Closing after all content was read and not aborted still checks the hash of the data received.
+            if (!Aborted && Position >= ContentLength)
+            {
+              PerformIntegrityCheck();
+            }
+            Md5.Dispose();
+            Md5 = null;
           }
-          Md5.Dispose();
-          Md5 = null;
         }
-
-        Response.Close();
-        Response = null;
+        finally
+        {
+          Response.Close();
+          Response = null;
+        }
       }
     }
   }
