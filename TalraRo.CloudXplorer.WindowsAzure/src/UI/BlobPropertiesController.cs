@@ -469,13 +469,12 @@ namespace TalraRo.CloudXplorer.WindowsAzure.UI
                             CacheControl = this.Model.DefAttrCacheControl
                         };
 
-                        // The default attributes are applied on a separate task that nobody waits
-                        // for. The save can therefore report success before it finishes, and any
-                        // error it raises never reaches the callback.
+                        // The default attributes are applied on a separate task, and the save
+                        // waits for it so that any error it raises reaches the callback.
                         Task.Factory.StartNew(() =>
                         {
                             IoC.Resolve<DefaultAttributesManager>().Set(IoC.Resolve<ICloudItemFactory>(StorageAccountType.WindowsAzure).CreateItem(item), defAttrs);
-                        });
+                        }).Wait();
 
                         // Passing each current value back into its setter appears to make it the
                         // new saved baseline in the model, so the change is not reported as
