@@ -175,6 +175,14 @@ namespace TalraRo.CloudXplorer.WindowsAzure.UI
                         treeView.EndUpdate();
                     }
                 }
+                else
+                {
+                    // The placeholder is put back so the node can be loaded again on the next
+                    // expand.
+                    node.Nodes.Add(new NotLoadedNode());
+                    node.Collapse();
+                    MessageBox.Show(this, exc.GetBaseException().Message, Text, MessageBoxButtons.OK, MessageBoxIcon.Error);
+                }
             });
         }
 
