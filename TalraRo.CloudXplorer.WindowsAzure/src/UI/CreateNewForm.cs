@@ -53,6 +53,7 @@ namespace TalraRo.CloudXplorer.WindowsAzure.UI
 				if (exc != null)
 				{
 					MessageBox.Show(this, (exc.InnerException ??  exc).Message, Properties.Resources.CloudXplorer, MessageBoxButtons.OK, MessageBoxIcon.Error);
+					return;
 				}
 
 				DialogResult = DialogResult.OK;
