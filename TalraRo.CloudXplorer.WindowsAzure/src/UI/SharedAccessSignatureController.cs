@@ -92,10 +92,9 @@ namespace TalraRo.CloudXplorer.WindowsAzure.UI
 
                     var allReadAccess = Model.ReadAccess || Model.WriteAccess || Model.DeleteAccess;
 
-                    // This relies on List being the highest flag in the enumeration: any nonzero
-                    // value below it is some permission other than list.
-                    var policyAccess = Model.Policy != null && Model.Policy.Permissions > SharedAccessPermissions.None
-                        && Model.Policy.Permissions < SharedAccessPermissions.List;
+                    // Any flag left after removing list is some permission other than list.
+                    var policyAccess = Model.Policy != null
+                        && (Model.Policy.Permissions & ~SharedAccessPermissions.List) != SharedAccessPermissions.None;
 
                     // A container gets the non-list link when read, write or delete was ticked, or
                     // when the policy grants a permission other than list.
