@@ -49,7 +49,7 @@ namespace TalraRo.CloudXplorer.WindowsAzure
         {
             // The relative path resolves against baseUri; the escaping keeps '/' so nested blob
             // names stay as separate segments.
-            return new Uri(baseUri, Uri.EscapeUriString(path));
+            return new Uri(baseUri, Uri.EscapeUriString(path).Replace("#", "%23").Replace("?", "%3F"));
         }
 
         private static Uri ConstructHostStyleResourceUri(Uri baseUri, string domainName, string accountName, string containerName, string blobName)
