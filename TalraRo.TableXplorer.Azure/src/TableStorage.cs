@@ -98,7 +98,7 @@ namespace TalraRo.TableXplorer.Azure
                                                        // the last branch. Only the inner exception is
                                                        // passed on, not e.
                                                        if (StorageHelper.TryGetErrorDetails(e, out statusCode, out extendedErrorInfo) &&
-                                                                extendedErrorInfo != null)
+                                                                extendedErrorInfo != null && statusCode != HttpStatusCode.NotFound)
                                                        {
                                                            throw new StorageServerException(
                                                                extendedErrorInfo.ErrorCode, 
