@@ -160,6 +160,9 @@ namespace TalraRo.TableXplorer.Azure
                 catch (ArgumentException)
                 {
                 }
+                catch (UriFormatException)
+                {
+                }
             }
 
             //  default none are found, return the default based on the usage scenario.
