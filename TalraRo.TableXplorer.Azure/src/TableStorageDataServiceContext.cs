@@ -52,9 +52,9 @@ namespace TalraRo.TableXplorer.Azure
                 if (Int32.TryParse(ConfigurationManager.AppSettings[DefaultTimeoutConfigurationString],
                                    NumberStyles.Integer, NumberFormatInfo.InvariantInfo, out timeout))
                 {
-                    // The setting is in seconds and Timeout takes milliseconds, e.g. 30 becomes
-                    // 30000. A missing or non-numeric value leaves the default timeout.
-                    Timeout = timeout*1000;
+                    // The setting is in seconds and Timeout takes seconds too, e.g. 30 stays
+                    // 30. A missing or non-numeric value leaves the default timeout.
+                    Timeout = timeout;
                 }
             }
         }
