@@ -352,6 +352,8 @@ internal sealed class ExportForm : Form
                     xmlWriter.WriteAttributeString("xmlns", "export-url", null, GetStorageAccount().AccountInfo.ServiceBaseUri.ToString());
                     xmlWriter.WriteAttributeString("xmlns", "export-format", null, "1.0");
                     xmlWriter.WriteAttributeString("xmlns", "xsi", null, "http://www.w3.org/2001/XMLSchema-instance");
+                    xmlWriter.WriteAttributeString("xmlns", "d", null, "http://schemas.microsoft.com/ado/2007/08/dataservices");
+                    xmlWriter.WriteAttributeString("xmlns", "m", null, "http://schemas.microsoft.com/ado/2007/08/dataservices/metadata");
                     xmlWriter.WriteStartElement("query");
                     xmlWriter.WriteAttributeString("name", "filter");
                     xmlWriter.WriteValue(exportSettings.GetTableName());
@@ -429,11 +431,10 @@ internal sealed class ExportForm : Form
                             xmlWriter.WriteAttributeString("name", exportSettings.GetTableName());
                             xmlWriter.WriteAttributeString("_url", string.Format("{0}(PartitionKey='{1}',RowKey='{2}')", exportSettings.GetTableName(), entity.PartitionKey.Replace("'", "''"), entity.RowKey.Replace("'", "''")));
                             xmlWriter.WriteEndElement();
-                            xmlWriter.WriteStartElement("d:properties");
+                            xmlWriter.WriteStartElement("d", "properties", null);
                             xmlWriter.WriteAttributeString("type", "preserve");
-                            xmlWriter.WriteStartElement("d", "PartitionKey", null);
-                            xmlWriter.WriteElementString("m", "type", null, entity.PartitionKey);
-                            xmlWriter.WriteElementString("m", "value", null, entity.RowKey);
+                            xmlWriter.WriteElementString("d", "PartitionKey", null, entity.PartitionKey);
+                            xmlWriter.WriteElementString("d", "RowKey", null, entity.RowKey);
                             xmlWriter.WriteStartElement("m", "Timestamp", null);
                             xmlWriter.WriteAttributeString("d", "type", null, "Edm.DateTime");
                             // The invariant culture keeps the digits and separators fixed whatever
@@ -516,7 +517,6 @@ internal sealed class ExportForm : Form
                                 }
                                 xmlWriter.WriteEndElement();
                             }
-                            xmlWriter.WriteEndElement();
                             xmlWriter.WriteEndElement();
                             xmlWriter.WriteEndElement();
                         }
