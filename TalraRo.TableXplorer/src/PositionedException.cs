@@ -65,7 +65,7 @@ internal class PositionedException : Exception
     protected PositionedException(SerializationInfo info, StreamingContext context)
         : base(info, context)
     {
-        this.message           = info.GetString("Message");
+        this.message           = info.GetString("PositionedMessage");
         this.filePath      = info.GetString("FilePath");
         this.lineNumber    = info.GetInt32( "LineNumber");
         this.charNumber    = info.GetInt64( "CharNumber");
@@ -101,7 +101,7 @@ internal class PositionedException : Exception
     {
         base.GetObjectData(info, context);
 
-        info.AddValue("Message",           this.message);
+        info.AddValue("PositionedMessage", this.message);
         info.AddValue("FilePath",      this.filePath);
         info.AddValue("LineNumber",    this.lineNumber);
         info.AddValue("CharNumber",    this.charNumber);
