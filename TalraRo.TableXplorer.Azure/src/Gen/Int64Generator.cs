@@ -93,9 +93,10 @@ namespace TalraRo.TableXplorer.Azure.Gen
                 #region Random
                 // Range width as unsigned, so a span wider than Int64.MaxValue stays positive.
                 UInt64 seqlen = (UInt64)(@params.High - @params.Low);
-                // NextDouble is below 1, so the result falls in [Low, High) except where double
-                // rounding reaches High; when High equals Low it always returns Low.
-                var rndValue = (Int64)(Random.NextDouble() * seqlen + @params.Low);
+                // NextDouble is below 1, so the offset runs from 0 to seqlen and the result from
+                // Low to High inclusive. The offset is never negative, so truncation rounds it down.
+                var offset = Math.Min((UInt64)(Random.NextDouble() * ((double)seqlen + 1)), seqlen);
+                var rndValue = @params.Low + (Int64)offset;
                 return rndValue;
                 #endregion
             }
