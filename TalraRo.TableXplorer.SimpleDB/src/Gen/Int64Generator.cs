@@ -85,10 +85,10 @@ namespace TalraRo.TableXplorer.SimpleDB.Gen
             }
             else
             {
-                // Difference taken as ulong so a wide range does not read as negative; High itself
-                // is never produced, as NextDouble is below 1.
+                // Difference taken as ulong so a wide range does not read as negative. NextDouble is
+                // below 1, so the offset runs from 0 to range and the value from Low to High inclusive.
                 var range = (ulong)(@params.High - @params.Low);
-                value = (long)(Random.NextDouble() * range + @params.Low);
+                value = @params.Low + (long)Math.Min((ulong)(Random.NextDouble() * ((double)range + 1)), range);
             }
 
             return value.ToString();
