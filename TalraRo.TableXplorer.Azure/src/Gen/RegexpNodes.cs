@@ -263,7 +263,7 @@ namespace TalraRo.TableXplorer.Azure.Gen
                 if (ch == '(')
                 {
                     RegexpNodeBase group = new RegexpGroupNode();
-                    ParseExpression(reader, ref group, true, ++groupLevel);
+                    ParseExpression(reader, ref group, true, groupLevel + 1);
                     node.AddNode(group);
                 }
                 else
@@ -472,12 +472,15 @@ namespace TalraRo.TableXplorer.Azure.Gen
     {
         protected internal override void ToString(StringBuilder sb)
         {
+            sb.Append('(');
             for (var i = 0; i < Nodes.Count; i++)
             {
                 if (i > 0)
                     sb.Append('|');
                 Nodes[i].ToString(sb);
             }
+            sb.Append(')');
+            AppendQuantifier(sb);
         }
 
         protected internal override string Next(Random random)
@@ -505,7 +508,12 @@ namespace TalraRo.TableXplorer.Azure.Gen
             for (var i = 0; i < value.Length; i++)
             {
                 var ch = value[i];
-                if (ReservedChars.Contains(ch))
+                if (char.IsWhiteSpace(ch))
+                {
+                    sb.Append("\\u").Append(((int)ch).ToString("X4", CultureInfo.InvariantCulture));
+                    continue;
+                }
+                if (ReservedChars.Contains(ch) || "\\()[]|".IndexOf(ch) >= 0)
                     sb.Append('\\');
                 sb.Append(ch);
             }
