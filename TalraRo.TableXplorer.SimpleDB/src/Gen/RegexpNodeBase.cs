@@ -507,7 +507,7 @@ namespace TalraRo.TableXplorer.SimpleDB.Gen
                 else if ( ch == '(' )
                 {
                     temp = new RegexpGroupNode();
-                    ParseExpression( reader, ref temp, true, ++groupLevel );
+                    ParseExpression( reader, ref temp, true, groupLevel + 1 );
                     node.AddNode( temp );
                 }
                 else if ( ch == ')' )
