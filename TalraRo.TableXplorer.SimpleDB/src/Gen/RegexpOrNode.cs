@@ -4,12 +4,13 @@ using TalraRo.TableXplorer.SimpleDB.Helpers;
 namespace TalraRo.TableXplorer.SimpleDB.Gen
 {
     /// <summary>
-    /// Alternatives are joined with '|', e.g. a|b|c. No quantifier is printed for the whole.
+    /// Alternatives are joined with '|' inside parentheses, then the quantifier, e.g. (a|b|c)+.
     /// </summary>
     internal class RegexpOrNode : RegexpNodeBase
     {
         protected internal override void ToString(StringBuilder sb)
         {
+            sb.Append('(');
             for (int i = 0; i < this.Nodes.Count; i++)
             {
                 if (i > 0)
@@ -18,6 +19,8 @@ namespace TalraRo.TableXplorer.SimpleDB.Gen
                 }
                 this.Nodes[i].ToString(sb);
             }
+            sb.Append(')');
+            this.AppendQuantifier(sb);
         }
 
         /// <summary>
