@@ -13,15 +13,20 @@ namespace TalraRo.TableXplorer.SimpleDB.Gen
         }
 
         /// <summary>
-        /// A reserved character c is written as \c so the printed pattern reads it as a literal,
-        /// not as syntax.
+        /// A reserved or special character c is written as \c, and whitespace as \uXXXX, so the
+        /// printed pattern reads it as a literal, not as syntax.
         /// </summary>
         protected internal override void ToString(StringBuilder sb)
         {
             string s = this.Value;
             foreach (char c in s)
             {
-                if (ReservedChars.Contains(c))
+                if (char.IsWhiteSpace(c))
+                {
+                    sb.Append("\\u").Append(((int)c).ToString("X4", System.Globalization.CultureInfo.InvariantCulture));
+                    continue;
+                }
+                if (ReservedChars.Contains(c) || "\\()[]|".IndexOf(c) >= 0)
                 {
                     sb.Append('\\');
                 }
