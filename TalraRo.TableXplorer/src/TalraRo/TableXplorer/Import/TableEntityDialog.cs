@@ -818,6 +818,7 @@ namespace TalraRo.TableXplorer.Import
     
     private string _DatabaseName;
     
+    [NonSerialized]
     private PropertyChangedEventHandler _PropertyChanged;
     
     public ConnectionProperties()
