@@ -322,6 +322,15 @@ namespace AzureXplorer.Tests
         }
 
         [Fact]
+        public void GenerateData_RandomInt64sSpanTheirMinToTheirMax()
+        {
+            var gen = new TalraRo.AzureXplorer.Gen.Int64Generator();
+            gen.Initialize(new TalraRo.AzureXplorer.Gen.Int64GeneratorParameters { Low = -1, High = 1 });
+            var values = Enumerable.Range(0, 300).Select(i => (long)gen.Next()).ToList();
+            Assert.Equal(new long[] { -1, 0, 1 }, values.Distinct().OrderBy(v => v));
+        }
+
+        [Fact]
         public void ContainersAndQueues_AreCreatedAndDeletedFromTheExplorer()
         {
             var name = Unique("c");

@@ -339,6 +339,15 @@ namespace TableXplorer.Tests
         }
 
         [Fact]
+        public void RandomInt64sSpanTheirMinToTheirMax()
+        {
+            var gen = new Int64Generator();
+            gen.Initialize(new Int64GeneratorParameters { Low = -1, High = 1 });
+            var values = Enumerable.Range(0, 300).Select(i => (long)gen.Next()).ToList();
+            Assert.Equal(new long[] { -1, 0, 1 }, values.Distinct().OrderBy(v => v));
+        }
+
+        [Fact]
         public void TruncateOfATableThatIsGoneEnds()
         {
             var table = "gone" + Guid.NewGuid().ToString("N");
