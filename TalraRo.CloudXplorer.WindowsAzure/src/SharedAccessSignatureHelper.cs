@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Text;
 using System.Security.Cryptography;
 
@@ -15,7 +16,7 @@ namespace TalraRo.CloudXplorer.WindowsAzure
         static string GetDateTimeOrNull(DateTime? value)
         {            
             // Converted to UTC first; local 14:30 at UTC+2 gives a time part of "12:30:00Z".
-            return !value.HasValue ? null : value.Value.ToUniversalTime().ToString("yyyy-MM-ddTHH:mm:ssZ");
+            return !value.HasValue ? null : value.Value.ToUniversalTime().ToString("yyyy-MM-ddTHH:mm:ssZ", CultureInfo.InvariantCulture);
         }
 
         public static BlobService.SharedAccessPermissions StringToPermissions(string value)
