@@ -1,7 +1,9 @@
 using System;
+using System.Globalization;
 using System.Linq;
 using System.Net;
 using System.Text;
+using System.Threading;
 using TalraRo.AzureXplorer.Services;
 using TalraRo.AzureXplorer.Services.BlobService;
 using TalraRo.AzureXplorer.Services.QueueService;
@@ -87,6 +89,28 @@ namespace AzureXplorer.Tests
 
             Assert.Equal("http://127.0.0.1:10000/devstoreaccount1/box", UriHelper.ConstructBlobUri(account, "box").ToString());
             Assert.Equal("http://127.0.0.1:10001/devstoreaccount1/jobs", UriHelper.ConstructQueueUri(account, "jobs").ToString());
+        }
+
+        [Fact]
+        public void ContainerPolicy_SetUnderACultureWithDotTimes_KeepsItsExpiry()
+        {
+            var container = new BlobStorage(DevAccount()).CreateContainer(UniqueName("c"));
+            var expiry = new DateTime(2030, 5, 1, 8, 30, 0, DateTimeKind.Utc);
+            var permissions = new ContainerPermissions();
+            permissions.SharedAccessPolicies.Add(new SharedAccessPolicy("readers") { ExpiryTime = expiry, Permissions = SharedAccessPermissions.Read });
+
+            var culture = Thread.CurrentThread.CurrentCulture;
+            Thread.CurrentThread.CurrentCulture = new CultureInfo("fi-FI");
+            try
+            {
+                container.SetAcl(permissions);
+            }
+            finally
+            {
+                Thread.CurrentThread.CurrentCulture = culture;
+            }
+
+            Assert.Equal(expiry, container.GetAcl().SharedAccessPolicies.Single().ExpiryTime.Value.ToUniversalTime());
         }
     }
 }
