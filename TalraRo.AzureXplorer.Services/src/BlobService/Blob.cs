@@ -725,7 +725,7 @@ namespace TalraRo.AzureXplorer.Services.BlobService
 
                 foreach (var b in listingResult.Blobs)
                 {
-                    if (b.Snapshot != null)
+                    if (b.Snapshot != null && string.CompareOrdinal(b.Name, this.Properties.Name) == 0)
                     {
                         yield return b;
                     }
