@@ -334,22 +334,26 @@ namespace TalraRo.AzureXplorer.Services.BlobService
         {
             if (this.Response != null)
             {
-                if (this.Md5 != null)
+                try
                 {
-                    // Perform integrity check if not done already
-                    if (!this.Aborted)
+                    if (this.Md5 != null)
                     {
-                        // Closing part-way still runs the check, which fails unless the whole
-                        // chunk was read, unless the stream was aborted.
-                        this.PerformIntegrityCheck();
+                        // Only a chunk read to the end of the content is checked; a partial
+                        // chunk's hash cannot match.
+                        if (!this.Aborted && this.Position >= this.ContentLength)
+                        {
+                            this.PerformIntegrityCheck();
+                        }
+
+                        this.Md5.Dispose();
+                        this.Md5 = null;
                     }
-
-                    this.Md5.Dispose();
-                    this.Md5 = null;
                 }
-
-                this.Response.Close();
-                this.Response = null;
+                finally
+                {
+                    this.Response.Close();
+                    this.Response = null;
+                }
             }
         }
     }
