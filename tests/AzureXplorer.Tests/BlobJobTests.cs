@@ -434,6 +434,23 @@ namespace AzureXplorer.Tests
             Find<Button>(form, "okButton").PerformClick();
             WaitFor(() => container.GetAcl().PublicAccess == ContainerAccessControl.Blob);
         }
+
+        [Fact]
+        public void Properties_ListOnlyTheBlobsOwnSnapshots()
+        {
+            Put("a.txt", "a.txt.bak");
+            container.GetBlockBlobReference("a.txt").CreateSnapshot();
+            container.GetBlockBlobReference("a.txt.bak").CreateSnapshot();
+            Open(2);
+            Select("a.txt");
+            Run(Command(0x204));
+            var form = Application.OpenForms.Cast<Form>().Single(f => f.Name == "BlobPropertiesForm");
+            Find<TabControl>(form, "tabControl").SelectedTab = Find<TabPage>(form, "snapshotsTabPage");
+            var list = Find<ListView>(form, "snapshotsListView");
+            WaitFor(() => list.Enabled);
+            Assert.Equal(1, list.Items.Count);
+        }
+
         [Fact]
         public void Policies_StoreAContainerPolicyThatSignsABlobUrl()
         {
