@@ -402,7 +402,7 @@ namespace TalraRo.CloudXplorer.WindowsAzure.BlobService
             StringBuilder copySource = new StringBuilder();
             // This form of copy source is an account-relative path with only the blob name
             // escaped, not an absolute URI.
-            copySource.AppendFormat("/{0}/{1}/{2}", accountName, containerName, Uri.EscapeUriString(blobName));
+            copySource.AppendFormat("/{0}/{1}/{2}", accountName, containerName, Uri.EscapeUriString(blobName).Replace("#", "%23").Replace("?", "%3F"));
             if (snapshot.HasValue)
             {
                 copySource.Append("?");
