@@ -284,7 +284,7 @@ namespace TalraRo.AzureXplorer.Services.BlobService
             StringBuilder sb = new StringBuilder();
             // The source is an account-relative path; only the blob name is escaped, not the
             // account or container.
-            sb.AppendFormat("/{0}/{1}/{2}", accountName, containerName, Uri.EscapeUriString(blobName));
+            sb.AppendFormat("/{0}/{1}/{2}", accountName, containerName, Uri.EscapeUriString(blobName).Replace("#", "%23").Replace("?", "%3F"));
             if (snapshot != null)
             {
                 sb.Append("?");
