@@ -29,6 +29,12 @@ namespace TalraRo.CloudXplorer.AzureFiles
         /// </summary>
         private AutoResetEvent m_saveEvent = new AutoResetEvent(true);
 
+        /// <summary>
+        /// Counts snapshots handed to Save, under m_lockObj. A save task writes only if its snapshot
+        /// is still the newest one.
+        /// </summary>
+        private int m_saveVersion;
+
         private Dictionary<ICloudItem, DefaultAttributes> m_attrs;
 
         /// <summary>
@@ -37,11 +43,20 @@ namespace TalraRo.CloudXplorer.AzureFiles
         /// </summary>
         private void Save(KeyValuePair<ICloudItem, DefaultAttributes>[] values)
         {
+            int version = ++m_saveVersion;
             Task.Factory.StartNew(() =>
             {
                 m_saveEvent.WaitOne();
                 try
                 {
+                    lock (m_lockObj)
+                    {
+                        if (version != m_saveVersion)
+                        {
+                            return;
+                        }
+                    }
+
                     // Any I/O or XML failure is swallowed. The outer finally still signals the
                     // event, so later saves are not blocked.
                     try
