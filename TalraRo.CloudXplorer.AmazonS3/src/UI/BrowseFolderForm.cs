@@ -123,11 +123,19 @@ namespace TalraRo.CloudXplorer.AmazonS3.UI
                         }
                     }
                 }
-                catch(System.Exception)
+                catch(System.Exception ex)
                 {
-                    // Listing errors are swallowed. The outer finally still restores the cursor
-                    // and the node text.
-                    return;
+                    if (!IsDisposed)
+                    {
+                        if (parent != null)
+                        {
+                            // Puts the placeholder back so the node loads again when next expanded.
+                            parent.Nodes.Clear();
+                            parent.Nodes.Add(new NotLoadedNode());
+                            parent.Collapse();
+                        }
+                        TaskDialogMessageBox.Show(this, ExceptionHelper.GetExceptionMessage(ex), Resources.CloudXplorer, MessageBoxButtons.OK, MessageBoxIcon.Error);
+                    }
                 }
             }
             finally
