@@ -177,8 +177,9 @@ namespace TalraRo.AzureXplorer.Services
         private static Uri ConstructUriFromUriAndString(Uri baseUri, string path)
         {
             // Relative resolution: a path starting with "/" would replace the base path, and a
-            // base without a trailing slash loses its last segment.
-            return new Uri(baseUri, path);
+            // base without a trailing slash loses its last segment. A '#' or '?' in a name is
+            // escaped, else it would start a fragment or query.
+            return new Uri(baseUri, path.Replace("#", "%23").Replace("?", "%3F"));
         }
 
         private static Uri ConstructPathStyleResourceUri(Uri baseUri, string accountName, string containerName, string resourceName)
