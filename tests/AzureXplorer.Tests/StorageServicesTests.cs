@@ -92,6 +92,16 @@ namespace AzureXplorer.Tests
         }
 
         [Fact]
+        public void BlobWithAHashInItsName_IsWrittenUnderItsWholeName()
+        {
+            var container = new BlobStorage(DevAccount()).CreateContainer(UniqueName("c"));
+
+            container.GetBlockBlobReference("a#b?.txt").Put(new System.IO.MemoryStream(Encoding.ASCII.GetBytes("hash")));
+
+            Assert.Equal(new[] { "a#b?.txt" }, container.ListBlobs().Select(b => ((Blob)b).Properties.Name));
+        }
+
+        [Fact]
         public void ContainerPolicy_SetUnderACultureWithDotTimes_KeepsItsExpiry()
         {
             var container = new BlobStorage(DevAccount()).CreateContainer(UniqueName("c"));
