@@ -160,6 +160,7 @@ namespace TalraRo.AzureXplorer.Services.BlobService {
                         if (response.StatusCode == HttpStatusCode.NotFound
                             || response.StatusCode == HttpStatusCode.Gone
                             || response.StatusCode == HttpStatusCode.Conflict) {
+                            response.Close();
                             return;
                         }
                     }
