@@ -788,6 +788,43 @@ namespace AzureXplorer.Tests
         }
 
         [Fact]
+        public void Diagnostics_EventLogRemovedAndAddedAgainIsWritten()
+        {
+            var running = RunningDeployment();
+            var slots = OpenHostedService(running.Item1.Name);
+            WaitFor(() => slots[0].Controls.Find("statusLabel", true).Single().Text == "Running");
+
+            Slot(slots[0], "Diagnostics", SelectingTheInstance(f =>
+            {
+                if (f.GetType().Name == "DiagnosticsForm")
+                {
+                    WaitFor(() => Find<Button>(f, "okButton").Enabled);
+                    Click(f, "eventLogsConfigureButton");
+                    Click(f, "okButton");
+                }
+                else if (f.GetType().Name == "WindowsEventLogsConfigForm")
+                {
+                    // Written only with a transfer period, typed as in the quota test.
+                    Find<NumericUpDown>(f, "logsTransferPeriodNumericUpDown").Controls.OfType<TextBox>().Single().Text = "2";
+                    Click(f, "addButton");
+                    Find<ListView>(f, "eventLogsDataSourcesListView").Items[0].Selected = true;
+                    Click(f, "removeButton");
+                    Click(f, "addButton");
+                    ((Button)f.AcceptButton).PerformClick();
+                }
+                else
+                {
+                    Enter(f, "textBox", "System!*");
+                    Click(f, "okButton");
+                }
+            }));
+            var written = new MemoryStream();
+            AgentBlob(running.Item2).Get(written, null);
+            written.Position = 0;
+            Assert.Equal(new[] { "System!*" }, ((Microsoft.WindowsAzure.Diagnostics.DiagnosticMonitorConfiguration)Agent.ReadObject(written)).WindowsEventLog.DataSources);
+        }
+
+        [Fact]
         public void RemoteDesktop_WritesTheConnectionFileForTheInstance()
         {
             var running = RunningDeployment();
