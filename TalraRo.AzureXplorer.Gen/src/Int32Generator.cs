@@ -77,8 +77,9 @@ namespace TalraRo.AzureXplorer.Gen
                 }
                 return next;
             }
-            // Random.Next excludes its upper bound, so this mode returns Low to High - 1.
-            return Random.Next(@params.Low, @params.High);
+            // NextDouble is below 1, so the offset runs from 0 to High - Low and this mode returns
+            // Low to High inclusive.
+            return (int)(@params.Low + (long)(Random.NextDouble() * ((long)@params.High - @params.Low + 1)));
         }
 
     }
