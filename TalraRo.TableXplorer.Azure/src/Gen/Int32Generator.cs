@@ -68,8 +68,9 @@ namespace TalraRo.TableXplorer.Azure.Gen {
         return value;
       }
 
-      // Random.Next excludes the upper bound, so High itself is never produced in random mode.
-      return Random.Next(p.Low, p.High);
+      // NextDouble is below 1, so the offset runs from 0 to High - Low and random mode returns
+      // Low to High inclusive.
+      return (int)(p.Low + (long)(Random.NextDouble() * ((long)p.High - p.Low + 1)));
     }
 
   }
