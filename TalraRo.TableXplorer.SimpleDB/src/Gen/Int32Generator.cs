@@ -66,8 +66,9 @@ namespace TalraRo.TableXplorer.SimpleDB.Gen {
         return value.ToString();
       }
 
-      // Random.Next excludes the upper bound, so High itself is never produced in random mode.
-      return Random.Next(p.Low, p.High).ToString();
+      // NextDouble is below 1, so the offset runs from 0 to High - Low and random mode returns
+      // Low to High inclusive.
+      return ((int)(p.Low + (long)(Random.NextDouble() * ((long)p.High - p.Low + 1)))).ToString();
     }
 
   }
