@@ -821,11 +821,12 @@ namespace TalraRo.CloudXplorer.WindowsAzure.BlobService
             // can reject a chunk that was corrupted on the way.
             var contentMD5 = IntegrityVerificationHelper.ComputeHash(stream, offset, length);
 
-            var request = InvokeLocked(blobProperties, () =>
+            HttpWebRequest request;
+            lock (blobProperties)
             {
                 blobProperties.ContentMD5 = contentMD5;
-                return BlobRequest.Create(MakeRequestUri(), blobProperties, blockId, length);
-            });
+                request = BlobRequest.Create(MakeRequestUri(), blobProperties, blockId, length);
+            }
             Credentials.SignRequest(request);
 
             bool aborted = false;
@@ -883,14 +884,6 @@ namespace TalraRo.CloudXplorer.WindowsAzure.BlobService
 
 
 
-
-        private static T InvokeLocked<T>(object gate, Func<T> action)
-        {
-            lock (gate)
-            {
-                return action();
-            }
-        }
 
         /// <summary>
         /// Retrieves committed block IDs for a blob.
