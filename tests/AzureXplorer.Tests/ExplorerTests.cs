@@ -94,11 +94,23 @@ namespace AzureXplorer.Tests
         {
             try
             {
-                return File.ReadAllText(accountsFile).Contains(text);
+                return ReadWhileSaving(accountsFile).Contains(text);
             }
             catch (IOException)
             {
                 return false;
+            }
+        }
+
+        /// <summary>
+        /// Reads a file that the program saves on a pool thread, sharing write access: a plain read
+        /// that races the save makes the read throw, or the save fail, which the program swallows.
+        /// </summary>
+        internal static string ReadWhileSaving(string file)
+        {
+            using (var reader = new StreamReader(new FileStream(file, FileMode.Open, FileAccess.Read, FileShare.ReadWrite)))
+            {
+                return reader.ReadToEnd();
             }
         }
 

@@ -320,7 +320,7 @@ namespace AzureXplorer.Tests
         {
             try
             {
-                return File.ReadAllText(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "TalraRo Software", "AzureXplorer", "subscriptions.xml")).Contains(text);
+                return ExplorerTests.ReadWhileSaving(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "TalraRo Software", "AzureXplorer", "subscriptions.xml")).Contains(text);
             }
             catch (IOException)
             {

@@ -157,7 +157,14 @@ namespace TableXplorer.Tests
 
                 Assert.Equal(new[] { "sdb2", "devstoreaccount1", "delta" }, Accounts.Accounts.Select(a => a.ToString()));
                 Fixture.PumpUntil(() => IoC.Resolve<UIManager>().NavBar.Groups.Cast<DevExpress.XtraNavBar.NavBarGroup>().Any(g => g.Caption == "test"));
-                Fixture.PumpUntil(() => File.ReadAllText(accountsPath).Contains("delta"));
+                // Read sharing write access: a plain read that races the save on the pool thread makes one of them fail.
+                Fixture.PumpUntil(() =>
+                {
+                    using (var reader = new StreamReader(new FileStream(accountsPath, FileMode.Open, FileAccess.Read, FileShare.ReadWrite)))
+                    {
+                        return reader.ReadToEnd().Contains("delta");
+                    }
+                });
                 var saved = XDocument.Load(accountsPath).Root.Elements("Account").ToList();
                 Assert.Equal(new[] { "AmazonSimpleDB", "WindowsAzureDevStorage", "AmazonSimpleDB" }, saved.Select(a => a.Element("Type").Value));
                 Assert.Equal("Test", saved[2].Element("GroupName").Value);
