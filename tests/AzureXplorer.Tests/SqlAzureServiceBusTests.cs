@@ -351,7 +351,7 @@ namespace AzureXplorer.Tests
             }
             var node = AddNamespaceNode("owner", "wrong");
             var saved = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "TalraRo Software", "AzureXplorer", "namespaces.xml");
-            WaitFor(() => File.Exists(saved) && ExplorerTests.ReadWhileSaving(saved).Contains("<Name>" + ns + "</Name>") && !ExplorerTests.ReadWhileSaving(saved).Contains("wrong"));
+            WaitFor(() => File.Exists(saved) && ExplorerTests.ReadWhileSaving(saved) is var text && text.Contains("<Name>" + ns + "</Name>") && !text.Contains("wrong"));
 
             var queues = Loaded(Child(node, "Queues"));
             Assert.Contains("security token", queues.Nodes.Cast<TreeNode>().Single().Text);
