@@ -18,11 +18,13 @@ for project in tests/*/; do
 		echo "== $name $class"
 		log=$(mktemp)
 		# A failed test prints the seven lines after its name: its message and the start of its stack trace.
-		# A class that hangs under Mono's WinForms (no summary by the time-out) names the test it hung in and runs once more.
+		# A class that hangs under Mono's WinForms (no summary by the time-out) names the test it hung in and runs once more;
+		# the inner time-out kills a hung test process that outlives its SIGTERM 30 s later: else it held the pipe open
+		# and CI waited out its 90 minutes. The outer one ends an Xvfb that never comes up.
 		# Xvfb runs with -noreset: a server that resets when its last client leaves refuses connections meanwhile,
 		# and under load Mono's WinForms then failed to open the display in about one start in ten.
 		for try in 1 2; do
-			HOME=$test_home timeout 300 xvfb-run -a -s "-screen 0 1280x1024x24 -noreset" mono "$runner" "$project/bin/Debug/$name.dll" -noshadow -verbose -class "$class" 2>&1 | tee "$log" | awk '/\[FAIL\]/ {n = 8} /Total:/ || n-- > 0' || true
+			HOME=$test_home timeout -k 30 360 xvfb-run -a -s "-screen 0 1280x1024x24 -noreset" timeout -k 30 300 mono "$runner" "$project/bin/Debug/$name.dll" -noshadow -verbose -class "$class" 2>&1 | tee "$log" | awk '/\[FAIL\]/ {n = 8} /Total:/ || n-- > 0' || true
 			summary=$(grep -oP 'Total: \d+, Errors: \d+, Failed: \d+' "$log" || true)
 			[ -n "$summary" ] && break
 			echo "no summary, last started: $(grep -oP '\S+(?= \[STARTING\])' "$log" | tail -1)"
