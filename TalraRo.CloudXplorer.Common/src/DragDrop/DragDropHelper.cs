@@ -195,9 +195,8 @@ namespace TalraRo.CloudXplorer.Common.DragDrop
                 finally
                 {
                     Marshal.ReleaseComObject(array);
+                    Marshal.Release(ppv);
                 }
-
-                Marshal.Release(ppv);
             }
 
             return null;
