@@ -36,7 +36,8 @@ namespace TalraRo.CloudXplorer.WindowsAzure.UI
 
             Font = SystemFonts.DialogFont;
 
-            if (accNameTextBox.Text.Length > 0)
+            // The name is read from the model, as the box is still empty until the binding below.
+            if (!string.IsNullOrEmpty(Controller.Model.AccountName))
             {
                 accNameTextBox.Enabled = false;
             }
