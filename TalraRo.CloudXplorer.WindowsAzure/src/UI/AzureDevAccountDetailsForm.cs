@@ -35,9 +35,9 @@ namespace TalraRo.CloudXplorer.WindowsAzure.UI
         private void AzureDevAccountDetailsForm_Load(object sender, EventArgs e)
         {
             this.Font = SystemFonts.DialogFont;
-            // A name already filled in means an existing account is being edited, so the name is
-            // locked and only the key can change.
-            if (accNameTextBox.Text.Length > 0)
+            // A name in the model (an edited account's, or the emulator's fixed default for a new
+            // one) is locked, so only the key can change; the box is empty until the binding below.
+            if (!string.IsNullOrEmpty(Controller.Model.AccountName))
             {
                 accNameTextBox.Enabled = false;
             }
