@@ -828,6 +828,19 @@ namespace CloudXplorer.Tests
 		}
 
 		[Fact]
+		public void FileIsPutIntoAnAppendBlob()
+		{
+			var file = Path.Combine(Path.GetTempPath(), "a" + Guid.NewGuid().ToString("N") + ".log");
+			File.WriteAllText(file, "appended");
+			long reported = 0;
+			var blob = ((TalraRo.CloudXplorer.AzureBlobs.ContainerItem)manager.GetChild(account, container.Name)).Container.GetAppendBlobReference("log.txt");
+			blob.PutAsync(file, 8, false, c => { reported = c; return false; }).Wait();
+			Assert.Equal("appended", container.GetAppendBlobReference("log.txt").DownloadTextAsync().Result);
+			Assert.Equal(8, reported);
+			Assert.Equal(8, blob.Properties.Length);
+		}
+
+		[Fact]
 		public void VhdExpandedClearsItsOldFooter()
 		{
 			var blob = container.GetPageBlobReference("f.vhd");

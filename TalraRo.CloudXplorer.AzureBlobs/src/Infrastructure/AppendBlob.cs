@@ -114,6 +114,15 @@ namespace TalraRo.CloudXplorer.AzureBlobs.Infrastructure
                     accessCondition = new AccessCondition { IfNoneMatchETag = "*" };
                 }
                 await blob.CreateOrReplaceAsync(accessCondition, null, BlobStorage.GetOperationContext());
+                // A given file is appended to the new blob and reported as sent in one step; the
+                // appends do not update the blob's length here, so its properties are read again.
+                // The create-blob dialog passes no path and gets an empty blob.
+                if (path != null)
+                {
+                    await blob.AppendFromFileAsync(path, null, null, BlobStorage.GetOperationContext());
+                    await blob.FetchAttributesAsync(null, null, BlobStorage.GetOperationContext());
+                    callback?.Invoke(length);
+                }
                 Properties.Length = blob.Properties.Length;
                 Properties.ETag = blob.Properties.ETag;
                 Properties.LastModifiedUtc = blob.Properties.LastModified.Value.UtcDateTime;
