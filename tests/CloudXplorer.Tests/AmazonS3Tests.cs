@@ -301,6 +301,27 @@ namespace CloudXplorer.Tests
 		}
 
 		[Fact]
+		public void BucketLogsIntoAnotherBucket()
+		{
+			var target = bucket + "logs";
+			Sdk.PutBucketAsync(target).Wait();
+			RunUi(async owner =>
+			{
+				Form form = null;
+				Answer("BucketPropertiesForm", f => form = f);
+				manager.ShowProperties(owner, new[] { Bucket });
+				await Until(() => Task.FromResult(form != null));
+				Find<TabControl>(form, "tabControl").SelectedTab = Find<TabPage>(form, "loggingTabPage");
+				await Until(() => Task.FromResult(Find<ComboBox>(form, "logBucketComboBox").Items.Count > 0));
+				Find<CheckBox>(form, "loggingCheckBox").Checked = true;
+				Find<ComboBox>(form, "logBucketComboBox").SelectedItem = target;
+				Find<Button>(form, "applyButton").PerformClick();
+				await Until(async () => (await Sdk.GetBucketLoggingAsync(new GetBucketLoggingRequest { BucketName = bucket })).BucketLoggingConfig.TargetBucketName == target);
+				form.Close();
+			});
+		}
+
+		[Fact]
 		public void FolderPropertiesShowTheFolder()
 		{
 			Put("docs/a.txt", "1");

@@ -299,7 +299,8 @@ namespace TalraRo.CloudXplorer.AmazonS3.UI
                            // 
                            if (Model.LoggingConfig != null)
                            {
-                               var acl = await bucket.GetAclAsync();
+                               var target = new S3Bucket(bucket.Account, new BucketProperties(Model.LoggingConfig.BucketName));
+                               var acl = await target.GetAclAsync();
                                if (acl != null)
                                {
                                    var modified = false;
@@ -326,7 +327,7 @@ namespace TalraRo.CloudXplorer.AmazonS3.UI
                                    // permitted.
                                    if (modified)
                                    {
-                                       await bucket.SetAclAsync(acl);
+                                       await target.SetAclAsync(acl);
                                    }
                                }
                            }
