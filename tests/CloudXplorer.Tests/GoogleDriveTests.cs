@@ -354,6 +354,39 @@ namespace CloudXplorer.Tests
 		}
 
 		[Fact]
+		public void RevisionDownloadKeepsTheWaitCursorUntilItEnds()
+		{
+			var dir = NewLocalFolder("w.txt");
+			Upload(dir);
+			var folder = Item(account, Path.GetFileName(dir));
+			var file = (FileItem)Item(folder, "w.txt");
+			Drive("PUT", "/upload/drive/v2/files/" + file.File.Id + "?uploadType=media", "text/plain", Encoding.UTF8.GetBytes("newer"));
+
+			var target = Path.Combine(Path.GetTempPath(), "gdrevw-" + Guid.NewGuid().ToString("N"));
+			UiThread.Run(async owner =>
+			{
+				var shown = Script("RevisionsForm", async f =>
+				{
+					var list = Find<ListView>(f, "revisionsListView");
+					await Until(() => list.Enabled && list.Items.Count == 1);
+					Select(list, x => true);
+					// The folder is picked in the folder browser.
+					Answer(d => d.GetType().Name == "DialogForm", d =>
+					{
+						((System.Windows.Forms.FolderBrowserDialog)d.GetType().GetField("owner", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(d)).SelectedPath = target;
+						d.DialogResult = DialogResult.OK;
+					});
+					Find<Button>(f, "downloadButton").PerformClick();
+					Assert.Equal(Cursors.WaitCursor, f.Cursor);
+					await Until(() => f.Cursor == Cursors.Default);
+					Assert.Equal("w.txt", File.ReadAllText(Path.Combine(target, "w.txt")));
+				});
+				((IContextMenuBehavior)folder).GetMenuItems(new ICloudItem[] { file }, Keys.None).Single(x => x != null && x.Text == "Revisions").Execute(new CommandState(folder, new ICloudItem[] { file }));
+				await shown;
+			});
+		}
+
+		[Fact]
 		public void TrashWindowRestoresDeletesForeverAndEmpties()
 		{
 			var dir = NewLocalFolder("back.txt", "gone.txt", "last.txt");

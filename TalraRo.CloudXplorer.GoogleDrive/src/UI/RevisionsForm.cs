@@ -140,7 +140,7 @@ namespace TalraRo.CloudXplorer.GoogleDrive.UI
 			this.EnableRevisionButtons(true);
 		}
 
-		private void downloadButton_Click(object sender, EventArgs e)
+		private async void downloadButton_Click(object sender, EventArgs e)
 		{
 			using (var fbd = new Common.UI.FolderBrowserDialog())
 			{
@@ -153,7 +153,7 @@ namespace TalraRo.CloudXplorer.GoogleDrive.UI
 					this.Cursor = Cursors.WaitCursor;
 					try
 					{
-						Common.IoC.Resolve<IStorageManager>(StorageAccountType.GoogleDrive)
+						await Common.IoC.Resolve<IStorageManager>(StorageAccountType.GoogleDrive)
 							 .DownloadAsync(new HandleRef(this, this.Handle), new ICloudItem[] { new FileItem(file) }, fbd.SelectedPath, Common.Storage.DownloadBehavior.IncludeVersions, null);
 					}
 					finally
