@@ -2539,8 +2539,8 @@ namespace TalraRo.CloudXplorer.GoogleDrive
                 temp = await new GoogleDriveStorage(account).ListFilesAsync(((FolderItem)item).Folder, flattenHierarchy);
             }
 
-            // SortItems limits the result to folders, plus mount points when IncludeMountPoints is
-            // set, unless ReturnFoldersOnly is also set.
+            // Folders limits the result to folders, plus mount points when MountPoints is set,
+            // unless Files is also set; Files alone limits it to files.
             if (behavior.HasFlag(ListBehavior.Folders))
             {
                 if (!behavior.HasFlag(ListBehavior.Files))
