@@ -161,7 +161,7 @@ namespace TalraRo.CloudXplorer.GoogleStorage
                 {
                     // Progress is reported from the raw stored bytes read, before any
                     // decompression, so it matches the remote lengths summed in totalBytes.
-                    Stream sourceStream = new ProgressAwareStream(File.OpenRead(fi.FullName), (l => parallel.SetProgress(idx, l)));
+                    Stream sourceStream = new ProgressAwareStream(new ObjectStream<ICloudItem>(fi, true), (l => parallel.SetProgress(idx, l)));
                     GZipStream gzStream = null;
 
                     try
