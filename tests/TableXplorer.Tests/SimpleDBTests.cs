@@ -369,6 +369,23 @@ namespace TableXplorer.Tests
         }
 
         [Fact]
+        public void Export_AttributeNamesThatAreNoXmlNamesReachTheCsvAndImportBack()
+        {
+            var domain = m_fixture.NewDomain(0);
+            m_fixture.Client.PutAttributes(new PutAttributesRequest { DomainName = domain, ItemName = "x", Attributes = { new ReplaceableAttribute { Name = "first name", Value = "ann" }, new ReplaceableAttribute { Name = "2nd", Value = "b" } } });
+            var csv = Path.Combine(m_fixture.Folder, domain + ".csv");
+            Assert.Equal(1, ExportController.WriteCsvData(m_fixture.Account, domain, "select * from `" + domain + "`", ",", csv, CancellationToken.None, (p, s) => { }));
+            Assert.Equal(new[] { "SEP=,", "Name,2nd,first name", "x,b,ann" }, File.ReadAllLines(csv));
+
+            var xml = Path.Combine(m_fixture.Folder, domain + ".xml");
+            string[] attributes;
+            Assert.Equal(1, ExportController.WriteXmlData(m_fixture.Account, domain, null, xml, CancellationToken.None, (p, s) => { }, out attributes));
+            var copy = m_fixture.NewDomain(0);
+            Assert.Equal(1, new ImportController(m_fixture.Account, copy).ReadAndImportData(m_fixture.Account, copy, xml, true, null, false, true, CancellationToken.None, (p, s) => { }, s => { }));
+            Assert.Equal(new[] { "2nd=b", "first name=ann" }, m_fixture.Items(copy).Single().Attributes.Select(a => a.Name + "=" + a.Value).OrderBy(x => x).ToArray());
+        }
+
+        [Fact]
         public void Backup_WritesOneFilePerDomainOfTheAccount()
         {
             var first = m_fixture.NewDomain(3);

@@ -264,7 +264,7 @@ namespace TalraRo.TableXplorer.SimpleDB.UI
                 // Recording names here is what gives the delimited export its columns.
                 if (attributes != null)
                     attributes[prop.Name] = null;
-                xmlWriter.WriteElementString(prop.Name, prop.Value);
+                xmlWriter.WriteElementString(XmlConvert.EncodeLocalName(prop.Name), prop.Value);
             }
             xmlWriter.WriteEndElement();
         }

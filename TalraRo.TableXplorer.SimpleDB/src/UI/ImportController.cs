@@ -47,7 +47,7 @@ namespace TalraRo.TableXplorer.SimpleDB.UI
             var entity = new TableEntity((string)element.Element("Name"));
             foreach (var attribute in element.Elements().Where(x => x.Name.LocalName != "Name"))
             {
-                entity.Properties.Add(new TableEntityProperty { Name = attribute.Name.LocalName, Value = attribute.Value });
+                entity.Properties.Add(new TableEntityProperty { Name = XmlConvert.DecodeName(attribute.Name.LocalName), Value = attribute.Value });
             }
             return string.IsNullOrEmpty(entity.ItemName) ? null : entity;
         }
