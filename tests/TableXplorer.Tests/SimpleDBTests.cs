@@ -386,6 +386,16 @@ namespace TableXplorer.Tests
         }
 
         [Fact]
+        public void ExportCsv_KeepsTheValuesOfAnAttributeCalledName()
+        {
+            var domain = m_fixture.NewDomain(0);
+            m_fixture.Client.PutAttributes(new PutAttributesRequest { DomainName = domain, ItemName = "x", Attributes = { new ReplaceableAttribute { Name = "Name", Value = "ann" }, new ReplaceableAttribute { Name = "A", Value = "1" } } });
+            var csv = Path.Combine(m_fixture.Folder, domain + ".csv");
+            Assert.Equal(1, ExportController.WriteCsvData(m_fixture.Account, domain, "select * from `" + domain + "`", ",", csv, CancellationToken.None, (p, s) => { }));
+            Assert.Equal(new[] { "SEP=,", "Name,A,Name", "x,1,ann" }, File.ReadAllLines(csv));
+        }
+
+        [Fact]
         public void Backup_WritesOneFilePerDomainOfTheAccount()
         {
             var first = m_fixture.NewDomain(3);

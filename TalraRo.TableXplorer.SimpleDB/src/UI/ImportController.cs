@@ -45,7 +45,7 @@ namespace TalraRo.TableXplorer.SimpleDB.UI
             }
             var element = XElement.Parse(xml);
             var entity = new TableEntity((string)element.Element("Name"));
-            foreach (var attribute in element.Elements().Where(x => x.Name.LocalName != "Name"))
+            foreach (var attribute in element.Elements().Where(x => x != element.Element("Name")))
             {
                 entity.Properties.Add(new TableEntityProperty { Name = XmlConvert.DecodeName(attribute.Name.LocalName), Value = attribute.Value });
             }
