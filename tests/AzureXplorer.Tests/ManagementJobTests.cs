@@ -576,6 +576,34 @@ namespace AzureXplorer.Tests
         }
 
         [Fact]
+        public void Swap_RefusedByTheService_KeepsBothSlotsCommands()
+        {
+            var service = NewHostedService();
+            service.CreateDeployment("first", "First", "http://127.0.0.1:10000/devstoreaccount1/packages/first.cspkg", Configuration(1), DeploymentSlot.Staging, true);
+            var slots = OpenHostedService(service.Name);
+            var swap = Find<Button>(slots[0].FindForm(), "swapButton");
+            WaitFor(() => swap.Visible && Find<Button>(slots[0], "createButton").Visible);
+            // Another client fills production meanwhile, so the swap names the wrong deployment there.
+            service.CreateDeployment("second", "Second", "http://127.0.0.1:10000/devstoreaccount1/packages/second.cspkg", Configuration(1), DeploymentSlot.Production, true);
+            var messages = new List<string>();
+            Answering(() => { swap.PerformClick(); WaitFor(() => messages.Count == 2); }, f =>
+            {
+                if (f.GetType().Name == "MessageBoxForm") messages.Add((string)f.GetType().GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(f));
+                Dialogs(DialogResult.Yes)(f);
+            });
+            Assert.Equal("The deployments named in the swap are not in this hosted service.", messages[1]);
+            WaitFor(() => Find<Button>(slots[0], "createButton").Visible && Find<Button>(slots[1], "upgradeButton").Visible);
+        }
+
+        [Fact]
+        public void SlotPanel_ClosedBeforeItWasInitialized_IsDisposed()
+        {
+            var panel = (Control)Activator.CreateInstance(typeof(AzureXplorerPackage).Assembly.GetType("TalraRo.AzureXplorer.UI.DeploymentTemplateUI"), true);
+            panel.Dispose();
+            Assert.True(panel.IsDisposed);
+        }
+
+        [Fact]
         public void Deployments_AreConfiguredUpgradedRolledBackAndTheirInstancesRebootedAndReimaged()
         {
             var service = NewHostedService();

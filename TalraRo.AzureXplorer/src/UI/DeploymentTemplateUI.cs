@@ -42,9 +42,9 @@ namespace TalraRo.AzureXplorer.UI
 
         protected override void Dispose(bool disposing)
         {
-            // Controller is dereferenced with no null check. If the control is disposed before
-            // Init was called, Dispose throws.
-            Controller.Shutdown();
+            // Controller is set only by Init, so a panel disposed before Init has none to stop.
+            if (Controller != null)
+                Controller.Shutdown();
             if (disposing && (components != null))
                 components.Dispose();
             base.Dispose(disposing);
@@ -363,6 +363,9 @@ namespace TalraRo.AzureXplorer.UI
                 {
                     other.ShowWaitCursor(false);
                     other.ShowProgress(false);
+                    // ShowProgress(true) hid the other panel's commands too; its unchanged state
+                    // brings them back.
+                    other.UpdateState();
                 }, args: other.Controller.Model.Deployment);
         }
 
