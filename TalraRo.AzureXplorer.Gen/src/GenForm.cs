@@ -420,8 +420,11 @@ namespace TalraRo.AzureXplorer.Gen
                     break;
 
                 case Keys.F2:
-                    propsListView.LabelEdit = true;
-                    propsListView.Items[GetSelectedPropertyIndex()].BeginEdit();
+                    if (propsListView.SelectedIndices.Count > 0)
+                    {
+                        propsListView.LabelEdit = true;
+                        propsListView.Items[GetSelectedPropertyIndex()].BeginEdit();
+                    }
                     break;
 
                 default:

@@ -322,6 +322,38 @@ namespace AzureXplorer.Tests
         }
 
         [Fact]
+        public void GenerateData_F2AfterAPropertyIsRemovedLeavesTheDialogOpen()
+        {
+            var table = Unique("t");
+            new TableStorage(Dev).CreateTable(table);
+            var pane = OpenTable(table);
+            int count = 0;
+            Exception error = null;
+
+            Command(pane, TableCommands, 595, Dialogs(DialogResult.OK, f =>
+            {
+                // A new property removed with Delete leaves no property selected, and F2 then has none to rename.
+                var props = Find<ListView>(f, "propsListView");
+                var keyDown = typeof(Control).GetMethod("OnKeyDown", BindingFlags.NonPublic | BindingFlags.Instance);
+                f.GetType().GetMethod("AddProperty", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(f, null);
+                props.Items[3].Selected = true;
+                try
+                {
+                    keyDown.Invoke(props, new object[] { new KeyEventArgs(Keys.Delete) });
+                    keyDown.Invoke(props, new object[] { new KeyEventArgs(Keys.F2) });
+                }
+                catch (TargetInvocationException e)
+                {
+                    error = e.InnerException;
+                }
+                count = props.Items.Count;
+                f.BeginInvoke((Action)f.Close);
+            }));
+            Assert.Null(error);
+            Assert.Equal(3, count);
+        }
+
+        [Fact]
         public void GenerateData_RandomInt64sSpanTheirMinToTheirMax()
         {
             var gen = new TalraRo.AzureXplorer.Gen.Int64Generator();
