@@ -24,7 +24,7 @@ namespace TalraRo.AzureXplorer.Gen {
         /// Subclasses extend this to clear sequence state, so the next value starts over.
         /// </summary>
         public virtual void Reset() {
-            Random = new Random();
+            Random = Parameters.Seed != 0 ? new Random(Parameters.Seed) : new Random();
         }
 
         public abstract bool IsValid();

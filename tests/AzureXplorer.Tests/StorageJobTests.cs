@@ -363,6 +363,16 @@ namespace AzureXplorer.Tests
         }
 
         [Fact]
+        public void GenerateData_ASeededGeneratorRepeatsItsValuesAfterAReset()
+        {
+            var gen = new TalraRo.AzureXplorer.Gen.Int64Generator();
+            gen.Initialize(new TalraRo.AzureXplorer.Gen.Int64GeneratorParameters { Low = 0, High = 1000000, Seed = 7 });
+            var first = Enumerable.Range(0, 20).Select(i => gen.Next()).ToList();
+            gen.Reset();
+            Assert.Equal(first, Enumerable.Range(0, 20).Select(i => gen.Next()));
+        }
+
+        [Fact]
         public void ContainersAndQueues_AreCreatedAndDeletedFromTheExplorer()
         {
             var name = Unique("c");
