@@ -22,8 +22,8 @@ namespace TalraRo.TableXplorer.Azure.Gen {
         }
 
         public virtual void Reset() {
-            // Each reset creates a new Random seeded from the clock.
-            Random = new Random();
+            // Each reset creates a new Random from Seed, or seeded from the clock while Seed is 0.
+            Random = Parameters.Seed != 0 ? new Random(Parameters.Seed) : new Random();
         }
 
         public abstract bool IsValid();
