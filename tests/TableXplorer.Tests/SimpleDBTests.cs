@@ -442,6 +442,16 @@ namespace TableXplorer.Tests
         }
 
         [Fact]
+        public void GenerateData_ASeededGeneratorRepeatsItsValuesAfterAReset()
+        {
+            var gen = new Int64Generator();
+            gen.Initialize(new Int64GeneratorParameters { Low = 0, High = 1000000, Seed = 7 });
+            var first = Enumerable.Range(0, 20).Select(i => gen.Next()).ToList();
+            gen.Reset();
+            Assert.Equal(first, Enumerable.Range(0, 20).Select(i => gen.Next()));
+        }
+
+        [Fact]
         public void Truncate_DeletesWhatTheQuerySelects()
         {
             var domain = m_fixture.NewDomain(60);

@@ -22,8 +22,8 @@ namespace TalraRo.TableXplorer.SimpleDB.Gen
             }
 
             this.Parameters = @params;
-            // Reset recreates the random source, so each initialization starts a new time-seeded
-            // sequence.
+            // Reset recreates the random source, so each initialization starts Seed's sequence over,
+            // or a new time-seeded one while Seed is 0.
             this.Reset();
         }
 
@@ -33,7 +33,7 @@ namespace TalraRo.TableXplorer.SimpleDB.Gen
 
         public virtual void Reset()
         {
-            this.Random = new Random();
+            this.Random = this.Parameters.Seed != 0 ? new Random(this.Parameters.Seed) : new Random();
         }
     }
 }
