@@ -102,6 +102,35 @@ namespace AzureXplorer.Tests
         }
 
         [Fact]
+        public void PageBlobPut_ResumedOverTheFirstPagesItWrote_WritesTheRest()
+        {
+            var container = new BlobStorage(DevAccount()).CreateContainer(UniqueName("c"));
+            // 2 MB of data with two empty 4 KB runs; the blob holds only the first 8 KB, as after an interrupted upload.
+            var data = new byte[2 * 1024 * 1024];
+            new Random(2).NextBytes(data);
+            Array.Clear(data, 8192, 4096);
+            Array.Clear(data, 16384, 4096);
+            var part = new byte[data.Length];
+            Array.Copy(data, part, 8192);
+            var file = System.IO.Path.GetTempFileName();
+            try
+            {
+                System.IO.File.WriteAllBytes(file, part);
+                container.GetPageBlobReference("p.vhd").Put(file, false, null);
+                System.IO.File.WriteAllBytes(file, data);
+                container.GetPageBlobReference("p.vhd").Put(file, true, null);
+            }
+            finally
+            {
+                System.IO.File.Delete(file);
+            }
+
+            var stored = new System.IO.MemoryStream();
+            container.GetPageBlobReference("p.vhd").Get(stored, null);
+            Assert.Equal(data, stored.ToArray());
+        }
+
+        [Fact]
         public void ContainerPolicy_SetUnderACultureWithDotTimes_KeepsItsExpiry()
         {
             var container = new BlobStorage(DevAccount()).CreateContainer(UniqueName("c"));

@@ -328,13 +328,13 @@ namespace TalraRo.AzureXplorer.Services.BlobService
                         long chunkLength;
                         while ((chunkLength = GetNextPagesChunk(stream, out offset)) > 0)
                         {
-                            // Stop once the chunk is already covered by an existing page range
+                            // Skip the chunk when it is already covered by an existing page range
                             long baseOffset = (long)index * blockSize;
-                            // Breaks out of the block entirely, not just the chunk, as soon as one
-                            // existing range covers it.
-                            if (chunks.Any(x => x.Start <= baseOffset && x.End >= (baseOffset + chunkLength)))
+                            // The chunk's blob position is the block base plus its offset in the
+                            // block; the chunks after it are still read.
+                            if (chunks.Any(x => x.Start <= baseOffset + offset && x.End >= (baseOffset + offset + chunkLength - 1)))
                             {
-                                break;
+                                continue;
                             }
 
                             this.RetryPolicy(() =>
