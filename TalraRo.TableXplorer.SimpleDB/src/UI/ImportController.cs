@@ -44,8 +44,9 @@ namespace TalraRo.TableXplorer.SimpleDB.UI
                 return null;
             }
             var element = XElement.Parse(xml);
-            var entity = new TableEntity((string)element.Element("Name"));
-            foreach (var attribute in element.Elements().Where(x => x != element.Element("Name")))
+            var name = element.Element("Name");
+            var entity = new TableEntity((string)name);
+            foreach (var attribute in element.Elements().Where(x => x != name))
             {
                 entity.Properties.Add(new TableEntityProperty { Name = XmlConvert.DecodeName(attribute.Name.LocalName), Value = attribute.Value });
             }
