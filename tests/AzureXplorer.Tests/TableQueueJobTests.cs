@@ -104,6 +104,13 @@ namespace AzureXplorer.Tests
         }
 
         [Fact]
+        public void TableWindow_KeepsABinaryValueThatIsNoBase64AsItsText()
+        {
+            var helper = typeof(TalraRo.AzureXplorer.AzureXplorerPackage).Assembly.GetType("TalraRo.AzureXplorer.Helpers.EntityPropertyHelper");
+            Assert.Equal(System.Text.Encoding.UTF8.GetBytes("base64:no base64!"), helper.GetMethod("GetConvertedValue").Invoke(null, new object[] { EntityPropertyType.Binary, "base64:no base64!" }));
+        }
+
+        [Fact]
         public void TableWindow_FetchesMoreAndAllAndKeepsSearches()
         {
             var table = Unique("t");

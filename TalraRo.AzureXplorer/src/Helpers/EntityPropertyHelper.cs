@@ -166,14 +166,14 @@ namespace TalraRo.AzureXplorer.Helpers
                     else if (value.StartsWith("base64:", StringComparison.OrdinalIgnoreCase))
                     {
                         // The "base64:" prefix matches in any case and is stripped before
-                        // decoding.
+                        // decoding. Text that doesn't decode falls through to UTF-8, as bad hex
+                        // does.
                         try
                         {
                             return Convert.FromBase64String(value.Substring("base64:".Length));
                         }
                         catch (FormatException)
                         {
-                            return string.Empty;
                         }
                     }
                     // Any other text, including hex with an odd length, is stored as its UTF-8
