@@ -205,6 +205,12 @@ namespace TableXplorer.Tests
         }
 
         [Fact]
+        public void ABinaryValueThatIsNoBase64IsKeptAsItsText()
+        {
+            Assert.Equal(System.Text.Encoding.UTF8.GetBytes("base64:no base64!"), TalraRo.TableXplorer.Azure.Helpers.EntityPropertyHelper.GetConvertedValue(EntityPropertyType.Binary, "base64:no base64!"));
+        }
+
+        [Fact]
         public void PropertiesAddedInTheEntityDialogScrollIntoThePanel()
         {
             using (var form = new EditEntityForm(m_fixture.Account, "t", null))

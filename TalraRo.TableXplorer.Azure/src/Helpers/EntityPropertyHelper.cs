@@ -187,9 +187,7 @@ namespace TalraRo.TableXplorer.Azure.Helpers
                         }
                         catch (FormatException)
                         {
-                            // Bad base64 yields an empty buffer rather than falling back to raw
-                            // text.
-                            return new byte[0];
+                            // Bad base64 falls back to the raw text, as a bad hex pair does.
                         }
                     }
 
