@@ -841,6 +841,19 @@ namespace CloudXplorer.Tests
 		}
 
 		[Fact]
+		public void BlockBlobDownloadReportsItsProgress()
+		{
+			Put("dl.txt", "downloaded");
+			var type = StorageAccountType.AzureBlobs;
+			var info = IoC.Resolve<IStorageAccountInfoFactory>(type).CreateAccountInfo("devstoreaccount1", Convert.ToBase64String(Sdk.Credentials.ExportKey()), false);
+			var content = new MemoryStream();
+			long reported = 0;
+			TalraRo.CloudXplorer.AzureBlobs.Infrastructure.BlockBlob.Get(new StorageAccount(info, type), container.GetBlockBlobReference("dl.txt").Uri, content, c => { reported = c; return false; });
+			Assert.Equal("downloaded", Encoding.ASCII.GetString(content.ToArray()));
+			Assert.Equal(10, reported);
+		}
+
+		[Fact]
 		public void VhdExpandedClearsItsOldFooter()
 		{
 			var blob = container.GetPageBlobReference("f.vhd");

@@ -119,7 +119,7 @@ namespace TalraRo.CloudXplorer.AzureBlobs.Infrastructure
                     ? new StorageCredentials(new Uri(ai.SharedAccessUri).Query)
                     : new StorageCredentials(ai.AccountName, ai.AccountKey));
 
-            blob.DownloadToStream(stream, null, new BlobRequestOptions
+            blob.DownloadToStream(new ProgressAwareStream(stream, callback), null, new BlobRequestOptions
             {
                 LocationMode = ai.UseSecondaryEndpoint ? LocationMode.SecondaryOnly : LocationMode.PrimaryOnly
             }, BlobStorage.GetOperationContext());
