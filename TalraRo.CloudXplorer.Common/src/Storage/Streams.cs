@@ -86,7 +86,7 @@ namespace TalraRo.CloudXplorer.Common.Storage
 
 	/// <summary>
 	/// A read-only window of length bytes from offset of the inner stream, which is closed with it
-	/// only when ownsStream is set.
+	/// only when ownsStream is set. Reads lock the inner stream so parallel windows can share it.
 	/// </summary>
 	public class PartialReadStream : WrapperStream
 	{
@@ -113,8 +113,12 @@ namespace TalraRo.CloudXplorer.Common.Storage
 			{
 				return 0;
 			}
-			Inner.Position = this.offset + position;
-			var read = Inner.Read(buffer, offset, count);
+			int read;
+			lock (Inner)
+			{
+				Inner.Position = this.offset + position;
+				read = Inner.Read(buffer, offset, count);
+			}
 			position += read;
 			return read;
 		}
