@@ -854,6 +854,18 @@ namespace CloudXplorer.Tests
 		}
 
 		[Fact]
+		public void StreamOverOneChunkIsPutIntoAPageBlob()
+		{
+			// One page in 128 holds data, so both 4 MB chunks carry pages without thousands of writes.
+			var data = Enumerable.Range(0, 5 * 1024 * 1024 + 1024).Select(x => x / 512 % 128 == 1 ? (byte)(x % 251 + 1) : (byte)0).ToArray();
+			var blob = ((TalraRo.CloudXplorer.AzureBlobs.ContainerItem)manager.GetChild(account, container.Name)).Container.GetPageBlobReference("big.bin");
+			blob.PutAsync(new MemoryStream(data)).Wait();
+			var bytes = new byte[data.Length];
+			container.GetPageBlobReference("big.bin").DownloadToByteArrayAsync(bytes, 0).Wait();
+			Assert.Equal(data, bytes);
+		}
+
+		[Fact]
 		public void VhdExpandedClearsItsOldFooter()
 		{
 			var blob = container.GetPageBlobReference("f.vhd");

@@ -488,7 +488,7 @@ namespace TalraRo.CloudXplorer.AzureBlobs.Infrastructure
         {
             Properties.Length = (stream.Length/512 + (stream.Length%512 == 0 ? 0 : 1))*512;
 
-            return PutAsync(() => stream, false, null);
+            return PutAsync(() => new PartialReadStream(stream, 0, stream.Length), false, null);
         }
 
         /// <summary>
