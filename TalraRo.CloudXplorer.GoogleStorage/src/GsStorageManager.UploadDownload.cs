@@ -709,12 +709,20 @@ namespace TalraRo.CloudXplorer.GoogleStorage
                                     {
                                         if (compress)
                                         {
-                                            // The position is rewound before the compressor wraps
-                                            // the file stream.
+                                            // The file is read from its start through the
+                                            // compressor into memory; the upload reads the gzip
+                                            // bytes from there, rewound.
                                             inputStream.Position = 0;
 
-                                            using (var stream = new GZipStream(inputStream, CompressionMode.Compress))
+                                            using (var stream = new MemoryStream())
                                             {
+                                                using (var gzip = new GZipStream(stream, CompressionMode.Compress, true))
+                                                {
+                                                    await inputStream.CopyToAsync(gzip);
+                                                }
+
+                                                stream.Position = 0;
+
                                                 await
                                                     targetObj.PutAsync(stream,
                                                         bytesUploaded => parallel.SetProgress(idx, bytesUploaded));

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Specialized;
 using System.ComponentModel.Composition.Hosting;
 using System.IO;
+using System.IO.Compression;
 using System.Linq;
 using System.Net;
 using System.Reflection;
@@ -295,6 +296,22 @@ namespace CloudXplorer.Tests
 				notifier.Uninstall();
 			}
 			Assert.Equal(5L, created.Size);
+		}
+
+		[Fact]
+		public void CompressedUploadStoresTheFileGzipped()
+		{
+			var text = new string('z', 100000) + "end";
+			Upload("packed.txt", text, Bucket(), UploadBehavior.Asynchronous | UploadBehavior.Compress);
+
+			var request = (HttpWebRequest)WebRequest.Create(Server.BaseUrl + "/" + bucket + "/packed.txt");
+			request.Headers[HttpRequestHeader.Authorization] = "Bearer " + Server.IssueToken();
+			using (var response = request.GetResponse())
+			using (var reader = new StreamReader(new GZipStream(response.GetResponseStream(), CompressionMode.Decompress)))
+			{
+				Assert.Equal("gzip", response.Headers["Content-Encoding"]);
+				Assert.Equal(text, reader.ReadToEnd());
+			}
 		}
 
 		[Fact]
