@@ -256,9 +256,9 @@ namespace TalraRo.CloudXplorer.GoogleStorage
 
             if (sortIndex == 0)
             {
-                // Unlike GetColumnValue, this does not check Owner for null. A null owner on x
-                // throws here.
-                return sortDescending ? yBlob.Owner.CompareTo(xBlob.Owner) : xBlob.Owner.CompareTo(yBlob.Owner);
+                // A null owner, which GetColumnValue also treats as possible, sorts ahead of any
+                // owner.
+                return sortDescending ? Comparer<GsOwner>.Default.Compare(yBlob.Owner, xBlob.Owner) : Comparer<GsOwner>.Default.Compare(xBlob.Owner, yBlob.Owner);
             }
 
             return 0;

@@ -315,6 +315,30 @@ namespace CloudXplorer.Tests
 		}
 
 		[Fact]
+		public void SortingByOwnerPutsANewUploadWithoutOwnerFirst()
+		{
+			Call("PUT", "/" + bucket + "/listed.txt", "listed");
+			var listed = List(Bucket()).OfType<ObjectItem>().Single();
+			// The item an upload announces to the open listing carries no owner.
+			var notifier = new ChangeNotifier();
+			ObjectItem created = null;
+			notifier.Received += (s, e) => created = e.Item1 as ObjectItem ?? created;
+			notifier.Install();
+			try
+			{
+				Upload("new.txt", "new", Bucket());
+			}
+			finally
+			{
+				notifier.Uninstall();
+			}
+
+			var items = new System.Collections.Generic.List<ICloudItem> { listed, created };
+			items.Sort((x, y) => manager.Sort(x, y, 0, false, false));
+			Assert.Equal(new ICloudItem[] { created, listed }, items);
+		}
+
+		[Fact]
 		public void LifecycleRulesAreStoredOnTheBucket()
 		{
 			var gsBucket = Bucket().Bucket;
