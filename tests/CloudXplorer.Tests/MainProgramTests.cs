@@ -7,6 +7,9 @@ using System.IO;
 using System.Linq;
 using System.Net;
 using System.Reflection;
+using System.Runtime.Remoting;
+using System.Runtime.Remoting.Messaging;
+using System.Runtime.Remoting.Proxies;
 using System.Runtime.InteropServices;
 using System.Threading;
 using System.Threading.Tasks;
@@ -301,6 +304,19 @@ namespace CloudXplorer.Tests
 				Assert.Equal("Nice tool", fields["message"]);
 				Assert.Equal("TalraRo CloudXplorer v4.6.0.0", fields["app"]);
 			}
+		}
+
+		/// <summary>
+		/// A depth search ("*/notes*") whose listing of one container the service refuses still
+		/// searches the account's other containers.
+		/// </summary>
+		[Fact]
+		public void DepthSearchGoesOnPastAContainerWhoseListingFails()
+		{
+			TestResolver.Install(new RefusingStorage("locked").GetTransparentProxy());
+			var controller = new SearchController();
+			controller.SearchAsync(new HandleRef(), "*/notes*", new StorageAccount(new StorageAccountInfo(), StorageAccountType.Dropbox), true, CancellationToken.None).Wait();
+			Assert.Equal(new[] { "notes.txt" }, controller.Model.Result.Select(x => x.Name));
 		}
 	}
 
@@ -636,6 +652,59 @@ namespace CloudXplorer.Tests
 		public ICloudItem GetParent() => null;
 		public override bool Equals(object obj) => (obj as TestContainer)?.Name == Name;
 		public override int GetHashCode() => Name.GetHashCode();
+	}
+
+	/// <summary>A plug-in's account, as its item factory makes it.</summary>
+	public class TestAccount : ICloudAccountItem
+	{
+		public IStorageAccount StorageAccount { get; } = new StorageAccount(new StorageAccountInfo(), StorageAccountType.Dropbox);
+		public string Name => "account";
+		public string Type => null;
+		public long? Size => null;
+		public DateTime? LastModifiedUtc => null;
+		public bool IsGhost => false;
+		public bool IsLink => false;
+		public ICloudItem GetParent() => null;
+	}
+
+	/// <summary>
+	/// A plug-in's item factory and storage manager on a service whose account holds the
+	/// containers "locked" and "open", each with the file notes.txt; the service refuses the
+	/// listing of the container named.
+	/// </summary>
+	public class RefusingStorage : RealProxy, IRemotingTypeInfo
+	{
+		private readonly string refused;
+
+		public RefusingStorage(string refused) : base(typeof(IStorageManager))
+		{
+			this.refused = refused;
+		}
+
+		public string TypeName { get; set; }
+
+		public bool CanCastTo(Type fromType, object o) => fromType == typeof(IStorageManager) || fromType == typeof(ICloudItemFactory);
+
+		public override IMessage Invoke(IMessage msg)
+		{
+			var call = (IMethodCallMessage)msg;
+			object result;
+			switch (call.MethodName)
+			{
+				case "CreateAccountItem":
+					result = new TestAccount();
+					break;
+				case "ListAsync":
+					var item = (ICloudItem)call.Args[1];
+					result = item is ICloudAccountItem ? Task.FromResult<IEnumerable<ICloudItem>>(new[] { new TestContainer("locked"), new TestContainer("open") })
+						: item.Name == refused ? Task.FromException<IEnumerable<ICloudItem>>(new WebException("The remote server returned an error: (403) Forbidden."))
+						: Task.FromResult<IEnumerable<ICloudItem>>(new[] { new TestBlob() });
+					break;
+				default:
+					throw new NotSupportedException(call.MethodName);
+			}
+			return new ReturnMessage(result, null, 0, call.LogicalCallContext, call);
+		}
 	}
 
 	/// <summary>A file of a plug-in, as the list shows it.</summary>

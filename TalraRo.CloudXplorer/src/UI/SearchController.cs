@@ -81,9 +81,9 @@ namespace TalraRo.CloudXplorer.UI
                         }
                         catch (Exception)
                         {
-                            // A failed listing ends this level and everything below it. Results
-                            // added so far stay in the model.
-                            return;
+                            // A failed listing skips only this parent; the other parents and the
+                            // levels below them are still searched.
+                            continue;
                         }
                     }
                 }
