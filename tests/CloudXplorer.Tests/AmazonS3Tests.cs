@@ -460,5 +460,36 @@ namespace CloudXplorer.Tests
 			Assert.StartsWith("Remove the encryption", RunEncryption("DecryptCommand", Item("e.txt")));
 			Assert.NotEqual(ServerSideEncryptionMethod.AES256, Sdk.GetObjectMetadataAsync(bucket, "e.txt").Result.ServerSideEncryptionMethod);
 		}
+
+		/// <summary>
+		/// A bucket's encryption policy set while the stored policy file can't be read (here cut
+		/// short) leaves the file as it was instead of saving over the policies it holds.
+		/// </summary>
+		[Fact]
+		public void PolicySetOverAnUnreadablePolicyFileLeavesTheFile()
+		{
+			var path = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), @"TalraRo Software\CloudXplorer\{E50CADF9-01C0-44EC-9FDF-3C7347352820}.xml");
+			var saved = File.Exists(path) ? File.ReadAllBytes(path) : null;
+			var cut = Encoding.UTF8.GetBytes("<Policies><Policy><Bucket><Account>AKIDTEST</Account><Name>kept</Name></Bucket><Method>AES256</Meth");
+			Directory.CreateDirectory(Path.GetDirectoryName(path));
+			File.WriteAllBytes(path, cut);
+			try
+			{
+				var assembly = typeof(TalraRo.CloudXplorer.AmazonS3.ObjectItem).Assembly;
+				var policies = Activator.CreateInstance(assembly.GetType("TalraRo.CloudXplorer.AmazonS3.Infrastructure.S3BucketEncryptionPolicyManager"), true);
+				var policy = Activator.CreateInstance(assembly.GetType("TalraRo.CloudXplorer.AmazonS3.Infrastructure.S3BucketEncryptionPolicy"), true);
+				policy.GetType().GetProperty("Bucket").SetValue(policy, ((TalraRo.CloudXplorer.AmazonS3.BucketItem)Bucket).Bucket);
+				policies.GetType().GetMethod("Set").Invoke(policies, new[] { policy });
+				((Task)policies.GetType().GetField("m_saveTask", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(policies))?.Wait();
+				Assert.Equal(cut, File.ReadAllBytes(path));
+			}
+			finally
+			{
+				if (saved == null)
+					File.Delete(path);
+				else
+					File.WriteAllBytes(path, saved);
+			}
+		}
 	}
 }

@@ -31,6 +31,11 @@ namespace TalraRo.CloudXplorer.AmazonS3.Infrastructure
         /// </summary>
         private List<S3BucketEncryptionPolicy> m_policies;
         private Task m_saveTask;
+        /// <summary>
+        /// Set when the file is there but could not be read, so this session's saves leave it as
+        /// it is instead of overwriting the policies it holds.
+        /// </summary>
+        private bool m_unreadFile;
 
         public S3BucketEncryptionPolicyManager()
         {
@@ -56,6 +61,11 @@ namespace TalraRo.CloudXplorer.AmazonS3.Infrastructure
         /// </summary>
         private void Save(List<S3BucketEncryptionPolicy> policies)
         {
+            if (m_unreadFile)
+            {
+                return;
+            }
+
             m_saveTask = (m_saveTask ?? Task.FromResult(0)).ContinueWith(
                 _ =>
                     {
@@ -93,7 +103,8 @@ namespace TalraRo.CloudXplorer.AmazonS3.Infrastructure
 
         /// <summary>
         /// Must be called under m_lockObj. The list is assigned before reading, so a failed or
-        /// partial read still counts as loaded and is not retried.
+        /// partial read still counts as loaded and is not retried; a file that is there but failed
+        /// to read is not saved over.
         /// </summary>
         private void Load()
         {
@@ -149,6 +160,7 @@ namespace TalraRo.CloudXplorer.AmazonS3.Infrastructure
                 catch (Exception)
                 {
                     // Could be IO problem, don't have permissions to load from disk or invalid format.
+                    m_unreadFile = File.Exists(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), PersistFileName));
                 }
             }
         }
