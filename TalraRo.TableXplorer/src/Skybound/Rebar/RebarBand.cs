@@ -758,7 +758,7 @@ namespace Skybound.Rebar
       r = renderer.GetClientRectangle();
 			if(r.Contains(pt))
 			{
-				return BandArea.Text;
+				return BandArea.Buttons;
 			}
 
 		  r = renderer.GetImageRectangle();
@@ -767,8 +767,8 @@ namespace Skybound.Rebar
 				return BandArea.Image;
 			}
 
-			// Any point inside the band that matches no other area counts as Buttons.
-			return BandArea.Buttons;
+			// Any point inside the band that matches no other area counts as Text.
+			return BandArea.Text;
 		}
 		
 		/// <summary>
