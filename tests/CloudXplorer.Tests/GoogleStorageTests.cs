@@ -283,19 +283,25 @@ namespace CloudXplorer.Tests
 		[Fact]
 		public void NewUploadIsAnnouncedWithItsSize()
 		{
+			Assert.Equal(5L, Announced("sized.txt", "12345").Size);
+		}
+
+		/// <summary>The item that uploading a file announces to the open listing.</summary>
+		ObjectItem Announced(string name, string content)
+		{
 			var notifier = new ChangeNotifier();
 			ObjectItem created = null;
 			notifier.Received += (s, e) => created = e.Item1 as ObjectItem ?? created;
 			notifier.Install();
 			try
 			{
-				Upload("sized.txt", "12345", Bucket());
+				Upload(name, content, Bucket());
 			}
 			finally
 			{
 				notifier.Uninstall();
 			}
-			Assert.Equal(5L, created.Size);
+			return created;
 		}
 
 		[Fact]
@@ -320,18 +326,7 @@ namespace CloudXplorer.Tests
 			Call("PUT", "/" + bucket + "/listed.txt", "listed");
 			var listed = List(Bucket()).OfType<ObjectItem>().Single();
 			// The item an upload announces to the open listing carries no owner.
-			var notifier = new ChangeNotifier();
-			ObjectItem created = null;
-			notifier.Received += (s, e) => created = e.Item1 as ObjectItem ?? created;
-			notifier.Install();
-			try
-			{
-				Upload("new.txt", "new", Bucket());
-			}
-			finally
-			{
-				notifier.Uninstall();
-			}
+			var created = Announced("new.txt", "new");
 
 			var items = new System.Collections.Generic.List<ICloudItem> { listed, created };
 			items.Sort((x, y) => manager.Sort(x, y, 0, false, false));
