@@ -655,16 +655,11 @@ namespace CloudXplorer.Tests
 	}
 
 	/// <summary>A plug-in's account, as its item factory makes it.</summary>
-	public class TestAccount : ICloudAccountItem
+	public class TestAccount : TestContainer, ICloudAccountItem
 	{
-		public IStorageAccount StorageAccount { get; } = new StorageAccount(new StorageAccountInfo(), StorageAccountType.Dropbox);
-		public string Name => "account";
-		public string Type => null;
-		public long? Size => null;
-		public DateTime? LastModifiedUtc => null;
-		public bool IsGhost => false;
-		public bool IsLink => false;
-		public ICloudItem GetParent() => null;
+		public TestAccount() : base("account")
+		{
+		}
 	}
 
 	/// <summary>
